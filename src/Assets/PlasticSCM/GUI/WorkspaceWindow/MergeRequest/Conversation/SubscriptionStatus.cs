@@ -1,0 +1,36 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
+{
+    public class SubscriptionStatus
+    {
+        public bool IsCodeReviewEmailTriggerEnabled { get { return mIsCodeReviewEmailTriggerEnabled; } }
+        public bool IsSubscribed {
+            get
+            {
+                return mReviewSubscriptionInfo != null &&
+                    mReviewSubscriptionInfo.Reason != ObjectSubscriptionReason.None;
+            }
+        }
+
+        public ObjectSubscriptionReason SubscriptionReason
+        {
+            get
+            {
+                return mReviewSubscriptionInfo != null ?
+                    mReviewSubscriptionInfo.Reason : ObjectSubscriptionReason.None;
+            }
+        }
+
+        public SubscriptionStatus(
+            bool isCodeReviewEmailTriggerEnabled,
+            ObjectSubscriptionInfo reviewSubscriptionInfo)
+        {
+            mIsCodeReviewEmailTriggerEnabled = isCodeReviewEmailTriggerEnabled;
+            mReviewSubscriptionInfo = reviewSubscriptionInfo;
+        }
+
+        readonly bool mIsCodeReviewEmailTriggerEnabled;
+        readonly ObjectSubscriptionInfo mReviewSubscriptionInfo;
+    }
+}

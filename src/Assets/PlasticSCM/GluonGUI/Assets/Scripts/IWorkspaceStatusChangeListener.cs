@@ -1,0 +1,7 @@
+namespace PlasticGui.Gluon
+{
+    public interface IWorkspaceStatusChangeListener
+    {
+        void OnWorkspaceStatusChanged();
+    }
+}

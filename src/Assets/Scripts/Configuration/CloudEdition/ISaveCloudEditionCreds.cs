@@ -1,0 +1,7 @@
+namespace PlasticGui.Configuration.CloudEdition
+{
+    public interface ISaveCloudEditionCreds
+    {
+        bool ToClientConf(CloudEditionCreds.Data data);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.CreateSyncViewDialog
+{
+    public interface IRepositoryChecker
+    {
+        bool RepositoryExists(string repositorySpec);
+    }
+}

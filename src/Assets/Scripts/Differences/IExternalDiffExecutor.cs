@@ -1,0 +1,9 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.Diff
+{
+    public interface IExternalDiffExecutor
+    {
+        void Diff(DiffViewEntry entry);
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+
+using Codice.Client.Common;
+
+namespace PlasticGui.NewVersion
+{
+    public class Progress
+    {
+        public struct ProgressData
+        {
+            public bool FinishedDownloading;
+            public long Completed;
+            public long Total;
+            public int StartedAt;
+        }
+        bool mFinishedDownloading;
+
+        long mCurrent;
+        long mTotal;
+        int mStartedAt;
+
+        object mLock = new object();
+
+        public ProgressData CurrentProgress
+        {
+            get
+            {
+                lock (mLock)
+                {
+                    return new ProgressData()
+                    {
+                        FinishedDownloading = mFinishedDownloading,
+                        Completed = mCurrent,
+                        Total = mTotal,
+                        StartedAt = mStartedAt
+                    };
+                }
+            }
+        }
+        public void RestartProgress(long total)
+        {
+            lock (mLock)
+            {
+                mFinishedDownloading = false;
+                mCurrent = 0;
+                mTotal = total;
+                mStartedAt = Environment.TickCount;
+            }
+        }
+
+        public void SetFinished()
+        {
+            lock (mLock)
+            {
+                mFinishedDownloading = true;
+            }
+        }
+
+        public void IncrementCurrent()
+        {
+            lock (mLock)
+            {
+                mCurrent++;
+            }
+        }
+
+        public void IncrementCurrent(long increment)
+        {
+            lock (mLock)
+            {
+                mCurrent += increment;
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Codice.Client.Commands;
+using Codice.Client.Common.Checkin;
+using Codice.CM.Client.Gui;
+
+namespace PlasticGui.WorkspaceWindow.Annotate
+{
+    public class AnnotateMetadataOptions
+    {
+        public AnnotateFields Fields;
+        public AnnotateBranchNameMode BranchNameMode;
+    }
+}

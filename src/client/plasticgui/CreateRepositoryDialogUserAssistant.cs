@@ -1,0 +1,17 @@
+namespace PlasticGui
+{
+    public static class CreateRepositoryDialogUserAssistant
+    {
+        public static string GetProposedServer(
+            string proposedServer,
+            string lastUsedServer,
+            string configuredServer)
+        {
+            return !string.IsNullOrEmpty(proposedServer) ?
+                       proposedServer :
+                       !string.IsNullOrEmpty(lastUsedServer) ?
+                       lastUsedServer :
+                       configuredServer;
+        }
+    }
+}

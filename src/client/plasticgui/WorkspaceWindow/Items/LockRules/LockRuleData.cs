@@ -1,0 +1,16 @@
+using Codice.CM.Common.Locks;
+
+namespace PlasticGui.WorkspaceWindow.Items.LockRules
+{
+    public class LockRuleData
+    {
+        public readonly string Rule;
+        public readonly bool Result;
+
+        public LockRuleData(string rule, bool result)
+        {
+            Rule = rule;
+            Result = result;
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary
+{
+    public class SummaryQuestionComparer : IComparer<CommentSummaryData.Question>
+    {
+        public SummaryQuestionComparer(string key)
+        {
+            mKey = key;
+        }
+
+        public int Compare(
+            CommentSummaryData.Question x,
+            CommentSummaryData.Question y)
+        {
+            if (x == null && y == null)
+                return 0;
+
+            if (x == null)
+                return -1;
+
+            if (y == null)
+                return 1;
+
+            if (mKey == PlasticLocalization.GetString(
+                PlasticLocalization.Name.QuestionColumn))
+            {
+                return mTextComparer.Compare(
+                    x.QuestionText,
+                    y.QuestionText);
+            }
+
+            if (mKey == PlasticLocalization.GetString(
+                PlasticLocalization.Name.AnswerColumn))
+            {
+                return mTextComparer.Compare(
+                    x.AnswerText,
+                    y.AnswerText);
+            }
+
+            if (mKey == PlasticLocalization.GetString(
+                PlasticLocalization.Name.OwnerColumn))
+            {
+                return mTextComparer.Compare(x.Owner.Name, y.Owner.Name);
+            }
+
+            if (mKey == PlasticLocalization.GetString(
+                PlasticLocalization.Name.DateModifiedColumn))
+            {
+                return DateTime.Compare(x.ModifiedDate, y.ModifiedDate);
+            }
+
+            return 0;
+        }
+
+        readonly string mKey;
+        readonly IComparer mTextComparer = new CaseInsensitiveComparer(CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,18 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public class Reviewer
+    {
+        public readonly CodeReviewerInfo Info;
+        public readonly string Name;
+        public readonly bool IsAuthor;
+
+        public Reviewer(CodeReviewerInfo info, string name, bool isAuthor)
+        {
+            Info = info;
+            Name = name;
+            IsAuthor = isAuthor;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PlasticGui.WorkspaceWindow
+{
+    public interface INewIncomingChangesUpdater
+    {
+        void Update(DateTime now);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public interface IBeforeShowDiffs
+    {
+        bool IsCanceledByUnsavedChanges();
+    }
+}

@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public interface IEmailSubscriptionStatusOperations
+    {
+        void SubscribeCurrentUser();
+        void UnsubscribeCurrentUser();
+    }
+}

@@ -1,0 +1,14 @@
+using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments;
+
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public interface IReviewChangesPanelOperations
+    {
+        void SetCommentsView(CommentViewOperations.ICommentsView commentsView);
+
+        bool NeedsToBeUpdated(RepositorySpec repSpec, long workingBrId);
+
+        void LoadComments();
+    }
+}

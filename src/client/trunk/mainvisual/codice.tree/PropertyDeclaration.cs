@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+
+using Codice.Utils;
+
+namespace Codice.Tree
+{
+    public class PropertyDeclaration : Declaration, IBodyDeclaration, IModifiable, ITypable
+    {
+        public string Type { get; protected set; }
+        public List<string> Modifiers { get; protected set; }
+        public string Body { get; set; }
+
+        public PropertyDeclaration(
+            string identifier,
+            string alias,
+            List<AttributeDeclaration> attributes,
+            List<string> leadingComments,
+            List<string> trailingComments,
+            LocationSpan locationSpan,
+            string text,
+            string type,
+            string body,
+            List<string> modifiers)
+            : base(identifier, alias, attributes, leadingComments,
+                trailingComments, locationSpan, text)
+        {
+            Type = type;
+            Body = body;
+            Modifiers = modifiers;
+        }
+
+        public PropertyDeclaration(
+            string identifier,
+            string alias,
+            List<AttributeDeclaration> attributes,
+            List<string> leadingComments,
+            List<string> trailingComments,
+            LocationSpan locationSpan,
+            string text,
+            string type,
+            string body,
+            List<string> modifiers,
+            int startOffset,
+            int endOffset)
+            : base(identifier, alias, attributes, leadingComments,
+                trailingComments, locationSpan, text, startOffset, endOffset)
+        {
+            Type = type;
+            Body = body;
+            Modifiers = modifiers;
+        }
+
+        protected static void SetTypeTesting(PropertyDeclaration node, string type)
+        {
+            node.Type = type;
+        }
+
+        protected static void SetModifiersTesting(
+            PropertyDeclaration node, List<string> modifiers)
+        {
+            ReplaceFirstOccurrenceInText(node,
+                GetText(node.Modifiers),
+                GetText(modifiers));
+
+            node.Modifiers = modifiers;
+        }
+
+        protected static void SetBodyTesting(
+            PropertyDeclaration node,
+            string body)
+        {
+            node.Text = node.Text.Replace(node.Body, body);
+            node.Body = body;
+        }
+
+        public static string[] BODY_KEYWORDS;
+    }
+}

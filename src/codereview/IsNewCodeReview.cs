@@ -1,0 +1,17 @@
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public static class IsNewCodeReview
+    {
+        public static void Set(bool value)
+        {
+            mbIsNewCodeReview = value;
+        }
+
+        public static bool Check()
+        {
+            return mbIsNewCodeReview;
+        }
+
+        static bool mbIsNewCodeReview = false;
+    }
+}

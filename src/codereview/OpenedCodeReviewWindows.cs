@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.Client.Common.Threading;
+
+namespace PlasticGui.WorkspaceWindow.CodeReview
+{
+    public class OpenedCodeReviewWindows
+    {
+        public interface IRefreshableCodeReviewWindow
+        {
+            bool NeedsToBeUpdated(RepositorySpec repSpec, long workingBrId);
+            void Update(bool areChangeRequestsApplied);
+        }
+
+        public OpenedCodeReviewWindows()
+        {
+            mCodeReviewWindows = new List<IRefreshableCodeReviewWindow>();
+        }
+
+        public void Add(IRefreshableCodeReviewWindow codeReviewWindow)
+        {
+            lock (mCodeReviewWindows)
+            {
+                if (mCodeReviewWindows.Contains(codeReviewWindow))
+                    return;
+
+                mCodeReviewWindows.Add(codeReviewWindow);
+            }
+        }
+
+        public void Update(RepositorySpec repSpec, long workingBrId, bool areChangeRequestsApplied)
+        {
+            foreach (IRefreshableCodeReviewWindow window in mCodeReviewWindows)
+            {
+                try
+                {
+                    if (!window.NeedsToBeUpdated(repSpec, workingBrId))
+                        continue;
+                    
+                    window.Update(areChangeRequestsApplied);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionsHandler.LogException("OpenedCodeReviewWindows", ex);
+                }
+            }
+        }
+
+        public void Remove(IRefreshableCodeReviewWindow codeReviewWindow)
+        {
+            lock (mCodeReviewWindows)
+            {
+                if (!mCodeReviewWindows.Contains(codeReviewWindow))
+                    return;
+
+                mCodeReviewWindows.Remove(codeReviewWindow);
+            }
+        }
+
+        List<IRefreshableCodeReviewWindow> mCodeReviewWindows;
+    }
+}

@@ -1,0 +1,30 @@
+using Codice.Tree;
+
+namespace Codice.CM.SemanticMerge
+{
+    public static class ParserFactory
+    {
+        public static IParser GetParser(Language language, bool isParserLogEnabled)
+        {
+            switch (language)
+            {
+                case Language.CSharp:
+                    return new RoslynSyntaxTreeBuilderCS();
+                case Language.VB:
+                    return new RoslynSyntaxTreeBuilderVB();
+                case Language.Java:
+                    return new JDTSyntaxTreeBuilder();
+                case Language.C:
+                    return new CParserSyntaxTreeBuilder();
+                case Language.External:
+                    return new ExternalSyntaxTreeBuilder(isParserLogEnabled);
+                case Language.CPlusPlus:
+                    return new CDTSyntaxTreeBuilder(isParserLogEnabled);
+                case Language.PHP:
+                    return new PHPSyntaxTreeBuilder(isParserLogEnabled);
+            }
+
+            return null;
+        }
+    }
+}

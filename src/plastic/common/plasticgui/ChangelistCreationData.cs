@@ -1,0 +1,21 @@
+using Codice.Client.Commands;
+
+namespace PlasticGui.WorkspaceWindow.PendingChanges.Changelists
+{
+    public class ChangelistCreationData
+    {
+        public bool Result;
+        public ChangeListInfo ChangelistInfo;
+
+        public ChangelistCreationData()
+        {
+            Result = false;
+        }
+
+        public ChangelistCreationData(ChangeListInfo changelistinfo)
+        {
+            Result = false;
+            ChangelistInfo = changelistinfo;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Items
+{
+    public static class ExpansionRuleInfoView
+    {
+        public static string GetColumnText(
+            ExpansionRuleData rule,
+            RepositorySpec sourceRepSpec,
+            RepositorySpec targetRepSpec,
+            string columnIdentifier)
+        {
+            if (rule == null)
+                return string.Empty;
+
+            if (columnIdentifier == PlasticLocalization.GetString(PlasticLocalization.Name.SourceBranch))
+            {
+                return GetBranchSpec(rule.SourceBranch, sourceRepSpec);
+            }
+
+            if (columnIdentifier == PlasticLocalization.GetString(PlasticLocalization.Name.DestinationBranch))
+            {
+                return GetBranchSpec(rule.DestinationBranch, targetRepSpec);
+            }
+
+            if (columnIdentifier == PlasticLocalization.GetString(PlasticLocalization.Name.IsDefinedByUser))
+            {
+                if (rule.IsUserDefined)
+                    return PlasticLocalization.GetString(PlasticLocalization.Name.Yes);
+
+                return PlasticLocalization.GetString(PlasticLocalization.Name.No);
+            }
+
+            return string.Empty;
+        }
+
+        static string GetBranchSpec(BranchInfo brInfo, RepositorySpec repSpec)
+        {
+            return string.Format("{0}@{1}@{2}",
+                brInfo.Name,
+                repSpec.Name,
+                repSpec.Server);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Home.Workspaces
+{
+    public struct WorkspaceRenameData
+    {
+        public bool Result;
+
+        internal WorkspaceInfo WkInfo;
+        internal string NewName;
+        
+        public WorkspaceRenameData(WorkspaceInfo wkInfo, string newName)
+        {
+            Result = false;
+            WkInfo = wkInfo;
+            NewName = newName;
+        }
+    }
+}

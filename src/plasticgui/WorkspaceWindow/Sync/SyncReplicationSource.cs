@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Sync
+{
+    public class SyncReplicationSource : SyncPeer
+    {
+        public override SyncView SyncView { get { return mSyncView; } }
+        public List<SyncReplicationTarget> Targets { get { return mReplicationTargets; } }
+
+        public SyncReplicationSource(
+            SyncView view, RepositorySpec repSpec) : base(repSpec)
+        {
+            mSyncView = view;
+            mReplicationTargets = new List<SyncReplicationTarget>();
+        }
+
+        public void AddReplicationTarget(
+            SyncReplicationTarget target)
+        {
+            mReplicationTargets.Add(target);
+        }
+
+        SyncView mSyncView;
+        List<SyncReplicationTarget> mReplicationTargets;
+    }
+}

@@ -1,0 +1,37 @@
+using Codice.Client.Common;
+using Codice.Client.Commands;
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Update
+{
+    public static class ReportLineInfoView
+    {
+        public static string GetColumnText(
+            WorkspaceInfo wkInfo,
+            ReportLine line,
+            string columnIdentifier)
+        {
+            if (line == null)
+                return string.Empty;
+
+            if (columnIdentifier == PlasticLocalization.GetString(PlasticLocalization.Name.PathColumn))
+            {
+                return GetPathText(wkInfo, line);
+            }
+
+            return string.Empty;
+        }
+
+        static string GetPathText(WorkspaceInfo wkInfo, ReportLine reportLine)
+        {
+            if (wkInfo == null ||
+                reportLine.IsUnresolvedXlink ||
+                reportLine.IsBadPath)
+                return reportLine.ItemPath;
+
+            return WorkspacePath.GetWorkspaceRelativePath(
+                wkInfo.ClientPath,
+                reportLine.ItemPath);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace XDiffGui.Options
+{
+    internal class SyntaxHighlightConfiguration
+    {
+        public const string SYNTAX_HIGHLIGHT_FOLDER = "syntaxhighlight";
+    }
+}
