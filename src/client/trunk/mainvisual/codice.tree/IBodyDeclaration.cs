@@ -1,0 +1,7 @@
+namespace Codice.Tree
+{
+    public interface IBodyDeclaration
+    {
+        string Body { get; set; }
+    }
+}

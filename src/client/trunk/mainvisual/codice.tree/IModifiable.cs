@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Codice.Tree
+{
+    public interface IModifiable
+    {
+        List<string> Modifiers { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Codice.Tree
+{
+    public interface IReturnableType
+    {
+        string ReturnType { get; }
+    }
+}

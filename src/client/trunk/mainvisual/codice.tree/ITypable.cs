@@ -1,0 +1,7 @@
+namespace Codice.Tree
+{
+    public interface ITypable
+    {
+        string Type { get; }
+    }
+}

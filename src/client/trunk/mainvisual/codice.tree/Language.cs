@@ -1,0 +1,14 @@
+namespace Codice.Tree
+{
+    public enum Language
+    {
+        Unsupported,
+        CSharp,
+        VB,
+        Java,
+        C,
+        CPlusPlus,
+        PHP,
+        External
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the product's client core (Codice.Client.Common): path comparison helpers.
+using System;
+
+using Codice.Utils;
+
+namespace Codice.Client.Common
+{
+    public static class PathHelper
+    {
+        public static StringComparer GetPathSorter()
+        {
+            return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
+                StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
+        }
+    }
+}
