@@ -3,8 +3,8 @@ namespace Codice.LogWrapper
 {
     public interface ILog
     {
-        bool IsDebugEnabled { get; }
-        bool IsInfoEnabled { get; }
+        bool IsDebugEnabled();
+        bool IsInfoEnabled();
         void Debug(object message);
         void DebugFormat(string format, params object[] args);
         void Info(object message);

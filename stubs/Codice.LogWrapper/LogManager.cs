@@ -19,8 +19,8 @@ namespace Codice.LogWrapper
         {
             internal Log4NetLog(log4net.ILog log) { mLog = log; }
 
-            public bool IsDebugEnabled { get { return mLog.IsDebugEnabled; } }
-            public bool IsInfoEnabled { get { return mLog.IsInfoEnabled; } }
+            public bool IsDebugEnabled() { return mLog.IsDebugEnabled; }
+            public bool IsInfoEnabled() { return mLog.IsInfoEnabled; }
             public void Debug(object message) { mLog.Debug(message); }
             public void DebugFormat(string format, params object[] args) { mLog.DebugFormat(format, args); }
             public void Info(object message) { mLog.Info(message); }

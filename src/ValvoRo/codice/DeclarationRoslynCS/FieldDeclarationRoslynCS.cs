@@ -50,6 +50,11 @@ namespace Codice.CM.SemanticMerge
             return variables;
         }
 
+        static VariableDeclarationSyntax GetVariableList(BaseFieldDeclarationSyntax entity)
+        {
+            return entity.Declaration;
+        }
+
         static string GetValue(EqualsValueClauseSyntax equalsValueClauseSyntax)
         {
             if (equalsValueClauseSyntax == null)

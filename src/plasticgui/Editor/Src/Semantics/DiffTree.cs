@@ -148,8 +148,8 @@ namespace Codice.CM.SemanticMerge
 
             switch (fileDeclaration.FileLanguage)
             {
-                case Language.Cs:
-                case Language.Xml:
+                case Language.CSharp:
+                case Language.VB:
                     return new WeightDeclarationModificationMeasurer();
                 default:
                     return new TextDeclarationModificationMeasurer();

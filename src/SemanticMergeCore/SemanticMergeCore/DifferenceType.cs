@@ -1,0 +1,10 @@
+namespace Codice.CM.SemanticMerge
+{
+    public enum DifferenceType
+    {
+        Added,
+        Deleted,
+        Changed,
+        Moved
+    }
+}

@@ -1,0 +1,8 @@
+namespace Codice.CM.SemanticMerge
+{
+    public enum GetParentDeclarationMode
+    {
+        IncludeOnlyParents,
+        IncludeParentsAndDeclaration
+    }
+}

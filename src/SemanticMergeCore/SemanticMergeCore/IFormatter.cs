@@ -1,0 +1,8 @@
+namespace Codice.CM.SemanticMerge
+{
+    public interface IFormatter
+    {
+        string Format(string code);
+        string FormatDocument(string code);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Codice.CM.SemanticMerge
+{
+    public interface IKeepBothResolution
+    {
+        void KeepBoth();
+    }
+}

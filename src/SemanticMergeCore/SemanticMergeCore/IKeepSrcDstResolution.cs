@@ -1,0 +1,8 @@
+namespace Codice.CM.SemanticMerge
+{
+    public interface IKeepSrcDstResolution
+    {
+        void KeepSource();
+        void KeepDestination();
+    }
+}

@@ -1,0 +1,9 @@
+using Codice.Tree;
+
+namespace Codice.CM.SemanticMerge
+{
+    public interface ILocationDependantParser
+    {
+        TreeNode Parse(string code, string location);
+    }
+}

@@ -1,0 +1,9 @@
+using Codice.Tree;
+
+namespace Codice.CM.SemanticMerge
+{
+    public interface IParser
+    {
+        TreeNode Parse(string code);
+    }
+}

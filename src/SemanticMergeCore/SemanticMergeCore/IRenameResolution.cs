@@ -1,0 +1,7 @@
+namespace Codice.CM.SemanticMerge
+{
+    public interface IRenameResolution
+    {
+        void RenameSource(string newName);
+    }
+}

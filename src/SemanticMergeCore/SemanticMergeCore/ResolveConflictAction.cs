@@ -1,0 +1,16 @@
+namespace Codice.CM.SemanticMerge
+{
+    public enum ResolveConflictAction
+    {
+        KeepSource,
+        KeepDestination,
+        KeepBoth,
+        Rename,
+        Merge,
+        AutoMerge,
+        TwoWayMerge,
+        MergeTextFile,
+        ChangePosition,
+        Discard
+    }
+}

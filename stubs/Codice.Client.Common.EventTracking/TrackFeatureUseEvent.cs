@@ -1,0 +1,7 @@
+// Stand-in for the product's client core (Codice.Client.Common.EventTracking): telemetry, records nothing.
+namespace Codice.Client.Common.EventTracking
+{
+    public static class TrackFeatureUseEvent
+    {
+    }
+}
