@@ -6,7 +6,7 @@ using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
 using Codice.Client.Commands.Merge;
-using Plastic = Codice.Client.BaseCommands.Plastic;
+using Plastic = PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.BranchExplorer
 {

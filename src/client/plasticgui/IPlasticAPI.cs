@@ -21,7 +21,7 @@ using Codice.Client.GameUI.Checkin;
 using Codice.Client.IssueTracker;
 using Codice.CM.Common;
 using PlasticGui.Diff;
-using PlasticGui.Gluon.WorkspaceWindow.CheckIncomingChanges;
+using static PlasticGui.Gluon.WorkspaceWindow.CheckIncomingChanges;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow.Diff;

@@ -10,7 +10,7 @@ using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Update;
 using Codice.Client.Common;
 using PlasticGui.Gluon;
 using PlasticGui.Help;
-using PlasticGui.Help.ShowHelp;
+using static PlasticGui.Help.ShowHelp;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {

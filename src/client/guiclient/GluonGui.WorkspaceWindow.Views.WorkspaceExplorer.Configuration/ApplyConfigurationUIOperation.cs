@@ -14,7 +14,7 @@ using PlasticGui.WorkspaceWindow;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 
 using PlasticGui.Help;
-using PlasticGui.Help.ShowHelp;
+using static PlasticGui.Help.ShowHelp;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Configuration
 {

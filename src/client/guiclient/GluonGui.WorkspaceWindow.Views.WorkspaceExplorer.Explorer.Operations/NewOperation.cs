@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.Help;
-using PlasticGui.Help.ShowHelp;
+using static PlasticGui.Help.ShowHelp;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
 {

@@ -9,7 +9,7 @@ using Codice.Client.Common.Threading;
 
 using PlasticGui;
 using PlasticGui.Help;
-using PlasticGui.Help.ShowHelp;
+using static PlasticGui.Help.ShowHelp;
 using PlasticGui.WorkspaceWindow;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
-using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateExplorerOperation;
+using static GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateExplorerOperation;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 
 using PlasticGui;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using WebAdmin.WebApi.Controllers.ConfigUi;
-using WebAdmin.WebApi.Controllers.ConfigUi.Texts;
+using static WebAdmin.WebApi.Controllers.ConfigUi.Texts;
 
 namespace PlasticGui.Profile
 {

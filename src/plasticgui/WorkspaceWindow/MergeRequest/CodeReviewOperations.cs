@@ -20,7 +20,7 @@ using PlasticGui.Diff;
 using PlasticGui.Help;
 using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
-using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments.CommentViewOperations;
+using static PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments.CommentViewOperations;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;

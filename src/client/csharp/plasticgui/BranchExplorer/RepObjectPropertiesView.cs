@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Plastic;
+using PlasticGui;
 
 using Codice.Client.Common;
 using Codice.CM.Common;

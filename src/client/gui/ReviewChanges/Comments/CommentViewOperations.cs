@@ -1,6 +1,6 @@
 using Codice.CM.Common;
 using Codice.Client.Common.GuiMessage;
-using PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments.ChangeCommentTypePanelLogic;
+using static PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments.ChangeCommentTypePanelLogic;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments

@@ -12,7 +12,7 @@ using PlasticGui.WorkspaceWindow.Configuration;
 using PlasticGui.WorkspaceWindow.Filters;
 using PlasticGui.WorkspaceWindow.Open;
 using PlasticGui.WorkspaceWindow.Update;
-using Plastic = Codice.Client.Common.Plastic;
+using Plastic = PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.QueryViews.Branches
 {

@@ -11,7 +11,7 @@ using Codice.LogWrapper;
 using Codice.Tree;
 using Codice.Utils;
 
-using Plastic = Codice.Client.BaseCommands.Plastic;
+using Plastic = PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.Merge.MultiFile
 {

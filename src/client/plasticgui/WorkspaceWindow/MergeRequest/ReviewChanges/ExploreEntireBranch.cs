@@ -10,7 +10,7 @@ using PlasticGui.Diff.Annotate;
 using PlasticGui.WorkspaceWindow.Diff.Type;
 using PlasticGui.WorkspaceWindow.Diff;
 
-using Plastic = Codice.CM.Common.Plastic;
+using Plastic = PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Type
 {

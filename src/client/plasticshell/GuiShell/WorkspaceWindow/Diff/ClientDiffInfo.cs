@@ -7,7 +7,7 @@ using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.Utils;
-using Filter = PlasticGui.Diff.Filter;
+using Filter = PlasticGui.Filter;
 using PlasticGui;
 
 namespace PlasticGui.WorkspaceWindow.Diff

@@ -7,7 +7,7 @@ using Codice.Client.Common;
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
 
-using Plastic = Codice.CM.Common.Plastic;
+using Plastic = PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 
-using Plastic;
+using PlasticGui;
 
 namespace PlasticGui.WorkspaceWindow.Home.Repositories
 {

@@ -1,0 +1,9 @@
+using Codice.CM.Common;
+
+namespace PlasticGui
+{
+    public interface IMergeView
+    {
+        ObjectInfo GetObjectInfo();
+    }
+}

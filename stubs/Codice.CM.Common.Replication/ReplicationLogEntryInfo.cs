@@ -1,0 +1,7 @@
+// Stand-in for ReplicationLogEntryInfo of the client core (Codice.CM.Common.Replication), which is not part of this project.
+namespace Codice.CM.Common.Replication
+{
+    public class ReplicationLogEntryInfo
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for SerializedReplicationSyncStatus of the client core (Codice.CM.Common.Serialization.Replication), which is not part of this project.
+namespace Codice.CM.Common.Serialization.Replication
+{
+    public class SerializedReplicationSyncStatus
+    {
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for CodeReviewStatus of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public enum CodeReviewStatus
+    {
+        All,
+        Approved,
+        Enum,
+        None,
+        Pending,
+        Rejected,
+        Review,
+        Reviewed,
+        ReworkRequired,
+        UnderReview,
+        Unknown
+    }
+}

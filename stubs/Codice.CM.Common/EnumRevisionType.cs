@@ -1,0 +1,15 @@
+// Stand-in for EnumRevisionType of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public enum EnumRevisionType
+    {
+        Binary,
+        Directory,
+        ENU_RT_Dir,
+        EnumRevisionType_Directory,
+        Image,
+        TYPE_ITEM,
+        Text,
+        Xml
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for ReplicationType of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public enum ReplicationType
+    {
+        Pull,
+        PullRemote,
+        Push
+    }
+}

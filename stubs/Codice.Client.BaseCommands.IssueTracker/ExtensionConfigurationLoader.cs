@@ -1,0 +1,7 @@
+// Stand-in for ExtensionConfigurationLoader of the client core (Codice.Client.BaseCommands.IssueTracker), which is not part of this project.
+namespace Codice.Client.BaseCommands.IssueTracker
+{
+    public class ExtensionConfigurationLoader
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for BuildProgressSpeedAndRemainingTime of the client core (Codice.Client.BaseCommands), which is not part of this project.
+namespace Codice.Client.BaseCommands
+{
+    public class BuildProgressSpeedAndRemainingTime
+    {
+        public class ProgressData
+        {
+        }
+    }
+}

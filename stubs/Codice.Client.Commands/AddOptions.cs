@@ -1,0 +1,7 @@
+// Stand-in for AddOptions of the client core (Codice.Client.Commands), which is not part of this project.
+namespace Codice.Client.Commands
+{
+    public class AddOptions
+    {
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for CheckoutModifiers of the client core (Codice.Client.Commands), which is not part of this project.
+using System;
+
+namespace Codice.Client.Commands
+{
+    [Flags]
+    public enum CheckoutModifiers
+    {
+        IgnoreFailedLocks,
+        ProcessSymlinks,
+        RemovePrivatedFile
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for IShelvePendingChangesQuestioner of the client core (Codice.Client.Commands), which is not part of this project.
+namespace Codice.Client.Commands
+{
+    public interface IShelvePendingChangesQuestioner
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for TreeContent of the client core (Codice.Client.Commands), which is not part of this project.
+namespace Codice.Client.Commands
+{
+    public class TreeContent
+    {
+    }
+}

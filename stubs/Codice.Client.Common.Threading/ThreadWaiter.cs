@@ -1,0 +1,48 @@
+// Stand-in for ThreadWaiter of the client core (Codice.Client.Common.Threading): runs the work on the calling
+// thread, keeps its exception for the after-action, then runs the after-action (no UI thread to return to here).
+using System;
+
+namespace Codice.Client.Common.Threading
+{
+    public class ThreadWaiter : IThreadWaiter
+    {
+        public delegate void TimerTick();
+
+        public Exception Exception { get { return mException; } }
+
+        public static IThreadWaiter GetWaiter()
+        {
+            return new ThreadWaiter();
+        }
+
+        public static IThreadWaiter GetWaiter(int interval)
+        {
+            return new ThreadWaiter();
+        }
+
+        public static IThreadWaiter GetModalWaiter()
+        {
+            return new ThreadWaiter();
+        }
+
+        public void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate)
+        {
+            mException = null;
+
+            try
+            {
+                threadOperationDelegate();
+            }
+            catch (Exception ex)
+            {
+                mException = ex;
+            }
+
+            afterOperationDelegate();
+        }
+
+        Exception mException;
+    }
+}

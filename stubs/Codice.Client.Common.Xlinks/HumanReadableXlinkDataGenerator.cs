@@ -1,0 +1,7 @@
+// Stand-in for HumanReadableXlinkDataGenerator of the client core (Codice.Client.Common.Xlinks), which is not part of this project.
+namespace Codice.Client.Common.Xlinks
+{
+    public class HumanReadableXlinkDataGenerator
+    {
+    }
+}

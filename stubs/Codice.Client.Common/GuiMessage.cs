@@ -1,0 +1,73 @@
+// Stand-in for GuiMessage of the client core (Codice.Client.Common): a static facade over the IGuiMessage the caller installs.
+namespace Codice.Client.Common
+{
+    public static class GuiMessage
+    {
+        public enum GuiMessageType
+        {
+            None,
+            Informative,
+            Warning,
+            Critical,
+            Question
+        }
+
+        public enum GuiMessageResponseButton
+        {
+            Positive,
+            Negative,
+            Neutral,
+            Primary,
+            Button1,
+            Button2,
+            Button3,
+            Cancel,
+            No
+        }
+
+        public interface IGuiMessage
+        {
+            void ShowMessage(string title, string message, GuiMessageType messageType);
+            void ShowError(string message);
+            bool ShowQuestion(string title, string message, string positiveButtonText);
+            bool ShowYesNoQuestion(string title, string message);
+        }
+
+        public static void Initialize(IGuiMessage guiMessage)
+        {
+            mGuiMessage = guiMessage;
+        }
+
+        public static void ShowMessage(string title, string message, GuiMessageType messageType)
+        {
+            mGuiMessage.ShowMessage(title, message, messageType);
+        }
+
+        public static void ShowError(string message)
+        {
+            mGuiMessage.ShowError(message);
+        }
+
+        public static void ShowWarning(string message)
+        {
+            ShowWarning(string.Empty, message);
+        }
+
+        public static void ShowWarning(string title, string message)
+        {
+            mGuiMessage.ShowMessage(title, message, GuiMessageType.Warning);
+        }
+
+        public static bool ShowQuestion(string title, string message, string positiveButtonText)
+        {
+            return mGuiMessage.ShowQuestion(title, message, positiveButtonText);
+        }
+
+        public static bool ShowYesNoQuestion(string title, string message)
+        {
+            return mGuiMessage.ShowYesNoQuestion(title, message);
+        }
+
+        static IGuiMessage mGuiMessage;
+    }
+}

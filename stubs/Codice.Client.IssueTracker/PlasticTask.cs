@@ -1,0 +1,7 @@
+// Stand-in for PlasticTask of the client core (Codice.Client.IssueTracker), which is not part of this project.
+namespace Codice.Client.IssueTracker
+{
+    public class PlasticTask
+    {
+    }
+}

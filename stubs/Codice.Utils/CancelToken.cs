@@ -1,0 +1,7 @@
+// Stand-in for CancelToken of the client core (Codice.Utils), which is not part of this project.
+namespace Codice.Utils
+{
+    public class CancelToken
+    {
+    }
+}
