@@ -3,5 +3,13 @@ namespace Codice.CM.Common.Merge
 {
     public class Difference
     {
+        public enum DiffNodeStatus
+        {
+            None,
+            Added,
+            Changed,
+            Removed,
+            RelocatedFrom
+        }
     }
 }

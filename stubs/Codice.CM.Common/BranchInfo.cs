@@ -1,7 +1,10 @@
-// Stand-in for BranchInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for BranchInfo of the client core (Codice.CM.Common): a branch of a repository.
 namespace Codice.CM.Common
 {
-    public class BranchInfo
+    public class BranchInfo : RepObjectInfo
     {
+        public string BranchName { get; set; }
+
+        public long ParentBranchId { get; set; }
     }
 }

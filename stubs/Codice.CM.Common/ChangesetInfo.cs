@@ -1,7 +1,10 @@
-// Stand-in for ChangesetInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for ChangesetInfo of the client core (Codice.CM.Common): a changeset of a repository.
 namespace Codice.CM.Common
 {
-    public class ChangesetInfo
+    public class ChangesetInfo : RepObjectInfo
     {
+        public long ChangesetId { get; set; }
+
+        public long BranchId { get; set; }
     }
 }

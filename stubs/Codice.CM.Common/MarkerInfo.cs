@@ -1,7 +1,10 @@
-// Stand-in for MarkerInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for MarkerInfo of the client core (Codice.CM.Common): a label on a changeset.
 namespace Codice.CM.Common
 {
-    public class MarkerInfo
+    public class MarkerInfo : RepObjectInfo
     {
+        public string Name { get; set; }
+
+        public long Changeset { get; set; }
     }
 }

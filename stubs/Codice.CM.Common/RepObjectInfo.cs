@@ -1,7 +1,18 @@
-// Stand-in for RepObjectInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for RepObjectInfo of the client core (Codice.CM.Common): the fields every repository object has.
+using System;
+
 namespace Codice.CM.Common
 {
     public class RepObjectInfo
     {
+        public long Id { get; set; }
+
+        public Guid GUID { get; set; }
+
+        public string Owner { get; set; }
+
+        public DateTime LocalTimeStamp { get; set; }
+
+        public string Comment { get; set; }
     }
 }

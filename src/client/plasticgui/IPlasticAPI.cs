@@ -25,8 +25,6 @@ using static PlasticGui.Gluon.WorkspaceWindow.CheckIncomingChanges;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow.Diff;
-using PlasticGui.WorkspaceWindow.Home.Changesets;
-using PlasticGui.WorkspaceWindow.Home.Labels;
 using PlasticGui.WorkspaceWindow.Home.Repositories;
 using PlasticGui.WorkspaceWindow.Home.Workspaces;
 using PlasticGui.WorkspaceWindow.Replication;

@@ -1,0 +1,13 @@
+namespace PlasticGui.Diff
+{
+    public enum ChangeCategoryType
+    {
+        Unknown,
+        Added,
+        Changed,
+        Deleted,
+        Moved,
+        Merged,
+        FSProtection
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for DiffViewerData of the client's difference viewer (Codice.CM.Client.Differences.Graphic), which is not part of this project.
+namespace Codice.CM.Client.Differences.Graphic
+{
+    public class DiffViewerData
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for ClientConfigData of the client core (Codice.Client.Common), which is not part of this project.
+namespace Codice.Client.Common
+{
+    public class ClientConfigData
+    {
+    }
+}
