@@ -13,15 +13,15 @@ namespace Codice.CM.SemanticMerge
 {
     internal static class MethodDeclarationRoslynVB
     {
-        internal static Tree.MethodDeclaration Build(
+        internal static Codice.Tree.MethodDeclaration Build(
             SyntaxTree tree, MethodBaseSyntax methodBaseSyntax)
         {
             string identifier = GetIdentifier(methodBaseSyntax);
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, methodBaseSyntax.FullSpan);
 
-            List<Tree.AttributeDeclaration> attributeDeclarations =
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations =
                 DeclarationRoslynVB.GetAttributeDeclarationList(
                     methodBaseSyntax.AttributeLists);
 
@@ -37,20 +37,20 @@ namespace Codice.CM.SemanticMerge
             List<string> modifiers = DeclarationRoslynVB.GetModifiers(
                 methodBaseSyntax.Modifiers);
 
-            List<Tree.ParameterDeclaration> parameters = DeclarationRoslynVB.GetParameters(
+            List<Codice.Tree.ParameterDeclaration> parameters = DeclarationRoslynVB.GetParameters(
                 methodBaseSyntax.ParameterList);
 
-            return new Tree.MethodDeclaration(identifier, alias,
+            return new Codice.Tree.MethodDeclaration(identifier, alias,
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, footer, type, modifiers, parameters, null, null);
         }
 
-        internal static Tree.MethodDeclaration Build(
+        internal static Codice.Tree.MethodDeclaration Build(
             SyntaxTree tree, MethodBlockBaseSyntax methodBaseSyntax)
         {
-            Tree.MethodDeclaration basicMethodDeclaration = Build(tree, methodBaseSyntax.BlockStatement);
+            Codice.Tree.MethodDeclaration basicMethodDeclaration = Build(tree, methodBaseSyntax.BlockStatement);
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, methodBaseSyntax.FullSpan);
 
             List<string> leadingComments = RoslynCommon.GetLeadingComments(methodBaseSyntax);
@@ -60,7 +60,7 @@ namespace Codice.CM.SemanticMerge
 
             string body = GetBody(methodBaseSyntax);
 
-            return new Tree.MethodDeclaration(basicMethodDeclaration.Identifier,
+            return new Codice.Tree.MethodDeclaration(basicMethodDeclaration.Identifier,
                 basicMethodDeclaration.Alias, basicMethodDeclaration.AttributeDeclarations, 
                 leadingComments, trailingComments, locationSpan, footer,
                 basicMethodDeclaration.ReturnType, basicMethodDeclaration.Modifiers,
@@ -161,15 +161,15 @@ namespace Codice.CM.SemanticMerge
 
     internal static class NamespaceDeclarationRoslynVB
     {
-        internal static Tree.NamespaceDeclaration Build(
+        internal static Codice.Tree.NamespaceDeclaration Build(
             SyntaxTree tree, NamespaceBlockSyntax namespaceSyntax)
         {
             string identifier = GetNamespaceIdentifier(namespaceSyntax.NamespaceStatement.Name);
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, namespaceSyntax.FullSpan);
 
-            List<Tree.AttributeDeclaration> attributeDeclarations = null;
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations = null;
 
             List<string> leadingComments = RoslynCommon.GetLeadingComments(namespaceSyntax);
             List<string> trailingComments = RoslynCommon.GetTrailingComments(namespaceSyntax);
@@ -179,7 +179,7 @@ namespace Codice.CM.SemanticMerge
 
             string footer = namespaceSyntax.EndNamespaceStatement.ToFullString();
 
-            return new Tree.NamespaceDeclaration(identifier, "Namespace",
+            return new Codice.Tree.NamespaceDeclaration(identifier, "Namespace",
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, header, footer);
         }
@@ -192,22 +192,22 @@ namespace Codice.CM.SemanticMerge
 
     internal static class OptionDeclarationRoslynVB
     {
-        internal static Tree.OptionDeclaration Build(
+        internal static Codice.Tree.OptionDeclaration Build(
             SyntaxTree tree, OptionStatementSyntax optionSyntax)
         {
             string identifier = optionSyntax.ToString();
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, optionSyntax.FullSpan);
 
-            List<Tree.AttributeDeclaration> attributeDeclarations = null;
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations = null;
 
             List<string> leadingComments = RoslynCommon.GetLeadingComments(optionSyntax);
             List<string> trailingComments = RoslynCommon.GetTrailingComments(optionSyntax);
 
             string body = optionSyntax.ToFullString();
 
-            return new Tree.OptionDeclaration(identifier, "Option",
+            return new Codice.Tree.OptionDeclaration(identifier, "Option",
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, body);
         }
@@ -215,15 +215,15 @@ namespace Codice.CM.SemanticMerge
 
     internal class PropertyDeclarationRoslynVB
     {
-        internal static Tree.PropertyDeclaration Build(
+        internal static Codice.Tree.PropertyDeclaration Build(
             SyntaxTree tree, PropertyStatementSyntax propertyStatementSyntax)
         {
             string identifier = propertyStatementSyntax.Identifier.ValueText;
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, propertyStatementSyntax.FullSpan);
 
-            List<Tree.AttributeDeclaration> attributeDeclarations =
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations =
                 DeclarationRoslynVB.GetAttributeDeclarationList(
                     propertyStatementSyntax.AttributeLists);
 
@@ -240,18 +240,18 @@ namespace Codice.CM.SemanticMerge
 
             string alias = GetAlias(propertyStatementSyntax);
 
-            return new Tree.PropertyDeclaration(identifier, alias,
+            return new Codice.Tree.PropertyDeclaration(identifier, alias,
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, footer, type, null, modifiers);
         }
 
-        internal static Tree.PropertyDeclaration Build(
+        internal static Codice.Tree.PropertyDeclaration Build(
             SyntaxTree tree, PropertyBlockSyntax propertySyntax)
         {
-            Tree.PropertyDeclaration basicPropertyDeclaration = Build(
+            Codice.Tree.PropertyDeclaration basicPropertyDeclaration = Build(
                 tree, propertySyntax.PropertyStatement);
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, propertySyntax.FullSpan);
 
             List<string> leadingComments = RoslynCommon.GetLeadingComments(propertySyntax);
@@ -261,21 +261,21 @@ namespace Codice.CM.SemanticMerge
 
             string body = GetBody(propertySyntax);
 
-            return new Tree.PropertyDeclaration(basicPropertyDeclaration.Identifier,
+            return new Codice.Tree.PropertyDeclaration(basicPropertyDeclaration.Identifier,
                 basicPropertyDeclaration.Alias, basicPropertyDeclaration.AttributeDeclarations,
                 leadingComments, trailingComments, locationSpan, footer,
                 basicPropertyDeclaration.Type, body, basicPropertyDeclaration.Modifiers);
         }
 
-        internal static Tree.PropertyDeclaration Build(
+        internal static Codice.Tree.PropertyDeclaration Build(
             SyntaxTree tree, EventBlockSyntax eventBlockSyntax)
         {
             string identifier = eventBlockSyntax.EventStatement.Identifier.ValueText;
             
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, eventBlockSyntax.FullSpan);
             
-            List<Tree.AttributeDeclaration> attributeDeclarations =
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations =
                 DeclarationRoslynVB.GetAttributeDeclarationList(
                     eventBlockSyntax.EventStatement.AttributeLists);
             
@@ -293,7 +293,7 @@ namespace Codice.CM.SemanticMerge
             string alias = GetAlias(eventBlockSyntax.EventStatement);
             string body = GetBody(eventBlockSyntax);
             
-            return new Tree.PropertyDeclaration(identifier, alias,
+            return new Codice.Tree.PropertyDeclaration(identifier, alias,
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, footer, type, body, modifiers);
         }
@@ -336,24 +336,24 @@ namespace Codice.CM.SemanticMerge
             RoslynAssemblyResolver.InstallAssemblyResolver();
         }
 
-        public Tree.TreeNode Parse(string code)
+        public Codice.Tree.TreeNode Parse(string code)
         {
             return RoslynSyntaxTreeParserVB.Parse(code);
         }
     
         static class RoslynSyntaxTreeParserVB
         {
-            internal static Tree.TreeNode Parse(string code)
+            internal static Codice.Tree.TreeNode Parse(string code)
             {
                 SemanticTimer.Get().StartTimer(SemanticTimer.Type.RoslynVB_BuildSyntaxTrees);
 
                 try
                 {
-                    Tree.Declaration.BEGIN_SEPARATOR = null;
-                    Tree.Declaration.NOT_ALLOWED_MOVE_ALIASES = null;
-                    Tree.Declaration.NOT_ALLOWED_RENAME_ALIASES = null;
-                    Tree.Declaration.EQUAL_ALIASES = null;
-                    Tree.PropertyDeclaration.BODY_KEYWORDS =
+                    Codice.Tree.Declaration.BEGIN_SEPARATOR = null;
+                    Codice.Tree.Declaration.NOT_ALLOWED_MOVE_ALIASES = null;
+                    Codice.Tree.Declaration.NOT_ALLOWED_RENAME_ALIASES = null;
+                    Codice.Tree.Declaration.EQUAL_ALIASES = null;
+                    Codice.Tree.PropertyDeclaration.BODY_KEYWORDS =
                         new string[] { "=", "Get", "End", "Friend", "Private",
                          "Protected", "Return", "Set", "value" };
 
@@ -378,11 +378,11 @@ namespace Codice.CM.SemanticMerge
                 }
             }
 
-            static Tree.TreeNode GetProcessFile(SyntaxTree syntaxTree, CompilationUnitSyntax root)
+            static Codice.Tree.TreeNode GetProcessFile(SyntaxTree syntaxTree, CompilationUnitSyntax root)
             {
                 SemanticTimer.Get().StartTimer(SemanticTimer.Type.RoslynVB_BuildPlasticTrees);
 
-                Tree.TreeNode result = new Tree.TreeNode(
+                Codice.Tree.TreeNode result = new Codice.Tree.TreeNode(
                     FileDeclarationRoslynVB.Build(syntaxTree, root));
 
                 ProcessOptions(result, syntaxTree, root.Options);
@@ -396,7 +396,7 @@ namespace Codice.CM.SemanticMerge
             }
     
             static void ProcessUsings(
-                Tree.TreeNode tree,
+                Codice.Tree.TreeNode tree,
                 SyntaxTree syntaxTree,
                 SyntaxList<ImportsStatementSyntax> syntaxList)
             {
@@ -408,7 +408,7 @@ namespace Codice.CM.SemanticMerge
             }
     
             static void ProcessOptions(
-                Tree.TreeNode tree,
+                Codice.Tree.TreeNode tree,
                 SyntaxTree syntaxTree,
                 SyntaxList<OptionStatementSyntax> syntaxList)
             {
@@ -420,7 +420,7 @@ namespace Codice.CM.SemanticMerge
             }
 
             static void ProcessGlobalAttributes(
-                Tree.TreeNode tree,
+                Codice.Tree.TreeNode tree,
                 SyntaxTree syntaxTree,
                 SyntaxList<AttributesStatementSyntax> syntaxList)
             {
@@ -436,7 +436,7 @@ namespace Codice.CM.SemanticMerge
             }
     
             static void WalkTree(
-                Tree.TreeNode parent,
+                Codice.Tree.TreeNode parent,
                 SyntaxTree tree,
                 SyntaxList<StatementSyntax> list)
             {
@@ -541,27 +541,27 @@ namespace Codice.CM.SemanticMerge
                 }
             }
 
-            static Tree.TreeNode ProcessNamespace(
+            static Codice.Tree.TreeNode ProcessNamespace(
                 SyntaxTree syntaxTree, NamespaceBlockSyntax namespaceBlockSyntax)
             {
-                Tree.NamespaceDeclaration namespaceDeclaration =
+                Codice.Tree.NamespaceDeclaration namespaceDeclaration =
                     NamespaceDeclarationRoslynVB.Build(
                         syntaxTree, namespaceBlockSyntax);
 
-                Tree.TreeNode result = new Tree.TreeNode(namespaceDeclaration);
+                Codice.Tree.TreeNode result = new Codice.Tree.TreeNode(namespaceDeclaration);
 
                 WalkTree(result, syntaxTree, namespaceBlockSyntax.Members);
 
                 return result;
             }
 
-            static Tree.TreeNode ProcessType(
+            static Codice.Tree.TreeNode ProcessType(
                 SyntaxTree syntaxTree, TypeBlockSyntax typeBlockSyntax)
             {
-                Tree.TypeDeclaration typeDeclaration =
+                Codice.Tree.TypeDeclaration typeDeclaration =
                     TypeDeclarationRoslynVB.Build(syntaxTree, typeBlockSyntax);
 
-                Tree.TreeNode result = new Tree.TreeNode(typeDeclaration);
+                Codice.Tree.TreeNode result = new Codice.Tree.TreeNode(typeDeclaration);
 
                 WalkTree(result, syntaxTree, typeBlockSyntax.Members);
 
@@ -574,15 +574,15 @@ namespace Codice.CM.SemanticMerge
 
     internal static class TypeDeclarationRoslynVB
     {
-        internal static Tree.TypeDeclaration Build(
+        internal static Codice.Tree.TypeDeclaration Build(
             SyntaxTree tree, TypeBlockSyntax typeSyntax)
         {
             string identifier = typeSyntax.BlockStatement.Identifier.ValueText;
 
-            Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
+            Codice.Tree.LocationSpan locationSpan = RoslynCommon.GetLocationSpan(
                 tree, typeSyntax.FullSpan);
 
-            List<Tree.AttributeDeclaration> attributeDeclarations =
+            List<Codice.Tree.AttributeDeclaration> attributeDeclarations =
                 DeclarationRoslynVB.GetAttributeDeclarationList(
                     typeSyntax.BlockStatement.AttributeLists);
 
@@ -607,7 +607,7 @@ namespace Codice.CM.SemanticMerge
 
             string alias = GetAlias(typeSyntax);
 
-            return new Tree.TypeDeclaration(identifier, alias,
+            return new Codice.Tree.TypeDeclaration(identifier, alias,
                 attributeDeclarations, leadingComments, trailingComments,
                 locationSpan, header + typeBody, footer, modifiers, typeInheritance);
         }

@@ -25,7 +25,7 @@ namespace Codice.CM.SemanticMerge
             string containerSignature = string.Empty;
             List<Error> errors = RoslynCommon.GetFileErrors(tree, file);
 
-            return new Tree.FileDeclaration(Language.VB, leadingComments, locationSpan, containerSignature, text,
+            return new Codice.Tree.FileDeclaration(Language.VB, leadingComments, locationSpan, containerSignature, text,
                 errors, file.Span.Start, file.Span.End);
         }
 

@@ -25,7 +25,7 @@ namespace Codice.CM.SemanticMerge
             return new Codice.Tree.IncompleteDeclaration(identifier, "Incomplete", attributes, leadingComments, trailingComments, locationSpan, text);
         }
 
-        internal static Tree.IncompleteDeclaration Build(
+        internal static Codice.Tree.IncompleteDeclaration Build(
             SyntaxTree tree,
             StatementSyntax statementSyntax)
         {
@@ -35,7 +35,7 @@ namespace Codice.CM.SemanticMerge
             List<string> leadingComments = RoslynCommon.GetLeadingComments(statementSyntax);
             List<string> trailingComments = RoslynCommon.GetTrailingComments(statementSyntax);
             string text = statementSyntax.ToFullString();
-            return new Tree.IncompleteDeclaration(identifier, "Incomplete", attributes, leadingComments, trailingComments, locationSpan, text);
+            return new Codice.Tree.IncompleteDeclaration(identifier, "Incomplete", attributes, leadingComments, trailingComments, locationSpan, text);
         }
 
         #endregion

@@ -75,31 +75,31 @@ namespace Codice.CM.SemanticMerge
                         node.Identifier, node.Alias, null, null, null,
                         locationSpan, text, 
                         returnType: null,
-                        specialMethodModifiers: new List<string>{accessibility},
-                        parameters: null, initializers: null, body: null,
-                        start: node.Start, end: node.End );
+                        modifiers: new List<string>{accessibility},
+                        parameters: null, initializer: null, body: null,
+                        startOffset: node.Start, endOffset: node.End );
 
                 case CursorKind.Constructor:
                     return new MethodDeclaration(
                         node.Identifier, node.Alias, null, null, null,
                         locationSpan, text,
                         returnType: null,
-                        specialMethodModifiers: new List<string>{accessibility},
+                        modifiers: new List<string>{accessibility},
                         parameters: FindParams(cursor),
-                        initializers: RetrieveInitializerList(text),
+                        initializer: RetrieveInitializerList(text),
                         body: null,
-                        start: node.Start, end: node.End);
+                        startOffset: node.Start, endOffset: node.End);
 
                 case CursorKind.CxxMethod:
                     return new MethodDeclaration(
                         node.Identifier, node.Alias, null, null, null,
                         locationSpan, text,
                         returnType: cursor.ResultType.Spelling,
-                        specialMethodModifiers: new List<string>{accessibility},
+                        modifiers: new List<string>{accessibility},
                         parameters: FindParams(cursor),
-                        initializers: null,
+                        initializer: null,
                         body: null,
-                        start: node.Start, end: node.End);
+                        startOffset: node.Start, endOffset: node.End);
 
                 case CursorKind.FunctionDecl:
                 case CursorKind.FunctionTemplate:
@@ -107,22 +107,22 @@ namespace Codice.CM.SemanticMerge
                         node.Identifier, node.Alias, null, null, null,
                         locationSpan, text, 
                         returnType: cursor.ResultType.Spelling,
-                        specialMethodModifiers: null,
+                        modifiers: null,
                         parameters: FindParams(cursor),
-                        initializers: null,
+                        initializer: null,
                         body: null,
-                        start: node.Start, end: node.End);
+                        startOffset: node.Start, endOffset: node.End);
 
                 case CursorKind.ConversionFunction:
                     return new MethodDeclaration(
                         node.Identifier, node.Alias, null, null, null,
                         locationSpan, text,
                         returnType: GetFirstWord(cursor),
-                        specialMethodModifiers: null,
+                        modifiers: null,
                         parameters: FindParams(cursor),
-                        initializers: null,
+                        initializer: null,
                         body: null,
-                        start: node.Start, end: node.End);
+                        startOffset: node.Start, endOffset: node.End);
 
                 case CursorKind.MacroDefinition:
                     return new MacroDeclaration(

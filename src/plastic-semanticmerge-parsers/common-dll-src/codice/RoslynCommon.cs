@@ -7,14 +7,14 @@ namespace Codice.CM.SemanticMerge
 {
     internal static class RoslynCommon
     {
-        internal static Tree.LocationSpan GetLocationSpan(SyntaxTree tree, TextSpan nodeSpan)
+        internal static Codice.Tree.LocationSpan GetLocationSpan(SyntaxTree tree, TextSpan nodeSpan)
         {
             try
             {
                 TextSpan textSpan = nodeSpan.IsEmpty ? nodeSpan : new TextSpan(nodeSpan.Start, nodeSpan.Length - 1);
 
                 FileLinePositionSpan lineSpan = tree.GetLineSpan(textSpan, default);
-                return new Tree.LocationSpan(
+                return new Codice.Tree.LocationSpan(
                     lineSpan.StartLinePosition.Line,
                     lineSpan.StartLinePosition.Character,
                     lineSpan.EndLinePosition.Line,
@@ -22,16 +22,16 @@ namespace Codice.CM.SemanticMerge
             }
             catch
             {
-                return Tree.LocationSpan.Default;
+                return Codice.Tree.LocationSpan.Default;
             }
         }
 
-        internal static List<Tree.Error> GetFileErrors(SyntaxTree tree, SyntaxNode fileNode)
+        internal static List<Codice.Tree.Error> GetFileErrors(SyntaxTree tree, SyntaxNode fileNode)
         {
             if (!fileNode.ContainsDiagnostics)
                 return null;
 
-            List<Tree.Error> result = new List<Tree.Error>();
+            List<Codice.Tree.Error> result = new List<Codice.Tree.Error>();
 
             foreach (Diagnostic diagnostic in tree.GetDiagnostics())
             {
@@ -41,7 +41,7 @@ namespace Codice.CM.SemanticMerge
                     lineSpan.StartLinePosition.Character + 1,
                     diagnostic.GetMessage());
 
-                result.Add(new Tree.Error(fullMessage));
+                result.Add(new Codice.Tree.Error(fullMessage));
             }
 
             return result;

@@ -50,10 +50,10 @@ namespace Codice.CM.SemanticMerge
 
         IParser DoGetSemanticParser(LanguageInfo languageInfo)
         {
-            if (languageInfo.Language == Tree.Language.Unsupported)
+            if (languageInfo.Language == Codice.Tree.Language.Unsupported)
                 return null;
 
-            if (languageInfo.Language == Tree.Language.External)
+            if (languageInfo.Language == Codice.Tree.Language.External)
                 return GetExternalParser(languageInfo.Extension);
 
             return GetNativelySupportedParser(languageInfo.Language);
@@ -72,7 +72,7 @@ namespace Codice.CM.SemanticMerge
 
                 ParserRunnerInfo pri = ParserRunnerInfo.FromConfigurationLine(parserData);
 
-                result = ParserUtils.InitParser(Tree.Language.External, pri, false);
+                result = ParserUtils.InitParser(Codice.Tree.Language.External, pri, false);
 
                 mSemanticExternalParsers.Add(parserData, result);
 
@@ -80,7 +80,7 @@ namespace Codice.CM.SemanticMerge
             }
         }
 
-        IParser GetNativelySupportedParser(Tree.Language language)
+        IParser GetNativelySupportedParser(Codice.Tree.Language language)
         {
             lock (mSemanticParsers)
             {
@@ -94,8 +94,8 @@ namespace Codice.CM.SemanticMerge
             }
         }
 
-        Dictionary<Tree.Language, IParser> mSemanticParsers =
-            new Dictionary<Tree.Language, IParser>();
+        Dictionary<Codice.Tree.Language, IParser> mSemanticParsers =
+            new Dictionary<Codice.Tree.Language, IParser>();
 
         Dictionary<string, IParser> mSemanticExternalParsers =
             new Dictionary<string, IParser>();
