@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Codice.CM.SemanticMerge.SemanticMergeSource;
+using static Codice.CM.SemanticMerge.SemanticMergeSource;
 using ItemContributorsModel = Codice.CM.SemanticMerge.SemanticMergeSource.ItemContributors;
 
 namespace Codice.CM.SemanticMerge.Gui.Model

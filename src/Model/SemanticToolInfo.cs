@@ -5,7 +5,7 @@ using Codice.Client.Common;
 using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 using Codice.Tree;
 using Codice.Utils;
 
@@ -248,8 +248,8 @@ namespace Codice.CM.SemanticMerge.Gui.Model
             mTextSettings.IncludeFormatChange = value;
 
             ComparisonMethodConfiguration.DefaultComparisonMethod = mTextSettings.IncludeFormatChange
-                ? ComparisonMethodTypes.ArrangementIgnoringDataText
-                : ComparisonMethodTypes.DataTextWhitespaceHandling;
+                ? ComparisonMethodTypes.RecognizeAll
+                : ComparisonMethodTypes.IgnoreEolWhitespace;
         }
 
         public static string GetLeftFileName(Model.ItemContributors item)

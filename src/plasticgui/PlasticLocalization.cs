@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-
 namespace PlasticGui
 {
     public static class PlasticLocalization
@@ -906,47 +902,9 @@ namespace PlasticGui
 
         public static string GetString(Name name, params object[] args)
         {
-            string text;
-            if (!GetTexts().TryGetValue(name.ToString(), out text))
-                text = name.ToString();
-
-            if (args == null || args.Length == 0)
-                return text;
-
-            return string.Format(text, args);
+            return mTexts.GetString(name.ToString(), args);
         }
 
-        static Dictionary<string, string> GetTexts()
-        {
-            lock (mLock)
-            {
-                if (mTexts != null)
-                    return mTexts;
-
-                mTexts = new Dictionary<string, string>();
-
-                using (Stream stream = Assembly.GetExecutingAssembly().
-                    GetManifestResourceStream(RESOURCE_NAME))
-                using (StreamReader reader = new StreamReader(stream))
-                {
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
-                    {
-                        int separator = line.IndexOf('=');
-                        if (separator <= 0)
-                            continue;
-
-                        mTexts[line.Substring(0, separator)] = line.Substring(separator + 1);
-                    }
-                }
-
-                return mTexts;
-            }
-        }
-
-        static Dictionary<string, string> mTexts;
-        static readonly object mLock = new object();
-
-        const string RESOURCE_NAME = "PlasticLocalization.txt";
+        static readonly LocalizationTexts mTexts = new LocalizationTexts("PlasticLocalization.txt");
     }
 }

@@ -8,6 +8,7 @@ namespace Codice.CM.Client.Differences
         IgnoreEol,
         IgnoreWhitespace,
         IgnoreEolWhitespace,
-        TextCharacter
+        TextCharacter,
+        NoComparison
     }
 }

@@ -1,4 +1,6 @@
 // Stand-in for the product's text diff library (Codice.CM.Client.Differences): text differences.
+using System.Collections.Generic;
+
 using DiffPlex.Model;
 
 namespace Codice.CM.Client.Differences
@@ -19,6 +21,15 @@ namespace Codice.CM.Client.Differences
                 });
             }
             return result;
+        }
+
+        public static List<DifferencesBlock> GenerateDifferencesBlock(DiffCollection differences)
+        {
+            return differences.ConvertAll(d => new DifferencesBlock
+            {
+                InitialBasePosition = d.LeftStart, EndBasePosition = d.LeftStart + d.LeftLength - 1,
+                InitialComparePosition = d.RightStart, EndComparePosition = d.RightStart + d.RightLength - 1
+            });
         }
     }
 }

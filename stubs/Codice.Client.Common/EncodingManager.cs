@@ -35,6 +35,22 @@ namespace Codice.Client.Common
             return null;
         }
 
+        public static string GetTypeFromEncoding(Encoding encoding)
+        {
+            return encoding == null ? NONE : encoding.WebName;
+        }
+
+        // Null for "none" or an empty name; an unknown name throws.
+        public static Encoding GetEncodingFromType(string type)
+        {
+            if (string.IsNullOrEmpty(type) || type == NONE)
+                return null;
+
+            return Encoding.GetEncoding(type);
+        }
+
+        const string NONE = "none";
+
         static readonly Encoding[] BomEncodings = new Encoding[] {
             new UTF32Encoding(false, true), new UTF8Encoding(true),
             new UnicodeEncoding(false, true), new UnicodeEncoding(true, true) };

@@ -19,6 +19,11 @@ namespace Codice.Utils
             return Read(configFile).ContainsKey(key);
         }
 
+        // The file is read at each call, so there is nothing cached to reload.
+        public static void ReloadFile(string configFile)
+        {
+        }
+
         static Dictionary<string, string> Read(string configFile)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace PlasticGui.Tests
 {
+    [Collection("ConfigFolder")]
     public class ExternalParsersConfTests
     {
         static readonly string StandIn = Path.Combine(AppContext.BaseDirectory, "ExternalParser");

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using log4net;
 
 using Codice.CM.SemanticMerge.Gui.Model;
+using Codice.Tree;
 
 namespace Codice.CM.SemanticMerge.Gui
 {
@@ -185,24 +186,24 @@ namespace Codice.CM.SemanticMerge.Gui
         {
             if (conflict is ModifiedModifiedConflict)
             {
-                ((conflict as IMergeResolution).Merge(
-                    conflict.SrcDiff.Declaration.GetTextForMergeResolution()));
+                (conflict as IMergeResolution).Merge(
+                    conflict.SrcDiff.Declaration.GetTextForMergeResolution());
                 return;
             }
 
-            ((conflict as IKeepSrcDstResolution).KeepSource());
+            (conflict as IKeepSrcDstResolution).KeepSource();
         }
 
         void KeepDestination(Conflict conflict)
         {
             if (conflict is ModifiedModifiedConflict)
             {
-                ((conflict as IMergeResolution).Merge(
-                    conflict.DstDiff.Declaration.GetTextForMergeResolution()));
+                (conflict as IMergeResolution).Merge(
+                    conflict.DstDiff.Declaration.GetTextForMergeResolution());
                 return;
             }
 
-            ((conflict as IKeepSrcDstResolution).KeepDestination());
+            (conflict as IKeepSrcDstResolution).KeepDestination();
         }
 
         void PrintConflictsReport(SemanticToolInfo toolInfo, SemanticMergeResult mergeResult)

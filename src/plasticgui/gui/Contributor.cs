@@ -1,0 +1,9 @@
+namespace Codice.CM.SemanticMerge.Gui
+{
+    public enum Contributor
+    {
+        Base,
+        Source,
+        Destination
+    }
+}

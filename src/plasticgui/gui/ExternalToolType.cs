@@ -1,0 +1,9 @@
+namespace Codice.CM.SemanticMerge.Gui
+{
+    public enum ExternalToolType
+    {
+        Diff,
+        Merge,
+        TwoWayMerge
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the product's text diff library (Codice.CM.Client.Differences): kinds of text conflict.
+namespace Codice.CM.Client.Differences
+{
+    public enum FileConflictTypes
+    {
+        Contents
+    }
+}

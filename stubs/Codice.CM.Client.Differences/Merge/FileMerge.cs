@@ -1,0 +1,48 @@
+// Stand-in for the product's text diff library (Codice.CM.Client.Differences.Merge): the text
+// conflicts between the blocks two contributors changed from the same base.
+using System.Collections.Generic;
+
+namespace Codice.CM.Client.Differences.Merge
+{
+    public static class FileMerge
+    {
+        // Each group of source and destination blocks whose base lines overlap is a conflict
+        // (with bIncludeNonConflicts, the blocks that only one side changed are conflicts too).
+        public static ConflictCollection GenerateConflictsFromBoth(
+            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks, bool bIncludeNonConflicts)
+        {
+            ConflictCollection result = new ConflictCollection();
+            List<DifferencesBlock> pendingDst = new List<DifferencesBlock>(dstBlocks);
+
+            foreach (DifferencesBlock src in srcBlocks)
+            {
+                List<DifferencesBlock> overlapping = pendingDst.FindAll(dst => Overlap(src, dst));
+                pendingDst.RemoveAll(overlapping.Contains);
+
+                if (overlapping.Count == 0 && !bIncludeNonConflicts)
+                    continue;
+
+                result.Conflicts.Add(new FileConflict {
+                    Type = FileConflictTypes.Contents,
+                    SrcDifferencesBlocks = new List<DifferencesBlock> { src },
+                    DstDifferencesBlocks = overlapping });
+            }
+
+            if (bIncludeNonConflicts)
+                foreach (DifferencesBlock dst in pendingDst)
+                    result.Conflicts.Add(new FileConflict {
+                        Type = FileConflictTypes.Contents,
+                        SrcDifferencesBlocks = new List<DifferencesBlock>(),
+                        DstDifferencesBlocks = new List<DifferencesBlock> { dst } });
+
+            return result;
+        }
+
+        static bool Overlap(DifferencesBlock a, DifferencesBlock b)
+        {
+            int aEnd = System.Math.Max(a.EndBasePosition, a.InitialBasePosition);
+            int bEnd = System.Math.Max(b.EndBasePosition, b.InitialBasePosition);
+            return a.InitialBasePosition <= bEnd && b.InitialBasePosition <= aEnd;
+        }
+    }
+}
