@@ -1,4 +1,6 @@
 // Stand-in for Difference of the client core (Codice.CM.Common.Merge), which is not part of this project.
+using Codice.CM.Common;
+
 namespace Codice.CM.Common.Merge
 {
     public class Difference
@@ -11,5 +13,9 @@ namespace Codice.CM.Common.Merge
             Removed,
             RelocatedFrom
         }
+
+        public string Path;
+        public RevisionInfo RevInfo;
+        public DiffNodeStatus Status;
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Merge
 {
     public class MergeResult
     {
+        public long[] AncestorCsetIds;
     }
 }

@@ -1,7 +1,10 @@
 // Stand-in for MountPointWithPath of the client core (Codice.CM.Common.Mount), which is not part of this project.
+using Codice.CM.Common;
+
 namespace Codice.CM.Common.Mount
 {
     public class MountPointWithPath
     {
+        public RepositorySpec RepSpec;
     }
 }

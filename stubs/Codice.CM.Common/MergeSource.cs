@@ -3,5 +3,10 @@ namespace Codice.CM.Common
 {
     public class MergeSource
     {
+        public RepositoryInfo repInfo;
+        public long srcCsetId;
+        public long dstCsetId;
+        public long ancestorCsetId;
+        public MergeType mergeType;
     }
 }

@@ -1,7 +1,45 @@
-// Stand-in for RepositoryInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for RepositoryInfo of the client core (Codice.CM.Common): a repository as its server lists it.
+using System;
+
 namespace Codice.CM.Common
 {
     public class RepositoryInfo
     {
+        public RepId Id;
+        public string Name;
+        public string Server;
+        public Guid GUID;
+        public RepositoryType Type;
+        public SEID Owner;
+
+        public RepositoryInfo(RepId id, string name, string server, Guid guid, RepositoryType type)
+            : this(id, name, server, guid, type, null)
+        {
+        }
+
+        public RepositoryInfo(RepId id, string name, string server, Guid guid, RepositoryType type, SEID owner)
+        {
+            Id = id;
+            Name = name;
+            Server = server;
+            GUID = guid;
+            Type = type;
+            Owner = owner;
+        }
+
+        public void SetExplicitResolvedServer(string server)
+        {
+            Server = server;
+        }
+
+        public RepositorySpec GetRepSpec()
+        {
+            return RepositorySpec.BuildFromNameAndResolvedServer(Name, Server);
+        }
+
+        public override string ToString()
+        {
+            return GetRepSpec().ToString();
+        }
     }
 }

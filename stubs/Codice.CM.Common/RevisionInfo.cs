@@ -1,7 +1,12 @@
 // Stand-in for RevisionInfo of the client core (Codice.CM.Common), which is not part of this project.
+using System;
+
 namespace Codice.CM.Common
 {
     public class RevisionInfo
     {
+        public long Id;
+        public SEID Owner;
+        public DateTime LocalTimeStamp;
     }
 }

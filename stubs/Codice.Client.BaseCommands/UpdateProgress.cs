@@ -1,7 +1,12 @@
 // Stand-in for UpdateProgress of the client core (Codice.Client.BaseCommands), which is not part of this project.
+using System.Collections.Generic;
+using Codice.CM.Common;
+
 namespace Codice.Client.BaseCommands
 {
     public class UpdateProgress
     {
+        public List<ErrorMessage> ErrorMessages = new List<ErrorMessage>();
+        public bool IsCanceled;
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.Client.Common.GameUI
 {
     public class ConfigurationTreeNode
     {
+        public bool IsAdded;
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.Client.Common
 {
     public class ClientConfigData
     {
+        public string FindOutputDateFormat = "yyyy-MM-dd HH:mm:ss";
     }
 }

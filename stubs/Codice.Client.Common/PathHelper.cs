@@ -12,5 +12,11 @@ namespace Codice.Client.Common
             return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
                 StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
         }
+
+        public static StringComparison GetPathComparison()
+        {
+            return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
+                StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        }
     }
 }

@@ -41,5 +41,8 @@ namespace PlasticGui.WorkspaceWindow.Sync
         {
             return mName.GetHashCode();
         }
+
+        string mName;
+        IList mReplicationSources;
     }
 }

@@ -1,3 +1,5 @@
+using System;
+
 using Codice.CM.Common;
 
 using Codice.Utils;

@@ -1,0 +1,15 @@
+// Stand-in for LocalTreeLoader of the client core (Codice.Client.GameUI.Trees), which is not part of this project.
+using System;
+using Codice.CM.Common;
+using Codice.CM.Common.Tree;
+
+namespace Codice.Client.GameUI.Trees
+{
+    public static class LocalTreeLoader
+    {
+        public static TreeNode GetLocalTree(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("tree loading is not stood in");
+        }
+    }
+}
