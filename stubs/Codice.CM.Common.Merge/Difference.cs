@@ -11,11 +11,14 @@ namespace Codice.CM.Common.Merge
             Added,
             Changed,
             Removed,
-            RelocatedFrom
+            RelocatedFrom,
+            CHANGED
         }
 
         public string Path;
         public RevisionInfo RevInfo;
         public DiffNodeStatus Status;
+
+        public RevisionInfo Base;
     }
 }

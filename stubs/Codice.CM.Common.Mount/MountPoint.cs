@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Mount
 {
     public class MountPoint
     {
+        public MountPointId Id;
     }
 }

@@ -3,5 +3,12 @@ namespace Codice.CM.Common
 {
     public class AttributeInfo
     {
+        public RepId RepId;
+
+        public string Name;
+
+        public string Comment;
+
+        public long Id;
     }
 }

@@ -3,5 +3,10 @@ namespace Codice.CM.Common
 {
     public class AttributeRealizationInfo
     {
+        public RepId RepId;
+
+        public ObjectInfo SourceObject;
+
+        public long IdAttribute;
     }
 }

@@ -3,8 +3,14 @@ namespace Codice.CM.Common
 {
     public class BranchInfo : RepObjectInfo
     {
-        public string BranchName { get; set; }
+        public string BranchName { get { return Name; } set { Name = value; } }
 
         public long ParentBranchId { get; set; }
+
+        public string Name;
+
+        public long Changeset;
+
+        public RepId RepId;
     }
 }

@@ -6,5 +6,8 @@ namespace Codice.CM.Common
         public long ChangesetId { get; set; }
 
         public long BranchId { get; set; }
+
+        public long ParentId;
+
     }
 }

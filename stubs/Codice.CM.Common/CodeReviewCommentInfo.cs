@@ -3,5 +3,16 @@ namespace Codice.CM.Common
 {
     public class CodeReviewCommentInfo
     {
+        public int ParentCommentId;
+
+        public string Comment;
+
+        public int Type;
+
+        public long RevisionId;
+
+        public string LocationSpec;
+
+        public long ChangesetId;
     }
 }

@@ -1,4 +1,6 @@
 // Stand-in for DiffViewEntry of the client core (Codice.CM.Common), which is not part of this project.
+using System;
+
 using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 
@@ -8,5 +10,20 @@ namespace Codice.CM.Common
     {
         public Difference Difference;
         public MountPointWithPath MountPointWithPath;
+
+        public EnumCodeReviewEntryType Type;
+
+        public string Path;
+
+        public CodeReviewData Left;
+
+        public CodeReviewData Right;
+
+        public bool IsXlinkChangedEntry()
+        {
+            throw new NotSupportedException("IsXlinkChangedEntry is not stood in");
+        }
+
+        public object /*?*/ RepSpec;
     }
 }

@@ -10,6 +10,7 @@ namespace Codice.CM.Common
         Image,
         TYPE_ITEM,
         Text,
-        Xml
+        Xml,
+        enDirectory
     }
 }

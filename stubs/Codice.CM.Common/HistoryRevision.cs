@@ -3,5 +3,8 @@ namespace Codice.CM.Common
 {
     public class HistoryRevision
     {
+        public RepId RepId;
+
+        public long Id;
     }
 }

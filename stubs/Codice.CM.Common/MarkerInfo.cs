@@ -6,5 +6,6 @@ namespace Codice.CM.Common
         public string Name { get; set; }
 
         public long Changeset { get; set; }
+
     }
 }

@@ -3,5 +3,10 @@ namespace Codice.CM.Common
 {
     public class RemovedRealizationInfo
     {
+        public RevisionInfo DirRev;
+
+        public long ItemId;
+
+        public object[] CmPath;
     }
 }

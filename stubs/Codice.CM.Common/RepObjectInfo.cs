@@ -14,5 +14,7 @@ namespace Codice.CM.Common
         public DateTime LocalTimeStamp { get; set; }
 
         public string Comment { get; set; }
+
+        public RepId RepId;
     }
 }

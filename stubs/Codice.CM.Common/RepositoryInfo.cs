@@ -41,5 +41,10 @@ namespace Codice.CM.Common
         {
             return GetRepSpec().ToString();
         }
+
+        public static bool IsDeleted(RepositoryInfo repository)
+        {
+            throw new NotSupportedException("IsDeleted is not stood in");
+        }
     }
 }

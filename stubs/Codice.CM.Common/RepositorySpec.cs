@@ -48,5 +48,10 @@ namespace Codice.CM.Common
         {
             return ToString().ToLowerInvariant().GetHashCode();
         }
+
+        public bool EqualsToRepInfo(RepositoryInfo rootRepInfo)
+        {
+            throw new NotSupportedException("EqualsToRepInfo is not stood in");
+        }
     }
 }

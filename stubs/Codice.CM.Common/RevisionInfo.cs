@@ -8,5 +8,17 @@ namespace Codice.CM.Common
         public long Id;
         public SEID Owner;
         public DateTime LocalTimeStamp;
+
+        public long ItemId;
+
+        public long Changeset;
+
+        public EnumRevisionType Type;
+
+        public RepId RepId;
+
+        public long ParentId;
+
+        public bool CheckedOut;
     }
 }

@@ -3,5 +3,13 @@ namespace Codice.CM.Common
 {
     public class WebadminAddress
     {
+        public WebadminAddress(int port, bool bIsSsl)
+        {
+            Port = port;
+            IsSsl = bIsSsl;
+        }
+
+        public readonly int Port;
+        public readonly bool IsSsl;
     }
 }

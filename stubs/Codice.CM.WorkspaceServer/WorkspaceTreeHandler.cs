@@ -1,6 +1,11 @@
 // Stand-in for the workspace server's tree handler (Codice.CM.WorkspaceServer): guards the workspaces' metadata.
+using System;
+
 using Codice.CM.Common;
+using Codice.CM.Common.Mount;
 using Codice.Client.Commands;
+using Codice.Client.Commands.Tree;
+using Codice.Client.Commands.WkTree;
 
 namespace Codice.CM.WorkspaceServer
 {
@@ -17,5 +22,65 @@ namespace Codice.CM.WorkspaceServer
         }
 
         readonly object mLock = new object();
+
+        public bool HasChanges(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("HasChanges is not stood in");
+        }
+
+        public long GetLoadedChangeset(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+        }
+
+        public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath)
+        {
+            throw new NotSupportedException("TryGetWorkingBranch is not stood in");
+        }
+
+        public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)
+        {
+            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+        }
+
+        public WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetWorkspaceXlinks is not stood in");
+        }
+
+        public WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path)
+        {
+            throw new NotSupportedException("WkGetWorkspaceTreeNode is not stood in");
+        }
+
+        public RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath)
+        {
+            throw new NotSupportedException("GetRepositoryFromPath is not stood in");
+        }
+
+        public TreeChangedNode GetChangedNodeForPath(WorkspaceInfo wkInfo, string path)
+        {
+            throw new NotSupportedException("GetChangedNodeForPath is not stood in");
+        }
+
+        public WorkspaceTreeNode GetWorkspaceContentForItem(WorkspaceInfo wkInfo, MountPointWithPath mountPoint, long itemId)
+        {
+            throw new NotSupportedException("GetWorkspaceContentForItem is not stood in");
+        }
+
+        public bool IsGameUIWorkspace(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("IsGameUIWorkspace is not stood in");
+        }
+
+        public void SetAsGameUIWorkspace(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("SetAsGameUIWorkspace is not stood in");
+        }
+
+        public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetChangesTree is not stood in");
+        }
     }
 }

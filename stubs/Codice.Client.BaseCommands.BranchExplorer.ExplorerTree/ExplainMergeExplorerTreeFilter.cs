@@ -1,6 +1,7 @@
 // Stand-in for ExplainMergeExplorerTreeFilter of the client core (Codice.Client.BaseCommands.BranchExplorer.ExplorerTree), which is not part of this project.
 using System;
 using System.Collections;
+
 using Codice.CM.Common;
 
 namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
@@ -29,5 +30,10 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
         public readonly Guid DstCsetGuid;
         public readonly Guid IntervalCsetGuid;
         public readonly IList BaseCsetsGuids;
+
+        public void ApplyFilter()
+        {
+            throw new NotSupportedException("ApplyFilter is not stood in");
+        }
     }
 }

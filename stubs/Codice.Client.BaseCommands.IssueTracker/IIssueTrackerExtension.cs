@@ -3,5 +3,6 @@ namespace Codice.Client.BaseCommands.IssueTracker
 {
     public interface IIssueTrackerExtension
     {
+        IPlasticIssueTrackerExtensionFactory GetIssueTrackerExtensionFactory(string extensionDllFullPath);
     }
 }

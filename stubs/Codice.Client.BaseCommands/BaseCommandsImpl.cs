@@ -1,7 +1,560 @@
 // Stand-in for the product's client core (Codice.Client.BaseCommands): the client commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.CM.Common.Mount;
+using Codice.CM.Common.Selectors;
+using Codice.CM.Common.Update.Partial;
+using Codice.Client.BaseCommands.Acl;
+using Codice.Client.Commands;
+using Codice.Client.Commands.CheckIn;
+using Codice.Client.Commands.WkTree;
+using Codice.Client.Commands.Xlinks;
+
 namespace Codice.Client.BaseCommands
 {
     public class BaseCommandsImpl
     {
+        public WorkspaceInfo GetWorkspaceFromPath(string wkPath)
+        {
+            throw new NotSupportedException("GetWorkspaceFromPath is not stood in");
+        }
+
+        public WorkspaceInfo GetWorkspaceFromId(Guid wkId)
+        {
+            throw new NotSupportedException("GetWorkspaceFromId is not stood in");
+        }
+
+        public WorkspaceInfo[] GetWorkspaceList()
+        {
+            throw new NotSupportedException("GetWorkspaceList is not stood in");
+        }
+
+        public WorkspaceInfo AddExistingWorkspace(string path)
+        {
+            throw new NotSupportedException("AddExistingWorkspace is not stood in");
+        }
+
+        public RepositoryInfo[] GetRepositoryList(string resolvedServer, RepositoryType repositoryType)
+        {
+            throw new NotSupportedException("GetRepositoryList is not stood in");
+        }
+
+        public List<RepositoryInfo> GetAllRepositories(bool bFilterDeleted)
+        {
+            throw new NotSupportedException("GetAllRepositories is not stood in");
+        }
+
+        public bool CheckRepositoryExists(string repServer, string repName)
+        {
+            throw new NotSupportedException("CheckRepositoryExists is not stood in");
+        }
+
+        public RepositoryInfo MkRepository(string repServer, string repName)
+        {
+            throw new NotSupportedException("MkRepository is not stood in");
+        }
+
+        public void AddRepository(string format, string name, string server)
+        {
+            throw new NotSupportedException("AddRepository is not stood in");
+        }
+
+        public RepositoryInfo RenameRepository(RepositoryInfo repInfo, string newName)
+        {
+            throw new NotSupportedException("RenameRepository is not stood in");
+        }
+
+        public void RemoveRepository(RepositoryInfo repInfo)
+        {
+            throw new NotSupportedException("RemoveRepository is not stood in");
+        }
+
+        public WorkspaceInfo MkWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("MkWorkspace is not stood in");
+        }
+
+        public WorkspaceInfo MkDynamicWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("MkDynamicWorkspace is not stood in");
+        }
+
+        public WorkspaceInfo MkTemporaryWorkspace(RepositorySpec repSpec)
+        {
+            throw new NotSupportedException("MkTemporaryWorkspace is not stood in");
+        }
+
+        public WorkspaceInfo RenameWorkspace(WorkspaceInfo wkInfo, string newName)
+        {
+            throw new NotSupportedException("RenameWorkspace is not stood in");
+        }
+
+        public void RmWorkspace(WorkspaceInfo wkInfo, bool arg1)
+        {
+            throw new NotSupportedException("RmWorkspace is not stood in");
+        }
+
+        public QueryResult FindQuery(WorkspaceInfo wkInfo, string query, string dateFormat, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("FindQuery is not stood in");
+        }
+
+        public QueryResult FindQuery(RepositoryInfo repInfo, string query, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("FindQuery is not stood in");
+        }
+
+        public string SwitchWorkspaceSelector(WorkspaceInfo wkInfo, SwitchToSelectorEntry[] entries)
+        {
+            throw new NotSupportedException("SwitchWorkspaceSelector is not stood in");
+        }
+
+        public void SetSelector(WorkspaceInfo wkInfo, string selector, SetSelectorFlags flags)
+        {
+            throw new NotSupportedException("SetSelector is not stood in");
+        }
+
+        public ICheckinOperation CreateCheckInOperation()
+        {
+            throw new NotSupportedException("CreateCheckInOperation is not stood in");
+        }
+
+        public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, object arg3, object arg4, out IList checkouts)
+        {
+            throw new NotSupportedException("Add is not stood in");
+        }
+
+        public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool arg2)
+        {
+            throw new NotSupportedException("CheckOut is not stood in");
+        }
+
+        public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers arg3)
+        {
+            throw new NotSupportedException("UndoCheckout is not stood in");
+        }
+
+        public void SetNotifier(ICmdNotifier notifier)
+        {
+            throw new NotSupportedException("SetNotifier is not stood in");
+        }
+
+        public void UndoCheckout(WorkspaceInfo wkInfo, string[] paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
+        {
+            throw new NotSupportedException("UndoCheckout is not stood in");
+        }
+
+        public EnumRevisionType ChangeRevisionType(WorkspaceInfo wkInfo, string path, EnumRevisionType type)
+        {
+            throw new NotSupportedException("ChangeRevisionType is not stood in");
+        }
+
+        public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, object arg2, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)
+        {
+            throw new NotSupportedException("ApplyPartialShelveset is not stood in");
+        }
+
+        public List<string> UncoUnchanged(WorkspaceInfo wkInfo, List<string> paths, UncoUnchangedModifiers modifiers)
+        {
+            throw new NotSupportedException("UncoUnchanged is not stood in");
+        }
+
+        public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool arg2)
+        {
+            throw new NotSupportedException("GetWorkspaceTree is not stood in");
+        }
+
+        public WorkspaceTreeNode GetWorkspaceTreeNodeFromPath(WorkspaceInfo wkInfo, string path)
+        {
+            throw new NotSupportedException("GetWorkspaceTreeNodeFromPath is not stood in");
+        }
+
+        public IList<RevisionMerge> GetRevisionMerges(string serverName, RepId repId, long objId, ObjectType type, MergeChangeType changeType)
+        {
+            throw new NotSupportedException("GetRevisionMerges is not stood in");
+        }
+
+        public void MoveChangeset(RepositoryInfo arg0, ChangesetInfo csetInfo, BranchInfo brInfo)
+        {
+            throw new NotSupportedException("MoveChangeset is not stood in");
+        }
+
+        public MarkerInfo RenameLabel(RepositoryInfo arg0, long id, string trim)
+        {
+            throw new NotSupportedException("RenameLabel is not stood in");
+        }
+
+        public bool IsCopied(WorkspaceInfo wkInfo, string path, out bool bReplaced)
+        {
+            throw new NotSupportedException("IsCopied is not stood in");
+        }
+
+        public MarkerInfo MkLabel(RepositoryInfo arg0, string labelName, long changeset, string comment)
+        {
+            throw new NotSupportedException("MkLabel is not stood in");
+        }
+
+        public IList MkLabelInAllXlinkedRepositories(string labelName, string comment, IList<ClientXlink> targetXlinks)
+        {
+            throw new NotSupportedException("MkLabelInAllXlinkedRepositories is not stood in");
+        }
+
+        public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long id, int arg3)
+        {
+            throw new NotSupportedException("LabelChangeset is not stood in");
+        }
+
+        public void DeleteBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, DeleteBranchOptions deleteBranchOptions)
+        {
+            throw new NotSupportedException("DeleteBranch is not stood in");
+        }
+
+        public BranchInfo RenameBranch(WorkspaceInfo wkInfo, RepositoryInfo arg1, string branchSpec, string trim)
+        {
+            throw new NotSupportedException("RenameBranch is not stood in");
+        }
+
+        public BranchInfo GetBranch(string fullBranchName, RepositoryInfo arg1)
+        {
+            throw new NotSupportedException("GetBranch is not stood in");
+        }
+
+        public BranchInfo GetBranchInfo(RepositoryInfo arg0, Guid brGuid)
+        {
+            throw new NotSupportedException("GetBranchInfo is not stood in");
+        }
+
+        public MarkerInfo GetMarkerInfo(RepositoryInfo arg0, long markerId)
+        {
+            throw new NotSupportedException("GetMarkerInfo is not stood in");
+        }
+
+        public MarkerInfo GetMarkerInfoByName(RepositoryInfo arg0, string markerName)
+        {
+            throw new NotSupportedException("GetMarkerInfoByName is not stood in");
+        }
+
+        public ChangesetInfo GetChangesetInfo(RepositoryInfo arg0, Guid csetGuid)
+        {
+            throw new NotSupportedException("GetChangesetInfo is not stood in");
+        }
+
+        public BranchInfo CreateBranch(RepositoryInfo arg0, string fullBranchName, long changeset, string comment)
+        {
+            throw new NotSupportedException("CreateBranch is not stood in");
+        }
+
+        public IUpdateResult Update(string path, object arg1, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
+        {
+            throw new NotSupportedException("Update is not stood in");
+        }
+
+        public IUpdateResult UpdateToLatest(WorkspaceInfo wkInfo, object arg1, object arg2, UpdateFlags flags, IRunMergeDuringUpdate mergeController, object arg5)
+        {
+            throw new NotSupportedException("UpdateToLatest is not stood in");
+        }
+
+        public IList SelectiveUpdate(UpdateFlags flags, IList dirs, IList files, WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("SelectiveUpdate is not stood in");
+        }
+
+        public List<ErrorMessage> PartialUpdate(WorkspaceInfo wkInfo, List<string> paths)
+        {
+            throw new NotSupportedException("PartialUpdate is not stood in");
+        }
+
+        public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo arg1, BranchInfo brInfo, UpdateFlags flags, object arg4, object arg5)
+        {
+            throw new NotSupportedException("SwitchToBranch is not stood in");
+        }
+
+        public IUpdateResult SwitchToChangeset(WorkspaceInfo wkInfo, RepositoryInfo arg1, BranchInfo brInfo, ChangesetInfo csInfo, UpdateFlags flags, object arg5, object arg6)
+        {
+            throw new NotSupportedException("SwitchToChangeset is not stood in");
+        }
+
+        public IUpdateResult SwitchToLabel(WorkspaceInfo wkInfo, RepositoryInfo arg1, MarkerInfo labelInfo, UpdateFlags flags, object arg4, object arg5)
+        {
+            throw new NotSupportedException("SwitchToLabel is not stood in");
+        }
+
+        public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, object arg9, WorkspaceInfo currrentWk)
+        {
+            throw new NotSupportedException("GetDiffInfo is not stood in");
+        }
+
+        public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        {
+            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+        }
+
+        public DiffInfo GetDeletedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        {
+            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+        }
+
+        public DiffInfo GetDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        {
+            throw new NotSupportedException("GetDiffInfo is not stood in");
+        }
+
+        public void LaunchDifferences(DiffInfo diffInfo, IToolLauncher xDiffLauncher, bool arg2)
+        {
+            throw new NotSupportedException("LaunchDifferences is not stood in");
+        }
+
+        public List<ClientDiff> DiffChangeset(RepositoryInfo repInfo, long srcCsetId, long dstCsetId)
+        {
+            throw new NotSupportedException("DiffChangeset is not stood in");
+        }
+
+        public List<ClientDiff> DiffChangesetWithoutMergeTracking(RepositoryInfo repInfo, long baseCsetId, long csetId)
+        {
+            throw new NotSupportedException("DiffChangesetWithoutMergeTracking is not stood in");
+        }
+
+        public WorkspaceSelector GetWorkspaceSelector(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetWorkspaceSelector is not stood in");
+        }
+
+        public void GetSelectorUserInformation(WorkspaceSelector selector, out string repSpec, out string branchName, out string labelName, out long changesetNumber, out long shelveNumber, bool bResolveRepSpec)
+        {
+            throw new NotSupportedException("GetSelectorUserInformation is not stood in");
+        }
+
+        public void UndeleteRevision(RepositorySpec repSpec, RevSpec revSpec, string restorePath)
+        {
+            throw new NotSupportedException("UndeleteRevision is not stood in");
+        }
+
+        public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)
+        {
+            throw new NotSupportedException("Move is not stood in");
+        }
+
+        public void Delete(WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)
+        {
+            throw new NotSupportedException("Delete is not stood in");
+        }
+
+        public bool IsOnChangedTree(string path, WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("IsOnChangedTree is not stood in");
+        }
+
+        public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)
+        {
+            throw new NotSupportedException("GetXlinksInChangesetTree is not stood in");
+        }
+
+        public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
+        {
+            throw new NotSupportedException("GetRevisionHistory is not stood in");
+        }
+
+        public void Revert(string path, WorkspaceInfo wkInfo, object revInfo, RevisionInfo revToGet, object revisionSpec)
+        {
+            throw new NotSupportedException("Revert is not stood in");
+        }
+
+        public void GetRevisionDataToFile(RepositorySpec repSpec, RevisionInfo revInfo, string tmpFile)
+        {
+            throw new NotSupportedException("GetRevisionDataToFile is not stood in");
+        }
+
+        public void GetRevisionDatasToFiles(RepositorySpec[] repSpecs, RevisionInfo[] revInfos, string[] tmpFiles)
+        {
+            throw new NotSupportedException("GetRevisionDatasToFiles is not stood in");
+        }
+
+        public DiffInfo GetAddedDiffInfo(object arg0, string arg1, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, object arg6, WorkspaceInfo currrentWk)
+        {
+            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+        }
+
+        public TreeContent GetSelectorContent(RepositoryInfo arg0, long changesetId, string path, bool bRecurse)
+        {
+            throw new NotSupportedException("GetSelectorContent is not stood in");
+        }
+
+        public TreeContent GetSelectorContent(string selectorText, string path, bool bRecurse)
+        {
+            throw new NotSupportedException("GetSelectorContent is not stood in");
+        }
+
+        public OutOfDateItems PartialCalulateOutOfDateItems(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("PartialCalulateOutOfDateItems is not stood in");
+        }
+
+        public RepositoryServerInfo GetRepositoryServerInfo(string server)
+        {
+            throw new NotSupportedException("GetRepositoryServerInfo is not stood in");
+        }
+
+        public void UpdateSecuredPath(RepositoryInfo arg0, SecuredPathInfo secPathInfo, long[] newBrIds, AclParams aclParams)
+        {
+            throw new NotSupportedException("UpdateSecuredPath is not stood in");
+        }
+
+        public SecuredPathInfo CreateSecuredPath(RepositoryInfo arg0, string path, string tag, long[] brIds, AclParams aclParams)
+        {
+            throw new NotSupportedException("CreateSecuredPath is not stood in");
+        }
+
+        public void DeleteSecuredPath(RepositoryInfo arg0, SecuredPathInfo secPathInfo)
+        {
+            throw new NotSupportedException("DeleteSecuredPath is not stood in");
+        }
+
+        public IList<SecuredPathInfo> GetAllSecuredPaths(RepositoryInfo repositoryInfo)
+        {
+            throw new NotSupportedException("GetAllSecuredPaths is not stood in");
+        }
+
+        public IList<SecuredPathInfo> GetSecuredPaths(RepositoryInfo repositoryInfo, string cmPath)
+        {
+            throw new NotSupportedException("GetSecuredPaths is not stood in");
+        }
+
+        public CheckinTree PartialCheckin(WorkspaceInfo wkInfo, List<string> paths, string comment)
+        {
+            throw new NotSupportedException("PartialCheckin is not stood in");
+        }
+
+        public CheckinResult CheckIn(WorkspaceInfo wkInfo, CheckinParams checkinParams)
+        {
+            throw new NotSupportedException("CheckIn is not stood in");
+        }
+
+        public DiffInfo GetDeletedDiffInfo(object arg0, string arg1, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, object arg6, WorkspaceInfo currrentWk)
+        {
+            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+        }
+
+        public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string arg4, string comparisonMethod, string encoding)
+        {
+            throw new NotSupportedException("AnnotateWithExtendedInfo is not stood in");
+        }
+
+        public void SetAttribute(RepositoryInfo repInfo, long attId, long objId, string attributeValue)
+        {
+            throw new NotSupportedException("SetAttribute is not stood in");
+        }
+
+        public ReviewInfo CreateCodeReview(RepositoryInfo arg0, ReviewInfo reviewInfo)
+        {
+            throw new NotSupportedException("CreateCodeReview is not stood in");
+        }
+
+        public void DeleteCodeReview(RepositoryInfo repInfo, long reviewId)
+        {
+            throw new NotSupportedException("DeleteCodeReview is not stood in");
+        }
+
+        public IList GetReviewComments(RepositoryInfo arg0, long reviewId)
+        {
+            throw new NotSupportedException("GetReviewComments is not stood in");
+        }
+
+        public CodeReviewCommentInfo GetReviewComment(RepositoryInfo arg0, long reviewId, long commentId)
+        {
+            throw new NotSupportedException("GetReviewComment is not stood in");
+        }
+
+        public IList GetReviewCommentsFromReviewIds(RepositoryInfo arg0, List<long> reviewIds)
+        {
+            throw new NotSupportedException("GetReviewCommentsFromReviewIds is not stood in");
+        }
+
+        public long CreateCodeReviewComment(RepositoryInfo repInfo, long reviewId, string comment, int type, long revisionId, string locationSpec, long changesetId)
+        {
+            throw new NotSupportedException("CreateCodeReviewComment is not stood in");
+        }
+
+        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, object parentCommentId, object comment, object type)
+        {
+            throw new NotSupportedException("CreateCodeReviewCommentReply is not stood in");
+        }
+
+        public ReviewCommentInfo EditReviewComment(RepositoryInfo arg0, long reviewId, CodeReviewCommentInfo editedComment)
+        {
+            throw new NotSupportedException("EditReviewComment is not stood in");
+        }
+
+        public void DeleteReviewComment(RepositoryInfo arg0, long commentId)
+        {
+            throw new NotSupportedException("DeleteReviewComment is not stood in");
+        }
+
+        public ReviewInfo GetCodeReviewInfo(RepositoryInfo repInfo, long reviewId)
+        {
+            throw new NotSupportedException("GetCodeReviewInfo is not stood in");
+        }
+
+        public List<CodeReviewerInfo> GetReviewers(RepositoryInfo arg0, long reviewId)
+        {
+            throw new NotSupportedException("GetReviewers is not stood in");
+        }
+
+        public CodeReviewerInfo AddReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
+        {
+            throw new NotSupportedException("AddReviewer is not stood in");
+        }
+
+        public void RemoveReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
+        {
+            throw new NotSupportedException("RemoveReviewer is not stood in");
+        }
+
+        public CodeReviewerInfo LegacyUpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
+        {
+            throw new NotSupportedException("LegacyUpdateReviewer is not stood in");
+        }
+
+        public CodeReviewerInfo UpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
+        {
+            throw new NotSupportedException("UpdateReviewer is not stood in");
+        }
+
+        public void EditReviewTitle(RepositoryInfo arg0, long reviewId, string title)
+        {
+            throw new NotSupportedException("EditReviewTitle is not stood in");
+        }
+
+        public void EditMergeRequestDestinationBranch(RepositoryInfo arg0, long reviewId, long newMergeDestinationBranchId)
+        {
+            throw new NotSupportedException("EditMergeRequestDestinationBranch is not stood in");
+        }
+
+        public void EditMergeRequestStatus(RepositoryInfo arg0, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
+        {
+            throw new NotSupportedException("EditMergeRequestStatus is not stood in");
+        }
+
+        public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)
+        {
+            throw new NotSupportedException("DiffChangeset is not stood in");
+        }
+
+        public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, CheckoutModifiers options)
+        {
+            throw new NotSupportedException("CheckOut is not stood in");
+        }
+
+        public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
+        {
+            throw new NotSupportedException("UndoCheckout is not stood in");
+        }
+
+        public BranchInfo GetBranchInfo(RepositoryInfo repInfo, long branchId)
+        {
+            throw new NotSupportedException("GetBranchInfo is not stood in");
+        }
     }
 }

@@ -1,7 +1,10 @@
 // Stand-in for WorkspaceTreeNode of the client core (Codice.Client.Commands.WkTree), which is not part of this project.
+using Codice.CM.Common;
+
 namespace Codice.Client.Commands.WkTree
 {
     public class WorkspaceTreeNode
     {
+        public RevisionInfo RevInfo;
     }
 }

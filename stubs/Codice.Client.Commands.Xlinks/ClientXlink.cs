@@ -1,7 +1,19 @@
 // Stand-in for ClientXlink of the client core (Codice.Client.Commands.Xlinks), which is not part of this project.
+using System;
+
+using Codice.CM.Common.Tree;
+
 namespace Codice.Client.Commands.Xlinks
 {
-    public class ClientXlink
+    public class ClientXlink : Xlink
     {
+        public static bool IsClientXlink(Xlink xlink)
+        {
+            throw new NotSupportedException("IsClientXlink is not stood in");
+        }
+
+        public bool IsUnresolved;
+
+        public long ChangesetId;
     }
 }

@@ -1,7 +1,16 @@
 // Stand-in for ClientDiff of the client core (Codice.Client.Commands), which is not part of this project.
+using Codice.CM.Common.Merge;
+using Codice.CM.Common.Mount;
+
 namespace Codice.Client.Commands
 {
     public class ClientDiff
     {
+        public Difference Diff;
+
+        public MountPointWithPath Mount;
+
+        public ItemMergeInfo ItemMerge;
+
     }
 }

@@ -1,7 +1,21 @@
 // Stand-in for DiffInfo of the client core (Codice.Client.Commands), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+
 namespace Codice.Client.Commands
 {
     public class DiffInfo
     {
+        public DiffRevisionData Left;
+
+        public DiffRevisionData Right;
+
+        public EnumRevisionType Type;
+
+        public bool IsEditable()
+        {
+            throw new NotSupportedException("IsEditable is not stood in");
+        }
     }
 }

@@ -1,5 +1,8 @@
 // Stand-in for IWorkspaceTreeHandler of the client core (Codice.Client.Commands), which is not part of this project.
 using Codice.CM.Common;
+using Codice.CM.Common.Mount;
+using Codice.Client.Commands.Tree;
+using Codice.Client.Commands.WkTree;
 
 namespace Codice.Client.Commands
 {
@@ -7,5 +10,29 @@ namespace Codice.Client.Commands
     {
         void AcquireReaderLock(WorkspaceInfo wkInfo);
         void ReleaseReaderLock(WorkspaceInfo wkInfo);
+
+        bool HasChanges(WorkspaceInfo wkInfo);
+
+        long GetLoadedChangeset(WorkspaceInfo wkInfo);
+
+        BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath);
+
+        long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath);
+
+        WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo);
+
+        WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path);
+
+        RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath);
+
+        TreeChangedNode GetChangedNodeForPath(WorkspaceInfo wkInfo, string path);
+
+        WorkspaceTreeNode GetWorkspaceContentForItem(WorkspaceInfo wkInfo, MountPointWithPath mountPoint, long itemId);
+
+        bool IsGameUIWorkspace(WorkspaceInfo wkInfo);
+
+        void SetAsGameUIWorkspace(WorkspaceInfo wkInfo);
+
+        TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo);
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.Client.Commands
 {
     public class MovedMatchingOptions
     {
+        public double AllowedChangesPerUnit;
     }
 }

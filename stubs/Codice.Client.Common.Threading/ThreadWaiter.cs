@@ -25,6 +25,11 @@ namespace Codice.Client.Common.Threading
             return new ThreadWaiter();
         }
 
+        public static IThreadWaiter GetModalWaiter(int delayMilliseconds)
+        {
+            return new ThreadWaiter();
+        }
+
         public void Execute(
             PlasticThreadOperationDelegate threadOperationDelegate,
             PlasticThreadOperationDelegate afterOperationDelegate)

@@ -3,5 +3,6 @@ namespace Codice.Client.Common.WebApi
 {
     public interface IPlasticWebRestApi
     {
+        string GetDefaultCloudAlias();
     }
 }

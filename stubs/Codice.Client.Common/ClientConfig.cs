@@ -1,4 +1,6 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
+using System;
+
 namespace Codice.Client.Common
 {
     public class ClientConfig
@@ -14,5 +16,35 @@ namespace Codice.Client.Common
         }
 
         static readonly ClientConfig mInstance = new ClientConfig();
+
+        public string GetDefaultServer()
+        {
+            throw new NotSupportedException("GetDefaultServer is not stood in");
+        }
+
+        public UserAction GetPendingChangesOnSwitchAction()
+        {
+            throw new NotSupportedException("GetPendingChangesOnSwitchAction is not stood in");
+        }
+
+        public bool DumpStackTrace()
+        {
+            throw new NotSupportedException("DumpStackTrace is not stood in");
+        }
+
+        public bool SetFilesAsReadOnly()
+        {
+            throw new NotSupportedException("SetFilesAsReadOnly is not stood in");
+        }
+
+        public void Save(ClientConfigData config)
+        {
+            throw new NotSupportedException("Save is not stood in");
+        }
+
+        public static bool IsFIPSCompliant()
+        {
+            throw new NotSupportedException("IsFIPSCompliant is not stood in");
+        }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the product's client core (Codice.Client.Common): file encoding detection.
+using System;
 using System.IO;
 using System.Text;
 
@@ -38,5 +39,10 @@ namespace Codice.Client.Common
         static readonly Encoding[] BomEncodings = new Encoding[] {
             new UTF32Encoding(false, true), new UTF8Encoding(true),
             new UnicodeEncoding(false, true), new UnicodeEncoding(true, true) };
+
+        public static Encoding GetEncodingFromType(string encoding)
+        {
+            throw new NotSupportedException("GetEncodingFromType is not stood in");
+        }
     }
 }

@@ -1,7 +1,14 @@
 // Stand-in for ServerProfile of the client core (Codice.Client.Common), which is not part of this project.
+using Codice.CM.Common;
+
 namespace Codice.Client.Common
 {
     public class ServerProfile
     {
+        public string Server;
+
+        public SEIDWorkingMode WorkingMode;
+
+        public string SecurityConfig;
     }
 }

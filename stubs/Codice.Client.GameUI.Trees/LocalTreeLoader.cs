@@ -1,7 +1,9 @@
 // Stand-in for LocalTreeLoader of the client core (Codice.Client.GameUI.Trees), which is not part of this project.
 using System;
+
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;
+using Codice.Client.Common.GameUI;
 
 namespace Codice.Client.GameUI.Trees
 {
@@ -10,6 +12,11 @@ namespace Codice.Client.GameUI.Trees
         public static TreeNode GetLocalTree(WorkspaceInfo wkInfo)
         {
             throw new NotSupportedException("tree loading is not stood in");
+        }
+
+        public static ConfigurationTreeNode GetLocalConfigurationTree(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetLocalConfigurationTree is not stood in");
         }
     }
 }

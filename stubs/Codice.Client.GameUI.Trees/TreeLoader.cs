@@ -1,7 +1,9 @@
 // Stand-in for TreeLoader of the client core (Codice.Client.GameUI.Trees), which is not part of this project.
 using System;
-using Codice.Client.Common.Tree;
+
 using Codice.CM.Common;
+using Codice.Client.Common.GameUI;
+using Codice.Client.Common.Tree;
 
 namespace Codice.Client.GameUI.Trees
 {
@@ -10,6 +12,11 @@ namespace Codice.Client.GameUI.Trees
         public static GameUITreeContent GetHeadTree(WorkspaceInfo wkInfo)
         {
             throw new NotSupportedException("tree loading is not stood in");
+        }
+
+        public static ConfigurationTreeNode GetHeadConfigurationTree(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("GetHeadConfigurationTree is not stood in");
         }
     }
 }

@@ -1,8 +1,39 @@
 // Stand-in for the product's client core (Codice.Utils): reads "key=value" lines of a .conf file
 // of the user's configuration folder (or of the path given, when it is rooted).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+
+using Codice.CM.Common;
+using Codice.CM.Common.Merge;
+using Codice.CM.Common.Mount;
+using Codice.CM.Common.Replication;
+using Codice.CM.Common.Selectors;
+using Codice.CM.Common.Serialization.Replication;
+using Codice.CM.Common.Tree;
+using Codice.CM.Common.Update.Partial;
+using Codice.CM.Common.Workspaces;
+using Codice.CM.Interfaces;
+using Codice.Client.BaseCommands;
+using Codice.Client.BaseCommands.Acl;
+using Codice.Client.BaseCommands.BranchExplorer;
+using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
+using Codice.Client.BaseCommands.BranchExplorer.Layout;
+using Codice.Client.BaseCommands.Config;
+using Codice.Client.BaseCommands.IssueTracker;
+using Codice.Client.BaseCommands.LayoutFilters;
+using Codice.Client.Commands;
+using Codice.Client.Commands.CheckIn;
+using Codice.Client.Commands.Tree;
+using Codice.Client.Commands.WkTree;
+using Codice.Client.Commands.Xlinks;
+using Codice.Client.Common;
+using Codice.Client.Common.Connection;
+using Codice.Client.Common.FsNodeReaders;
+using Codice.Client.Common.GameUI;
+using Codice.Client.Common.Locks;
+using Codice.Client.IssueTracker;
 
 namespace Codice.Utils
 {
@@ -37,6 +68,31 @@ namespace Codice.Utils
                 result[line.Substring(0, separator).Trim()] = line.Substring(separator + 1);
             }
             return result;
+        }
+
+        public static void Save(string configFile)
+        {
+            throw new NotSupportedException("Save is not stood in");
+        }
+
+        public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
+        {
+            throw new NotSupportedException("GetBool is not stood in");
+        }
+
+        public static double GetDouble(string filename, string cOMMIT_MOVED_ALLOWED_CHANGES_PER_UNIT)
+        {
+            throw new NotSupportedException("GetDouble is not stood in");
+        }
+
+        public static int GetInt(string filename, string cOMMENTS_HISTORY_SIZE)
+        {
+            throw new NotSupportedException("GetInt is not stood in");
+        }
+
+        public static void SetEntry(string configFile, string cLOUD_ORGANIZATION_KEY, string defaultCloudServer)
+        {
+            throw new NotSupportedException("SetEntry is not stood in");
         }
     }
 }

@@ -397,7 +397,7 @@ namespace PlasticGui
 
         static AnnotateBranchNameMode GetDefaultAnnotateBranchNameMode()
         {
-            return AnnotateBranchNameMode.None;
+            return Codice.CM.Client.Gui.AnnotateBranchNameMode.None;
         }
 
         static string GetStandardWorkspaceRoot()

@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.PendingChanges
+{
+    public enum UndoShelveBehavior
+    {
+        Ask,
+        KeepChanges,
+        UndoChanges
+    }
+}

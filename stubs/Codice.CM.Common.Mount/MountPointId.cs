@@ -1,0 +1,7 @@
+// Stand-in for MountPointId of the client core (Codice.CM.Common.Mount), which is not part of this project.
+namespace Codice.CM.Common.Mount
+{
+    public class MountPointId
+    {
+    }
+}

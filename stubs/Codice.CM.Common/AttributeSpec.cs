@@ -1,0 +1,8 @@
+// Stand-in for AttributeSpec of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public class AttributeSpec
+    {
+        public string Name;
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for BaseRevSpec of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public class BaseRevSpec
+    {
+    }
+}

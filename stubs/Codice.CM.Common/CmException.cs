@@ -1,0 +1,11 @@
+// Stand-in for CmException of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public class CmException : System.Exception
+    {
+        public CmException(string key, object[] args)
+            : base(string.Format("{0}: {1}", key, string.Join(", ", args)))
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for ListLockOptions of the client core (Codice.CM.Common), which is not part of this project.
+namespace Codice.CM.Common
+{
+    public enum ListLockOptions
+    {
+        None,
+        Private
+    }
+}

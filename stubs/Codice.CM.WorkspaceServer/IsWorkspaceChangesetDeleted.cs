@@ -1,0 +1,15 @@
+// Stand-in for IsWorkspaceChangesetDeleted of the client core (Codice.CM.WorkspaceServer), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+
+namespace Codice.CM.WorkspaceServer
+{
+    public static class IsWorkspaceChangesetDeleted
+    {
+        public static bool Check(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("Check is not stood in");
+        }
+    }
+}

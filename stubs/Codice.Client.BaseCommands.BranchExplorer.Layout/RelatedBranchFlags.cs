@@ -1,0 +1,14 @@
+// Stand-in for RelatedBranchFlags of the client core (Codice.Client.BaseCommands.BranchExplorer.Layout), which is not part of this project.
+using System;
+
+namespace Codice.Client.BaseCommands.BranchExplorer.Layout
+{
+    [Flags]
+    public enum RelatedBranchFlags
+    {
+        None = 0,
+        ChildrenOnly = 1,
+        Descendants = 2,
+        ExcludeChildrenAndDescendants = 4
+    }
+}

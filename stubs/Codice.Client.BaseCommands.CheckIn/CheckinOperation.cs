@@ -1,0 +1,24 @@
+// Stand-in for CheckinOperation of the client core (Codice.Client.BaseCommands.CheckIn), which is not part of this project.
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.Client.Commands;
+using Codice.Client.Commands.CheckIn;
+using Codice.Client.Common;
+using Codice.Client.GameUI.Checkin;
+
+namespace Codice.Client.BaseCommands.CheckIn
+{
+    public class CheckinOperation : ICheckinOperation, IPartialCheckinOperation
+    {
+        public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool arg3, bool arg4, out string resultComment, out List<ItemError> errors)
+        {
+            throw new NotSupportedException("Checkin is not stood in");
+        }
+
+        public CheckinOperation(WorkspaceInfo wkInfo, CheckinProgress progress, bool bKeepLock, bool bShelve)
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for IBigFileDownloader of the client core (Codice.Client.BaseCommands), which is not part of this project.
+namespace Codice.Client.BaseCommands
+{
+    public interface IBigFileDownloader
+    {
+    }
+}

@@ -1,0 +1,22 @@
+// Stand-in for PartialConfigureCmdImpl of the client core (Codice.Client.BaseCommands), which is not part of this project.
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.Client.Commands;
+using Codice.Client.Common;
+
+namespace Codice.Client.BaseCommands
+{
+    public class PartialConfigureCmdImpl
+    {
+        public void PartialConfigure(WorkspaceInfo wkInfo, bool arg1, List<ConfiguredPath> filePaths, bool arg3)
+        {
+            throw new NotSupportedException("PartialConfigure is not stood in");
+        }
+
+        public PartialConfigureCmdImpl(ICmdNotifier notifier, UpdateProgress progress)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for CheckinFlags of the client core (Codice.Client.Commands), which is not part of this project.
+namespace Codice.Client.Commands
+{
+    public enum CheckinFlags
+    {
+        Recurse,
+        Partial,
+        DontUpdateCheckouts,
+        CheckOutAsCheckedIn
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for LoadHistoryComments of the client core (Codice.Client.Commands), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+
+namespace Codice.Client.Commands
+{
+    public static class LoadHistoryComments
+    {
+        public static void ForMovedAndRemovedRealizationInfo(RepositoryInfo repInfo, object arg1, object arg2)
+        {
+            throw new NotSupportedException("ForMovedAndRemovedRealizationInfo is not stood in");
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for ChangesetBranchResolver of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+
+namespace Codice.Client.Common
+{
+    public static class ChangesetBranchResolver
+    {
+        public static BranchInfo GetChangesetBranchInfo(RepositoryInfo repInfo, long changesetId)
+        {
+            throw new NotSupportedException("GetChangesetBranchInfo is not stood in");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for GetCloudOrganization of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+namespace Codice.Client.Common
+{
+    public static class GetCloudOrganization
+    {
+        public static string FromRepSpec(object repSpec)
+        {
+            throw new NotSupportedException("FromRepSpec is not stood in");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for Platform of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+namespace Codice.Client.Common
+{
+    public static class Platform
+    {
+        public static string GetHomePath()
+        {
+            throw new NotSupportedException("GetHomePath is not stood in");
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for ResolveServer of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+
+namespace Codice.Client.Common
+{
+    public static class ResolveServer
+    {
+        public static string FromUserInput(string server, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("FromUserInput is not stood in");
+        }
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for SpecGenerator of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+using Codice.CM.Common;
+using Codice.Client.Commands;
+using Codice.Client.Common;
+
+namespace Codice.Client.Common
+{
+    public class SpecGenerator
+    {
+        public RepositorySpec GenRepositorySpec(bool arg0, string repository, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("GenRepositorySpec is not stood in");
+        }
+
+        public BaseRevSpec GenRevSpec(bool arg0, string revSpec, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("GenRevSpec is not stood in");
+        }
+
+        public AttributeSpec GenAttributeSpec(bool arg0, string attrName, IUnityOrgResolver unityOrgResolver)
+        {
+            throw new NotSupportedException("GenAttributeSpec is not stood in");
+        }
+
+        public void ExceptIncorrectSpec(string attrName)
+        {
+            throw new NotSupportedException("ExceptIncorrectSpec is not stood in");
+        }
+
+        public SpecGenerator()
+        {
+        }
+
+        public SpecGenerator(RepositoryInfo repInfo)
+        {
+        }
+    }
+}
