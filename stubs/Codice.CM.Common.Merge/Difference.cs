@@ -1,4 +1,6 @@
 // Stand-in for Difference of the client core (Codice.CM.Common.Merge), which is not part of this project.
+using Codice.CM.Common;
+
 namespace Codice.CM.Common.Merge
 {
     public class Difference
@@ -9,7 +11,14 @@ namespace Codice.CM.Common.Merge
             Added,
             Changed,
             Removed,
-            RelocatedFrom
+            RelocatedFrom,
+            CHANGED
         }
+
+        public string Path;
+        public RevisionInfo RevInfo;
+        public DiffNodeStatus Status;
+
+        public RevisionInfo Base;
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the product's client core (Codice.Client.Common): file encoding detection.
+using System;
 using System.IO;
 using System.Text;
 
