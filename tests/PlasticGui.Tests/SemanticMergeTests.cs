@@ -116,6 +116,32 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void OneCallMergeWritesTheResultOnlyWhenEverythingIsSolved()
+        {
+            Merge files = new Merge(Base, Base, false);
+            string baseFile = Path.Combine(files.Dir, "base.cs");
+            string srcFile = Path.Combine(files.Dir, "src.cs");
+            string dstFile = Path.Combine(files.Dir, "dst.cs");
+            string result = Path.Combine(files.Dir, "result.cs");
+            TextComparer.Settings settings = new TextComparer.Settings(4, true);
+
+            File.WriteAllText(srcFile, Replace(Base, "return 1;", "return 3;"));
+            File.WriteAllText(dstFile, Edited);
+            Assert.False(AutomaticSemanticMerge.Merge(baseFile, srcFile, dstFile, result,
+                Language.CSharp, Codice.CM.Client.Differences.ComparisonMethodTypes.RecognizeAll, settings));
+            Assert.False(File.Exists(result));
+
+            // an unfinished file is merged as text
+            string broken = "class A\n{\n    void M() { int x = 1; }\n    void N() {\n";
+            File.WriteAllText(baseFile, broken);
+            File.WriteAllText(srcFile, broken.Replace("int x = 1;", "int x = 2;"));
+            File.WriteAllText(dstFile, broken + "    // end\n");
+            Assert.True(AutomaticSemanticMerge.Merge(baseFile, srcFile, dstFile, result,
+                Language.CSharp, Codice.CM.Client.Differences.ComparisonMethodTypes.RecognizeAll, settings));
+            Assert.Equal(broken.Replace("int x = 1;", "int x = 2;") + "    // end\n", File.ReadAllText(result));
+        }
+
+        [Fact]
         public void ConflictsResolverAppliesTheChosenAction()
         {
             ConflictsResolver resolver = new ConflictsResolver();
