@@ -11,6 +11,7 @@ namespace Codice.CM.Common
         public Guid GUID;
         public RepositoryType Type;
         public SEID Owner;
+        public bool Deleted;
 
         public RepositoryInfo(RepId id, string name, string server, Guid guid, RepositoryType type)
             : this(id, name, server, guid, type, null)
@@ -44,7 +45,7 @@ namespace Codice.CM.Common
 
         public static bool IsDeleted(RepositoryInfo repository)
         {
-            throw new NotSupportedException("IsDeleted is not stood in");
+            return repository.Deleted;
         }
     }
 }

@@ -12,6 +12,8 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
@@ -19,17 +21,17 @@ namespace Codice.Client.BaseCommands
     {
         public WorkspaceInfo GetWorkspaceFromPath(string wkPath)
         {
-            throw new NotSupportedException("GetWorkspaceFromPath is not stood in");
+            return WorkspaceStore.FindFromPath(wkPath);
         }
 
         public WorkspaceInfo GetWorkspaceFromId(Guid wkId)
         {
-            throw new NotSupportedException("GetWorkspaceFromId is not stood in");
+            return WorkspaceStore.FindFromId(wkId);
         }
 
         public WorkspaceInfo[] GetWorkspaceList()
         {
-            throw new NotSupportedException("GetWorkspaceList is not stood in");
+            return WorkspaceStore.GetAll();
         }
 
         public WorkspaceInfo AddExistingWorkspace(string path)
@@ -39,7 +41,7 @@ namespace Codice.Client.BaseCommands
 
         public RepositoryInfo[] GetRepositoryList(string resolvedServer, RepositoryType repositoryType)
         {
-            throw new NotSupportedException("GetRepositoryList is not stood in");
+            return RepositoryServer.Get().GetRepositoryList(resolvedServer);
         }
 
         public List<RepositoryInfo> GetAllRepositories(bool bFilterDeleted)
@@ -49,12 +51,12 @@ namespace Codice.Client.BaseCommands
 
         public bool CheckRepositoryExists(string repServer, string repName)
         {
-            throw new NotSupportedException("CheckRepositoryExists is not stood in");
+            return RepositoryServer.Get().FindRepository(repServer, repName) != null;
         }
 
         public RepositoryInfo MkRepository(string repServer, string repName)
         {
-            throw new NotSupportedException("MkRepository is not stood in");
+            return RepositoryServer.Get().CreateRepository(repServer, repName);
         }
 
         public void AddRepository(string format, string name, string server)
@@ -64,17 +66,20 @@ namespace Codice.Client.BaseCommands
 
         public RepositoryInfo RenameRepository(RepositoryInfo repInfo, string newName)
         {
-            throw new NotSupportedException("RenameRepository is not stood in");
+            return RepositoryServer.Get().RenameRepository(repInfo, newName);
         }
 
         public void RemoveRepository(RepositoryInfo repInfo)
         {
-            throw new NotSupportedException("RemoveRepository is not stood in");
+            RepositoryServer.Get().RemoveRepository(repInfo);
         }
 
         public WorkspaceInfo MkWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("MkWorkspace is not stood in");
+            RepositorySpec repSpec = RepositorySpec.Parse(repName);
+            RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+
+            return WorkspaceStore.Create(wkPath, wkName, repSpec, RepositoryData.MAIN_BRANCH);
         }
 
         public WorkspaceInfo MkDynamicWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
@@ -99,12 +104,22 @@ namespace Codice.Client.BaseCommands
 
         public QueryResult FindQuery(WorkspaceInfo wkInfo, string query, string dateFormat, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("FindQuery is not stood in");
+            string repSpec = QueryEvaluator.GetRepositorySpec(query);
+
+            RepositorySpec spec = repSpec == null ?
+                WorkspaceStore.GetRepositorySpec(wkInfo) : RepositorySpec.Parse(repSpec);
+
+            return FindQuery(
+                RepositoryServer.Get().GetRepository(spec.Server, spec.Name).Info, query, unityOrgResolver);
         }
 
         public QueryResult FindQuery(RepositoryInfo repInfo, string query, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("FindQuery is not stood in");
+            RepositoryServer server = RepositoryServer.Get();
+
+            return QueryEvaluator.Run(
+                server.GetRepository(repInfo.Server, repInfo.Id), query,
+                server.GetUserName(server.GetCurrentUser()));
         }
 
         public string SwitchWorkspaceSelector(WorkspaceInfo wkInfo, SwitchToSelectorEntry[] entries)
@@ -192,9 +207,12 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("IsCopied is not stood in");
         }
 
-        public MarkerInfo MkLabel(RepositoryInfo arg0, string labelName, long changeset, string comment)
+        public MarkerInfo MkLabel(RepositoryInfo repInfo, string labelName, long changeset, string comment)
         {
-            throw new NotSupportedException("MkLabel is not stood in");
+            RepositoryServer server = RepositoryServer.Get();
+
+            return GetRepository(repInfo).CreateLabel(
+                labelName, changeset, comment, server.GetUserName(server.GetCurrentUser()));
         }
 
         public IList MkLabelInAllXlinkedRepositories(string labelName, string comment, IList<ClientXlink> targetXlinks)
@@ -217,14 +235,14 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("RenameBranch is not stood in");
         }
 
-        public BranchInfo GetBranch(string fullBranchName, RepositoryInfo arg1)
+        public BranchInfo GetBranch(string fullBranchName, RepositoryInfo repInfo)
         {
-            throw new NotSupportedException("GetBranch is not stood in");
+            return GetRepository(repInfo).GetBranch(fullBranchName);
         }
 
-        public BranchInfo GetBranchInfo(RepositoryInfo arg0, Guid brGuid)
+        public BranchInfo GetBranchInfo(RepositoryInfo repInfo, Guid brGuid)
         {
-            throw new NotSupportedException("GetBranchInfo is not stood in");
+            return GetRepository(repInfo).GetBranch(brGuid);
         }
 
         public MarkerInfo GetMarkerInfo(RepositoryInfo arg0, long markerId)
@@ -232,19 +250,22 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetMarkerInfo is not stood in");
         }
 
-        public MarkerInfo GetMarkerInfoByName(RepositoryInfo arg0, string markerName)
+        public MarkerInfo GetMarkerInfoByName(RepositoryInfo repInfo, string markerName)
         {
-            throw new NotSupportedException("GetMarkerInfoByName is not stood in");
+            return GetRepository(repInfo).GetLabel(markerName);
         }
 
-        public ChangesetInfo GetChangesetInfo(RepositoryInfo arg0, Guid csetGuid)
+        public ChangesetInfo GetChangesetInfo(RepositoryInfo repInfo, Guid csetGuid)
         {
-            throw new NotSupportedException("GetChangesetInfo is not stood in");
+            return GetRepository(repInfo).GetChangeset(csetGuid);
         }
 
-        public BranchInfo CreateBranch(RepositoryInfo arg0, string fullBranchName, long changeset, string comment)
+        public BranchInfo CreateBranch(RepositoryInfo repInfo, string fullBranchName, long changeset, string comment)
         {
-            throw new NotSupportedException("CreateBranch is not stood in");
+            RepositoryServer server = RepositoryServer.Get();
+
+            return GetRepository(repInfo).CreateBranch(
+                fullBranchName, changeset, comment, server.GetUserName(server.GetCurrentUser()));
         }
 
         public IUpdateResult Update(string path, object arg1, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
@@ -554,7 +575,12 @@ namespace Codice.Client.BaseCommands
 
         public BranchInfo GetBranchInfo(RepositoryInfo repInfo, long branchId)
         {
-            throw new NotSupportedException("GetBranchInfo is not stood in");
+            return GetRepository(repInfo).GetBranch(branchId);
+        }
+
+        static RepositoryData GetRepository(RepositoryInfo repInfo)
+        {
+            return RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id);
         }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.Commands
 {
@@ -9,12 +10,14 @@ namespace Codice.Client.Commands
     {
         public static SelectorHandler Get()
         {
-            throw new NotSupportedException("Get is not stood in");
+            return mInstance;
         }
 
         public RepositorySpec GetRepositorySpec(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetRepositorySpec is not stood in");
+            return WorkspaceStore.GetRepositorySpec(wkInfo);
         }
+
+        static readonly SelectorHandler mInstance = new SelectorHandler();
     }
 }

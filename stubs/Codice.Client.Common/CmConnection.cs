@@ -9,6 +9,7 @@ using Codice.CM.WorkspaceServer;
 using Codice.Client.Commands;
 using Codice.Client.Common.Connection;
 using Codice.Client.Common.WebApi;
+using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -26,7 +27,7 @@ namespace Codice.Client.Common
 
         public IWorkspaceHandler GetWorkspaceHandler()
         {
-            throw new NotSupportedException("GetWorkspaceHandler is not stood in");
+            return new WorkspaceHandler();
         }
 
         public IInfoHandler GetInfoHandler(string server)
@@ -51,12 +52,12 @@ namespace Codice.Client.Common
 
         public IItemHandler GetItemHandler(string server)
         {
-            throw new NotSupportedException("GetItemHandler is not stood in");
+            return new ItemHandler(server);
         }
 
         public IBranchHandler GetBranchHandler(string server)
         {
-            throw new NotSupportedException("GetBranchHandler is not stood in");
+            return new BranchHandler(server);
         }
 
         public IReplicationHandler GetReplicationHandler(string server)
@@ -71,7 +72,7 @@ namespace Codice.Client.Common
 
         public IRepositoryHandler GetRepositoryHandler(string server)
         {
-            throw new NotSupportedException("GetRepositoryHandler is not stood in");
+            return new RepositoryHandler(server);
         }
 
         public ICacheHandler GetCacheHandler(string proxy, string server)
@@ -147,7 +148,7 @@ namespace Codice.Client.Common
 
         public bool IsCloud(string server)
         {
-            throw new NotSupportedException("IsCloud is not stood in");
+            return false;
         }
 
         public void SetCredsToSolveCloudOrg(string user, string password)
@@ -182,7 +183,7 @@ namespace Codice.Client.Common
 
         public SEID GetRemoteSEIDForServer(string server)
         {
-            throw new NotSupportedException("GetRemoteSEIDForServer is not stood in");
+            return RepositoryServer.Get().GetCurrentUser();
         }
     }
 }

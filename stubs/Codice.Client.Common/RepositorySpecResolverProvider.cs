@@ -2,6 +2,7 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -9,12 +10,14 @@ namespace Codice.Client.Common
     {
         public static RepositorySpecResolverProvider Get()
         {
-            throw new NotSupportedException("Get is not stood in");
+            return mInstance;
         }
 
         public RepositoryInfo GetRepInfo(RepositorySpec repSpec)
         {
-            throw new NotSupportedException("GetRepInfo is not stood in");
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).Info;
         }
+
+        static readonly RepositorySpecResolverProvider mInstance = new RepositorySpecResolverProvider();
     }
 }

@@ -9,7 +9,7 @@ namespace Codice.Client.Common
     {
         public static string FromUserInput(string server, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("FromUserInput is not stood in");
+            return server.Trim();
         }
     }
 }

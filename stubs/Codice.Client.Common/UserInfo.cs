@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -10,7 +11,7 @@ namespace Codice.Client.Common
     {
         public static UserInfo Get()
         {
-            throw new NotSupportedException("Get is not stood in");
+            return mInstance;
         }
 
         public static SEID GetSeidFromConfiguration(string server, SEIDWorkingMode workingMode, string securityConfig, CmConnection connection)
@@ -20,12 +21,17 @@ namespace Codice.Client.Common
 
         public List<ResolvedUser> ResolveUserNamesOnServer(string server, List<SEID> seids)
         {
-            throw new NotSupportedException("ResolveUserNamesOnServer is not stood in");
+            List<ResolvedUser> result = new List<ResolvedUser>();
+            foreach (SEID seid in seids)
+                result.Add(new ResolvedUser(seid, GetNameFromSeidOnServer(server, seid)));
+            return result;
         }
 
         public string GetNameFromSeidOnServer(string server, SEID seid)
         {
-            throw new NotSupportedException("GetNameFromSeidOnServer is not stood in");
+            return RepositoryServer.Get().GetUserName(seid);
         }
+
+        static readonly UserInfo mInstance = new UserInfo();
     }
 }

@@ -1,0 +1,58 @@
+// Stand-in for the repository server's branch handler (Codice.CM.Server): answers from the in-process store.
+using System.Collections.Generic;
+using System;
+using Codice.CM.Common;
+using Codice.CM.Interfaces;
+
+namespace Codice.CM.Server
+{
+    public class BranchHandler : IBranchHandler
+    {
+        public BranchHandler(string server)
+        {
+            mServer = server;
+        }
+
+        public BranchInfo GetMainBranch(RepId id)
+        {
+            return GetRepository(id).GetBranch(RepositoryData.MAIN_BRANCH);
+        }
+
+        public List<BranchInfo> GetBranchInfos(RepId id, List<long> branchIds)
+        {
+            RepositoryData repository = GetRepository(id);
+
+            List<BranchInfo> result = new List<BranchInfo>();
+            foreach (long branchId in branchIds)
+                result.Add(repository.GetBranch(branchId));
+            return result;
+        }
+
+        public bool CheckBranchExists(BranchInfo brInfo)
+        {
+            return GetRepository(brInfo.RepId).FindBranch(brInfo.Name) != null;
+        }
+
+        public bool IsBranchEmpty(RepId id, long branchId)
+        {
+            return GetRepository(id).IsBranchEmpty(branchId);
+        }
+
+        public BranchInfo GetBranchInfo(RepId repId, long branchId)
+        {
+            return GetRepository(repId).GetBranch(branchId);
+        }
+
+        RepositoryData GetRepository(RepId repId)
+        {
+            return RepositoryServer.Get().GetRepository(mServer, repId);
+        }
+
+        readonly string mServer;
+
+        public void UpdateBranchHead(RepId id, long branchId, long changesetId)
+        {
+            throw new NotSupportedException("UpdateBranchHead is not stood in");
+        }
+    }
+}

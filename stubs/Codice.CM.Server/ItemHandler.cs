@@ -1,0 +1,92 @@
+// Stand-in for the repository server's item handler (Codice.CM.Server): answers from the in-process store.
+using System.Collections.Generic;
+using System;
+using Codice.CM.Common;
+using Codice.CM.Interfaces;
+using Codice.Client.Commands;
+
+namespace Codice.CM.Server
+{
+    public class ItemHandler : IItemHandler
+    {
+        public ItemHandler(string server)
+        {
+            mServer = server;
+        }
+
+        public Guid[] GetObjectGuids(RepId id, long[] branchIdsArray)
+        {
+            RepositoryData repository = GetRepository(id);
+
+            Guid[] result = new Guid[branchIdsArray.Length];
+            for (int i = 0; i < branchIdsArray.Length; i++)
+            {
+                RepObjectInfo repObject = repository.FindObject(branchIdsArray[i]);
+                result[i] = repObject == null ? Guid.Empty : repObject.GUID;
+            }
+            return result;
+        }
+
+        public ChangesetInfo GetChangesetInfo(RepId id, long csId)
+        {
+            return GetRepository(id).GetChangeset(csId);
+        }
+
+        public List<ChangesetInfo> GetChangesetsInfo(RepId id, List<long> csetIds)
+        {
+            RepositoryData repository = GetRepository(id);
+
+            List<ChangesetInfo> result = new List<ChangesetInfo>();
+            foreach (long csetId in csetIds)
+                result.Add(repository.GetChangeset(csetId));
+            return result;
+        }
+
+        RepositoryData GetRepository(RepId repId)
+        {
+            return RepositoryServer.Get().GetRepository(mServer, repId);
+        }
+
+        readonly string mServer;
+
+        public bool DeleteChangeset(RepId repId, long changesetId)
+        {
+            throw new NotSupportedException("DeleteChangeset is not stood in");
+        }
+
+        public void UpdateObject(RepId id, RepObjectInfo repObject)
+        {
+            throw new NotSupportedException("UpdateObject is not stood in");
+        }
+
+        public ChangesetInfo GetParentChangesetForBranch(RepId repId, long branchId)
+        {
+            throw new NotSupportedException("GetParentChangesetForBranch is not stood in");
+        }
+
+        public RevisionInfo GetRevisionInfo(RepId repId, long fileRevId)
+        {
+            throw new NotSupportedException("GetRevisionInfo is not stood in");
+        }
+
+        public List<RevisionInfo> GetRevisionsInfo(RepId repId, List<long> revisionIds)
+        {
+            throw new NotSupportedException("GetRevisionsInfo is not stood in");
+        }
+
+        public ChildItem[] GetRevisionChildren(RepId repId, long revisionId)
+        {
+            throw new NotSupportedException("GetRevisionChildren is not stood in");
+        }
+
+        public LockRule GetLockRule(string name)
+        {
+            throw new NotSupportedException("GetLockRule is not stood in");
+        }
+
+        public void AddLockRule(RepId id, string newRule, bool bDryRun)
+        {
+            throw new NotSupportedException("AddLockRule is not stood in");
+        }
+    }
+}

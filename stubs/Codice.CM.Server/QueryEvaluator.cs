@@ -1,0 +1,305 @@
+// Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label
+// [where ...] [on repository '...']" from the store, for the fields and operators the GUI's queries use.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
+
+using Codice.CM.Common;
+
+namespace Codice.CM.Server
+{
+    public class QueryEvaluator
+    {
+        public static string GetRepositorySpec(string query)
+        {
+            Match match = mOnRepositoryRegex.Match(query);
+            return match.Success ? match.Groups[1].Value : null;
+        }
+
+        public static QueryResult Run(RepositoryData repository, string query, string currentUser)
+        {
+            QueryEvaluator evaluator = new QueryEvaluator(repository, query, currentUser);
+
+            QueryResult result = new QueryResult();
+            result.Result = new IList[] { evaluator.Run() };
+            return result;
+        }
+
+        QueryEvaluator(RepositoryData repository, string query, string currentUser)
+        {
+            mRepository = repository;
+            mCurrentUser = currentUser;
+            mQuery = query;
+
+            foreach (Match match in mTokenRegex.Matches(query))
+                mTokens.Add(match.Value);
+        }
+
+        IList Run()
+        {
+            Expect("find");
+            string objectType = NormalizeObjectType(Next());
+
+            Func<RepObjectInfo, bool> condition = repObject => true;
+            if (Accept("where"))
+                condition = ParseOr();
+
+            if (Accept("on"))
+            {
+                Next();
+                Next();
+            }
+
+            if (Accept("order"))
+                mPosition = mTokens.Count;
+
+            if (mPosition < mTokens.Count)
+                throw BuildError();
+
+            ArrayList result = new ArrayList();
+            foreach (RepObjectInfo repObject in mRepository.GetObjects(objectType))
+            {
+                if (condition(repObject))
+                    result.Add(repObject);
+            }
+            return result;
+        }
+
+        Func<RepObjectInfo, bool> ParseOr()
+        {
+            Func<RepObjectInfo, bool> left = ParseAnd();
+            while (Accept("or"))
+            {
+                Func<RepObjectInfo, bool> first = left;
+                Func<RepObjectInfo, bool> second = ParseAnd();
+                left = repObject => first(repObject) || second(repObject);
+            }
+            return left;
+        }
+
+        Func<RepObjectInfo, bool> ParseAnd()
+        {
+            Func<RepObjectInfo, bool> left = ParseComparison();
+            while (Accept("and"))
+            {
+                Func<RepObjectInfo, bool> first = left;
+                Func<RepObjectInfo, bool> second = ParseComparison();
+                left = repObject => first(repObject) && second(repObject);
+            }
+            return left;
+        }
+
+        Func<RepObjectInfo, bool> ParseComparison()
+        {
+            if (Accept("("))
+            {
+                Func<RepObjectInfo, bool> inner = ParseOr();
+                Expect(")");
+                return inner;
+            }
+
+            string field = Next().ToLowerInvariant();
+            string op = Next().ToLowerInvariant();
+            string value = Unquote(Next());
+
+            switch (field)
+            {
+                case "name":
+                    return repObject => CompareText(GetName(repObject), op, value);
+                case "owner":
+                    string owner = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
+                    return repObject => CompareText(repObject.Owner, op, owner);
+                case "comment":
+                    return repObject => CompareText(repObject.Comment, op, value);
+                case "date":
+                case "modifieddate":
+                    DateTime date = ParseDate(value);
+                    return repObject => CompareNumber(repObject.LocalTimeStamp.Ticks, op, date.Ticks);
+                case "id":
+                    long id = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(repObject.Id, op, id);
+                case "guid":
+                    return repObject => CompareText(repObject.GUID.ToString(), op, value);
+                case "changesetid":
+                    long changesetId = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(GetChangesetNumber(repObject), op, changesetId);
+                case "branch":
+                    return repObject => CompareText(GetBranchName(repObject), op, value);
+                case "parent":
+                    return repObject => CompareText(GetParentBranchName(repObject), op, value);
+                case "hidden":
+                    return repObject => CompareText("false", op, value.ToLowerInvariant());
+                case "ignorehidden":
+                    return repObject => true;
+            }
+
+            throw new NotSupportedException(string.Format(
+                "the query field '{0}' is not stood in ({1})", field, mQuery));
+        }
+
+        string GetName(RepObjectInfo repObject)
+        {
+            if (repObject is BranchInfo)
+                return ((BranchInfo)repObject).Name;
+
+            if (repObject is MarkerInfo)
+                return ((MarkerInfo)repObject).Name;
+
+            return ((ChangesetInfo)repObject).ChangesetId.ToString(CultureInfo.InvariantCulture);
+        }
+
+        long GetChangesetNumber(RepObjectInfo repObject)
+        {
+            if (repObject is BranchInfo)
+                return ((BranchInfo)repObject).Changeset;
+
+            if (repObject is MarkerInfo)
+                return ((MarkerInfo)repObject).Changeset;
+
+            return ((ChangesetInfo)repObject).ChangesetId;
+        }
+
+        string GetBranchName(RepObjectInfo repObject)
+        {
+            if (repObject is BranchInfo)
+                return ((BranchInfo)repObject).Name;
+
+            long changesetId = GetChangesetNumber(repObject);
+            return mRepository.GetBranch(mRepository.GetChangeset(changesetId).BranchId).Name;
+        }
+
+        string GetParentBranchName(RepObjectInfo repObject)
+        {
+            BranchInfo branch = repObject as BranchInfo;
+            if (branch == null || branch.ParentBranchId == -1)
+                return string.Empty;
+
+            return mRepository.GetBranch(branch.ParentBranchId).Name;
+        }
+
+        static bool CompareText(string actual, string op, string expected)
+        {
+            if (actual == null)
+                actual = string.Empty;
+
+            switch (op)
+            {
+                case "=":
+                    return string.Equals(actual, expected, StringComparison.OrdinalIgnoreCase);
+                case "!=":
+                case "<>":
+                    return !string.Equals(actual, expected, StringComparison.OrdinalIgnoreCase);
+                case "like":
+                    return Regex.IsMatch(actual,
+                        "^" + Regex.Escape(expected).Replace("%", ".*") + "$",
+                        RegexOptions.IgnoreCase);
+            }
+
+            return CompareNumber(string.Compare(actual, expected, StringComparison.OrdinalIgnoreCase), op, 0);
+        }
+
+        static bool CompareNumber(long actual, string op, long expected)
+        {
+            switch (op)
+            {
+                case "=": return actual == expected;
+                case "!=":
+                case "<>": return actual != expected;
+                case "<": return actual < expected;
+                case "<=": return actual <= expected;
+                case ">": return actual > expected;
+                case ">=": return actual >= expected;
+            }
+
+            throw new NotSupportedException(string.Format("the query operator '{0}' is not stood in", op));
+        }
+
+        static DateTime ParseDate(string value)
+        {
+            Match match = mRelativeDateRegex.Match(value);
+            if (!match.Success)
+                return DateTime.Parse(value, CultureInfo.CurrentCulture);
+
+            int amount = int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+            DateTime now = DateTime.Now;
+
+            switch (match.Groups[2].Value.ToLowerInvariant())
+            {
+                case "day":
+                    return now.AddDays(-amount);
+                case "week":
+                    return now.AddDays(-7 * amount);
+                case "month":
+                    return now.AddMonths(-amount);
+                default:
+                    return now.AddYears(-amount);
+            }
+        }
+
+        static string NormalizeObjectType(string objectType)
+        {
+            string result = objectType.ToLowerInvariant();
+
+            if (result == "branches")
+                return "branch";
+
+            if (result.EndsWith("s"))
+                result = result.Substring(0, result.Length - 1);
+
+            return result == "marker" ? "label" : result;
+        }
+
+        static string Unquote(string token)
+        {
+            if (token.Length >= 2 && token[0] == '\'' && token[token.Length - 1] == '\'')
+                return token.Substring(1, token.Length - 2);
+
+            return token;
+        }
+
+        bool Accept(string token)
+        {
+            if (mPosition < mTokens.Count &&
+                string.Equals(mTokens[mPosition], token, StringComparison.OrdinalIgnoreCase))
+            {
+                mPosition++;
+                return true;
+            }
+            return false;
+        }
+
+        void Expect(string token)
+        {
+            if (!Accept(token))
+                throw BuildError();
+        }
+
+        string Next()
+        {
+            if (mPosition >= mTokens.Count)
+                throw BuildError();
+
+            return mTokens[mPosition++];
+        }
+
+        Exception BuildError()
+        {
+            return new FormatException(string.Format("Wrong query: {0}", mQuery));
+        }
+
+        int mPosition;
+
+        readonly List<string> mTokens = new List<string>();
+        readonly RepositoryData mRepository;
+        readonly string mCurrentUser;
+        readonly string mQuery;
+
+        static readonly Regex mTokenRegex = new Regex(@"'[^']*'|<=|>=|!=|<>|[=<>()]|[^\s=<>!()']+");
+        static readonly Regex mOnRepositoryRegex = new Regex(
+            @"\bon\s+repositor(?:y|ies)\s+'([^']*)'", RegexOptions.IgnoreCase);
+        static readonly Regex mRelativeDateRegex = new Regex(
+            @"^\s*(\d+)\s+(day|week|month|year)s?\s+ago\s*$", RegexOptions.IgnoreCase);
+    }
+}

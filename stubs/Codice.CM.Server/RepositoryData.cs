@@ -1,0 +1,272 @@
+// Stand-in for the product's repository server (Codice.CM.Server): the branches, changesets (with their
+// trees) and labels of one repository.
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+
+namespace Codice.CM.Server
+{
+    public class RepositoryData
+    {
+        public const string MAIN_BRANCH = "/main";
+
+        public readonly RepositoryInfo Info;
+
+        public RepositoryData(RepositoryInfo info, string owner)
+        {
+            Info = info;
+
+            BranchInfo main = NewBranch(MAIN_BRANCH, -1, 0, string.Empty, owner);
+
+            RevisionInfo root = new RevisionInfo();
+            root.Id = NextId();
+            root.ItemId = NextId();
+            root.Type = EnumRevisionType.Directory;
+            root.Owner = new SEID(owner);
+            root.LocalTimeStamp = main.LocalTimeStamp;
+            root.RepId = info.Id;
+
+            Dictionary<string, RevisionInfo> rootTree = new Dictionary<string, RevisionInfo>();
+            rootTree.Add("/", root);
+
+            NewChangeset(main, -1, string.Empty, owner, new ChangesetTree(rootTree));
+        }
+
+        public BranchInfo CreateBranch(string fullBranchName, long changeset, string comment, string owner)
+        {
+            lock (mLock)
+            {
+                if (FindBranch(fullBranchName) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The branch '{0}' already exists in the repository '{1}'.",
+                        fullBranchName, Info.Name));
+
+                int separator = fullBranchName.LastIndexOf('/');
+                if (separator <= 0 || separator == fullBranchName.Length - 1)
+                    throw new InvalidOperationException(string.Format(
+                        "'{0}' is not a child branch name (/parent/child).", fullBranchName));
+
+                BranchInfo parent = GetBranch(fullBranchName.Substring(0, separator));
+
+                long baseChangeset = changeset == -1 ? parent.Changeset : changeset;
+                GetChangeset(baseChangeset);
+
+                return NewBranch(fullBranchName, parent.Id, baseChangeset, comment, owner);
+            }
+        }
+
+        public MarkerInfo CreateLabel(string labelName, long changeset, string comment, string owner)
+        {
+            lock (mLock)
+            {
+                if (mLabels.Exists(label => label.Name == labelName))
+                    throw new InvalidOperationException(string.Format(
+                        "The label '{0}' already exists in the repository '{1}'.",
+                        labelName, Info.Name));
+
+                GetChangeset(changeset);
+
+                MarkerInfo result = new MarkerInfo();
+                result.Id = NextId();
+                result.GUID = Guid.NewGuid();
+                result.Name = labelName;
+                result.Changeset = changeset;
+                result.Comment = comment;
+                result.Owner = owner;
+                result.LocalTimeStamp = DateTime.Now;
+                result.RepId = Info.Id;
+
+                mLabels.Add(result);
+                return result;
+            }
+        }
+
+        public MarkerInfo GetLabel(string labelName)
+        {
+            lock (mLock)
+            {
+                MarkerInfo result = mLabels.Find(label => label.Name == labelName);
+
+                if (result == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The label '{0}' does not exist in the repository '{1}'.",
+                        labelName, Info.Name));
+
+                return result;
+            }
+        }
+
+        public BranchInfo FindBranch(string fullBranchName)
+        {
+            lock (mLock)
+            {
+                return mBranches.Find(branch => branch.Name == fullBranchName);
+            }
+        }
+
+        public BranchInfo GetBranch(string fullBranchName)
+        {
+            BranchInfo result = FindBranch(fullBranchName);
+
+            if (result == null)
+                throw new InvalidOperationException(string.Format(
+                    "The branch '{0}' does not exist in the repository '{1}'.",
+                    fullBranchName, Info.Name));
+
+            return result;
+        }
+
+        public BranchInfo GetBranch(long branchId)
+        {
+            lock (mLock)
+            {
+                BranchInfo result = mBranches.Find(branch => branch.Id == branchId);
+
+                if (result == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The branch {0} does not exist in the repository '{1}'.", branchId, Info.Name));
+
+                return result;
+            }
+        }
+
+        public BranchInfo GetBranch(Guid guid)
+        {
+            lock (mLock)
+            {
+                return mBranches.Find(branch => branch.GUID == guid);
+            }
+        }
+
+        public ChangesetInfo GetChangeset(long changesetId)
+        {
+            lock (mLock)
+            {
+                ChangesetInfo result = mChangesets.Find(cset => cset.ChangesetId == changesetId);
+
+                if (result == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The changeset {0} does not exist in the repository '{1}'.",
+                        changesetId, Info.Name));
+
+                return result;
+            }
+        }
+
+        public ChangesetInfo GetChangeset(Guid guid)
+        {
+            lock (mLock)
+            {
+                return mChangesets.Find(cset => cset.GUID == guid);
+            }
+        }
+
+        public ChangesetTree GetTree(long changesetId)
+        {
+            lock (mLock)
+            {
+                return mTrees[changesetId];
+            }
+        }
+
+        public bool IsBranchEmpty(long branchId)
+        {
+            lock (mLock)
+            {
+                return !mChangesets.Exists(cset => cset.BranchId == branchId);
+            }
+        }
+
+        public List<RepObjectInfo> GetObjects(string objectType)
+        {
+            lock (mLock)
+            {
+                switch (objectType)
+                {
+                    case "branch":
+                        return new List<RepObjectInfo>(mBranches);
+                    case "changeset":
+                        return new List<RepObjectInfo>(mChangesets);
+                    case "label":
+                        return new List<RepObjectInfo>(mLabels);
+                }
+
+                throw new NotSupportedException(string.Format(
+                    "find {0} is not stood in", objectType));
+            }
+        }
+
+        public RepObjectInfo FindObject(long objectId)
+        {
+            lock (mLock)
+            {
+                foreach (RepObjectInfo repObject in GetAllObjects())
+                {
+                    if (repObject.Id == objectId)
+                        return repObject;
+                }
+                return null;
+            }
+        }
+
+        IEnumerable<RepObjectInfo> GetAllObjects()
+        {
+            foreach (BranchInfo branch in mBranches)
+                yield return branch;
+            foreach (ChangesetInfo changeset in mChangesets)
+                yield return changeset;
+            foreach (MarkerInfo label in mLabels)
+                yield return label;
+        }
+
+        BranchInfo NewBranch(string name, long parentBranchId, long changeset, string comment, string owner)
+        {
+            BranchInfo result = new BranchInfo();
+            result.Id = NextId();
+            result.GUID = Guid.NewGuid();
+            result.Name = name;
+            result.ParentBranchId = parentBranchId;
+            result.Changeset = changeset;
+            result.Comment = comment;
+            result.Owner = owner;
+            result.LocalTimeStamp = DateTime.Now;
+            result.RepId = Info.Id;
+
+            mBranches.Add(result);
+            return result;
+        }
+
+        ChangesetInfo NewChangeset(BranchInfo branch, long parentId, string comment, string owner, ChangesetTree tree)
+        {
+            ChangesetInfo result = new ChangesetInfo();
+            result.Id = NextId();
+            result.GUID = Guid.NewGuid();
+            result.ChangesetId = mChangesets.Count;
+            result.BranchId = branch.Id;
+            result.ParentId = parentId;
+            result.Comment = comment;
+            result.Owner = owner;
+            result.LocalTimeStamp = DateTime.Now;
+            result.RepId = Info.Id;
+
+            mChangesets.Add(result);
+            mTrees.Add(result.ChangesetId, tree);
+            branch.Changeset = result.ChangesetId;
+            return result;
+        }
+
+        long NextId()
+        {
+            return ++mLastObjectId;
+        }
+
+        long mLastObjectId;
+
+        readonly List<BranchInfo> mBranches = new List<BranchInfo>();
+        readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
+        readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
+        readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
+        readonly object mLock = new object();
+    }
+}
