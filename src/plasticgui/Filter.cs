@@ -12,6 +12,9 @@ namespace PlasticGui
 
         public bool IsEmpty { get { return string.IsNullOrEmpty(mText); } }
 
+        // "column:value" words make the filter parameterized: each one must match its column.
+        public bool IsNonParameterizedFilter { get { return GetParameters().Count == 0; } }
+
         public Filter(string text)
         {
             mText = text == null ? string.Empty : text.Trim();
@@ -38,6 +41,31 @@ namespace PlasticGui
 
             return text != null &&
                 text.IndexOf(mText, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public bool MatchParameter(string text, string columnName)
+        {
+            string value;
+            if (!GetParameters().TryGetValue(columnName, out value))
+                return true;
+
+            return text != null &&
+                text.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        Dictionary<string, string> GetParameters()
+        {
+            Dictionary<string, string> result =
+                new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+            foreach (string word in mText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int separator = word.IndexOf(':');
+                if (separator > 0 && separator < word.Length - 1)
+                    result[word.Substring(0, separator)] = word.Substring(separator + 1);
+            }
+
+            return result;
         }
 
         readonly string mText;

@@ -1,8 +1,13 @@
-// Stand-in for ReplicationStatus of the client core (Codice.CM.Common.Replication), which is not part of this project.
+// Stand-in for the client core's replication data (Codice.CM.Common.Replication): how far a
+// replication has got and how it ended.
+using System;
+
 namespace Codice.CM.Common.Replication
 {
-    public enum ReplicationStatus
+    public class ReplicationStatus
     {
-
+        public EnumReplicationStatus Status;
+        public int Progress;
+        public Exception ErrorException;
     }
 }

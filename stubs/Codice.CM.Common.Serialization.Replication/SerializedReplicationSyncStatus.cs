@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Serialization.Replication
 {
     public class SerializedReplicationSyncStatus
     {
+        public Codice.CM.Common.Replication.ReplicationSyncStatus Data;
     }
 }

@@ -9,9 +9,11 @@ namespace Codice.CM.Common
 
         public Guid GUID { get; set; }
 
-        public string Owner { get; set; }
+        public SEID Owner { get; set; }
 
         public DateTime LocalTimeStamp { get; set; }
+
+        public DateTime UtcTimeStamp { get { return LocalTimeStamp.ToUniversalTime(); } }
 
         public string Comment { get; set; }
 

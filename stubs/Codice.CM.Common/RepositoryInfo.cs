@@ -7,7 +7,11 @@ namespace Codice.CM.Common
     {
         public RepId Id;
         public string Name;
-        public string Server;
+        public string Server
+        {
+            get { return mExplicitResolvedServer ?? mServer; }
+            set { mServer = value; }
+        }
         public Guid GUID;
         public RepositoryType Type;
         public SEID Owner;
@@ -28,9 +32,10 @@ namespace Codice.CM.Common
             Owner = owner;
         }
 
+        // The server the repository is reached at, when it is not the one it was listed by.
         public void SetExplicitResolvedServer(string server)
         {
-            Server = server;
+            mExplicitResolvedServer = server;
         }
 
         public RepositorySpec GetRepSpec()
@@ -47,5 +52,8 @@ namespace Codice.CM.Common
         {
             return repository.Deleted;
         }
+
+        string mServer;
+        string mExplicitResolvedServer;
     }
 }

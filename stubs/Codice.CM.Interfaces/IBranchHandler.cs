@@ -1,4 +1,5 @@
 // Stand-in for IBranchHandler of the client core (Codice.CM.Interfaces), which is not part of this project.
+using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
@@ -18,5 +19,7 @@ namespace Codice.CM.Interfaces
         void UpdateBranchHead(RepId id, long branchId, long changesetId);
 
         BranchInfo GetBranchInfo(RepId repId, long branchId);
+
+        BranchInfo GetBranchInfo(RepId repId, Guid branchGuid);
     }
 }

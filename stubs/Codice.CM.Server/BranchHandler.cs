@@ -38,6 +38,11 @@ namespace Codice.CM.Server
             return GetRepository(id).IsBranchEmpty(branchId);
         }
 
+        public BranchInfo GetBranchInfo(RepId repId, Guid branchGuid)
+        {
+            return GetRepository(repId).GetBranch(branchGuid);
+        }
+
         public BranchInfo GetBranchInfo(RepId repId, long branchId)
         {
             return GetRepository(repId).GetBranch(branchId);

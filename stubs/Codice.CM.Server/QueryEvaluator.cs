@@ -110,7 +110,7 @@ namespace Codice.CM.Server
                     return repObject => CompareText(GetName(repObject), op, value);
                 case "owner":
                     string owner = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
-                    return repObject => CompareText(repObject.Owner, op, owner);
+                    return repObject => CompareText(repObject.Owner == null ? null : repObject.Owner.Data, op, owner);
                 case "comment":
                     return repObject => CompareText(repObject.Comment, op, value);
                 case "date":

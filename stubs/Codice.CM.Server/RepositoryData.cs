@@ -73,7 +73,7 @@ namespace Codice.CM.Server
                 result.Name = labelName;
                 result.Changeset = changeset;
                 result.Comment = comment;
-                result.Owner = owner;
+                result.Owner = new SEID(owner);
                 result.LocalTimeStamp = DateTime.Now;
                 result.RepId = Info.Id;
 
@@ -170,6 +170,36 @@ namespace Codice.CM.Server
             }
         }
 
+        public List<ChangesetInfo> GetBranchChangesets(long branchId)
+        {
+            lock (mLock)
+            {
+                return mChangesets.FindAll(cset => cset.BranchId == branchId);
+            }
+        }
+
+        // A replicated changeset keeps its GUID, comment, owner and tree; its branch is created
+        // (with the same GUID) when missing.
+        public void ImportChangeset(BranchInfo sourceBranch, ChangesetInfo changeset, ChangesetTree tree)
+        {
+            lock (mLock)
+            {
+                if (GetChangeset(changeset.GUID) != null)
+                    return;
+
+                BranchInfo branch = GetBranch(sourceBranch.GUID) ?? FindBranch(sourceBranch.Name);
+                if (branch == null)
+                {
+                    branch = NewBranch(sourceBranch.Name, -1, -1, sourceBranch.Comment, sourceBranch.Owner.Data);
+                    branch.GUID = sourceBranch.GUID;
+                }
+
+                ChangesetInfo imported = NewChangeset(
+                    branch, branch.Changeset, changeset.Comment, changeset.Owner.Data, tree);
+                imported.GUID = changeset.GUID;
+            }
+        }
+
         public bool IsBranchEmpty(long branchId)
         {
             lock (mLock)
@@ -229,7 +259,7 @@ namespace Codice.CM.Server
             result.ParentBranchId = parentBranchId;
             result.Changeset = changeset;
             result.Comment = comment;
-            result.Owner = owner;
+            result.Owner = new SEID(owner);
             result.LocalTimeStamp = DateTime.Now;
             result.RepId = Info.Id;
 
@@ -246,7 +276,7 @@ namespace Codice.CM.Server
             result.BranchId = branch.Id;
             result.ParentId = parentId;
             result.Comment = comment;
-            result.Owner = owner;
+            result.Owner = new SEID(owner);
             result.LocalTimeStamp = DateTime.Now;
             result.RepId = Info.Id;
 

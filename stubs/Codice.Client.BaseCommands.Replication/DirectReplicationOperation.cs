@@ -1,16 +1,41 @@
-// Stand-in for DirectReplicationOperation of the client core (Codice.Client.BaseCommands.Replication), which is not part of this project.
+// Stand-in for the client core's replication (Codice.Client.BaseCommands.Replication): copies the
+// changesets of a branch that the destination repository of the in-process store lacks.
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Replication;
+using Codice.CM.Server;
 using Codice.Client.Common.Connection;
 
 namespace Codice.Client.BaseCommands.Replication
 {
-    public class DirectReplicationOperation
+    public class DirectReplicationOperation : ReplicationOperation
     {
-        public void Run(RepositoryInfo arg0, BranchInfo branchInfo, RepositoryInfo arg2, Credentials creds, FetchOptions fetchOptions, object validateAndTranslateGuids, object arg6, bool arg7)
+        public DirectReplicationOperation(object translationTable)
         {
-            throw new NotSupportedException("Run is not stood in");
+        }
+
+        public void Run(
+            RepositoryInfo srcRepInfo, BranchInfo branchInfo, RepositoryInfo dstRepInfo,
+            Credentials creds, FetchOptions fetchOptions,
+            EnumReplicationSEIDTranslationMode translationMode, object translationTable, bool isPull)
+        {
+            RepositoryData src = RepositoryServer.Get().GetRepository(srcRepInfo.Server, srcRepInfo.Name);
+            RepositoryData dst = RepositoryServer.Get().GetRepository(dstRepInfo.Server, dstRepInfo.Name);
+
+            mStatus.Status = EnumReplicationStatus.Running;
+            BranchInfo branch = src.GetBranch(branchInfo.GUID) ?? src.GetBranch(branchInfo.Name);
+
+            foreach (ChangesetInfo changeset in src.GetBranchChangesets(branch.Id))
+            {
+                if (mStatus.Status == EnumReplicationStatus.Cancelled)
+                    return;
+
+                dst.ImportChangeset(branch, changeset, src.GetTree(changeset.ChangesetId));
+            }
+
+            mStatus.Progress = 100;
+            mStatus.Status = EnumReplicationStatus.Finished;
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Codice.Client.Common
 
         public IReplicationHandler GetReplicationHandler(string server)
         {
-            throw new NotSupportedException("GetReplicationHandler is not stood in");
+            return new ReplicationHandler(server);
         }
 
         public ISelectorHandler GetSelectorHandler()
@@ -141,9 +141,10 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetSamlSignOnInfoFromServer is not stood in");
         }
 
+        // The in-process server asks for no credentials.
         public Credentials GetRemoteCreds(string server)
         {
-            throw new NotSupportedException("GetRemoteCreds is not stood in");
+            return new Credentials();
         }
 
         public bool IsCloud(string server)

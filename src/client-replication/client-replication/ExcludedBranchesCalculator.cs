@@ -85,7 +85,7 @@ namespace PlasticGui.WorkspaceWindow.Sync
                     target.ExcludedBranches.Add(pendingBranch.Branch.GUID);
 
                     ExcludedBranch excludedBranch =
-                        new ExcludedBranch(pendingBranch.Branch, target.Server);
+                        new ExcludedBranch(target.Server, pendingBranch.Branch);
 
                     cache.AddExcludedBranch(excludedBranch);
                     result.Add(excludedBranch);

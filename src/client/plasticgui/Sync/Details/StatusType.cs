@@ -1,0 +1,10 @@
+namespace PlasticGui.WorkspaceWindow.Sync.Details
+{
+    public enum StatusType
+    {
+        PendingToLoad,
+        Loading,
+        UpToDate,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the client core's replication data (Codice.CM.Common.Replication): replication states.
+namespace Codice.CM.Common.Replication
+{
+    public enum EnumReplicationStatus
+    {
+        Running,
+        Finished,
+        Cancelled,
+        Error,
+        Failed
+    }
+}

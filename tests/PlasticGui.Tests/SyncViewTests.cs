@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+using Codice.Client.BaseCommands.Replication;
+using Codice.CM.Common;
+using Codice.CM.Common.Replication;
+using PlasticGui.WorkspaceWindow.Replication;
+using PlasticGui.WorkspaceWindow.Sync;
+using PlasticGui.WorkspaceWindow.Sync.Details;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("PlasticAPI")]
+    public class SyncViewTests : IDisposable
+    {
+        public SyncViewTests()
+        {
+            Directory.CreateDirectory(mConfigFolder);
+            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
+            Plastic.API = new PlasticAPI();
+
+            mSource = RepositorySpec.BuildFromNameAndResolvedServer("game", mServer);
+            mTarget = RepositorySpec.BuildFromNameAndResolvedServer("game-mirror", mServer);
+            Plastic.API.CreateRepository(mServer, mSource.Name);
+            Plastic.API.CreateRepository(mServer, mTarget.Name);
+
+            mView = new SyncView("mirror");
+            SyncReplicationSource source = new SyncReplicationSource(mView, mSource);
+            source.AddReplicationTarget(new SyncReplicationTarget(source, mTarget));
+            mView.ReplicationSources.Add(source);
+        }
+
+        public void Dispose()
+        {
+            Plastic.API = null;
+            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
+            Directory.Delete(mConfigFolder, true);
+        }
+
+        [Fact]
+        public void SyncViewsAreSavedReadAndDeleted()
+        {
+            SyncViewDataStore.SaveSyncView(mView);
+
+            SyncView read = Assert.Single(SyncViewDataStore.ReadSyncViews());
+            Assert.Equal("mirror", read.Name);
+            SyncReplicationSource source = (SyncReplicationSource)Assert.Single(read.ReplicationSources);
+            Assert.Equal(mSource, source.Repository);
+            Assert.Equal(mTarget, Assert.Single(source.Targets).Repository);
+
+            SyncViewDataStore.DeleteSyncView(read);
+            Assert.Empty(SyncViewDataStore.ReadSyncViews());
+        }
+
+        [Fact]
+        public void LegacySyncViewsFileIsRead()
+        {
+            File.WriteAllLines(Path.Combine(mConfigFolder, "syncviews.conf"), new[] {
+                "SyncView: \tmirror\t-\t-",
+                "Source repository: \tlocal:8087\tgame\t-",
+                "Target: \tgame-mirror\t-\tremote:8087" });
+
+            SyncView read = Assert.Single(SyncViewDataStore.ReadSyncViews());
+            SyncReplicationSource source = (SyncReplicationSource)Assert.Single(read.ReplicationSources);
+            Assert.Equal("game@local:8087", source.Name);
+            Assert.Equal("game-mirror@remote:8087", Assert.Single(source.Targets).Name);
+
+            File.WriteAllText(Path.Combine(mConfigFolder, "syncviews.conf"), "SyncView: \tbroken\n");
+            Assert.Throws<Codice.Client.Common.CmClientException>(() => SyncViewDataStore.ReadSyncViews());
+        }
+
+        [Fact]
+        public void StatusClassifiesBranchesAndPushCopiesTheChangesets()
+        {
+            ReplicationSyncStatus status = CalculateStatus();
+
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(status, out outgoing, out incoming, out conflicts);
+            Assert.Equal("/main", Assert.Single(outgoing).Branch.Name);
+            Assert.Single(incoming);
+            Assert.Single(conflicts);
+
+            SyncReplicationTargetCategory category =
+                FindSyncViewTreeNode.GetAllTargetCategories(SyncViewTree.BuildTree(mView, true))[0];
+            category.OutgoingCategory.SetPendingBranches(outgoing, conflicts);
+            Assert.True(Assert.Single(category.OutgoingCategory.GetCurrentPendingBranches())
+                .HasOutgoingIncomingConflict);
+
+            BranchReplicationData push = new BranchReplicationData();
+            push.Type = ReplicationType.Push;
+            push.SourceRepSpec = mSource;
+            push.DestinationRepSpec = mTarget;
+            push.BranchInfo = outgoing[0].Branch;
+            DirectReplicationOperation operation = new DirectReplicationOperation(null);
+            Plastic.API.RunReplica(operation, push);
+
+            Assert.Equal(EnumReplicationStatus.Finished, operation.GetStatus().Status);
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Empty(outgoing);
+            Assert.Single(incoming);
+        }
+
+        [Fact]
+        public void ExcludedBranchesAreLeftOutOfTheStatus()
+        {
+            SyncReplicationTarget target = ((SyncReplicationSource)mView.ReplicationSources[0]).Targets[0];
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+
+            List<ExcludedBranch> excluded = new ExcludedBranchesCalculator().AddExcludeBranches(target, outgoing);
+
+            Assert.Equal("/main", Assert.Single(excluded).Name);
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Empty(outgoing);
+            Assert.Single(incoming);
+        }
+
+        ReplicationSyncStatus CalculateStatus()
+        {
+            SyncReplicationSource source = (SyncReplicationSource)mView.ReplicationSources[0];
+            SyncStatusCalculator calculator = new SyncStatusCalculator();
+            calculator.Launch(source, source.Targets[0]);
+
+            while (!calculator.HasCalculatedSyncs())
+                Thread.Sleep(10);
+
+            SyncStatusToCalculate calculated = Assert.Single(calculator.GetCalculatedSyncs());
+            Assert.Null(calculated.Error);
+            return calculated.ReplicationSyncStatus;
+        }
+
+        readonly string mConfigFolder = Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N"));
+        readonly string mServer = "sync-" + Guid.NewGuid().ToString("N") + ":8087";
+        readonly RepositorySpec mSource;
+        readonly RepositorySpec mTarget;
+        readonly SyncView mView;
+    }
+}
