@@ -1,0 +1,5 @@
+using Xunit;
+
+// The tests share process-wide state (PlasticGui.Plastic.API, the PLASTIC_CONFIG_FOLDER variable,
+// the console of the SemanticMerge tool): they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
