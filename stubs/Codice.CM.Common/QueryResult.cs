@@ -6,5 +6,9 @@ namespace Codice.CM.Common
     public class QueryResult
     {
         public IList[] Result;
+
+        public RepositoryInfo[] RepInfos;
+
+        public EnumQueryObjectType ObjectType;
     }
 }

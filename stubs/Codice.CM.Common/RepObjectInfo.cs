@@ -9,7 +9,7 @@ namespace Codice.CM.Common
 
         public Guid GUID { get; set; }
 
-        public string Owner { get; set; }
+        public SEID Owner { get; set; }
 
         public DateTime LocalTimeStamp { get; set; }
 

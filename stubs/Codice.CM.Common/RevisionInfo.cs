@@ -13,6 +13,8 @@ namespace Codice.CM.Common
 
         public long Changeset;
 
+        public long BranchId;
+
         public EnumRevisionType Type;
 
         public RepId RepId;
@@ -20,5 +22,10 @@ namespace Codice.CM.Common
         public long ParentId;
 
         public bool CheckedOut;
+
+        public string ChangesetToString()
+        {
+            return Changeset.ToString();
+        }
     }
 }

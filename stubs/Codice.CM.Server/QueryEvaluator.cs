@@ -24,6 +24,8 @@ namespace Codice.CM.Server
 
             QueryResult result = new QueryResult();
             result.Result = new IList[] { evaluator.Run() };
+            result.RepInfos = new RepositoryInfo[] { repository.Info };
+            result.ObjectType = evaluator.mObjectType;
             return result;
         }
 
@@ -41,6 +43,7 @@ namespace Codice.CM.Server
         {
             Expect("find");
             string objectType = NormalizeObjectType(Next());
+            mObjectType = GetQueryObjectType(objectType);
 
             Func<RepObjectInfo, bool> condition = repObject => true;
             if (Accept("where"))
@@ -110,7 +113,7 @@ namespace Codice.CM.Server
                     return repObject => CompareText(GetName(repObject), op, value);
                 case "owner":
                     string owner = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
-                    return repObject => CompareText(repObject.Owner, op, owner);
+                    return repObject => CompareText(repObject.Owner.Data, op, owner);
                 case "comment":
                     return repObject => CompareText(repObject.Comment, op, value);
                 case "date":
@@ -251,6 +254,21 @@ namespace Codice.CM.Server
             return result == "marker" ? "label" : result;
         }
 
+        static EnumQueryObjectType GetQueryObjectType(string objectType)
+        {
+            switch (objectType)
+            {
+                case "branch":
+                    return EnumQueryObjectType.Branch;
+                case "changeset":
+                    return EnumQueryObjectType.Changeset;
+                case "label":
+                    return EnumQueryObjectType.Label;
+                default:
+                    return EnumQueryObjectType.Unknown;
+            }
+        }
+
         static string Unquote(string token)
         {
             if (token.Length >= 2 && token[0] == '\'' && token[token.Length - 1] == '\'')
@@ -290,6 +308,7 @@ namespace Codice.CM.Server
         }
 
         int mPosition;
+        EnumQueryObjectType mObjectType;
 
         readonly List<string> mTokens = new List<string>();
         readonly RepositoryData mRepository;

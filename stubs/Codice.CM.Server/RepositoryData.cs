@@ -73,7 +73,7 @@ namespace Codice.CM.Server
                 result.Name = labelName;
                 result.Changeset = changeset;
                 result.Comment = comment;
-                result.Owner = owner;
+                result.Owner = new SEID(owner);
                 result.LocalTimeStamp = DateTime.Now;
                 result.RepId = Info.Id;
 
@@ -229,7 +229,7 @@ namespace Codice.CM.Server
             result.ParentBranchId = parentBranchId;
             result.Changeset = changeset;
             result.Comment = comment;
-            result.Owner = owner;
+            result.Owner = new SEID(owner);
             result.LocalTimeStamp = DateTime.Now;
             result.RepId = Info.Id;
 
@@ -246,7 +246,7 @@ namespace Codice.CM.Server
             result.BranchId = branch.Id;
             result.ParentId = parentId;
             result.Comment = comment;
-            result.Owner = owner;
+            result.Owner = new SEID(owner);
             result.LocalTimeStamp = DateTime.Now;
             result.RepId = Info.Id;
 

@@ -206,13 +206,13 @@ namespace PlasticGui.WorkspaceWindow.QueryViews
             if (columnIdentifier ==
                 PlasticLocalization.GetString(PlasticLocalization.Name.ReviewStatusColumn))
             {
-                if (reviewInfo.StatusId == (int)CodeReviewStatus.Enum.UnderReview)
+                if (reviewInfo.StatusId == (int)CodeReviewStatus.UnderReview)
                     return PlasticLocalization.GetString(PlasticLocalization.Name.UnderReview);
 
-                if (reviewInfo.StatusId == (int)CodeReviewStatus.Enum.Reviewed)
+                if (reviewInfo.StatusId == (int)CodeReviewStatus.Reviewed)
                     return PlasticLocalization.GetString(PlasticLocalization.Name.Reviewed);
 
-                if (reviewInfo.StatusId == (int)CodeReviewStatus.Enum.ReworkRequired)
+                if (reviewInfo.StatusId == (int)CodeReviewStatus.ReworkRequired)
                     return PlasticLocalization.GetString(PlasticLocalization.Name.ReworkRequired);
 
                 return string.Empty;

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.CM.Common;
+using PlasticGui;
+using PlasticGui.WorkspaceWindow.QueryViews;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("PlasticAPI")]
+    public class QueryViewsTests : IDisposable
+    {
+        public QueryViewsTests()
+        {
+            mTempFolder = Path.Combine(Path.GetTempPath(), "queryviews-" + Guid.NewGuid().ToString("N"));
+            mConfigFolder = Path.Combine(mTempFolder, "config");
+            Directory.CreateDirectory(mConfigFolder);
+            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
+            ViewQueryStorer.ResetForTesting();
+
+            PlasticAPI api = new PlasticAPI();
+            Plastic.API = api;
+
+            string server = "server-" + Guid.NewGuid().ToString("N") + ":8087";
+            mRepSpec = api.CreateRepository(server, "game").GetRepSpec();
+            mWkInfo = api.CreateWorkspace(Path.Combine(mTempFolder, "wk"), "wk", mRepSpec.ToString());
+        }
+
+        public void Dispose()
+        {
+            ViewQueryStorer.ResetForTesting();
+            Plastic.API = null;
+            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
+            Directory.Delete(mTempFolder, true);
+        }
+
+        [Fact]
+        public void BranchesQueryResultIsSortedAndFiltered()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            Plastic.API.CreateChildBranch(mRepSpec, main, "task001", "fix the menu");
+            Plastic.API.CreateChildBranch(mRepSpec, main, "task002", "new level");
+
+            ViewQueryResult result = new ViewQueryResult(Plastic.API.FindQuery(
+                mWkInfo, QueryConstants.BuildBranchesQuery(null, false)));
+
+            string nameColumn = PlasticLocalization.GetString(PlasticLocalization.Name.NameColumn);
+            string commentColumn = PlasticLocalization.GetString(PlasticLocalization.Name.CommentColumn);
+
+            result.Sort(nameColumn, false);
+            Assert.Equal(
+                new[] { "/main/task002", "/main/task001", "/main" },
+                GetNames(result));
+
+            result.ApplyFilter(new Filter("LEVEL"), new List<string> { nameColumn, commentColumn });
+            Assert.Equal(new[] { "/main/task002" }, GetNames(result));
+
+            result.ApplyFilter(new Filter("comment:menu"), new List<string> { nameColumn, commentColumn });
+            Assert.Equal(new[] { "/main/task001" }, GetNames(result));
+        }
+
+        [Fact]
+        public void StoredQueriesAreKeptPerWorkspaceAndView()
+        {
+            ViewQueryStorer.Get(mWkInfo).AddQuery(ViewType.BranchesView, " find branch where owner = 'me' ");
+            ViewQueryStorer.Get(mWkInfo).SetDefaultQuery(
+                ViewType.ShelvesView, QueryConstants.BuildShelvesQuery(true));
+
+            ViewQueryStorer.ResetForTesting();
+            ViewQueryStorer storer = ViewQueryStorer.Get(mWkInfo);
+
+            Assert.Equal(
+                new[] { "find branch", "find branch where owner = 'me'" },
+                storer.GetQueriesOrderedByDate(ViewType.BranchesView));
+            Assert.Equal("find shelves where owner = 'me'", storer.GetDefaultQuery(ViewType.ShelvesView));
+            Assert.Equal("find label", storer.GetDefaultQuery(ViewType.LabelsView));
+            Assert.True(File.Exists(Path.Combine(mConfigFolder, "queries.conf")));
+        }
+
+        static string[] GetNames(ViewQueryResult result)
+        {
+            return result.GetObjects().ConvertAll(obj => ((BranchInfo)obj).Name).ToArray();
+        }
+
+        readonly string mTempFolder;
+        readonly string mConfigFolder;
+        readonly RepositorySpec mRepSpec;
+        readonly WorkspaceInfo mWkInfo;
+    }
+}
