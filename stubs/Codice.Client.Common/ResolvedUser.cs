@@ -11,6 +11,8 @@ namespace Codice.Client.Common
             Name = name;
         }
 
+        public SEID User { get { return Seid; } }
+
         public readonly SEID Seid;
         public readonly string Name;
     }

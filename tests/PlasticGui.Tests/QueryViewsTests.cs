@@ -2,8 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Codice.Client.BaseCommands.LayoutFilters;
+using Codice.Client.Common;
 using Codice.CM.Common;
 using PlasticGui;
+using PlasticGui.WorkspaceWindow.Configuration;
+using PlasticGui.WorkspaceWindow.Filters;
+using PlasticGui.WorkspaceWindow.Filters.Date;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using Xunit;
 
@@ -19,6 +24,7 @@ namespace PlasticGui.Tests
             Directory.CreateDirectory(mConfigFolder);
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
             ViewQueryStorer.ResetForTesting();
+            WorkspaceUIConfiguration.ResetForTesting();
 
             PlasticAPI api = new PlasticAPI();
             Plastic.API = api;
@@ -31,6 +37,7 @@ namespace PlasticGui.Tests
         public void Dispose()
         {
             ViewQueryStorer.ResetForTesting();
+            WorkspaceUIConfiguration.ResetForTesting();
             Plastic.API = null;
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
             Directory.Delete(mTempFolder, true);
@@ -77,6 +84,61 @@ namespace PlasticGui.Tests
             Assert.Equal("find shelves where owner = 'me'", storer.GetDefaultQuery(ViewType.ShelvesView));
             Assert.Equal("find label", storer.GetDefaultQuery(ViewType.LabelsView));
             Assert.True(File.Exists(Path.Combine(mConfigFolder, "queries.conf")));
+        }
+
+        [Fact]
+        public void ChangesetsOfAQueryAreFilteredByBranchAndUser()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            BranchInfo task = Plastic.API.CreateChildBranch(mRepSpec, main, "task001", string.Empty);
+
+            QueryResult queryResult = Plastic.API.FindQuery(mWkInfo, QueryConstants.ChangesetsQuery);
+            List<object> changesets = new ViewQueryResult(queryResult).GetObjects();
+
+            List<BranchInfo> branches = QueryViewsOperations.LoadBranchesFromQueryResult(queryResult);
+            Assert.Equal(new[] { "/main" }, branches.ConvertAll(branch => branch.Name));
+
+            ResolvedUser me = Assert.Single(QueryViewsOperations.ResolveUsers(queryResult));
+            Assert.Equal(Plastic.API.GetCurrentUser(mRepSpec.Server).Name, me.Name);
+
+            List<BranchInfo> allBranches = new List<BranchInfo> { main, task };
+            Assert.Single(QueryViewsOperations.FilterObjects(changesets, allBranches, new DisplayFilters
+            {
+                BranchFilter = new BranchFilter(new List<Guid> { main.GUID }, new List<string> { main.Name }, null),
+                UserFilter = new UserFilter(new List<SEID> { me.User }, null)
+            }));
+            Assert.Empty(QueryViewsOperations.FilterObjects(changesets, allBranches, new DisplayFilters
+            {
+                BranchFilter = new BranchFilter(new List<Guid> { task.GUID }, new List<string> { task.Name }, null)
+            }));
+            Assert.Empty(QueryViewsOperations.FilterObjects(changesets, allBranches, new DisplayFilters
+            {
+                UserFilter = new UserFilter(new List<SEID> { new SEID("someone-else") }, null)
+            }));
+        }
+
+        [Fact]
+        public void DateFilterOfAViewIsKeptInTheWorkspaceConfiguration()
+        {
+            IFilterConfig<DateFilter> filterConfig = new DateFilterConfig(mWkInfo, FilterableViewType.BranchesView);
+            filterConfig.SetWorkspaceUIConfiguration(WorkspaceUIConfiguration.Get(mWkInfo));
+
+            DateFilter january = new DateFilter(
+                SinceTimeType.PickDate, new DateTime(2026, 1, 5), true, new DateTime(2026, 2, 1), "january");
+            filterConfig.SetCurrentFilter(january);
+            filterConfig.SaveFilter(january);
+            filterConfig.RenameCurrentFilter("recent");
+
+            WorkspaceUIConfiguration.ResetForTesting();
+            WorkspaceUIConfiguration config = WorkspaceUIConfiguration.Get(mWkInfo);
+
+            Assert.Equal("recent", config.BranchesViewFilters.DateFilter.FilterName);
+            Assert.Equal("recent", Assert.Single(config.DateFilters).FilterName);
+            Assert.Null(config.ChangesetsViewFilters.DateFilter);
+            Assert.Equal(
+                string.Format("find branch where date > '{0}' and date <= '{1}'",
+                    new DateTime(2026, 1, 5).ToShortDateString(), new DateTime(2026, 2, 1).ToShortDateString()),
+                QueryConstants.BuildBranchesQuery(config.BranchesViewFilters.DateFilter, false));
         }
 
         static string[] GetNames(ViewQueryResult result)

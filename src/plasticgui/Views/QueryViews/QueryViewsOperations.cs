@@ -5,7 +5,6 @@ using Codice.Client.BaseCommands.BranchExplorer;
 using Codice.Client.BaseCommands.LayoutFilters;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
-using Codice.Client.Commands.BranchExplorer;
 using Codice.CM.Common;
 
 using PlasticGui.WorkspaceWindow.Configuration;

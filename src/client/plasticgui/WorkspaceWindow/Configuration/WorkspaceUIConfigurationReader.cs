@@ -6,6 +6,7 @@ using System.Linq;
 using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.BranchExplorer.Layout;
 using Codice.Client.BaseCommands.LayoutFilters;
+using LayoutFilters = Codice.Client.BaseCommands.LayoutFilters;
 using Codice.CM.Common;
 using Codice.LogWrapper;
 using Codice.Utils;
