@@ -12,6 +12,8 @@ namespace PlasticGui
 
         public bool IsEmpty { get { return string.IsNullOrEmpty(mText); } }
 
+        public string FilterString { get { return mText; } }
+
         public bool IsNonParameterizedFilter { get { return GetParameters().Count == 0; } }
 
         public Filter(string text)

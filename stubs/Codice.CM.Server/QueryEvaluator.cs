@@ -264,6 +264,8 @@ namespace Codice.CM.Server
                     return EnumQueryObjectType.Changeset;
                 case "label":
                     return EnumQueryObjectType.Label;
+                case "shelve":
+                    return EnumQueryObjectType.Shelf;
                 default:
                     return EnumQueryObjectType.Unknown;
             }

@@ -190,6 +190,8 @@ namespace Codice.CM.Server
                         return new List<RepObjectInfo>(mChangesets);
                     case "label":
                         return new List<RepObjectInfo>(mLabels);
+                    case "shelve":
+                        return new List<RepObjectInfo>(mShelves);
                 }
 
                 throw new NotSupportedException(string.Format(
@@ -266,6 +268,7 @@ namespace Codice.CM.Server
         readonly List<BranchInfo> mBranches = new List<BranchInfo>();
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
+        readonly List<ChangesetInfo> mShelves = new List<ChangesetInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
         readonly object mLock = new object();
     }

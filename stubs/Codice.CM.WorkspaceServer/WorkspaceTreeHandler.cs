@@ -3,6 +3,7 @@ using System;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Mount;
+using Codice.CM.Server;
 using Codice.Client.Commands;
 using Codice.Client.Commands.Tree;
 using Codice.Client.Commands.WkTree;
@@ -30,12 +31,14 @@ namespace Codice.CM.WorkspaceServer
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+            return TryGetWorkingBranch(wkInfo, wkInfo.ClientPath).Changeset;
         }
 
         public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath)
         {
-            throw new NotSupportedException("TryGetWorkingBranch is not stood in");
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).
+                FindBranch(WorkspaceStore.GetBranchName(wkInfo));
         }
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)

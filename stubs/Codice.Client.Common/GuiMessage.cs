@@ -31,6 +31,10 @@ namespace Codice.Client.Common
             void ShowError(string message);
             bool ShowQuestion(string title, string message, string positiveButtonText);
             bool ShowYesNoQuestion(string title, string message);
+            GuiMessageResponseButton ShowQuestionWithCheckBox(
+                string title, string message, string positiveButtonText, string negativeButtonText,
+                string neutralButtonText, GuiMessageType messageType, MultiLinkLabelData checkBoxText,
+                out bool checkBoxChecked);
         }
 
         public static void Initialize(IGuiMessage guiMessage)
@@ -66,6 +70,16 @@ namespace Codice.Client.Common
         public static bool ShowYesNoQuestion(string title, string message)
         {
             return mGuiMessage.ShowYesNoQuestion(title, message);
+        }
+
+        public static GuiMessageResponseButton ShowQuestionWithCheckBox(
+            string title, string message, string positiveButtonText, string negativeButtonText,
+            string neutralButtonText, GuiMessageType messageType, MultiLinkLabelData checkBoxText,
+            out bool checkBoxChecked)
+        {
+            return mGuiMessage.ShowQuestionWithCheckBox(
+                title, message, positiveButtonText, negativeButtonText,
+                neutralButtonText, messageType, checkBoxText, out checkBoxChecked);
         }
 
         static IGuiMessage mGuiMessage;

@@ -10,6 +10,8 @@ using PlasticGui.WorkspaceWindow.Configuration;
 using PlasticGui.WorkspaceWindow.Filters;
 using PlasticGui.WorkspaceWindow.Filters.Date;
 using PlasticGui.WorkspaceWindow.QueryViews;
+using PlasticGui.WorkspaceWindow.QueryViews.Branches;
+using PlasticGui.WorkspaceWindow.QueryViews.Shelves;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -25,6 +27,8 @@ namespace PlasticGui.Tests
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
             ViewQueryStorer.ResetForTesting();
             WorkspaceUIConfiguration.ResetForTesting();
+
+            GuiMessage.Initialize(mGuiMessage);
 
             PlasticAPI api = new PlasticAPI();
             Plastic.API = api;
@@ -141,11 +145,148 @@ namespace PlasticGui.Tests
                 QueryConstants.BuildBranchesQuery(config.BranchesViewFilters.DateFilter, false));
         }
 
+        [Fact]
+        public void BranchesTreeNestsChildBranchesAndFiltersByTextAndUser()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            BranchInfo task = Plastic.API.CreateChildBranch(mRepSpec, main, "task001", string.Empty);
+            Plastic.API.CreateChildBranch(mRepSpec, task, "fix", string.Empty);
+            Plastic.API.CreateChildBranch(mRepSpec, main, "task002", string.Empty);
+
+            List<object> branches = new ViewQueryResult(Plastic.API.FindQuery(
+                mWkInfo, QueryConstants.BranchesQuery)).GetObjects();
+
+            Assert.Equal(4, new BranchesTree(BranchTreeNodeBuilder.GenerateList(mRepSpec, branches)).GetNodesCount());
+
+            BranchesTree tree = new BranchesTree(BranchTreeNodeBuilder.GenerateTree(mRepSpec, branches));
+            BranchTreeNode root = (BranchTreeNode)Assert.Single(tree.GetNodes());
+            Assert.Equal(new[] { "task001", "task002" }, GetShortNames(root.GetChildren()));
+
+            ((IPlasticTree)tree).Filter(
+                new Filter("fix"),
+                new List<string> { PlasticLocalization.GetString(PlasticLocalization.Name.NameColumn) });
+            BranchTreeNode taskNode = (BranchTreeNode)Assert.Single(root.GetChildren());
+            Assert.Equal(new[] { "fix" }, GetShortNames(taskNode.GetChildren()));
+
+            ((IPlasticTree)tree).Filter(new Filter(string.Empty), new List<string>());
+            tree.ApplyDisplayFilter(null, new List<SEID> { new SEID("someone-else") });
+            Assert.Equal(0, tree.GetNodesCount());
+        }
+
+        [Fact]
+        public void ShelvesViewShowsOnlyMineByDefault()
+        {
+            ViewParts parts = new ViewParts(QueryConstants.ShelvesQuery);
+            FillShelvesView view = new FillShelvesView(mWkInfo, parts, parts, parts);
+
+            view.InitializeFiltersAndFillView(parts, parts, parts, parts, null);
+
+            Assert.Empty(parts.Shown);
+            Assert.Equal(
+                Plastic.API.GetCurrentUser(mRepSpec.Server).Name,
+                parts.CurrentUser.Name);
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.FilterByMeButton),
+                parts.Config.ShelvesViewFilters.UserFilter.FilterName);
+
+            view.ShowContentOrEmptyState(parts.Shown);
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.NoShelvesCreatedYet),
+                parts.EmptyStateText);
+        }
+
+        class ViewParts : IGetQueryText, IGetFilter, FillShelvesView.IShowContentView,
+            FillShelvesView.IShelvesList, IProgressControls, IFiltersPanel, IQueryPanel
+        {
+            internal List<object> Shown;
+            internal UserFilterModel CurrentUser;
+            internal WorkspaceUIConfiguration Config;
+            internal string EmptyStateText;
+
+            internal ViewParts(string query)
+            {
+                mQuery = query;
+            }
+
+            string IGetQueryText.Get() { return mQuery; }
+            Filter IGetFilter.Get() { return new Filter(string.Empty); }
+            void IGetFilter.Clear() { }
+            void FillShelvesView.IShowContentView.ShowContentPanel() { EmptyStateText = null; }
+            void FillShelvesView.IShowContentView.ShowEmptyStatePanel(string text, bool showReset) { EmptyStateText = text; }
+            void FillShelvesView.IShelvesList.Fill(List<object> shelves, ChangesetInfo toSelect, Filter filter) { Shown = shelves; }
+            void IProgressControls.ShowProgress(string message) { }
+            void IProgressControls.HideProgress() { }
+            void IProgressControls.ShowNotification(string message) { }
+            void IProgressControls.ShowError(string message) { throw new InvalidOperationException(message); }
+            void IProgressControls.ShowWarning(string message) { }
+            void IProgressControls.ShowSuccess(string message) { }
+            void IFiltersPanel.SetWorkspaceUIConfiguration(WorkspaceUIConfiguration config) { Config = config; }
+            void IFiltersPanel.SetData(List<UserFilterModel> users, UserFilterModel currentUser,
+                List<BranchFilterModel> branches, BranchFilterModel workingBranch, List<UserFilterModel> reviewers)
+            {
+                CurrentUser = currentUser;
+            }
+            void IFiltersPanel.LoadConfiguration() { }
+            void IFiltersPanel.SetReviewersStatusFilterVisibility(bool isVisible) { }
+            void IQueryPanel.LoadQuery(string query) { mQuery = query; }
+            void IQueryPanel.UpdateBeginningQuery(string query) { }
+
+            string mQuery;
+        }
+
+        class TestGuiMessage : GuiMessage.IGuiMessage
+        {
+            internal bool CheckBoxAnswer;
+            internal GuiMessage.GuiMessageResponseButton Answer = GuiMessage.GuiMessageResponseButton.Positive;
+            internal List<string> Questions = new List<string>();
+
+            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType)
+            {
+                throw new InvalidOperationException(message);
+            }
+
+            public void ShowError(string message)
+            {
+                throw new InvalidOperationException(message);
+            }
+
+            public bool ShowQuestion(string title, string message, string positiveButtonText)
+            {
+                Questions.Add(message);
+                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
+            }
+
+            public bool ShowYesNoQuestion(string title, string message)
+            {
+                Questions.Add(message);
+                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
+            }
+
+            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
+                string title, string message, string positiveButtonText, string negativeButtonText,
+                string neutralButtonText, GuiMessage.GuiMessageType messageType,
+                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
+            {
+                Questions.Add(message);
+                checkBoxChecked = CheckBoxAnswer;
+                return Answer;
+            }
+        }
+
+        static string[] GetShortNames(IEnumerable<IPlasticTreeNode> nodes)
+        {
+            List<string> result = new List<string>();
+            foreach (BranchTreeNode node in nodes)
+                result.Add(node.ShortBranchName);
+            return result.ToArray();
+        }
+
         static string[] GetNames(ViewQueryResult result)
         {
             return result.GetObjects().ConvertAll(obj => ((BranchInfo)obj).Name).ToArray();
         }
 
+        readonly TestGuiMessage mGuiMessage = new TestGuiMessage();
         readonly string mTempFolder;
         readonly string mConfigFolder;
         readonly RepositorySpec mRepSpec;

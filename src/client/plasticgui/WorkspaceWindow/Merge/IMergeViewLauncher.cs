@@ -1,0 +1,20 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Merge
+{
+    public interface IMergeViewLauncher
+    {
+        void MergeFrom(
+            RepositorySpec repSpec,
+            RepObjectInfo objectInfo,
+            EnumMergeType mergeType,
+            bool showDiscardChangesButton);
+
+        void MergeFromInterval(
+            RepositorySpec repSpec,
+            RepObjectInfo objectInfo,
+            RepObjectInfo endOrDestinationObjectInfo,
+            EnumMergeType mergeType,
+            bool showDiscardChangesButton);
+    }
+}

@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews
+{
+    public interface IGetFilter
+    {
+        Filter Get();
+        void Clear();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews
+{
+    public interface IGetQueryText
+    {
+        string Get();
+    }
+}

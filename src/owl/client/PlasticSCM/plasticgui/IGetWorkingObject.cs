@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews
+{
+    public interface IGetWorkingObject
+    {
+        object Get();
+    }
+}
