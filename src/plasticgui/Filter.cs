@@ -12,7 +12,8 @@ namespace PlasticGui
 
         public bool IsEmpty { get { return string.IsNullOrEmpty(mText); } }
 
-        // "column:value" words make the filter parameterized: each one must match its column.
+        public string FilterString { get { return mText; } }
+
         public bool IsNonParameterizedFilter { get { return GetParameters().Count == 0; } }
 
         public Filter(string text)
@@ -58,11 +59,13 @@ namespace PlasticGui
             Dictionary<string, string> result =
                 new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
-            foreach (string word in mText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string part in mText.Split(';'))
             {
-                int separator = word.IndexOf(':');
-                if (separator > 0 && separator < word.Length - 1)
-                    result[word.Substring(0, separator)] = word.Substring(separator + 1);
+                int separator = part.IndexOf(':');
+                if (separator <= 0)
+                    continue;
+
+                result[part.Substring(0, separator).Trim()] = part.Substring(separator + 1).Trim();
             }
 
             return result;
