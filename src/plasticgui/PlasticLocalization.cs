@@ -849,6 +849,7 @@ namespace PlasticGui
             UnityDashboard,
             UnitySmartMerge,
             Unknown,
+            UnknownTaskIdsInManualEntry,
             UnresolvedXlink,
             UpdateButton,
             UpdateProgressCalculating,

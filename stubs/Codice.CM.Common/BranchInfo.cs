@@ -3,9 +3,20 @@ namespace Codice.CM.Common
 {
     public class BranchInfo : RepObjectInfo
     {
+        public BranchInfo()
+        {
+        }
+
+        public BranchInfo(string name)
+        {
+            Name = name;
+        }
+
         public string BranchName { get { return Name; } set { Name = value; } }
 
         public long ParentBranchId { get; set; }
+        public long ParentBranch { get { return ParentBranchId; } set { ParentBranchId = value; } }
+        public long BranchId { get { return Id; } }
 
         public string Name;
 
