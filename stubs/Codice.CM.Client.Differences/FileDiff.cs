@@ -1,5 +1,4 @@
 // Stand-in for the product's text diff library (Codice.CM.Client.Differences): change measures.
-using System;
 using System.Collections.Generic;
 
 using DiffPlex.Model;

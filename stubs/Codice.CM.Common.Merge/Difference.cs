@@ -1,6 +1,4 @@
 // Stand-in for Difference of the client core (Codice.CM.Common.Merge), which is not part of this project.
-using Codice.CM.Common;
-
 namespace Codice.CM.Common.Merge
 {
     public class Difference

@@ -1,8 +1,6 @@
 // Stand-in for MountPointWithPath of the client core (Codice.CM.Common.Mount), which is not part of this project.
 using System;
 
-using Codice.CM.Common;
-
 namespace Codice.CM.Common.Mount
 {
     public class MountPointWithPath

@@ -1,8 +1,6 @@
 // Stand-in for Xlink of the client core (Codice.CM.Common.Tree), which is not part of this project.
 using System;
 
-using Codice.CM.Common;
-
 namespace Codice.CM.Common.Tree
 {
     public class Xlink

@@ -1,8 +1,6 @@
 // Stand-in for CloudWorkspaceInfo of the client core (Codice.CM.Common.Workspaces), which is not part of this project.
 using System.Collections.Generic;
 
-using Codice.CM.Common;
-
 namespace Codice.CM.Common.Workspaces
 {
     public class CloudWorkspaceInfo

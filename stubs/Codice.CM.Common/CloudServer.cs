@@ -1,13 +1,14 @@
 // Stand-in for CloudServer of the client core (Codice.CM.Common), which is not part of this project.
-using System;
-
 namespace Codice.CM.Common
 {
     public static class CloudServer
     {
-        public static string BuildFullyQualifiedName(string defaultCloudServer, string defaultCloudAlias)
+        public static string BuildFullyQualifiedName(string organization, string cloudAlias)
         {
-            throw new NotSupportedException("BuildFullyQualifiedName is not stood in");
+            if (string.IsNullOrEmpty(organization))
+                return organization;
+
+            return string.Format("{0}@{1}", organization, cloudAlias);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for IOperationsHandler of the client core (Codice.CM.Interfaces), which is not part of this project.
-using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;

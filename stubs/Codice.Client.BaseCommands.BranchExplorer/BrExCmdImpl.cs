@@ -5,7 +5,6 @@ using Codice.CM.Common;
 using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
 using Codice.Client.BaseCommands.BranchExplorer.Layout;
 using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands.BranchExplorer
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Codice.CM.Common;
 using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
-using Codice.Client.Common;
 using Codice.Client.GameUI.Checkin;
 
 namespace Codice.Client.BaseCommands.CheckIn

@@ -2,7 +2,6 @@
 using System;
 
 using Codice.CM.Common;
-using Codice.Client.Commands;
 using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands.Differences

@@ -4,7 +4,6 @@ using System;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
-using Codice.Client.Commands;
 using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands.Differences

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Codice.CM.Common;
 using Codice.CM.Common.Update.Partial;
 using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands
 {

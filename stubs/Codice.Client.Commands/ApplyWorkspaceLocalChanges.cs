@@ -1,6 +1,5 @@
 // Stand-in for ApplyWorkspaceLocalChanges of the client core (Codice.Client.Commands), which is not part of this project.
 using System;
-using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.Client.BaseCommands;

@@ -1,6 +1,4 @@
 // Stand-in for SelectorHandler of the client core (Codice.Client.Commands), which is not part of this project.
-using System;
-
 using Codice.CM.Common;
 using Codice.CM.WorkspaceServer;
 

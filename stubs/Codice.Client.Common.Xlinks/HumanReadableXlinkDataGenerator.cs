@@ -1,6 +1,4 @@
 // Stand-in for HumanReadableXlinkDataGenerator of the client core (Codice.Client.Common.Xlinks), which is not part of this project.
-using Codice.Client.Common;
-
 namespace Codice.Client.Common.Xlinks
 {
     public class HumanReadableXlinkDataGenerator

@@ -1,6 +1,8 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
 using System;
 
+using Codice.Utils;
+
 namespace Codice.Client.Common
 {
     public class ClientConfig
@@ -19,7 +21,8 @@ namespace Codice.Client.Common
 
         public string GetDefaultServer()
         {
-            throw new NotSupportedException("GetDefaultServer is not stood in");
+            string server = ConfigurationManager.GetEntry(ClientConfigData.CLIENT_CONFIG_FILE, WORKSPACE_SERVER_KEY);
+            return string.IsNullOrEmpty(server) ? DEFAULT_SERVER : server;
         }
 
         public UserAction GetPendingChangesOnSwitchAction()
@@ -46,5 +49,8 @@ namespace Codice.Client.Common
         {
             throw new NotSupportedException("IsFIPSCompliant is not stood in");
         }
+
+        const string WORKSPACE_SERVER_KEY = "WorkspaceServer";
+        const string DEFAULT_SERVER = "localhost:8087";
     }
 }

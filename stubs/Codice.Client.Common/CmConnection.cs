@@ -1,15 +1,14 @@
 // Stand-in for CmConnection of the client core (Codice.Client.Common): hands out the handlers of the in-process repository server and workspace server.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Interfaces;
+using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using Codice.Client.Commands;
 using Codice.Client.Common.Connection;
 using Codice.Client.Common.WebApi;
-using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -118,7 +117,7 @@ namespace Codice.Client.Common
 
         public IPlasticWebRestApi GetWebRestApiInstance()
         {
-            throw new NotSupportedException("GetWebRestApiInstance is not stood in");
+            return mWebRestApi;
         }
 
         public SEIDWorkingMode GetServerSecurityWorkingMode(string server)
@@ -185,5 +184,7 @@ namespace Codice.Client.Common
         {
             return RepositoryServer.Get().GetCurrentUser();
         }
+
+        readonly IPlasticWebRestApi mWebRestApi = new PlasticWebRestApi();
     }
 }

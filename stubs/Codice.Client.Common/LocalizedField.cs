@@ -1,6 +1,4 @@
 // Stand-in for LocalizedField of the client core (Codice.Client.Common), which is not part of this project.
-using System;
-
 namespace Codice.Client.Common
 {
     public static class LocalizedField

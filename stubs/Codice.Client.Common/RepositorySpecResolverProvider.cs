@@ -1,6 +1,4 @@
 // Stand-in for RepositorySpecResolverProvider of the client core (Codice.Client.Common), which is not part of this project.
-using System;
-
 using Codice.CM.Common;
 using Codice.CM.Server;
 

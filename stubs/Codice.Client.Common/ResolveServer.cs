@@ -1,6 +1,4 @@
 // Stand-in for ResolveServer of the client core (Codice.Client.Common), which is not part of this project.
-using System;
-
 using Codice.CM.Common;
 
 namespace Codice.Client.Common

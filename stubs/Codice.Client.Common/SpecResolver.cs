@@ -1,11 +1,8 @@
 // Stand-in for SpecResolver of the client core (Codice.Client.Common), which is not part of this project.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
-using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.Common
 {

@@ -1,18 +1,27 @@
 // Stand-in for WorkspacePath of the client core (Codice.Client.Common), which is not part of this project.
-using System;
-
 namespace Codice.Client.Common
 {
     public static class WorkspacePath
     {
-        public static string GetParentDirectory(string wkPath, Char directorySeparatorChar)
+        public static string GetParentDirectory(string path, char directorySeparatorChar)
         {
-            throw new NotSupportedException("GetParentDirectory is not stood in");
+            string trimmed = path.TrimEnd(directorySeparatorChar);
+            int separator = trimmed.LastIndexOf(directorySeparatorChar);
+
+            if (separator < 0)
+                return string.Empty;
+
+            return separator == 0 ? directorySeparatorChar.ToString() : trimmed.Substring(0, separator);
         }
 
         public static string GetWorkspacePathFromCmPath(string clientPath, string cmPath, char directorySeparatorChar)
         {
-            throw new NotSupportedException("GetWorkspacePathFromCmPath is not stood in");
+            string relativePath = cmPath.Trim('/').Replace('/', directorySeparatorChar);
+
+            if (relativePath.Length == 0)
+                return clientPath;
+
+            return clientPath.TrimEnd(directorySeparatorChar) + directorySeparatorChar + relativePath;
         }
     }
 }

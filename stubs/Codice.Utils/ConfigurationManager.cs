@@ -1,39 +1,9 @@
-// Stand-in for the product's client core (Codice.Utils): reads "key=value" lines of a .conf file
-// of the user's configuration folder (or of the path given, when it is rooted).
+// Stand-in for the product's client core (Codice.Utils): "key=value" lines of a .conf file of the user's
+// configuration folder (or of the path given, when it is rooted), read once, changed in memory and saved.
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
-
-using Codice.CM.Common;
-using Codice.CM.Common.Merge;
-using Codice.CM.Common.Mount;
-using Codice.CM.Common.Replication;
-using Codice.CM.Common.Selectors;
-using Codice.CM.Common.Serialization.Replication;
-using Codice.CM.Common.Tree;
-using Codice.CM.Common.Update.Partial;
-using Codice.CM.Common.Workspaces;
-using Codice.CM.Interfaces;
-using Codice.Client.BaseCommands;
-using Codice.Client.BaseCommands.Acl;
-using Codice.Client.BaseCommands.BranchExplorer;
-using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
-using Codice.Client.BaseCommands.BranchExplorer.Layout;
-using Codice.Client.BaseCommands.Config;
-using Codice.Client.BaseCommands.IssueTracker;
-using Codice.Client.BaseCommands.LayoutFilters;
-using Codice.Client.Commands;
-using Codice.Client.Commands.CheckIn;
-using Codice.Client.Commands.Tree;
-using Codice.Client.Commands.WkTree;
-using Codice.Client.Commands.Xlinks;
-using Codice.Client.Common;
-using Codice.Client.Common.Connection;
-using Codice.Client.Common.FsNodeReaders;
-using Codice.Client.Common.GameUI;
-using Codice.Client.Common.Locks;
-using Codice.Client.IssueTracker;
 
 namespace Codice.Utils
 {
@@ -41,20 +11,79 @@ namespace Codice.Utils
     {
         public static string GetEntry(string configFile, string key)
         {
-            string value;
-            return Read(configFile).TryGetValue(key, out value) ? value : null;
+            lock (mLock)
+            {
+                string value;
+                return GetEntries(configFile).TryGetValue(key, out value) ? value : null;
+            }
         }
 
         public static bool HasEntryDefined(string configFile, string key)
         {
-            return Read(configFile).ContainsKey(key);
+            lock (mLock)
+            {
+                return GetEntries(configFile).ContainsKey(key);
+            }
         }
 
-        static Dictionary<string, string> Read(string configFile)
+        public static bool GetBool(string configFile, string key)
+        {
+            bool result;
+            return bool.TryParse(GetEntry(configFile, key), out result) && result;
+        }
+
+        public static int GetInt(string configFile, string key)
+        {
+            int result;
+            return int.TryParse(GetEntry(configFile, key), NumberStyles.Integer,
+                CultureInfo.CurrentCulture, out result) ? result : 0;
+        }
+
+        public static double GetDouble(string configFile, string key)
+        {
+            double result;
+            return double.TryParse(GetEntry(configFile, key), NumberStyles.Float,
+                CultureInfo.CurrentCulture, out result) ? result : 0;
+        }
+
+        public static void SetEntry(string configFile, string key, string value)
+        {
+            lock (mLock)
+            {
+                GetEntries(configFile)[key] = value ?? string.Empty;
+            }
+        }
+
+        public static void Save(string configFile)
+        {
+            lock (mLock)
+            {
+                List<string> lines = new List<string>();
+                foreach (KeyValuePair<string, string> entry in GetEntries(configFile))
+                    lines.Add(entry.Key + "=" + entry.Value);
+
+                string path = GetPath(configFile);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllLines(path, lines);
+            }
+        }
+
+        static Dictionary<string, string> GetEntries(string configFile)
+        {
+            string path = GetPath(configFile);
+
+            Dictionary<string, string> result;
+            if (mEntriesByFile.TryGetValue(path, out result))
+                return result;
+
+            result = Read(path);
+            mEntriesByFile.Add(path, result);
+            return result;
+        }
+
+        static Dictionary<string, string> Read(string path)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            string path = Path.IsPathRooted(configFile) ?
-                configFile : UserConfigFolder.GetConfigFile(configFile);
 
             if (!File.Exists(path))
                 return result;
@@ -70,29 +99,14 @@ namespace Codice.Utils
             return result;
         }
 
-        public static void Save(string configFile)
+        static string GetPath(string configFile)
         {
-            throw new NotSupportedException("Save is not stood in");
+            return Path.IsPathRooted(configFile) ?
+                configFile : UserConfigFolder.GetConfigFile(configFile);
         }
 
-        public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
-        {
-            throw new NotSupportedException("GetBool is not stood in");
-        }
-
-        public static double GetDouble(string filename, string cOMMIT_MOVED_ALLOWED_CHANGES_PER_UNIT)
-        {
-            throw new NotSupportedException("GetDouble is not stood in");
-        }
-
-        public static int GetInt(string filename, string cOMMENTS_HISTORY_SIZE)
-        {
-            throw new NotSupportedException("GetInt is not stood in");
-        }
-
-        public static void SetEntry(string configFile, string cLOUD_ORGANIZATION_KEY, string defaultCloudServer)
-        {
-            throw new NotSupportedException("SetEntry is not stood in");
-        }
+        static readonly Dictionary<string, Dictionary<string, string>> mEntriesByFile =
+            new Dictionary<string, Dictionary<string, string>>();
+        static readonly object mLock = new object();
     }
 }
