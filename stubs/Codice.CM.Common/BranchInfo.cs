@@ -21,7 +21,5 @@ namespace Codice.CM.Common
         public string Name;
 
         public long Changeset;
-
-        public RepId RepId;
     }
 }
