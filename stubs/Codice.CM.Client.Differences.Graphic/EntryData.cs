@@ -15,6 +15,6 @@ namespace Codice.CM.Client.Differences.Graphic
 
         public string Content;
 
-        public object FsProtection;
+        public int FsProtection;
     }
 }

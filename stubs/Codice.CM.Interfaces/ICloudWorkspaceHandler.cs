@@ -10,9 +10,9 @@ namespace Codice.CM.Interfaces
     {
         RepId CreateWorkspace(string name);
 
-        void ShareWorkspace(RepId repId, string empty, List<SEID> collaborators, object arg3);
+        void ShareWorkspace(RepId repId, string empty, List<SEID> collaborators, string message);
 
-        void DeleteWorkspaceShare(RepId repId, List<SEID> collaborators, object arg2);
+        void DeleteWorkspaceShare(RepId repId, List<SEID> collaborators, string message);
 
         CloudWorkspaceList ListWorkspaces(ListCloudWorkspacesOptions options, int offset, int limit);
 

@@ -6,7 +6,7 @@ namespace Codice.CM.Interfaces
 {
     public interface ISelectorHandler
     {
-        WorkspaceSelector GetSelectorFromText(string selectorText, bool arg1);
+        WorkspaceSelector GetSelectorFromText(string selectorText, bool bResolveRepSpec);
 
         RepositoryInfo GetTargetRepInfo(WorkspaceInfo wkInfo);
     }

@@ -7,7 +7,7 @@ namespace Codice.CM.Interfaces
 {
     public interface IWorkspaceHandler
     {
-        WorkspaceInfo GetWorkspaceFromPath(string wkPath, bool arg1);
+        WorkspaceInfo GetWorkspaceFromPath(string wkPath, bool bUseCache);
 
         void WaitUntilDynamicWorkspaceIsMounted(WorkspaceInfo wkInfo, TimeSpan maxWaitTime);
     }

@@ -12,7 +12,7 @@ namespace Codice.CM.WorkspaceServer.DataStore.ChangeList
             throw new NotSupportedException("CreateFromWorkspace is not stood in");
         }
 
-        public object /*?*/ LoadChangeListFromName(string changelistName, bool arg1)
+        public object LoadChangeListFromName(string changelistName, bool bIncludeHidden)
         {
             throw new NotSupportedException("LoadChangeListFromName is not stood in");
         }

@@ -8,7 +8,7 @@ namespace Codice.CM.WorkspaceServer.Tree.GameUI
 {
     public static class LoadWorkspaceTree
     {
-        public static ConfigurationTreeNode AsConfigurationTree(WorkspaceInfo wkInfo, string clientPath, bool arg2)
+        public static ConfigurationTreeNode AsConfigurationTree(WorkspaceInfo wkInfo, string clientPath, bool bOnlyControlled)
         {
             throw new NotSupportedException("AsConfigurationTree is not stood in");
         }

@@ -10,17 +10,17 @@ namespace Codice.Client.BaseCommands.BranchExplorer
 {
     public class BrExCmdImpl
     {
-        public BrExTree GetExplorerTree(WorkspaceInfo wkInfo, RepositoryInfo repInfo, FilterCollection filters, DisplayOptions options, bool arg4)
+        public BrExTree GetExplorerTree(WorkspaceInfo wkInfo, RepositoryInfo repInfo, FilterCollection filters, DisplayOptions options, bool bIncludeHidden)
         {
             throw new NotSupportedException("GetExplorerTree is not stood in");
         }
 
-        public BrExTree GetExplorerTree(WorkspaceInfo wkInfo, RepositoryInfo repInfo, FilterCollection arg2, DisplayOptions options, long dstCset, object name, BrExWorkspaceCheckoutInfo workingObjectInfo)
+        public BrExTree GetExplorerTree(WorkspaceInfo wkInfo, RepositoryInfo repInfo, FilterCollection filters, DisplayOptions options, long dstCset, string branchName, BrExWorkspaceCheckoutInfo workingObjectInfo)
         {
             throw new NotSupportedException("GetExplorerTree is not stood in");
         }
 
-        public BrExLayout GetLayoutFromExplorerTree(RepositoryInfo repInfo, BrExTree explorerTree, DisplayOptions options, bool arg3)
+        public BrExLayout GetLayoutFromExplorerTree(RepositoryInfo repInfo, BrExTree explorerTree, DisplayOptions options, bool bIncludeHidden)
         {
             throw new NotSupportedException("GetLayoutFromExplorerTree is not stood in");
         }

@@ -11,7 +11,7 @@ namespace Codice.Client.BaseCommands.CheckIn
 {
     public class CheckinOperation : ICheckinOperation, IPartialCheckinOperation
     {
-        public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool arg3, bool arg4, out string resultComment, out List<ItemError> errors)
+        public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool bKeepCheckouts, bool bProcessAllMerges, out string resultComment, out List<ItemError> errors)
         {
             throw new NotSupportedException("Checkin is not stood in");
         }

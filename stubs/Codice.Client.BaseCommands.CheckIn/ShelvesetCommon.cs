@@ -10,7 +10,7 @@ namespace Codice.Client.BaseCommands.CheckIn
 {
     public static class ShelvesetCommon
     {
-        public static CheckinResult RunShelveOperation(WorkspaceInfo wkInfo, CheckinParams parameters, List<string> localPathsToInclude, object arg3)
+        public static CheckinResult RunShelveOperation(WorkspaceInfo wkInfo, CheckinParams parameters, List<string> localPathsToInclude, ICmdNotifier notifier)
         {
             throw new NotSupportedException("RunShelveOperation is not stood in");
         }

@@ -14,7 +14,7 @@ namespace Codice.Client.BaseCommands.Differences
             throw new NotSupportedException("GetXlinkDiffInfo is not stood in");
         }
 
-        public static DiffViewerData GetFileDiffInfo(DiffViewEntry entry, DiffViewManager diffViewManager, Encoding arg2)
+        public static DiffViewerData GetFileDiffInfo(DiffViewEntry entry, DiffViewManager diffViewManager, Encoding defaultEncoding)
         {
             throw new NotSupportedException("GetFileDiffInfo is not stood in");
         }

@@ -8,12 +8,12 @@ namespace Codice.Client.BaseCommands.IssueTracker
 {
     public static class IssueTrackerConfigurationLoader
     {
-        public static IssueTrackerConfiguration LoadAllReposConfig(IGlobalConfig globalConfig, string serverName, string issueTrackerName, bool arg3)
+        public static IssueTrackerConfiguration LoadAllReposConfig(IGlobalConfig globalConfig, string serverName, string issueTrackerName, bool bUseCache)
         {
             throw new NotSupportedException("LoadAllReposConfig is not stood in");
         }
 
-        public static IssueTrackerConfiguration LoadConfig(IGlobalConfig globalConfig, RepositorySpec repSpec, string issueTrackerName, bool arg3)
+        public static IssueTrackerConfiguration LoadConfig(IGlobalConfig globalConfig, RepositorySpec repSpec, string issueTrackerName, bool bUseCache)
         {
             throw new NotSupportedException("LoadConfig is not stood in");
         }

@@ -9,7 +9,7 @@ namespace Codice.Client.BaseCommands.Merge
 {
     public static class GetMountPointForRep
     {
-        public static MountPointWithPath Get(WorkspaceInfo wkInfo, RepositoryInfo repInfo, object arg2, IWorkspaceTreeHandler workspaceTreeHandler)
+        public static MountPointWithPath Get(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string xlinkPath, IWorkspaceTreeHandler workspaceTreeHandler)
         {
             throw new NotSupportedException("Get is not stood in");
         }

@@ -2,13 +2,14 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Replication;
 using Codice.Client.Common.Connection;
 
 namespace Codice.Client.BaseCommands.Replication
 {
     public class DirectReplicationOperation
     {
-        public void Run(RepositoryInfo arg0, BranchInfo branchInfo, RepositoryInfo arg2, Credentials creds, FetchOptions fetchOptions, object validateAndTranslateGuids, object arg6, bool arg7)
+        public void Run(RepositoryInfo srcRepInfo, BranchInfo branchInfo, RepositoryInfo dstRepInfo, Credentials creds, FetchOptions fetchOptions, EnumReplicationSEIDTranslationMode translationMode, object translationTable, bool bIsPull)
         {
             throw new NotSupportedException("Run is not stood in");
         }

@@ -7,13 +7,14 @@ using Codice.CM.Common;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Selectors;
 using Codice.CM.Common.Update.Partial;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using Codice.Client.BaseCommands.Acl;
+using Codice.Client.BaseCommands.Merge;
 using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
-using Codice.CM.Server;
-using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
@@ -97,7 +98,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("RenameWorkspace is not stood in");
         }
 
-        public void RmWorkspace(WorkspaceInfo wkInfo, bool arg1)
+        public void RmWorkspace(WorkspaceInfo wkInfo, bool bDeleteFiles)
         {
             throw new NotSupportedException("RmWorkspace is not stood in");
         }
@@ -137,17 +138,17 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("CreateCheckInOperation is not stood in");
         }
 
-        public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, object arg3, object arg4, out IList checkouts)
+        public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
         {
             throw new NotSupportedException("Add is not stood in");
         }
 
-        public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool arg2)
+        public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool bRecursive)
         {
             throw new NotSupportedException("CheckOut is not stood in");
         }
 
-        public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers arg3)
+        public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers flags)
         {
             throw new NotSupportedException("UndoCheckout is not stood in");
         }
@@ -167,7 +168,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("ChangeRevisionType is not stood in");
         }
 
-        public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, object arg2, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)
+        public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, MergeResolutionOptions resolutionOptions, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)
         {
             throw new NotSupportedException("ApplyPartialShelveset is not stood in");
         }
@@ -177,7 +178,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("UncoUnchanged is not stood in");
         }
 
-        public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool arg2)
+        public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)
         {
             throw new NotSupportedException("GetWorkspaceTree is not stood in");
         }
@@ -192,12 +193,12 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetRevisionMerges is not stood in");
         }
 
-        public void MoveChangeset(RepositoryInfo arg0, ChangesetInfo csetInfo, BranchInfo brInfo)
+        public void MoveChangeset(RepositoryInfo repInfo, ChangesetInfo csetInfo, BranchInfo brInfo)
         {
             throw new NotSupportedException("MoveChangeset is not stood in");
         }
 
-        public MarkerInfo RenameLabel(RepositoryInfo arg0, long id, string trim)
+        public MarkerInfo RenameLabel(RepositoryInfo repInfo, long labelId, string newName)
         {
             throw new NotSupportedException("RenameLabel is not stood in");
         }
@@ -220,7 +221,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("MkLabelInAllXlinkedRepositories is not stood in");
         }
 
-        public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long id, int arg3)
+        public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long labelId, int changesetId)
         {
             throw new NotSupportedException("LabelChangeset is not stood in");
         }
@@ -230,7 +231,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("DeleteBranch is not stood in");
         }
 
-        public BranchInfo RenameBranch(WorkspaceInfo wkInfo, RepositoryInfo arg1, string branchSpec, string trim)
+        public BranchInfo RenameBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, string newName)
         {
             throw new NotSupportedException("RenameBranch is not stood in");
         }
@@ -245,7 +246,7 @@ namespace Codice.Client.BaseCommands
             return GetRepository(repInfo).GetBranch(brGuid);
         }
 
-        public MarkerInfo GetMarkerInfo(RepositoryInfo arg0, long markerId)
+        public MarkerInfo GetMarkerInfo(RepositoryInfo repInfo, long markerId)
         {
             throw new NotSupportedException("GetMarkerInfo is not stood in");
         }
@@ -268,12 +269,12 @@ namespace Codice.Client.BaseCommands
                 fullBranchName, changeset, comment, server.GetUserName(server.GetCurrentUser()));
         }
 
-        public IUpdateResult Update(string path, object arg1, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
+        public IUpdateResult Update(string path, UpdateProgress progress, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
         {
             throw new NotSupportedException("Update is not stood in");
         }
 
-        public IUpdateResult UpdateToLatest(WorkspaceInfo wkInfo, object arg1, object arg2, UpdateFlags flags, IRunMergeDuringUpdate mergeController, object arg5)
+        public IUpdateResult UpdateToLatest(WorkspaceInfo wkInfo, UpdateProgress progress, IList<string> paths, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
             throw new NotSupportedException("UpdateToLatest is not stood in");
         }
@@ -288,17 +289,17 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("PartialUpdate is not stood in");
         }
 
-        public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo arg1, BranchInfo brInfo, UpdateFlags flags, object arg4, object arg5)
+        public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, BranchInfo brInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
             throw new NotSupportedException("SwitchToBranch is not stood in");
         }
 
-        public IUpdateResult SwitchToChangeset(WorkspaceInfo wkInfo, RepositoryInfo arg1, BranchInfo brInfo, ChangesetInfo csInfo, UpdateFlags flags, object arg5, object arg6)
+        public IUpdateResult SwitchToChangeset(WorkspaceInfo wkInfo, RepositoryInfo repInfo, BranchInfo brInfo, ChangesetInfo csInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
             throw new NotSupportedException("SwitchToChangeset is not stood in");
         }
 
-        public IUpdateResult SwitchToLabel(WorkspaceInfo wkInfo, RepositoryInfo arg1, MarkerInfo labelInfo, UpdateFlags flags, object arg4, object arg5)
+        public IUpdateResult SwitchToLabel(WorkspaceInfo wkInfo, RepositoryInfo repInfo, MarkerInfo labelInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
             throw new NotSupportedException("SwitchToLabel is not stood in");
         }
@@ -308,22 +309,22 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetDiffInfo is not stood in");
         }
 
-        public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
             throw new NotSupportedException("GetAddedDiffInfo is not stood in");
         }
 
-        public DiffInfo GetDeletedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        public DiffInfo GetDeletedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
             throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
         }
 
-        public DiffInfo GetDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, object extension)
+        public DiffInfo GetDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
             throw new NotSupportedException("GetDiffInfo is not stood in");
         }
 
-        public void LaunchDifferences(DiffInfo diffInfo, IToolLauncher xDiffLauncher, bool arg2)
+        public void LaunchDifferences(DiffInfo diffInfo, IToolLauncher xDiffLauncher, bool bWaitForExit)
         {
             throw new NotSupportedException("LaunchDifferences is not stood in");
         }
@@ -378,7 +379,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetRevisionHistory is not stood in");
         }
 
-        public void Revert(string path, WorkspaceInfo wkInfo, object revInfo, RevisionInfo revToGet, object revisionSpec)
+        public void Revert(string path, WorkspaceInfo wkInfo, RevisionInfo revInfo, RevisionInfo revToGet, string revisionSpec)
         {
             throw new NotSupportedException("Revert is not stood in");
         }
@@ -398,7 +399,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetAddedDiffInfo is not stood in");
         }
 
-        public TreeContent GetSelectorContent(RepositoryInfo arg0, long changesetId, string path, bool bRecurse)
+        public TreeContent GetSelectorContent(RepositoryInfo repInfo, long changesetId, string path, bool bRecurse)
         {
             throw new NotSupportedException("GetSelectorContent is not stood in");
         }
@@ -418,17 +419,17 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetRepositoryServerInfo is not stood in");
         }
 
-        public void UpdateSecuredPath(RepositoryInfo arg0, SecuredPathInfo secPathInfo, long[] newBrIds, AclParams aclParams)
+        public void UpdateSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo, long[] newBrIds, AclParams aclParams)
         {
             throw new NotSupportedException("UpdateSecuredPath is not stood in");
         }
 
-        public SecuredPathInfo CreateSecuredPath(RepositoryInfo arg0, string path, string tag, long[] brIds, AclParams aclParams)
+        public SecuredPathInfo CreateSecuredPath(RepositoryInfo repInfo, string path, string tag, long[] brIds, AclParams aclParams)
         {
             throw new NotSupportedException("CreateSecuredPath is not stood in");
         }
 
-        public void DeleteSecuredPath(RepositoryInfo arg0, SecuredPathInfo secPathInfo)
+        public void DeleteSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo)
         {
             throw new NotSupportedException("DeleteSecuredPath is not stood in");
         }
@@ -458,7 +459,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
         }
 
-        public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string arg4, string comparisonMethod, string encoding)
+        public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string localPath, string comparisonMethod, string encoding)
         {
             throw new NotSupportedException("AnnotateWithExtendedInfo is not stood in");
         }
@@ -468,7 +469,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("SetAttribute is not stood in");
         }
 
-        public ReviewInfo CreateCodeReview(RepositoryInfo arg0, ReviewInfo reviewInfo)
+        public ReviewInfo CreateCodeReview(RepositoryInfo repInfo, ReviewInfo reviewInfo)
         {
             throw new NotSupportedException("CreateCodeReview is not stood in");
         }
@@ -478,17 +479,17 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("DeleteCodeReview is not stood in");
         }
 
-        public IList GetReviewComments(RepositoryInfo arg0, long reviewId)
+        public IList GetReviewComments(RepositoryInfo repInfo, long reviewId)
         {
             throw new NotSupportedException("GetReviewComments is not stood in");
         }
 
-        public CodeReviewCommentInfo GetReviewComment(RepositoryInfo arg0, long reviewId, long commentId)
+        public CodeReviewCommentInfo GetReviewComment(RepositoryInfo repInfo, long reviewId, long commentId)
         {
             throw new NotSupportedException("GetReviewComment is not stood in");
         }
 
-        public IList GetReviewCommentsFromReviewIds(RepositoryInfo arg0, List<long> reviewIds)
+        public IList GetReviewCommentsFromReviewIds(RepositoryInfo repInfo, List<long> reviewIds)
         {
             throw new NotSupportedException("GetReviewCommentsFromReviewIds is not stood in");
         }
@@ -498,17 +499,17 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("CreateCodeReviewComment is not stood in");
         }
 
-        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, object parentCommentId, object comment, object type)
+        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, long parentCommentId, string comment, int type)
         {
             throw new NotSupportedException("CreateCodeReviewCommentReply is not stood in");
         }
 
-        public ReviewCommentInfo EditReviewComment(RepositoryInfo arg0, long reviewId, CodeReviewCommentInfo editedComment)
+        public ReviewCommentInfo EditReviewComment(RepositoryInfo repInfo, long reviewId, CodeReviewCommentInfo editedComment)
         {
             throw new NotSupportedException("EditReviewComment is not stood in");
         }
 
-        public void DeleteReviewComment(RepositoryInfo arg0, long commentId)
+        public void DeleteReviewComment(RepositoryInfo repInfo, long commentId)
         {
             throw new NotSupportedException("DeleteReviewComment is not stood in");
         }
@@ -518,42 +519,42 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetCodeReviewInfo is not stood in");
         }
 
-        public List<CodeReviewerInfo> GetReviewers(RepositoryInfo arg0, long reviewId)
+        public List<CodeReviewerInfo> GetReviewers(RepositoryInfo repInfo, long reviewId)
         {
             throw new NotSupportedException("GetReviewers is not stood in");
         }
 
-        public CodeReviewerInfo AddReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
+        public CodeReviewerInfo AddReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer)
         {
             throw new NotSupportedException("AddReviewer is not stood in");
         }
 
-        public void RemoveReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
+        public void RemoveReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer)
         {
             throw new NotSupportedException("RemoveReviewer is not stood in");
         }
 
-        public CodeReviewerInfo LegacyUpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
+        public CodeReviewerInfo LegacyUpdateReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
             throw new NotSupportedException("LegacyUpdateReviewer is not stood in");
         }
 
-        public CodeReviewerInfo UpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
+        public CodeReviewerInfo UpdateReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
             throw new NotSupportedException("UpdateReviewer is not stood in");
         }
 
-        public void EditReviewTitle(RepositoryInfo arg0, long reviewId, string title)
+        public void EditReviewTitle(RepositoryInfo repInfo, long reviewId, string title)
         {
             throw new NotSupportedException("EditReviewTitle is not stood in");
         }
 
-        public void EditMergeRequestDestinationBranch(RepositoryInfo arg0, long reviewId, long newMergeDestinationBranchId)
+        public void EditMergeRequestDestinationBranch(RepositoryInfo repInfo, long reviewId, long newMergeDestinationBranchId)
         {
             throw new NotSupportedException("EditMergeRequestDestinationBranch is not stood in");
         }
 
-        public void EditMergeRequestStatus(RepositoryInfo arg0, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
+        public void EditMergeRequestStatus(RepositoryInfo repInfo, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
         {
             throw new NotSupportedException("EditMergeRequestStatus is not stood in");
         }

@@ -8,12 +8,12 @@ namespace Codice.Client.BaseCommands
 {
     public static class BranchCmdImpl
     {
-        public static void HideBranches(RepositoryInfo arg0, List<long> value)
+        public static void HideBranches(RepositoryInfo repInfo, List<long> branchIds)
         {
             throw new NotSupportedException("HideBranches is not stood in");
         }
 
-        public static void UnhideBranches(RepositoryInfo arg0, List<long> value)
+        public static void UnhideBranches(RepositoryInfo repInfo, List<long> branchIds)
         {
             throw new NotSupportedException("UnhideBranches is not stood in");
         }

@@ -8,7 +8,7 @@ namespace Codice.Client.BaseCommands
 {
     public class LocalChangesApplier
     {
-        public LocalChangesApplierResult ApplyLocalChanges(List<ChangeInfo> changes, ChangeTypes typesToApply, bool arg2)
+        public LocalChangesApplierResult ApplyLocalChanges(List<ChangeInfo> changes, ChangeTypes typesToApply, bool bCheckLocks)
         {
             throw new NotSupportedException("ApplyLocalChanges is not stood in");
         }

@@ -9,7 +9,7 @@ namespace Codice.Client.BaseCommands
 {
     public class PartialConfigureCmdImpl
     {
-        public void PartialConfigure(WorkspaceInfo wkInfo, bool arg1, List<ConfiguredPath> filePaths, bool arg3)
+        public void PartialConfigure(WorkspaceInfo wkInfo, bool bRecursive, List<ConfiguredPath> filePaths, bool bFullyChecked)
         {
             throw new NotSupportedException("PartialConfigure is not stood in");
         }

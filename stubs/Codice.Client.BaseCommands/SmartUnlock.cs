@@ -8,7 +8,7 @@ namespace Codice.Client.BaseCommands
 {
     public static class SmartUnlock
     {
-        public static void Unlock(RepositorySpec repSpec, List<LockInfo> locks, bool arg2)
+        public static void Unlock(RepositorySpec repSpec, List<LockInfo> locks, bool bRemove)
         {
             throw new NotSupportedException("Unlock is not stood in");
         }

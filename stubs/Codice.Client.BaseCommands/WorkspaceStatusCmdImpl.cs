@@ -14,7 +14,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetChangeMatches is not stood in");
         }
 
-        public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, object build)
+        public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, MovedMatchingOptions matchingOptions)
         {
             throw new NotSupportedException("GetChanges is not stood in");
         }

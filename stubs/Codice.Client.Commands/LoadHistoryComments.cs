@@ -1,5 +1,6 @@
 // Stand-in for LoadHistoryComments of the client core (Codice.Client.Commands), which is not part of this project.
 using System;
+using System.Collections;
 
 using Codice.CM.Common;
 
@@ -7,7 +8,7 @@ namespace Codice.Client.Commands
 {
     public static class LoadHistoryComments
     {
-        public static void ForMovedAndRemovedRealizationInfo(RepositoryInfo repInfo, object arg1, object arg2)
+        public static void ForMovedAndRemovedRealizationInfo(RepositoryInfo repInfo, IList movedRealizations, IList removedRealizations)
         {
             throw new NotSupportedException("ForMovedAndRemovedRealizationInfo is not stood in");
         }

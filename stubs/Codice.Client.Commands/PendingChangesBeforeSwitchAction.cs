@@ -17,12 +17,12 @@ namespace Codice.Client.Commands
             Cancel
         }
 
-        public static PendingChangesBeforeSwitchAction.Action CalculateForSwitch(WorkspaceInfo wkInfo, WorkspaceSelector selector, UpdateFlags updateFlags, SetSelectorFlags setSelectorFlags, UserAction pendingChangesOnSwitch, object arg5, ICmdNotifier notifier)
+        public static PendingChangesBeforeSwitchAction.Action CalculateForSwitch(WorkspaceInfo wkInfo, WorkspaceSelector selector, UpdateFlags updateFlags, SetSelectorFlags setSelectorFlags, UserAction pendingChangesOnSwitch, IShelvePendingChangesQuestioner questioner, ICmdNotifier notifier)
         {
             throw new NotSupportedException("CalculateForSwitch is not stood in");
         }
 
-        public static PendingChangesBeforeSwitchAction.Action CalculateForPartialSwitch(WorkspaceInfo wkInfo, UserAction pendingChangesOnSwitch, object arg2, ICmdNotifier notifier)
+        public static PendingChangesBeforeSwitchAction.Action CalculateForPartialSwitch(WorkspaceInfo wkInfo, UserAction pendingChangesOnSwitch, IShelvePendingChangesQuestioner questioner, ICmdNotifier notifier)
         {
             throw new NotSupportedException("CalculateForPartialSwitch is not stood in");
         }

@@ -8,7 +8,7 @@ namespace Codice.Client.Commands
 {
     public class WkIgnoredFilesFilter
     {
-        public static WkIgnoredFilesFilter CreateForWorkspace(GlobalConfig instance, WorkspaceInfo wkInfo, bool arg2)
+        public static WkIgnoredFilesFilter CreateForWorkspace(GlobalConfig globalConfig, WorkspaceInfo wkInfo, bool bIncludeHiddenChanges)
         {
             throw new NotSupportedException("CreateForWorkspace is not stood in");
         }

@@ -125,7 +125,7 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetServerSecurityWorkingMode is not stood in");
         }
 
-        public void GetSEIDFromServer(string server, string user, string arg2)
+        public void GetSEIDFromServer(string server, string user, string cipheredPassword)
         {
             throw new NotSupportedException("GetSEIDFromServer is not stood in");
         }

@@ -7,17 +7,17 @@ namespace Codice.Client.Common
 {
     public class SpecGenerator
     {
-        public RepositorySpec GenRepositorySpec(bool arg0, string repository, IUnityOrgResolver unityOrgResolver)
+        public RepositorySpec GenRepositorySpec(bool bIsServerSpec, string repository, IUnityOrgResolver unityOrgResolver)
         {
             throw new NotSupportedException("GenRepositorySpec is not stood in");
         }
 
-        public BaseRevSpec GenRevSpec(bool arg0, string revSpec, IUnityOrgResolver unityOrgResolver)
+        public BaseRevSpec GenRevSpec(bool bIsServerSpec, string revSpec, IUnityOrgResolver unityOrgResolver)
         {
             throw new NotSupportedException("GenRevSpec is not stood in");
         }
 
-        public AttributeSpec GenAttributeSpec(bool arg0, string attrName, IUnityOrgResolver unityOrgResolver)
+        public AttributeSpec GenAttributeSpec(bool bIsServerSpec, string attrName, IUnityOrgResolver unityOrgResolver)
         {
             throw new NotSupportedException("GenAttributeSpec is not stood in");
         }

@@ -13,7 +13,7 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");
         }
 
-        public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> arg1)
+        public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> revSpecs)
         {
             throw new NotSupportedException("GetRevisionInfosFromSpec is not stood in");
         }

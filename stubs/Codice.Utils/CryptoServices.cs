@@ -10,7 +10,7 @@ namespace Codice.Utils
             throw new NotSupportedException("GetCipherPassword is not stood in");
         }
 
-        public static string GetOneWayCipherPassword(string password, bool arg1)
+        public static string GetOneWayCipherPassword(string password, bool bIsFIPSCompliant)
         {
             throw new NotSupportedException("GetOneWayCipherPassword is not stood in");
         }
