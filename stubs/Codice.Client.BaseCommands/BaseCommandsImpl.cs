@@ -304,7 +304,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("SwitchToLabel is not stood in");
         }
 
-        public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, object arg9, WorkspaceInfo currrentWk)
+        public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
             throw new NotSupportedException("GetDiffInfo is not stood in");
         }
@@ -394,7 +394,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetRevisionDatasToFiles is not stood in");
         }
 
-        public DiffInfo GetAddedDiffInfo(object arg0, string arg1, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, object arg6, WorkspaceInfo currrentWk)
+        public DiffInfo GetAddedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
             throw new NotSupportedException("GetAddedDiffInfo is not stood in");
         }
@@ -454,7 +454,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("CheckIn is not stood in");
         }
 
-        public DiffInfo GetDeletedDiffInfo(object arg0, string arg1, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, object arg6, WorkspaceInfo currrentWk)
+        public DiffInfo GetDeletedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
             throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
         }
