@@ -3,5 +3,7 @@ namespace Codice.CM.Common.Selectors
 {
     public class WorkspaceSelector
     {
+        public string RepSpec;
+        public string BranchName;
     }
 }

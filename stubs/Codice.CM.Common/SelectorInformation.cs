@@ -1,6 +1,4 @@
 // Stand-in for SelectorInformation of the client core (Codice.CM.Common), which is not part of this project.
-using System;
-
 namespace Codice.CM.Common
 {
     public class SelectorInformation
@@ -9,7 +7,16 @@ namespace Codice.CM.Common
 
         public string GetPrefixedObjectSpec()
         {
-            throw new NotSupportedException("GetPrefixedObjectSpec is not stood in");
+            if (!string.IsNullOrEmpty(BranchName))
+                return "br:" + BranchName;
+
+            if (!string.IsNullOrEmpty(LabelName))
+                return "lb:" + LabelName;
+
+            if (ShelveNumber != -1)
+                return "sh:" + ShelveNumber;
+
+            return "cs:" + ChangesetNumber;
         }
 
         public string BranchName;

@@ -9,7 +9,7 @@ namespace Codice.Client.Common
     {
         public RepositorySpec GenRepositorySpec(bool bIsServerSpec, string repository, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("GenRepositorySpec is not stood in");
+            return RepositorySpec.Parse(repository);
         }
 
         public BaseRevSpec GenRevSpec(bool bIsServerSpec, string revSpec, IUnityOrgResolver unityOrgResolver)

@@ -7,6 +7,7 @@ using Codice.Client.BaseCommands.LayoutFilters;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using PlasticGui;
+using PlasticGui.WorkspaceWindow.Home.Workspaces;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using Xunit;
 
@@ -57,7 +58,10 @@ namespace PlasticGui.Tests
             Assert.True(Directory.Exists(wkPath));
             Assert.Equal(wkInfo.Id, mApi.GetWorkspaceFromPath(Path.Combine(wkPath, "src")).Id);
             Assert.Equal("game@" + mServer, mApi.GetRepositorySpec(wkInfo).ToString());
-            Assert.Equal("wk", Assert.Single(mApi.GetAllWorkspaces()).Info.Name);
+
+            WorkspaceGuiEntry entry = Assert.Single(mApi.GetAllWorkspaces());
+            Assert.Equal("wk", entry.Info.Name);
+            Assert.Equal("br:/main", entry.Location);
         }
 
         [Fact]
@@ -98,6 +102,11 @@ namespace PlasticGui.Tests
                 new[] { "0" },
                 GetNames(mApi.FindQuery(repSpec, string.Format(
                     QueryConstants.ChangesetsOnBranchQuery, "/main", repSpec))));
+
+            mApi.MkLabel(repSpec, "BL001", 0, "first build");
+            Assert.Equal(
+                new[] { "BL001" },
+                GetNames(mApi.FindQuery(repSpec, QueryConstants.LabelsQuery + " where owner = 'me'")));
         }
 
         [Fact]
@@ -115,6 +124,8 @@ namespace PlasticGui.Tests
             {
                 if (repObject is BranchInfo)
                     names.Add(((BranchInfo)repObject).Name);
+                else if (repObject is MarkerInfo)
+                    names.Add(((MarkerInfo)repObject).Name);
                 else
                     names.Add(((ChangesetInfo)repObject).ChangesetId.ToString());
             }
