@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+
+using Codice.Client.IssueTracker;
+using PlasticGui;
+using PlasticGui.WorkspaceWindow.IssueTrackers;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class TaskLinkValidationTests
+    {
+        [Fact]
+        public void FailureOfTheIssueTrackerIsShownInTheProgressControls()
+        {
+            List<PlasticTask> tasksToBeLinked = new List<PlasticTask>();
+
+            SelectTasksToBeLinkedValidation.AsyncValidation(
+                new List<PlasticTask>(), new List<string> { "42" }, tasksToBeLinked,
+                new UnreachableIssueTracker(), mDialog, mProgress);
+
+            Assert.False(mDialog.Closed);
+            Assert.False(mProgress.InProgress);
+            Assert.Equal("The issue tracker can't be reached", Assert.Single(mProgress.Errors));
+            Assert.Empty(tasksToBeLinked);
+        }
+
+        class UnreachableIssueTracker : IPlasticIssueTrackerExtension
+        {
+            public void MarkTaskAsOpen(string taskId, string assignee)
+            {
+            }
+
+            public List<PlasticTask> LoadTasks(List<string> taskIds)
+            {
+                throw new InvalidOperationException("The issue tracker can't be reached");
+            }
+        }
+
+        class DialogCloser : IPlasticDialogCloser
+        {
+            public bool Closed;
+
+            public void CloseDialog()
+            {
+                Closed = true;
+            }
+        }
+
+        class ProgressControls : IProgressControls
+        {
+            public readonly List<string> Errors = new List<string>();
+            public bool InProgress;
+
+            public void ShowProgress(string message) { InProgress = true; }
+            public void HideProgress() { InProgress = false; }
+            public void ShowNotification(string message) { }
+            public void ShowError(string message) { Errors.Add(message); }
+            public void ShowWarning(string message) { }
+            public void ShowSuccess(string message) { }
+        }
+
+        readonly DialogCloser mDialog = new DialogCloser();
+        readonly ProgressControls mProgress = new ProgressControls();
+    }
+}
