@@ -4,6 +4,9 @@ using System.IO;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using PlasticGui;
+using PlasticGui.WorkspaceWindow.Home;
+using PlasticGui.WorkspaceWindow.Home.Repositories;
+using PlasticGui.WorkspaceWindow.Home.Workspaces;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 
@@ -21,13 +24,19 @@ namespace PlasticGuiExample
             GuiMessage.Initialize(new ConsoleGuiMessage());
             IProgressControls progressControls = new ConsoleProgressControls();
 
-            string server = Plastic.ConfigAPI.GetClientConfServer();
-            RepositorySpec repSpec = Plastic.API.CreateRepository(server, "game").GetRepSpec();
-            Console.WriteLine("created repository " + repSpec);
+            RepositoriesView repositoriesView = new RepositoriesView();
+            RepositoryCreationData repCreationData = new RepositoryCreationData(
+                "game", Plastic.ConfigAPI.GetClientConfServer());
+            repCreationData.Result = true;
+            new RepositoryOperations(repositoriesView, repositoriesView, progressControls, null)
+                .CreateRepository(repCreationData);
+            RepositorySpec repSpec = repositoriesView.Selected.GetRepSpec();
 
-            WorkspaceInfo wkInfo = Plastic.API.CreateWorkspace(
-                Path.Combine(root, "game"), "game-wk", repSpec.ToString());
-            Console.WriteLine("created workspace {0} at {1}", wkInfo.Name, wkInfo.ClientPath);
+            WorkspaceCreationData wkCreationData = new WorkspaceCreationData(
+                "game-wk", Path.Combine(root, "game"), repSpec.ToString(), false, false);
+            wkCreationData.Result = true;
+            CreateWorkspace.ForHomeView(wkCreationData, progressControls, wkInfo =>
+                Console.WriteLine("created workspace {0} at {1}", wkInfo.Name, wkInfo.ClientPath));
 
             BranchInfo main = Plastic.API.GetMainBranch(repSpec);
             CreateBranch(repSpec, main, "task001", progressControls);
@@ -57,6 +66,19 @@ namespace PlasticGuiExample
 
             BranchInfo branch = Plastic.API.CreateChildBranch(repSpec, parent, data.BranchName, data.Comments);
             Console.WriteLine("created branch " + branch.Name);
+        }
+
+        class RepositoriesView : IRefreshableView, IRepositoriesRefreshableView
+        {
+            public RepositoryInfo Selected;
+
+            public void Refresh() { }
+
+            public void RefreshAndSelect(RepositoryInfo repInfo)
+            {
+                Selected = repInfo;
+                Console.WriteLine("created repository " + repInfo.GetRepSpec());
+            }
         }
 
         class DialogCloser : IPlasticDialogCloser

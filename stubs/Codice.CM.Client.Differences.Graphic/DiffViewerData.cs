@@ -1,6 +1,8 @@
 // Stand-in for DiffViewerData of the client's difference viewer (Codice.CM.Client.Differences.Graphic), which is not part of this project.
 using System;
 
+using CodiceApp.EventTracking;
+
 namespace Codice.CM.Client.Differences.Graphic
 {
     public class DiffViewerData
@@ -15,7 +17,7 @@ namespace Codice.CM.Client.Differences.Graphic
 
         public EntryData Left;
 
-        public Func<string> GetCloudOrganization;
+        public Func<EventCloudOrganizationInfo> GetCloudOrganization;
 
         public EntryData Right;
 

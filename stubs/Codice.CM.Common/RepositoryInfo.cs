@@ -47,5 +47,10 @@ namespace Codice.CM.Common
         {
             return repository.Deleted;
         }
+
+        public static string GetDeletedRepoCleanName(RepositoryInfo repository)
+        {
+            return repository.Name;
+        }
     }
 }

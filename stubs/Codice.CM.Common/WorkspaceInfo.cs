@@ -5,6 +5,12 @@ namespace Codice.CM.Common
 {
     public class WorkspaceInfo
     {
+        public enum WorkspaceType
+        {
+            Standard,
+            Dynamic
+        }
+
         public Guid Id { get; set; }
 
         public string Name { get; set; }

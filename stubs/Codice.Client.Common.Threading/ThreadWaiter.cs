@@ -48,6 +48,20 @@ namespace Codice.Client.Common.Threading
             afterOperationDelegate();
         }
 
+        public void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate,
+            PlasticThreadOperationDelegate progressUpdateDelegate)
+        {
+            Execute(
+                delegate
+                {
+                    threadOperationDelegate();
+                    progressUpdateDelegate();
+                },
+                afterOperationDelegate);
+        }
+
         Exception mException;
     }
 }

@@ -52,5 +52,18 @@ namespace Codice.Client.Common
 
         const string WORKSPACE_SERVER_KEY = "WorkspaceServer";
         const string DEFAULT_SERVER = "localhost:8087";
+
+        public ServerProfile GetDefaultProfile()
+        {
+            ServerProfile result = new ServerProfile();
+            result.Server = GetDefaultServer();
+            return result;
+        }
+
+        public string GetCurrentWorkspace()
+        {
+            return ConfigurationManager.GetEntry(
+                ClientConfigData.CLIENT_CONFIG_FILE, ClientConfigData.DEFAULT_WORKSPACE_KEY);
+        }
     }
 }

@@ -21,6 +21,6 @@ namespace Codice.Client.Common
         }
 
         public const string CLIENT_CONFIG_FILE = "client.conf";
-        const string DEFAULT_WORKSPACE_KEY = "DefaultWorkspace";
+        public const string DEFAULT_WORKSPACE_KEY = "DefaultWorkspace";
     }
 }

@@ -1,9 +1,22 @@
 using Codice.CM.Common;
 
-namespace PlasticGui.WorkspaceWindow.Sync
+using PlasticGui.WorkspaceWindow.Sync;
+
+namespace PlasticGui
 {
     public static class SyncViewActions
     {
+        public static void CreateaSyncView(
+            string syncViewName,
+            string sourceRepSpec,
+            string targetRepSpec)
+        {
+            CreateaSyncView(
+                syncViewName,
+                RepositorySpec.Parse(sourceRepSpec),
+                RepositorySpec.Parse(targetRepSpec));
+        }
+
         public static void CreateaSyncView(
             string syncViewName,
             RepositorySpec source,
