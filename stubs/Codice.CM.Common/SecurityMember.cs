@@ -1,7 +1,17 @@
-// Stand-in for SecurityMember of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for SecurityMember of the client core (Codice.CM.Common): a user or group of a server.
 namespace Codice.CM.Common
 {
     public class SecurityMember
     {
+        public readonly SEID Seid;
+        public readonly string Name;
+        public readonly bool IsGroup;
+
+        public SecurityMember(SEID seid, string name, bool isGroup)
+        {
+            Seid = seid;
+            Name = name;
+            IsGroup = isGroup;
+        }
     }
 }

@@ -19,6 +19,11 @@ namespace Codice.CM.Server
             return new SEID(GetUserName());
         }
 
+        public SEID[] GetUsers()
+        {
+            return new SEID[] { GetCurrentUser() };
+        }
+
         public string GetUserName(SEID seid)
         {
             return seid == null ? string.Empty : seid.Data;

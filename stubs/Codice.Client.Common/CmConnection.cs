@@ -36,7 +36,7 @@ namespace Codice.Client.Common
 
         public ISecurityHandler GetSecurityHandler(string server)
         {
-            throw new NotSupportedException("GetSecurityHandler is not stood in");
+            return new SecurityHandler(server);
         }
 
         public IOperationsHandler GetOperationsHandler()

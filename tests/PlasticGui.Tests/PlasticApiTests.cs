@@ -115,6 +115,8 @@ namespace PlasticGui.Tests
             ResolvedUser user = mApi.GetCurrentUser(mServer);
 
             Assert.Equal(Environment.UserName, user.Name);
+            Assert.Equal(user.Seid, Assert.Single(mApi.GetUsers(mServer, string.Empty)).Seid);
+            Assert.Equal(user.Seid, mApi.GetSeidFromName(mServer, Environment.UserName, false));
         }
 
         static List<string> GetNames(QueryResult result)
