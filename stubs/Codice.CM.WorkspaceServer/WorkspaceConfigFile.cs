@@ -1,4 +1,4 @@
-// Stand-in for WorkspaceConfigFile of the workspace server (Codice.CM.WorkspaceServer): configuration files kept in a workspace's metadata folder.
+// Stand-in for WorkspaceConfigFile of the workspace server (Codice.CM.WorkspaceServer): where a workspace keeps its metadata and configuration files.
 using System.IO;
 
 using Codice.CM.Common;
@@ -9,7 +9,12 @@ namespace Codice.CM.WorkspaceServer
     {
         public static string GetWkConfigFile(WorkspaceInfo wkInfo, string fileName)
         {
-            return Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, fileName);
+            return Path.Combine(GetInsideWkConfigPath(wkInfo.ClientPath), fileName);
+        }
+
+        public static string GetInsideWkConfigPath(string wkPath)
+        {
+            return Path.Combine(wkPath, WorkspaceStore.METADATA_FOLDER);
         }
     }
 }

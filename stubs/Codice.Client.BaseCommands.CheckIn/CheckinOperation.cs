@@ -5,14 +5,13 @@ using System.Collections.Generic;
 using Codice.CM.Common;
 using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
-using Codice.Client.Common;
 using Codice.Client.GameUI.Checkin;
 
 namespace Codice.Client.BaseCommands.CheckIn
 {
     public class CheckinOperation : ICheckinOperation, IPartialCheckinOperation
     {
-        public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool arg3, bool arg4, out string resultComment, out List<ItemError> errors)
+        public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool bKeepCheckouts, bool bProcessAllMerges, out string resultComment, out List<ItemError> errors)
         {
             throw new NotSupportedException("Checkin is not stood in");
         }

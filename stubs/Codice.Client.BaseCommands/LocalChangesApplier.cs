@@ -3,14 +3,12 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
-using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands
 {
     public class LocalChangesApplier
     {
-        public LocalChangesApplierResult ApplyLocalChanges(List<ChangeInfo> changes, ChangeTypes typesToApply, bool arg2)
+        public LocalChangesApplierResult ApplyLocalChanges(List<ChangeInfo> changes, ChangeTypes typesToApply, bool bCheckLocks)
         {
             throw new NotSupportedException("ApplyLocalChanges is not stood in");
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands
 {
@@ -15,7 +14,7 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("GetChangeMatches is not stood in");
         }
 
-        public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, object build)
+        public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, MovedMatchingOptions matchingOptions)
         {
             throw new NotSupportedException("GetChanges is not stood in");
         }

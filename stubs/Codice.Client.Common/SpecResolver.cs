@@ -1,11 +1,8 @@
 // Stand-in for SpecResolver of the client core (Codice.Client.Common), which is not part of this project.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
-using Codice.Client.Commands;
-using Codice.Client.Common;
 
 namespace Codice.Client.Common
 {
@@ -16,7 +13,7 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");
         }
 
-        public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> arg1)
+        public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> revSpecs)
         {
             throw new NotSupportedException("GetRevisionInfosFromSpec is not stood in");
         }
