@@ -31,6 +31,22 @@ namespace Codice.CM.Client.Differences
             return mElements[index];
         }
 
+        // The text of the lines from 'from' to 'to' (both included, from 0).
+        public string GetTextRange(int from, int to)
+        {
+            System.Text.StringBuilder result = new System.Text.StringBuilder();
+            for (int i = System.Math.Max(from, 0); i <= to && i < mContent.Lines.Count; i++)
+                result.Append(mContent.Lines[i]);
+            return result.ToString();
+        }
+
+        internal List<string> GetLines(int start, int count)
+        {
+            if (mElements.Count != mContent.Lines.Count)
+                return null;
+            return mContent.Lines.GetRange(start, count);
+        }
+
         public bool Equals(IDiffComparable other)
         {
             DiffComparableContent content = other as DiffComparableContent;

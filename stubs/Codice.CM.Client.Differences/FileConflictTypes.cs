@@ -3,6 +3,13 @@ namespace Codice.CM.Client.Differences
 {
     public enum FileConflictTypes
     {
-        Contents
+        Contents,
+        ModifiedModified,
+        ModifiedDeleted,
+        NonAutomatic,
+        Manual,
+        NoSrcNoDstConflictLines,
+        SrcMovedDifferencesBlock,
+        Unidentified
     }
 }

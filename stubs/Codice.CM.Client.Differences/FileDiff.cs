@@ -25,6 +25,67 @@ namespace Codice.CM.Client.Differences
             return result > maxAllowedChangesPerUnit ? -1 : result;
         }
 
+        public static DiffCollection CalculateTextDifferences(TextFile left, TextFile right)
+        {
+            return CalculateTextDifferences(left, right, left.ComparisonMethod);
+        }
+
+        public static DiffCollection CalculateTextDifferences(
+            TextFile left, TextFile right, ComparisonMethodTypes method)
+        {
+            return TextDiffInfoCalculator.CalculateDifferences(
+                left.ToComparable(method), right.ToComparable(method), method);
+        }
+
+        public static List<DifferencesBlock> GenerateDifferencesBlock(DiffCollection differences)
+        {
+            return TextDiffInfoCalculator.GenerateDifferencesBlock(differences);
+        }
+
+        // The lines deleted in one block and added in another one (the same number of them, at
+        // least minLines, and no more than errorRate of them different), as MoveBlocks.
+        public static System.Collections.IList GetMoveInfo(
+            List<DifferencesBlock> blocks, ComparisonMethodTypes method, double errorRate, int minLines)
+        {
+            List<MoveBlock> result = new List<MoveBlock>();
+            foreach (DifferencesBlock from in blocks)
+            {
+                List<ItemDiff> deleted = from.Differences.FindAll(d => d.DiffType == DifferenceType.Deleted);
+                if (deleted.Count < minLines)
+                    continue;
+
+                foreach (DifferencesBlock to in blocks)
+                {
+                    if (to == from)
+                        continue;
+
+                    List<ItemDiff> added = to.Differences.FindAll(d => d.DiffType == DifferenceType.Added);
+                    if (added.Count != deleted.Count || !AreSimilar(deleted, added, method, errorRate))
+                        continue;
+
+                    result.Add(new MoveBlock(
+                        new DifferenceRange(deleted[0].BasePosition, deleted[deleted.Count - 1].BasePosition),
+                        new DifferenceRange(added[0].ComparePosition, added[added.Count - 1].ComparePosition)));
+                    break;
+                }
+            }
+            return result;
+        }
+
+        static bool AreSimilar(
+            List<ItemDiff> deleted, List<ItemDiff> added, ComparisonMethodTypes method, double errorRate)
+        {
+            int different = 0;
+            for (int i = 0; i < deleted.Count; i++)
+            {
+                string oldLine = DiffComparableContent.GetKey((string)deleted[i].OldData ?? string.Empty, method);
+                string newLine = DiffComparableContent.GetKey((string)added[i].NewData ?? string.Empty, method);
+                if (oldLine.Trim() != newLine.Trim())
+                    different++;
+            }
+            return different <= deleted.Count * errorRate;
+        }
+
         internal static IList<object> Elements(IDiffComparable comparable)
         {
             List<object> result = new List<object>(comparable.NumElements);

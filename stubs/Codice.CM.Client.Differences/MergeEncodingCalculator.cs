@@ -17,5 +17,14 @@ namespace Codice.CM.Client.Differences
 
             return baseEncoding ?? srcEncoding ?? dstEncoding;
         }
+
+        // The encoding of a contributor file: the one it declares (a BOM), else the default one.
+        public static Encoding GetContributorEncoding(string fileName, Encoding defaultEncoding)
+        {
+            Encoding detected = Codice.Client.Common.EncodingManager.GetEncoding(fileName);
+            if (detected != null && detected.GetPreamble().Length > 0)
+                return detected;
+            return defaultEncoding ?? detected;
+        }
     }
 }

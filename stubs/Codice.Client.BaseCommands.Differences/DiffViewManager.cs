@@ -1,6 +1,7 @@
 // Stand-in for DiffViewManager of the client core (Codice.Client.BaseCommands.Differences), which is not part of this project.
 using System;
 
+using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Common;
 using Codice.Client.Commands;

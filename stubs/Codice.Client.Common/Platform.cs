@@ -1,5 +1,6 @@
 // Stand-in for Platform of the client core (Codice.Client.Common), which is not part of this project.
 using System;
+using System.IO;
 
 namespace Codice.Client.Common
 {
@@ -8,6 +9,17 @@ namespace Codice.Client.Common
         public static string GetHomePath()
         {
             throw new NotSupportedException("GetHomePath is not stood in");
+        }
+
+        public static bool IsSymlink(string path)
+        {
+            FileInfo info = new FileInfo(path);
+            return info.Exists && info.LinkTarget != null;
+        }
+
+        public static string GetSymlinkTarget(string path)
+        {
+            return new FileInfo(path).LinkTarget;
         }
     }
 }

@@ -3,5 +3,16 @@ namespace Codice.Utils
 {
     public class CancelToken
     {
+        public bool IsCancelled()
+        {
+            return mbCancelled;
+        }
+
+        public void Cancel()
+        {
+            mbCancelled = true;
+        }
+
+        bool mbCancelled;
     }
 }

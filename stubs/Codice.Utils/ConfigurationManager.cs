@@ -95,6 +95,12 @@ namespace Codice.Utils
             throw new NotSupportedException("GetInt is not stood in");
         }
 
+        public static long GetLong(string configFile, string key, long defaultValue)
+        {
+            long result;
+            return long.TryParse(GetEntry(configFile, key), out result) ? result : defaultValue;
+        }
+
         public static void SetEntry(string configFile, string cLOUD_ORGANIZATION_KEY, string defaultCloudServer)
         {
             throw new NotSupportedException("SetEntry is not stood in");

@@ -8,8 +8,7 @@ using Codice.Client.Common;
 using Codice.CM.Client.Differences.Graphic;
 
 using Codice.CM.SemanticMerge.Gui.Model;
-using Codice.CM.SemanticMerge.Diff;
-using Codice.CM.SemanticMerge.Tree;
+using static Codice.CM.SemanticMerge.Tree;
 
 using XDiffGui.Semantic;
 using Codice.Tree;

@@ -5,7 +5,6 @@ using System.IO;
 using Codice.Utils;
 using Codice.CM.SemanticMerge;
 using Codice.CM.SemanticMerge.Gui.Model;
-using Codice.PathAndFilterUtils;
 using Codice.Tree;
 using log4net;
 

@@ -38,6 +38,41 @@ namespace Codice.CM.Client.Differences.Merge
             return result;
         }
 
+        public static ConflictCollection GenerateConflictsFromOne(
+            List<DifferencesBlock> blocks, bool isSourceContributor)
+        {
+            List<DifferencesBlock> none = new List<DifferencesBlock>();
+            return isSourceContributor ?
+                GenerateConflictsFromBoth(blocks, none, true) :
+                GenerateConflictsFromBoth(none, blocks, true);
+        }
+
+        // Every changed block is a conflict of the merge; the ones both contributors changed can't
+        // be merged automatically, and neither can any of them for a manual resolution.
+        public static ConflictCollection GenerateFileMerge(
+            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks,
+            MergeResolutionType resolutionType, bool bSplitConflictBlock)
+        {
+            ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, true);
+            result.Conflicts.Sort(new ByBasePosition());
+            foreach (FileConflict conflict in result.Conflicts)
+            {
+                bool both = conflict.SrcDifferencesBlocks.Count > 0 && conflict.DstDifferencesBlocks.Count > 0;
+                if (both || resolutionType == MergeResolutionType.Manual)
+                    conflict.Type = FileConflictTypes.NonAutomatic;
+            }
+            return result;
+        }
+
+        class ByBasePosition : System.Collections.IComparer
+        {
+            public int Compare(object x, object y)
+            {
+                return ((FileConflict)x).GetConflictPreviousPosition().CompareTo(
+                    ((FileConflict)y).GetConflictPreviousPosition());
+            }
+        }
+
         static bool Overlap(DifferencesBlock a, DifferencesBlock b)
         {
             int aEnd = System.Math.Max(a.EndBasePosition, a.InitialBasePosition);

@@ -6,6 +6,7 @@ using Codice.CM.SemanticMerge.Gui.Model.Sync;
 using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.Tree;
+using XDiffGui.Semantic;
 
 namespace Codice.CM.SemanticMerge.Gui.Model
 {

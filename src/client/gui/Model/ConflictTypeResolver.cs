@@ -3,8 +3,6 @@ using System.Text;
 using Codice.CM.SemanticMerge;
 using Codice.Tree;
 using XDiffGui.Semantic;
-using Codice.CM.SemanticMerge.Gui.Configuration;
-using Codice.CM.SemanticMerge.Gui.Controllers;
 namespace Codice.CM.SemanticMerge.Gui.Model
 {
     public class ConflictTypeResolver

@@ -1,6 +1,4 @@
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.Gui.Controllers;
-using Codice.Client.Common.TreeGrid;
 using Codice.Tree;
 
 namespace Codice.CM.SemanticMerge.Gui.Model

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Codice.CM.SemanticMerge;
+using Codice.Tree;
 
 namespace Codice.CM.SemanticMerge.Gui.Model
 {

@@ -5,7 +5,7 @@ using System.Text;
 
 using Codice.Client.Common;
 using Codice.CM.Client.Differences;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.CM.Client.Differences.Merge;
 using Codice.CM.Client.Differences.Graphic;
 
@@ -98,7 +98,7 @@ namespace MergetoolGui.Merge
             string[] args, bool validateArgs)
         {
             StringDictionary parsedArgs = CommandLineArguments.ParseCommands(
-                args);
+                args, 0);
 
             MergeToolInfo info = GetMergeToolInfo(
                 parsedArgs, validateArgs);

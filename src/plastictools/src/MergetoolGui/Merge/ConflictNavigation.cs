@@ -11,13 +11,13 @@ namespace MergetoolGui.Merge
 
         public ConflictNavigation()
         {
-            mConflicts = new System.Collections.Generic.List<Codice.CM.Client.Differences.Merge.ConflictManagerInfo>();
+            mConflicts = new System.Collections.Generic.List<ConflictManagerInfo>();
             mUnSolvedConflictsIndexes = new System.Collections.Generic.List<int>();
             mNumNotAutomaticConflicts = 0;
         }
 
         public void UpdateConflicts(
-            System.Collections.Generic.List<Codice.CM.Client.Differences.Merge.ConflictManagerInfo> conflicts,
+            System.Collections.Generic.List<ConflictManagerInfo> conflicts,
             System.Collections.Generic.List<int> unSolvedConflictsIndexes)
         {
             mConflicts = conflicts;
@@ -67,7 +67,7 @@ namespace MergetoolGui.Merge
 
         public MarkAsSolvedResult SolveIndirectConflict(int lineChanged)
         {
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict = null;
+            ConflictManagerInfo conflict = null;
             for (int i = 0; i < mConflicts.Count; i++)
             {
                 conflict = mConflicts[i];
@@ -112,7 +112,7 @@ namespace MergetoolGui.Merge
             return IsConflictUnSolved(currentConflict);
         }
 
-        public bool IsConflictUnSolved(Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict)
+        public bool IsConflictUnSolved(ConflictManagerInfo conflict)
         {
             if (!(conflict.Conflict.Type == Codice.CM.Client.Differences.FileConflictTypes.Manual))
             {
@@ -131,14 +131,14 @@ namespace MergetoolGui.Merge
             return false;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo FirstConflict()
+        public ConflictManagerInfo FirstConflict()
         {
             if (NumConflicts == 0)
                 return null;
 
             mInConflict = true;
             mCurrentConflict = 0;
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict;
+            ConflictManagerInfo conflict;
             if (mConflicts.Count > 0)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -152,12 +152,12 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo PreviousConflict()
+        public ConflictManagerInfo PreviousConflict()
         {
             if (NumConflicts == 0)
                 return null;
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict;
+            ConflictManagerInfo conflict;
             if (mInConflict)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -175,9 +175,9 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo GoToConflict(Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict)
+        public ConflictManagerInfo GoToConflict(ConflictManagerInfo conflict)
         {
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflictFound = null;
+            ConflictManagerInfo conflictFound = null;
             int foundIndex = -1;
             for (int i = 0; i < mConflicts.Count; i++)
             {
@@ -197,14 +197,14 @@ namespace MergetoolGui.Merge
             return conflictFound;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo FirstManualConflict()
+        public ConflictManagerInfo FirstManualConflict()
         {
             if (NumNotAutomaticConflicts == 0)
                 return null;
 
             for (int i = 0; i < mConflicts.Count; i++)
             {
-                Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict = mConflicts[i];
+                ConflictManagerInfo conflict = mConflicts[i];
                 if (!conflict.Conflict.Type.Equals(Codice.CM.Client.Differences.FileConflictTypes.Manual))
                     continue;
 
@@ -217,12 +217,12 @@ namespace MergetoolGui.Merge
             return null;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo PreviousUnsolvedConflict()
+        public ConflictManagerInfo PreviousUnsolvedConflict()
         {
             if (NumNotAutomaticConflicts == 0)
                 return null;
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict = null;
+            ConflictManagerInfo conflict = null;
             if (mInConflict)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -235,7 +235,7 @@ namespace MergetoolGui.Merge
             mInConflict = true;
             for (int i = CurrentConflict - 1; i >= 0; i--)
             {
-                Codice.CM.Client.Differences.Merge.ConflictManagerInfo candidateConflict = mConflicts[i];
+                ConflictManagerInfo candidateConflict = mConflicts[i];
                 if (!candidateConflict.Conflict.Type.Equals(Codice.CM.Client.Differences.FileConflictTypes.Manual))
                     continue;
 
@@ -248,12 +248,12 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo NextUnsolvedConflict()
+        public ConflictManagerInfo NextUnsolvedConflict()
         {
             if (NumNotAutomaticConflicts == 0)
                 return null;
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict = null;
+            ConflictManagerInfo conflict = null;
             if (mInConflict)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -266,7 +266,7 @@ namespace MergetoolGui.Merge
             mInConflict = true;
             for (int i = CurrentConflict + 1; i < mConflicts.Count; i++)
             {
-                Codice.CM.Client.Differences.Merge.ConflictManagerInfo candidateConflict = mConflicts[i];
+                ConflictManagerInfo candidateConflict = mConflicts[i];
                 if (!candidateConflict.Conflict.Type.Equals(Codice.CM.Client.Differences.FileConflictTypes.Manual))
                     continue;
 
@@ -279,12 +279,12 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo NextConflict()
+        public ConflictManagerInfo NextConflict()
         {
             if (NumConflicts == 0)
                 return null;
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict;
+            ConflictManagerInfo conflict;
             if (mInConflict)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -302,12 +302,12 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo LastConflict()
+        public ConflictManagerInfo LastConflict()
         {
             if (NumConflicts == 0)
                 return null;
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict;
+            ConflictManagerInfo conflict;
             if (mInConflict)
             {
                 conflict = mConflicts[CurrentConflict];
@@ -321,7 +321,7 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo GetCurrentConflict()
+        public ConflictManagerInfo GetCurrentConflict()
         {
             if (!mInConflict)
                 return null;
@@ -330,14 +330,14 @@ namespace MergetoolGui.Merge
             return conflict;
         }
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo ConflictOfVirtualLine(int virtualLine)
+        public ConflictManagerInfo ConflictOfVirtualLine(int virtualLine)
         {
             if (mConflicts == null || mConflicts.Count == 0)
             {
                 return null;
             }
 
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo manager = null;
+            ConflictManagerInfo manager = null;
             int currentConflictTemporal = CurrentConflict;
             if (virtualLine == mVirtualLine)
             {
@@ -450,7 +450,7 @@ namespace MergetoolGui.Merge
         private System.Collections.Generic.List<int>
             mUnSolvedConflictsIndexes;
 
-        private System.Collections.Generic.List<Codice.CM.Client.Differences.Merge.ConflictManagerInfo>
+        private System.Collections.Generic.List<ConflictManagerInfo>
             mConflicts;
     }
 }

@@ -6,25 +6,25 @@ namespace MergetoolGui.Merge
         public bool BaseSelected;
         public bool DestinationSelected;
 
-        public Codice.CM.Client.Differences.Merge.ConflictManagerInfo Conflict;
+        public ConflictManagerInfo Conflict;
 
         public ConflictState(
-            Codice.CM.Client.Differences.Merge.ConflictManagerInfo conflict)
+            ConflictManagerInfo conflict)
         {
             Conflict = conflict;
-            foreach (Codice.CM.Client.Differences.Merge.ContributorManagerInfo contributor in conflict.Contributors)
+            foreach (ContributorManagerInfo contributor in conflict.Contributors)
             {
-                if (contributor.Type == Codice.CM.Client.Differences.Diff.ContributorTypes.Source)
+                if (contributor.Type == Codice.CM.Client.Differences.Graphic.ContributorTypes.Source)
                 {
                     SourceSelected = contributor.Selected;
                 }
 
-                if (contributor.Type == Codice.CM.Client.Differences.Diff.ContributorTypes.Base)
+                if (contributor.Type == Codice.CM.Client.Differences.Graphic.ContributorTypes.Base)
                 {
                     BaseSelected = contributor.Selected;
                 }
 
-                if (contributor.Type == Codice.CM.Client.Differences.Diff.ContributorTypes.Destination)
+                if (contributor.Type == Codice.CM.Client.Differences.Graphic.ContributorTypes.Destination)
                 {
                     DestinationSelected = contributor.Selected;
                 }

@@ -13,7 +13,7 @@ namespace MergetoolGui.Merge
             }
             catch (System.Exception ex)
             {
-                Codice.Client.Common.Threading.ExceptionsHandler.
+                Codice.Client.Common.ExceptionsHandler.
                     DisplayException(ex);
                 return false;
             }

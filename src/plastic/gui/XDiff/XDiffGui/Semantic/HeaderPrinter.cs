@@ -12,14 +12,11 @@ namespace XDiffGui.Semantic
             Language currentLanguage = language;
             switch(currentLanguage)
             {
-                case Language.JAVA:
-                case Language.CSHARP:
-                case Language.VBNET:
+                case Language.Java:
+                case Language.CSharp:
+                case Language.VB:
                     return new UMLHeaderPrinter();
-                case Language.JAVASCRIPT:
-                case Language.RPGLE:
-                case Language.COBOL:
-                case Language.AL:
+                case Language.External:
                 default:
                     return new IdentifierHeaderPrinter();
             }

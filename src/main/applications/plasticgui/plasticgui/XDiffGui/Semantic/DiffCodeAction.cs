@@ -1,7 +1,9 @@
 using Codice.CM.SemanticMerge;
+using Codice.Tree;
 using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 using MergetoolGui;

@@ -8,7 +8,6 @@ using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Client.Differences.Merge;
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.Differences;
 using MergetoolGui.Merge;
 using Codice.Tree;
 using XDiffGui;
@@ -945,7 +944,7 @@ namespace Codice.CM.SemanticMerge.Gui.Model
                 return !source;
 
             return movedMovedConflict.ConflictResolutionOption ==
-                (source ? ConflictResolutionOptions.Source : ConflictResolutionOptions.Destination);
+                (source ? ResolveConflictAction.KeepSource : ResolveConflictAction.KeepDestination);
         }
 
         void GenerateRegionsForModifiedModifiedConflicts(
@@ -1449,7 +1448,7 @@ namespace Codice.CM.SemanticMerge.Gui.Model
             return mSrcOperationsDiscarded.Contains(diff);
         }
 
-        static ComparisonMethodTypes mComparisonMethod = ComparisonMethodTypes.PlainText;
+        static ComparisonMethodTypes mComparisonMethod = ComparisonMethodTypes.RecognizeAll;
 
         readonly Dictionary<long, DiffChanged> mSrcModifiedDifferencesCache;
         readonly Dictionary<long, DiffChanged> mDstModifiedDifferencesCache;

@@ -1,0 +1,10 @@
+namespace Codice.CM.SemanticMerge.Gui.Model.Sync
+{
+    public enum SyncDeclarationFrom
+    {
+        Source,
+        Base,
+        Destination,
+        Result
+    }
+}

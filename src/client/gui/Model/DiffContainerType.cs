@@ -1,0 +1,8 @@
+namespace Codice.CM.SemanticMerge.Gui.Model
+{
+    public enum DiffContainerType
+    {
+        Source,
+        Destination
+    }
+}

@@ -1,0 +1,9 @@
+namespace Codice.CM.SemanticMerge.Gui.Model
+{
+    public enum DifferenceAction
+    {
+        Diff,
+        Match,
+        Unmatch
+    }
+}

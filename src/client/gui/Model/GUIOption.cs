@@ -1,0 +1,40 @@
+namespace Codice.CM.SemanticMerge.Gui.Model
+{
+    public enum GUIOption
+    {
+        BaseFileSelection,
+        Diff,
+        DisplayAboutWindow,
+        DisplayConfigurationWindow,
+        DstDiffTab,
+        DstFileSelection,
+        ExplainMoveMove,
+        GroupUnchangedSelection,
+        HideUnchangedSelection,
+        KeepBoth,
+        KeepDestination,
+        KeepSource,
+        Merge,
+        MultifileCurrentFilePanel,
+        PendingConflictsTab,
+        ProcessAllMerges,
+        Rename,
+        RestartDiffOption,
+        RestartMergeOption,
+        ResultTextBox,
+        RunTextDiffOption,
+        RunTextMergeOption,
+        SaveAndExit,
+        ShowMergeInfoOption,
+        ShowUnchangedSelection,
+        SrcDiffTab,
+        SrcFileSelection,
+        TwoWayMerge,
+        VisualDiffControl,
+        VisualDiffOption,
+        VisualDiffWindow,
+        VisualMergeWindow,
+        ZoomInOption,
+        ZoomOutOption
+    }
+}

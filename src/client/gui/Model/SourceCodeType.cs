@@ -1,0 +1,10 @@
+namespace Codice.CM.SemanticMerge.Gui.Model
+{
+    public enum SourceCodeType
+    {
+        Source,
+        Base,
+        Destination,
+        Result
+    }
+}

@@ -1,0 +1,7 @@
+namespace Codice.CM.SemanticMerge.Gui.Controller
+{
+    public interface IManualEditionSaver
+    {
+        void SaveResultFileManualEdition(string resultText);
+    }
+}

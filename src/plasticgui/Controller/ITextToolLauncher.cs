@@ -1,0 +1,7 @@
+namespace Codice.CM.SemanticMerge.Gui.Controller
+{
+    public interface ITextToolLauncher
+    {
+        void LaunchTextTool();
+    }
+}

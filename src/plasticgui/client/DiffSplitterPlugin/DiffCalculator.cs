@@ -1,0 +1,6 @@
+namespace XDiffGui
+{
+    public static class DiffCalculator
+    {
+    }
+}

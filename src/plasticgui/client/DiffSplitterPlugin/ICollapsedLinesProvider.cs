@@ -1,0 +1,7 @@
+namespace XDiffGui
+{
+    public interface ICollapsedLinesProvider
+    {
+        int GetCollapsedLineNumber(int line);
+    }
+}

@@ -1,0 +1,16 @@
+namespace Codice.CM.SemanticMerge.Gui
+{
+    public enum ConflictAction
+    {
+        SetSourceAsResult,
+        SetDestinationAsResult,
+        SetResult,
+        Diff,
+        ExplainMoveMove,
+        ShowDivergentMove,
+        ViewConflictOnResult,
+        ViewMoveSrcOnResult,
+        ViewMoveDstOnResult,
+        CreateNewFile
+    }
+}

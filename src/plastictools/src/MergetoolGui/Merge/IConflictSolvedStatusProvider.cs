@@ -1,0 +1,7 @@
+namespace MergetoolGui.Merge
+{
+    public interface IConflictSolvedStatusProvider
+    {
+        bool IsConflictUnsolved(ConflictManagerInfo conflict);
+    }
+}

@@ -1,0 +1,9 @@
+namespace MergetoolGui.Merge
+{
+    public enum MarkAsSolvedResult
+    {
+        NoConflict,
+        Marked,
+        IndirectMarked
+    }
+}

@@ -1,0 +1,9 @@
+namespace MergetoolGui.Merge
+{
+    public enum TextBoxContributor
+    {
+        Left,
+        Base,
+        Right
+    }
+}

@@ -1,0 +1,12 @@
+namespace XDiffGui.Semantic
+{
+    public enum DiffIconType
+    {
+        None,
+        Added,
+        Deleted,
+        Changed,
+        Moved,
+        Renamed
+    }
+}

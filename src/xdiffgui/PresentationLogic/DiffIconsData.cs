@@ -1,0 +1,10 @@
+using Codice.CM.Client.Differences;
+
+namespace XDiffGui.Semantic
+{
+    public class DiffIconsData
+    {
+        public string Extension;
+        public ComparisonMethodTypes ComparisonMethod;
+    }
+}

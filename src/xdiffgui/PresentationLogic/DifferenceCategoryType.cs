@@ -1,0 +1,12 @@
+namespace XDiffGui.Semantic
+{
+    public enum DifferenceCategoryType
+    {
+        Added,
+        Deleted,
+        Changed,
+        Moved,
+        Renamed,
+        MultiFileMoved
+    }
+}

@@ -1,0 +1,9 @@
+using Codice.CM.SemanticMerge;
+
+namespace XDiffGui.Semantic
+{
+    public interface IDiffIconConflictInfoCalculator
+    {
+        DiffIconConflictInfo GetConflictInfo(Difference diff);
+    }
+}

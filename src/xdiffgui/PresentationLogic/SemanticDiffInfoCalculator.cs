@@ -1,0 +1,6 @@
+namespace XDiffGui.Semantic
+{
+    public static class SemanticDiffInfoCalculator
+    {
+    }
+}

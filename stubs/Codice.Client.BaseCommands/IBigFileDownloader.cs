@@ -1,7 +1,0 @@
-// Stand-in for IBigFileDownloader of the client core (Codice.Client.BaseCommands), which is not part of this project.
-namespace Codice.Client.BaseCommands
-{
-    public interface IBigFileDownloader
-    {
-    }
-}
