@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.CM.Client.Differences.Graphic;
+using Codice.CM.SemanticMerge;
+using Codice.CM.SemanticMerge.Gui;
+using Codice.CM.SemanticMerge.Gui.Controller;
+using Codice.CM.SemanticMerge.Gui.Model;
+using Codice.Tree;
+using Xunit;
+
+using static PlasticGui.Tests.SemanticEngineTests;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class SemanticMergeModelTests
+    {
+        readonly string mDir = Path.Combine(Path.GetTempPath(), "semmodel-" + Guid.NewGuid().ToString("N"));
+
+        internal static MergeController Merge(string dir, string src, string dst)
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "base.cs"), Base);
+            File.WriteAllText(Path.Combine(dir, "src.cs"), src);
+            File.WriteAllText(Path.Combine(dir, "dst.cs"), dst);
+
+            SemanticToolInfo toolInfo = CommandLineInfoParser.GetSemanticToolInfo(
+                new SemanticCommandLineArguments(new string[] {
+                    "-s=" + Path.Combine(dir, "src.cs"), "-d=" + Path.Combine(dir, "dst.cs"),
+                    "-b=" + Path.Combine(dir, "base.cs"), "-r=" + Path.Combine(dir, "result.cs") }, 0));
+
+            MergeController controller = new MergeController(
+                toolInfo,
+                ParserUtils.InitParser(toolInfo.FileLanguage, toolInfo.ParserRunnerInfo, toolInfo.IsExternalParserLogEnabled),
+                ColorConfiguration.Value,
+                new Automatic3WayMergeExecutor());
+            controller.BuildMergeSource();
+            controller.BuildSrcDiffs();
+            controller.BuildDstDiffs();
+            controller.CalculateMerge();
+            controller.CalculateMergeDrawing();
+            return controller;
+        }
+
+        internal static string BothChanged(string count, string remove)
+        {
+            return Replace(Replace(Base, "return 1;", count), "void Remove(int item) { }", remove);
+        }
+
+        [Fact]
+        public void ConflictListIsBuiltAndNavigatedFromAMerge()
+        {
+            MergeController controller = Merge(mDir,
+                BothChanged("return 2;", "void Remove(int item) { item--; }"),
+                BothChanged("return 3;", "void Remove(int item) { item++; }"));
+
+            List<ConflictContainer> containers = controller.GetConflictContainers();
+            Assert.Equal(2, containers.Count);
+            Assert.Contains("Count", containers[0].Header);
+            Assert.Contains("Remove", containers[1].Header);
+            Assert.Equal(ConflictType.ChangedBothContributors,
+                ConflictTypeResolver.GetConflictKind(containers[0].ConflictList[0]));
+            Assert.False(string.IsNullOrEmpty(
+                ConflictTypeResolver.GetConflictDescription(containers[0].ConflictList[0])));
+
+            ConflictNavigation navigation = new ConflictNavigation();
+            navigation.UpdateConflicts(containers, controller.DrawingInfo.Mapping, controller.GetResultTree());
+            Assert.Same(containers[0], navigation.FirstConflict());
+            Assert.Same(containers[1], navigation.NextConflict());
+            Assert.Same(containers[1], navigation.NextConflict());
+            Assert.Same(containers[0], navigation.PreviousConflict());
+
+            controller.DoMerge(containers[1].ConflictList[0], "        void Remove(int item) { item--; }\n");
+            Assert.Equal(1, controller.NumUnsolvedConflicts);
+            Assert.Null(navigation.NextUnsolvedConflict());
+            Assert.Same(containers[0], navigation.SelectConflict());
+        }
+    }
+}
