@@ -7,6 +7,7 @@ using Codice.CM.SemanticMerge;
 using Codice.CM.SemanticMerge.Gui;
 using Codice.CM.SemanticMerge.Gui.Controller;
 using Codice.CM.SemanticMerge.Gui.Model;
+using Codice.CM.SemanticMerge.Gui.Model.Sync;
 using Codice.Tree;
 using Xunit;
 
@@ -76,6 +77,46 @@ namespace PlasticGui.Tests
             Assert.Equal(1, controller.NumUnsolvedConflicts);
             Assert.Null(navigation.NextUnsolvedConflict());
             Assert.Same(containers[0], navigation.SelectConflict());
+        }
+
+        [Fact]
+        public void PanesAreSynchronisedOnTheDeclarationRanges()
+        {
+            MergeController controller = Merge(mDir,
+                Replace(BothChanged("return 2;", "void Remove(int item) { }"),
+                    "        void Add", "        int Size() { return 0; }\n        void Add"),
+                BothChanged("return 3;", "void Remove(int item) { }"));
+
+            ThreeWayVirtualLinesMapping mapping = controller.DrawingInfo.Mapping;
+            Assert.Equal(mapping.Base.Count, mapping.Src.Count);
+            Assert.Equal(mapping.Base.Count, mapping.Dst.Count);
+
+            ContributorDeclarationRanges countRanges = DeclarationRangesCalculatorByConflict
+                .GetContributorDeclarationRanges(controller.GetConflictContainers()[0].ConflictList[0], mapping);
+            Assert.Equal(6, countRanges.Source.StartLine);
+            Assert.Equal(6, countRanges.Base.StartLine);
+            Assert.Equal(6, countRanges.Destination.StartLine);
+
+            ContributorDeclarationRanges removeRanges;
+            ResultDeclarationRange resultRange;
+            DeclarationRangesCalculatorByLine.GetDeclarationRanges(controller.GetFileTrees(), mapping,
+                SyncDeclarationFrom.Source, 14, out removeRanges, out resultRange);
+            Assert.Equal("Remove", removeRanges.Declaration.Identifier);
+            Assert.Equal(13, removeRanges.Source.StartLine);
+            Assert.Equal(12, removeRanges.Base.StartLine);
+            Assert.Equal(12, removeRanges.Destination.StartLine);
+            Assert.Equal("Remove", resultRange.Declaration.Identifier);
+
+            int syncLine = DeclarationSynchronizerCalculator.GetSyncLinePosition(
+                removeRanges.Source, removeRanges.Base, removeRanges.Destination);
+            Assert.Equal(5, syncLine);
+            Assert.Equal(9, DeclarationSynchronizerCalculator.GetSyncTopLinePosition(14, syncLine));
+
+            int sizeLine = mapping.Src.IndexOf(9);
+            Assert.Equal(0, mapping.Base[sizeLine]);
+            Assert.Equal(0, mapping.Dst[sizeLine]);
+            Assert.Equal(8, XDiffGui.TopLineSynchronizer.GetPhysicalTopLine(mapping.Base, sizeLine, true));
+            Assert.Equal(9, XDiffGui.TopLineSynchronizer.GetPhysicalTopLine(mapping.Src, sizeLine, true));
         }
     }
 }

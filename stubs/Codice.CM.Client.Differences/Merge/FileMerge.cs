@@ -7,10 +7,14 @@ namespace Codice.CM.Client.Differences.Merge
     public static class FileMerge
     {
         // Each group of source and destination blocks whose base lines overlap is a conflict
-        // (with bIncludeNonConflicts, the blocks that only one side changed are conflicts too).
+        // (Contents); a block only one side changed is a conflict without conflicting lines. With
+        // inverseFileMerge the source blocks are taken as the destination ones and the other way round.
         public static ConflictCollection GenerateConflictsFromBoth(
-            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks, bool bIncludeNonConflicts)
+            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks, bool inverseFileMerge)
         {
+            if (inverseFileMerge)
+                return GenerateConflictsFromBoth(dstBlocks, srcBlocks, false);
+
             ConflictCollection result = new ConflictCollection();
             List<DifferencesBlock> pendingDst = new List<DifferencesBlock>(dstBlocks);
 
@@ -19,22 +23,19 @@ namespace Codice.CM.Client.Differences.Merge
                 List<DifferencesBlock> overlapping = pendingDst.FindAll(dst => Overlap(src, dst));
                 pendingDst.RemoveAll(overlapping.Contains);
 
-                if (overlapping.Count == 0 && !bIncludeNonConflicts)
-                    continue;
-
                 result.Conflicts.Add(new FileConflict {
-                    Type = FileConflictTypes.Contents,
+                    Type = overlapping.Count == 0 ? FileConflictTypes.NoSrcNoDstConflictLines : FileConflictTypes.Contents,
                     SrcDifferencesBlocks = new List<DifferencesBlock> { src },
                     DstDifferencesBlocks = overlapping });
             }
 
-            if (bIncludeNonConflicts)
-                foreach (DifferencesBlock dst in pendingDst)
-                    result.Conflicts.Add(new FileConflict {
-                        Type = FileConflictTypes.Contents,
-                        SrcDifferencesBlocks = new List<DifferencesBlock>(),
-                        DstDifferencesBlocks = new List<DifferencesBlock> { dst } });
+            foreach (DifferencesBlock dst in pendingDst)
+                result.Conflicts.Add(new FileConflict {
+                    Type = FileConflictTypes.NoSrcNoDstConflictLines,
+                    SrcDifferencesBlocks = new List<DifferencesBlock>(),
+                    DstDifferencesBlocks = new List<DifferencesBlock> { dst } });
 
+            result.Conflicts.Sort(new ByBasePosition());
             return result;
         }
 
@@ -42,9 +43,7 @@ namespace Codice.CM.Client.Differences.Merge
             List<DifferencesBlock> blocks, bool isSourceContributor)
         {
             List<DifferencesBlock> none = new List<DifferencesBlock>();
-            return isSourceContributor ?
-                GenerateConflictsFromBoth(blocks, none, true) :
-                GenerateConflictsFromBoth(none, blocks, true);
+            return GenerateConflictsFromBoth(blocks, none, !isSourceContributor);
         }
 
         // Every changed block is a conflict of the merge; the ones both contributors changed can't
@@ -53,8 +52,7 @@ namespace Codice.CM.Client.Differences.Merge
             List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks,
             MergeResolutionType resolutionType, bool bSplitConflictBlock)
         {
-            ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, true);
-            result.Conflicts.Sort(new ByBasePosition());
+            ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, false);
             foreach (FileConflict conflict in result.Conflicts)
             {
                 bool both = conflict.SrcDifferencesBlocks.Count > 0 && conflict.DstDifferencesBlocks.Count > 0;
