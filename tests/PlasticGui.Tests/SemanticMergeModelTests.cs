@@ -9,6 +9,7 @@ using Codice.CM.SemanticMerge.Gui.Controller;
 using Codice.CM.SemanticMerge.Gui.Model;
 using Codice.CM.SemanticMerge.Gui.Model.Sync;
 using Codice.Tree;
+using XDiffGui.Semantic;
 using Xunit;
 
 using static PlasticGui.Tests.SemanticEngineTests;
@@ -117,6 +118,39 @@ namespace PlasticGui.Tests
             Assert.Equal(0, mapping.Dst[sizeLine]);
             Assert.Equal(8, XDiffGui.TopLineSynchronizer.GetPhysicalTopLine(mapping.Base, sizeLine, true));
             Assert.Equal(9, XDiffGui.TopLineSynchronizer.GetPhysicalTopLine(mapping.Src, sizeLine, true));
+        }
+
+        [Fact]
+        public void MergeDrawingInfoMarksConflictsChangesAndIcons()
+        {
+            MergeController controller = Merge(mDir,
+                Replace(BothChanged("return 2;", "void Remove(int item) { }"),
+                    "Console.WriteLine(item);", "Console.WriteLine(item + 1);"),
+                Replace(BothChanged("return 3;", "void Remove(int item) { }"),
+                    "        void Remove(int item) { }\n", ""));
+
+            DrawingInfo drawingInfo = controller.DrawingInfo;
+            ArgbColor conflictColor = ColorConfiguration.Value.MergeManualConflictColor;
+            Assert.Contains(drawingInfo.MergeRegions.Src, r => r.InitialLine == 6 && conflictColor.Equals(r.BorderColor));
+            Assert.Contains(drawingInfo.MergeRegions.Dst, r => r.InitialLine == 6 && conflictColor.Equals(r.BorderColor));
+            Assert.Contains(drawingInfo.MergeRegions.Src, r => r.InitialLine == 9 && r.EndLine == 10 && r.BorderColor == null);
+            Assert.Contains(drawingInfo.MergeRegions.Base, r => r.InitialLine == 12 && r.EndLine == 14);
+            Assert.Contains(drawingInfo.MergeRegions.Dst, r => r.InitialLine == 12 && r.IsSingleLineRegion);
+            Assert.Contains(0, drawingInfo.Mapping.Dst);
+
+            Assert.Contains(drawingInfo.MergeIcons.Src, i => i.IconType == DiffIconType.Changed && i.Declaration.Identifier == "Add");
+            Assert.Contains(drawingInfo.MergeIcons.Result, i => i.IconType == DiffIconType.Changed && i.Declaration.Identifier == "Count");
+
+            XDiffGui.Drawing.TextBoxDrawingInfo baseDrawingInfo = TextBoxDrawingInfoCalculator.CalculateTextBoxDrawingInfo(
+                drawingInfo.MergeRegions.Base, drawingInfo.InsideLineRegions.Base, drawingInfo.Mapping.Base);
+            Assert.Equal(conflictColor, baseDrawingInfo.GetTextRegion(6).BorderColor);
+            Assert.NotNull(baseDrawingInfo.GetTextRegion(13));
+            Assert.Null(baseDrawingInfo.GetTextRegion(2));
+
+            ResultRegionsUpdater.AddLines(
+                drawingInfo.MergeRegions.Result, drawingInfo.InsideLineRegions.Result, 8, 0, 2);
+            Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 11 && r.EndLine == 12);
+            Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 6 && r.EndLine == 7);
         }
     }
 }
