@@ -1,5 +1,5 @@
 // Stand-in for the client's difference viewer (Codice.CM.Client.Differences.Graphic): the coloured
-// ranges inside changed lines (the whole line for an added or deleted one; the part between the
+// ranges inside changed lines (lines from 0) (the whole line for an added or deleted one; the part between the
 // common start and end for a changed one).
 using System.Collections.Generic;
 
@@ -43,13 +43,13 @@ namespace Codice.CM.Client.Differences.Graphic
 
         static string GetLine(IDiffComparable file, int line)
         {
-            if (line < 1 || line > file.NumElements)
+            if (line < 0 || line >= file.NumElements)
                 return string.Empty;
 
             TextFile textFile = file as TextFile;
             string text = textFile != null ?
-                textFile.GetString(line - 1) :
-                ((DiffComparableContent)file).GetTextRange(line - 1, line - 1);
+                textFile.GetString(line) :
+                ((DiffComparableContent)file).GetTextRange(line, line);
             return text.TrimEnd('\r', '\n');
         }
 

@@ -15,7 +15,7 @@ namespace Codice.CM.Client.Differences
         {
             int result = int.MaxValue;
             foreach (DifferencesBlock block in AllBlocks())
-                result = System.Math.Min(result, block.InitialBasePosition);
+                result = System.Math.Min(result, block.GetBaseLinesBefore());
             return result == int.MaxValue ? 0 : result;
         }
 

@@ -34,8 +34,10 @@ namespace Codice.CM.Client.Differences
         {
             return differences.ConvertAll(d => new DifferencesBlock
             {
-                InitialBasePosition = d.LeftStart, EndBasePosition = d.LeftStart + d.LeftLength - 1,
-                InitialComparePosition = d.RightStart, EndComparePosition = d.RightStart + d.RightLength - 1,
+                InitialBasePosition = d.LeftLength > 0 ? d.LeftStart + 1 : d.LeftStart,
+                EndBasePosition = d.LeftStart + d.LeftLength - (d.LeftLength > 0 ? 0 : 1),
+                InitialComparePosition = d.RightLength > 0 ? d.RightStart + 1 : d.RightStart,
+                EndComparePosition = d.RightStart + d.RightLength - (d.RightLength > 0 ? 0 : 1),
                 Differences = LineDifferences(d)
             });
         }
@@ -51,7 +53,7 @@ namespace Codice.CM.Client.Differences
             int right = 0;
             foreach (DifferencesBlock block in differences)
             {
-                int unchanged = block.InitialBasePosition - left;
+                int unchanged = block.GetBaseLinesBefore() - left;
                 left = MappingUtils.AddLinesToMapping(result.OriginalMapping.Left, left, unchanged);
                 right = MappingUtils.AddLinesToMapping(result.OriginalMapping.Right, right, unchanged);
 

@@ -133,7 +133,7 @@ namespace PlasticGui.Tests
             ArgbColor conflictColor = ColorConfiguration.Value.MergeManualConflictColor;
             Assert.Contains(drawingInfo.MergeRegions.Src, r => r.InitialLine == 6 && conflictColor.Equals(r.BorderColor));
             Assert.Contains(drawingInfo.MergeRegions.Dst, r => r.InitialLine == 6 && conflictColor.Equals(r.BorderColor));
-            Assert.Contains(drawingInfo.MergeRegions.Src, r => r.InitialLine == 9 && r.EndLine == 10 && r.BorderColor == null);
+            Assert.Contains(drawingInfo.MergeRegions.Src, r => r.InitialLine == 10 && r.EndLine == 11 && r.BorderColor == null);
             Assert.Contains(drawingInfo.MergeRegions.Base, r => r.InitialLine == 12 && r.EndLine == 14);
             Assert.Contains(drawingInfo.MergeRegions.Dst, r => r.InitialLine == 12 && r.IsSingleLineRegion);
             Assert.Contains(0, drawingInfo.Mapping.Dst);
@@ -149,7 +149,7 @@ namespace PlasticGui.Tests
 
             ResultRegionsUpdater.AddLines(
                 drawingInfo.MergeRegions.Result, drawingInfo.InsideLineRegions.Result, 8, 0, 2);
-            Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 11 && r.EndLine == 12);
+            Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 12 && r.EndLine == 13);
             Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 6 && r.EndLine == 7);
         }
     }

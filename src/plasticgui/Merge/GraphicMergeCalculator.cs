@@ -171,7 +171,7 @@ namespace MergetoolGui.Merge
         {
             int end = conflict.GetConflictPreviousPosition();
             foreach (DifferencesBlock block in AllBlocks(conflict))
-                end = Math.Max(end, block.EndBasePosition + 1);
+                end = Math.Max(end, block.EndBasePosition);
             return end;
         }
 

@@ -19,7 +19,7 @@ namespace XDiffGui.Semantic
 
             foreach (DifferencesBlock block in differencesBlocks)
             {
-                int unchanged = block.InitialBasePosition - (left - leftStartLine + 1);
+                int unchanged = block.GetBaseLinesBefore() - (left - leftStartLine + 1);
                 left = MappingUtils.AddLinesToMapping(result.Left, left, unchanged);
                 right = MappingUtils.AddLinesToMapping(result.Right, right, unchanged);
 

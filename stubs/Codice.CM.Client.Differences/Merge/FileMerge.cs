@@ -71,11 +71,19 @@ namespace Codice.CM.Client.Differences.Merge
             }
         }
 
+        // Base lines are taken as gaps from 0: a block covers the gaps of its lines, an empty one
+        // the gap it comes after; blocks touching an empty one overlap it.
         static bool Overlap(DifferencesBlock a, DifferencesBlock b)
         {
-            int aEnd = System.Math.Max(a.EndBasePosition, a.InitialBasePosition);
-            int bEnd = System.Math.Max(b.EndBasePosition, b.InitialBasePosition);
-            return a.InitialBasePosition <= bEnd && b.InitialBasePosition <= aEnd;
+            int aLow = a.GetBaseLinesBefore();
+            int aHigh = System.Math.Max(a.EndBasePosition, aLow);
+            int bLow = b.GetBaseLinesBefore();
+            int bHigh = System.Math.Max(b.EndBasePosition, bLow);
+
+            if (aLow == aHigh || bLow == bHigh)
+                return aLow <= bHigh && bLow <= aHigh;
+
+            return aLow < bHigh && bLow < aHigh;
         }
     }
 }
