@@ -74,6 +74,8 @@ namespace PlasticGui.Tests
             Assert.Same(containers[1], navigation.NextConflict());
             Assert.Same(containers[0], navigation.PreviousConflict());
 
+            Assert.Equal("1,1", ConflictsSizeCalculator.GetConflictsSizeStr(controller.MergeResult.GetUnsolvedConflicts()));
+
             controller.DoMerge(containers[1].ConflictList[0], "        void Remove(int item) { item--; }\n");
             Assert.Equal(1, controller.NumUnsolvedConflicts);
             Assert.Null(navigation.NextUnsolvedConflict());

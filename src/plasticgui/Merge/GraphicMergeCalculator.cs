@@ -26,8 +26,8 @@ namespace MergetoolGui.Merge
         }
 
         // The three panes and the result aligned: the lines no one changed are in all of them; a
-        // conflict only one contributor changed (or both the same way) takes its lines into the
-        // result; one both changed leaves the result empty until a contributor is chosen.
+        // conflict only one contributor changed takes its lines into the result; one both changed
+        // leaves the result empty until a contributor is chosen.
         // Real lines are numbered from 1 and virtual lines from 0.
         public static MergeDrawingInfo GenerateMergeInfo(
             ConflictCollection conflicts,
@@ -72,7 +72,7 @@ namespace MergetoolGui.Merge
                 int virtualFirst = mapping.Base.Count;
 
                 bool bothChanged = HasBlocks(conflict.SrcDifferencesBlocks) && HasBlocks(conflict.DstDifferencesBlocks);
-                bool isSolved = conflict.Type != FileConflictTypes.NonAutomatic;
+                bool isSolved = conflict.Type == FileConflictTypes.NoSrcNoDstConflictLines;
                 bool takeSrc = isSolved && HasBlocks(conflict.SrcDifferencesBlocks);
                 bool takeDst = isSolved && !takeSrc;
 

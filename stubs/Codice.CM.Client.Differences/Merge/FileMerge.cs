@@ -46,8 +46,8 @@ namespace Codice.CM.Client.Differences.Merge
             return GenerateConflictsFromBoth(blocks, none, !isSourceContributor);
         }
 
-        // Every changed block is a conflict of the merge; the ones both contributors changed can't
-        // be merged automatically, and neither can any of them for a manual resolution.
+        // Every changed block is a conflict of the merge; the ones both contributors changed need
+        // the user (Manual).
         public static ConflictCollection GenerateFileMerge(
             List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks,
             MergeResolutionType resolutionType, bool bSplitConflictBlock)
@@ -55,9 +55,8 @@ namespace Codice.CM.Client.Differences.Merge
             ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, false);
             foreach (FileConflict conflict in result.Conflicts)
             {
-                bool both = conflict.SrcDifferencesBlocks.Count > 0 && conflict.DstDifferencesBlocks.Count > 0;
-                if (both || resolutionType == MergeResolutionType.Manual)
-                    conflict.Type = FileConflictTypes.NonAutomatic;
+                if (conflict.Type == FileConflictTypes.Contents)
+                    conflict.Type = FileConflictTypes.Manual;
             }
             return result;
         }
