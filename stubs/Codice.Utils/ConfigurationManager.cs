@@ -114,6 +114,12 @@ namespace Codice.Utils
                 configFile : UserConfigFolder.GetConfigFile(configFile);
         }
 
+        public static long GetLong(string configFile, string key, long defaultValue)
+        {
+            long result;
+            return long.TryParse(GetEntry(configFile, key), out result) ? result : defaultValue;
+        }
+
         static readonly Dictionary<string, Dictionary<string, string>> mEntriesByFile =
             new Dictionary<string, Dictionary<string, string>>();
         static readonly object mLock = new object();
