@@ -14,5 +14,15 @@ namespace Codice.Client.Common
         {
             throw new NotSupportedException("GetWorkspacePathFromCmPath is not stood in");
         }
+
+        public static string CmPathFromWorkspacePath(string fullPath, string wkPath)
+        {
+            string relative = System.IO.Path.GetRelativePath(wkPath, fullPath);
+
+            if (relative == ".")
+                return "/";
+
+            return "/" + relative.Replace(System.IO.Path.DirectorySeparatorChar, '/');
+        }
     }
 }

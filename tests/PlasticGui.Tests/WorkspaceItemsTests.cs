@@ -4,6 +4,7 @@ using System.IO;
 
 using Codice.CM.Common;
 using PlasticGui;
+using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
 using PlasticGui.WorkspaceWindow.Items;
 using PlasticGui.WorkspaceWindow.Open;
 using Xunit;
@@ -56,6 +57,25 @@ namespace PlasticGui.Tests
             Assert.Equal("\"" + file + "\"", processArguments);
             Assert.Equal(new[] { "game@remote:8087" }, AnnotateOnServerDataStore.GetStoredServers("game@local:8087"));
             Assert.Empty(AnnotateOnServerDataStore.GetStoredServers("other@local:8087"));
+        }
+
+        [Fact]
+        public void FilePlasticLinkOfAWorkspaceFileIsRecognizedAndReadBack()
+        {
+            string file = WriteFile(Path.Combine("src", "main file.cs"), "class A { }");
+            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
+
+            string link = GluonGui.WorkspaceWindow.Views.GetFilePlasticLink.From(
+                mWkInfo.ClientPath, repSpec, "3", file);
+
+            Assert.True(IsFilePlasticLink.FromArgs(link));
+            Assert.False(IsFilePlasticLink.FromArgs("plastic://" + repSpec.Server + "/repos/game"));
+
+            Uri uri = new Uri(link);
+            Assert.Equal("/src/main file.cs", IsFilePlasticLink.GetPathFromUri(uri));
+            Assert.Equal("3", IsFilePlasticLink.GetChangesetFromUri(uri));
+            Assert.Null(IsFilePlasticLink.GetBranchFromUri(uri));
+            Assert.Equal(repSpec.ToString(), CreateRepSpecFromUri.GetRepSpecFromUri(uri).ToString());
         }
 
         string WriteFile(string relativePath, string content)
