@@ -15,5 +15,11 @@ namespace Codice.Client.Commands.Xlinks
         public bool IsUnresolved;
 
         public long ChangesetId;
+
+        public static bool IsUnresolvedClientXlink(Xlink xlink)
+        {
+            ClientXlink clientXlink = xlink as ClientXlink;
+            return clientXlink != null && clientXlink.IsUnresolved;
+        }
     }
 }

@@ -1,12 +1,15 @@
-// Stand-in for WorkspaceTreeLoader of the client core (Codice.Client.Commands), which is not part of this project.
+// Stand-in for WorkspaceTreeLoader of the client core (Codice.Client.Commands): the children of a workspace directory, controlled and private.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Mount;
+using Codice.CM.WorkspaceServer;
 using Codice.Client.Commands.Tree;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
+using Codice.Client.GameUI.Trees;
 
 namespace Codice.Client.Commands
 {
@@ -24,7 +27,39 @@ namespace Codice.Client.Commands
 
         public static List<ConfigurationTreeNode> GetChildren(WorkspaceInfo wkInfo, MountPoint mount, string path, bool bOnlyControlled, FsReader fsReader)
         {
-            throw new NotSupportedException("GetChildren is not stood in");
+            Dictionary<string, RevisionInfo> tree = WorkspaceLoadedTree.Get(wkInfo);
+            string serverPath = WorkspaceLoadedTree.GetServerPath(wkInfo, path);
+
+            List<ConfigurationTreeNode> result = new List<ConfigurationTreeNode>();
+
+            if (tree.ContainsKey(serverPath))
+            {
+                ConfigurationTreeNode node = LocalTreeLoader.BuildNode(tree, serverPath, string.Empty);
+                if (node.Children != null)
+                    result.AddRange(node.Children);
+            }
+
+            if (bOnlyControlled || !Directory.Exists(path))
+                return result;
+
+            foreach (string entry in Directory.EnumerateFileSystemEntries(path))
+            {
+                string name = Path.GetFileName(entry);
+
+                if (WorkspaceLoadedTree.IsMetadata(wkInfo, entry)
+                    || result.Exists(child => child.Name == name))
+                    continue;
+
+                PrivateConfigurationTreeNode privateNode = new PrivateConfigurationTreeNode();
+                privateNode.Name = name;
+                privateNode.IsDirectory = Directory.Exists(entry);
+                privateNode.Mount = mount;
+                privateNode.Children = privateNode.IsDirectory ? new List<ConfigurationTreeNode>() : null;
+                result.Add(privateNode);
+            }
+
+            result.Sort((x, y) => string.CompareOrdinal(x.Name, y.Name));
+            return result;
         }
     }
 }

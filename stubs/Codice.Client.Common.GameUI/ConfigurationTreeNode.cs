@@ -1,4 +1,8 @@
-// Stand-in for ConfigurationTreeNode of the client core (Codice.Client.Common.GameUI), which is not part of this project.
+// Stand-in for ConfigurationTreeNode of the client core (Codice.Client.Common.GameUI): an item of a Gluon workspace tree,
+// controlled (with its loaded revision) or private.
+using System.Collections.Generic;
+
+using Codice.CM.Common;
 using Codice.CM.Common.Mount;
 
 namespace Codice.Client.Common.GameUI
@@ -9,5 +13,16 @@ namespace Codice.Client.Common.GameUI
 
         public MountPoint Mount;
 
+        public string Name;
+
+        public bool IsDirectory;
+
+        public bool IsLoaded;
+
+        public RevisionInfo RevInfo;
+
+        public object Xlink;
+
+        public List<ConfigurationTreeNode> Children;
     }
 }

@@ -24,5 +24,31 @@ namespace Codice.Client.Common
 
             return "/" + relative.Replace(System.IO.Path.DirectorySeparatorChar, '/');
         }
+
+        public static string GetWorkspaceRelativePath(string wkPath, string path)
+        {
+            string relative = System.IO.Path.GetRelativePath(wkPath, path);
+            return relative == "." ? string.Empty : relative;
+        }
+
+        public static string ConcatWorkspacePath(string path, string relativePath)
+        {
+            return ConcatWorkspacePath(path, relativePath, System.IO.Path.DirectorySeparatorChar);
+        }
+
+        public static string ConcatWorkspacePath(string path, string relativePath, char directorySeparatorChar)
+        {
+            if (string.IsNullOrEmpty(relativePath))
+                return path;
+
+            return path.TrimEnd(directorySeparatorChar) + directorySeparatorChar
+                + relativePath.TrimStart(directorySeparatorChar);
+        }
+
+        public static string GetParentDirectory(string cmPath)
+        {
+            int index = cmPath.TrimEnd('/').LastIndexOf('/');
+            return index <= 0 ? "/" : cmPath.Substring(0, index);
+        }
     }
 }

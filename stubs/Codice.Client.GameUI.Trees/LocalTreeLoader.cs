@@ -1,8 +1,10 @@
-// Stand-in for LocalTreeLoader of the client core (Codice.Client.GameUI.Trees), which is not part of this project.
+// Stand-in for LocalTreeLoader of the client core (Codice.Client.GameUI.Trees): the tree of the items a workspace has loaded.
 using System;
+using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;
+using Codice.CM.WorkspaceServer;
 using Codice.Client.Common.GameUI;
 
 namespace Codice.Client.GameUI.Trees
@@ -16,7 +18,37 @@ namespace Codice.Client.GameUI.Trees
 
         public static ConfigurationTreeNode GetLocalConfigurationTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetLocalConfigurationTree is not stood in");
+            Dictionary<string, RevisionInfo> tree = WorkspaceLoadedTree.Get(wkInfo);
+            return BuildNode(tree, "/", wkInfo.Name);
+        }
+
+        internal static ConfigurationTreeNode BuildNode(
+            Dictionary<string, RevisionInfo> tree, string serverPath, string name)
+        {
+            RevisionInfo revInfo = tree[serverPath];
+
+            ConfigurationTreeNode result = new ConfigurationTreeNode();
+            result.Name = name;
+            result.RevInfo = revInfo;
+            result.IsLoaded = true;
+            result.IsDirectory = revInfo.Type == EnumRevisionType.Directory;
+
+            if (!result.IsDirectory)
+                return result;
+
+            result.Children = new List<ConfigurationTreeNode>();
+            string prefix = serverPath == "/" ? "/" : serverPath + "/";
+
+            foreach (string path in tree.Keys)
+            {
+                if (path == serverPath || !path.StartsWith(prefix) || path.IndexOf('/', prefix.Length) >= 0)
+                    continue;
+
+                result.Children.Add(BuildNode(tree, path, path.Substring(prefix.Length)));
+            }
+
+            result.Children.Sort((x, y) => string.CompareOrdinal(x.Name, y.Name));
+            return result;
         }
     }
 }

@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Codice.Client.Common;
 using Codice.CM.Common;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
 using PlasticGui.WorkspaceWindow.Items;
+using PlasticGui.WorkspaceWindow.Items.Menu;
 using PlasticGui.WorkspaceWindow.Open;
 using Xunit;
 
@@ -76,6 +79,81 @@ namespace PlasticGui.Tests
             Assert.Equal("3", IsFilePlasticLink.GetChangesetFromUri(uri));
             Assert.Null(IsFilePlasticLink.GetBranchFromUri(uri));
             Assert.Equal(repSpec.ToString(), CreateRepSpecFromUri.GetRepSpecFromUri(uri).ToString());
+        }
+
+        [Fact]
+        public void GluonSearchFindsPrivateItemsOnlyWhenAskedAndSortsThem()
+        {
+            WriteFile(Path.Combine("src", "Main.cs"), "class Main { }");
+            WriteFile(Path.Combine("src", "util", "Helper.cs"), "class Helper { }");
+            WriteFile(Path.Combine("docs", "main.md"), "# main");
+
+            SearchProviderFactory factory = new SearchProviderFactory(mWkInfo);
+            factory.SetSearchProvider(new LocalConfigurationTreeNodeSearcher(mWkInfo));
+
+            List<ConfigurationTreeSearchResult> controlled = Search(
+                factory.GetSearchProvider(SearchType.ExcludePrivate), "main*");
+            List<ConfigurationTreeSearchResult> all = Search(
+                factory.GetSearchProvider(SearchType.IncludePrivate), "main*");
+            all.Sort(new SearchResultsComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ContainerFolderColumn), false));
+
+            Assert.Empty(controlled);
+            Assert.Equal(new[] { "Main.cs", "main.md" }, all.ConvertAll(r => r.Name));
+            Assert.Equal(new[] { "src", "docs" }, all.ConvertAll(r => r.Parameters[0]));
+            Assert.Equal(
+                new[] { "Helper.cs" },
+                Search(factory.GetSearchProvider(SearchType.IncludePrivate), Path.Combine("src", "util", "*"))
+                    .ConvertAll(r => r.Name));
+
+            SelectedSearchResultsInfo info = SelectedSearchResultsInfo.Build(mWkInfo, all);
+            Assert.True(info.IsAnyPrivateSelected);
+            Assert.Equal(SearchResultsMenuOperations.None, SearchResultsMenuUpdater.GetAvailableMenuOperations(info));
+        }
+
+        [Fact]
+        public void SearchMenuOffersCheckoutOnlyForCheckedinFiles()
+        {
+            SelectedSearchResultsInfo checkedin = new SelectedSearchResultsInfo
+            {
+                SelectedCount = 1, IsCheckedinEverySelected = true
+            };
+            SelectedSearchResultsInfo checkedout = new SelectedSearchResultsInfo
+            {
+                SelectedCount = 2, IsAnyCheckedoutSelected = true, IsCheckedoutEverySelected = true
+            };
+
+            Assert.Equal(
+                SearchResultsMenuOperations.Update | SearchResultsMenuOperations.Checkout |
+                SearchResultsMenuOperations.LockAndCheckout,
+                SearchResultsMenuUpdater.GetAvailableMenuOperations(checkedin));
+            Assert.Equal(
+                SearchResultsMenuOperations.Update | SearchResultsMenuOperations.Checkin |
+                SearchResultsMenuOperations.UndoCheckout,
+                SearchResultsMenuUpdater.GetAvailableMenuOperations(checkedout));
+        }
+
+        static List<ConfigurationTreeSearchResult> Search(ISearchProvider provider, string pattern)
+        {
+            SearchResultsCollector collector = new SearchResultsCollector();
+            provider.StartSearch(pattern, collector);
+            return collector.Results;
+        }
+
+        class SearchResultsCollector : ISearchNotifier
+        {
+            internal readonly List<ConfigurationTreeSearchResult> Results =
+                new List<ConfigurationTreeSearchResult>();
+
+            bool ISearchNotifier.IsCancelled()
+            {
+                return false;
+            }
+
+            void ISearchNotifier.NotifySearchResult(PathSearchResult result)
+            {
+                Results.Add((ConfigurationTreeSearchResult)result);
+            }
         }
 
         string WriteFile(string relativePath, string content)

@@ -1,6 +1,5 @@
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
-using Codice.Client.GameUI.History;
 using Codice.Client.GameUI.Trees;
 using Codice.CM.Common;
 

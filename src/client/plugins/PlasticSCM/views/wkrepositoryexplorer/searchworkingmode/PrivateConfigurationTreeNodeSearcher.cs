@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 using Codice.Client.GameUI.Trees;

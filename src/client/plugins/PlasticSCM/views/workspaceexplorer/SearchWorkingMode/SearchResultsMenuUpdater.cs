@@ -1,4 +1,3 @@
-using Codice.Client.Common.Menu;
 using Codice.Client.Common.GameUI;
 using PlasticGui.WorkspaceWindow.Items.Menu;
 

@@ -1,0 +1,17 @@
+// Stand-in for CloakedFilesFilter of the client core (Codice.Client.BaseCommands): tells whether a path is filtered by the Cloaked rules of its workspace.
+using Codice.Client.BaseCommands.Config;
+
+namespace Codice.Client.BaseCommands
+{
+    public class CloakedFilesFilter
+    {
+        public CloakedFilesFilter(IGlobalConfig globalConfig, bool bUseCache)
+        {
+        }
+
+        public bool IsCloaked(string fullPath)
+        {
+            return FilterRules.Matches(FilterTypes.Cloaked, fullPath);
+        }
+    }
+}
