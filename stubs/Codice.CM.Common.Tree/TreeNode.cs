@@ -1,7 +1,28 @@
-// Stand-in for TreeNode of the client core (Codice.CM.Common.Tree), which is not part of this project.
+// Stand-in for TreeNode of the client core (Codice.CM.Common.Tree): an item of a changeset's tree with its revision.
+using System.Collections.Generic;
+
 namespace Codice.CM.Common.Tree
 {
     public class TreeNode
     {
+        public TreeNode(string name, RevisionInfo revInfo)
+        {
+            Name = name;
+            RevInfo = revInfo;
+        }
+
+        public bool IsDirectory()
+        {
+            return RevInfo.Type == EnumRevisionType.Directory;
+        }
+
+        public bool HasChildren
+        {
+            get { return Children.Count > 0; }
+        }
+
+        public readonly string Name;
+        public readonly RevisionInfo RevInfo;
+        public readonly List<TreeNode> Children = new List<TreeNode>();
     }
 }

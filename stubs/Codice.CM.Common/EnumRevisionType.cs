@@ -11,6 +11,7 @@ namespace Codice.CM.Common
         TYPE_ITEM,
         Text,
         Xml,
-        enDirectory
+        enDirectory,
+        enLink
     }
 }

@@ -3,22 +3,20 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class RevisionInfo
+    public class RevisionInfo : RepObjectInfo
     {
-        public long Id;
-        public SEID Owner;
-        public DateTime LocalTimeStamp;
-
         public long ItemId;
 
         public long Changeset;
 
         public EnumRevisionType Type;
 
-        public RepId RepId;
-
         public long ParentId;
 
         public bool CheckedOut;
+
+        public long BranchId;
+
+        public long Size;
     }
 }

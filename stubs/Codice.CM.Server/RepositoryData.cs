@@ -26,6 +26,7 @@ namespace Codice.CM.Server
             root.Owner = new SEID(owner);
             root.LocalTimeStamp = main.LocalTimeStamp;
             root.RepId = info.Id;
+            root.BranchId = main.Id;
 
             Dictionary<string, RevisionInfo> rootTree = new Dictionary<string, RevisionInfo>();
             rootTree.Add("/", root);
@@ -286,6 +287,54 @@ namespace Codice.CM.Server
             return result;
         }
 
+        public ChangesetInfo Checkin(
+            BranchInfo branch, string comment, string owner,
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> newContents)
+        {
+            lock (mLock)
+            {
+                long changesetId = mChangesets.Count;
+
+                foreach (KeyValuePair<string, byte[]> content in newContents)
+                {
+                    RevisionInfo previous = tree.ContainsKey(content.Key) ? tree[content.Key] : null;
+                    RevisionInfo revision = NewRevision(
+                        previous == null ? NextId() : previous.ItemId,
+                        content.Value == null ? EnumRevisionType.Directory : EnumRevisionType.Text,
+                        changesetId, owner);
+                    revision.ParentId = previous == null ? -1 : previous.Id;
+                    revision.BranchId = branch.Id;
+                    revision.Size = content.Value == null ? 0 : content.Value.Length;
+                    tree[content.Key] = revision;
+                    mContents[revision.Id] = content.Value;
+                }
+
+                return NewChangeset(branch, branch.Changeset, comment, owner, new ChangesetTree(tree));
+            }
+        }
+
+        public byte[] GetContent(long revisionId)
+        {
+            lock (mLock)
+            {
+                byte[] result;
+                return mContents.TryGetValue(revisionId, out result) ? result : null;
+            }
+        }
+
+        RevisionInfo NewRevision(long itemId, EnumRevisionType type, long changesetId, string owner)
+        {
+            RevisionInfo result = new RevisionInfo();
+            result.Id = NextId();
+            result.ItemId = itemId;
+            result.Type = type;
+            result.Changeset = changesetId;
+            result.Owner = new SEID(owner);
+            result.LocalTimeStamp = DateTime.Now;
+            result.RepId = Info.Id;
+            return result;
+        }
+
         long NextId()
         {
             return ++mLastObjectId;
@@ -297,6 +346,7 @@ namespace Codice.CM.Server
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
+        readonly Dictionary<long, byte[]> mContents = new Dictionary<long, byte[]>();
         readonly object mLock = new object();
     }
 }

@@ -385,7 +385,13 @@ namespace Codice.Client.BaseCommands
 
         public void GetRevisionDataToFile(RepositorySpec repSpec, RevisionInfo revInfo, string tmpFile)
         {
-            throw new NotSupportedException("GetRevisionDataToFile is not stood in");
+            byte[] content = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetContent(revInfo.Id);
+
+            if (content == null)
+                throw new InvalidOperationException(string.Format(
+                    "The revision {0} has no data.", revInfo.Id));
+
+            System.IO.File.WriteAllBytes(tmpFile, content);
         }
 
         public void GetRevisionDatasToFiles(RepositorySpec[] repSpecs, RevisionInfo[] revInfos, string[] tmpFiles)
@@ -400,7 +406,39 @@ namespace Codice.Client.BaseCommands
 
         public TreeContent GetSelectorContent(RepositoryInfo arg0, long changesetId, string path, bool bRecurse)
         {
-            throw new NotSupportedException("GetSelectorContent is not stood in");
+            Dictionary<string, RevisionInfo> tree =
+                GetRepository(arg0).GetTree(changesetId).GetRevisionsByPath();
+
+            if (!tree.ContainsKey(path))
+                throw new InvalidOperationException(string.Format(
+                    "The path '{0}' is not in changeset {1}.", path, changesetId));
+
+            return new SelectorContent(BuildTreeNode(tree, path, string.Empty, bRecurse));
+        }
+
+        static Codice.CM.Common.Tree.TreeNode BuildTreeNode(
+            Dictionary<string, RevisionInfo> tree, string path, string name, bool bRecurse)
+        {
+            Codice.CM.Common.Tree.TreeNode result = new Codice.CM.Common.Tree.TreeNode(name, tree[path]);
+            string prefix = path == "/" ? "/" : path + "/";
+
+            List<string> childPaths = new List<string>();
+            foreach (string childPath in tree.Keys)
+            {
+                if (childPath != path && childPath.StartsWith(prefix) && childPath.IndexOf('/', prefix.Length) < 0)
+                    childPaths.Add(childPath);
+            }
+            childPaths.Sort(StringComparer.Ordinal);
+
+            foreach (string childPath in childPaths)
+            {
+                string childName = childPath.Substring(prefix.Length);
+                result.Children.Add(bRecurse ?
+                    BuildTreeNode(tree, childPath, childName, true) :
+                    new Codice.CM.Common.Tree.TreeNode(childName, tree[childPath]));
+            }
+
+            return result;
         }
 
         public TreeContent GetSelectorContent(string selectorText, string path, bool bRecurse)

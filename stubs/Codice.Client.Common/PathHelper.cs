@@ -18,5 +18,10 @@ namespace Codice.Client.Common
             return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
                 StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
         }
+
+        public static bool IsSameName(string name1, string name2)
+        {
+            return string.Equals(name1, name2, GetPathComparison());
+        }
     }
 }

@@ -50,5 +50,10 @@ namespace Codice.Client.Common
             int index = cmPath.TrimEnd('/').LastIndexOf('/');
             return index <= 0 ? "/" : cmPath.Substring(0, index);
         }
+
+        public static char GetDirectorySeparator(string wkPath)
+        {
+            return System.IO.Path.DirectorySeparatorChar;
+        }
     }
 }

@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
 
 using Codice.Client.Common;
+using Codice.Client.Commands;
 using Codice.CM.Common;
+using Codice.CM.Common.Tree;
+using Codice.CM.Server;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
+using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
 using PlasticGui.WorkspaceWindow.Items.Menu;
 using PlasticGui.WorkspaceWindow.Open;
@@ -154,6 +160,85 @@ namespace PlasticGui.Tests
             {
                 Results.Add((ConfigurationTreeSearchResult)result);
             }
+        }
+
+        [Fact]
+        public void BrowseRepositoryShowsAChangesetTreeAndDownloadsItsRevisions()
+        {
+            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
+            long changeset = CheckinToServer(repSpec, new Dictionary<string, string>
+            {
+                { "/src", null }, { "/src/Main.cs", "class Main { }" }, { "/readme.txt", "hello" }
+            });
+
+            BrowseRepositoryView view = new BrowseRepositoryView();
+            FillBrowseRepositoryView filler = new FillBrowseRepositoryView();
+            filler.FillView(mWkInfo, repSpec, changeset, view, new ProgressControls());
+            filler.LoadQueuedBranches(view);
+
+            BrowseRepositoryTreeNode root = view.Tree.GetRootNode();
+            BrowseRepositoryTreeNode main = BrowseRepositoryTree.SearchChildByExpanding(root, "/src/Main.cs");
+            Assert.Equal(Path.Combine("src", "Main.cs"), main.RelativePath);
+            Assert.Equal(
+                new[] { "Main.cs", "14 bytes", changeset.ToString(), "/main" },
+                new[] { PlasticLocalization.Name.ItemColumn, PlasticLocalization.Name.SizeColumn,
+                        PlasticLocalization.Name.ChangesetColumn, PlasticLocalization.Name.BranchColumn }
+                    .Select(column => BrowseRepositoryInfoView.GetColumnText(
+                        main.Node, repSpec, PlasticLocalization.GetString(column))));
+
+            List<BrowseRepositoryTreeNode> children = new List<BrowseRepositoryTreeNode>(root.Children);
+            children.Sort(new BrowseRepositoryTreeNodeComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ItemColumn)));
+            Assert.Equal(new[] { "src", "readme.txt" }, children.Select(child => child.Node.Name));
+
+            string savedPath = Path.Combine(mTempFolder, "saved.cs");
+            SaveRevisionOperation.SaveRevision(repSpec, savedPath, main.Node.RevInfo, new ProgressControls());
+            Assert.Equal("class Main { }", File.ReadAllText(savedPath));
+
+            OpenOperation.IsUnitTesting = true;
+            OpenRevisionOperation.Open(new List<RepositorySpec> { repSpec }, new List<TreeNode> { main.Node });
+            string downloaded = Path.Combine(Path.GetTempPath(), "Main_" + changeset + ".cs");
+            Assert.Equal("class Main { }", File.ReadAllText(downloaded));
+            File.Delete(downloaded);
+        }
+
+        static long CheckinToServer(RepositorySpec repSpec, Dictionary<string, string> contents)
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            BranchInfo main = repository.GetBranch("/main");
+
+            Dictionary<string, byte[]> newContents = new Dictionary<string, byte[]>();
+            foreach (KeyValuePair<string, string> content in contents)
+                newContents[content.Key] = content.Value == null ? null : Encoding.UTF8.GetBytes(content.Value);
+
+            return repository.Checkin(
+                main, "test data", Environment.UserName,
+                repository.GetTree(main.Changeset).GetRevisionsByPath(), newContents).ChangesetId;
+        }
+
+        class BrowseRepositoryView : FillBrowseRepositoryView.IUpdateView
+        {
+            internal BrowseRepositoryTree Tree;
+
+            void FillBrowseRepositoryView.IUpdateView.UpdateTree(
+                TreeContent treeContent, BrowseRepositoryTree browseRepositoryTree)
+            {
+                Tree = browseRepositoryTree;
+            }
+
+            void FillBrowseRepositoryView.IUpdateView.UpdateBranches()
+            {
+            }
+        }
+
+        class ProgressControls : IProgressControls
+        {
+            public void ShowProgress(string message) { }
+            public void HideProgress() { }
+            public void ShowNotification(string message) { }
+            public void ShowError(string message) { throw new InvalidOperationException(message); }
+            public void ShowWarning(string message) { }
+            public void ShowSuccess(string message) { }
         }
 
         string WriteFile(string relativePath, string content)

@@ -1,6 +1,7 @@
 using System;
 
 using Codice.Client.Commands;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;

@@ -121,7 +121,7 @@ namespace PlasticGui.WorkspaceWindow.BrowseRepository
             if (nSize == 0)
                 return string.Empty;
 
-            return Codice.Client.BaseCommands.BaseServices.GetFileSizeStr(nSize);
+            return BaseServices.GetFileSizeStr(nSize);
         }
 
         static string GetChangeset(TreeNode node)
@@ -133,10 +133,10 @@ namespace PlasticGui.WorkspaceWindow.BrowseRepository
         {
             switch (type)
             {
-                case EnumRevisionType.eBinaryType:  return PlasticLocalization.Name.BinaryFile;
-                case EnumRevisionType.eDirectory: return PlasticLocalization.Name.Directory;
-                case EnumRevisionType.eLink: return PlasticLocalization.Name.LinkFile;
-                case EnumRevisionType.eTextType: return PlasticLocalization.Name.TextFile;
+                case EnumRevisionType.Binary:  return PlasticLocalization.Name.BinaryFile;
+                case EnumRevisionType.Directory: return PlasticLocalization.Name.Directory;
+                case EnumRevisionType.enLink: return PlasticLocalization.Name.LinkFile;
+                case EnumRevisionType.Text: return PlasticLocalization.Name.TextFile;
                 default: return PlasticLocalization.Name.Unknown;
             }
         }

@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.ExternalTools
+{
+    public class ExternalTool
+    {
+        public string Program;
+        public string Arguments;
+    }
+}
