@@ -6,5 +6,7 @@ namespace Codice.CM.Common
     public class QueryResult
     {
         public IList[] Result;
+
+        public RepositoryInfo[] RepInfos;
     }
 }

@@ -1,12 +1,13 @@
-// Stand-in for RemovedRealizationInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for RemovedRealizationInfo of the client core (Codice.CM.Common): an item removed by a changeset, with the
+// revision of its parent directory in that changeset.
 namespace Codice.CM.Common
 {
-    public class RemovedRealizationInfo
+    public class RemovedRealizationInfo : RepObjectInfo
     {
         public RevisionInfo DirRev;
 
         public long ItemId;
 
-        public object[] CmPath;
+        public string CmPath;
     }
 }

@@ -66,7 +66,7 @@ namespace Codice.CM.Server
 
         public RevisionInfo GetRevisionInfo(RepId repId, long fileRevId)
         {
-            throw new NotSupportedException("GetRevisionInfo is not stood in");
+            return GetRepository(repId).FindRevision(fileRevId);
         }
 
         public List<RevisionInfo> GetRevisionsInfo(RepId repId, List<long> revisionIds)
@@ -76,7 +76,7 @@ namespace Codice.CM.Server
 
         public ChildItem[] GetRevisionChildren(RepId repId, long revisionId)
         {
-            throw new NotSupportedException("GetRevisionChildren is not stood in");
+            return GetRepository(repId).GetDirectoryChildren(revisionId);
         }
 
         public LockRule GetLockRule(string name)

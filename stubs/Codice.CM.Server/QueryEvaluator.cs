@@ -1,4 +1,4 @@
-// Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label
+// Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label|removed
 // [where ...] [on repository '...']" from the store, for the fields and operators the GUI's queries use.
 using System;
 using System.Collections;
@@ -24,6 +24,7 @@ namespace Codice.CM.Server
 
             QueryResult result = new QueryResult();
             result.Result = new IList[] { evaluator.Run() };
+            result.RepInfos = new RepositoryInfo[] { repository.Info };
             return result;
         }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.Client.Commands;
 
 namespace Codice.CM.Server
 {
@@ -221,6 +222,8 @@ namespace Codice.CM.Server
                         return new List<RepObjectInfo>(mChangesets);
                     case "label":
                         return new List<RepObjectInfo>(mLabels);
+                    case "removed":
+                        return GetRemovedItems();
                 }
 
                 throw new NotSupportedException(string.Format(
@@ -320,6 +323,102 @@ namespace Codice.CM.Server
                 byte[] result;
                 return mContents.TryGetValue(revisionId, out result) ? result : null;
             }
+        }
+
+        public ChildItem[] GetDirectoryChildren(long dirRevisionId)
+        {
+            lock (mLock)
+            {
+                foreach (KeyValuePair<long, ChangesetTree> changesetTree in mTrees)
+                {
+                    Dictionary<string, RevisionInfo> tree = changesetTree.Value.GetRevisionsByPath();
+
+                    foreach (KeyValuePair<string, RevisionInfo> entry in tree)
+                    {
+                        if (entry.Value.Id != dirRevisionId)
+                            continue;
+
+                        List<ChildItem> result = new List<ChildItem>();
+                        foreach (KeyValuePair<string, RevisionInfo> child in tree)
+                        {
+                            if (GetParentPath(child.Key) != entry.Key)
+                                continue;
+
+                            ChildItem item = new ChildItem();
+                            item.Name = child.Key.Substring(child.Key.LastIndexOf('/') + 1);
+                            item.FileItemId = child.Value.ItemId;
+                            item.FileRevisionId = child.Value.Id;
+                            item.Type = child.Value.Type;
+                            item.IsDirectory = child.Value.Type == EnumRevisionType.Directory;
+                            result.Add(item);
+                        }
+                        return result.ToArray();
+                    }
+                }
+
+                return null;
+            }
+        }
+
+        public RevisionInfo FindRevision(long revisionId)
+        {
+            lock (mLock)
+            {
+                foreach (ChangesetTree changesetTree in mTrees.Values)
+                {
+                    foreach (RevisionInfo revision in changesetTree.GetRevisionsByPath().Values)
+                    {
+                        if (revision.Id == revisionId)
+                            return revision;
+                    }
+                }
+
+                return null;
+            }
+        }
+
+        List<RepObjectInfo> GetRemovedItems()
+        {
+            List<RepObjectInfo> result = new List<RepObjectInfo>();
+
+            foreach (ChangesetInfo changeset in mChangesets)
+            {
+                if (changeset.ParentId < 0)
+                    continue;
+
+                Dictionary<string, RevisionInfo> tree = mTrees[changeset.ChangesetId].GetRevisionsByPath();
+                Dictionary<string, RevisionInfo> parentTree = mTrees[changeset.ParentId].GetRevisionsByPath();
+
+                foreach (KeyValuePair<string, RevisionInfo> entry in parentTree)
+                {
+                    string parentPath = GetParentPath(entry.Key);
+
+                    if (tree.ContainsKey(entry.Key) || parentPath == null || !tree.ContainsKey(parentPath))
+                        continue;
+
+                    RemovedRealizationInfo removed = new RemovedRealizationInfo();
+                    removed.Id = entry.Value.Id;
+                    removed.ItemId = entry.Value.ItemId;
+                    removed.CmPath = entry.Key;
+                    removed.DirRev = tree[parentPath];
+                    removed.Owner = changeset.Owner;
+                    removed.LocalTimeStamp = changeset.LocalTimeStamp;
+                    removed.Comment = changeset.Comment;
+                    removed.RepId = Info.Id;
+                    result.Add(removed);
+                }
+            }
+
+            return result;
+        }
+
+        static string GetParentPath(string path)
+        {
+            if (path == "/")
+                return null;
+
+            int index = path.LastIndexOf('/');
+            return index == 0 ? "/" : path.Substring(0, index);
         }
 
         RevisionInfo NewRevision(long itemId, EnumRevisionType type, long changesetId, string owner)

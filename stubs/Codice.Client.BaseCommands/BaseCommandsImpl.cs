@@ -350,7 +350,24 @@ namespace Codice.Client.BaseCommands
 
         public void UndeleteRevision(RepositorySpec repSpec, RevSpec revSpec, string restorePath)
         {
-            throw new NotSupportedException("UndeleteRevision is not stood in");
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+
+            foreach (RevisionInfo revInfo in repository.GetTree(revSpec.changesetNumber).GetRevisionsByPath().Values)
+            {
+                if (revInfo.ItemId != revSpec.itemId)
+                    continue;
+
+                if (System.IO.File.Exists(restorePath) || System.IO.Directory.Exists(restorePath))
+                    throw new InvalidOperationException(string.Format(
+                        "The path '{0}' already exists.", restorePath));
+
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(restorePath));
+                GetRevisionDataToFile(repSpec, revInfo, restorePath);
+                return;
+            }
+
+            throw new InvalidOperationException(string.Format(
+                "The item {0} is not in changeset {1}.", revSpec.itemId, revSpec.changesetNumber));
         }
 
         public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)

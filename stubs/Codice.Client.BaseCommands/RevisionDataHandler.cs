@@ -1,4 +1,4 @@
-// Stand-in for RevisionDataHandler of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for RevisionDataHandler of the client core (Codice.Client.BaseCommands), the children of a directory revision, from the server.
 using System;
 
 using Codice.CM.Common;
@@ -11,7 +11,7 @@ namespace Codice.Client.BaseCommands
     {
         public static ChildItem[] GetDirectoryRevisionData(IItemHandler itemHandler, RepId repId, long dirRevisionId)
         {
-            throw new NotSupportedException("GetDirectoryRevisionData is not stood in");
+            return itemHandler.GetRevisionChildren(repId, dirRevisionId);
         }
     }
 }

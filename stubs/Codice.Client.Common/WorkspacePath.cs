@@ -12,7 +12,8 @@ namespace Codice.Client.Common
 
         public static string GetWorkspacePathFromCmPath(string clientPath, string cmPath, char directorySeparatorChar)
         {
-            throw new NotSupportedException("GetWorkspacePathFromCmPath is not stood in");
+            return ConcatWorkspacePath(
+                clientPath, cmPath.Trim('/').Replace('/', directorySeparatorChar), directorySeparatorChar);
         }
 
         public static string CmPathFromWorkspacePath(string fullPath, string wkPath)

@@ -11,6 +11,7 @@ using Codice.CM.Common.Tree;
 using Codice.CM.Server;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
+using PlasticGui.Gluon.Undelete;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
 using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
@@ -202,7 +203,51 @@ namespace PlasticGui.Tests
             File.Delete(downloaded);
         }
 
-        static long CheckinToServer(RepositorySpec repSpec, Dictionary<string, string> contents)
+        [Fact]
+        public void GluonUndeleteListsRemovedItemsAndRestoresOne()
+        {
+            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
+            CheckinToServer(repSpec, new Dictionary<string, string>
+            {
+                { "/docs", null }, { "/docs/a.txt", "alpha" }, { "/b.txt", "beta" }
+            });
+            long removal = CheckinToServer(
+                repSpec, new Dictionary<string, string> { { "/docs", null } }, "/docs/a.txt");
+
+            DeletedItems.DataList deleted = DeletedItems.Get(
+                mWkInfo,
+                PlasticLocalization.GetString(PlasticLocalization.Name.MeOwnerOption),
+                DateTime.Today.AddDays(-1));
+
+            DeletedItems.Data item = Assert.Single(deleted.Items);
+            Assert.Equal(
+                new[] { "/docs/a.txt", Environment.UserName, "/main", removal.ToString() },
+                new[] { item.CmPath, item.Owner, item.BranchName, item.Changeset.ToString() });
+            Assert.Equal(
+                UndeleteMenu.Operations.Undelete | UndeleteMenu.Operations.UndeleteToThisPath,
+                UndeleteMenu.GetAvailableOperations(new UndeleteMenu.SelectedGroupInfo
+                {
+                    IsUndeleteSelection = true, SelectedCount = 1
+                }));
+
+            RemovedRealizationInfo removed = item.GetRemovedRealizationInfo();
+            string restorePath = UndeleteOperation.GetRestorePath(mWkInfo, removed);
+            bool finishedOk = false;
+            Exception error = null;
+            UndeleteOperation.Undelete(deleted.RepSpec, removed, restorePath,
+                message => { }, () => { }, ex => error = ex, () => finishedOk = true);
+
+            Assert.True(finishedOk);
+            Assert.Equal(Path.Combine(mWkInfo.ClientPath, "docs", "a.txt"), restorePath);
+            Assert.Equal("alpha", File.ReadAllText(restorePath));
+
+            UndeleteOperation.Undelete(deleted.RepSpec, removed, restorePath,
+                message => { }, () => { }, ex => error = ex, () => { });
+            Assert.NotNull(error);
+        }
+
+        static long CheckinToServer(
+            RepositorySpec repSpec, Dictionary<string, string> contents, params string[] removedPaths)
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
             BranchInfo main = repository.GetBranch("/main");
@@ -211,9 +256,11 @@ namespace PlasticGui.Tests
             foreach (KeyValuePair<string, string> content in contents)
                 newContents[content.Key] = content.Value == null ? null : Encoding.UTF8.GetBytes(content.Value);
 
-            return repository.Checkin(
-                main, "test data", Environment.UserName,
-                repository.GetTree(main.Changeset).GetRevisionsByPath(), newContents).ChangesetId;
+            Dictionary<string, RevisionInfo> tree = repository.GetTree(main.Changeset).GetRevisionsByPath();
+            foreach (string removedPath in removedPaths)
+                tree.Remove(removedPath);
+
+            return repository.Checkin(main, "test data", Environment.UserName, tree, newContents).ChangesetId;
         }
 
         class BrowseRepositoryView : FillBrowseRepositoryView.IUpdateView
