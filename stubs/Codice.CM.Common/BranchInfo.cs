@@ -3,6 +3,15 @@ namespace Codice.CM.Common
 {
     public class BranchInfo : RepObjectInfo
     {
+        public BranchInfo()
+        {
+        }
+
+        public BranchInfo(string name)
+        {
+            Name = name;
+        }
+
         public string BranchName { get { return Name; } set { Name = value; } }
 
         public long BranchId { get { return Id; } }

@@ -82,5 +82,23 @@ namespace Codice.CM.WorkspaceServer
         {
             throw new NotSupportedException("GetChangesTree is not stood in");
         }
+
+        public MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path)
+        {
+            if (WorkspaceStore.FindFromPath(path) == null)
+                return null;
+
+            MountPointWithPath result = new MountPointWithPath();
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.Mount = new MountPoint();
+            return result;
+        }
+
+        public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)
+        {
+            return Codice.CM.Server.RepositoryServer.Get().GetRepository(
+                mountPointWithPath.RepSpec.Server, mountPointWithPath.RepSpec.Name).FindBranch(
+                    WorkspaceStore.GetBranchName(wkInfo));
+        }
     }
 }

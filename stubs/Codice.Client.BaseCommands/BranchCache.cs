@@ -7,6 +7,11 @@ namespace Codice.Client.BaseCommands
 {
     public static class BranchCache
     {
+        public static BranchInfo GetBranch(RepositoryInfo repInfo, long branchId)
+        {
+            return Codice.CM.Server.RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id).GetBranch(branchId);
+        }
+
         public static void InvalidateBranchEntry(RepositoryInfo repInfo, BranchInfo branchInfo)
         {
             throw new NotSupportedException("InvalidateBranchEntry is not stood in");

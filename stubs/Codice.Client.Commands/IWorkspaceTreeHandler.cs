@@ -34,5 +34,9 @@ namespace Codice.Client.Commands
         void SetAsGameUIWorkspace(WorkspaceInfo wkInfo);
 
         TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo);
+
+        MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path);
+
+        BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath);
     }
 }

@@ -23,5 +23,11 @@ namespace Codice.Client.Common
         {
             return string.Equals(name1, name2, GetPathComparison());
         }
+
+        public static bool IsCaseInsensitiveFsSameName(string name1, string name2)
+        {
+            return GetPathComparison() == StringComparison.OrdinalIgnoreCase
+                && string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Platform of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for Platform of the client core (Codice.Client.Common), the user's home folder.
 using System;
 
 namespace Codice.Client.Common
@@ -7,7 +7,7 @@ namespace Codice.Client.Common
     {
         public static string GetHomePath()
         {
-            throw new NotSupportedException("GetHomePath is not stood in");
+            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
         }
     }
 }

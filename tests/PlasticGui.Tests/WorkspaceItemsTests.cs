@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 
 using Codice.Client.Common;
+using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;
@@ -12,6 +14,7 @@ using Codice.CM.Server;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
 using PlasticGui.Gluon.Undelete;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
 using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
@@ -31,6 +34,7 @@ namespace PlasticGui.Tests
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", Path.Combine(mTempFolder, "config"));
 
             Plastic.API = new PlasticAPI();
+            PlasticGuiConfig.InitAsDefaultInMemory();
 
             string server = "server-" + Guid.NewGuid().ToString("N") + ":8087";
             Plastic.API.CreateRepository(server, "game");
@@ -246,6 +250,113 @@ namespace PlasticGui.Tests
             Assert.NotNull(error);
         }
 
+        [Fact]
+        public void NewNameValidationRefusesEmptySameAndExistingNames()
+        {
+            WriteFile("taken.txt", "x");
+            string parent = mWkInfo.ClientPath;
+
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ItemNameEmpty),
+                ValidateNewName(new NewNameData("a.txt", string.Empty, parent, false)));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ProvideDifferentItemName),
+                ValidateNewName(new NewNameData("a.txt", "a.txt", parent, false)));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ItemExists, "taken.txt"),
+                ValidateNewName(new NewNameData("a.txt", "taken.txt", parent, false)));
+            Assert.Null(ValidateNewName(new NewNameData("a.txt", "b.txt", parent, false)));
+        }
+
+        [Fact]
+        public void FilterPatternsOperationWritesAndRemovesIgnoreRules()
+        {
+            string log = WriteFile(Path.Combine("bin", "build.log"), "log");
+            string source = WriteFile("main.cs", "class A { }");
+            IWorkspaceWindow window = DispatchProxy.Create<IWorkspaceWindow, RecordingProxy>();
+
+            AddFilesFilterPatternsOperation.Run(mWkInfo, window, FilterTypes.Ignored, FilterOperationType.Add,
+                new FilterRulesConfirmationData(false, new[] { "*.log" }) { Result = true }, null);
+
+            Assert.Equal(new[] { "*.log" }, File.ReadAllLines(Path.Combine(mWkInfo.ClientPath, "ignore.conf")));
+            Assert.True(FilterManager.Get().GetIgnoredFilter().IsIgnored(log));
+            Assert.False(FilterManager.Get().GetIgnoredFilter().IsIgnored(source));
+            Assert.Equal(
+                new[] { "RefreshView:ItemsView", "RefreshView:BrowseRepositoryView" },
+                ((RecordingProxy)(object)window).Calls);
+
+            AddFilesFilterPatternsOperation.Run(mWkInfo, window, FilterTypes.Ignored, FilterOperationType.Remove,
+                new FilterRulesConfirmationData(false, new[] { "*.log" }) { Result = true }, null);
+            Assert.False(FilterManager.Get().GetIgnoredFilter().IsIgnored(log));
+        }
+
+        [Fact]
+        public void XlinkExpansionRuleFollowsTheWorkspaceBranchAndRoundTrips()
+        {
+            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
+            RepositoryInfo target = Plastic.API.CreateRepository(repSpec.Server, "engine");
+            BranchInfo targetMain = Plastic.API.GetMainBranch(target.GetRepSpec());
+            ChangesetInfo targetHead = Plastic.API.GetChangesetInfoFromId(target.GetRepSpec(), targetMain.Changeset);
+
+            ExpansionRuleData rule = ExpansionRuleCreator.CreateDefaultRule(
+                mWkInfo, target, targetHead, mWkInfo.ClientPath);
+
+            Assert.Equal("/main", rule.SourceBranch.Name);
+            Assert.Equal(targetMain.GUID, rule.DestinationBranch.GUID);
+            Assert.True(rule.IsMainMainRuleCreated);
+
+            ExpansionRulesDataConfigurator configurator = new ExpansionRulesDataConfigurator();
+            configurator.AddRule(rule);
+            List<ExpansionRuleData> loaded = ExpansionRulesDataLoader.GetExpansionRules(
+                repSpec, target, configurator.GetExpansionRules());
+
+            Assert.Equal(
+                "/main@engine@" + repSpec.Server,
+                ExpansionRuleInfoView.GetColumnText(Assert.Single(loaded), repSpec, target.GetRepSpec(),
+                    PlasticLocalization.GetString(PlasticLocalization.Name.DestinationBranch)));
+            Assert.Same(rule, configurator.GetSourceBranchRule(rule.SourceBranch.GUID));
+        }
+
+        static string ValidateNewName(NewNameData data)
+        {
+            DialogCloser dialog = new DialogCloser();
+            ErrorCollector progressControls = new ErrorCollector();
+            NewNameValidation.AsyncValidation(data, dialog, progressControls);
+            Assert.NotEqual(dialog.Closed, progressControls.Error != null);
+            return progressControls.Error;
+        }
+
+        class DialogCloser : IPlasticDialogCloser
+        {
+            internal bool Closed;
+
+            void IPlasticDialogCloser.CloseDialog()
+            {
+                Closed = true;
+            }
+        }
+
+        class ErrorCollector : ProgressControls
+        {
+            internal string Error;
+
+            public override void ShowError(string message)
+            {
+                Error = message;
+            }
+        }
+
+        public class RecordingProxy : DispatchProxy
+        {
+            internal readonly List<string> Calls = new List<string>();
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                Calls.Add(targetMethod.Name + ":" + string.Join(",", args));
+                return null;
+            }
+        }
+
         static long CheckinToServer(
             RepositorySpec repSpec, Dictionary<string, string> contents, params string[] removedPaths)
         {
@@ -283,7 +394,7 @@ namespace PlasticGui.Tests
             public void ShowProgress(string message) { }
             public void HideProgress() { }
             public void ShowNotification(string message) { }
-            public void ShowError(string message) { throw new InvalidOperationException(message); }
+            public virtual void ShowError(string message) { throw new InvalidOperationException(message); }
             public void ShowWarning(string message) { }
             public void ShowSuccess(string message) { }
         }

@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.Items
+{
+    public enum FilterOperationType
+    {
+        Add,
+        Remove
+    }
+}
