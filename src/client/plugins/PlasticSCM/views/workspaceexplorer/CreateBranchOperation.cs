@@ -19,7 +19,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             BranchCreationData branchCreationData,
             ViewHost viewHost,
             IPendingChangesUpdater pendingChangesUpdater,
-            IncomingChangesUpdater incomingChangesUpdater,
+            PlasticGui.Gluon.WorkspaceWindow.IncomingChangesUpdater incomingChangesUpdater,
             IGuiMessage guiMessage,
             IProgressControls progressControls,
             IUpdateProgress updateProgressNotifier,
