@@ -1,4 +1,4 @@
-// Stand-in for LoadWorkspaceTree of the client core (Codice.CM.WorkspaceServer.Tree.GameUI), which is not part of this project.
+// Stand-in for LoadWorkspaceTree of the client core (Codice.CM.WorkspaceServer.Tree.GameUI): the Gluon tree of the items a workspace has loaded under a path.
 using System;
 
 using Codice.CM.Common;
@@ -10,7 +10,8 @@ namespace Codice.CM.WorkspaceServer.Tree.GameUI
     {
         public static ConfigurationTreeNode AsConfigurationTree(WorkspaceInfo wkInfo, string clientPath, bool arg2)
         {
-            throw new NotSupportedException("AsConfigurationTree is not stood in");
+            return Codice.Client.GameUI.Trees.LocalTreeLoader.GetConfigurationTree(
+                wkInfo, WorkspaceLoadedTree.GetServerPath(wkInfo, clientPath));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for WkIgnoredFilesFilter of the client core (Codice.Client.Commands), which is not part of this project.
+// Stand-in for WkIgnoredFilesFilter of the client core (Codice.Client.Commands): the ignore rules of a workspace.
 using System;
 
 using Codice.CM.Common;
@@ -10,7 +10,12 @@ namespace Codice.Client.Commands
     {
         public static WkIgnoredFilesFilter CreateForWorkspace(GlobalConfig instance, WorkspaceInfo wkInfo, bool arg2)
         {
-            throw new NotSupportedException("CreateForWorkspace is not stood in");
+            return new WkIgnoredFilesFilter();
+        }
+
+        public bool IsIgnored(string path)
+        {
+            return Codice.Client.BaseCommands.FilterRules.Matches(Codice.Client.BaseCommands.FilterTypes.Ignored, path);
         }
     }
 }

@@ -17,12 +17,12 @@ namespace Codice.Client.Commands
     {
         public static TreeChangedNode UnsafeGetInternalChangedTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("tree loading is not stood in");
+            return new TreeChangedNode();
         }
 
         public static ConfigurationTreeNode GetRoot(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetRoot is not stood in");
+            return LocalTreeLoader.GetLocalConfigurationTree(wkInfo);
         }
 
         public static List<ConfigurationTreeNode> GetChildren(WorkspaceInfo wkInfo, MountPoint mount, string path, bool bOnlyControlled, FsReader fsReader)
@@ -34,7 +34,7 @@ namespace Codice.Client.Commands
 
             if (tree.ContainsKey(serverPath))
             {
-                ConfigurationTreeNode node = LocalTreeLoader.BuildNode(tree, serverPath, string.Empty);
+                ConfigurationTreeNode node = LocalTreeLoader.BuildNode(tree, serverPath, string.Empty, mount);
                 if (node.Children != null)
                     result.AddRange(node.Children);
             }
@@ -50,12 +50,8 @@ namespace Codice.Client.Commands
                     || result.Exists(child => child.Name == name))
                     continue;
 
-                PrivateConfigurationTreeNode privateNode = new PrivateConfigurationTreeNode();
-                privateNode.Name = name;
-                privateNode.IsDirectory = Directory.Exists(entry);
-                privateNode.Mount = mount;
-                privateNode.Children = privateNode.IsDirectory ? new List<ConfigurationTreeNode>() : null;
-                result.Add(privateNode);
+                result.Add(new PrivateConfigurationTreeNode(
+                    mount, (fsReader ?? new FsReader()).GetFsNodeFromPath(entry), path));
             }
 
             result.Sort((x, y) => string.CompareOrdinal(x.Name, y.Name));

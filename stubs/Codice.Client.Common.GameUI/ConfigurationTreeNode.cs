@@ -1,5 +1,5 @@
 // Stand-in for ConfigurationTreeNode of the client core (Codice.Client.Common.GameUI): an item of a Gluon workspace tree,
-// controlled (with its loaded revision) or private.
+// controlled (with its loaded revision) or private, and the size calculated for it.
 using System.Collections.Generic;
 
 using Codice.CM.Common;
@@ -24,5 +24,30 @@ namespace Codice.Client.Common.GameUI
         public object Xlink;
 
         public List<ConfigurationTreeNode> Children;
+
+        public bool HasChildren
+        {
+            get { return Children != null && Children.Count > 0; }
+        }
+
+        public void AddChild(ConfigurationTreeNode child)
+        {
+            if (Children == null)
+                Children = new List<ConfigurationTreeNode>();
+
+            Children.Add(child);
+        }
+
+        public void SetCalculatedSize(long size)
+        {
+            mCalculatedSize = size;
+        }
+
+        public virtual long GetSize()
+        {
+            return mCalculatedSize;
+        }
+
+        long mCalculatedSize;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for StatusChangedCache of the client core (Codice.Client.GameUI.Status), which is not part of this project.
+// Stand-in for StatusChangedCache of the client core (Codice.Client.GameUI.Status): the changed items of a workspace; the stand-in workspace keeps no checkouts, so it holds none.
 using System;
 
 using Codice.CM.Common.Mount;
@@ -10,7 +10,7 @@ namespace Codice.Client.GameUI.Status
     {
         public static StatusChangedCache Build(MountPointId mountId, TreeChangedNode changedTree)
         {
-            throw new NotSupportedException("Build is not stood in");
+            return new StatusChangedCache();
         }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Mount;
 using Codice.CM.Common.Tree;
 using Codice.CM.WorkspaceServer;
 using Codice.Client.Common.GameUI;
@@ -18,12 +19,25 @@ namespace Codice.Client.GameUI.Trees
 
         public static ConfigurationTreeNode GetLocalConfigurationTree(WorkspaceInfo wkInfo)
         {
+            return GetConfigurationTree(wkInfo, "/");
+        }
+
+        internal static ConfigurationTreeNode GetConfigurationTree(WorkspaceInfo wkInfo, string serverPath)
+        {
             Dictionary<string, RevisionInfo> tree = WorkspaceLoadedTree.Get(wkInfo);
-            return BuildNode(tree, "/", wkInfo.Name);
+            return BuildNode(tree, serverPath, serverPath == "/" ?
+                wkInfo.Name : serverPath.Substring(serverPath.LastIndexOf('/') + 1), BuildRootMount());
+        }
+
+        internal static MountPoint BuildRootMount()
+        {
+            MountPoint result = new MountPoint();
+            result.Id = new MountPointId();
+            return result;
         }
 
         internal static ConfigurationTreeNode BuildNode(
-            Dictionary<string, RevisionInfo> tree, string serverPath, string name)
+            Dictionary<string, RevisionInfo> tree, string serverPath, string name, MountPoint mount)
         {
             RevisionInfo revInfo = tree[serverPath];
 
@@ -32,6 +46,7 @@ namespace Codice.Client.GameUI.Trees
             result.RevInfo = revInfo;
             result.IsLoaded = true;
             result.IsDirectory = revInfo.Type == EnumRevisionType.Directory;
+            result.Mount = mount;
 
             if (!result.IsDirectory)
                 return result;
@@ -44,7 +59,7 @@ namespace Codice.Client.GameUI.Trees
                 if (path == serverPath || !path.StartsWith(prefix) || path.IndexOf('/', prefix.Length) >= 0)
                     continue;
 
-                result.Children.Add(BuildNode(tree, path, path.Substring(prefix.Length)));
+                result.Children.Add(BuildNode(tree, path, path.Substring(prefix.Length), mount));
             }
 
             result.Children.Sort((x, y) => string.CompareOrdinal(x.Name, y.Name));

@@ -11,6 +11,8 @@ using Codice.Client.Commands;
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;
 using Codice.CM.Server;
+using Codice.Client.Common.GameUI;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
 using PlasticGui.Gluon.Undelete;
@@ -355,6 +357,39 @@ namespace PlasticGui.Tests
                 Calls.Add(targetMethod.Name + ":" + string.Join(",", args));
                 return null;
             }
+        }
+
+        [Fact]
+        public void GluonExplorerCalculatesStatusAndSizesOfTheWorkspaceTree()
+        {
+            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
+            CheckinToServer(repSpec, new Dictionary<string, string> { { "/", null }, { "/new.txt", "new" } });
+            WriteFile("a.txt", "hello");
+            WriteFile(Path.Combine("logs", "x.log"), "log");
+            WriteFile("ignore.conf", "*.log");
+
+            StatusLoader status = null;
+            CalculatedSizes sizes = null;
+            new CalculatedFieldsUpdater(mWkInfo).UpdateStatusAndSize(false, false, new FsReader(),
+                (calculatedStatus, calculatedSizes) => { status = calculatedStatus; sizes = calculatedSizes; });
+
+            ConfigurationTreeNode root = Plastic.API.GetConfigurationTree(mWkInfo);
+            List<ConfigurationTreeNode> children = Plastic.API.GetConfigurationTreeNodeChildren(
+                mWkInfo, root.Mount, mWkInfo.ClientPath, false, new FsReader());
+            ConfigurationTreeNode logs = children.Find(child => child.Name == "logs");
+            ConfigurationTreeNode log = Assert.Single(Plastic.API.GetConfigurationTreeNodeChildren(
+                mWkInfo, root.Mount, Path.Combine(mWkInfo.ClientPath, "logs"), false, new FsReader()));
+
+            Assert.Equal(new[] { "a.txt", "ignore.conf", "logs" }, children.Select(child => child.Name));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.StatusOutOfDate), status.GetStatusStr(root));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.Private), status.GetStatusStr(children[0]));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.StatusIgnored), status.GetStatusStr(log));
+            Assert.Equal("13 bytes", sizes.GetSizeStr(root));
+            Assert.Equal("3 bytes", sizes.GetSizeStr(logs));
+            Assert.Equal("5 bytes", sizes.GetSizeStr(children[0]));
         }
 
         static long CheckinToServer(

@@ -4,7 +4,7 @@ using PlasticGui.WorkspaceWindow.Items;
 
 using Codice.CM.Common;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.GameUI.Trees;
 using Codice.LogWrapper;

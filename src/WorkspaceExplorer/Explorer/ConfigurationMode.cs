@@ -1,0 +1,8 @@
+namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer
+{
+    internal enum ConfigurationMode
+    {
+        Explorer,
+        Configuration
+    }
+}
