@@ -5,23 +5,23 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-using Codice.CM.Common.Tree;
 using Codice.CM.Common;
+using Codice.CM.Common.Tree;
 using Codice.CM.Server;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
-using Codice.Client.Common.GameUI;
 using Codice.Client.Common;
+using Codice.Client.Common.GameUI;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
+using PlasticGui;
 using PlasticGui.Gluon.Undelete;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
-using PlasticGui.WorkspaceWindow.BrowseRepository;
-using PlasticGui.WorkspaceWindow.Items.Menu;
-using PlasticGui.WorkspaceWindow.Items;
-using PlasticGui.WorkspaceWindow.Open;
 using PlasticGui.WorkspaceWindow;
-using PlasticGui;
+using PlasticGui.WorkspaceWindow.BrowseRepository;
+using PlasticGui.WorkspaceWindow.Items;
+using PlasticGui.WorkspaceWindow.Items.Menu;
+using PlasticGui.WorkspaceWindow.Open;
 using Xunit;
 
 namespace PlasticGui.Tests
