@@ -14,9 +14,10 @@ namespace Codice.CM.Common
 
         public string BranchName { get { return Name; } set { Name = value; } }
 
+        public long BranchId { get { return Id; } }
+
         public long ParentBranchId { get; set; }
         public long ParentBranch { get { return ParentBranchId; } set { ParentBranchId = value; } }
-        public long BranchId { get { return Id; } }
 
         public string Name;
 

@@ -18,6 +18,7 @@ namespace Codice.CM.Common
         public string ClientPath { get; set; }
 
         public bool IsTemporary { get; set; }
+        public bool IsDynamic { get; set; }
 
         public WorkspaceInfo(string name, string clientPath)
         {

@@ -1,4 +1,4 @@
-// Stand-in for GlobalConfig of the client core (Codice.Client.BaseCommands.Config), which is not part of this project.
+// Stand-in for GlobalConfig of the client core (Codice.Client.BaseCommands.Config): the server-wide configuration; the in-process server keeps none to download, repository-wide files are looked for under globalconfig/ of the configuration folder.
 using System.IO;
 
 using Codice.CM.Common;
@@ -18,5 +18,8 @@ namespace Codice.Client.BaseCommands.Config
                 repSpec.Name, subFolder, fileName);
         }
 
+        public void DownloadGlobalConfigIfNeeded(RepositorySpec repSpec)
+        {
+        }
     }
 }

@@ -28,5 +28,16 @@ namespace Codice.Client.Common
             return string.Equals(path.TrimEnd(Path.DirectorySeparatorChar), parent, comparison)
                 || path.StartsWith(parent + Path.DirectorySeparatorChar, comparison);
         }
+
+        public static bool IsSameName(string name1, string name2)
+        {
+            return string.Equals(name1, name2, GetPathComparison());
+        }
+
+        public static bool IsCaseInsensitiveFsSameName(string name1, string name2)
+        {
+            return GetPathComparison() == StringComparison.OrdinalIgnoreCase
+                && string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Platform of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for Platform of the client core (Codice.Client.Common), the user's home folder.
 using System;
 using System.IO;
 

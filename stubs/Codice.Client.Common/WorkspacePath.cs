@@ -16,12 +16,49 @@ namespace Codice.Client.Common
 
         public static string GetWorkspacePathFromCmPath(string clientPath, string cmPath, char directorySeparatorChar)
         {
-            string relativePath = cmPath.Trim('/').Replace('/', directorySeparatorChar);
+            return ConcatWorkspacePath(
+                clientPath, cmPath.Trim('/').Replace('/', directorySeparatorChar), directorySeparatorChar);
+        }
 
-            if (relativePath.Length == 0)
-                return clientPath;
+        public static string CmPathFromWorkspacePath(string fullPath, string wkPath)
+        {
+            string relative = System.IO.Path.GetRelativePath(wkPath, fullPath);
 
-            return clientPath.TrimEnd(directorySeparatorChar) + directorySeparatorChar + relativePath;
+            if (relative == ".")
+                return "/";
+
+            return "/" + relative.Replace(System.IO.Path.DirectorySeparatorChar, '/');
+        }
+
+        public static string GetWorkspaceRelativePath(string wkPath, string path)
+        {
+            string relative = System.IO.Path.GetRelativePath(wkPath, path);
+            return relative == "." ? string.Empty : relative;
+        }
+
+        public static string ConcatWorkspacePath(string path, string relativePath)
+        {
+            return ConcatWorkspacePath(path, relativePath, System.IO.Path.DirectorySeparatorChar);
+        }
+
+        public static string ConcatWorkspacePath(string path, string relativePath, char directorySeparatorChar)
+        {
+            if (string.IsNullOrEmpty(relativePath))
+                return path;
+
+            return path.TrimEnd(directorySeparatorChar) + directorySeparatorChar
+                + relativePath.TrimStart(directorySeparatorChar);
+        }
+
+        public static string GetParentDirectory(string cmPath)
+        {
+            int index = cmPath.TrimEnd('/').LastIndexOf('/');
+            return index <= 0 ? "/" : cmPath.Substring(0, index);
+        }
+
+        public static char GetDirectorySeparator(string wkPath)
+        {
+            return System.IO.Path.DirectorySeparatorChar;
         }
     }
 }
