@@ -6,6 +6,9 @@ namespace Codice.CM.Common
         public CmException(string key, object[] args)
             : base(string.Format("{0}: {1}", key, string.Join(", ", args)))
         {
+            KeyMessage = key;
         }
+
+        public readonly string KeyMessage;
     }
 }

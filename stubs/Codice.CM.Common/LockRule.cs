@@ -3,5 +3,6 @@ namespace Codice.CM.Common
 {
     public class LockRule
     {
+        public string Rules = string.Empty;
     }
 }

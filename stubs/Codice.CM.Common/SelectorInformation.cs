@@ -19,5 +19,14 @@ namespace Codice.CM.Common
         public long ChangesetNumber;
 
         public long ShelveNumber;
+
+        public bool IsChangeset
+        {
+            get
+            {
+                return string.IsNullOrEmpty(BranchName) && string.IsNullOrEmpty(LabelName) &&
+                    ShelveNumber <= 0;
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;

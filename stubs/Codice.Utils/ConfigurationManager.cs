@@ -75,10 +75,79 @@ namespace Codice.Utils
             return result;
         }
 
+        public static ConfigurationSection GetSection(string configFile, string sectionName)
+        {
+            lock (mSections)
+            {
+                Dictionary<string, ConfigurationSection> sections;
+                if (!mSections.TryGetValue(configFile, out sections))
+                {
+                    sections = ReadSections(configFile);
+                    mSections[configFile] = sections;
+                }
+
+                ConfigurationSection result;
+                if (!sections.TryGetValue(sectionName, out result))
+                {
+                    result = new ConfigurationSection();
+                    sections[sectionName] = result;
+                }
+                return result;
+            }
+        }
+
+        static Dictionary<string, ConfigurationSection> ReadSections(string configFile)
+        {
+            Dictionary<string, ConfigurationSection> result = new Dictionary<string, ConfigurationSection>();
+            string path = GetPath(configFile);
+            ConfigurationSection current = new ConfigurationSection();
+            result[string.Empty] = current;
+
+            foreach (string line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+            {
+                string trimmed = line.Trim();
+                if (trimmed.StartsWith("[") && trimmed.EndsWith("]"))
+                {
+                    current = new ConfigurationSection();
+                    result[trimmed.Substring(1, trimmed.Length - 2)] = current;
+                    continue;
+                }
+
+                int separator = line.IndexOf('=');
+                if (separator > 0)
+                    current.mEntries[line.Substring(0, separator).Trim()] = line.Substring(separator + 1);
+            }
+            return result;
+        }
+
+        static string GetPath(string configFile)
+        {
+            return Path.IsPathRooted(configFile) ?
+                configFile : UserConfigFolder.GetConfigFile(configFile);
+        }
+
         public static void Save(string configFile)
         {
-            throw new NotSupportedException("Save is not stood in");
+            List<string> lines = new List<string>();
+            lock (mSections)
+            {
+                Dictionary<string, ConfigurationSection> sections;
+                if (!mSections.TryGetValue(configFile, out sections))
+                    return;
+
+                foreach (KeyValuePair<string, ConfigurationSection> section in sections)
+                {
+                    if (section.Key.Length > 0)
+                        lines.Add("[" + section.Key + "]");
+                    foreach (KeyValuePair<string, string> entry in section.Value.mEntries)
+                        lines.Add(entry.Key + "=" + entry.Value);
+                }
+            }
+            File.WriteAllLines(GetPath(configFile), lines);
         }
+
+        static readonly Dictionary<string, Dictionary<string, ConfigurationSection>> mSections =
+            new Dictionary<string, Dictionary<string, ConfigurationSection>>();
 
         public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
         {

@@ -22,5 +22,12 @@ namespace Codice.Utils
         {
             return Path.Combine(GetFolder(), fileName);
         }
+
+        public static string GetSubFolderFile(string subFolder, string fileName)
+        {
+            string folder = Path.Combine(GetFolder(), subFolder);
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, fileName);
+        }
     }
 }

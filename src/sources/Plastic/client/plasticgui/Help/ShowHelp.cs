@@ -5,7 +5,6 @@ using System.Linq;
 using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.BranchExplorer;
 using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
-using Codice.Client.BaseCommands.CheckIn.Operations;
 using Codice.Client.BaseCommands.Merge;
 using Codice.Client.Commands;
 using Codice.Client.Common.Threading;
@@ -14,24 +13,9 @@ using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 
 using PlasticGui.Gluon.Help.Conditions;
-using PlasticGui.Gluon.WorkspaceWindow.CheckIn;
 using PlasticGui.Help.Conditions;
-using PlasticGui.WorkspaceWindow.ChangesetExplorer;
-using PlasticGui.WorkspaceWindow.Locks;
 using PlasticGui.WorkspaceWindow.Merge;
-using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
-using PlasticGui.WorkspaceWindow.QueryViews.Labels;
-using PlasticGui.WorkspaceWindow.QueryViews.Shelves;
-using PlasticGui.WorkspaceWindow.QueryViews.Branches;
-using Codice.CM.Common.Locks;
-using PlasticGui.Cloud;
-using PlasticGui.WorkspaceWindow.Cloud;
-using Codice.Client.Common.EventTracking;
-using PlasticGui.WorkspaceWindow.Repositories;
-using PlasticGui.WorkspaceWindow.Workspaces;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary;
-using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges;
-using Codice.Client.Common.Domains;
 using PlasticGui.WorkspaceWindow;
 
 namespace PlasticGui.Help

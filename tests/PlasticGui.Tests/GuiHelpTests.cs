@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.CM.Common;
+using Codice.Utils;
+using PlasticGui.Help;
+using PlasticGui.Help.Actions;
+using PlasticGui.Help.Conditions;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class GuiHelpTests
+    {
+        [Fact]
+        public void ViewHelpIsChosenFromConditionsStoredStatusAndTheHelpTexts()
+        {
+            WithConfigFolder(folder =>
+            {
+                GuiHelp guiHelp = GuiHelp.ForPlastic();
+                DateTime now = DateTime.UtcNow;
+
+                HelpEntry entry = guiHelp.GetEntryFromView(
+                    ViewType.WorkspacesView,
+                    WorkspacesConditions.Get(3, null),
+                    now,
+                    HelpViewStatusStorage.GetDontShowAgainKeys(),
+                    HelpViewStatusStorage.GetAlreadySeenKeysInDate(now.Date));
+                Assert.Equal(HelpEntry.PlasticWorkspacesExplained, entry);
+
+                HelpViewStatusStorage.AddAlreadySeen(entry.ToString(), now);
+                Assert.Contains(entry, HelpViewStatusStorage.GetAlreadySeenKeysInDate(now.Date));
+                Assert.Equal(HelpEntry.None, guiHelp.GetEntryFromView(
+                    ViewType.WorkspacesView, WorkspacesConditions.Get(3, null), now,
+                    HelpViewStatusStorage.GetDontShowAgainKeys(),
+                    HelpViewStatusStorage.GetAlreadySeenKeysInDate(now.Date)));
+                Assert.Equal(entry, guiHelp.GetEntryFromHelpButton(
+                    ViewType.WorkspacesView, WorkspacesConditions.Get(3, null), now));
+
+                HelpData data = HelpDataFromHelpEntry.Get(
+                    HelpEntry.GluonReposExplained,
+                    new List<HelpEntry> { HelpEntry.PlasticWorkspacesExplained },
+                    null,
+                    HelpMarkupParser.Platform.Linux);
+
+                Assert.StartsWith("Repositories\nA repository keeps the full history", data.CleanText);
+                Assert.Contains("Learn more", data.CleanText);
+                Assert.Contains("* Workspaces", data.CleanText);
+                Assert.Contains(data.Links, link => link.Link == "help:PlasticWorkspacesExplained");
+            });
+        }
+
+        [Fact]
+        public void FrustrationHelpIsShownAgainButDontShowAgainIsKept()
+        {
+            WithConfigFolder(folder =>
+            {
+                GuiHelp guiHelp = GuiHelp.ForPlastic();
+                List<Condition> filtered = RepositoriesConditions.Get(0, "nothing-matches");
+                HashSet<HelpEntry> seen = new HashSet<HelpEntry> { HelpEntry.PlasticFrustrationFilterEnabled };
+
+                Assert.Equal(HelpEntry.PlasticFrustrationFilterEnabled, guiHelp.GetEntryFromView(
+                    ViewType.RepositoriesView, filtered, DateTime.UtcNow, null, seen));
+
+                HelpViewStatusStorage.AddDontShowAgain(HelpEntry.PlasticFrustrationFilterEnabled.ToString());
+                Assert.Equal(HelpEntry.PlasticReposExplained, guiHelp.GetEntryFromView(
+                    ViewType.RepositoriesView, filtered, DateTime.UtcNow,
+                    HelpViewStatusStorage.GetDontShowAgainKeys(), seen));
+            });
+        }
+
+        [Fact]
+        public void UnityIgnoreRulesAreWrittenToIgnoreConfOnce()
+        {
+            WithConfigFolder(folder =>
+            {
+                string wkPath = Directory.CreateDirectory(Path.Combine(folder, "wk")).FullName;
+                Directory.CreateDirectory(Path.Combine(wkPath, "Assets"));
+                Directory.CreateDirectory(Path.Combine(wkPath, "ProjectSettings"));
+                File.WriteAllText(Path.Combine(wkPath, "ignore.conf"), "Library\n");
+                WorkspaceInfo wkInfo = new WorkspaceInfo("wk", wkPath);
+                GuiHelpEvents events = GuiHelpEvents.BuildEmpty();
+
+                Assert.True(UnityConditions.IsUnityWorkspace(wkPath, events, DateTime.UtcNow));
+                Assert.DoesNotContain("Library", UnityConditions.GetMissingIgnoredRules(wkInfo));
+
+                AddIgnoreRules.ForUnity(wkInfo, null);
+                string[] written = File.ReadAllLines(Path.Combine(wkPath, "ignore.conf"));
+                AddIgnoreRules.ForUnity(wkInfo, null);
+
+                Assert.Equal(written, File.ReadAllLines(Path.Combine(wkPath, "ignore.conf")));
+                Assert.Contains("*.csproj", written);
+                Assert.Single(written, "Library");
+                Assert.Empty(UnityConditions.GetMissingIgnoredRules(wkInfo));
+                Assert.True(UnityConditions.AreAllIgnoredRulesDefined(wkInfo, events, DateTime.UtcNow));
+            });
+        }
+
+        [Fact]
+        public void LockRulesPageIsTheOrganizationDashboardOrTheServerWebAdmin()
+        {
+            List<string> opened = new List<string>();
+            OpenBrowser.Opener = opened.Add;
+            try
+            {
+                OpenConfigureLockRulesPage.Run("acme@cloud");
+                OpenConfigureLockRulesPage.Run("build.example:8087");
+            }
+            finally
+            {
+                OpenBrowser.Opener = null;
+            }
+
+            Assert.Equal(
+                new[]
+                {
+                    "https://dashboard.vendor.example/devops/organizations/acme/lock-rules",
+                    "http://build.example:7178/configuration/lock-rules"
+                },
+                opened);
+        }
+
+        internal static void WithConfigFolder(Action<string> test)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string previous = Environment.GetEnvironmentVariable("PLASTIC_CONFIG_FOLDER");
+            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", folder);
+            try
+            {
+                test(folder);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", previous);
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
