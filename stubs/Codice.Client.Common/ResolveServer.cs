@@ -1,6 +1,5 @@
-// Stand-in for ResolveServer of the client core (Codice.Client.Common), which is not part of this project.
-using System;
-
+// Stand-in for ResolveServer of the client core (Codice.Client.Common): completes a server typed by the user
+// ("host" gets the default port 8087; "organization@cloud", "local" and "host:port" stay as they are).
 using Codice.CM.Common;
 
 namespace Codice.Client.Common
@@ -9,7 +8,19 @@ namespace Codice.Client.Common
     {
         public static string FromUserInput(string server, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("FromUserInput is not stood in");
+            if (string.IsNullOrEmpty(server))
+                return server;
+
+            server = server.Trim();
+            int schemeEnd = server.IndexOf("://");
+            string host = schemeEnd < 0 ? server : server.Substring(schemeEnd + 3);
+
+            if (host == "local" || host.Contains("@") || host.Contains(":"))
+                return server;
+
+            return server + ":" + DEFAULT_PORT;
         }
+
+        const int DEFAULT_PORT = 8087;
     }
 }

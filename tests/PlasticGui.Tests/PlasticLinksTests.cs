@@ -1,0 +1,89 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+using Codice.CM.Common;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class PlasticLinksTests
+    {
+        [Fact]
+        public void CommandLineAndPlasticLinksAreReadAsTheGuiStartsWithThem()
+        {
+            if (Plastic.API == null)
+                Plastic.API = new PlasticAPI();
+
+            PlasticArguments arguments = new PlasticArguments(new[]
+            {
+                "--view=branches",
+                "--diffbranch=br:/main@game@build.example:9095",
+                "plastic://build.example:9095/repos/game?ui=gluon",
+                "plastic://wk=%2Fwork%2Fgame"
+            });
+
+            Assert.Equal("/work/game", arguments.WorkspacePath);
+            Assert.Equal(ViewType.BranchesView, arguments.ViewToShow);
+            Assert.True(arguments.HasToLaunchDiff());
+            Assert.True(arguments.HasToOpenRepository());
+            Assert.True(arguments.HasToLaunchGluon());
+            Assert.False(arguments.HasToLaunchCodeReview());
+
+            RepositorySpec repSpec = CreateRepSpecFromUri.GetRepSpecFromUri(
+                new Uri("plastic://build.example:9095/repos/game/art/branches/main/path/a.png"));
+            Assert.Equal("game/art", repSpec.Name);
+            Assert.Equal("build.example:9095", repSpec.Server);
+            Assert.Equal("acme@cloud", CreateRepSpecFromUri.GetRepSpecFromUri(
+                new Uri("plastic://acme.cloud/repos/game")).Server);
+
+            LinkText text = LinkParser.ParseString("Read [[open-guide|the guide]] first");
+            Assert.Equal("Read the guide first", text.PlainText);
+            Assert.Equal("open-guide", text.LinkAction);
+            Assert.Equal("the guide", text.PlainText.Substring(text.LinkPosition, text.LinkLength));
+        }
+
+        [Fact]
+        public void LinksThatAreNotRepositoriesOrViewsAreNotTaken()
+        {
+            ViewType view;
+            Assert.False(ViewTypeParser.TryParse("None", out view));
+            Assert.False(ViewTypeParser.TryParse("3", out view));
+            Assert.False(IsRepositoryPlasticLink.Check("plastic://server/repos/game/branches/main"));
+            Assert.False(IsPlasticLink.Check("https://server/repos/game"));
+
+            PlasticArguments arguments = new PlasticArguments(new[] { "--view=nothing", "--username=ann" });
+            Assert.False(arguments.ShowView);
+            Assert.False(arguments.HasWorkspace);
+        }
+
+        [Fact]
+        public void PlasticXIsStartedNextToTheProgramWithTheWorkspace()
+        {
+            if (OperatingSystem.IsWindows())
+                return;
+
+            string program = GetProcessName.ForPlasticX();
+            string argsFile = program + ".args";
+            File.WriteAllText(program, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+            File.SetUnixFileMode(program, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            try
+            {
+                LaunchPlasticX.InWorkspace(new WorkspaceInfo("game", "/work/game"));
+
+                Stopwatch watch = Stopwatch.StartNew();
+                while (!File.Exists(argsFile) && watch.ElapsedMilliseconds < 10000)
+                    Thread.Sleep(50);
+
+                Thread.Sleep(100);
+                Assert.Equal("--wk=/work/game", File.ReadAllText(argsFile).Trim());
+            }
+            finally
+            {
+                File.Delete(program);
+                File.Delete(argsFile);
+            }
+        }
+    }
+}
