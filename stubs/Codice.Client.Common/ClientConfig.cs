@@ -1,5 +1,10 @@
-// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
+// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings, kept as XML in
+// client.conf of the user configuration folder.
 using System;
+using System.IO;
+using System.Xml.Serialization;
+
+using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -12,8 +17,21 @@ namespace Codice.Client.Common
 
         public ClientConfigData GetClientConfigData()
         {
-            return new ClientConfigData();
+            string file = GetFile();
+
+            if (!File.Exists(file))
+                return new ClientConfigData();
+
+            using (FileStream stream = File.OpenRead(file))
+                return (ClientConfigData)mSerializer.Deserialize(stream);
         }
+
+        static string GetFile()
+        {
+            return UserConfigFolder.GetConfigFile("client.conf");
+        }
+
+        static readonly XmlSerializer mSerializer = new XmlSerializer(typeof(ClientConfigData));
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
@@ -39,7 +57,8 @@ namespace Codice.Client.Common
 
         public void Save(ClientConfigData config)
         {
-            throw new NotSupportedException("Save is not stood in");
+            using (FileStream stream = File.Create(GetFile()))
+                mSerializer.Serialize(stream, config);
         }
 
         public static bool IsFIPSCompliant()

@@ -35,9 +35,14 @@ using Codice.Utils;
 
 namespace Codice.Client.Common
 {
+    [System.Xml.Serialization.XmlRoot("ClientConfig")]
     public class ClientConfigData
     {
         public string FindOutputDateFormat = "yyyy-MM-dd HH:mm:ss";
+
+        public DiffToolData[] DiffTools;
+
+        public MergeToolData[] MergeTools;
 
         public static void SaveDefaultWorkspace(string wkPath)
         {

@@ -1,0 +1,12 @@
+namespace PlasticGui.PreferencesWindow
+{
+    public enum ExternalTool
+    {
+        Default,
+        FileMerge,
+        KDiff3,
+        SemanticMerge,
+        UnitySmartMerge,
+        Custom
+    }
+}

@@ -1,0 +1,8 @@
+namespace PlasticGui.PreferencesWindow
+{
+    public enum ToolsViewType
+    {
+        DiffToolsView,
+        MergeToolsView
+    }
+}
