@@ -53,6 +53,19 @@ namespace Codice.Client.Common.Threading
             afterOperationDelegate();
         }
 
+        // The work runs on the calling thread, so the progress is shown once, when the work is done.
+        public void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate,
+            PlasticThreadOperationDelegate progressDelegate)
+        {
+            Execute(threadOperationDelegate, delegate
+            {
+                progressDelegate();
+                afterOperationDelegate();
+            });
+        }
+
         Exception mException;
     }
 }

@@ -1,8 +1,16 @@
 // Stand-in for IPlasticWebRestApi of the client core (Codice.Client.Common.WebApi), which is not part of this project.
+using System.Net;
+
+using Codice.Client.Common.WebApi.Responses;
+
 namespace Codice.Client.Common.WebApi
 {
     public interface IPlasticWebRestApi
     {
         string GetDefaultCloudAlias();
+
+        NewVersionResponse GetNewVersion(string currentVersion, Edition edition);
+
+        WebResponse GetWebResponse(string url);
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.LogWrapper;
 using Codice.Utils;
