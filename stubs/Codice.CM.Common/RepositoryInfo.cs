@@ -7,10 +7,15 @@ namespace Codice.CM.Common
     {
         public RepId Id;
         public string Name;
-        public string Server;
+        public string Server
+        {
+            get { return mExplicitResolvedServer ?? mServer; }
+            set { mServer = value; }
+        }
         public Guid GUID;
         public RepositoryType Type;
         public SEID Owner;
+        public bool Deleted;
 
         public RepositoryInfo(RepId id, string name, string server, Guid guid, RepositoryType type)
             : this(id, name, server, guid, type, null)
@@ -27,9 +32,10 @@ namespace Codice.CM.Common
             Owner = owner;
         }
 
+        // The server the repository is reached at, when it is not the one it was listed by.
         public void SetExplicitResolvedServer(string server)
         {
-            Server = server;
+            mExplicitResolvedServer = server;
         }
 
         public RepositorySpec GetRepSpec()
@@ -44,7 +50,10 @@ namespace Codice.CM.Common
 
         public static bool IsDeleted(RepositoryInfo repository)
         {
-            throw new NotSupportedException("IsDeleted is not stood in");
+            return repository.Deleted;
         }
+
+        string mServer;
+        string mExplicitResolvedServer;
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for ResolveServer of the client core (Codice.Client.Common): completes a server typed by the user
-// ("host" gets the default port 8087; "organization@cloud", "local" and "host:port" stay as they are).
+// Stand-in for ResolveServer of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
 using Codice.CM.Common;
 
 namespace Codice.Client.Common
@@ -8,19 +9,7 @@ namespace Codice.Client.Common
     {
         public static string FromUserInput(string server, IUnityOrgResolver unityOrgResolver)
         {
-            if (string.IsNullOrEmpty(server))
-                return server;
-
-            server = server.Trim();
-            int schemeEnd = server.IndexOf("://");
-            string host = schemeEnd < 0 ? server : server.Substring(schemeEnd + 3);
-
-            if (host == "local" || host.Contains("@") || host.Contains(":"))
-                return server;
-
-            return server + ":" + DEFAULT_PORT;
+            return server.Trim();
         }
-
-        const int DEFAULT_PORT = 8087;
     }
 }

@@ -115,7 +115,7 @@ namespace Codice.Utils
 
                 int separator = line.IndexOf('=');
                 if (separator > 0)
-                    current.mEntries[line.Substring(0, separator).Trim()] = line.Substring(separator + 1);
+                    current.SetString(line.Substring(0, separator).Trim(), line.Substring(separator + 1));
             }
             return result;
         }
@@ -139,7 +139,7 @@ namespace Codice.Utils
                 {
                     if (section.Key.Length > 0)
                         lines.Add("[" + section.Key + "]");
-                    foreach (KeyValuePair<string, string> entry in section.Value.mEntries)
+                    foreach (KeyValuePair<string, string> entry in section.Value.GetEntries())
                         lines.Add(entry.Key + "=" + entry.Value);
                 }
             }

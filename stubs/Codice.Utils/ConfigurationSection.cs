@@ -1,12 +1,81 @@
-// Stand-in for ConfigurationSection of the client core (Codice.Utils): the "key=value" entries of one section
-// ("[name]" lines start a section; the lines before the first one are the section "") of a .conf file.
+// Stand-in for ConfigurationSection of the product's utilities (Codice.Utils): the key=value lines of one section.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Codice.Utils
 {
     public class ConfigurationSection
     {
+        public string GetString(string key)
+        {
+            return GetString(key, null);
+        }
+
+        public string GetString(string key, string defaultValue)
+        {
+            string value;
+            return mEntries.TryGetValue(key, out value) ? value : defaultValue;
+        }
+
+        public bool GetBool(string key, bool defaultValue)
+        {
+            bool result;
+            return bool.TryParse(GetString(key), out result) ? result : defaultValue;
+        }
+
+        public int GetInt(string key, int defaultValue)
+        {
+            int result;
+            return int.TryParse(GetString(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ?
+                result : defaultValue;
+        }
+
+        public long GetLong(string key, long defaultValue)
+        {
+            long result;
+            return long.TryParse(GetString(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ?
+                result : defaultValue;
+        }
+
+        public float GetFloat(string key, float defaultValue)
+        {
+            float result;
+            return float.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ?
+                result : defaultValue;
+        }
+
+        public void SetString(string key, string value)
+        {
+            if (value == null)
+            {
+                mEntries.Remove(key);
+                return;
+            }
+
+            mEntries[key] = value;
+        }
+
+        public void SetBool(string key, bool value)
+        {
+            SetString(key, value.ToString());
+        }
+
+        public void SetInt(string key, int value)
+        {
+            SetString(key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public void SetLong(string key, long value)
+        {
+            SetString(key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public void SetFloat(string key, float value)
+        {
+            SetString(key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
         public IEnumerable<string> GetKeys()
         {
             return new List<string>(mEntries.Keys);
@@ -14,18 +83,20 @@ namespace Codice.Utils
 
         public DateTime GetDateTime(string key, long defaultTicks)
         {
-            string value;
-            long ticks;
-            return new DateTime(
-                mEntries.TryGetValue(key, out value) && long.TryParse(value, out ticks) ?
-                    ticks : defaultTicks);
+            return new DateTime(GetLong(key, defaultTicks));
         }
 
         public void SetDateTime(string key, DateTime value)
         {
-            mEntries[key] = value.Ticks.ToString();
+            SetLong(key, value.Ticks);
         }
 
-        internal readonly Dictionary<string, string> mEntries = new Dictionary<string, string>();
+        internal IEnumerable<KeyValuePair<string, string>> GetEntries()
+        {
+            return mEntries;
+        }
+
+        readonly Dictionary<string, string> mEntries =
+            new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     }
 }

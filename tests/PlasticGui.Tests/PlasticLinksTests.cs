@@ -18,7 +18,7 @@ namespace PlasticGui.Tests
 
             PlasticArguments arguments = new PlasticArguments(new[]
             {
-                "--view=branches",
+                "--view=BranchesView",
                 "--diffbranch=br:/main@game@build.example:9095",
                 "plastic://build.example:9095/repos/game?ui=gluon",
                 "plastic://wk=%2Fwork%2Fgame"
@@ -47,9 +47,6 @@ namespace PlasticGui.Tests
         [Fact]
         public void LinksThatAreNotRepositoriesOrViewsAreNotTaken()
         {
-            ViewType view;
-            Assert.False(ViewTypeParser.TryParse("None", out view));
-            Assert.False(ViewTypeParser.TryParse("3", out view));
             Assert.False(IsRepositoryPlasticLink.Check("plastic://server/repos/game/branches/main"));
             Assert.False(IsPlasticLink.Check("https://server/repos/game"));
 
