@@ -71,14 +71,21 @@ namespace Codice.CM.WorkspaceServer
             throw new NotSupportedException("GetWorkspaceContentForItem is not stood in");
         }
 
+        // A Gluon (partial) workspace has the plastic.gameui mark in its metadata folder.
         public bool IsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("IsGameUIWorkspace is not stood in");
+            return System.IO.File.Exists(GetGameUIMark(wkInfo));
         }
 
         public void SetAsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("SetAsGameUIWorkspace is not stood in");
+            System.IO.File.WriteAllText(GetGameUIMark(wkInfo), string.Empty);
+        }
+
+        static string GetGameUIMark(WorkspaceInfo wkInfo)
+        {
+            return System.IO.Path.Combine(
+                wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gameui");
         }
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.Common.Threading;
+using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class NotificationBarTests
+    {
+        [Fact]
+        public void WorkspaceModeNotificationShowsWhenTheWorkspaceIsOfTheOtherClient()
+        {
+            GuiHelpTests.WithConfigFolder(folder =>
+            {
+                PlasticAPI api = new PlasticAPI();
+                Plastic.API = api;
+                try
+                {
+                    api.CreateRepository("modes:8087", "game");
+                    WorkspaceInfo wkInfo = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@modes:8087");
+
+                    Panel plasticPanel = new Panel();
+                    Panel gluonPanel = new Panel();
+                    WorkspaceModeNotificationUpdater plastic =
+                        WorkspaceModeNotificationUpdater.BuildForPlastic(wkInfo, plasticPanel, new Timers());
+                    WorkspaceModeNotificationUpdater gluon =
+                        WorkspaceModeNotificationUpdater.BuildForGluon(null, gluonPanel, new Timers());
+
+                    plastic.Start();
+                    gluon.SetWorkspace(wkInfo);
+                    Assert.Equal(new[] { "Hide" }, plasticPanel.Calls);
+                    Assert.Equal(new[] { "Show" }, gluonPanel.Calls);
+
+                    ((IPlasticAPI)api).SetAsGluonWorkspace(wkInfo);
+                    ((IWorkspaceModeNotificationUpdater)plastic).Update();
+                    ((IWorkspaceModeNotificationUpdater)gluon).Update();
+                    plastic.Dispose();
+
+                    Assert.Equal(new[] { "Hide", "Show" }, plasticPanel.Calls);
+                    Assert.Equal(new[] { "Show", "Hide" }, gluonPanel.Calls);
+                }
+                finally
+                {
+                    Plastic.API = null;
+                }
+            });
+        }
+
+        class Panel : WorkspaceModeNotificationUpdater.IWorkspaceModeNotificationPanel
+        {
+            internal readonly List<string> Calls = new List<string>();
+
+            public void ShowNotification() { Calls.Add("Show"); }
+            public void HideNotification() { Calls.Add("Hide"); }
+        }
+
+        class Timers : IPlasticTimerBuilder
+        {
+            public IPlasticTimer Get(bool bModalMode, int interval, ThreadWaiter.TimerTick tick)
+            {
+                return new PlasticTimer(interval, tick);
+            }
+        }
+    }
+}
