@@ -1,10 +1,6 @@
-// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings, kept as XML in
-// client.conf of the user configuration folder.
+// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
+// The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
 using System;
-using System.IO;
-using System.Xml.Serialization;
-
-using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -17,21 +13,10 @@ namespace Codice.Client.Common
 
         public ClientConfigData GetClientConfigData()
         {
-            string file = GetFile();
-
-            if (!File.Exists(file))
-                return new ClientConfigData();
-
-            using (FileStream stream = File.OpenRead(file))
-                return (ClientConfigData)mSerializer.Deserialize(stream);
+            ClientConfigData result = new ClientConfigData();
+            ToolsEntries.Read(result);
+            return result;
         }
-
-        static string GetFile()
-        {
-            return UserConfigFolder.GetConfigFile("client.conf");
-        }
-
-        static readonly XmlSerializer mSerializer = new XmlSerializer(typeof(ClientConfigData));
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
@@ -57,8 +42,7 @@ namespace Codice.Client.Common
 
         public void Save(ClientConfigData config)
         {
-            using (FileStream stream = File.Create(GetFile()))
-                mSerializer.Serialize(stream, config);
+            ToolsEntries.Write(config);
         }
 
         public static bool IsFIPSCompliant()

@@ -35,7 +35,6 @@ using Codice.Utils;
 
 namespace Codice.Client.Common
 {
-    [System.Xml.Serialization.XmlRoot("ClientConfig")]
     public class ClientConfigData
     {
         public string FindOutputDateFormat = "yyyy-MM-dd HH:mm:ss";
