@@ -13,6 +13,7 @@ namespace PlasticGui.Tests
     {
         internal readonly string BaseAddress;
         internal readonly List<string> Requests = new List<string>();
+        internal readonly List<string> Authorizations = new List<string>();
 
         internal LocalHttpServer(Func<string, string, string, KeyValuePair<int, string>> handler)
         {
@@ -50,7 +51,10 @@ namespace PlasticGui.Tests
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                 string path = context.Request.Url.PathAndQuery;
                 lock (Requests)
+                {
                     Requests.Add(context.Request.HttpMethod + " " + path + " " + body);
+                    Authorizations.Add(context.Request.Headers["Authorization"]);
+                }
 
                 KeyValuePair<int, string> answer = mHandler(context.Request.HttpMethod, path, body);
                 byte[] bytes = Encoding.UTF8.GetBytes(answer.Value);

@@ -24,7 +24,7 @@ namespace PlasticGui.DalnoRa.Auth
                 string requestJson = JsonConvert.SerializeObject(requestData);
 
                 HttpRequestMessage request = new HttpRequestMessage(
-                    HttpMethod.Post, TOKEN_EXCHANGE_ENDPOINT)
+                    HttpMethod.Post, DalnoRaServicesAddress.For(TOKEN_EXCHANGE_ENDPOINT))
                 {
                     Content = new StringContent(requestJson, System.Text.Encoding.UTF8, "application/json")
                 };

@@ -48,7 +48,7 @@ namespace PlasticGui.DalnoRa.Access
         {
             try
             {
-                string endpoint = string.Format(INVITE_USERS_ENDPOINT, projectId);
+                string endpoint = DalnoRaServicesAddress.For(string.Format(INVITE_USERS_ENDPOINT, projectId));
                 InviteUsersRequest payload = new InviteUsersRequest { Emails = emails, Role = role };
                 string payloadText = JsonConvert.SerializeObject(payload);
                 HttpRequestMessage request = CreatePostRequest(endpoint, serviceToken, payloadText);

@@ -1,0 +1,7 @@
+namespace PlasticGui.DalnoRa.Auth
+{
+    public interface IAuthApiProvider
+    {
+        string ExchangeServiceAccessToken(string genesisAccessToken);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PlasticGui.DalnoRa
+{
+    public interface IDalnoRaTokenProvider
+    {
+        void ExecuteForServiceToken(Action<string> action);
+    }
+}
