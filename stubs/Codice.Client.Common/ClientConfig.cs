@@ -1,6 +1,9 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
 // The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
 using System;
+using System.IO;
+
+using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -43,6 +46,11 @@ namespace Codice.Client.Common
         public void Save(ClientConfigData config)
         {
             ToolsEntries.Write(config);
+        }
+
+        public static bool IsConfigured()
+        {
+            return File.Exists(UserConfigFolder.GetConfigFile("client.conf"));
         }
 
         public static bool IsFIPSCompliant()

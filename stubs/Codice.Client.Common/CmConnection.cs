@@ -32,7 +32,7 @@ namespace Codice.Client.Common
 
         public IInfoHandler GetInfoHandler(string server)
         {
-            throw new NotSupportedException("GetInfoHandler is not stood in");
+            return new InfoHandler(server);
         }
 
         public ISecurityHandler GetSecurityHandler(string server)

@@ -67,6 +67,14 @@ namespace Codice.Client.Common
             return mGuiMessage.ShowQuestion(title, message, positiveButtonText);
         }
 
+        // The installed IGuiMessage asks with its positive button; any other answer is the negative one.
+        public static GuiMessageResponseButton ShowQuestion(
+            string title, string message, string positiveButtonText, string negativeButtonText)
+        {
+            return mGuiMessage.ShowQuestion(title, message, positiveButtonText) ?
+                GuiMessageResponseButton.Positive : GuiMessageResponseButton.Negative;
+        }
+
         public static bool ShowYesNoQuestion(string title, string message)
         {
             return mGuiMessage.ShowYesNoQuestion(title, message);

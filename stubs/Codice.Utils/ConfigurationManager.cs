@@ -77,47 +77,19 @@ namespace Codice.Utils
 
         public static ConfigurationSection GetSection(string configFile, string sectionName)
         {
-            lock (mSections)
+            lock (mFiles)
             {
-                Dictionary<string, ConfigurationSection> sections;
-                if (!mSections.TryGetValue(configFile, out sections))
+                string path = GetPath(configFile);
+                ConfigurationFile file;
+                if (!mFiles.TryGetValue(path, out file))
                 {
-                    sections = ReadSections(configFile);
-                    mSections[configFile] = sections;
+                    file = new ConfigurationFile(path);
+                    if (File.Exists(path))
+                        file.Load();
+                    mFiles[path] = file;
                 }
-
-                ConfigurationSection result;
-                if (!sections.TryGetValue(sectionName, out result))
-                {
-                    result = new ConfigurationSection();
-                    sections[sectionName] = result;
-                }
-                return result;
+                return file.GetSection(sectionName);
             }
-        }
-
-        static Dictionary<string, ConfigurationSection> ReadSections(string configFile)
-        {
-            Dictionary<string, ConfigurationSection> result = new Dictionary<string, ConfigurationSection>();
-            string path = GetPath(configFile);
-            ConfigurationSection current = new ConfigurationSection();
-            result[string.Empty] = current;
-
-            foreach (string line in File.Exists(path) ? File.ReadAllLines(path) : new string[0])
-            {
-                string trimmed = line.Trim();
-                if (trimmed.StartsWith("[") && trimmed.EndsWith("]"))
-                {
-                    current = new ConfigurationSection();
-                    result[trimmed.Substring(1, trimmed.Length - 2)] = current;
-                    continue;
-                }
-
-                int separator = line.IndexOf('=');
-                if (separator > 0)
-                    current.SetString(line.Substring(0, separator).Trim(), line.Substring(separator + 1));
-            }
-            return result;
         }
 
         static string GetPath(string configFile)
@@ -126,28 +98,19 @@ namespace Codice.Utils
                 configFile : UserConfigFolder.GetConfigFile(configFile);
         }
 
+        // Saves the sections read with GetSection.
         public static void Save(string configFile)
         {
-            List<string> lines = new List<string>();
-            lock (mSections)
+            lock (mFiles)
             {
-                Dictionary<string, ConfigurationSection> sections;
-                if (!mSections.TryGetValue(configFile, out sections))
-                    return;
-
-                foreach (KeyValuePair<string, ConfigurationSection> section in sections)
-                {
-                    if (section.Key.Length > 0)
-                        lines.Add("[" + section.Key + "]");
-                    foreach (KeyValuePair<string, string> entry in section.Value.GetEntries())
-                        lines.Add(entry.Key + "=" + entry.Value);
-                }
+                ConfigurationFile file;
+                if (mFiles.TryGetValue(GetPath(configFile), out file))
+                    file.Save();
             }
-            File.WriteAllLines(GetPath(configFile), lines);
         }
 
-        static readonly Dictionary<string, Dictionary<string, ConfigurationSection>> mSections =
-            new Dictionary<string, Dictionary<string, ConfigurationSection>>();
+        static readonly Dictionary<string, ConfigurationFile> mFiles =
+            new Dictionary<string, ConfigurationFile>();
 
         public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
         {
