@@ -72,6 +72,32 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void NewWorkspaceOfAnEmptyRepositoryGetsTheFullEmptyHelp()
+        {
+            WithConfigFolder(folder =>
+            {
+                PlasticAPI api = new PlasticAPI();
+                Plastic.API = api;
+                try
+                {
+                    api.CreateRepository("help:8087", "game");
+                    WorkspaceInfo wkInfo = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@help:8087");
+
+                    List<Condition> conditions = PlasticGui.Help.Conditions.WorkspaceExplorerConditions.Get(
+                        GuiHelpEvents.BuildEmpty(), wkInfo, api);
+
+                    Assert.Equal(HelpEntry.PlasticWkExplFullEmpty,
+                        GuiHelp.ForPlastic().GetEntryFromHelpButton(
+                            ViewType.WorkspaceExplorerView, conditions, DateTime.UtcNow));
+                }
+                finally
+                {
+                    Plastic.API = null;
+                }
+            });
+        }
+
+        [Fact]
         public void UnityIgnoreRulesAreWrittenToIgnoreConfOnce()
         {
             WithConfigFolder(folder =>
