@@ -1,5 +1,9 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
+// The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
 using System;
+using System.IO;
+
+using Codice.Utils;
 
 using Codice.Utils;
 
@@ -14,7 +18,9 @@ namespace Codice.Client.Common
 
         public ClientConfigData GetClientConfigData()
         {
-            return new ClientConfigData();
+            ClientConfigData result = new ClientConfigData();
+            ToolsEntries.Read(result);
+            return result;
         }
 
         static readonly ClientConfig mInstance = new ClientConfig();
@@ -42,7 +48,12 @@ namespace Codice.Client.Common
 
         public void Save(ClientConfigData config)
         {
-            throw new NotSupportedException("Save is not stood in");
+            ToolsEntries.Write(config);
+        }
+
+        public static bool IsConfigured()
+        {
+            return File.Exists(UserConfigFolder.GetConfigFile("client.conf"));
         }
 
         public static bool IsFIPSCompliant()

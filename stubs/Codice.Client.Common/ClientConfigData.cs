@@ -9,6 +9,10 @@ namespace Codice.Client.Common
     {
         public string FindOutputDateFormat = "yyyy-MM-dd HH:mm:ss";
 
+        public DiffToolData[] DiffTools;
+
+        public MergeToolData[] MergeTools;
+
         public static void SaveDefaultWorkspace(string wkPath)
         {
             ConfigurationManager.SetEntry(CLIENT_CONFIG_FILE, DEFAULT_WORKSPACE_KEY, wkPath);

@@ -31,7 +31,7 @@ namespace Codice.Client.Common
 
         public IInfoHandler GetInfoHandler(string server)
         {
-            throw new NotSupportedException("GetInfoHandler is not stood in");
+            return new InfoHandler(server);
         }
 
         public ISecurityHandler GetSecurityHandler(string server)

@@ -7,6 +7,10 @@ namespace Codice.Client.Common
     {
         public static readonly FsNode Missing = new FsNode(string.Empty, false, false, 0, DateTime.MinValue);
 
+        public FsNode()
+        {
+        }
+
         public FsNode(string name, bool bIsDir, bool bIsSymlink, long size, DateTime lastModifiedUtc)
         {
             Name = name;
@@ -16,10 +20,10 @@ namespace Codice.Client.Common
             LastModifiedUtc = lastModifiedUtc;
         }
 
-        public readonly string Name;
-        public readonly bool IsDir;
-        public readonly bool IsSymlink;
-        public readonly long Size;
-        public readonly DateTime LastModifiedUtc;
+        public string Name;
+        public bool IsDir;
+        public bool IsSymlink;
+        public long Size;
+        public DateTime LastModifiedUtc;
     }
 }

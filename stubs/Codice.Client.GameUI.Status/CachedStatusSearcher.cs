@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.CM.Common;
+using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;

@@ -63,10 +63,18 @@ namespace Codice.Utils
             }
         }
 
+        // A file read by sections (GetSection) is saved by sections; else by its entries.
         public static void Save(string configFile)
         {
             lock (mLock)
             {
+                ConfigurationFile file;
+                if (mFilesBySections.TryGetValue(GetPath(configFile), out file))
+                {
+                    file.Save();
+                    return;
+                }
+
                 List<string> lines = new List<string>();
                 foreach (KeyValuePair<string, string> entry in GetEntries(configFile))
                     lines.Add(entry.Key + "=" + entry.Value);
@@ -74,6 +82,21 @@ namespace Codice.Utils
                 string path = GetPath(configFile);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllLines(path, lines);
+            }
+        }
+
+        public static ConfigurationSection GetSection(string configFile, string sectionName)
+        {
+            lock (mLock)
+            {
+                string path = GetPath(configFile);
+                ConfigurationFile file;
+                if (!mFilesBySections.TryGetValue(path, out file))
+                {
+                    file = new ConfigurationFile(path);
+                    mFilesBySections.Add(path, file);
+                }
+                return file.GetSection(sectionName);
             }
         }
 
@@ -122,6 +145,8 @@ namespace Codice.Utils
 
         static readonly Dictionary<string, Dictionary<string, string>> mEntriesByFile =
             new Dictionary<string, Dictionary<string, string>>();
+        static readonly Dictionary<string, ConfigurationFile> mFilesBySections =
+            new Dictionary<string, ConfigurationFile>();
         static readonly object mLock = new object();
     }
 }

@@ -76,6 +76,21 @@ namespace Codice.Utils
             SetString(key, value.ToString(CultureInfo.InvariantCulture));
         }
 
+        public IEnumerable<string> GetKeys()
+        {
+            return new List<string>(mEntries.Keys);
+        }
+
+        public DateTime GetDateTime(string key, long defaultTicks)
+        {
+            return new DateTime(GetLong(key, defaultTicks));
+        }
+
+        public void SetDateTime(string key, DateTime value)
+        {
+            SetLong(key, value.Ticks);
+        }
+
         internal IEnumerable<KeyValuePair<string, string>> GetEntries()
         {
             return mEntries;
