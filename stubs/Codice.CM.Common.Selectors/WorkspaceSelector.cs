@@ -3,5 +3,8 @@ namespace Codice.CM.Common.Selectors
 {
     public class WorkspaceSelector
     {
+        public string RepSpec;
+
+        public string BranchName;
     }
 }

@@ -12,5 +12,16 @@ namespace Codice.CM.Common
         public long Changeset;
 
         public RepId RepId;
+
+        public BranchInfo()
+        {
+        }
+
+        public BranchInfo(string name)
+        {
+            Name = name;
+        }
+
+        public long ParentBranch { get { return ParentBranchId; } set { ParentBranchId = value; } }
     }
 }

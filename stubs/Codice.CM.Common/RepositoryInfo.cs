@@ -47,5 +47,15 @@ namespace Codice.CM.Common
         {
             return repository.Deleted;
         }
+
+        public static string GetDeletedRepoCleanName(RepositoryInfo repository)
+        {
+            return repository.Name;
+        }
+
+        public static string GetRepoCleanNameIfDeleted(RepositoryInfo repository)
+        {
+            return IsDeleted(repository) ? GetDeletedRepoCleanName(repository) : repository.Name;
+        }
     }
 }

@@ -4,5 +4,7 @@ namespace Codice.CM.Common
     public class ReviewInfo
     {
         public long Id;
+
+        public string Title;
     }
 }

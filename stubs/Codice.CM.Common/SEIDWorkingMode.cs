@@ -3,23 +3,17 @@ namespace Codice.CM.Common
 {
     public enum SEIDWorkingMode
     {
-        ACTIVE_DIRECTORY,
         ADWorkingMode,
         ExternalSSOWorkingMode,
-        ID_WORKINGMODE,
         LDAPSvrMode,
         LDAPWorkingMode,
-        LDAP_WORKINGMODE,
-        NAME_WORKINGMODE,
+        NameIDWorkingMode,
         NameWorkingMode,
         NoAuth,
         OIDCWorkingMode,
-        OIDC_WORKINGMODE,
         SAMLWorkingMode,
         SSOWorkingMode,
-        SSO_WORKINGMODE,
         UPWorkingMode,
-        UP_WORKINGMODE,
         Unassigned,
         UsersWorkingMode
     }

@@ -9,7 +9,13 @@ namespace Codice.CM.Common
 
         public string GetPrefixedObjectSpec()
         {
-            throw new NotSupportedException("GetPrefixedObjectSpec is not stood in");
+            if (!string.IsNullOrEmpty(LabelName))
+                return "lb:" + LabelName;
+            if (ShelveNumber > 0)
+                return "sh:" + ShelveNumber;
+            if (ChangesetNumber >= 0 && string.IsNullOrEmpty(BranchName))
+                return "cs:" + ChangesetNumber;
+            return "br:" + BranchName;
         }
 
         public string BranchName;

@@ -17,5 +17,10 @@ namespace Codice.CM.Common
             Name = name;
             ClientPath = clientPath;
         }
+
+        public enum WorkspaceType
+        {
+            Standard
+        }
     }
 }

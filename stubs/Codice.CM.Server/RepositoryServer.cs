@@ -113,6 +113,20 @@ namespace Codice.CM.Server
             }
         }
 
+        public void UndeleteRepository(string server, RepId repId, string name)
+        {
+            lock (mLock)
+            {
+                if (FindRepository(server, name) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The repository '{0}' already exists on '{1}'.", name, server));
+
+                RepositoryData repository = GetRepository(server, repId);
+                repository.Info.Name = name;
+                repository.Info.Deleted = false;
+            }
+        }
+
         List<RepositoryData> GetRepositories(string server)
         {
             string key = server.ToLowerInvariant();

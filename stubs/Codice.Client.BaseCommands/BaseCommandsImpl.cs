@@ -61,7 +61,8 @@ namespace Codice.Client.BaseCommands
 
         public void AddRepository(string format, string name, string server)
         {
-            throw new NotSupportedException("AddRepository is not stood in");
+            RepositoryServer.Get().UndeleteRepository(
+                server, new RepId(int.Parse(format.Substring(format.IndexOf('_') + 1))), name);
         }
 
         public RepositoryInfo RenameRepository(RepositoryInfo repInfo, string newName)
@@ -340,12 +341,19 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceSelector GetWorkspaceSelector(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetWorkspaceSelector is not stood in");
+            WorkspaceSelector result = new WorkspaceSelector();
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo).ToString();
+            result.BranchName = WorkspaceStore.GetBranchName(wkInfo);
+            return result;
         }
 
         public void GetSelectorUserInformation(WorkspaceSelector selector, out string repSpec, out string branchName, out string labelName, out long changesetNumber, out long shelveNumber, bool bResolveRepSpec)
         {
-            throw new NotSupportedException("GetSelectorUserInformation is not stood in");
+            repSpec = selector.RepSpec;
+            branchName = selector.BranchName;
+            labelName = null;
+            changesetNumber = -1;
+            shelveNumber = -1;
         }
 
         public void UndeleteRevision(RepositorySpec repSpec, RevSpec revSpec, string restorePath)

@@ -7,7 +7,7 @@ namespace Codice.Client.Common.Connection
     {
         public static bool CheckConnection(string repServer)
         {
-            throw new NotSupportedException("CheckConnection is not stood in");
+            return CmConnection.Get().IsValidServer(repServer);
         }
     }
 }

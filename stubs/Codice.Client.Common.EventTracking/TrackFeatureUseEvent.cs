@@ -1,7 +1,17 @@
 // Stand-in for the product's client core (Codice.Client.Common.EventTracking): telemetry, records nothing.
+using Codice.CM.Common;
+using CodiceApp.EventTracking;
+
 namespace Codice.Client.Common.EventTracking
 {
     public static class TrackFeatureUseEvent
     {
+        public static void For(RepositorySpec repSpec, string feature)
+        {
+        }
+
+        public static void For(EventCloudOrganizationInfo organization, string feature)
+        {
+        }
     }
 }

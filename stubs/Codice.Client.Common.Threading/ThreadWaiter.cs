@@ -1,5 +1,6 @@
 // Stand-in for ThreadWaiter of the client core (Codice.Client.Common.Threading): runs the work on the calling
-// thread, keeps its exception for the after-action, then runs the after-action (no UI thread to return to here).
+// thread, keeps its exception for the after-action, then runs the after-action (no UI thread to return to here);
+// a progress update runs once, when the work is done.
 using System;
 
 namespace Codice.Client.Common.Threading
@@ -46,6 +47,20 @@ namespace Codice.Client.Common.Threading
             }
 
             afterOperationDelegate();
+        }
+
+        public void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate,
+            PlasticThreadOperationDelegate progressUpdateDelegate)
+        {
+            Execute(
+                delegate
+                {
+                    threadOperationDelegate();
+                    progressUpdateDelegate();
+                },
+                afterOperationDelegate);
         }
 
         Exception mException;

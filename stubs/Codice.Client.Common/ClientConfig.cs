@@ -1,5 +1,9 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
 using System;
+using System.IO;
+
+using Codice.CM.Common;
+using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -12,14 +16,21 @@ namespace Codice.Client.Common
 
         public ClientConfigData GetClientConfigData()
         {
-            return new ClientConfigData();
+            ClientConfigData result = new ClientConfigData();
+            result.WorkspaceServer = ConfigurationManager.GetEntry(CLIENT_CONF, "WorkspaceServer");
+            result.WorkingMode = ConfigurationManager.GetEntry(CLIENT_CONF, "WorkingMode");
+            result.SecurityConfig = ConfigurationManager.GetEntry(CLIENT_CONF, "SecurityConfig");
+            result.CacheServer = ConfigurationManager.GetEntry(CLIENT_CONF, "CacheServer");
+            result.Language = ConfigurationManager.GetEntry(CLIENT_CONF, "Language");
+            result.CurrentWorkspace = ConfigurationManager.GetEntry(CLIENT_CONF, "CurrentWorkspace");
+            return result;
         }
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
         public string GetDefaultServer()
         {
-            throw new NotSupportedException("GetDefaultServer is not stood in");
+            return GetClientConfigData().WorkspaceServer;
         }
 
         public UserAction GetPendingChangesOnSwitchAction()
@@ -39,12 +50,41 @@ namespace Codice.Client.Common
 
         public void Save(ClientConfigData config)
         {
-            throw new NotSupportedException("Save is not stood in");
+            File.WriteAllLines(UserConfigFolder.GetConfigFile(CLIENT_CONF), new string[]
+            {
+                "WorkspaceServer=" + config.WorkspaceServer,
+                "WorkingMode=" + config.WorkingMode,
+                "SecurityConfig=" + config.SecurityConfig,
+                "CacheServer=" + config.CacheServer,
+                "Language=" + config.Language,
+                "CurrentWorkspace=" + config.CurrentWorkspace,
+            });
         }
 
         public static bool IsFIPSCompliant()
         {
             throw new NotSupportedException("IsFIPSCompliant is not stood in");
         }
+
+        public ServerProfile GetDefaultProfile()
+        {
+            ClientConfigData data = GetClientConfigData();
+
+            if (string.IsNullOrEmpty(data.WorkspaceServer))
+                return null;
+
+            ServerProfile result = new ServerProfile();
+            result.Server = data.WorkspaceServer;
+            result.WorkingMode = SEIDWorkingModeConverter.GetEnumWorkingMode(data.WorkingMode);
+            result.SecurityConfig = data.SecurityConfig;
+            return result;
+        }
+
+        public string GetCurrentWorkspace()
+        {
+            return GetClientConfigData().CurrentWorkspace;
+        }
+
+        const string CLIENT_CONF = "client.conf";
     }
 }

@@ -48,5 +48,13 @@ namespace Codice.Client.Common
         {
             throw new NotSupportedException("SetKeepFilesAsReadOnly is not stood in");
         }
+
+        public string WorkspaceServer;
+        public string WorkingMode;
+        public string SecurityConfig;
+        public string CacheServer;
+        public string Language;
+        public string CurrentWorkspace;
+        public string PendingChangesOnSwitchAction;
     }
 }

@@ -185,5 +185,11 @@ namespace Codice.Client.Common
         {
             return RepositoryServer.Get().GetCurrentUser();
         }
+
+        public bool IsValidServer(string server)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(server ?? string.Empty,
+                @"^((ssl|tcp)://)?[^:@/\s]+:\d{1,5}$|^[^@:/\s]+@[^@:/\s]+$|^local$");
+        }
     }
 }

@@ -18,5 +18,13 @@ namespace Codice.Client.Common
             return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
                 StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
         }
+
+        public static bool IsContainedOn(string path, string parentPath)
+        {
+            string parent = parentPath.TrimEnd('/', '\\');
+
+            return string.Equals(path.TrimEnd('/', '\\'), parent, GetPathComparison()) ||
+                path.StartsWith(parent + System.IO.Path.DirectorySeparatorChar, GetPathComparison());
+        }
     }
 }

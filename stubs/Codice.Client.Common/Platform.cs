@@ -7,7 +7,12 @@ namespace Codice.Client.Common
     {
         public static string GetHomePath()
         {
-            throw new NotSupportedException("GetHomePath is not stood in");
+            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        }
+
+        public static bool IsSymlink(string path)
+        {
+            return (System.IO.File.GetAttributes(path) & System.IO.FileAttributes.ReparsePoint) != 0;
         }
     }
 }

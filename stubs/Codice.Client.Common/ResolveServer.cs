@@ -11,5 +11,10 @@ namespace Codice.Client.Common
         {
             return server.Trim();
         }
+
+        public static string ToDisplayString(string server)
+        {
+            return server;
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Codice.Client.Common
     {
         public RepositorySpec GenRepositorySpec(bool arg0, string repository, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("GenRepositorySpec is not stood in");
+            return RepositorySpec.Parse(repository);
         }
 
         public BaseRevSpec GenRevSpec(bool arg0, string revSpec, IUnityOrgResolver unityOrgResolver)

@@ -7,7 +7,9 @@ namespace Codice.Client.Common
     {
         public static string GetParentDirectory(string wkPath, Char directorySeparatorChar)
         {
-            throw new NotSupportedException("GetParentDirectory is not stood in");
+            string path = wkPath.TrimEnd(directorySeparatorChar);
+            int separator = path.LastIndexOf(directorySeparatorChar);
+            return separator <= 0 ? path : path.Substring(0, separator);
         }
 
         public static string GetWorkspacePathFromCmPath(string clientPath, string cmPath, char directorySeparatorChar)

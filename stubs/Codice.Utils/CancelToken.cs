@@ -3,5 +3,17 @@ namespace Codice.Utils
 {
     public class CancelToken
     {
+
+        public void Cancel()
+        {
+            mbCancelled = true;
+        }
+
+        public bool IsCancelled()
+        {
+            return mbCancelled;
+        }
+
+        volatile bool mbCancelled;
     }
 }

@@ -8,25 +8,25 @@ namespace PlasticGui
         {
             switch (value)
             {
-                case SEIDWorkingMode.NAME_WORKINGMODE:
+                case SEIDWorkingMode.NameWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.NameWorkingMode);
-                case SEIDWorkingMode.ID_WORKINGMODE:
+                case SEIDWorkingMode.NameIDWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.NameIdWorkingMode);
-                case SEIDWorkingMode.ACTIVE_DIRECTORY:
+                case SEIDWorkingMode.ADWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.ADWorkingMode);
-                case SEIDWorkingMode.LDAP_WORKINGMODE:
+                case SEIDWorkingMode.LDAPWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.LDAPWorkingMode);
-                case SEIDWorkingMode.UP_WORKINGMODE:
+                case SEIDWorkingMode.UPWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.UPWorkingMode);
-                case SEIDWorkingMode.SSO_WORKINGMODE:
+                case SEIDWorkingMode.SSOWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.SSOWorkingMode);
-                case SEIDWorkingMode.OIDC_WORKINGMODE:
+                case SEIDWorkingMode.OIDCWorkingMode:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.OIDCWorkingMode);
                 default:

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Codice.Client.Common.Connection.AskCredentialsToUser;
+using static Codice.Client.Common.Connection.AskCredentialsToUser;
 using Codice.Client.Common.Connection;
 using Codice.Client.Common.WebApi;
 using Codice.Client.Common.WebApi.Responses;

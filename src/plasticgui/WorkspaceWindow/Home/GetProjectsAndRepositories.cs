@@ -5,7 +5,7 @@ using System.Linq;
 using Codice.CM.Common;
 using Codice.Client.Common;
 using Codice.Client.Common.Connection;
-using Codice.Client.Common.Connection.AskCredentialsToUser;
+using static Codice.Client.Common.Connection.AskCredentialsToUser;
 
 namespace PlasticGui.WorkspaceWindow.Home
 {

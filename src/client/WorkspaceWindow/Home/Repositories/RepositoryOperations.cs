@@ -8,6 +8,7 @@ using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.Threading;
 using PlasticGui.WorkspaceWindow.Home.Workspaces;
+using PlasticGui.WorkspaceWindow.Sync;
 using PlasticGui;
 
 namespace PlasticGui.WorkspaceWindow.Home.Repositories
@@ -55,8 +56,8 @@ namespace PlasticGui.WorkspaceWindow.Home.Repositories
                 {
                     SyncViewActions.CreateaSyncView(
                         syncViewCreationData.SyncViewName,
-                        syncViewCreationData.SourceRepSpec,
-                        syncViewCreationData.DestinationRepSpec);
+                        RepositorySpec.Parse(syncViewCreationData.SourceRepSpec),
+                        RepositorySpec.Parse(syncViewCreationData.DestinationRepSpec));
                 },
                 /*afterOperationDelegate*/ delegate
                 {

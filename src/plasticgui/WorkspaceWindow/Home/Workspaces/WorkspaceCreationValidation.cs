@@ -1,5 +1,6 @@
 using System;
 
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.Home.Workspaces

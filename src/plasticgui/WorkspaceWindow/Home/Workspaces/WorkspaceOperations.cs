@@ -3,6 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.Threading;
 

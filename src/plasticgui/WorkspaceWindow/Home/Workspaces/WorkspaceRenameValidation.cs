@@ -1,3 +1,4 @@
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.Home.Workspaces

@@ -1,6 +1,6 @@
 using System.Collections;
 
-using PlasticGui;
+using static PlasticGui.Plastic;
 
 namespace PlasticGui.WorkspaceWindow.Home.Repositories
 {

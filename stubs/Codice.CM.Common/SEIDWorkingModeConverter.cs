@@ -1,0 +1,17 @@
+// Stand-in for SEIDWorkingModeConverter of the client core (Codice.CM.Common): reads a working mode written in a .conf file.
+using System;
+
+namespace Codice.CM.Common
+{
+    public static class SEIDWorkingModeConverter
+    {
+        public static SEIDWorkingMode GetEnumWorkingMode(string workingMode)
+        {
+            SEIDWorkingMode result;
+            if (Enum.TryParse(workingMode, true, out result))
+                return result;
+
+            return SEIDWorkingMode.Unassigned;
+        }
+    }
+}
