@@ -48,6 +48,52 @@ namespace Codice.CM.WorkspaceServer
             }
         }
 
+        public static WorkspaceInfo Rename(WorkspaceInfo wkInfo, string newName)
+        {
+            lock (mLock)
+            {
+                foreach (WorkspaceInfo existing in GetAll())
+                {
+                    if (existing.Name == newName && existing.Id != wkInfo.Id)
+                        throw new InvalidOperationException(string.Format(
+                            "The workspace '{0}' already exists.", newName));
+                }
+
+                WorkspaceInfo result = FindFromId(wkInfo.Id);
+                result.Name = newName;
+
+                File.WriteAllLines(Path.Combine(result.ClientPath, METADATA_FOLDER, WORKSPACE_FILE),
+                    new string[] { result.Name, result.Id.ToString() });
+                WriteListFile(wkInfo.Id, result);
+                return result;
+            }
+        }
+
+        // The workspace is forgotten and its metadata removed; its files stay.
+        public static void Remove(WorkspaceInfo wkInfo)
+        {
+            lock (mLock)
+            {
+                string metadataPath = Path.Combine(wkInfo.ClientPath, METADATA_FOLDER);
+                if (Directory.Exists(metadataPath))
+                    Directory.Delete(metadataPath, true);
+
+                WriteListFile(wkInfo.Id, null);
+            }
+        }
+
+        static void WriteListFile(Guid wkId, WorkspaceInfo replacement)
+        {
+            List<string> lines = new List<string>();
+            foreach (WorkspaceInfo wkInfo in GetAll())
+            {
+                WorkspaceInfo entry = wkInfo.Id == wkId ? replacement : wkInfo;
+                if (entry != null)
+                    lines.Add(string.Join(SEPARATOR, entry.Name, entry.ClientPath, entry.Id.ToString()));
+            }
+            File.WriteAllLines(GetListFile(), lines);
+        }
+
         public static WorkspaceInfo[] GetAll()
         {
             lock (mLock)

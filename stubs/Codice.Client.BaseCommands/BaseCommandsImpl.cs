@@ -95,12 +95,12 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo RenameWorkspace(WorkspaceInfo wkInfo, string newName)
         {
-            throw new NotSupportedException("RenameWorkspace is not stood in");
+            return WorkspaceStore.Rename(wkInfo, newName);
         }
 
         public void RmWorkspace(WorkspaceInfo wkInfo, bool arg1)
         {
-            throw new NotSupportedException("RmWorkspace is not stood in");
+            WorkspaceStore.Remove(wkInfo);
         }
 
         public QueryResult FindQuery(WorkspaceInfo wkInfo, string query, string dateFormat, IUnityOrgResolver unityOrgResolver)
