@@ -49,5 +49,14 @@ namespace Codice.CM.Common
             organization = GetOrganizationName(serverAlias);
             return true;
         }
+
+        public static bool TryGetGenesisOrgId(string server, ref string genesisOrgId)
+        {
+            if (!IsGenesisOrgId(server))
+                return false;
+
+            genesisOrgId = GetOrganizationName(server);
+            return true;
+        }
     }
 }

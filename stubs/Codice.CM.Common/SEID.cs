@@ -5,6 +5,8 @@ namespace Codice.CM.Common
     {
         public readonly string Data;
 
+        public string Password;
+
         public SEID(string data)
         {
             Data = data;

@@ -5,7 +5,6 @@ namespace Codice.CM.Common
     {
         ADWorkingMode,
         ExternalSSOWorkingMode,
-        LDAPSvrMode,
         LDAPWorkingMode,
         NameIDWorkingMode,
         NameWorkingMode,

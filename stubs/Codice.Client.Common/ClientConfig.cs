@@ -86,5 +86,20 @@ namespace Codice.Client.Common
         }
 
         const string CLIENT_CONF = "client.conf";
+
+        public static bool HasAuthInfoConfigured()
+        {
+            return !string.IsNullOrEmpty(Get().GetClientConfigData().WorkingMode);
+        }
+
+        public SEIDWorkingMode GetSEIDWorkingMode()
+        {
+            return SEIDWorkingModeConverter.GetEnumWorkingMode(GetClientConfigData().WorkingMode);
+        }
+
+        public string GetSecurityConfig()
+        {
+            return GetClientConfigData().SecurityConfig;
+        }
     }
 }

@@ -10,6 +10,8 @@ using Codice.Client.Commands;
 using Codice.Client.Common.Connection;
 using Codice.Client.Common.WebApi;
 using Codice.CM.Server;
+using Codice.CM.Common.WebApi;
+using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -123,12 +125,22 @@ namespace Codice.Client.Common
 
         public SEIDWorkingMode GetServerSecurityWorkingMode(string server)
         {
-            throw new NotSupportedException("GetServerSecurityWorkingMode is not stood in");
+            return CloudServer.IsCloudServer(server) ?
+                SEIDWorkingMode.LDAPWorkingMode : SEIDWorkingMode.NameWorkingMode;
         }
 
         public void GetSEIDFromServer(string server, string user, string arg2)
         {
-            throw new NotSupportedException("GetSEIDFromServer is not stood in");
+            if (GetServerSecurityWorkingMode(server) != SEIDWorkingMode.LDAPWorkingMode)
+                return;
+
+            CloudSettings.User cloudUser = CloudSettings.Load().FindUser(user);
+
+            if (cloudUser == null ||
+                cloudUser.Password != CryptoServices.GetDecryptedPassword(arg2) ||
+                !cloudUser.Organizations.Exists(o => string.Equals(o, server, StringComparison.OrdinalIgnoreCase)))
+                throw new InvalidOperationException(string.Format(
+                    "The credentials of '{0}' are not valid on '{1}'.", user, server));
         }
 
         public OidcSignInInfo GetOidcSignInUrlFromServer(string server, Guid state)
@@ -148,22 +160,26 @@ namespace Codice.Client.Common
 
         public bool IsCloud(string server)
         {
-            return false;
+            return CloudServer.IsCloudServer(server);
         }
 
         public void SetCredsToSolveCloudOrg(string user, string password)
         {
-            throw new NotSupportedException("SetCredsToSolveCloudOrg is not stood in");
+            mCredsToSolveCloudOrg = user;
         }
 
         public void CleanCredsToSolveCloudOrg()
         {
-            throw new NotSupportedException("CleanCredsToSolveCloudOrg is not stood in");
+            mCredsToSolveCloudOrg = null;
         }
 
         public void SetUnityOrganizationsSlugData(IList<string> genesisOrgIds, IList<string> slugs)
         {
-            throw new NotSupportedException("SetUnityOrganizationsSlugData is not stood in");
+            lock (mUnityOrganizationSlugs)
+            {
+                for (int i = 0; i < genesisOrgIds.Count; i++)
+                    mUnityOrganizationSlugs[genesisOrgIds[i]] = slugs[i];
+            }
         }
 
         public string BuildWebApiTokenForCloudEditionDefaultUser()
@@ -173,12 +189,19 @@ namespace Codice.Client.Common
 
         public string BuildWebApiTokenForCloudEditionForUser(string server, SEIDWorkingMode workingMode, string securityConfig)
         {
-            throw new NotSupportedException("BuildWebApiTokenForCloudEditionForUser is not stood in");
+            int separator = (securityConfig ?? string.Empty).IndexOf(':');
+            if (separator < 0)
+                return null;
+
+            return BuildWebApiBasicCredentials.FromUserPassword(
+                securityConfig.Substring(0, separator),
+                CryptoServices.GetDecryptedPassword(securityConfig.Substring(separator + 1)));
         }
 
         public void SaveAccessToken(string server, string user, string token, string seidData)
         {
-            throw new NotSupportedException("SaveAccessToken is not stood in");
+            lock (mAccessTokens)
+                mAccessTokens[server + "/" + user] = token;
         }
 
         public SEID GetRemoteSEIDForServer(string server)
@@ -190,6 +213,42 @@ namespace Codice.Client.Common
         {
             return System.Text.RegularExpressions.Regex.IsMatch(server ?? string.Empty,
                 @"^((ssl|tcp)://)?[^:@/\s]+:\d{1,5}$|^[^@:/\s]+@[^@:/\s]+$|^local$");
+        }
+
+        public void RemoveCredentials(string server)
+        {
+            lock (mAccessTokens)
+            {
+                List<string> keys = new List<string>(mAccessTokens.Keys);
+                foreach (string key in keys)
+                {
+                    if (key.StartsWith(server + "/", StringComparison.OrdinalIgnoreCase))
+                        mAccessTokens.Remove(key);
+                }
+            }
+        }
+
+        public ProfileManager GetProfileManager()
+        {
+            return mProfileManager;
+        }
+
+        string mCredsToSolveCloudOrg;
+
+        readonly ProfileManager mProfileManager = new ProfileManager();
+        readonly Dictionary<string, string> mUnityOrganizationSlugs = new Dictionary<string, string>();
+        readonly Dictionary<string, string> mAccessTokens = new Dictionary<string, string>();
+
+        public void DeleteAccessToken(string server, string user)
+        {
+            if (user == null)
+            {
+                RemoveCredentials(server);
+                return;
+            }
+
+            lock (mAccessTokens)
+                mAccessTokens.Remove(server + "/" + user);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for ServerProfile of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for ServerProfile of the client core (Codice.Client.Common): a server with the credentials to use on it.
 using Codice.CM.Common;
 
 namespace Codice.Client.Common
@@ -6,9 +6,37 @@ namespace Codice.Client.Common
     public class ServerProfile
     {
         public string Server;
-
         public SEIDWorkingMode WorkingMode;
-
         public string SecurityConfig;
+
+        public ServerProfile()
+        {
+        }
+
+        public ServerProfile(string server, SEIDWorkingMode workingMode, string securityConfig)
+        {
+            Server = server;
+            WorkingMode = workingMode;
+            SecurityConfig = securityConfig;
+        }
+
+        public string Name
+        {
+            get
+            {
+                return string.Format("{0}_{1}_{2}", Server, WorkingMode,
+                    new UserNameResolver().GetUserName(WorkingMode, SecurityConfig, Server));
+            }
+        }
+
+        public bool IsCloud()
+        {
+            return CloudServer.IsCloudServer(Server);
+        }
+
+        public bool IsLocalServer()
+        {
+            return Server == "local";
+        }
     }
 }

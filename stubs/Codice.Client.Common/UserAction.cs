@@ -3,5 +3,6 @@ namespace Codice.Client.Common
 {
     public enum UserAction
     {
+        Ask
     }
 }

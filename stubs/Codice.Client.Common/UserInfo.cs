@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Server;
+using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -33,5 +34,23 @@ namespace Codice.Client.Common
         }
 
         static readonly UserInfo mInstance = new UserInfo();
+
+        // The user and the encoded password, for the working modes that take them; empty for the others.
+        public static string GetSecurityConfigStr(SEIDWorkingMode workingMode, string user, string password)
+        {
+            switch (workingMode)
+            {
+                case SEIDWorkingMode.UPWorkingMode:
+                case SEIDWorkingMode.LDAPWorkingMode:
+                    return user + ":" + CryptoServices.GetCipherPassword(password ?? string.Empty);
+                case SEIDWorkingMode.SSOWorkingMode:
+                case SEIDWorkingMode.OIDCWorkingMode:
+                case SEIDWorkingMode.SAMLWorkingMode:
+                case SEIDWorkingMode.ExternalSSOWorkingMode:
+                    return user;
+                default:
+                    return string.Empty;
+            }
+        }
     }
 }

@@ -58,8 +58,7 @@ namespace Codice.Utils
         static Dictionary<string, string> Read(string configFile)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
-            string path = Path.IsPathRooted(configFile) ?
-                configFile : UserConfigFolder.GetConfigFile(configFile);
+            string path = GetPath(configFile);
 
             if (!File.Exists(path))
                 return result;
@@ -75,29 +74,51 @@ namespace Codice.Utils
             return result;
         }
 
+        static string GetPath(string configFile)
+        {
+            return Path.IsPathRooted(configFile) ?
+                configFile : UserConfigFolder.GetConfigFile(configFile);
+        }
+
         public static void Save(string configFile)
         {
-            throw new NotSupportedException("Save is not stood in");
+            // SetEntry writes the file at once, so there is nothing left to save.
         }
 
         public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
         {
-            throw new NotSupportedException("GetBool is not stood in");
+            bool result;
+            return bool.TryParse(GetEntry(filename, cOMMIT_CALCULATE_MANUALLY_MOVED_KEY), out result) && result;
         }
 
         public static double GetDouble(string filename, string cOMMIT_MOVED_ALLOWED_CHANGES_PER_UNIT)
         {
-            throw new NotSupportedException("GetDouble is not stood in");
+            double result;
+            return double.TryParse(GetEntry(filename, cOMMIT_MOVED_ALLOWED_CHANGES_PER_UNIT),
+                System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture,
+                out result) ? result : 0;
         }
 
         public static int GetInt(string filename, string cOMMENTS_HISTORY_SIZE)
         {
-            throw new NotSupportedException("GetInt is not stood in");
+            int result;
+            return int.TryParse(GetEntry(filename, cOMMENTS_HISTORY_SIZE), out result) ? result : 0;
         }
 
         public static void SetEntry(string configFile, string cLOUD_ORGANIZATION_KEY, string defaultCloudServer)
         {
-            throw new NotSupportedException("SetEntry is not stood in");
+            string path = GetPath(configFile);
+            List<string> lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path)) : new List<string>();
+            string entry = cLOUD_ORGANIZATION_KEY + "=" + defaultCloudServer;
+
+            int index = lines.FindIndex(line =>
+                line.IndexOf('=') > 0 && line.Substring(0, line.IndexOf('=')).Trim() == cLOUD_ORGANIZATION_KEY);
+            if (index >= 0)
+                lines[index] = entry;
+            else
+                lines.Add(entry);
+
+            File.WriteAllLines(path, lines);
         }
     }
 }

@@ -4,7 +4,7 @@ namespace PlasticGui
 {
     public static class EnumWorkingModeExtensions
     {
-        public static string GetWorkingMode(SEIDWorkingMode value)
+        public static string GetWorkingMode(this SEIDWorkingMode value)
         {
             switch (value)
             {

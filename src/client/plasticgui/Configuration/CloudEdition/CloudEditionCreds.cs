@@ -23,7 +23,7 @@ namespace PlasticGui.Configuration.CloudEdition
 
             internal static Data CreateEmpty()
             {
-                return new Data(string.Empty, string.Empty, SEIDWorkingMode.LDAPSvrMode);
+                return new Data(string.Empty, string.Empty, SEIDWorkingMode.LDAPWorkingMode);
             }
         }
 
@@ -35,7 +35,7 @@ namespace PlasticGui.Configuration.CloudEdition
 
                 SEIDWorkingMode wkMode = ClientConfig.Get().GetSEIDWorkingMode();
 
-                if (wkMode == SEIDWorkingMode.LDAPSvrMode)
+                if (wkMode == SEIDWorkingMode.LDAPWorkingMode)
                 {
                     LdapParameters ldapParams = ConvertLdapParameter.FromSecurityConfigString(securityConfig);
 

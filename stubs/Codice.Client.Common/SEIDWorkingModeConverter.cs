@@ -1,7 +1,9 @@
-// Stand-in for SEIDWorkingModeConverter of the client core (Codice.CM.Common): reads a working mode written in a .conf file.
+// Stand-in for SEIDWorkingModeConverter of the client core (Codice.Client.Common): reads a working mode written in a .conf file.
 using System;
 
-namespace Codice.CM.Common
+using Codice.CM.Common;
+
+namespace Codice.Client.Common
 {
     public static class SEIDWorkingModeConverter
     {
