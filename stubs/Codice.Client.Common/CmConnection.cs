@@ -120,7 +120,7 @@ namespace Codice.Client.Common
 
         public IPlasticWebRestApi GetWebRestApiInstance()
         {
-            throw new NotSupportedException("GetWebRestApiInstance is not stood in");
+            return new PlasticWebRestApi();
         }
 
         public SEIDWorkingMode GetServerSecurityWorkingMode(string server)

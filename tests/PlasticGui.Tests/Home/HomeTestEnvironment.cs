@@ -33,6 +33,8 @@ namespace PlasticGui.Tests.Home
             Plastic.API = null;
             Plastic.ConfigAPI = null;
             GuiMessage.Initialize(null);
+            PlasticGuiConfig.SetConfigFile(PlasticGuiConfig.PLASTIC_GUI_CONFIG_FILE);
+            PlasticGuiConfig.ResetForTesting();
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
             Directory.Delete(TempFolder, true);
         }
