@@ -19,7 +19,7 @@ namespace Codice.CM.Common
 
         public static RepositorySpec Parse(string spec)
         {
-            int separator = spec.LastIndexOf('@');
+            int separator = spec.IndexOf('@');
             if (separator <= 0 || separator == spec.Length - 1)
                 throw new FormatException(string.Format("'{0}' is not a repository spec (repo@server)", spec));
 

@@ -13,6 +13,7 @@ using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
 using Codice.CM.Server;
+using Codice.Client.Common;
 using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
@@ -77,7 +78,7 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo MkWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
         {
-            RepositorySpec repSpec = RepositorySpec.Parse(repName);
+            RepositorySpec repSpec = new SpecGenerator().GenRepositorySpec(false, repName, unityOrgResolver);
             RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
 
             return WorkspaceStore.Create(wkPath, wkName, repSpec, RepositoryData.MAIN_BRANCH);

@@ -41,7 +41,9 @@ namespace Codice.Client.Common
 
         public static void SaveDefaultWorkspace(string wkPath)
         {
-            throw new NotSupportedException("SaveDefaultWorkspace is not stood in");
+            ClientConfigData data = ClientConfig.Get().GetClientConfigData();
+            data.CurrentWorkspace = wkPath;
+            ClientConfig.Get().Save(data);
         }
 
         public void SetKeepFilesAsReadOnly(bool value)

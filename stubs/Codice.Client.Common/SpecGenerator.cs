@@ -11,6 +11,9 @@ namespace Codice.Client.Common
     {
         public RepositorySpec GenRepositorySpec(bool arg0, string repository, IUnityOrgResolver unityOrgResolver)
         {
+            if (repository.IndexOf('@') < 0)
+                return RepositorySpec.BuildFromNameAndResolvedServer(repository, ClientConfig.Get().GetDefaultServer());
+
             return RepositorySpec.Parse(repository);
         }
 

@@ -73,7 +73,7 @@ namespace PlasticGui.Tests.Home
                 Assert.Equal(new[] { "available newco", "sent alice@example.com" }, mNotifications);
 
                 Assert.Same(welcomeRequest, await Task.WhenAny(welcomeRequest, Task.Delay(10000)));
-                HttpListenerContext context = welcomeRequest.Result;
+                HttpListenerContext context = await welcomeRequest;
                 Assert.Equal("/welcome?organization=acme", context.Request.RawUrl);
                 context.Response.Close();
             }
