@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Workspaces
 {
     public class WorkspaceShareInfo
     {
+        public SEID Collaborator;
     }
 }

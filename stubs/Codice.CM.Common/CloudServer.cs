@@ -58,5 +58,10 @@ namespace Codice.CM.Common
             genesisOrgId = GetOrganizationName(server);
             return true;
         }
+
+        public static bool IsUnityOrganization(string organization)
+        {
+            return IsGenesisOrgId(organization);
+        }
     }
 }

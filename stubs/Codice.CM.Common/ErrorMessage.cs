@@ -1,7 +1,19 @@
-// Stand-in for ErrorMessage of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for ErrorMessage of the client core (Codice.CM.Common): an error about a path.
 namespace Codice.CM.Common
 {
     public class ErrorMessage
     {
+        public ErrorMessage()
+        {
+        }
+
+        public ErrorMessage(string path, string message)
+        {
+            Path = path;
+            Message = message;
+        }
+
+        public string Path;
+        public string Message;
     }
 }

@@ -89,12 +89,12 @@ namespace Codice.Client.Common
 
         public ICloudDriveWorkspaceHandler GetCloudDriveWorkspaceHandler()
         {
-            throw new NotSupportedException("GetCloudDriveWorkspaceHandler is not stood in");
+            return new CloudDriveWorkspaceHandler();
         }
 
         public ICloudWorkspaceHandler GetCloudWorkspaceHandler(string server)
         {
-            throw new NotSupportedException("GetCloudWorkspaceHandler is not stood in");
+            return new CloudWorkspaceHandler(server);
         }
 
         public ILockHandler GetLockHandler(string server)
@@ -184,7 +184,9 @@ namespace Codice.Client.Common
 
         public string BuildWebApiTokenForCloudEditionDefaultUser()
         {
-            throw new NotSupportedException("BuildWebApiTokenForCloudEditionDefaultUser is not stood in");
+            ClientConfigData data = ClientConfig.Get().GetClientConfigData();
+            return BuildWebApiTokenForCloudEditionForUser(
+                data.WorkspaceServer, SEIDWorkingModeConverter.GetEnumWorkingMode(data.WorkingMode), data.SecurityConfig);
         }
 
         public string BuildWebApiTokenForCloudEditionForUser(string server, SEIDWorkingMode workingMode, string securityConfig)

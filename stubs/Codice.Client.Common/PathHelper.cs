@@ -26,5 +26,13 @@ namespace Codice.Client.Common
             return string.Equals(path.TrimEnd('/', '\\'), parent, GetPathComparison()) ||
                 path.StartsWith(parent + System.IO.Path.DirectorySeparatorChar, GetPathComparison());
         }
+
+        public static char GetDirectorySeparatorChar(string path)
+        {
+            if (path.IndexOf('\\') >= 0 && path.IndexOf('/') < 0)
+                return '\\';
+
+            return path.IndexOf('/') >= 0 ? '/' : System.IO.Path.DirectorySeparatorChar;
+        }
     }
 }

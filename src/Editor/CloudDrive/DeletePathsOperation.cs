@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 
