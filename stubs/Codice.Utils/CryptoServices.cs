@@ -5,8 +5,6 @@ namespace Codice.Utils
 {
     public static class CryptoServices
     {
-        const string CIPHER_PREFIX = "|SoC|";
-
         public static string GetCipherPassword(string password)
         {
             return CIPHER_PREFIX + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(password));
@@ -30,5 +28,7 @@ namespace Codice.Utils
         {
             throw new NotSupportedException("GetOneWayCipherPassword is not stood in");
         }
+
+        const string CIPHER_PREFIX = "|SoC|";
     }
 }
