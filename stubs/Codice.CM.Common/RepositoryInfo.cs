@@ -59,5 +59,10 @@ namespace Codice.CM.Common
         {
             return repository.Name;
         }
+
+        public static string GetRepoCleanNameIfDeleted(RepositoryInfo repository)
+        {
+            return IsDeleted(repository) ? GetDeletedRepoCleanName(repository) : repository.Name;
+        }
     }
 }

@@ -17,6 +17,13 @@ namespace Codice.CM.Common
                 return "sh:" + ShelveNumber;
 
             return "cs:" + ChangesetNumber;
+            if (!string.IsNullOrEmpty(LabelName))
+                return "lb:" + LabelName;
+            if (ShelveNumber > 0)
+                return "sh:" + ShelveNumber;
+            if (ChangesetNumber >= 0 && string.IsNullOrEmpty(BranchName))
+                return "cs:" + ChangesetNumber;
+            return "br:" + BranchName;
         }
 
         public string BranchName;

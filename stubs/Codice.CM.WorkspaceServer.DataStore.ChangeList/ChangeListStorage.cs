@@ -1,5 +1,7 @@
-// Stand-in for ChangeListStorage of the client core (Codice.CM.WorkspaceServer.DataStore.ChangeList), which is not part of this project.
+// Stand-in for ChangeListStorage of the workspace server (Codice.CM.WorkspaceServer.DataStore.ChangeList): the changelists
+// of a workspace, one name a line in plastic.changelists of its metadata folder.
 using System;
+using System.IO;
 
 using Codice.CM.Common;
 
@@ -7,14 +9,34 @@ namespace Codice.CM.WorkspaceServer.DataStore.ChangeList
 {
     public class ChangeListStorage
     {
-        public static ChangeListStorage CreateFromWorkspace(WorkspaceInfo wkInfo)
+        ChangeListStorage(string file)
         {
-            throw new NotSupportedException("CreateFromWorkspace is not stood in");
+            mFile = file;
         }
 
-        public object LoadChangeListFromName(string changelistName, bool bIncludeHidden)
+        public static ChangeListStorage CreateFromWorkspace(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("LoadChangeListFromName is not stood in");
+            return new ChangeListStorage(Path.Combine(
+                wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, CHANGELISTS_FILE));
         }
+
+        public string LoadChangeListFromName(string name, bool bIgnoreCase)
+        {
+            if (!File.Exists(mFile))
+                return null;
+
+            foreach (string line in File.ReadAllLines(mFile))
+            {
+                if (string.Equals(line, name,
+                        bIgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal))
+                    return line;
+            }
+
+            return null;
+        }
+
+        readonly string mFile;
+
+        const string CHANGELISTS_FILE = "plastic.changelists";
     }
 }

@@ -15,6 +15,9 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
+using Codice.CM.Server;
+using Codice.Client.Common;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
@@ -62,7 +65,8 @@ namespace Codice.Client.BaseCommands
 
         public void AddRepository(string format, string name, string server)
         {
-            throw new NotSupportedException("AddRepository is not stood in");
+            RepositoryServer.Get().UndeleteRepository(
+                server, new RepId(int.Parse(format.Substring(format.IndexOf('_') + 1))), name);
         }
 
         public RepositoryInfo RenameRepository(RepositoryInfo repInfo, string newName)
@@ -77,7 +81,7 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo MkWorkspace(string wkPath, string wkName, string repName, IUnityOrgResolver unityOrgResolver)
         {
-            RepositorySpec repSpec = RepositorySpec.Parse(repName);
+            RepositorySpec repSpec = new SpecGenerator().GenRepositorySpec(false, repName, unityOrgResolver);
             RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
 
             return WorkspaceStore.Create(wkPath, wkName, repSpec, RepositoryData.MAIN_BRANCH);
@@ -95,12 +99,12 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo RenameWorkspace(WorkspaceInfo wkInfo, string newName)
         {
-            throw new NotSupportedException("RenameWorkspace is not stood in");
+            return WorkspaceStore.Rename(wkInfo, newName);
         }
 
         public void RmWorkspace(WorkspaceInfo wkInfo, bool bDeleteFiles)
         {
-            throw new NotSupportedException("RmWorkspace is not stood in");
+            WorkspaceStore.Remove(wkInfo);
         }
 
         public QueryResult FindQuery(WorkspaceInfo wkInfo, string query, string dateFormat, IUnityOrgResolver unityOrgResolver)

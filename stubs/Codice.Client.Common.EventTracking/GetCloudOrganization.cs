@@ -1,4 +1,5 @@
-// Stand-in for GetCloudOrganization of the client core (Codice.Client.Common.EventTracking): the organization a telemetry event belongs to; telemetry records nothing here.
+// Stand-in for GetCloudOrganization of the client core's telemetry (Codice.Client.Common.EventTracking): the cloud
+// organization of a server, or none for servers that are not in the cloud.
 using Codice.CM.Common;
 using CodiceApp.EventTracking;
 
@@ -6,14 +7,23 @@ namespace Codice.Client.Common.EventTracking
 {
     public static class GetCloudOrganization
     {
-        public static EventCloudOrganizationInfo FromServerProfile(ServerProfile profile, string defaultCloudServer)
+        public static string FromRepSpec(object repSpec)
         {
-            return new EventCloudOrganizationInfo();
+            return FromServer(((RepositorySpec)repSpec).Server);
         }
 
-        public static EventCloudOrganizationInfo FromRepSpec(RepositorySpec repSpec)
+        public static EventCloudOrganizationInfo FromServerProfile(ServerProfile profile, string defaultCloudServer)
         {
-            return new EventCloudOrganizationInfo();
+            return FromServer(profile != null && !string.IsNullOrEmpty(profile.Server) ?
+                profile.Server : defaultCloudServer);
+        }
+
+        static string FromServer(string server)
+        {
+            if (string.IsNullOrEmpty(server) || !CloudServer.IsCloudServer(server))
+                return null;
+
+            return CloudServer.GetOrganizationName(server);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for ThreadWaiter of the client core (Codice.Client.Common.Threading): runs the work on the calling
-// thread, keeps its exception for the after-action, then runs the after-action (no UI thread to return to here).
+// thread, keeps its exception for the after-action, then runs the after-action (no UI thread to return to here);
+// a progress update runs once, when the work is done.
 using System;
 
 namespace Codice.Client.Common.Threading

@@ -1,4 +1,4 @@
-// Stand-in for ClientCommonLocalization of the client core (Codice.Client.Common): the client core's texts used here.
+// Stand-in for ClientCommonLocalization of the client core (Codice.Client.Common): its texts, in English.
 using System.Collections.Generic;
 
 namespace Codice.Client.Common
@@ -7,8 +7,8 @@ namespace Codice.Client.Common
     {
         public enum Name
         {
-            ChangelistNameIsReserved,
-            ChangelistNameAlreadyExists
+            ChangelistNameAlreadyExists,
+            ChangelistNameIsReserved
         }
 
         public static string GetString(Name name, params object[] args)
@@ -16,10 +16,10 @@ namespace Codice.Client.Common
             return string.Format(mTexts[name], args);
         }
 
-        static readonly Dictionary<Name, string> mTexts = new Dictionary<Name, string>
+        static readonly Dictionary<Name, string> mTexts = new Dictionary<Name, string>()
         {
-            { Name.ChangelistNameIsReserved, "The name '{0}' is reserved for a changelist of the system." },
-            { Name.ChangelistNameAlreadyExists, "A changelist named '{0}' already exists." }
+            { Name.ChangelistNameAlreadyExists, "A changelist named '{0}' already exists." },
+            { Name.ChangelistNameIsReserved, "'{0}' is a reserved changelist name." },
         };
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for ClientConfigData of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for ClientConfigData of the client core (Codice.Client.Common): the settings of client.conf.
 using System;
-
-using Codice.Utils;
 
 namespace Codice.Client.Common
 {
@@ -15,8 +13,9 @@ namespace Codice.Client.Common
 
         public static void SaveDefaultWorkspace(string wkPath)
         {
-            ConfigurationManager.SetEntry(CLIENT_CONFIG_FILE, DEFAULT_WORKSPACE_KEY, wkPath);
-            ConfigurationManager.Save(CLIENT_CONFIG_FILE);
+            ClientConfigData data = ClientConfig.Get().GetClientConfigData();
+            data.CurrentWorkspace = wkPath;
+            ClientConfig.Get().Save(data);
         }
 
         public void SetKeepFilesAsReadOnly(bool value)
@@ -24,7 +23,12 @@ namespace Codice.Client.Common
             throw new NotSupportedException("SetKeepFilesAsReadOnly is not stood in");
         }
 
-        public const string CLIENT_CONFIG_FILE = "client.conf";
-        public const string DEFAULT_WORKSPACE_KEY = "DefaultWorkspace";
+        public string WorkspaceServer;
+        public string WorkingMode;
+        public string SecurityConfig;
+        public string CacheServer;
+        public string Language;
+        public string CurrentWorkspace;
+        public string PendingChangesOnSwitchAction;
     }
 }

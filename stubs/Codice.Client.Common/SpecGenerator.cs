@@ -9,6 +9,9 @@ namespace Codice.Client.Common
     {
         public RepositorySpec GenRepositorySpec(bool bIsServerSpec, string repository, IUnityOrgResolver unityOrgResolver)
         {
+            if (repository.IndexOf('@') < 0)
+                return RepositorySpec.BuildFromNameAndResolvedServer(repository, ClientConfig.Get().GetDefaultServer());
+
             return RepositorySpec.Parse(repository);
         }
 
