@@ -12,5 +12,10 @@ namespace Codice.CM.Common
         public long Changeset;
 
         public RepId RepId;
+
+        public string GetShortBranchName()
+        {
+            return Name.Substring(Name.LastIndexOf('/') + 1);
+        }
     }
 }

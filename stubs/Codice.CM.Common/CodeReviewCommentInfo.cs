@@ -1,18 +1,30 @@
-// Stand-in for CodeReviewCommentInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for CodeReviewCommentInfo of the client core (Codice.CM.Common): a comment of a code review.
+using System;
+
 namespace Codice.CM.Common
 {
     public class CodeReviewCommentInfo
     {
-        public int ParentCommentId;
+        public long Id;
+
+        public long ReviewId;
+
+        public long ParentCommentId;
 
         public string Comment;
 
-        public int Type;
+        public CodeReviewCommentType Type;
 
         public long RevisionId;
 
         public string LocationSpec;
 
         public long ChangesetId;
+
+        public long AppliedInChangesetId;
+
+        public SEID Owner;
+
+        public DateTime UtcTimeStamp;
     }
 }

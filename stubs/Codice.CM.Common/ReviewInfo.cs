@@ -1,8 +1,32 @@
-// Stand-in for ReviewInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for ReviewInfo of the client core (Codice.CM.Common): a code review or merge request.
 namespace Codice.CM.Common
 {
-    public class ReviewInfo
+    public class ReviewInfo : RepObjectInfo
     {
-        public long Id;
+        public string Title;
+
+        public int StatusId;
+
+        public long TargetId;
+
+        public ObjectType TargetType;
+
+        public SEID Assignee;
+
+        public MergeRequestStatus MergeRequestStatus = MergeRequestStatus.None;
+
+        public long MergeDestinationBranchId = -1;
+
+        public long MergeChangesetId = -1;
+
+        public bool IsMergeRequest
+        {
+            get { return MergeRequestStatus != MergeRequestStatus.None; }
+        }
+
+        public void SetLegacyAssignee(SEID assignee)
+        {
+            Assignee = assignee;
+        }
     }
 }

@@ -5,9 +5,18 @@ namespace Codice.CM.Common
     {
         public readonly string Data;
 
+        public SEID()
+        {
+        }
+
         public SEID(string data)
         {
             Data = data;
+        }
+
+        public static implicit operator SEID(string data)
+        {
+            return data == null ? null : new SEID(data);
         }
 
         public override bool Equals(object obj)

@@ -470,92 +470,98 @@ namespace Codice.Client.BaseCommands
 
         public ReviewInfo CreateCodeReview(RepositoryInfo arg0, ReviewInfo reviewInfo)
         {
-            throw new NotSupportedException("CreateCodeReview is not stood in");
+            return CodeReviewStore.Get().CreateReview(arg0, reviewInfo);
         }
 
         public void DeleteCodeReview(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("DeleteCodeReview is not stood in");
+            CodeReviewStore.Get().DeleteReview(repInfo, reviewId);
         }
 
         public IList GetReviewComments(RepositoryInfo arg0, long reviewId)
         {
-            throw new NotSupportedException("GetReviewComments is not stood in");
+            CodeReviewStore.Get().GetReview(arg0, reviewId);
+            return CodeReviewStore.Get().GetComments(reviewId);
         }
 
         public CodeReviewCommentInfo GetReviewComment(RepositoryInfo arg0, long reviewId, long commentId)
         {
-            throw new NotSupportedException("GetReviewComment is not stood in");
+            return CodeReviewStore.Get().GetComment(commentId);
         }
 
         public IList GetReviewCommentsFromReviewIds(RepositoryInfo arg0, List<long> reviewIds)
         {
-            throw new NotSupportedException("GetReviewCommentsFromReviewIds is not stood in");
+            List<CodeReviewCommentInfo> result = new List<CodeReviewCommentInfo>();
+            foreach (long reviewId in reviewIds)
+                result.AddRange(CodeReviewStore.Get().GetComments(reviewId));
+            return result;
         }
 
-        public long CreateCodeReviewComment(RepositoryInfo repInfo, long reviewId, string comment, int type, long revisionId, string locationSpec, long changesetId)
+        public long CreateCodeReviewComment(RepositoryInfo repInfo, long reviewId, string comment, CodeReviewCommentType type, long revisionId, string locationSpec, long changesetId)
         {
-            throw new NotSupportedException("CreateCodeReviewComment is not stood in");
+            return CodeReviewStore.Get().CreateComment(repInfo, reviewId, -1, comment, type, revisionId, locationSpec, changesetId);
         }
 
-        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, object parentCommentId, object comment, object type)
+        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, long parentCommentId, string comment, CodeReviewCommentType type)
         {
-            throw new NotSupportedException("CreateCodeReviewCommentReply is not stood in");
+            return CodeReviewStore.Get().ReplyComment(repInfo, parentCommentId, comment, type);
         }
 
         public ReviewCommentInfo EditReviewComment(RepositoryInfo arg0, long reviewId, CodeReviewCommentInfo editedComment)
         {
-            throw new NotSupportedException("EditReviewComment is not stood in");
+            return CodeReviewStore.Get().EditComment(editedComment);
         }
 
         public void DeleteReviewComment(RepositoryInfo arg0, long commentId)
         {
-            throw new NotSupportedException("DeleteReviewComment is not stood in");
+            CodeReviewStore.Get().DeleteComment(commentId);
         }
 
         public ReviewInfo GetCodeReviewInfo(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("GetCodeReviewInfo is not stood in");
+            return CodeReviewStore.Get().GetReview(repInfo, reviewId);
         }
 
         public List<CodeReviewerInfo> GetReviewers(RepositoryInfo arg0, long reviewId)
         {
-            throw new NotSupportedException("GetReviewers is not stood in");
+            return CodeReviewStore.Get().GetReviewers(arg0, reviewId);
         }
 
         public CodeReviewerInfo AddReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
         {
-            throw new NotSupportedException("AddReviewer is not stood in");
+            return CodeReviewStore.Get().AddReviewer(arg0, reviewId, reviewer);
         }
 
         public void RemoveReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer)
         {
-            throw new NotSupportedException("RemoveReviewer is not stood in");
+            CodeReviewStore.Get().RemoveReviewer(arg0, reviewId, reviewer);
         }
 
         public CodeReviewerInfo LegacyUpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
-            throw new NotSupportedException("LegacyUpdateReviewer is not stood in");
+            return CodeReviewStore.Get().UpdateReviewer(arg0, reviewId, reviewer, status);
         }
 
         public CodeReviewerInfo UpdateReviewer(RepositoryInfo arg0, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
-            throw new NotSupportedException("UpdateReviewer is not stood in");
+            return CodeReviewStore.Get().UpdateReviewer(arg0, reviewId, reviewer, status);
         }
 
         public void EditReviewTitle(RepositoryInfo arg0, long reviewId, string title)
         {
-            throw new NotSupportedException("EditReviewTitle is not stood in");
+            CodeReviewStore.Get().GetReview(arg0, reviewId).Title = title;
         }
 
         public void EditMergeRequestDestinationBranch(RepositoryInfo arg0, long reviewId, long newMergeDestinationBranchId)
         {
-            throw new NotSupportedException("EditMergeRequestDestinationBranch is not stood in");
+            CodeReviewStore.Get().GetReview(arg0, reviewId).MergeDestinationBranchId = newMergeDestinationBranchId;
         }
 
         public void EditMergeRequestStatus(RepositoryInfo arg0, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
         {
-            throw new NotSupportedException("EditMergeRequestStatus is not stood in");
+            ReviewInfo review = CodeReviewStore.Get().GetReview(arg0, reviewId);
+            review.MergeRequestStatus = newStatus;
+            review.MergeChangesetId = mergeChangesetId;
         }
 
         public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)

@@ -107,7 +107,7 @@ namespace Codice.Client.Common
 
         public ISubscriptionHandler GetSubscriptionHandler(string server)
         {
-            throw new NotSupportedException("GetSubscriptionHandler is not stood in");
+            return new SubscriptionHandler();
         }
 
         public IUnityOrgResolver UnityOrgResolver;

@@ -6,6 +6,7 @@ using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.CM.Common;
 using Codice.LogWrapper;
+using PlasticGui.WorkspaceWindow.CodeReview;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
 
@@ -108,7 +109,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
         {
             try
             {
-                TimelineComment descriptionComment =
+                CodeReviewCommentInfo descriptionComment =
                     NewCodeReviewComment.CreateTimelineComment(
                         TimelineCommentSpec.BuildDescriptionComment(description));
 

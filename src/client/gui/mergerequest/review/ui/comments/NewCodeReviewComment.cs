@@ -18,7 +18,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
 
             comments.Add(CreateNewComment(
                 reviewId, revisionId, changesetId, NewCodeReviewComment.ID,
-                CodeReviewCommentType.Normal, line.ToString(), currentSEID));
+                CodeReviewCommentType.Comment, line.ToString(), currentSEID));
 
             return CodeReviewCommentsIndentation.Build(comments);
         }
@@ -40,7 +40,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
 
         public static CodeReviewCommentInfo CreateTimelineComment(string comment)
         {
-            return CreateNewComment(CodeReviewCommentType.RevisionTimelineComment, comment);
+            return CreateNewComment(CodeReviewCommentType.StatusChange, comment);
         }
 
         public static CodeReviewCommentInfo CreateConversationComment(string comment)
@@ -56,7 +56,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
                 NewCodeReviewComment.ID,
                 parentComment.RevisionId, parentComment.ChangesetId,
                 parentComment.Id,
-                CodeReviewCommentType.Normal,
+                CodeReviewCommentType.Comment,
                 parentComment.LocationSpec,
                 new SEID());
 
