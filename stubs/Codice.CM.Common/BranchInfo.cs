@@ -7,6 +7,8 @@ namespace Codice.CM.Common
 
         public long ParentBranchId { get; set; }
 
+        public long BranchId { get { return Id; } }
+
         public string Name;
 
         public long Changeset;

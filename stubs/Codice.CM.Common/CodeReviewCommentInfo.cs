@@ -3,15 +3,11 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class CodeReviewCommentInfo
+    public class CodeReviewCommentInfo : RepObjectInfo
     {
-        public long Id;
-
         public long ReviewId;
 
         public long ParentCommentId;
-
-        public string Comment;
 
         public CodeReviewCommentType Type;
 
@@ -23,7 +19,7 @@ namespace Codice.CM.Common
 
         public long AppliedInChangesetId;
 
-        public SEID Owner;
+        public new SEID Owner;
 
         public DateTime UtcTimeStamp;
     }

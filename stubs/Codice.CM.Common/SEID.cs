@@ -14,6 +14,14 @@ namespace Codice.CM.Common
             Data = data;
         }
 
+        public SEID(string data, bool isGroup)
+        {
+            Data = data;
+            IsGroup = isGroup;
+        }
+
+        public readonly bool IsGroup;
+
         public static implicit operator SEID(string data)
         {
             return data == null ? null : new SEID(data);

@@ -86,7 +86,9 @@ namespace Codice.CM.Server
                 comment.ChangesetId = changesetId;
                 comment.AppliedInChangesetId = -1;
                 comment.Owner = CurrentUser();
-                comment.UtcTimeStamp = DateTime.UtcNow;
+                comment.LocalTimeStamp = DateTime.Now;
+                comment.UtcTimeStamp = comment.LocalTimeStamp.ToUniversalTime();
+                comment.RepId = repInfo.Id;
 
                 mComments.Add(comment);
                 return comment.Id;
@@ -176,6 +178,9 @@ namespace Codice.CM.Server
                 result.Reviewer = reviewer;
                 result.Status = CodeReviewStatus.Pending;
                 mReviewers[reviewId].Add(result);
+
+                AddTimelineComment(repInfo, reviewId,
+                    TimelineCommentSpec.BuildRequestedReviewFromComment(reviewer.Data));
                 return result;
             }
         }
@@ -186,6 +191,9 @@ namespace Codice.CM.Server
             {
                 GetReview(repInfo, reviewId);
                 mReviewers[reviewId].Remove(GetReviewer(reviewId, reviewer));
+
+                AddTimelineComment(repInfo, reviewId,
+                    TimelineCommentSpec.BuildRemovedRequestedReviewFromComment(reviewer.Data));
             }
         }
 
@@ -247,6 +255,48 @@ namespace Codice.CM.Server
                 result.Reason = reason;
                 return result;
             }
+        }
+
+        public void EditTitle(RepositoryInfo repInfo, long reviewId, string title)
+        {
+            lock (mLock)
+            {
+                ReviewInfo review = GetReview(repInfo, reviewId);
+                AddTimelineComment(repInfo, reviewId,
+                    TimelineCommentSpec.BuildRenamedTitleComment(review.Title, title));
+                review.Title = title;
+            }
+        }
+
+        public void EditDestination(RepositoryInfo repInfo, long reviewId, long branchId)
+        {
+            lock (mLock)
+            {
+                ReviewInfo review = GetReview(repInfo, reviewId);
+                AddTimelineComment(repInfo, reviewId,
+                    TimelineCommentSpec.BuildChangedMergeRequestDestinationComment(
+                        review.MergeDestinationBranchId, branchId));
+                review.MergeDestinationBranchId = branchId;
+            }
+        }
+
+        public void EditStatus(
+            RepositoryInfo repInfo, long reviewId, MergeRequestStatus status, long mergeChangesetId)
+        {
+            lock (mLock)
+            {
+                ReviewInfo review = GetReview(repInfo, reviewId);
+                AddTimelineComment(repInfo, reviewId,
+                    TimelineCommentSpec.BuildMergeRequestStatusComment(
+                        review.MergeRequestStatus, status, mergeChangesetId));
+                review.MergeRequestStatus = status;
+                review.MergeChangesetId = mergeChangesetId;
+            }
+        }
+
+        void AddTimelineComment(RepositoryInfo repInfo, long reviewId, string text)
+        {
+            CreateComment(repInfo, reviewId, -1, text, CodeReviewCommentType.StatusChange, -1, "-1", -1);
         }
 
         CodeReviewerInfo GetReviewer(long reviewId, SEID reviewer)

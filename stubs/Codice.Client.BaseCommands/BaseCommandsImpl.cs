@@ -549,19 +549,17 @@ namespace Codice.Client.BaseCommands
 
         public void EditReviewTitle(RepositoryInfo arg0, long reviewId, string title)
         {
-            CodeReviewStore.Get().GetReview(arg0, reviewId).Title = title;
+            CodeReviewStore.Get().EditTitle(arg0, reviewId, title);
         }
 
         public void EditMergeRequestDestinationBranch(RepositoryInfo arg0, long reviewId, long newMergeDestinationBranchId)
         {
-            CodeReviewStore.Get().GetReview(arg0, reviewId).MergeDestinationBranchId = newMergeDestinationBranchId;
+            CodeReviewStore.Get().EditDestination(arg0, reviewId, newMergeDestinationBranchId);
         }
 
         public void EditMergeRequestStatus(RepositoryInfo arg0, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
         {
-            ReviewInfo review = CodeReviewStore.Get().GetReview(arg0, reviewId);
-            review.MergeRequestStatus = newStatus;
-            review.MergeChangesetId = mergeChangesetId;
+            CodeReviewStore.Get().EditStatus(arg0, reviewId, newStatus, mergeChangesetId);
         }
 
         public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)

@@ -31,6 +31,7 @@ namespace Codice.Client.Common
             void ShowError(string message);
             bool ShowQuestion(string title, string message, string positiveButtonText);
             bool ShowYesNoQuestion(string title, string message);
+            GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message);
         }
 
         public static void Initialize(IGuiMessage guiMessage)

@@ -1,10 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
+using Codice.Client.Common;
 using Codice.CM.Common;
+using IHeaderPanelOperations = PlasticGui.WorkspaceWindow.CodeReview.IHeaderPanelOperations;
 using ILaunchCodeReviewWindow = PlasticGui.WorkspaceWindow.CodeReview.ILaunchCodeReviewWindow;
+using Codice.Client.Commands;
+using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.MergeRequest;
+using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
+using PlasticGui.WorkspaceWindow.MergeRequest.Header;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using Xunit;
 
@@ -59,9 +66,12 @@ namespace PlasticGui.Tests
 
             Assert.Equal("bob", Assert.Single(Plastic.API.GetReviewers(mRepSpec, shown.Id)).Reviewer.Data);
 
-            CodeReviewCommentInfo description = (CodeReviewCommentInfo)Assert.Single(
-                Plastic.API.GetReviewComments(mRepSpec, shown.Id));
-            Assert.Equal("Adds the first task", TimelineCommentSpec.GetDescriptionData(description.Comment));
+            List<string> comments = new List<string>();
+            foreach (CodeReviewCommentInfo comment in Plastic.API.GetReviewComments(mRepSpec, shown.Id))
+                comments.Add(comment.Comment);
+            Assert.Equal(new[] {
+                TimelineCommentSpec.BuildDescriptionComment("Adds the first task"),
+                TimelineCommentSpec.BuildRequestedReviewFromComment("bob") }, comments);
 
             string warning = (string)Assert.Single(progress.CallsTo("ShowWarning"))[0];
             Assert.Contains(PlasticLocalization.GetString(
@@ -81,6 +91,95 @@ namespace PlasticGui.Tests
             Assert.Equal(Environment.UserName, review.Assignee.Data);
             Assert.StartsWith(PlasticLocalization.GetString(
                 PlasticLocalization.Name.ReviewOfBranchTitle, "/main/task001"), review.Title);
+        }
+
+        [Fact]
+        public void ConversationShowsTheDescriptionTheRenamedTitleAndTheRequestedReviewers()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+
+            CallRecorder descriptionPanel;
+            DescriptionPanelOperations description = new DescriptionPanelOperations(
+                CallRecorder.Create<DescriptionPanelOperations.IDescriptionPanel>(out descriptionPanel),
+                null, mRepSpec, review.Id);
+            descriptionPanel.Answers["GetDescription"] = "Adds the first task";
+            description.Initialize(null);
+            description.AddDescription();
+            description.UpdateDescription();
+
+            CallRecorder titlePanel, guiMessage, header;
+            TitlePanelOperations title = new TitlePanelOperations(
+                mRepSpec, review.Id, true,
+                CallRecorder.Create<IHeaderPanelOperations>(out header),
+                CallRecorder.Create<IRefreshableView>(out _),
+                CallRecorder.Create<IWorkspaceWindow>(out _),
+                CallRecorder.Create<TitlePanelOperations.ITitlePanel>(out titlePanel),
+                CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage));
+            titlePanel.Answers["GetTitle"] = "Task 001 renamed";
+            guiMessage.Answers["ShowYesNoCancelQuestion"] = GuiMessage.GuiMessageResponseButton.Positive;
+            title.SetTitleDirty();
+            title.HandleUnsavedTitle(out bool cancel);
+
+            Plastic.API.AddReviewer(mRepSpec, review.Id, new SEID("bob"));
+
+            CallRecorder differences;
+            List<ConversationComment> conversation = BuildConversationComments.FromList(
+                mRepSpec, mTask, Plastic.API.GetReviewComments(mRepSpec, review.Id),
+                CallRecorder.Create<IGetDifferences>(out differences));
+
+            Assert.Single(descriptionPanel.CallsTo("ShowNoDescriptionPanel"));
+            ConversationComment shownDescription =
+                (ConversationComment)Assert.Single(descriptionPanel.CallsTo("ShowDescriptionPanel"))[0];
+            Assert.Equal("Adds the first task", shownDescription.GetText());
+            Assert.False(shownDescription.CanBeDeleted());
+
+            Assert.Equal("Task 001 renamed", Plastic.API.GetReview(mRepSpec, review.Id).Title);
+            Assert.Single(header.CallsTo("ReloadReview"));
+
+            Assert.Equal(3, CommentClassifier.GetTodayComments(conversation).Count());
+            ConversationComment renamed = conversation.Single(
+                comment => comment.CommentType == ConversationComment.Type.RenamedTitle);
+            Assert.True(renamed.TryGetRenamedTitleData(out string oldTitle, out string newTitle));
+            Assert.Equal(new[] { "Task 001", "Task 001 renamed" }, new[] { oldTitle, newTitle });
+            ConversationComment requested = conversation.Single(
+                comment => comment.CommentType == ConversationComment.Type.RequestedReviewFrom);
+            Assert.Equal("bob", Assert.Single(requested.RequestedFrom).Name);
+        }
+
+        [Fact]
+        public void CommentsAreClassifiedByDayFromTheDayItIsNow()
+        {
+            CodeReviewCommentInfo info = new CodeReviewCommentInfo();
+            info.LocalTimeStamp = new DateTime(2026, 3, 10, 23, 59, 0);
+            List<ConversationComment> comments = new List<ConversationComment> {
+                new ConversationComment(info, ConversationComment.Type.Comment, null) };
+
+            try
+            {
+                CommentClassifier.DateTimeForTesting = new DateTime(2026, 3, 11, 0, 1, 0);
+                Assert.Single(CommentClassifier.GetYesterdayComments(comments));
+                Assert.Empty(CommentClassifier.GetTodayComments(comments));
+
+                CommentClassifier.DateTimeForTesting = new DateTime(2026, 3, 17);
+                Assert.Single(CommentClassifier.GetLastWeekComments(comments));
+
+                CommentClassifier.DateTimeForTesting = new DateTime(2026, 3, 18);
+                Assert.Empty(CommentClassifier.GetLastWeekComments(comments));
+                Assert.Single(CommentClassifier.GetMoreThanAWeekAgoComments(comments));
+            }
+            finally
+            {
+                CommentClassifier.DateTimeForTesting = null;
+            }
+        }
+
+        ReviewInfo CreateMergeRequestReview()
+        {
+            MergeRequestCreationData data = new MergeRequestCreationData();
+            data.SourceBranch = mTask;
+            data.DestinationBranch = mMain;
+            data.Title = "Task 001";
+            return Plastic.API.CreateReview(mRepSpec, BuildReviewInfo.ForMergeRequest(data));
         }
 
         readonly string mTempFolder;

@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("semanticmergetool")]
+[assembly: InternalsVisibleTo("PlasticGui.Tests")]

@@ -8,7 +8,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Client.Differences.CodeReview;
 
@@ -31,6 +31,9 @@ using GuiCommentsByRev = System.Collections.Generic.Dictionary<long,PlasticGui.W
 using GuiConversationComment = PlasticGui.WorkspaceWindow.MergeRequest.Conversation.ConversationComment;
 using GuiGetDifferences = PlasticGui.Diff.IGetDifferences;
 using GuiReviewer = PlasticGui.WorkspaceWindow.MergeRequest.Conversation.Reviewer;
+using IEmailSubscriptionStatusOperations = PlasticGui.WorkspaceWindow.CodeReview.IEmailSubscriptionStatusOperations;
+using IHeaderPanelOperations = PlasticGui.WorkspaceWindow.CodeReview.IHeaderPanelOperations;
+using IReviewChangesPanelOperations = PlasticGui.WorkspaceWindow.CodeReview.IReviewChangesPanelOperations;
 
 namespace PlasticGui.WorkspaceWindow.MergeRequest
 {
@@ -1387,7 +1390,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
 
             switch (comment.Type)
             {
-                case CodeReviewCommentType.ChangeRequest:
+                case CodeReviewCommentType.RequestChange:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.AddingChangeRequest);
                 case CodeReviewCommentType.Question:
@@ -1396,7 +1399,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
                 case CodeReviewCommentType.Comment:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.AddingComment);
-                case CodeReviewCommentType.Discard:
+                case CodeReviewCommentType.Discarded:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.DiscardingChangeRequest);
             }
@@ -1409,7 +1412,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
         {
             switch (type)
             {
-                case CodeReviewCommentType.ChangeRequest:
+                case CodeReviewCommentType.RequestChange:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.SavingChangeRequest);
                 case CodeReviewCommentType.Question:
@@ -1425,7 +1428,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
         {
             switch (type)
             {
-                case CodeReviewCommentType.ChangeRequest:
+                case CodeReviewCommentType.RequestChange:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.DeletingChangeRequest);
                 case CodeReviewCommentType.Question:

@@ -7,6 +7,7 @@ using Codice.CM.Common;
 using Codice.Client.Commands;
 
 using PlasticGui.Diff;
+using PlasticGui.WorkspaceWindow.Topbar;
 
 namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
 {
@@ -98,7 +99,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
 
         static ConversationComment.Type GetType(CodeReviewCommentInfo comment)
         {
-            if (comment.Type == CodeReviewCommentType.Meta)
+            if (comment.Type == CodeReviewCommentType.StatusChange)
             {
                 if (TimelineCommentSpec.IsDescription(comment.Comment))
                     return ConversationComment.Type.Description;
@@ -155,7 +156,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
                     return ConversationComment.Type.ChangedMergeRequestDestination;
             }
 
-            if (comment.Type == CodeReviewCommentType.Change)
+            if (comment.Type == CodeReviewCommentType.RequestChange)
                 return ConversationComment.Type.Change;
 
             if (comment.Type == CodeReviewCommentType.Comment)
@@ -164,7 +165,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
             if (comment.Type == CodeReviewCommentType.Question)
                 return ConversationComment.Type.Question;
 
-            if (comment.Type == CodeReviewCommentType.ChangeDiscarded)
+            if (comment.Type == CodeReviewCommentType.Discarded)
                 return ConversationComment.Type.Discarded;
 
             if (comment.Type == CodeReviewCommentType.Conversation)
@@ -245,7 +246,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
 
         static string GetBranchName(RepositorySpec repSpec, long branchId)
         {
-            return GetShorten.BranchNameFromString(
+            return GetShorten.BranchName(
                 BranchInfoCache.GetProtectedBranchName(repSpec, branchId));
         }
 

@@ -1,9 +1,11 @@
 using System;
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
+using PlasticGui.WorkspaceWindow.CodeReview;
 
 namespace PlasticGui.WorkspaceWindow.MergeRequest.Header
 {

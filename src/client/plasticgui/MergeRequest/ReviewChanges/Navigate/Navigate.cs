@@ -1,6 +1,6 @@
 using System;
 
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.CM.Common;
 using PlasticGui.Diff;
 using Codice.Utils;

@@ -21,7 +21,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
             {
                 reviewers.Add(new Reviewer(
                     info, 
-                    Codice.Client.BaseCommands.Plastic.API.GetUserName(server, info.Reviewer),
+                    Plastic.API.GetUserName(server, info.Reviewer),
                     info.Reviewer.Equals(owner)));
             }
 

@@ -67,19 +67,19 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
                 {
                     if (mDescriptionComment == null)
                     {
-                        long commentId = Codice.Client.BaseCommands.Plastic.API.CreateComment(
+                        long commentId = Plastic.API.CreateComment(
                             mRepSpec, mReviewId, NewCodeReviewComment.CreateTimelineComment(description));
 
                         mDescriptionComment = BuildConversationComments.FromCommentInfo(
                             mRepSpec,
-                            Codice.Client.BaseCommands.Plastic.API.GetReviewComment(mRepSpec, mReviewId, commentId));
+                            Plastic.API.GetReviewComment(mRepSpec, mReviewId, commentId));
 
                         return;
                     }
 
                     ((RepObjectInfo)mDescriptionComment.Info).Comment = description;
 
-                    Codice.Client.BaseCommands.Plastic.API.UpdateComment(
+                    Plastic.API.UpdateComment(
                         mRepSpec, mReviewId, mDescriptionComment.Info);
                 },
                 /*afterOperationDelegate*/ delegate

@@ -1,4 +1,4 @@
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 
@@ -127,7 +127,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
             }
 
             AddEmptyReply(
-                mComment.Comment, CodeReviewCommentType.Normal, mOperations);
+                mComment.Comment, CodeReviewCommentType.Comment, mOperations);
         }
 
         public void EditButtonClick()
@@ -147,7 +147,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
         public void DiscardButtonClick()
         {
             AddEmptyReply(
-                mComment.Comment, CodeReviewCommentType.Discard, mOperations);
+                mComment.Comment, CodeReviewCommentType.Discarded, mOperations);
         }
 
         public void AddEmptyReply(
@@ -176,7 +176,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
             comment.Comment = text;
 
             if (comment.Id == NewCodeReviewComment.ID &&
-                comment.Type != CodeReviewCommentType.Discard)
+                comment.Type != CodeReviewCommentType.Discarded)
                 comment.Type = commentView.GetCommentType();
 
             operations.Edit(comment, progressControls);
@@ -208,8 +208,8 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
             return new[]
             {
                 GetReplyButtonTextForEdition(CodeReviewCommentType.RequestChange, true),
-                GetReplyButtonTextForEdition(CodeReviewCommentType.AskQuestion, true),
-                GetReplyButtonTextForEdition(CodeReviewCommentType.Normal, true)
+                GetReplyButtonTextForEdition(CodeReviewCommentType.Question, true),
+                GetReplyButtonTextForEdition(CodeReviewCommentType.Comment, true)
             };
         }
 
@@ -330,7 +330,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
             }
 
             commentView.HideHeaderLabels();
-            if (type == CodeReviewCommentType.Discard)
+            if (type == CodeReviewCommentType.Discarded)
             {
                 commentView.HideCommentType();
                 return;
@@ -341,7 +341,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
         static string GetReplyButtonTextForEdition(
             CodeReviewCommentType type, bool isNewComment)
         {
-            if (type == CodeReviewCommentType.Discard)
+            if (type == CodeReviewCommentType.Discarded)
             {
                 return PlasticLocalization.GetString(PlasticLocalization.Name.DiscardButton);
             }
@@ -356,7 +356,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
                 case CodeReviewCommentType.RequestChange:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.RequestChangeSubmitButton);
-                case CodeReviewCommentType.AskQuestion:
+                case CodeReviewCommentType.Question:
                     return PlasticLocalization.GetString(
                         PlasticLocalization.Name.AskQuestionSubmitButton);
             }

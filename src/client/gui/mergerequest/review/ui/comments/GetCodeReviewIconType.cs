@@ -11,15 +11,15 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
             {
                 case CodeReviewCommentType.RequestChange:
                     return CodeReviewIconType.ChangeRequest;
-                case CodeReviewCommentType.AskQuestion:
+                case CodeReviewCommentType.Question:
                     return CodeReviewIconType.Question;
-                case CodeReviewCommentType.Normal:
+                case CodeReviewCommentType.Comment:
                     return CodeReviewIconType.Comment;
-                case CodeReviewCommentType.RevisionTimelineComment:
+                case CodeReviewCommentType.Discarded:
                     return CodeReviewIconType.Discard;
                 case CodeReviewCommentType.Conversation:
                     return CodeReviewIconType.Approve;
-                case CodeReviewCommentType.Consolidate:
+                case CodeReviewCommentType.StatusChange:
                     return CodeReviewIconType.Consolidate;
                 default:
                     return CodeReviewIconType.None;

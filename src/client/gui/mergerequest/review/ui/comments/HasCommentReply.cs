@@ -43,7 +43,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
         static bool IsDiscardedChild(
             CodeReviewCommentInfo child, long parentCommentId)
         {
-            return child.Type == CodeReviewCommentType.Discard &&
+            return child.Type == CodeReviewCommentType.Discarded &&
                 child.ParentCommentId == parentCommentId;
         }
     }

@@ -1,5 +1,5 @@
 using Codice.CM.Common;
-using PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
 
 namespace PlasticGui.WorkspaceWindow.CodeReview
 {

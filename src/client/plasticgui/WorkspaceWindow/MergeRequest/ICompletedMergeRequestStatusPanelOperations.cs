@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.MergeRequest
+{
+    public interface ICompletedMergeRequestStatusPanelOperations
+    {
+        void HideBranch();
+    }
+}
