@@ -22,5 +22,7 @@ namespace Codice.CM.Common
         public new SEID Owner;
 
         public DateTime UtcTimeStamp;
+
+        public DateTime LocalModifiedTimeStamp;
     }
 }

@@ -87,6 +87,7 @@ namespace Codice.CM.Server
                 comment.AppliedInChangesetId = -1;
                 comment.Owner = CurrentUser();
                 comment.LocalTimeStamp = DateTime.Now;
+                comment.LocalModifiedTimeStamp = comment.LocalTimeStamp;
                 comment.UtcTimeStamp = comment.LocalTimeStamp.ToUniversalTime();
                 comment.RepId = repInfo.Id;
 
@@ -134,6 +135,7 @@ namespace Codice.CM.Server
                 CodeReviewCommentInfo comment = GetComment(edited.Id);
                 comment.Comment = edited.Comment;
                 comment.Type = edited.Type;
+                comment.LocalModifiedTimeStamp = DateTime.Now;
 
                 ReviewCommentInfo result = new ReviewCommentInfo();
                 result.Id = comment.Id;

@@ -13,5 +13,7 @@ namespace Codice.Client.Common
 
         public readonly SEID Seid;
         public readonly string Name;
+
+        public SEID User { get { return Seid; } }
     }
 }

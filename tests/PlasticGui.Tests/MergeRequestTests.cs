@@ -12,6 +12,8 @@ using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.MergeRequest;
 using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
 using PlasticGui.WorkspaceWindow.MergeRequest.Header;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
+using Codice.CM.Client.Differences.CodeReview;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using Xunit;
 
@@ -171,6 +173,78 @@ namespace PlasticGui.Tests
             {
                 CommentClassifier.DateTimeForTesting = null;
             }
+        }
+
+        [Fact]
+        public void AReviewerDiscardsAPendingChangeRequestOnItsLine()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+            SEID owner = new SEID(Environment.UserName);
+
+            CodeReviewCommentInfo change = NewCodeReviewComment.Create(review.Id, 7, 3, 12, owner)[0].Comment;
+            change.Type = CodeReviewCommentType.RequestChange;
+            change.Comment = "Rename Count";
+            long changeId = Plastic.API.CreateComment(mRepSpec, review.Id, change);
+
+            LineIndexedCodeReviewComments comments = LoadLineComments(review.Id);
+            CodeReviewCommentIndented stored = Assert.Single(comments.GetIndentedComments(12));
+
+            CallRecorder commentView, operations;
+            CommentViewOperations view = new CommentViewOperations(
+                CallRecorder.Create<CommentViewOperations.ICommentsView>(out _),
+                CallRecorder.Create<CommentViewOperations.ICommentView>(out commentView),
+                CallRecorder.Create<IReviewCommentOperations>(out operations),
+                CallRecorder.Create<ChangeCommentTypePanelLogic.IChangeCodeReviewIconType>(out _),
+                null, null, stored, false, false, new SEID("bob"), mRepSpec.Server);
+            view.DiscardButtonClick();
+
+            Assert.True((bool)Assert.Single(commentView.CallsTo("UpdateButtons"))[2]);
+            Assert.Equal(Environment.UserName, Assert.Single(commentView.CallsTo("SetOwner"))[0]);
+            Assert.Equal(new object[] { changeId, CodeReviewCommentType.Discarded, 12 },
+                Assert.Single(operations.CallsTo("AddReply")));
+
+            List<CodeReviewCommentIndented> withReply = NewCodeReviewComment.Reply(
+                review.Id, 7, 3, changeId, CodeReviewCommentType.Discarded, 12, new SEID("bob"),
+                comments.GetComments(12));
+            withReply[1].Comment.Comment = "Not needed";
+            Plastic.API.CreateComment(mRepSpec, review.Id, withReply[1].Comment);
+
+            comments = LoadLineComments(review.Id);
+            List<CodeReviewCommentIndented> thread = comments.GetIndentedComments(12);
+            Assert.Equal(new long[] { changeId, changeId }, new[] { thread[0].Comment.Id, thread[1].Comment.ParentCommentId });
+            Assert.True(HasCommentReply.AnyDiscarded(changeId, thread));
+            Assert.Equal(
+                new[] { CodeReviewIconType.ChangeRequest, CodeReviewIconType.Discard },
+                GetCodeReviewIcons.From(comments).GetIcons(12).ConvertAll(icon => icon.IconType));
+        }
+
+        [Fact]
+        public void ChangingTheTypeOfANewCommentChangesTheIconOfItsLineButNotOfAReply()
+        {
+            CallRecorder icons, selector;
+            ChangeCommentTypePanelLogic logic = new ChangeCommentTypePanelLogic(
+                CallRecorder.Create<ChangeCommentTypePanelLogic.IChangeCodeReviewIconType>(out icons),
+                CallRecorder.Create<ChangeCommentTypePanelLogic.ICommentTypeSelector>(out selector));
+
+            CodeReviewCommentInfo comment = NewCodeReviewComment.Create(1, 7, 3, 12, new SEID("bob"))[0].Comment;
+            logic.SetData(comment);
+            logic.CommentTypeSelected(CodeReviewCommentType.Question);
+
+            comment.Id = 40;
+            logic.SetData(NewCodeReviewComment.CreateNewReplyComment("Why?", comment));
+            logic.CommentTypeSelected(CodeReviewCommentType.RequestChange);
+
+            Assert.Equal(new object[] { 12, CodeReviewIconType.Question }, Assert.Single(icons.CallsTo("Change")));
+            Assert.Equal(2, selector.CallsTo("CommentTypeChanged").Count);
+            Assert.Equal(CodeReviewCommentType.RequestChange, logic.GetCommentType());
+        }
+
+        LineIndexedCodeReviewComments LoadLineComments(long reviewId)
+        {
+            LineIndexedCodeReviewComments result = new LineIndexedCodeReviewComments();
+            foreach (CodeReviewCommentInfo comment in Plastic.API.GetReviewComments(mRepSpec, reviewId))
+                result.Add(comment);
+            return result;
         }
 
         ReviewInfo CreateMergeRequestReview()

@@ -1,4 +1,5 @@
 using static Codice.Client.Common.GuiMessage;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 

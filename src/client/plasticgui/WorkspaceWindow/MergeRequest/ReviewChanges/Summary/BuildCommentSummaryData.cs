@@ -38,7 +38,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary
                         ResolveUser(repSpec.Server, comment.Owner)));
                 }
 
-                if (comment.Type == CodeReviewCommentType.Change)
+                if (comment.Type == CodeReviewCommentType.RequestChange)
                 {
                     data.Changes.Add(BuildChange(
                         GetItemId(repSpec, comment.RevisionId, itemIds),
