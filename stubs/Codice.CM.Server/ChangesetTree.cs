@@ -18,6 +18,16 @@ namespace Codice.CM.Server
             return mRevisionsByPath.TryGetValue(path, out result) ? result : null;
         }
 
+        public RevisionInfo FindRevision(long revisionId)
+        {
+            foreach (RevisionInfo revision in mRevisionsByPath.Values)
+            {
+                if (revision.Id == revisionId)
+                    return revision;
+            }
+            return null;
+        }
+
         readonly Dictionary<string, RevisionInfo> mRevisionsByPath;
     }
 }

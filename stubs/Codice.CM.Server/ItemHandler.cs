@@ -66,12 +66,12 @@ namespace Codice.CM.Server
 
         public RevisionInfo GetRevisionInfo(RepId repId, long fileRevId)
         {
-            throw new NotSupportedException("GetRevisionInfo is not stood in");
+            return GetRepository(repId).GetRevision(fileRevId);
         }
 
         public List<RevisionInfo> GetRevisionsInfo(RepId repId, List<long> revisionIds)
         {
-            throw new NotSupportedException("GetRevisionsInfo is not stood in");
+            return revisionIds.ConvertAll(revisionId => GetRepository(repId).GetRevision(revisionId));
         }
 
         public ChildItem[] GetRevisionChildren(RepId repId, long revisionId)

@@ -170,6 +170,22 @@ namespace Codice.CM.Server
             }
         }
 
+        public RevisionInfo GetRevision(long revisionId)
+        {
+            lock (mLock)
+            {
+                foreach (ChangesetTree tree in mTrees.Values)
+                {
+                    RevisionInfo result = tree.FindRevision(revisionId);
+                    if (result != null)
+                        return result;
+                }
+            }
+
+            throw new InvalidOperationException(string.Format(
+                "The revision {0} does not exist in the repository '{1}'.", revisionId, Info.Name));
+        }
+
         public bool IsBranchEmpty(long branchId)
         {
             lock (mLock)

@@ -12,7 +12,10 @@ using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.MergeRequest;
 using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
 using PlasticGui.WorkspaceWindow.MergeRequest.Header;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges;
 using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary;
+using Codice.CM.Server;
 using Codice.CM.Client.Differences.CodeReview;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using Xunit;
@@ -237,6 +240,83 @@ namespace PlasticGui.Tests
             Assert.Equal(new object[] { 12, CodeReviewIconType.Question }, Assert.Single(icons.CallsTo("Change")));
             Assert.Equal(2, selector.CallsTo("CommentTypeChanged").Count);
             Assert.Equal(CodeReviewCommentType.RequestChange, logic.GetCommentType());
+        }
+
+        [Fact]
+        public void AMergeRequestLinkOpensTheReviewWhoseSummaryCountsThePendingChanges()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+            SEID me = new SEID(Environment.UserName);
+            long revisionId = RepositoryServer.Get().GetRepository(mRepSpec.Server, "game")
+                .GetTree(0).GetRevision("/").Id;
+
+            CreateLineComment(review.Id, revisionId, 3, CodeReviewCommentType.RequestChange, "Rename Count");
+            long question = CreateLineComment(review.Id, revisionId, 5, CodeReviewCommentType.Question, "Why?");
+            CreateLineComment(review.Id, revisionId, 8, CodeReviewCommentType.Comment, "Nice");
+            CodeReviewCommentInfo answer = Plastic.API.GetReviewComment(mRepSpec, review.Id, question);
+            Plastic.API.CreateComment(mRepSpec, review.Id, NewCodeReviewComment.CreateNewReplyComment("Speed", answer));
+
+            string link = string.Format(
+                "plastic://{0}/repos/game/merge-requests/{1}/reviewchanges", mRepSpec.Server, review.Id);
+            Assert.True(PlasticGui.WorkspaceWindow.MergeRequest.IsCodeReviewPlasticLink.ForId(link));
+
+            LaunchCodeReviewParameters.WindowParameters parameters = LaunchCodeReviewParameters.FromPlasticLink(link);
+            Assert.Equal("Task 001", parameters.ReviewInfo.Title);
+            Assert.Equal(LaunchCodeReviewParameters.ReviewTab.ReviewChanges, parameters.ReviewTab);
+
+            CommentSummaryData summary = BuildCommentSummaryData.From(
+                parameters.RepSpec, Plastic.API.GetReviewComments(parameters.RepSpec, review.Id));
+            Assert.Equal(new[] { 1, 1, 1 }, new[] { summary.Comments.Count, summary.Changes.Count, summary.Questions.Count });
+            Assert.Equal(1, summary.GetNumOfPendingChanges(me));
+            Assert.Equal(0, summary.GetNumOfPendingQuestions(me));
+
+            Assert.Throws<CmException>(() => LaunchCodeReviewParameters.FromPlasticLink(
+                link.Replace("/" + review.Id + "/", "/" + (review.Id + 1000) + "/")));
+        }
+
+        [Fact]
+        public void NavigatingToACommentSelectsItsRevisionFirstAndThenTheCommentedLine()
+        {
+            RepId repId = new RepId(1);
+            DiffViewEntry entry = new DiffViewEntry();
+            entry.Type = EnumCodeReviewEntryType.Changed;
+            entry.Right = new CodeReviewData();
+            entry.Right.Revision = new RevisionInfo();
+            entry.Right.Revision.Id = 9;
+
+            CallRecorder window, branchPanel, itemsTree, diffViewLogic;
+            CodeReviewState state = new CodeReviewState();
+            INavigate navigate = new Navigate(
+                CallRecorder.Create<Navigate.ICodeReviewWindow>(out window),
+                CallRecorder.Create<Navigate.IReviewBranchPanel>(out branchPanel),
+                CallRecorder.Create<Navigate.IItemsTree>(out itemsTree),
+                CallRecorder.Create<Navigate.IDiffNewerRevisionsInBranchPanel>(out _),
+                CallRecorder.Create<Navigate.IDiffViewLogic>(out diffViewLogic),
+                true, state, null);
+            branchPanel.Answers["IsEntireBranchTabSelected"] = true;
+            itemsTree.Answers["RevisionExists"] = true;
+            itemsTree.Answers["GetDiffEntryFromDescriptor"] = entry;
+
+            navigate.ToComment(repId, 5, 9, -1, 77, 12);
+            Assert.Same(entry, Assert.Single(diffViewLogic.CallsTo("SelectDiffViewEntry"))[0]);
+            Assert.Equal(new long[] { 12, 77 }, new[] { state.CommentLineToSelect, state.CommentIdToSelect });
+
+            state.CurrentRevisionId = 9;
+            navigate.ToComment(repId, 5, 9, -1, 77, 12);
+            Assert.Equal(new object[] { entry, 12, 77L }, Assert.Single(window.CallsTo("SelectCommentOnTextBoxAtLine")));
+
+            navigate.ToComment(repId, 5, 9, 4, 78, 13);
+            Assert.Equal(4L, Assert.Single(branchPanel.CallsTo("ShowChangesetByChangesetTab"))[0]);
+            Assert.Equal(78, state.CommentIdToSelect);
+        }
+
+        long CreateLineComment(long reviewId, long revisionId, int line, CodeReviewCommentType type, string text)
+        {
+            CodeReviewCommentInfo comment = NewCodeReviewComment.Create(
+                reviewId, revisionId, -1, line, new SEID(Environment.UserName))[0].Comment;
+            comment.Type = type;
+            comment.Comment = text;
+            return Plastic.API.CreateComment(mRepSpec, reviewId, comment);
         }
 
         LineIndexedCodeReviewComments LoadLineComments(long reviewId)
