@@ -1,4 +1,7 @@
 // Stand-in for ReviewInfo of the client core (Codice.CM.Common): a code review or merge request.
+using System;
+using System.Collections.Generic;
+
 namespace Codice.CM.Common
 {
     public class ReviewInfo : RepObjectInfo
@@ -18,6 +21,10 @@ namespace Codice.CM.Common
         public long MergeDestinationBranchId = -1;
 
         public long MergeChangesetId = -1;
+
+        public List<CodeReviewerInfo> Reviewers;
+
+        public DateTime UtcModifiedTimeStamp;
 
         public bool IsMergeRequest
         {

@@ -23,9 +23,11 @@ namespace Codice.CM.Server
                 review.RepId = repInfo.Id;
                 review.Owner = CurrentUser().Data;
                 review.LocalTimeStamp = DateTime.Now;
+                review.UtcModifiedTimeStamp = review.LocalTimeStamp.ToUniversalTime();
+                review.Reviewers = new List<CodeReviewerInfo>();
 
                 mReviews.Add(Key(repInfo, review.Id), review);
-                mReviewers.Add(review.Id, new List<CodeReviewerInfo>());
+                mReviewers.Add(review.Id, review.Reviewers);
                 return review;
             }
         }
@@ -211,6 +213,10 @@ namespace Codice.CM.Server
                     result = AddReviewer(repInfo, reviewId, reviewer);
 
                 result.Status = status;
+
+                ReviewInfo review = GetReview(repInfo, reviewId);
+                review.StatusId = (int)GetReviewStatus(mReviewers[reviewId]);
+                review.UtcModifiedTimeStamp = DateTime.UtcNow;
                 return result;
             }
         }
@@ -293,7 +299,19 @@ namespace Codice.CM.Server
                         review.MergeRequestStatus, status, mergeChangesetId));
                 review.MergeRequestStatus = status;
                 review.MergeChangesetId = mergeChangesetId;
+                review.UtcModifiedTimeStamp = DateTime.UtcNow;
             }
+        }
+
+        static CodeReviewStatus GetReviewStatus(List<CodeReviewerInfo> reviewers)
+        {
+            if (reviewers.Exists(reviewer => reviewer.Status == CodeReviewStatus.Rejected))
+                return CodeReviewStatus.Rejected;
+
+            if (reviewers.TrueForAll(reviewer => reviewer.Status == CodeReviewStatus.Approved))
+                return CodeReviewStatus.Approved;
+
+            return CodeReviewStatus.Pending;
         }
 
         void AddTimelineComment(RepositoryInfo repInfo, long reviewId, string text)

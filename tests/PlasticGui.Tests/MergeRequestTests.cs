@@ -310,6 +310,28 @@ namespace PlasticGui.Tests
             Assert.Equal(78, state.CommentIdToSelect);
         }
 
+        [Fact]
+        public void AMergeRequestIsHealthyOnceItsReviewersApproveItAndNotOnceClosed()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+            Plastic.API.AddReviewer(mRepSpec, review.Id, new SEID("bob"));
+            Plastic.API.AddReviewer(mRepSpec, review.Id, new SEID("carol"));
+
+            Assert.Equal(MergeRequestHealth.Status.None, MergeRequestHealth.Calculate(Plastic.API.GetReview(mRepSpec, review.Id)));
+
+            Plastic.API.UpdateReviewer(mRepSpec, review.Id, new SEID("bob"), CodeReviewStatus.Approved, "ok");
+            Plastic.API.UpdateReviewer(mRepSpec, review.Id, new SEID("carol"), CodeReviewStatus.Approved, "ok");
+            Assert.Equal(MergeRequestHealth.Status.Healthy, MergeRequestHealth.Calculate(Plastic.API.GetReview(mRepSpec, review.Id)));
+
+            Plastic.API.UpdateReviewer(mRepSpec, review.Id, new SEID("carol"), CodeReviewStatus.Rejected, "no");
+            Assert.Equal(MergeRequestHealth.Status.Unhealthy, MergeRequestHealth.Calculate(Plastic.API.GetReview(mRepSpec, review.Id)));
+
+            Plastic.API.EditMergeRequestStatus(mRepSpec, review.Id, MergeRequestStatus.Closed, -1);
+            Assert.Equal(MergeRequestHealth.Status.None, MergeRequestHealth.Calculate(Plastic.API.GetReview(mRepSpec, review.Id)));
+            Assert.True(TimelineCommentSpec.IsMergeRequestStatusOpenToClosed(
+                ((CodeReviewCommentInfo)Plastic.API.GetReviewComments(mRepSpec, review.Id)[2]).Comment));
+        }
+
         long CreateLineComment(long reviewId, long revisionId, int line, CodeReviewCommentType type, string text)
         {
             CodeReviewCommentInfo comment = NewCodeReviewComment.Create(

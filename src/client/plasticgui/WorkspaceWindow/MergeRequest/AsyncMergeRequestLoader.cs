@@ -196,7 +196,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
                 if (workThread.Join(STOP_TIMEOUT_MS))
                     return;
 
-                workThread.Abort();
+                workThread.Interrupt();
             }
             catch { }
         }
@@ -240,7 +240,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
                         OnMergeRequestsLoaded();
                 }
             }
-            catch (ThreadAbortException)
+            catch (ThreadInterruptedException)
             {
                 // Silently exit and don't reset the thread pointer as
                 // another thread abort must have been triggered.
