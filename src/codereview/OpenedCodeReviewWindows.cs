@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.CodeReview

@@ -1,6 +1,7 @@
 // Stand-in for TimelineCommentSpec of the client core (Codice.CM.Common): the text of the timeline comments a review
 // keeps (description, title renames, requested reviewers, review and merge-request status changes, hidden branch,
-// destination changes), built and read back. One comment is "<kind>:<data>".
+// destination changes), built and read back. A comment starts with its tag: "[description]text",
+// "[status-reviewed]text", "[requested-review-from:seid]text", "[merge-request-status:Open>Closed:-1]", ...
 using System.Collections.Generic;
 
 namespace Codice.CM.Common
@@ -14,47 +15,47 @@ namespace Codice.CM.Common
 
         public static string BuildStatusComment(CodeReviewStatus status, string comment)
         {
-            return STATUS + status + SEPARATOR + comment;
+            return GetStatusTag(status) + comment;
         }
 
         public static string BuildRenamedTitleComment(string oldTitle, string newTitle)
         {
-            return RENAMED_TITLE + oldTitle + SEPARATOR + newTitle;
+            return Tag(RENAMED_TITLE, string.Empty) + oldTitle + "\n" + newTitle;
         }
 
         public static string BuildRequestedReviewFromComment(string seidData)
         {
-            return REQUESTED_REVIEW + seidData;
+            return Tag(REQUESTED_REVIEW, seidData);
         }
 
         public static string BuildRemovedRequestedReviewFromComment(string seidData)
         {
-            return REMOVED_REVIEW + seidData;
+            return Tag(REMOVED_REVIEW, seidData);
         }
 
         public static string BuildMergeRequestStatusComment(
             MergeRequestStatus oldStatus, MergeRequestStatus newStatus, long mergeChangesetId)
         {
-            return MERGE_REQUEST_STATUS + oldStatus + SEPARATOR + newStatus + SEPARATOR + mergeChangesetId;
+            return Tag(MERGE_REQUEST_STATUS, oldStatus + ">" + newStatus + ":" + mergeChangesetId);
         }
 
         public static string BuildChangedMergeRequestDestinationComment(long previousBranchId, long branchId)
         {
-            return CHANGED_DESTINATION + previousBranchId + SEPARATOR + branchId;
+            return Tag(CHANGED_DESTINATION, previousBranchId + ">" + branchId);
         }
 
         public static bool IsDescription(string comment) { return Is(comment, DESCRIPTION); }
-        public static bool IsRenamedTitle(string comment) { return Is(comment, RENAMED_TITLE); }
-        public static bool IsRequestedReviewFrom(string comment) { return Is(comment, REQUESTED_REVIEW); }
-        public static bool IsReRequestedReviewFrom(string comment) { return Is(comment, REREQUESTED_REVIEW); }
-        public static bool IsRemovedRequestedReviewFrom(string comment) { return Is(comment, REMOVED_REVIEW); }
-        public static bool IsHiddenMergeRequestBranch(string comment) { return Is(comment, HIDDEN_BRANCH); }
-        public static bool IsUnhiddenMergeRequestBranch(string comment) { return Is(comment, UNHIDDEN_BRANCH); }
-        public static bool IsChangedMergeRequestDestination(string comment) { return Is(comment, CHANGED_DESTINATION); }
+        public static bool IsRenamedTitle(string comment) { return HasTag(comment, RENAMED_TITLE); }
+        public static bool IsRequestedReviewFrom(string comment) { return HasTag(comment, REQUESTED_REVIEW); }
+        public static bool IsReRequestedReviewFrom(string comment) { return HasTag(comment, REREQUESTED_REVIEW); }
+        public static bool IsRemovedRequestedReviewFrom(string comment) { return HasTag(comment, REMOVED_REVIEW); }
+        public static bool IsHiddenMergeRequestBranch(string comment) { return HasTag(comment, HIDDEN_BRANCH); }
+        public static bool IsUnhiddenMergeRequestBranch(string comment) { return HasTag(comment, UNHIDDEN_BRANCH); }
+        public static bool IsChangedMergeRequestDestination(string comment) { return HasTag(comment, CHANGED_DESTINATION); }
 
-        public static bool IsReviewStatusUnderReview(string comment) { return IsStatus(comment, CodeReviewStatus.UnderReview); }
-        public static bool IsReviewStatusReworkRequired(string comment) { return IsStatus(comment, CodeReviewStatus.ReworkRequired); }
-        public static bool IsReviewStatusReviewed(string comment) { return IsStatus(comment, CodeReviewStatus.Reviewed); }
+        public static bool IsReviewStatusUnderReview(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.UnderReview)); }
+        public static bool IsReviewStatusReworkRequired(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.ReworkRequired)); }
+        public static bool IsReviewStatusReviewed(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.Reviewed)); }
 
         public static bool IsMergeRequestStatusDraftToOpen(string comment) { return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Open); }
         public static bool IsMergeRequestStatusDraftToClosed(string comment) { return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Closed); }
@@ -69,50 +70,55 @@ namespace Codice.CM.Common
             return comment.Substring(DESCRIPTION.Length);
         }
 
-        public static string GetReviewStatusUnderReviewData(string comment) { return GetStatusText(comment); }
-        public static string GetReviewStatusReworkRequiredData(string comment) { return GetStatusText(comment); }
-        public static string GetReviewStatusReviewedData(string comment) { return GetStatusText(comment); }
+        public static string GetReviewStatusUnderReviewData(string comment) { return GetText(comment); }
+        public static string GetReviewStatusReworkRequiredData(string comment) { return GetText(comment); }
+        public static string GetReviewStatusReviewedData(string comment) { return GetText(comment); }
+
+        public static string GetRequestedReviewFromSeidData(string comment)
+        {
+            return GetTagData(comment);
+        }
 
         public static List<string> GetRequestedReviewListFromSeidData(string comment)
         {
-            return new List<string>(Data(comment, REQUESTED_REVIEW).Split(SEPARATOR));
+            return new List<string>(GetTagData(comment).Split(';'));
         }
 
         public static string GetReRequestedReviewFromSeidData(string comment)
         {
-            return Data(comment, REREQUESTED_REVIEW);
+            return GetTagData(comment);
         }
 
         public static string GetRemovedRequestedReviewFromSeidData(string comment)
         {
-            return Data(comment, REMOVED_REVIEW);
+            return GetTagData(comment);
         }
 
         public static bool TryGetRenamedTitleCommentData(string comment, out string oldTitle, out string newTitle)
         {
-            string[] parts = Is(comment, RENAMED_TITLE) ? Data(comment, RENAMED_TITLE).Split(SEPARATOR) : null;
-            oldTitle = parts == null ? null : parts[0];
-            newTitle = parts == null ? null : parts[1];
-            return parts != null;
+            string[] titles = IsRenamedTitle(comment) ? GetText(comment).Split('\n') : null;
+            oldTitle = titles == null ? null : titles[0];
+            newTitle = titles == null ? null : titles[1];
+            return titles != null;
         }
 
         public static bool TryGetMergeRequestMergeChangesetIdData(string comment, out long mergeChangesetId)
         {
             mergeChangesetId = -1;
-            return Is(comment, MERGE_REQUEST_STATUS) && long.TryParse(
-                Data(comment, MERGE_REQUEST_STATUS).Split(SEPARATOR)[2], out mergeChangesetId);
+            return HasTag(comment, MERGE_REQUEST_STATUS) &&
+                long.TryParse(GetTagData(comment).Split(':')[1], out mergeChangesetId);
         }
 
         public static bool TryGetHiddenMergeRequestBranchIdData(string comment, out long branchId)
         {
             branchId = -1;
-            return Is(comment, HIDDEN_BRANCH) && long.TryParse(Data(comment, HIDDEN_BRANCH), out branchId);
+            return HasTag(comment, HIDDEN_BRANCH) && long.TryParse(GetTagData(comment), out branchId);
         }
 
         public static bool TryGetUnhiddenMergeRequestBranchIdData(string comment, out long branchId)
         {
             branchId = -1;
-            return Is(comment, UNHIDDEN_BRANCH) && long.TryParse(Data(comment, UNHIDDEN_BRANCH), out branchId);
+            return HasTag(comment, UNHIDDEN_BRANCH) && long.TryParse(GetTagData(comment), out branchId);
         }
 
         public static bool TryGetChangedMergeRequestDestinationData(
@@ -121,48 +127,66 @@ namespace Codice.CM.Common
             previousBranchId = -1;
             branchId = -1;
 
-            if (!Is(comment, CHANGED_DESTINATION))
+            if (!HasTag(comment, CHANGED_DESTINATION))
                 return false;
 
-            string[] parts = Data(comment, CHANGED_DESTINATION).Split(SEPARATOR);
-            return long.TryParse(parts[0], out previousBranchId) && long.TryParse(parts[1], out branchId);
+            string[] ids = GetTagData(comment).Split('>');
+            return long.TryParse(ids[0], out previousBranchId) && long.TryParse(ids[1], out branchId);
         }
 
-        static bool IsStatus(string comment, CodeReviewStatus status)
+        static string GetStatusTag(CodeReviewStatus status)
         {
-            return Is(comment, STATUS + status + SEPARATOR);
-        }
-
-        static string GetStatusText(string comment)
-        {
-            return comment.Substring(comment.IndexOf(SEPARATOR) + 1);
+            switch (status)
+            {
+                case CodeReviewStatus.ReworkRequired:
+                    return "[status-rework-required]";
+                case CodeReviewStatus.UnderReview:
+                    return "[status-under-review]";
+                case CodeReviewStatus.Reviewed:
+                    return "[status-reviewed]";
+            }
+            return "[status-" + status.ToString().ToLowerInvariant() + "]";
         }
 
         static bool IsChange(string comment, MergeRequestStatus oldStatus, MergeRequestStatus newStatus)
         {
-            return Is(comment, MERGE_REQUEST_STATUS + oldStatus + SEPARATOR + newStatus + SEPARATOR);
+            return Is(comment, "[" + MERGE_REQUEST_STATUS + ":" + oldStatus + ">" + newStatus + ":");
         }
 
-        static bool Is(string comment, string kind)
+        static string Tag(string kind, string data)
         {
-            return comment != null && comment.StartsWith(kind);
+            return "[" + kind + ":" + data + "]";
         }
 
-        static string Data(string comment, string kind)
+        static bool HasTag(string comment, string kind)
         {
-            return comment.Substring(kind.Length);
+            return Is(comment, "[" + kind + ":");
         }
 
-        const char SEPARATOR = '\n';
-        const string DESCRIPTION = "description:";
-        const string STATUS = "status:";
-        const string RENAMED_TITLE = "renamedtitle:";
-        const string REQUESTED_REVIEW = "requestedreviewfrom:";
-        const string REREQUESTED_REVIEW = "rerequestedreviewfrom:";
-        const string REMOVED_REVIEW = "removedrequestedreviewfrom:";
-        const string MERGE_REQUEST_STATUS = "mergerequeststatus:";
-        const string HIDDEN_BRANCH = "hiddenbranch:";
-        const string UNHIDDEN_BRANCH = "unhiddenbranch:";
-        const string CHANGED_DESTINATION = "changeddestination:";
+        static string GetTagData(string comment)
+        {
+            int start = comment.IndexOf(':') + 1;
+            return comment.Substring(start, comment.IndexOf(']') - start);
+        }
+
+        static string GetText(string comment)
+        {
+            return comment.Substring(comment.IndexOf(']') + 1);
+        }
+
+        static bool Is(string comment, string start)
+        {
+            return comment != null && comment.StartsWith(start);
+        }
+
+        const string DESCRIPTION = "[description]";
+        const string RENAMED_TITLE = "renamed-title";
+        const string REQUESTED_REVIEW = "requested-review-from";
+        const string REREQUESTED_REVIEW = "rerequested-review-from";
+        const string REMOVED_REVIEW = "removed-requested-review-from";
+        const string MERGE_REQUEST_STATUS = "merge-request-status";
+        const string HIDDEN_BRANCH = "hidden-merge-request-branch";
+        const string UNHIDDEN_BRANCH = "unhidden-merge-request-branch";
+        const string CHANGED_DESTINATION = "changed-merge-request-destination";
     }
 }

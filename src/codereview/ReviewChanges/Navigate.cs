@@ -2,11 +2,13 @@ using System;
 
 using Codice.CM.Common;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.BaseCommands.BranchExplorer.Layout;
 using Codice.Utils;
 
 using PlasticGui.Diff;
+
+using INavigate = PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.INavigate;
 
 namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges
 {

@@ -4,7 +4,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
 {
     internal partial class BuildConversationComments
     {
-        static bool Compare(RevisionInfo revInfo, RepId repId, long itemId)
+        internal static bool Compare(RevisionInfo revInfo, RepId repId, long itemId)
         {
             return revInfo != null && revInfo.ItemId == itemId && repId.Equals(revInfo.RepId);
         }

@@ -1,6 +1,8 @@
 using Codice.CM.Common;
-using Codice.Client.Common.GuiMessage;
+using PlasticGui.WorkspaceWindow.MergeRequest;
+using static Codice.Client.Common.GuiMessage;
 using static PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments.ChangeCommentTypePanelLogic;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments
@@ -271,7 +273,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments
             mCommentView.SetTextViewEditable();
 
             CodeReviewCommentType commentType =
-                isNewComment ? CodeReviewCommentType.ToDo : mComment.Comment.Type;
+                isNewComment ? CodeReviewCommentType.RequestChange : mComment.Comment.Type;
 
             UpdateHeaderForEditionMode(mCommentView, commentType, mbIsNewComment);
 
@@ -351,7 +353,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments
         static bool IsPendingChange(
             CodeReviewCommentInfo comment, bool bIsOwner, bool bHasDiscardedReply)
         {
-            if (comment.Type != CodeReviewCommentType.ToDo)
+            if (comment.Type != CodeReviewCommentType.RequestChange)
                 return false;
 
             if (comment.AppliedInChangesetId != NewCodeReviewComment.ID)

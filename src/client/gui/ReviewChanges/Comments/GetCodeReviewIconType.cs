@@ -9,23 +9,23 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments
         {
             switch (commentType)
             {
-                case CodeReviewCommentType.ToDo:
-                    return CodeReviewIconType.ToDo;
+                case CodeReviewCommentType.RequestChange:
+                    return CodeReviewIconType.ChangeRequest;
 
-                case CodeReviewCommentType.Issue:
-                    return CodeReviewIconType.Issue;
+                case CodeReviewCommentType.Question:
+                    return CodeReviewIconType.Question;
 
                 case CodeReviewCommentType.Comment:
                     return CodeReviewIconType.Comment;
 
                 case CodeReviewCommentType.StatusChange:
-                    return CodeReviewIconType.Status;
+                    return CodeReviewIconType.Consolidate;
 
                 case CodeReviewCommentType.Conversation:
-                    return CodeReviewIconType.Conversation;
+                    return CodeReviewIconType.Approve;
 
-                case CodeReviewCommentType.Applied:
-                    return CodeReviewIconType.Discarded;
+                case CodeReviewCommentType.Discarded:
+                    return CodeReviewIconType.Discard;
 
                 default:
                     return CodeReviewIconType.None;

@@ -4,7 +4,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges
 {
     public partial class Navigate
     {
-        static bool IsCommentedRevision(DiffViewEntry entry, RepId repId, long revisionId)
+        internal static bool IsCommentedRevision(DiffViewEntry entry, RepId repId, long revisionId)
         {
             if (entry == null)
                 return false;

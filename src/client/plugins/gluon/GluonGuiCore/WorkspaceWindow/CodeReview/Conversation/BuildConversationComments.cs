@@ -98,7 +98,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.Conversation
 
         static ConversationComment.Type GetType(CodeReviewCommentInfo comment)
         {
-            if (comment.Type == CodeReviewCommentType.DiscardNoReview)
+            if (comment.Type == CodeReviewCommentType.Conversation)
                 return ConversationComment.Type.Conversation;
 
             if (comment.Type == CodeReviewCommentType.Discarded)
@@ -107,22 +107,22 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.Conversation
             if (TimelineCommentSpec.IsDescription(comment.Comment))
                 return ConversationComment.Type.Description;
 
-            if (TimelineCommentSpec.IsReworkRequired(comment.Comment))
+            if (TimelineCommentSpec.IsReviewStatusReworkRequired(comment.Comment))
                 return ConversationComment.Type.StatusReworkRequired;
 
-            if (TimelineCommentSpec.IsUnderReview(comment.Comment))
+            if (TimelineCommentSpec.IsReviewStatusUnderReview(comment.Comment))
                 return ConversationComment.Type.StatusUnderReview;
 
-            if (TimelineCommentSpec.IsReviewed(comment.Comment))
+            if (TimelineCommentSpec.IsReviewStatusReviewed(comment.Comment))
                 return ConversationComment.Type.StatusReviewed;
 
             if (TimelineCommentSpec.IsRequestedReviewFrom(comment.Comment))
                 return ConversationComment.Type.StatusRequestedReviewFrom;
 
-            if (comment.Type == CodeReviewCommentType.Close)
+            if (comment.Type == CodeReviewCommentType.RequestChange)
                 return ConversationComment.Type.Change;
 
-            if (comment.Type == CodeReviewCommentType.General)
+            if (comment.Type == CodeReviewCommentType.Comment)
                 return ConversationComment.Type.Comment;
 
             if (comment.Type == CodeReviewCommentType.Question)
@@ -165,7 +165,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.Conversation
             Dictionary<long, long> itemIdsByRevId = new Dictionary<long, long>();
 
             List<RevisionInfo> revisions =
-                Plastic.API.GetRevisionsInfo(repSpec, GetDistinctRevisionIds(comments)).Data;
+                Plastic.API.GetRevisionsInfo(repSpec, GetDistinctRevisionIds(comments));
 
             foreach (RevisionInfo rev in revisions)
             {

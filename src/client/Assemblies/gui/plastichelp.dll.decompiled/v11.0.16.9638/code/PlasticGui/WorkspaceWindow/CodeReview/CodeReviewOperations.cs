@@ -4,11 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow.MergeRequest;
 using Codice.CM.Client.Differences.CodeReview;
 using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.CodeReview.Conversation;
