@@ -6,7 +6,6 @@ using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.FsNodeReaders;
-using Codice.Client.Common.FsNodeReaders.WorkspaceTreeHelpers;
 using Codice.Client.Commands.WkTree;
 using Codice.Utils;
 using PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges;

@@ -23,5 +23,9 @@ namespace Codice.CM.Common
         public bool bEditable;
 
         public int FsProtection;
+
+        public bool bLocalData;
+
+        public Codice.CM.Common.Mount.MountPoint Mount;
     }
 }

@@ -24,6 +24,6 @@ namespace Codice.CM.Common
             throw new NotSupportedException("IsXlinkChangedEntry is not stood in");
         }
 
-        public object /*?*/ RepSpec;
+        public RepositorySpec RepSpec;
     }
 }

@@ -20,5 +20,10 @@ namespace Codice.CM.Common
         public long ParentId;
 
         public bool CheckedOut;
+
+        public string ChangesetToString()
+        {
+            return Changeset.ToString();
+        }
     }
 }

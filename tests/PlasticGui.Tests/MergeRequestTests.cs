@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 
 using Codice.Client.Common;
+using Codice.Client.BaseCommands.Differences;
 using Codice.CM.Common;
 using IHeaderPanelOperations = PlasticGui.WorkspaceWindow.CodeReview.IHeaderPanelOperations;
 using ILaunchCodeReviewWindow = PlasticGui.WorkspaceWindow.CodeReview.ILaunchCodeReviewWindow;
@@ -308,6 +309,41 @@ namespace PlasticGui.Tests
             navigate.ToComment(repId, 5, 9, 4, 78, 13);
             Assert.Equal(4L, Assert.Single(branchPanel.CallsTo("ShowChangesetByChangesetTab"))[0]);
             Assert.Equal(78, state.CommentIdToSelect);
+        }
+
+        [Fact]
+        public void ACommentOnAnOlderRevisionIsShownOnThatRevisionOfItsBranch()
+        {
+            RevisionInfo commented = RepositoryServer.Get().GetRepository(mRepSpec.Server, "game")
+                .GetTree(0).GetRevision("/");
+
+            DiffViewEntry current = new DiffViewEntry();
+            current.RepSpec = mRepSpec;
+            current.Path = "/";
+            current.Type = EnumCodeReviewEntryType.Changed;
+            current.Left = new CodeReviewData();
+            current.Right = new CodeReviewData();
+            current.Right.Revision = new RevisionInfo();
+
+            CallRecorder panel, viewRevision;
+            DiffNewerRevisionsInBranchPanelOperations operations = new DiffNewerRevisionsInBranchPanelOperations(
+                new BranchResolver(),
+                CallRecorder.Create<DiffNewerRevisionsInBranchPanelOperations.IViewRevision>(out viewRevision),
+                CallRecorder.Create<DiffNewerRevisionsInBranchPanelOperations.IPanel>(out panel));
+
+            operations.SetNavigation(current, commented.RepId, commented.Id, 77, 12);
+            operations.ViewDiffWithHead();
+
+            object[] shown = Assert.Single(viewRevision.CallsTo("ViewRevisionWithComments"));
+            DiffViewEntry commentedEntry = (DiffViewEntry)shown[0];
+            Assert.Equal("/main#0", commentedEntry.Right.RevSpec);
+            Assert.Same(commented, commentedEntry.Right.Revision);
+            Assert.Equal(new object[] { 12, 77L }, new[] { shown[1], shown[2] });
+
+            DiffViewEntry headEntry = (DiffViewEntry)Assert.Single(viewRevision.CallsTo("DiffWithHead"))[0];
+            Assert.Same(current.Right, headEntry.Right);
+            Assert.Same(commented, headEntry.Left.Revision);
+            Assert.Single(panel.CallsTo("SelectViewRevisionWithCommentsButton"));
         }
 
         [Fact]
