@@ -44,35 +44,115 @@ namespace Codice.CM.Common
             return Tag(CHANGED_DESTINATION, previousBranchId + ">" + branchId);
         }
 
-        public static bool IsDescription(string comment) { return Is(comment, DESCRIPTION); }
-        public static bool IsRenamedTitle(string comment) { return HasTag(comment, RENAMED_TITLE); }
-        public static bool IsRequestedReviewFrom(string comment) { return HasTag(comment, REQUESTED_REVIEW); }
-        public static bool IsReRequestedReviewFrom(string comment) { return HasTag(comment, REREQUESTED_REVIEW); }
-        public static bool IsRemovedRequestedReviewFrom(string comment) { return HasTag(comment, REMOVED_REVIEW); }
-        public static bool IsHiddenMergeRequestBranch(string comment) { return HasTag(comment, HIDDEN_BRANCH); }
-        public static bool IsUnhiddenMergeRequestBranch(string comment) { return HasTag(comment, UNHIDDEN_BRANCH); }
-        public static bool IsChangedMergeRequestDestination(string comment) { return HasTag(comment, CHANGED_DESTINATION); }
+        public static bool IsDescription(string comment)
+        {
+            return Is(comment, DESCRIPTION);
+        }
 
-        public static bool IsReviewStatusUnderReview(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.UnderReview)); }
-        public static bool IsReviewStatusReworkRequired(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.ReworkRequired)); }
-        public static bool IsReviewStatusReviewed(string comment) { return Is(comment, GetStatusTag(CodeReviewStatus.Reviewed)); }
+        public static bool IsRenamedTitle(string comment)
+        {
+            return HasTag(comment, RENAMED_TITLE);
+        }
 
-        public static bool IsMergeRequestStatusDraftToOpen(string comment) { return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Open); }
-        public static bool IsMergeRequestStatusDraftToClosed(string comment) { return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Closed); }
-        public static bool IsMergeRequestStatusOpenToDraft(string comment) { return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Draft); }
-        public static bool IsMergeRequestStatusOpenToClosed(string comment) { return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Closed); }
-        public static bool IsMergeRequestStatusOpenToMerged(string comment) { return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Merged); }
-        public static bool IsMergeRequestStatusClosedToOpen(string comment) { return IsChange(comment, MergeRequestStatus.Closed, MergeRequestStatus.Open); }
-        public static bool IsMergeRequestStatusMergedToOpen(string comment) { return IsChange(comment, MergeRequestStatus.Merged, MergeRequestStatus.Open); }
+        public static bool IsRequestedReviewFrom(string comment)
+        {
+            return HasTag(comment, REQUESTED_REVIEW);
+        }
+
+        public static bool IsReRequestedReviewFrom(string comment)
+        {
+            return HasTag(comment, REREQUESTED_REVIEW);
+        }
+
+        public static bool IsRemovedRequestedReviewFrom(string comment)
+        {
+            return HasTag(comment, REMOVED_REVIEW);
+        }
+
+        public static bool IsHiddenMergeRequestBranch(string comment)
+        {
+            return HasTag(comment, HIDDEN_BRANCH);
+        }
+
+        public static bool IsUnhiddenMergeRequestBranch(string comment)
+        {
+            return HasTag(comment, UNHIDDEN_BRANCH);
+        }
+
+        public static bool IsChangedMergeRequestDestination(string comment)
+        {
+            return HasTag(comment, CHANGED_DESTINATION);
+        }
+
+        public static bool IsReviewStatusUnderReview(string comment)
+        {
+            return Is(comment, GetStatusTag(CodeReviewStatus.UnderReview));
+        }
+
+        public static bool IsReviewStatusReworkRequired(string comment)
+        {
+            return Is(comment, GetStatusTag(CodeReviewStatus.ReworkRequired));
+        }
+
+        public static bool IsReviewStatusReviewed(string comment)
+        {
+            return Is(comment, GetStatusTag(CodeReviewStatus.Reviewed));
+        }
+
+        public static bool IsMergeRequestStatusDraftToOpen(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Open);
+        }
+
+        public static bool IsMergeRequestStatusDraftToClosed(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Draft, MergeRequestStatus.Closed);
+        }
+
+        public static bool IsMergeRequestStatusOpenToDraft(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Draft);
+        }
+
+        public static bool IsMergeRequestStatusOpenToClosed(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Closed);
+        }
+
+        public static bool IsMergeRequestStatusOpenToMerged(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Open, MergeRequestStatus.Merged);
+        }
+
+        public static bool IsMergeRequestStatusClosedToOpen(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Closed, MergeRequestStatus.Open);
+        }
+
+        public static bool IsMergeRequestStatusMergedToOpen(string comment)
+        {
+            return IsChange(comment, MergeRequestStatus.Merged, MergeRequestStatus.Open);
+        }
 
         public static string GetDescriptionData(string comment)
         {
             return comment.Substring(DESCRIPTION.Length);
         }
 
-        public static string GetReviewStatusUnderReviewData(string comment) { return GetText(comment); }
-        public static string GetReviewStatusReworkRequiredData(string comment) { return GetText(comment); }
-        public static string GetReviewStatusReviewedData(string comment) { return GetText(comment); }
+        public static string GetReviewStatusUnderReviewData(string comment)
+        {
+            return GetText(comment);
+        }
+
+        public static string GetReviewStatusReworkRequiredData(string comment)
+        {
+            return GetText(comment);
+        }
+
+        public static string GetReviewStatusReviewedData(string comment)
+        {
+            return GetText(comment);
+        }
 
         public static string GetRequestedReviewFromSeidData(string comment)
         {

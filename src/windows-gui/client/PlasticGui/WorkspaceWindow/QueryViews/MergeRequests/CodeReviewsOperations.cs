@@ -286,7 +286,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.MergeRequests
 
         static bool IsDescription(CodeReviewCommentInfo comment)
         {
-            return comment.Type == CodeReviewCommentType.Description && TimelineCommentSpec.IsDescription(comment.Comment);
+            return comment.Type == CodeReviewCommentType.StatusChange && TimelineCommentSpec.IsDescription(comment.Comment);
         }
 
         SwitchController mSwitchController;
