@@ -27,7 +27,6 @@ namespace Codice.CM.Server
                 review.Reviewers = new List<CodeReviewerInfo>();
 
                 mReviews.Add(Key(repInfo, review.Id), review);
-                mReviewers.Add(review.Id, review.Reviewers);
                 return review;
             }
         }
@@ -51,20 +50,6 @@ namespace Codice.CM.Server
                     throw new InvalidOperationException(string.Format(
                         "The code review {0} does not exist in the repository '{1}'.",
                         reviewId, repInfo.Name));
-                return result;
-            }
-        }
-
-        public List<ReviewInfo> GetReviews(RepositoryInfo repInfo)
-        {
-            lock (mLock)
-            {
-                List<ReviewInfo> result = new List<ReviewInfo>();
-                foreach (KeyValuePair<string, ReviewInfo> review in mReviews)
-                {
-                    if (review.Key.StartsWith(Key(repInfo, string.Empty)))
-                        result.Add(review.Value);
-                }
                 return result;
             }
         }
@@ -159,8 +144,7 @@ namespace Codice.CM.Server
         {
             lock (mLock)
             {
-                GetReview(repInfo, reviewId);
-                return new List<CodeReviewerInfo>(mReviewers[reviewId]);
+                return new List<CodeReviewerInfo>(GetReview(repInfo, reviewId).Reviewers);
             }
         }
 
@@ -168,12 +152,12 @@ namespace Codice.CM.Server
         {
             lock (mLock)
             {
-                GetReview(repInfo, reviewId);
+                ReviewInfo review = GetReview(repInfo, reviewId);
 
                 if (reviewer == null || string.IsNullOrEmpty(reviewer.Data))
                     throw new InvalidOperationException("The reviewer is not a known user.");
 
-                CodeReviewerInfo result = FindReviewer(reviewId, reviewer);
+                CodeReviewerInfo result = FindReviewer(review, reviewer);
                 if (result != null)
                     throw new InvalidOperationException(string.Format(
                         "{0} already reviews the code review {1}.", reviewer.Data, reviewId));
@@ -181,7 +165,7 @@ namespace Codice.CM.Server
                 result = new CodeReviewerInfo();
                 result.Reviewer = reviewer;
                 result.Status = CodeReviewStatus.Pending;
-                mReviewers[reviewId].Add(result);
+                review.Reviewers.Add(result);
 
                 AddTimelineComment(repInfo, reviewId,
                     TimelineCommentSpec.BuildRequestedReviewFromComment(reviewer.Data));
@@ -193,8 +177,8 @@ namespace Codice.CM.Server
         {
             lock (mLock)
             {
-                GetReview(repInfo, reviewId);
-                mReviewers[reviewId].Remove(GetReviewer(reviewId, reviewer));
+                ReviewInfo review = GetReview(repInfo, reviewId);
+                review.Reviewers.Remove(GetReviewer(review, reviewer));
 
                 AddTimelineComment(repInfo, reviewId,
                     TimelineCommentSpec.BuildRemovedRequestedReviewFromComment(reviewer.Data));
@@ -206,16 +190,14 @@ namespace Codice.CM.Server
         {
             lock (mLock)
             {
-                GetReview(repInfo, reviewId);
+                ReviewInfo review = GetReview(repInfo, reviewId);
 
-                CodeReviewerInfo result = FindReviewer(reviewId, reviewer);
+                CodeReviewerInfo result = FindReviewer(review, reviewer);
                 if (result == null)
                     result = AddReviewer(repInfo, reviewId, reviewer);
 
                 result.Status = status;
-
-                ReviewInfo review = GetReview(repInfo, reviewId);
-                review.StatusId = (int)GetReviewStatus(mReviewers[reviewId]);
+                review.StatusId = (int)GetReviewStatus(review.Reviewers);
                 review.UtcModifiedTimeStamp = DateTime.UtcNow;
                 return result;
             }
@@ -319,20 +301,20 @@ namespace Codice.CM.Server
             CreateComment(repInfo, reviewId, -1, text, CodeReviewCommentType.StatusChange, -1, "-1", -1);
         }
 
-        CodeReviewerInfo GetReviewer(long reviewId, SEID reviewer)
+        CodeReviewerInfo GetReviewer(ReviewInfo review, SEID reviewer)
         {
-            CodeReviewerInfo result = FindReviewer(reviewId, reviewer);
+            CodeReviewerInfo result = FindReviewer(review, reviewer);
 
             if (result == null)
                 throw new InvalidOperationException(string.Format(
-                    "{0} does not review the code review {1}.", reviewer.Data, reviewId));
+                    "{0} does not review the code review {1}.", reviewer.Data, review.Id));
 
             return result;
         }
 
-        CodeReviewerInfo FindReviewer(long reviewId, SEID reviewer)
+        static CodeReviewerInfo FindReviewer(ReviewInfo review, SEID reviewer)
         {
-            return mReviewers[reviewId].Find(info => info.Reviewer.Equals(reviewer));
+            return review.Reviewers.Find(info => info.Reviewer.Equals(reviewer));
         }
 
         static SEID CurrentUser()
@@ -348,7 +330,6 @@ namespace Codice.CM.Server
         long mLastId;
 
         readonly Dictionary<string, ReviewInfo> mReviews = new Dictionary<string, ReviewInfo>();
-        readonly Dictionary<long, List<CodeReviewerInfo>> mReviewers = new Dictionary<long, List<CodeReviewerInfo>>();
         readonly List<CodeReviewCommentInfo> mComments = new List<CodeReviewCommentInfo>();
         readonly List<ObjectSubscriptionInfo> mSubscriptions = new List<ObjectSubscriptionInfo>();
         readonly Dictionary<ObjectSubscriptionInfo, RepId> mSubscriptionRepIds =

@@ -86,6 +86,28 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AMergeRequestThatTheServerRefusesIsReportedAndNoWindowOpens()
+        {
+            MergeRequestCreationData data = new MergeRequestCreationData();
+            data.SourceBranch = mTask;
+            data.DestinationBranch = mMain;
+            data.Title = "Task 001";
+            Plastic.API.RemoveRepository(Plastic.API.GetRepositoryInfo(mRepSpec));
+
+            CallRecorder progress, launcher, guiMessage;
+            GuiMessage.Initialize(CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage));
+            CreateMergeRequest.Run(
+                null, mRepSpec, data,
+                CallRecorder.Create<IWorkspaceWindow>(out _),
+                CallRecorder.Create<IProgressControls>(out progress),
+                CallRecorder.Create<ILaunchCodeReviewWindow>(out launcher));
+
+            Assert.Single(progress.CallsTo("HideProgress"));
+            Assert.Contains("game", (string)Assert.Single(guiMessage.CallsTo("ShowError"))[0]);
+            Assert.Empty(launcher.Calls);
+        }
+
+        [Fact]
         public void ReviewOfABranchIsAssignedToTheUserWhenSomeoneElseOwnsIt()
         {
             mTask.Owner = "alice";
