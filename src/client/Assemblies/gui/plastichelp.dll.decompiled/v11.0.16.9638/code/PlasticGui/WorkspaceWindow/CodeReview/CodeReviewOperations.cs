@@ -548,7 +548,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview
         }
 
         void IReviewChangesPanelOperations.SetCommentsView(
-            CommentViewOperations.ICommentsView commentsView)
+            MergeRequest.ReviewChanges.Comments.CommentViewOperations.ICommentsView commentsView)
         {
             mCommentsView = commentsView;
         }
@@ -1274,7 +1274,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview
         CodeReviewState mCodeReviewState;
         OpenedCodeReviewWindows.IRefreshableCodeReviewWindow mRefreshReviewBranchPanel;
         IRefreshableView mCodeReviewsViewRefresher;
-        CommentViewOperations.ICommentsView mCommentsView;
+        MergeRequest.ReviewChanges.Comments.CommentViewOperations.ICommentsView mCommentsView;
 
         readonly ICodeReviewWindow mWindow;
         readonly GuiHelpEvents mEvents;
