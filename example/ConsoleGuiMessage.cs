@@ -27,6 +27,12 @@ namespace PlasticGuiExample
             return ShowQuestion(title, message, "yes");
         }
 
+        public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message)
+        {
+            return ShowQuestion(title, message, "yes") ?
+                GuiMessage.GuiMessageResponseButton.Positive : GuiMessage.GuiMessageResponseButton.Negative;
+        }
+
         public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
             string title, string message, string positiveButtonText, string negativeButtonText,
             string neutralButtonText, GuiMessage.GuiMessageType messageType,

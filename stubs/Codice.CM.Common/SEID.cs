@@ -7,9 +7,26 @@ namespace Codice.CM.Common
 
         public string Password;
 
+        public SEID()
+        {
+        }
+
         public SEID(string data)
         {
             Data = data;
+        }
+
+        public SEID(string data, bool isGroup)
+        {
+            Data = data;
+            IsGroup = isGroup;
+        }
+
+        public readonly bool IsGroup;
+
+        public static implicit operator SEID(string data)
+        {
+            return data == null ? null : new SEID(data);
         }
 
         public override bool Equals(object obj)

@@ -23,6 +23,16 @@ namespace Codice.CM.Server
             return new Dictionary<string, RevisionInfo>(mRevisionsByPath);
         }
 
+        public RevisionInfo FindRevision(long revisionId)
+        {
+            foreach (RevisionInfo revision in mRevisionsByPath.Values)
+            {
+                if (revision.Id == revisionId)
+                    return revision;
+            }
+            return null;
+        }
+
         readonly Dictionary<string, RevisionInfo> mRevisionsByPath;
     }
 }

@@ -71,7 +71,7 @@ namespace Codice.CM.Server
 
         public List<RevisionInfo> GetRevisionsInfo(RepId repId, List<long> revisionIds)
         {
-            throw new NotSupportedException("GetRevisionsInfo is not stood in");
+            return revisionIds.ConvertAll(revisionId => GetRepository(repId).GetRevision(revisionId));
         }
 
         public ChildItem[] GetRevisionChildren(RepId repId, long revisionId)

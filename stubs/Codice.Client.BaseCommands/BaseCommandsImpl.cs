@@ -537,92 +537,96 @@ namespace Codice.Client.BaseCommands
 
         public ReviewInfo CreateCodeReview(RepositoryInfo repInfo, ReviewInfo reviewInfo)
         {
-            throw new NotSupportedException("CreateCodeReview is not stood in");
+            return CodeReviewStore.Get().CreateReview(repInfo, reviewInfo);
         }
 
         public void DeleteCodeReview(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("DeleteCodeReview is not stood in");
+            CodeReviewStore.Get().DeleteReview(repInfo, reviewId);
         }
 
         public IList GetReviewComments(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("GetReviewComments is not stood in");
+            CodeReviewStore.Get().GetReview(repInfo, reviewId);
+            return CodeReviewStore.Get().GetComments(reviewId);
         }
 
         public CodeReviewCommentInfo GetReviewComment(RepositoryInfo repInfo, long reviewId, long commentId)
         {
-            throw new NotSupportedException("GetReviewComment is not stood in");
+            return CodeReviewStore.Get().GetComment(commentId);
         }
 
         public IList GetReviewCommentsFromReviewIds(RepositoryInfo repInfo, List<long> reviewIds)
         {
-            throw new NotSupportedException("GetReviewCommentsFromReviewIds is not stood in");
+            List<CodeReviewCommentInfo> result = new List<CodeReviewCommentInfo>();
+            foreach (long reviewId in reviewIds)
+                result.AddRange(CodeReviewStore.Get().GetComments(reviewId));
+            return result;
         }
 
-        public long CreateCodeReviewComment(RepositoryInfo repInfo, long reviewId, string comment, int type, long revisionId, string locationSpec, long changesetId)
+        public long CreateCodeReviewComment(RepositoryInfo repInfo, long reviewId, string comment, CodeReviewCommentType type, long revisionId, string locationSpec, long changesetId)
         {
-            throw new NotSupportedException("CreateCodeReviewComment is not stood in");
+            return CodeReviewStore.Get().CreateComment(repInfo, reviewId, -1, comment, type, revisionId, locationSpec, changesetId);
         }
 
-        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, long parentCommentId, string comment, int type)
+        public long CreateCodeReviewCommentReply(RepositoryInfo repInfo, long parentCommentId, string comment, CodeReviewCommentType type)
         {
-            throw new NotSupportedException("CreateCodeReviewCommentReply is not stood in");
+            return CodeReviewStore.Get().ReplyComment(repInfo, parentCommentId, comment, type);
         }
 
         public ReviewCommentInfo EditReviewComment(RepositoryInfo repInfo, long reviewId, CodeReviewCommentInfo editedComment)
         {
-            throw new NotSupportedException("EditReviewComment is not stood in");
+            return CodeReviewStore.Get().EditComment(editedComment);
         }
 
         public void DeleteReviewComment(RepositoryInfo repInfo, long commentId)
         {
-            throw new NotSupportedException("DeleteReviewComment is not stood in");
+            CodeReviewStore.Get().DeleteComment(commentId);
         }
 
         public ReviewInfo GetCodeReviewInfo(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("GetCodeReviewInfo is not stood in");
+            return CodeReviewStore.Get().GetReview(repInfo, reviewId);
         }
 
         public List<CodeReviewerInfo> GetReviewers(RepositoryInfo repInfo, long reviewId)
         {
-            throw new NotSupportedException("GetReviewers is not stood in");
+            return CodeReviewStore.Get().GetReviewers(repInfo, reviewId);
         }
 
         public CodeReviewerInfo AddReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer)
         {
-            throw new NotSupportedException("AddReviewer is not stood in");
+            return CodeReviewStore.Get().AddReviewer(repInfo, reviewId, reviewer);
         }
 
         public void RemoveReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer)
         {
-            throw new NotSupportedException("RemoveReviewer is not stood in");
+            CodeReviewStore.Get().RemoveReviewer(repInfo, reviewId, reviewer);
         }
 
         public CodeReviewerInfo LegacyUpdateReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
-            throw new NotSupportedException("LegacyUpdateReviewer is not stood in");
+            return CodeReviewStore.Get().UpdateReviewer(repInfo, reviewId, reviewer, status);
         }
 
         public CodeReviewerInfo UpdateReviewer(RepositoryInfo repInfo, long reviewId, SEID reviewer, CodeReviewStatus status, string statusChangeComment)
         {
-            throw new NotSupportedException("UpdateReviewer is not stood in");
+            return CodeReviewStore.Get().UpdateReviewer(repInfo, reviewId, reviewer, status);
         }
 
         public void EditReviewTitle(RepositoryInfo repInfo, long reviewId, string title)
         {
-            throw new NotSupportedException("EditReviewTitle is not stood in");
+            CodeReviewStore.Get().EditTitle(repInfo, reviewId, title);
         }
 
         public void EditMergeRequestDestinationBranch(RepositoryInfo repInfo, long reviewId, long newMergeDestinationBranchId)
         {
-            throw new NotSupportedException("EditMergeRequestDestinationBranch is not stood in");
+            CodeReviewStore.Get().EditDestination(repInfo, reviewId, newMergeDestinationBranchId);
         }
 
         public void EditMergeRequestStatus(RepositoryInfo repInfo, long reviewId, MergeRequestStatus newStatus, long mergeChangesetId)
         {
-            throw new NotSupportedException("EditMergeRequestStatus is not stood in");
+            CodeReviewStore.Get().EditStatus(repInfo, reviewId, newStatus, mergeChangesetId);
         }
 
         public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)

@@ -35,6 +35,8 @@ namespace Codice.Client.Common
                 string title, string message, string positiveButtonText, string negativeButtonText,
                 string neutralButtonText, GuiMessageType messageType, MultiLinkLabelData checkBoxText,
                 out bool checkBoxChecked);
+
+            GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message);
         }
 
         public static void Initialize(IGuiMessage guiMessage)

@@ -262,6 +262,12 @@ namespace PlasticGui.Tests
                 return Answer == GuiMessage.GuiMessageResponseButton.Positive;
             }
 
+            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message)
+            {
+                Questions.Add(message);
+                return Answer;
+            }
+
             public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
                 string title, string message, string positiveButtonText, string negativeButtonText,
                 string neutralButtonText, GuiMessage.GuiMessageType messageType,

@@ -62,6 +62,7 @@ namespace PlasticGui.Tests.Home
             public void ShowError(string message) { Errors.Add(message); }
             public bool ShowQuestion(string title, string message, string positiveButtonText) { return Answer; }
             public bool ShowYesNoQuestion(string title, string message) { return Answer; }
+            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return Answer ? GuiMessage.GuiMessageResponseButton.Positive : GuiMessage.GuiMessageResponseButton.Negative; }
             public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
                 string title, string message, string positiveButtonText, string negativeButtonText,
                 string neutralButtonText, GuiMessage.GuiMessageType messageType,

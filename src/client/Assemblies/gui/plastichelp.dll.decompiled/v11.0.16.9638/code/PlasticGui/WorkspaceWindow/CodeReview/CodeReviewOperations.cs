@@ -4,11 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow.MergeRequest;
 using Codice.CM.Client.Differences.CodeReview;
 using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.CodeReview.Conversation;
@@ -547,7 +548,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview
         }
 
         void IReviewChangesPanelOperations.SetCommentsView(
-            CommentViewOperations.ICommentsView commentsView)
+            MergeRequest.ReviewChanges.Comments.CommentViewOperations.ICommentsView commentsView)
         {
             mCommentsView = commentsView;
         }
@@ -1273,7 +1274,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview
         CodeReviewState mCodeReviewState;
         OpenedCodeReviewWindows.IRefreshableCodeReviewWindow mRefreshReviewBranchPanel;
         IRefreshableView mCodeReviewsViewRefresher;
-        CommentViewOperations.ICommentsView mCommentsView;
+        MergeRequest.ReviewChanges.Comments.CommentViewOperations.ICommentsView mCommentsView;
 
         readonly ICodeReviewWindow mWindow;
         readonly GuiHelpEvents mEvents;
