@@ -35,14 +35,14 @@ namespace PlasticGui.Tests
                 new ExternalDiffToolExecutor(toolInfo.ExternalDiffTool));
             controller.BuildMergeSource();
 
-            DiffTree diff = new DiffTree(controller.MergeSource.SrcTree, controller.MergeSource.DstTree,
-                toolInfo.TextSettings, FormatterFactory.GetFormatter(toolInfo.FileLanguage));
-            diff.Diff();
+            SemanticDiffInfo diff = SemanticDiffInfoCalculator.CalculateDifferences(
+                File.ReadAllText(Path.Combine(mDir, "src.cs")), File.ReadAllText(Path.Combine(mDir, "dst.cs")),
+                LanguageInfo.GetLanguageInfo("dst.cs"), toolInfo.TextSettings);
 
             DiffIcons icons = DiffIconsCalculator.CalculateDiffIcons(
-                diff.Differences, controller.MergeSource.DstTree.Declaration.FileIdentifier);
-            Declaration removed = diff.Differences.Deleted[0].Declaration;
-            Declaration added = diff.Differences.Added[0].Declaration;
+                diff.DiffResult, diff.DstTree.Declaration.FileIdentifier);
+            Declaration removed = diff.DiffResult.Deleted[0].Declaration;
+            Declaration added = diff.DiffResult.Added[0].Declaration;
             Assert.Equal("Remove", removed.Identifier);
             Assert.Contains(icons.Left, i => i.IconType == DiffIconType.Deleted &&
                 i.DeclarationRange.StartLine == removed.LocationSpan.StartLine);
@@ -50,11 +50,11 @@ namespace PlasticGui.Tests
                 i.DeclarationRange.EndLine == added.LocationSpan.EndLine);
             Assert.Contains(icons.Right, i => i.IconType == DiffIconType.Changed && i.Declaration.Identifier == "Count");
 
-            List<DifferenceCategory> categories = DifferencesTreeBuilder.BuildDifferencesCategories(diff.Differences);
+            List<DifferenceCategory> categories = DifferencesTreeBuilder.BuildDifferencesCategories(diff.DiffResult);
             Assert.Equal(new[] { "Added", "Changed", "Deleted" },
                 categories.ConvertAll(c => DifferenceCategory.GetCategoryName(c.Type)));
 
-            Declaration count = diff.Differences.Modified[0].Declaration;
+            Declaration count = diff.DiffResult.Modified[0].Declaration;
             Assert.Equal("[method] Count () : int", controller.HeaderPrinter.Print(count));
             Assert.Equal("[method] Count", HeaderPrinterFactory.CreateHeaderPrinter(Language.External).Print(count));
             Assert.Equal(DotNetIcons.Name.Method, DotNetIcons.GetIcon(count));

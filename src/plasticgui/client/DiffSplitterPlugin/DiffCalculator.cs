@@ -1,6 +1,0 @@
-namespace XDiffGui
-{
-    public static class DiffCalculator
-    {
-    }
-}
