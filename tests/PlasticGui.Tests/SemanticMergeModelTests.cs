@@ -23,8 +23,13 @@ namespace PlasticGui.Tests
 
         internal static MergeController Merge(string dir, string src, string dst)
         {
+            return Merge(dir, Base, src, dst);
+        }
+
+        internal static MergeController Merge(string dir, string baseText, string src, string dst)
+        {
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "base.cs"), Base);
+            File.WriteAllText(Path.Combine(dir, "base.cs"), baseText);
             File.WriteAllText(Path.Combine(dir, "src.cs"), src);
             File.WriteAllText(Path.Combine(dir, "dst.cs"), dst);
 
@@ -153,6 +158,40 @@ namespace PlasticGui.Tests
                 drawingInfo.MergeRegions.Result, drawingInfo.InsideLineRegions.Result, 8, 0, 2);
             Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 12 && r.EndLine == 13);
             Assert.Contains(drawingInfo.MergeRegions.Result, r => r.InitialLine == 6 && r.EndLine == 7);
+        }
+
+        static string Shape(TreeNode node)
+        {
+            string result = node.Declaration.Identifier;
+            if (!node.HasChildren)
+                return result;
+
+            List<string> children = new List<string>();
+            foreach (TreeNode child in node.Children)
+                children.Add(Shape(child));
+            return result + "(" + string.Join(",", children) + ")";
+        }
+
+        [Fact]
+        public void CycleMoveIsExplainedWithTheContextOfEachContributor()
+        {
+            const string Classes = "namespace Shop\n{{\n{0}}}\n";
+            const string A = "    class A\n    {{\n        int X() {{ return 1; }}\n{0}    }}\n";
+            const string B = "    class B\n    {{\n        int Y() {{ return 2; }}\n{0}    }}\n";
+            MergeController controller = Merge(mDir,
+                string.Format(Classes, string.Format(A, "") + "\n" + string.Format(B, "")),
+                string.Format(Classes, string.Format(A, "\n" + string.Format(B, "").Replace("\n    ", "\n        ").Replace("    class", "        class"))),
+                string.Format(Classes, string.Format(B, "\n" + string.Format(A, "").Replace("\n    ", "\n        ").Replace("    class", "        class"))));
+
+            Conflict conflict = Assert.Single(controller.MergeResult.Conflicts);
+            Assert.Equal(ConflictType.MovedBothContributorsCycle, ConflictTypeResolver.GetConflictKind(conflict));
+
+            SemanticMergeSource.FileTrees trees = controller.GetFileTrees();
+            MoveMoveExplanation explanation = MoveMoveExplanationBuilder.GetMoveExplanation(
+                trees.Src, trees.Base, trees.Dst, (MovedMovedConflict)conflict);
+            Assert.Equal("(Shop(A(...,X,B(Y))))", Shape(explanation.SourceTree));
+            Assert.Equal("(Shop(...,A(X),B(Y)))", Shape(explanation.BaseTree));
+            Assert.Equal("(Shop(B(...,Y,A(X))))", Shape(explanation.DestinationTree));
         }
     }
 }
