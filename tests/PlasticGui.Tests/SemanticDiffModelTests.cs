@@ -60,5 +60,20 @@ namespace PlasticGui.Tests
             Assert.Equal(DotNetIcons.Name.Method, DotNetIcons.GetIcon(count));
             Assert.Contains(Language.CSharp, GetSemanticSupportedLanguages.ForPlatform());
         }
+
+        [Fact]
+        public void MovedAndChangedDeclarationGetsBothIconTypes()
+        {
+            string moved = Replace(Replace(Base, "        int Count() { return 1; }\n\n", ""),
+                "        void Remove(int item) { }\n", "        void Remove(int item) { }\n\n        int Count() { return 5; }\n");
+
+            SemanticDiffInfo diff = SemanticDiffInfoCalculator.CalculateDifferences(
+                Base, moved, LanguageInfo.GetLanguageInfo("cart.cs"), new TextComparer.Settings(4, false));
+            DiffIcons icons = DiffIconsCalculator.CalculateDiffIcons(diff.DiffResult, diff.DstTree.Declaration.FileIdentifier);
+
+            DiffIcon icon = Assert.Single(icons.Right, i => DiffIconTypesOperator.ContainsAny(i.IconType, DiffIconType.Moved));
+            Assert.Equal(DiffIconType.Moved | DiffIconType.Changed, icon.IconType);
+            Assert.False(DiffIconTypesOperator.ContainsAny(icon.IconType, DiffIconType.Renamed));
+        }
     }
 }
