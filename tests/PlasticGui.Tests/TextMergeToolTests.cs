@@ -99,5 +99,69 @@ namespace PlasticGui.Tests
                 Assert.Equal("a\nsrc b\nc\nsrc d\ne\n", File.ReadAllText(info.ResultFile));
             });
         }
+
+        class Warnings : Codice.Client.Common.GuiMessage.IGuiMessage
+        {
+            internal readonly List<string> Shown = new List<string>();
+
+            public void ShowMessage(string title, string message, Codice.Client.Common.GuiMessage.GuiMessageType messageType)
+            {
+                Shown.Add(title + ": " + message);
+            }
+
+            public void ShowError(string message)
+            {
+                Shown.Add(message);
+            }
+
+            public bool ShowQuestion(string title, string message, string positiveButtonText)
+            {
+                return false;
+            }
+
+            public bool ShowYesNoQuestion(string title, string message)
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void BadMergeToolCommandLinesAreRefusedWithTheirMessage()
+        {
+            Warnings warnings = new Warnings();
+            Codice.Client.Common.GuiMessage.Initialize(warnings);
+            try
+            {
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(new string[] { "-d=dst.txt" }, false));
+                Assert.Empty(warnings.Shown);
+
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(new string[] { "-d=dst.txt" }, true));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-a" }, true));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-r=r.txt", "-m=sometimes" }, false));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-t=text/cobol" }, false));
+                Assert.Equal(new[] {
+                    "Invalid arguments: The source file is missing or does not exist",
+                    "Invalid arguments: The destination file must be given",
+                    "Invalid arguments: The merge resolution type sometimes is not valid",
+                    "Invalid arguments: The file type text/cobol is not valid" }, warnings.Shown);
+
+                Exception repeated = Assert.Throws<Exception>(() => MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=a.txt", "-s=b.txt" }, false));
+                Assert.Equal("The argument -s is given more than once", repeated.Message);
+
+                MergeToolInfo info = MergeToolInfoCreator.BuildMergeToolInfo(new string[] {
+                    "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-r=r.txt", "-a", "--silent", "-m=onlysrc", "--progress=2/5" }, true);
+                Assert.True(info.Automatic && info.SilentMode);
+                Assert.Equal(MergeResolutionType.OnlySrc, info.MergeResolutionType);
+                Assert.Equal("2/5", info.Progress.GetTotalString());
+            }
+            finally
+            {
+                Codice.Client.Common.GuiMessage.Initialize(null);
+            }
+        }
     }
 }
