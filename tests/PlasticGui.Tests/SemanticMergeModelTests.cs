@@ -193,5 +193,26 @@ namespace PlasticGui.Tests
             Assert.Equal("(Shop(...,A(X),B(Y)))", Shape(explanation.BaseTree));
             Assert.Equal("(Shop(B(...,Y,A(X))))", Shape(explanation.DestinationTree));
         }
+
+        [Fact]
+        public void DeletedDeclarationIsShownAsAMarkerWhereItWas()
+        {
+            MergeController controller = Merge(mDir,
+                Replace(Base, "        void Remove(int item) { }\n", ""),
+                Replace(Base, "void Remove(int item) { }", "void Remove(int item) { item++; }"));
+
+            Conflict conflict = Assert.Single(controller.GetConflictContainers()).ConflictList[0];
+            Assert.Equal(ConflictType.DeletedOnSourceChangedOnDestination, ConflictTypeResolver.GetConflictKind(conflict));
+
+            ContributorDeclarationRanges ranges = DeclarationRangesCalculatorByConflict.GetContributorDeclarationRanges(
+                conflict, controller.DrawingInfo.Mapping);
+            Assert.Equal(12, ranges.Base.StartLine);
+            Assert.Equal(12, ranges.Destination.StartLine);
+            Assert.Equal(ranges.Source.StartLine, ranges.Source.EndLine);
+
+            ColorTextRegion marker = Assert.Single(controller.DrawingInfo.MergeRegions.Src);
+            Assert.True(marker.IsSingleLineRegion);
+            Assert.Equal(ColorConfiguration.Value.MergeManualConflictColor, marker.BorderColor);
+        }
     }
 }
