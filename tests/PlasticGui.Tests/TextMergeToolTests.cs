@@ -71,6 +71,8 @@ namespace PlasticGui.Tests
                 Assert.Equal(2, drawingInfo.Conflicts.Count);
                 Assert.Equal(new[] { 0 }, drawingInfo.UnSolvedConflictsIndexes);
                 Assert.Equal("a\nc\nsrc d\ne\n", calculator.ResultText);
+                Assert.Equal(4, drawingInfo.InsideLineRegions.Src[1][0].EndColumn);
+                Assert.Equal(4, drawingInfo.InsideLineRegions.Dst[1][0].EndColumn);
 
                 ConflictNavigation navigation = new ConflictNavigation();
                 navigation.UpdateConflicts(drawingInfo.Conflicts, drawingInfo.UnSolvedConflictsIndexes);
@@ -88,6 +90,10 @@ namespace PlasticGui.Tests
 
                 Assert.Equal(new[] { "a", "src b", "c", "src d", "e" }, resultTextBox.Lines);
                 Assert.Equal(1, resultTextBox.Updates);
+                TextRegion chosenInResult = ((ContributorManagerInfo)conflict.Contributors[0]).DifferenceRegion;
+                Assert.True(chosenInResult.Visible);
+                Assert.Equal(1, chosenInResult.InitialLine);
+                Assert.Equal(2, chosenInResult.EndLine);
                 Assert.True(new ConflictState(conflict).SourceSelected);
                 Assert.True(navigation.SolveConflict());
                 Assert.Equal(0, navigation.NumNotSolvedConflicts);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Client.Differences.Merge;
+using Codice.CM.SemanticMerge.Gui.Model;
 
 namespace MergetoolGui.Merge
 {
@@ -21,14 +22,15 @@ namespace MergetoolGui.Merge
             ArgbColor combinedColor)
         {
             return GenerateMergeInfo(
-                conflicts, 1, 1, 1, srcFile, baseFile, dstFile, resultFile,
+                conflicts, 0, 0, 0, srcFile, baseFile, dstFile, resultFile,
                 srcColor, baseColor, dstColor, combinedColor);
         }
 
         // The three panes and the result aligned: the lines no one changed are in all of them; a
         // conflict only one contributor changed takes its lines into the result; one both changed
         // leaves the result empty until a contributor is chosen.
-        // Real lines are numbered from 1 and virtual lines from 0.
+        // The start lines are the lines before the text the conflicts were calculated on; real lines
+        // are numbered from 1, virtual lines and regions from 0.
         public static MergeDrawingInfo GenerateMergeInfo(
             ConflictCollection conflicts,
             int srcStartLine,
@@ -47,16 +49,17 @@ namespace MergetoolGui.Merge
             List<int> unsolved = new List<int>();
             MergeVirtualLinesMapping mapping = new MergeVirtualLinesMapping();
             MergeRegions regions = new MergeRegions();
+            MergeInsideLineRegions insideLineRegions = new MergeInsideLineRegions();
             SplitterRegions splitterRegions = new SplitterRegions();
 
-            int src = srcStartLine - 1;
-            int bas = baseStartLine - 1;
-            int dst = dstStartLine - 1;
+            int src = srcStartLine;
+            int bas = baseStartLine;
+            int dst = dstStartLine;
             int result = 0;
 
             foreach (FileConflict conflict in conflicts.Conflicts)
             {
-                int baseFirst = baseStartLine - 1 + conflict.GetConflictPreviousPosition();
+                int baseFirst = baseStartLine + conflict.GetConflictPreviousPosition();
                 int unchanged = baseFirst - bas;
                 for (int i = 0; i < unchanged; i++)
                     resultFile.AddString(baseFile.GetString(bas + i));
@@ -76,34 +79,30 @@ namespace MergetoolGui.Merge
                 bool takeSrc = isSolved && HasBlocks(conflict.SrcDifferencesBlocks);
                 bool takeDst = isSolved && !takeSrc;
 
-                ContributorManagerInfo srcInfo = CreateContributor(
-                    ContributorTypes.Source, src, srcCount, virtualFirst, takeSrc, srcColor, regions.Src);
-                ContributorManagerInfo baseInfo = CreateContributor(
-                    ContributorTypes.Base, bas, baseCount, virtualFirst, false, baseColor, regions.Base);
-                ContributorManagerInfo dstInfo = CreateContributor(
-                    ContributorTypes.Destination, dst, dstCount, virtualFirst, takeDst, dstColor, regions.Dst);
+                int resultCount = takeSrc ? srcCount : takeDst ? dstCount : 0;
+
+                ContributorManagerInfo srcInfo = CreateContributor(ContributorTypes.Source, src, srcCount,
+                    virtualFirst, takeSrc, result, srcColor, regions.Src, regions.Result);
+                ContributorManagerInfo baseInfo = CreateContributor(ContributorTypes.Base, bas, baseCount,
+                    virtualFirst, false, result, baseColor, regions.Base, regions.Result);
+                ContributorManagerInfo dstInfo = CreateContributor(ContributorTypes.Destination, dst, dstCount,
+                    virtualFirst, takeDst, result, dstColor, regions.Dst, regions.Result);
 
                 AddSplitterRegions(splitterRegions, srcInfo, baseInfo, dstInfo, bothChanged ? combinedColor : baseColor);
+                if (bothChanged)
+                    AddInsideLineRegions(insideLineRegions, conflict, srcFile, baseFile, dstFile,
+                        srcStartLine, baseStartLine, dstStartLine, srcColor, baseColor, dstColor);
 
-                int resultCount = 0;
-                if (isSolved)
-                {
-                    TextFile taken = takeSrc ? srcFile : dstFile;
-                    int first = takeSrc ? src : dst;
-                    resultCount = takeSrc ? srcCount : dstCount;
-                    for (int i = 0; i < resultCount; i++)
-                        resultFile.AddString(taken.GetString(first + i));
-                }
-
-                ColorTextRegion resultRegion = new ColorTextRegion(
-                    result + 1, result + 1 + resultCount,
-                    takeSrc ? srcColor : takeDst ? dstColor : combinedColor);
-                regions.Result.Add(resultRegion);
+                TextFile taken = takeSrc ? srcFile : dstFile;
+                int takenFirst = takeSrc ? src : dst;
+                for (int i = 0; i < resultCount; i++)
+                    resultFile.AddString(taken.GetString(takenFirst + i));
 
                 ConflictManagerInfo managerInfo = new ConflictManagerInfo(
                     conflict, result + 1, result + resultCount,
                     virtualFirst, virtualFirst + virtualCount - 1,
-                    resultRegion, srcInfo, baseInfo, dstInfo);
+                    new ColorTextRegion(result, result + resultCount, combinedColor),
+                    srcInfo, baseInfo, dstInfo);
                 if (!isSolved)
                     unsolved.Add(managerInfos.Count);
                 managerInfos.Add(managerInfo);
@@ -124,21 +123,71 @@ namespace MergetoolGui.Merge
 
             return new MergeDrawingInfo(
                 managerInfos, unsolved, mapping, regions,
-                new MergeInsideLineRegions(), splitterRegions, new List<int>());
+                insideLineRegions, splitterRegions, new List<int>());
         }
 
+        // A contributor's lines in its pane, and the region its lines take in the result (seen
+        // when the contributor is chosen).
         static ContributorManagerInfo CreateContributor(
-            ContributorTypes type, int lastLine, int count, int virtualFirst,
-            bool selected, ArgbColor color, List<ColorTextRegion> regions)
+            ContributorTypes type, int linesBefore, int count, int virtualFirst, bool selected,
+            int resultLinesBefore, ArgbColor color, List<ColorTextRegion> paneRegions, List<ColorTextRegion> resultRegions)
         {
-            ColorTextRegion region = new ColorTextRegion(
-                lastLine + 1, lastLine + 1 + count, ColorConfiguration.Value.GetDiffColor(color));
-            regions.Add(region);
+            ColorTextRegion paneRegion = new ColorTextRegion(
+                linesBefore, linesBefore + count, ColorConfiguration.Value.GetDiffColor(color));
+            paneRegions.Add(paneRegion);
+
+            ColorTextRegion resultRegion = new ColorTextRegion(
+                resultLinesBefore, resultLinesBefore + (selected ? count : 0), ColorConfiguration.Value.GetDiffColor(color));
+            resultRegion.Visible = selected;
+            resultRegions.Add(resultRegion);
 
             return new ContributorManagerInfo(
-                lastLine + 1, lastLine + count,
+                linesBefore + 1, linesBefore + count,
                 virtualFirst, virtualFirst + count - 1,
-                selected, type, region);
+                selected, type, resultRegion, paneRegion);
+        }
+
+        // The changed parts of the lines both contributors changed, against the base.
+        static void AddInsideLineRegions(
+            MergeInsideLineRegions insideLineRegions, FileConflict conflict,
+            TextFile srcFile, TextFile baseFile, TextFile dstFile,
+            int srcStartLine, int baseStartLine, int dstStartLine,
+            ArgbColor srcColor, ArgbColor baseColor, ArgbColor dstColor)
+        {
+            DiffInsideLineRegions srcBase = new DiffInsideLineRegions();
+            DiffInsideLineRegions dstBase = new DiffInsideLineRegions();
+            AddChangedLines(srcBase, conflict.SrcDifferencesBlocks, baseFile, srcFile,
+                baseStartLine, srcStartLine, baseColor, srcColor);
+            AddChangedLines(dstBase, conflict.DstDifferencesBlocks, baseFile, dstFile,
+                baseStartLine, dstStartLine, baseColor, dstColor);
+
+            insideLineRegions.Src.AddRange(srcBase.Right);
+            insideLineRegions.Dst.AddRange(dstBase.Right);
+            insideLineRegions.Base.AddRange(srcBase.Left);
+            insideLineRegions.Base.AddRange(dstBase.Left);
+        }
+
+        static void AddChangedLines(
+            DiffInsideLineRegions regions, List<DifferencesBlock> blocks,
+            TextFile baseFile, TextFile contributorFile, int baseStartLine, int contributorStartLine,
+            ArgbColor baseColor, ArgbColor contributorColor)
+        {
+            foreach (DifferencesBlock block in blocks)
+            {
+                foreach (ItemDiff line in block.Differences)
+                {
+                    if (line.DiffType != DifferenceType.Changed)
+                        continue;
+
+                    RegionsInsideLineCalculator.CalculateRegionsInsideLine(
+                        regions, baseFile, contributorFile,
+                        ColorConfiguration.Value.GetInsideDiffColor(baseColor),
+                        ColorConfiguration.Value.GetInsideDiffColor(contributorColor),
+                        line.DifferencesInsideDiff,
+                        baseStartLine + line.BasePosition - 1,
+                        contributorStartLine + line.ComparePosition - 1);
+                }
+            }
         }
 
         static void AddSplitterRegions(
@@ -156,7 +205,7 @@ namespace MergetoolGui.Merge
 
         static ColorTextRegion ToRegion(ContributorManagerInfo info, ArgbColor color)
         {
-            return new ColorTextRegion(info.RealInitialPosition, info.RealEndPosition + 1, color);
+            return new ColorTextRegion(info.RealInitialPosition - 1, info.RealEndPosition, color);
         }
 
         static int AddConflictLines(List<int> mapping, int lastLine, int count, int virtualCount)
