@@ -3,5 +3,7 @@ namespace Codice.CM.Common.Replication
 {
     public class ReplicationSourceInfo
     {
+        public string RepositoryName;
+        public string Server;
     }
 }

@@ -13,7 +13,13 @@ namespace Codice.CM.Common
 
         public DateTime LocalTimeStamp { get; set; }
 
-        public DateTime UtcTimeStamp { get { return LocalTimeStamp.ToUniversalTime(); } }
+        public DateTime UtcTimeStamp
+        {
+            get { return LocalTimeStamp.ToUniversalTime(); }
+            set { LocalTimeStamp = value.ToLocalTime(); }
+        }
+
+        public long FIdAcl { get; set; }
 
         public string Comment { get; set; }
 

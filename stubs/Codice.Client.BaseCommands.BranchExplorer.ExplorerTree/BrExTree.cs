@@ -50,8 +50,13 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
 
         public void SetCurrentBranchAndChangeset(long changesetId, string branchName, out Guid remoteCurrentBranch)
         {
+            CurrentChangesetId = changesetId;
+            CurrentBranchName = branchName;
             remoteCurrentBranch = Guid.Empty;
         }
+
+        public long CurrentChangesetId = -1;
+        public string CurrentBranchName;
 
         readonly RepositoryInfo mMainRepInfo;
         readonly List<BrExBranch> mBranches;

@@ -9,6 +9,10 @@ namespace Codice.Client.BaseCommands.BranchExplorer.Layout
         None = 0,
         ChildrenOnly = 1,
         Descendants = 2,
-        ExcludeChildrenAndDescendants = 4
+        ExcludeChildrenAndDescendants = 4,
+        BranchesRelatedToChildren = 8,
+        BranchesRelatedToParents = 16,
+        BranchesRelatedThroughMerge = 32,
+        ReverseMergeLinks = 64
     }
 }

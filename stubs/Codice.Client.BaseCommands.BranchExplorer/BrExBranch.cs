@@ -9,6 +9,8 @@ namespace Codice.Client.BaseCommands.BranchExplorer
     public class BrExBranch
     {
         public Guid Guid;
+        public long Id;
+        public long BaseChangeset;
         public string Name;
         public SEID Owner;
         public List<BrExChangeset> Changesets;

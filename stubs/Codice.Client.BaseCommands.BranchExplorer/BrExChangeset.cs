@@ -12,5 +12,9 @@ namespace Codice.Client.BaseCommands.BranchExplorer
         public Guid BranchId;
         public SEID Owner;
         public DateTime Date;
+        public long ObjectId;
+        public long ParentId;
+
+        public DateTime TimeStamp { get { return Date; } }
     }
 }

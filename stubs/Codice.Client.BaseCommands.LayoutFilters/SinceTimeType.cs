@@ -8,6 +8,7 @@ namespace Codice.Client.BaseCommands.LayoutFilters
         OneMonthAgo,
         ThreeMonthsAgo,
         OneYearAgo,
-        PickDate
+        PickDate,
+        UntilToday
     }
 }

@@ -248,7 +248,7 @@ namespace Codice.Client.BaseCommands
 
         public MarkerInfo GetMarkerInfo(RepositoryInfo repInfo, long markerId)
         {
-            throw new NotSupportedException("GetMarkerInfo is not stood in");
+            return GetRepository(repInfo).FindObject(markerId) as MarkerInfo;
         }
 
         public MarkerInfo GetMarkerInfoByName(RepositoryInfo repInfo, string markerName)

@@ -9,5 +9,10 @@ namespace Codice.Client.Common
         {
             return server.Trim();
         }
+
+        public static string ToDisplayString(string server)
+        {
+            return server;
+        }
     }
 }

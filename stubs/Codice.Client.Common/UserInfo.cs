@@ -19,6 +19,11 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetSeidFromConfiguration is not stood in");
         }
 
+        public SEID GetCurrentSEID()
+        {
+            return RepositoryServer.Get().GetCurrentUser();
+        }
+
         public List<ResolvedUser> ResolveUserNamesOnServer(string server, List<SEID> seids)
         {
             List<ResolvedUser> result = new List<ResolvedUser>();

@@ -4,5 +4,6 @@ namespace Codice.Client.IssueTracker
     public class PlasticTask
     {
         public string Id;
+        public string Title;
     }
 }

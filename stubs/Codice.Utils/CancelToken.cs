@@ -3,5 +3,16 @@ namespace Codice.Utils
 {
     public class CancelToken
     {
+        public void Cancel()
+        {
+            mbIsCancelled = true;
+        }
+
+        public bool IsCancelled()
+        {
+            return mbIsCancelled;
+        }
+
+        volatile bool mbIsCancelled;
     }
 }

@@ -63,6 +63,27 @@ namespace Codice.Utils
             }
         }
 
+        // The entries of a section are the "section.key" entries.
+        public static ConfigurationSection GetSection(string configFile, string section)
+        {
+            lock (mLock)
+            {
+                ConfigurationSection result = new ConfigurationSection();
+                string prefix = section + ".";
+                foreach (KeyValuePair<string, string> entry in GetEntries(configFile))
+                {
+                    if (entry.Key.StartsWith(prefix, StringComparison.Ordinal))
+                        result.SetString(entry.Key.Substring(prefix.Length), entry.Value);
+                }
+                return result;
+            }
+        }
+
+        public static void SetEntry(string configFile, string section, string key, string value)
+        {
+            SetEntry(configFile, section + "." + key, value);
+        }
+
         public static void Save(string configFile)
         {
             lock (mLock)

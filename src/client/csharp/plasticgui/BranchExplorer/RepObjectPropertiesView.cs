@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using PlasticGui;
+using static PlasticGui.Plastic;
 
 using Codice.Client.Common;
 using Codice.CM.Common;

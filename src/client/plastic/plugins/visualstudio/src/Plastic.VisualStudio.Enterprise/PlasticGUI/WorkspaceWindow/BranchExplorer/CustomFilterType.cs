@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.BranchExplorer
+{
+    public enum CustomFilterType
+    {
+        Selected,
+        SelectedAndRelated,
+        PendingMergesSelected
+    }
+}
