@@ -58,7 +58,8 @@ namespace Codice.CM.WorkspaceServer
 
         public RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath)
         {
-            throw new NotSupportedException("GetRepositoryFromPath is not stood in");
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).Info;
         }
 
         public TreeChangedNode GetChangedNodeForPath(WorkspaceInfo wkInfo, string path)

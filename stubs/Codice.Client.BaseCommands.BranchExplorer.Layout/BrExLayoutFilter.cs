@@ -12,6 +12,11 @@ namespace Codice.Client.BaseCommands.BranchExplorer.Layout
             Flags = flags;
         }
 
+        public BrExLayoutFilter(IEnumerable<Guid> branchGuids, RelatedBranchFlags flags)
+            : this(new List<Guid>(branchGuids), flags)
+        {
+        }
+
         public readonly List<Guid> BranchGuids;
         public readonly RelatedBranchFlags Flags;
     }

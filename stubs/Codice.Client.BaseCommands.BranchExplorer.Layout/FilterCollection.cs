@@ -6,5 +6,6 @@ namespace Codice.Client.BaseCommands.BranchExplorer.Layout
     public class FilterCollection
     {
         public List<BrExLayoutFilter> IncludedFilters = new List<BrExLayoutFilter>();
+        public List<BrExLayoutFilter> ExcludedFilters = new List<BrExLayoutFilter>();
     }
 }

@@ -28,6 +28,9 @@ namespace Codice.Client.BaseCommands.BranchExplorer
             Dictionary<long, BrExBranch> branchesById = new Dictionary<long, BrExBranch>();
             foreach (BranchInfo branchInfo in repository.GetObjects("branch"))
             {
+                if (!IsInFilters(branchInfo.GUID, filters))
+                    continue;
+
                 BrExBranch branch = new BrExBranch();
                 branch.Guid = branchInfo.GUID;
                 branch.Id = branchInfo.Id;
@@ -44,7 +47,10 @@ namespace Codice.Client.BaseCommands.BranchExplorer
             List<BrExChangeset> changesets = new List<BrExChangeset>();
             foreach (ChangesetInfo changesetInfo in repository.GetObjects("changeset"))
             {
-                BrExBranch branch = branchesById[changesetInfo.BranchId];
+                BrExBranch branch;
+                if (!branchesById.TryGetValue(changesetInfo.BranchId, out branch))
+                    continue;
+
                 if (branch.Changesets.Count == 0)
                     branch.BaseChangeset = changesetInfo.ParentId;
 
@@ -203,6 +209,18 @@ namespace Codice.Client.BaseCommands.BranchExplorer
             ChangesetDrawInfo result;
             changesetDraws.TryGetValue(changesetId, out result);
             return result;
+        }
+
+        static bool IsInFilters(Guid branchGuid, FilterCollection filters)
+        {
+            if (filters == null)
+                return true;
+
+            if (filters.ExcludedFilters.Exists(filter => filter.BranchGuids.Contains(branchGuid)))
+                return false;
+
+            return filters.IncludedFilters.Count == 0 ||
+                filters.IncludedFilters.Exists(filter => filter.BranchGuids.Contains(branchGuid));
         }
 
         static bool IsInDateFilter(DateTime date, DateFilter dateFilter)

@@ -1,4 +1,4 @@
-using Plastic.Localization.PlasticResources;
+using PlasticGui;
 
 namespace PlasticGui.WorkspaceWindow.Configuration
 {
