@@ -20,6 +20,8 @@ namespace Codice.CM.Common
 
         public string Name;
 
+        public long UtcTicks { get { return UtcTimeStamp.Ticks; } }
+
         public long Changeset;
 
         public string GetShortBranchName()

@@ -5,6 +5,35 @@ namespace Codice.CM.Common
     {
         public string RepSpec;
 
+        public static readonly SelectorInformation Empty = new SelectorInformation();
+
+        public bool IsBranch { get { return !string.IsNullOrEmpty(BranchName); } }
+        public bool IsLabel { get { return !IsBranch && !string.IsNullOrEmpty(LabelName); } }
+        public bool IsShelve { get { return !IsBranch && !IsLabel && ShelveNumber > 0; } }
+        public bool IsChangeset { get { return !IsBranch && !IsLabel && !IsShelve && ChangesetNumber >= 0; } }
+
+        public string GetObjectName()
+        {
+            if (IsBranch)
+                return "Branch";
+            if (IsLabel)
+                return "Label";
+            if (IsShelve)
+                return "Shelve";
+            return IsChangeset ? "Changeset" : string.Empty;
+        }
+
+        public string GetObjectSpec()
+        {
+            if (IsBranch)
+                return BranchName;
+            if (IsLabel)
+                return LabelName;
+            if (IsShelve)
+                return ShelveNumber.ToString();
+            return IsChangeset ? ChangesetNumber.ToString() : string.Empty;
+        }
+
         public string GetPrefixedObjectSpec()
         {
             if (!string.IsNullOrEmpty(BranchName))

@@ -8,6 +8,9 @@ namespace Codice.Client.Common
     public class ClientConfigData
     {
         public string FindOutputDateFormat = "yyyy-MM-dd HH:mm:ss";
+        public string WorkspaceServer = ClientConfig.Get().GetDefaultServer();
+        public string WorkingMode = ConfigurationManager.GetEntry(CLIENT_CONFIG_FILE, "WorkingMode") ?? "NameWorkingMode";
+        public string SecurityConfig = ConfigurationManager.GetEntry(CLIENT_CONFIG_FILE, "SecurityConfig") ?? string.Empty;
 
         public static void SaveDefaultWorkspace(string wkPath)
         {

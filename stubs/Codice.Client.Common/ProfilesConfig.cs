@@ -1,5 +1,6 @@
-// Stand-in for ProfilesConfig of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for ProfilesConfig of the client core (Codice.Client.Common): the server profiles of this process.
 using System;
+using System.Collections.Generic;
 
 namespace Codice.Client.Common
 {
@@ -7,7 +8,21 @@ namespace Codice.Client.Common
     {
         public static void SaveTemporaryProfile(ServerProfile profile)
         {
-            throw new NotSupportedException("SaveTemporaryProfile is not stood in");
+            lock (mProfiles)
+            {
+                mProfiles.RemoveAll(p => string.Equals(p.Server, profile.Server, StringComparison.OrdinalIgnoreCase));
+                mProfiles.Add(profile);
+            }
         }
+
+        public static ServerProfile GetProfileForServer(string server)
+        {
+            lock (mProfiles)
+            {
+                return mProfiles.Find(p => string.Equals(p.Server, server, StringComparison.OrdinalIgnoreCase));
+            }
+        }
+
+        static readonly List<ServerProfile> mProfiles = new List<ServerProfile>();
     }
 }

@@ -5,6 +5,17 @@ namespace Codice.Client.Common
 {
     public class ServerProfile
     {
+        public ServerProfile()
+        {
+        }
+
+        public ServerProfile(string server, SEIDWorkingMode workingMode, string securityConfig)
+        {
+            Server = server;
+            WorkingMode = workingMode;
+            SecurityConfig = securityConfig;
+        }
+
         public string Server;
 
         public SEIDWorkingMode WorkingMode;

@@ -16,7 +16,7 @@ namespace Codice.Client.Common
 
         public static SEID GetSeidFromConfiguration(string server, SEIDWorkingMode workingMode, string securityConfig, CmConnection connection)
         {
-            throw new NotSupportedException("GetSeidFromConfiguration is not stood in");
+            return RepositoryServer.Get().GetCurrentUser();
         }
 
         public SEID GetCurrentSEID()

@@ -32,6 +32,11 @@ namespace Codice.Utils
             lock (mLock)
             {
                 mEntriesByFile.Remove(GetPath(configFile));
+                foreach (string sectionKey in new List<string>(mSections.Keys))
+                {
+                    if (sectionKey.StartsWith(GetPath(configFile) + "|", StringComparison.Ordinal))
+                        mSections.Remove(sectionKey);
+                }
             }
         }
 
@@ -63,36 +68,61 @@ namespace Codice.Utils
             }
         }
 
-        // The entries of a section are the "section.key" entries.
+        // A section holds the "section.key" entries of the file; it is written back by Save.
         public static ConfigurationSection GetSection(string configFile, string section)
         {
             lock (mLock)
             {
-                ConfigurationSection result = new ConfigurationSection();
+                string sectionKey = GetPath(configFile) + "|" + section;
+
+                ConfigurationSection result;
+                if (mSections.TryGetValue(sectionKey, out result))
+                    return result;
+
+                result = new ConfigurationSection();
                 string prefix = section + ".";
                 foreach (KeyValuePair<string, string> entry in GetEntries(configFile))
                 {
                     if (entry.Key.StartsWith(prefix, StringComparison.Ordinal))
                         result.SetString(entry.Key.Substring(prefix.Length), entry.Value);
                 }
+
+                mSections.Add(sectionKey, result);
                 return result;
             }
         }
 
         public static void SetEntry(string configFile, string section, string key, string value)
         {
-            SetEntry(configFile, section + "." + key, value);
+            GetSection(configFile, section).SetString(key, value ?? string.Empty);
         }
 
         public static void Save(string configFile)
         {
             lock (mLock)
             {
+                string path = GetPath(configFile);
+                Dictionary<string, string> entries = GetEntries(configFile);
+
+                foreach (KeyValuePair<string, ConfigurationSection> section in mSections)
+                {
+                    if (!section.Key.StartsWith(path + "|", StringComparison.Ordinal))
+                        continue;
+
+                    string prefix = section.Key.Substring(path.Length + 1) + ".";
+                    foreach (string key in new List<string>(entries.Keys))
+                    {
+                        if (key.StartsWith(prefix, StringComparison.Ordinal))
+                            entries.Remove(key);
+                    }
+                    foreach (KeyValuePair<string, string> entry in section.Value.GetEntries())
+                        entries[prefix + entry.Key] = entry.Value;
+                }
+
                 List<string> lines = new List<string>();
-                foreach (KeyValuePair<string, string> entry in GetEntries(configFile))
+                foreach (KeyValuePair<string, string> entry in entries)
                     lines.Add(entry.Key + "=" + entry.Value);
 
-                string path = GetPath(configFile);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllLines(path, lines);
             }
@@ -137,6 +167,8 @@ namespace Codice.Utils
 
         static readonly Dictionary<string, Dictionary<string, string>> mEntriesByFile =
             new Dictionary<string, Dictionary<string, string>>();
+        static readonly Dictionary<string, ConfigurationSection> mSections =
+            new Dictionary<string, ConfigurationSection>();
         static readonly object mLock = new object();
     }
 }

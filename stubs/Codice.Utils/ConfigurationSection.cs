@@ -76,6 +76,16 @@ namespace Codice.Utils
             SetString(key, value.ToString(CultureInfo.InvariantCulture));
         }
 
+        public void Clear()
+        {
+            mEntries.Clear();
+        }
+
+        public List<string> GetKeys()
+        {
+            return new List<string>(mEntries.Keys);
+        }
+
         internal IEnumerable<KeyValuePair<string, string>> GetEntries()
         {
             return mEntries;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.LogWrapper;
 using Codice.Utils;
