@@ -6,6 +6,14 @@ namespace Codice.CM.Common
         public CmException(string key, object[] args)
             : base(string.Format("{0}: {1}", key, string.Join(", ", args)))
         {
+            KeyMessage = key;
         }
+
+        public CmException(string key)
+            : this(key, new object[0])
+        {
+        }
+
+        public readonly string KeyMessage;
     }
 }

@@ -4,5 +4,6 @@ namespace Codice.CM.Common
     public class ObjectInfo
     {
         public long Id;
+        public SEID Owner;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Permissions of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for Permissions of the client core (Codice.CM.Common): the permissions an ACL grants or denies.
 using System;
 
 namespace Codice.CM.Common
@@ -6,7 +6,18 @@ namespace Codice.CM.Common
     [Flags]
     public enum Permissions
     {
-        ApplyAttribute,
-        Delete
+        None = 0,
+        ApplyAttribute = 1,
+        Delete = 2,
+        Read = 4,
+        View = 8,
+        Checkin = 16,
+        Change = 32,
+        CreateBranch = 64,
+        CreateLabel = 128,
+        Rename = 256,
+        ChangePermissions = 512,
+        Merge = 1024,
+        CreateRepository = 2048
     }
 }

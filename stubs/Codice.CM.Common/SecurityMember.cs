@@ -7,6 +7,11 @@ namespace Codice.CM.Common
         public readonly string Name;
         public readonly bool IsGroup;
 
+        public SecurityMember(string name, bool isGroup)
+            : this(new SEID(name), name, isGroup)
+        {
+        }
+
         public SecurityMember(SEID seid, string name, bool isGroup)
         {
             Seid = seid;

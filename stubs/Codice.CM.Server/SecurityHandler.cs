@@ -1,7 +1,8 @@
-// Stand-in for the repository server's security handler (Codice.CM.Server): the users of the in-process store (the user of the process, who owns it).
+// Stand-in for the repository server's security handler (Codice.CM.Server): the users of the in-process store (the user of the process, who owns it) and the ACLs of its objects.
 using System;
 using System.Collections.Generic;
 
+using Codice.Client.BaseCommands;
 using Codice.CM.Common;
 using Codice.CM.Interfaces;
 
@@ -70,29 +71,80 @@ namespace Codice.CM.Server
             throw new NotSupportedException("GetGroupMembers is not stood in");
         }
 
+        // A secured path inherits the ACL of its repository server; the calculated permissions of a user
+        // or group are its own ones plus the inherited ones it does not override.
         public void CalculateAcl(ObjectInfo obj, out AclInfo aclInfo, out AclEntry[] calculatedPermissions, out bool bIsOwner)
         {
-            throw new NotSupportedException("CalculateAcl is not stood in");
+            aclInfo = BuildAclInfo(obj);
+            if (obj is SecuredPathInfo)
+                aclInfo.Inheritance = new AclInfo[] { BuildAclInfo(new RepositoryServerInfo(mServer)) };
+
+            Dictionary<SEID, Permission> calculated = new Dictionary<SEID, Permission>();
+            foreach (AclInfo inherited in aclInfo.Inheritance)
+            {
+                foreach (AclEntry entry in inherited.Entries)
+                    calculated[entry.Seid] = (Permission)entry.Perm.Clone();
+            }
+
+            foreach (AclEntry entry in aclInfo.Entries)
+            {
+                Permission perm;
+                if (!calculated.TryGetValue(entry.Seid, out perm))
+                    perm = new Permission();
+
+                perm.Granted = (perm.Granted & ~entry.Perm.OverrideDenied) | entry.Perm.Granted;
+                perm.Denied = (perm.Denied & ~entry.Perm.OverrideGranted) | entry.Perm.Denied;
+                perm.OverrideGranted = entry.Perm.OverrideGranted;
+                perm.OverrideDenied = entry.Perm.OverrideDenied;
+                calculated[entry.Seid] = perm;
+            }
+
+            List<AclEntry> result = new List<AclEntry>();
+            foreach (KeyValuePair<SEID, Permission> seidPerm in calculated)
+            {
+                AclEntry entry = new AclEntry();
+                entry.Seid = seidPerm.Key;
+                entry.Perm = seidPerm.Value;
+                result.Add(entry);
+            }
+
+            calculatedPermissions = result.ToArray();
+            bIsOwner = GetOwner(obj).Equals(RepositoryServer.Get().GetCurrentUser());
         }
 
         public SEID GetOwner(ObjectInfo obj)
         {
-            throw new NotSupportedException("GetOwner is not stood in");
+            return AclStore.Get().GetOwner(mServer, obj);
         }
 
         public IList<SecuredPathInfo> GetSecuredPaths(RepId repId, string path, string tag, long[] brIds)
         {
-            throw new NotSupportedException("GetSecuredPaths is not stood in");
+            return AclStore.Get().FindSecuredPaths(mServer, repId, path, tag, brIds);
         }
 
         public void SetPermissions(ObjectInfo obj, SEID seid, Permissions granted, Permissions denied, Permissions overrideGranted, Permissions overrideDenied)
         {
-            throw new NotSupportedException("SetPermissions is not stood in");
+            Permission perm = new Permission();
+            perm.Granted = granted;
+            perm.Denied = denied;
+            perm.OverrideGranted = overrideGranted;
+            perm.OverrideDenied = overrideDenied;
+
+            AclStore.Get().SetPermissions(mServer, obj, seid, perm);
         }
 
         public void RemovePermissions(ObjectInfo obj, SEID seid)
         {
-            throw new NotSupportedException("RemovePermissions is not stood in");
+            AclStore.Get().RemovePermissions(mServer, obj, seid);
+        }
+
+        AclInfo BuildAclInfo(ObjectInfo obj)
+        {
+            AclInfo result = new AclInfo();
+            result.CreatorObject = obj;
+            result.Entries = AclStore.Get().GetEntries(mServer, obj).ToArray();
+            result.Inheritance = new AclInfo[0];
+            return result;
         }
     }
 }

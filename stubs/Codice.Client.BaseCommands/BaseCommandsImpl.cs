@@ -423,32 +423,35 @@ namespace Codice.Client.BaseCommands
 
         public RepositoryServerInfo GetRepositoryServerInfo(string server)
         {
-            throw new NotSupportedException("GetRepositoryServerInfo is not stood in");
+            RepositoryServerInfo result = new RepositoryServerInfo(server);
+            result.Owner = AclStore.Get().GetOwner(server, result);
+            return result;
         }
 
         public void UpdateSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo, long[] newBrIds, AclParams aclParams)
         {
-            throw new NotSupportedException("UpdateSecuredPath is not stood in");
+            AclStore.Get().UpdateSecuredPath(repInfo.Server, secPathInfo, newBrIds);
         }
 
         public SecuredPathInfo CreateSecuredPath(RepositoryInfo repInfo, string path, string tag, long[] brIds, AclParams aclParams)
         {
-            throw new NotSupportedException("CreateSecuredPath is not stood in");
+            return AclStore.Get().CreateSecuredPath(repInfo.Server, repInfo.Id, path, tag, brIds);
         }
 
         public void DeleteSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo)
         {
-            throw new NotSupportedException("DeleteSecuredPath is not stood in");
+            AclStore.Get().DeleteSecuredPath(repInfo.Server, secPathInfo);
         }
 
         public IList<SecuredPathInfo> GetAllSecuredPaths(RepositoryInfo repositoryInfo)
         {
-            throw new NotSupportedException("GetAllSecuredPaths is not stood in");
+            return AclStore.Get().GetSecuredPaths(repositoryInfo.Server, repositoryInfo.Id);
         }
 
         public IList<SecuredPathInfo> GetSecuredPaths(RepositoryInfo repositoryInfo, string cmPath)
         {
-            throw new NotSupportedException("GetSecuredPaths is not stood in");
+            return AclStore.Get().GetSecuredPaths(repositoryInfo.Server, repositoryInfo.Id).FindAll(
+                p => cmPath == p.Path || cmPath.StartsWith(p.Path.TrimEnd('/') + "/", StringComparison.Ordinal));
         }
 
         public CheckinTree PartialCheckin(WorkspaceInfo wkInfo, List<string> paths, string comment)

@@ -2,11 +2,17 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.BaseCommands
 {
     public static class BranchCache
     {
+        public static BranchInfo GetBranch(RepositoryInfo repInfo, long branchId)
+        {
+            return RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id).GetBranch(branchId);
+        }
+
         public static void InvalidateBranchEntry(RepositoryInfo repInfo, BranchInfo branchInfo)
         {
             throw new NotSupportedException("InvalidateBranchEntry is not stood in");

@@ -36,6 +36,13 @@ namespace Codice.Client.Common
             CheckObjectName(name, field);
         }
 
+        public static void CheckSecuredPathName(string path)
+        {
+            if (!path.StartsWith("/", StringComparison.Ordinal) || path.IndexOfAny(INVALID_PATH_CHARS) != -1)
+                throw new ArgumentException(string.Format(
+                    "The secured path '{0}' is not valid: it must start with / and can't contain any of : \" ? *", path));
+        }
+
         public static void CheckObjectName(string name, string field)
         {
             if (name.Trim().Length == 0 || name.IndexOfAny(INVALID_NAME_CHARS) != -1)
@@ -44,6 +51,7 @@ namespace Codice.Client.Common
                     field, name));
         }
 
+        static readonly char[] INVALID_PATH_CHARS = new char[] { ':', '"', '?', '*', '\n', '\r', '\t' };
         static readonly char[] INVALID_NAME_CHARS = new char[] { '@', '#', '/', '\\', ':', '"', '?', '\'', '\n', '\r', '\t' };
     }
 }

@@ -28,6 +28,16 @@ namespace Codice.Client.Common
             return "workspace name";
         }
 
+        public static string GetSecuredPathField()
+        {
+            return "secured path";
+        }
+
+        public static string GetItemPathField()
+        {
+            return "item path";
+        }
+
         public static string GetWkPathField()
         {
             return "workspace path";

@@ -27,6 +27,15 @@ namespace Codice.Client.Common
             throw new NotSupportedException("ExceptIncorrectSpec is not stood in");
         }
 
+        public string GetSpecFromObjectInfo(string server, ObjectInfo obj, WorkspaceInfo wkInfo, IUnityOrgResolver unityOrgResolver)
+        {
+            SecuredPathInfo securedPath = obj as SecuredPathInfo;
+            if (securedPath != null)
+                return string.Format("securedpath:{0}@{1}", securedPath.Path, server);
+
+            return "repserver:" + server;
+        }
+
         public SpecGenerator()
         {
         }

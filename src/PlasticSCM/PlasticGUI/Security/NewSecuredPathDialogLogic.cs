@@ -1,7 +1,7 @@
 using System;
 
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 

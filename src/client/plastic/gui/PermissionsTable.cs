@@ -2,8 +2,7 @@ using System.Collections;
 
 using Codice.CM.Common;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
-using Codice.Client.Common.Settings;
+using static Codice.Client.Common.GuiMessage;
 
 namespace PlasticGui.WorkspaceWindow.Security
 {

@@ -1,5 +1,5 @@
 using Codice.CM.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using PlasticGui;
 

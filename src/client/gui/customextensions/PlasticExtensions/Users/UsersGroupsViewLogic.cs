@@ -2,7 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using PlasticGui;
 

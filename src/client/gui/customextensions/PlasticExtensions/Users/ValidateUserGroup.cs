@@ -1,6 +1,7 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using PlasticGui;
 

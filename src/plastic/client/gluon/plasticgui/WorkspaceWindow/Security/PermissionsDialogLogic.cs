@@ -7,10 +7,8 @@ using Codice.CM.Common;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
-using Codice.Client.Renames.UI;
-using Codice.CM.WorkspaceServer.DataStore.Configuration;
 using Codice.CM.WorkspaceServer;
 using Codice.Utils;
 

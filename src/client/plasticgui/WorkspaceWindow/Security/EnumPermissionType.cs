@@ -1,0 +1,10 @@
+namespace PlasticGui.WorkspaceWindow.Security
+{
+    public enum EnumPermissionType
+    {
+        epcGranted,
+        epcDenied,
+        epcOverrideGranted,
+        epcOverrideDenied
+    }
+}

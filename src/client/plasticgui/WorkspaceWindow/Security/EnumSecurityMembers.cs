@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.Security
+{
+    public enum EnumSecurityMembers
+    {
+        All,
+        Users,
+        Groups
+    }
+}
