@@ -10,6 +10,14 @@ namespace Codice.CM.Common
             Data = data;
         }
 
+        public SEID(string data, bool isGroup)
+            : this(data)
+        {
+            IsGroup = isGroup;
+        }
+
+        public readonly bool IsGroup;
+
         public override bool Equals(object obj)
         {
             SEID other = obj as SEID;

@@ -143,9 +143,30 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("Add is not stood in");
         }
 
+        // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
+        // is held by the workspace's branch and is to be released when it reaches /main.
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool bRecursive)
         {
-            throw new NotSupportedException("CheckOut is not stood in");
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            BranchInfo branch = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo));
+            BranchInfo main = repository.GetBranch(RepositoryData.MAIN_BRANCH);
+
+            foreach (string path in paths)
+            {
+                if (!System.IO.File.Exists(path))
+                    throw new CmException("ITEM_NOT_FOUND", new object[] { path });
+
+                string cmPath = "/" + System.IO.Path.GetRelativePath(wkInfo.ClientPath, path).Replace('\\', '/');
+
+                if (!LockRules.IsLockable(repSpec.Name, cmPath))
+                    continue;
+
+                new LockHandler(repSpec.Server).Lock(
+                    repository.Info.Id, cmPath, RepositoryServer.Get().GetCurrentUser(), branch.Id, main.Id);
+            }
+
+            return new WkCheckoutResult();
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers flags)

@@ -1,8 +1,9 @@
-// Stand-in for SmartUnlock of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for SmartUnlock of the client core (Codice.Client.BaseCommands): releases or removes locks of the server.
 using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.BaseCommands
 {
@@ -10,7 +11,7 @@ namespace Codice.Client.BaseCommands
     {
         public static void Unlock(RepositorySpec repSpec, List<LockInfo> locks, bool bRemove)
         {
-            throw new NotSupportedException("Unlock is not stood in");
+            new LockHandler(repSpec.Server).Unlock(locks);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace Codice.Client.Common
 
         public ILockHandler GetLockHandler(string server)
         {
-            throw new NotSupportedException("GetLockHandler is not stood in");
+            return new LockHandler(server);
         }
 
         public ITriggerHandler GetTriggerHandler(string server)

@@ -67,6 +67,13 @@ namespace Codice.Client.Common
             return mGuiMessage.ShowQuestion(title, message, positiveButtonText);
         }
 
+        public static bool ShowQuestionWithLearnMore(
+            string title, string message, string positiveButtonText, string negativeButtonText,
+            MultiLinkLabelData learnMoreLink)
+        {
+            return mGuiMessage.ShowQuestion(title, message, positiveButtonText);
+        }
+
         public static bool ShowYesNoQuestion(string title, string message)
         {
             return mGuiMessage.ShowYesNoQuestion(title, message);

@@ -20,5 +20,14 @@ namespace Codice.Client.Common
             LinkText = linkText;
             LinkAction = linkAction;
         }
+
+        public MultiLinkLabelData(string text, string linkText, string linkUrl)
+        {
+            Text = text;
+            LinkText = linkText;
+            LinkUrl = linkUrl;
+        }
+
+        public readonly string LinkUrl;
     }
 }

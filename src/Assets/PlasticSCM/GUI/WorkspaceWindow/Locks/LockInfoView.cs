@@ -97,7 +97,7 @@ namespace PlasticGui.WorkspaceWindow.Locks
 
         static string GetUserNameString(RepositorySpec repSpec, LockInfo lockInfo)
         {
-            return Codice.Client.BaseCommands.Plastic.API.GetUserName(repSpec.Server, new SEID(lockInfo.SEIDData, false));
+            return Plastic.API.GetUserName(repSpec.Server, new SEID(lockInfo.SEIDData, false));
         }
     }
 }

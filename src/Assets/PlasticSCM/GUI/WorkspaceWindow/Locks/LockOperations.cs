@@ -42,7 +42,7 @@ namespace PlasticGui.WorkspaceWindow.Locks
             waiter.Execute(
                 /*threadOperationDelegate*/ delegate
                 {
-                    Codice.Client.BaseCommands.Plastic.API.RemoveLocks(repSpec, locksToRemove);
+                    Plastic.API.RemoveLocks(repSpec, locksToRemove);
                 },
                 /*afterOperationDelegate*/ delegate
                 {
@@ -97,7 +97,7 @@ namespace PlasticGui.WorkspaceWindow.Locks
             waiter.Execute(
                 /*threadOperationDelegate*/ delegate
                 {
-                    Codice.Client.BaseCommands.Plastic.API.ReleaseLocks(repSpec, locksToRelease);
+                    Plastic.API.ReleaseLocks(repSpec, locksToRelease);
                 },
                 /*afterOperationDelegate*/ delegate
                 {
