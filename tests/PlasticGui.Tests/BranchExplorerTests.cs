@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 
 using Codice.Client.BaseCommands.BranchExplorer;
 using Codice.Client.BaseCommands.BranchExplorer.ExplorerTree;
@@ -118,6 +119,20 @@ namespace PlasticGui.Tests
             Assert.Equal("/main/task001", branchDraw.Caption);
             Assert.True(branchDraw.IsEmpty());
             Assert.Empty(layout.ChangesetDraws);
+        }
+
+        [Fact]
+        public void UserNamesAreResolvedInTheBackground()
+        {
+            AsyncUserNameResolver resolver = new AsyncUserNameResolver(mRepSpec);
+            ManualResetEventSlim resolved = new ManualResetEventSlim();
+            resolver.UserNamesResolved += () => resolved.Set();
+            SEID owner = Plastic.API.GetMainBranch(mRepSpec).Owner;
+
+            resolver.RequestUserName(owner);
+
+            Assert.True(resolved.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(Environment.UserName, resolver.GetResolvedUserName(owner));
         }
 
         BrExLayout GetLayout()
