@@ -9,6 +9,11 @@ namespace Codice.CM.Common
             KeyMessage = key;
         }
 
+        public CmException(string key)
+            : this(key, new object[0])
+        {
+        }
+
         public readonly string KeyMessage;
     }
 }

@@ -8,7 +8,7 @@ namespace Codice.CM.Common
         public readonly bool IsGroup;
 
         public SecurityMember(string name, bool isGroup)
-            : this(null, name, isGroup)
+            : this(new SEID(name), name, isGroup)
         {
         }
 

@@ -147,9 +147,30 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("Add is not stood in");
         }
 
+        // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
+        // is held by the workspace's branch and is to be released when it reaches /main.
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool bRecursive)
         {
-            throw new NotSupportedException("CheckOut is not stood in");
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            BranchInfo branch = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo));
+            BranchInfo main = repository.GetBranch(RepositoryData.MAIN_BRANCH);
+
+            foreach (string path in paths)
+            {
+                if (!System.IO.File.Exists(path))
+                    throw new CmException("ITEM_NOT_FOUND", new object[] { path });
+
+                string cmPath = "/" + System.IO.Path.GetRelativePath(wkInfo.ClientPath, path).Replace('\\', '/');
+
+                if (!LockRules.IsLockable(repSpec.Name, cmPath))
+                    continue;
+
+                new LockHandler(repSpec.Server).Lock(
+                    repository.Info.Id, cmPath, RepositoryServer.Get().GetCurrentUser(), branch.Id, main.Id);
+            }
+
+            return new WkCheckoutResult();
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers flags)
@@ -252,7 +273,7 @@ namespace Codice.Client.BaseCommands
 
         public MarkerInfo GetMarkerInfo(RepositoryInfo repInfo, long markerId)
         {
-            throw new NotSupportedException("GetMarkerInfo is not stood in");
+            return GetRepository(repInfo).FindObject(markerId) as MarkerInfo;
         }
 
         public MarkerInfo GetMarkerInfoByName(RepositoryInfo repInfo, string markerName)
@@ -482,32 +503,35 @@ namespace Codice.Client.BaseCommands
 
         public RepositoryServerInfo GetRepositoryServerInfo(string server)
         {
-            throw new NotSupportedException("GetRepositoryServerInfo is not stood in");
+            RepositoryServerInfo result = new RepositoryServerInfo(server);
+            result.Owner = AclStore.Get().GetOwner(server, result);
+            return result;
         }
 
         public void UpdateSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo, long[] newBrIds, AclParams aclParams)
         {
-            throw new NotSupportedException("UpdateSecuredPath is not stood in");
+            AclStore.Get().UpdateSecuredPath(repInfo.Server, secPathInfo, newBrIds);
         }
 
         public SecuredPathInfo CreateSecuredPath(RepositoryInfo repInfo, string path, string tag, long[] brIds, AclParams aclParams)
         {
-            throw new NotSupportedException("CreateSecuredPath is not stood in");
+            return AclStore.Get().CreateSecuredPath(repInfo.Server, repInfo.Id, path, tag, brIds);
         }
 
         public void DeleteSecuredPath(RepositoryInfo repInfo, SecuredPathInfo secPathInfo)
         {
-            throw new NotSupportedException("DeleteSecuredPath is not stood in");
+            AclStore.Get().DeleteSecuredPath(repInfo.Server, secPathInfo);
         }
 
         public IList<SecuredPathInfo> GetAllSecuredPaths(RepositoryInfo repositoryInfo)
         {
-            throw new NotSupportedException("GetAllSecuredPaths is not stood in");
+            return AclStore.Get().GetSecuredPaths(repositoryInfo.Server, repositoryInfo.Id);
         }
 
         public IList<SecuredPathInfo> GetSecuredPaths(RepositoryInfo repositoryInfo, string cmPath)
         {
-            throw new NotSupportedException("GetSecuredPaths is not stood in");
+            return AclStore.Get().GetSecuredPaths(repositoryInfo.Server, repositoryInfo.Id).FindAll(
+                p => cmPath == p.Path || cmPath.StartsWith(p.Path.TrimEnd('/') + "/", StringComparison.Ordinal));
         }
 
         public CheckinTree PartialCheckin(WorkspaceInfo wkInfo, List<string> paths, string comment)

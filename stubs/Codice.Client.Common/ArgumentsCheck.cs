@@ -21,6 +21,13 @@ namespace Codice.Client.Common
                     "The {0} can't start or end with '/'.", field));
         }
 
+        public static void CheckSecuredPathName(string path)
+        {
+            if (!path.StartsWith("/", StringComparison.Ordinal) || path.IndexOfAny(INVALID_PATH_CHARS) != -1)
+                throw new ArgumentException(string.Format(
+                    "The secured path '{0}' is not valid: it must start with / and can't contain any of : \" ? *", path));
+        }
+
         public static void CheckObjectName(string name, string field)
         {
             CheckChars(name, field, OBJECT_NAME_INVALID_CHARS);
@@ -50,6 +57,8 @@ namespace Codice.Client.Common
                 throw new ArgumentException(string.Format(
                     "The {0} can't contain the character '{1}'.", field, name[index]));
         }
+
+        static readonly char[] INVALID_PATH_CHARS = new char[] { ':', '"', '?', '*', '\n', '\r', '\t' };
 
         const string OBJECT_NAME_INVALID_CHARS = "@#/\\:\"?'\n\r\t";
         const string REPOSITORY_NAME_INVALID_CHARS = "@#\\:\"?'*<>|\n\r\t";

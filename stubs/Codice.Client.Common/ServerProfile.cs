@@ -5,10 +5,6 @@ namespace Codice.Client.Common
 {
     public class ServerProfile
     {
-        public string Server;
-        public SEIDWorkingMode WorkingMode;
-        public string SecurityConfig;
-
         public ServerProfile()
         {
         }
@@ -19,6 +15,10 @@ namespace Codice.Client.Common
             WorkingMode = workingMode;
             SecurityConfig = securityConfig;
         }
+
+        public string Server;
+        public SEIDWorkingMode WorkingMode;
+        public string SecurityConfig;
 
         public string Name
         {
