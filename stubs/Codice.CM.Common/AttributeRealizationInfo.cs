@@ -8,5 +8,9 @@ namespace Codice.CM.Common
         public ObjectInfo SourceObject;
 
         public long IdAttribute;
+
+        public string AttributeName;
+
+        public string Value;
     }
 }

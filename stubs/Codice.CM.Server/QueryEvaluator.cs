@@ -150,6 +150,9 @@ namespace Codice.CM.Server
             if (repObject is MarkerInfo)
                 return ((MarkerInfo)repObject).Name;
 
+            if (repObject is AttributeInfo)
+                return ((AttributeInfo)repObject).Name;
+
             return ((ChangesetInfo)repObject).ChangesetId.ToString(CultureInfo.InvariantCulture);
         }
 
@@ -266,6 +269,8 @@ namespace Codice.CM.Server
                     return EnumQueryObjectType.Label;
                 case "shelve":
                     return EnumQueryObjectType.Shelf;
+                case "attributetype":
+                    return EnumQueryObjectType.AttributeType;
                 default:
                     return EnumQueryObjectType.Unknown;
             }

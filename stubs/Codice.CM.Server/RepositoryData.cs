@@ -192,6 +192,8 @@ namespace Codice.CM.Server
                         return new List<RepObjectInfo>(mLabels);
                     case "shelve":
                         return new List<RepObjectInfo>(mShelves);
+                    case "attributetype":
+                        return new List<RepObjectInfo>(mAttributes);
                 }
 
                 throw new NotSupportedException(string.Format(
@@ -209,6 +211,138 @@ namespace Codice.CM.Server
                         return repObject;
                 }
                 return null;
+            }
+        }
+
+        public AttributeInfo CreateAttribute(string name, string comment, string owner)
+        {
+            lock (mLock)
+            {
+                if (FindAttribute(name) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The attribute {0} already exists in the repository '{1}'.", name, Info.Name));
+
+                AttributeInfo result = new AttributeInfo();
+                result.Id = NextId();
+                result.GUID = Guid.NewGuid();
+                result.Name = name;
+                result.Comment = comment;
+                result.Owner = new SEID(owner);
+                result.LocalTimeStamp = DateTime.Now;
+                result.RepId = Info.Id;
+
+                mAttributes.Add(result);
+                return result;
+            }
+        }
+
+        public AttributeInfo FindAttribute(string name)
+        {
+            lock (mLock)
+            {
+                return mAttributes.Find(attribute => attribute.Name == name);
+            }
+        }
+
+        public AttributeInfo GetAttribute(long attributeId)
+        {
+            lock (mLock)
+            {
+                AttributeInfo result = mAttributes.Find(attribute => attribute.Id == attributeId);
+
+                if (result == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The attribute {0} does not exist in the repository '{1}'.", attributeId, Info.Name));
+
+                return result;
+            }
+        }
+
+        public void RenameAttribute(long attributeId, string newName)
+        {
+            lock (mLock)
+            {
+                if (FindAttribute(newName) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The attribute {0} already exists in the repository '{1}'.", newName, Info.Name));
+
+                GetAttribute(attributeId).Name = newName;
+
+                foreach (AttributeRealizationInfo realization in mAttributeRealizations)
+                {
+                    if (realization.IdAttribute == attributeId)
+                        realization.AttributeName = newName;
+                }
+            }
+        }
+
+        public void DeleteAttribute(long attributeId)
+        {
+            lock (mLock)
+            {
+                mAttributes.Remove(GetAttribute(attributeId));
+                mAttributeRealizations.RemoveAll(realization => realization.IdAttribute == attributeId);
+            }
+        }
+
+        public void SetAttributeValue(long attributeId, long objectId, string value)
+        {
+            lock (mLock)
+            {
+                AttributeInfo attribute = GetAttribute(attributeId);
+
+                RepObjectInfo repObject = FindObject(objectId);
+                if (repObject == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The object {0} does not exist in the repository '{1}'.", objectId, Info.Name));
+
+                AttributeRealizationInfo result = mAttributeRealizations.Find(realization =>
+                    realization.IdAttribute == attributeId && realization.SourceObject.Id == objectId);
+
+                if (result == null)
+                {
+                    result = new AttributeRealizationInfo();
+                    result.RepId = Info.Id;
+                    result.IdAttribute = attributeId;
+                    result.SourceObject = new ObjectInfo();
+                    result.SourceObject.Id = objectId;
+                    mAttributeRealizations.Add(result);
+                }
+
+                result.AttributeName = attribute.Name;
+                result.Value = value;
+            }
+        }
+
+        public List<AttributeRealizationInfo> GetAttributeValues(List<long> objectIds)
+        {
+            lock (mLock)
+            {
+                return mAttributeRealizations.FindAll(realization =>
+                    objectIds.Contains(realization.SourceObject.Id));
+            }
+        }
+
+        public void DeleteAttributeValue(long objectId, long attributeId)
+        {
+            lock (mLock)
+            {
+                mAttributeRealizations.RemoveAll(realization =>
+                    realization.IdAttribute == attributeId && realization.SourceObject.Id == objectId);
+            }
+        }
+
+        public List<string> GetValuesOfAttribute(string attributeName)
+        {
+            lock (mLock)
+            {
+                List<string> result = new List<string>();
+                foreach (AttributeRealizationInfo realization in mAttributeRealizations)
+                {
+                    if (realization.AttributeName == attributeName && !result.Contains(realization.Value))
+                        result.Add(realization.Value);
+                }
+                return result;
             }
         }
 
@@ -269,6 +403,8 @@ namespace Codice.CM.Server
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly List<ChangesetInfo> mShelves = new List<ChangesetInfo>();
+        readonly List<AttributeInfo> mAttributes = new List<AttributeInfo>();
+        readonly List<AttributeRealizationInfo> mAttributeRealizations = new List<AttributeRealizationInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
         readonly object mLock = new object();
     }

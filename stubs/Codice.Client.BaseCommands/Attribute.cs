@@ -1,7 +1,8 @@
-// Stand-in for Attribute of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for Attribute of the client core (Codice.Client.BaseCommands): edits attribute types in the in-process store.
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.BaseCommands
 {
@@ -9,17 +10,28 @@ namespace Codice.Client.BaseCommands
     {
         public static void EditComment(RepositoryInfo repInfo, string attributeSpec, string newComment, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("EditComment is not stood in");
+            AttributeInfo attribute = GetRepository(repInfo).FindAttribute(attributeSpec);
+
+            if (attribute == null)
+                throw new InvalidOperationException(string.Format(
+                    "The attribute {0} does not exist in the repository '{1}'.", attributeSpec, repInfo.Name));
+
+            attribute.Comment = newComment;
         }
 
         public static void Rename(RepositoryInfo repInfo, long attId, string newName)
         {
-            throw new NotSupportedException("Rename is not stood in");
+            GetRepository(repInfo).RenameAttribute(attId, newName);
         }
 
         public static void Delete(RepositoryInfo repInfo, long attId)
         {
-            throw new NotSupportedException("Delete is not stood in");
+            GetRepository(repInfo).DeleteAttribute(attId);
+        }
+
+        static RepositoryData GetRepository(RepositoryInfo repInfo)
+        {
+            return RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id);
         }
     }
 }

@@ -465,7 +465,8 @@ namespace Codice.Client.BaseCommands
 
         public void SetAttribute(RepositoryInfo repInfo, long attId, long objId, string attributeValue)
         {
-            throw new NotSupportedException("SetAttribute is not stood in");
+            RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id).
+                SetAttributeValue(attId, objId, attributeValue);
         }
 
         public ReviewInfo CreateCodeReview(RepositoryInfo arg0, ReviewInfo reviewInfo)

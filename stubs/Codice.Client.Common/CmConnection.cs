@@ -82,7 +82,7 @@ namespace Codice.Client.Common
 
         public IAttributeHandler GetAttributeHandler(string server)
         {
-            throw new NotSupportedException("GetAttributeHandler is not stood in");
+            return new AttributeHandler(server);
         }
 
         public ICloudDriveWorkspaceHandler GetCloudDriveWorkspaceHandler()

@@ -67,6 +67,13 @@ namespace Codice.Client.Common
             return mGuiMessage.ShowQuestion(title, message, positiveButtonText);
         }
 
+        public static GuiMessageResponseButton ShowQuestion(
+            string title, string message, string positiveButtonText, string negativeButtonText)
+        {
+            return mGuiMessage.ShowQuestion(title, message, positiveButtonText) ?
+                GuiMessageResponseButton.Positive : GuiMessageResponseButton.Negative;
+        }
+
         public static bool ShowYesNoQuestion(string title, string message)
         {
             return mGuiMessage.ShowYesNoQuestion(title, message);

@@ -21,12 +21,27 @@ namespace Codice.Client.Common
 
         public AttributeSpec GenAttributeSpec(bool arg0, string attrName, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("GenAttributeSpec is not stood in");
+            string name = attrName == null ? string.Empty : attrName.Trim();
+
+            if (name.StartsWith("att:"))
+                name = name.Substring("att:".Length);
+
+            int repSeparator = name.IndexOf('@');
+            if (repSeparator >= 0)
+                name = name.Substring(0, repSeparator);
+
+            if (name.Length == 0 || name.IndexOfAny(new char[] { ' ', '\'', '"' }) >= 0)
+                return null;
+
+            AttributeSpec result = new AttributeSpec();
+            result.Name = name;
+            return result;
         }
 
         public void ExceptIncorrectSpec(string attrName)
         {
-            throw new NotSupportedException("ExceptIncorrectSpec is not stood in");
+            throw new InvalidOperationException(string.Format(
+                "The spec '{0}' is not correct.", attrName));
         }
 
         public SpecGenerator()

@@ -16,37 +16,8 @@ using Xunit;
 
 namespace PlasticGui.Tests
 {
-    [Collection("PlasticAPI")]
-    public class QueryViewsTests : IDisposable
+    public class QueryViewsTests : RepositoryTest
     {
-        public QueryViewsTests()
-        {
-            mTempFolder = Path.Combine(Path.GetTempPath(), "queryviews-" + Guid.NewGuid().ToString("N"));
-            mConfigFolder = Path.Combine(mTempFolder, "config");
-            Directory.CreateDirectory(mConfigFolder);
-            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
-            ViewQueryStorer.ResetForTesting();
-            WorkspaceUIConfiguration.ResetForTesting();
-
-            GuiMessage.Initialize(mGuiMessage);
-
-            PlasticAPI api = new PlasticAPI();
-            Plastic.API = api;
-
-            string server = "server-" + Guid.NewGuid().ToString("N") + ":8087";
-            mRepSpec = api.CreateRepository(server, "game").GetRepSpec();
-            mWkInfo = api.CreateWorkspace(Path.Combine(mTempFolder, "wk"), "wk", mRepSpec.ToString());
-        }
-
-        public void Dispose()
-        {
-            ViewQueryStorer.ResetForTesting();
-            WorkspaceUIConfiguration.ResetForTesting();
-            Plastic.API = null;
-            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
-            Directory.Delete(mTempFolder, true);
-        }
-
         [Fact]
         public void BranchesQueryResultIsSortedAndFiltered()
         {
@@ -234,45 +205,6 @@ namespace PlasticGui.Tests
             string mQuery;
         }
 
-        class TestGuiMessage : GuiMessage.IGuiMessage
-        {
-            internal bool CheckBoxAnswer;
-            internal GuiMessage.GuiMessageResponseButton Answer = GuiMessage.GuiMessageResponseButton.Positive;
-            internal List<string> Questions = new List<string>();
-
-            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType)
-            {
-                throw new InvalidOperationException(message);
-            }
-
-            public void ShowError(string message)
-            {
-                throw new InvalidOperationException(message);
-            }
-
-            public bool ShowQuestion(string title, string message, string positiveButtonText)
-            {
-                Questions.Add(message);
-                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
-            }
-
-            public bool ShowYesNoQuestion(string title, string message)
-            {
-                Questions.Add(message);
-                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
-            }
-
-            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
-                string title, string message, string positiveButtonText, string negativeButtonText,
-                string neutralButtonText, GuiMessage.GuiMessageType messageType,
-                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
-            {
-                Questions.Add(message);
-                checkBoxChecked = CheckBoxAnswer;
-                return Answer;
-            }
-        }
-
         static string[] GetShortNames(IEnumerable<IPlasticTreeNode> nodes)
         {
             List<string> result = new List<string>();
@@ -285,11 +217,5 @@ namespace PlasticGui.Tests
         {
             return result.GetObjects().ConvertAll(obj => ((BranchInfo)obj).Name).ToArray();
         }
-
-        readonly TestGuiMessage mGuiMessage = new TestGuiMessage();
-        readonly string mTempFolder;
-        readonly string mConfigFolder;
-        readonly RepositorySpec mRepSpec;
-        readonly WorkspaceInfo mWkInfo;
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
+using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
