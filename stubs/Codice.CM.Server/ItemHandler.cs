@@ -51,7 +51,8 @@ namespace Codice.CM.Server
 
         public bool DeleteChangeset(RepId repId, long changesetId)
         {
-            throw new NotSupportedException("DeleteChangeset is not stood in");
+            GetRepository(repId).DeleteChangeset(changesetId);
+            return true;
         }
 
         public void UpdateObject(RepId id, RepObjectInfo repObject)

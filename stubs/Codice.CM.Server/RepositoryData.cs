@@ -214,6 +214,32 @@ namespace Codice.CM.Server
             }
         }
 
+        public void DeleteChangeset(long changesetId)
+        {
+            lock (mLock)
+            {
+                ChangesetInfo shelve = mShelves.Find(candidate => candidate.ChangesetId == changesetId);
+                if (shelve != null)
+                {
+                    mShelves.Remove(shelve);
+                    return;
+                }
+
+                ChangesetInfo changeset = GetChangeset(changesetId);
+
+                if (changeset.ParentId == -1 ||
+                    mChangesets.Exists(child => child.ParentId == changesetId) ||
+                    mBranches.Exists(branch => branch.Changeset == changesetId && branch.Id != changeset.BranchId))
+                    throw new InvalidOperationException(string.Format(
+                        "The changeset {0} can't be deleted because other changesets or branches start from it.",
+                        changesetId));
+
+                mChangesets.Remove(changeset);
+                mTrees.Remove(changesetId);
+                GetBranch(changeset.BranchId).Changeset = changeset.ParentId;
+            }
+        }
+
         public AttributeInfo CreateAttribute(string name, string comment, string owner)
         {
             lock (mLock)

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+using Codice.Client.Common;
+using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.Merge;
+using PlasticGui.WorkspaceWindow.QueryViews.Shelves;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class ShelvesTests : RepositoryTest
+    {
+        [Fact]
+        public void ApplyingAShelveCherryPicksItThroughTheMergeView()
+        {
+            ChangesetInfo shelve = BuildShelve(-1);
+
+            CallRecorder launcher;
+            ShelveOperations.ApplyShelveInWorkspace(
+                mRepSpec, shelve,
+                CallRecorder.Create<IMergeViewLauncher>(out launcher),
+                CallRecorder.Create<IProgressOperationHandler>(out _));
+
+            object[] arguments = launcher.LastArguments["MergeFrom"];
+            Assert.Same(shelve, arguments[1]);
+            Assert.Equal(EnumMergeType.ChangesetCherryPick, arguments[2]);
+        }
+
+        [Fact]
+        public void DeletingAShelveAsksFirstAndReportsAMissingShelve()
+        {
+            CallRecorder view;
+            CallRecorder updater;
+            IRefreshableView refreshableView = CallRecorder.Create<IRefreshableView>(out view);
+            IShelvedChangesUpdater shelvedChangesUpdater = CallRecorder.Create<IShelvedChangesUpdater>(out updater);
+            List<ChangesetInfo> shelves = new List<ChangesetInfo> { BuildShelve(-7) };
+
+            mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Negative;
+            ShelveOperations.DeleteShelve(
+                new List<RepositorySpec> { mRepSpec }, shelves, refreshableView,
+                CallRecorder.Create<IProgressControls>(out _), shelvedChangesUpdater);
+            Assert.Single(mGuiMessage.Questions);
+
+            mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Positive;
+            InvalidOperationException error = Assert.Throws<InvalidOperationException>(() =>
+                ShelveOperations.DeleteShelve(
+                    new List<RepositorySpec> { mRepSpec }, shelves, refreshableView,
+                    CallRecorder.Create<IProgressControls>(out _), shelvedChangesUpdater));
+            Assert.Contains("-7", error.Message);
+            Assert.Empty(view.Calls);
+            Assert.Empty(updater.Calls);
+        }
+
+        ChangesetInfo BuildShelve(long shelveId)
+        {
+            ChangesetInfo result = new ChangesetInfo();
+            result.ChangesetId = shelveId;
+            result.RepId = Plastic.API.GetRepositoryInfo(mRepSpec).Id;
+            return result;
+        }
+    }
+}
