@@ -845,6 +845,7 @@ namespace PlasticGui
             UnityDashboard,
             UnitySmartMerge,
             Unknown,
+            UnknownTaskIdsInManualEntry,
             UnresolvedXlink,
             UpdateButton,
             UpdateProgressCalculating,

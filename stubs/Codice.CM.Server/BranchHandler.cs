@@ -1,6 +1,7 @@
 // Stand-in for the repository server's branch handler (Codice.CM.Server): answers from the in-process store.
-using System.Collections.Generic;
 using System;
+using System.Collections.Generic;
+
 using Codice.CM.Common;
 using Codice.CM.Interfaces;
 
@@ -30,7 +31,13 @@ namespace Codice.CM.Server
 
         public bool CheckBranchExists(BranchInfo brInfo)
         {
-            return GetRepository(brInfo.RepId).FindBranch(brInfo.Name) != null;
+            RepositoryData repository = GetRepository(brInfo.RepId);
+
+            string fullBranchName = brInfo.Name.StartsWith("/") ?
+                brInfo.Name :
+                repository.GetBranch(brInfo.ParentBranch).Name + "/" + brInfo.Name;
+
+            return repository.FindBranch(fullBranchName) != null;
         }
 
         public bool IsBranchEmpty(RepId id, long branchId)

@@ -97,6 +97,26 @@ namespace Codice.CM.Server
             }
         }
 
+        public MarkerInfo FindLabel(string labelName)
+        {
+            lock (mLock)
+            {
+                return mLabels.Find(label => label.Name == labelName);
+            }
+        }
+
+        public void DeleteLabel(long labelId)
+        {
+            lock (mLock)
+            {
+                if (mLabels.RemoveAll(label => label.Id == labelId) == 0)
+                    throw new InvalidOperationException(string.Format(
+                        "The label {0} does not exist in the repository '{1}'.", labelId, Info.Name));
+
+                mAttributeRealizations.RemoveAll(realization => realization.SourceObject.Id == labelId);
+            }
+        }
+
         public BranchInfo FindBranch(string fullBranchName)
         {
             lock (mLock)

@@ -47,7 +47,7 @@ namespace Codice.Client.Common
 
         public IMarkerHandler GetMarkerHandler(string server)
         {
-            throw new NotSupportedException("GetMarkerHandler is not stood in");
+            return new MarkerHandler(server);
         }
 
         public IItemHandler GetItemHandler(string server)

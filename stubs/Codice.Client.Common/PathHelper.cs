@@ -1,5 +1,6 @@
 // Stand-in for the product's client core (Codice.Client.Common): path comparison helpers.
 using System;
+using System.IO;
 
 using Codice.Utils;
 
@@ -17,6 +18,15 @@ namespace Codice.Client.Common
         {
             return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
                 StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        }
+
+        public static bool IsContainedOn(string path, string parentPath)
+        {
+            StringComparison comparison = GetPathComparison();
+            string parent = parentPath.TrimEnd(Path.DirectorySeparatorChar);
+
+            return string.Equals(path.TrimEnd(Path.DirectorySeparatorChar), parent, comparison)
+                || path.StartsWith(parent + Path.DirectorySeparatorChar, comparison);
         }
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.Client.IssueTracker
 {
     public class PlasticTask
     {
+        public string Id;
     }
 }

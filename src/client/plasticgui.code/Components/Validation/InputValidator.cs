@@ -12,7 +12,6 @@ using Codice.CM.Common.Tree;
 using Codice.CM.WorkspaceServer.DataStore.ChangeList;
 
 using PlasticGui.WorkspaceWindow.Home.Repositories;
-using PlasticGui.WorkspaceWindow.Home.Repositories.CreateRepository;
 using PlasticGui.WorkspaceWindow.Home.Workspaces;
 using PlasticGui.WorkspaceWindow.Sync;
 

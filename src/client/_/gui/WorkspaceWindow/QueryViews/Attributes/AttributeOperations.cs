@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;

@@ -5,7 +5,7 @@ using System.Linq;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.Items;
@@ -45,7 +45,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
                     wkInfo, repSpec,
                     currentChangesetInfo, targetChangesetInfo,
                     EnumMergeType.IntervalCherrypickSubtractiveMerge,
-                    isInteractive: false, plasticNotifier);
+                    isIncomingMerge: false, plasticNotifier);
 
                 if (mergeController.HasPendingChangesInWorkspace())
                     return;

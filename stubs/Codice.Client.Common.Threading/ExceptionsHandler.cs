@@ -1,9 +1,9 @@
-// Stand-in for ExceptionsHandler of the client core (Codice.Client.Common): logs an exception and shows it through GuiMessage.
+// Stand-in for ExceptionsHandler of the client core (Codice.Client.Common.Threading): logs an exception and shows it through GuiMessage.
 using System;
 
 using Codice.LogWrapper;
 
-namespace Codice.Client.Common
+namespace Codice.Client.Common.Threading
 {
     public static class ExceptionsHandler
     {

@@ -1,0 +1,38 @@
+// Stand-in for LocalizedField of the client core (Codice.Client.Common), which is not part of this project.
+using System;
+
+namespace Codice.Client.Common
+{
+    public static class LocalizedField
+    {
+        public static string GetRepNameField()
+        {
+            return "repository name";
+        }
+
+        public static string GetRepSpecField()
+        {
+            return "repository spec";
+        }
+
+        public static string GetMkNameField()
+        {
+            return "label name";
+        }
+
+        public static string GetBrNameField()
+        {
+            return "branch name";
+        }
+
+        public static string GetWkNameField()
+        {
+            return "workspace name";
+        }
+
+        public static string GetWkPathField()
+        {
+            return "workspace path";
+        }
+    }
+}
