@@ -166,6 +166,25 @@ namespace PlasticGui.Tests
                 parts.EmptyStateText);
         }
 
+        [Fact]
+        public void BranchMenuOffersWhatTheSelectionAndWorkspaceAllow()
+        {
+            BranchMenuOperations single = BranchMenuUpdater.GetAvailableMenuOperations(
+                1, false, false, false, BranchSelectionHiddenState.AllVisible);
+            Assert.True(single.HasFlag(BranchMenuOperations.MergeBranch | BranchMenuOperations.SwitchToBranch |
+                BranchMenuOperations.CreateMergeRequest | BranchMenuOperations.HideUnhide));
+
+            BranchMenuOperations gluonTopLevel = BranchMenuUpdater.GetAvailableMenuOperations(
+                1, true, false, true, BranchSelectionHiddenState.AllVisible);
+            Assert.True(gluonTopLevel.HasFlag(BranchMenuOperations.SwitchToBranch));
+            Assert.False(gluonTopLevel.HasFlag(BranchMenuOperations.MergeBranch));
+            Assert.False(gluonTopLevel.HasFlag(BranchMenuOperations.CreateMergeRequest));
+
+            Assert.Equal(
+                BranchMenuOperations.Delete | BranchMenuOperations.FilterSelected,
+                BranchMenuUpdater.GetAvailableMenuOperations(2, false, true, false, BranchSelectionHiddenState.Mixed));
+        }
+
         class ViewParts : IGetQueryText, IGetFilter, FillShelvesView.IShowContentView,
             FillShelvesView.IShelvesList, IProgressControls, IFiltersPanel, IQueryPanel
         {

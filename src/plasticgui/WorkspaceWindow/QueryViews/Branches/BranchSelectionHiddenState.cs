@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews.Branches
+{
+    public enum BranchSelectionHiddenState
+    {
+        AllVisible,
+        AllHidden,
+        Mixed
+    }
+}
