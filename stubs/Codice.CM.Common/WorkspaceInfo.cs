@@ -13,6 +13,8 @@ namespace Codice.CM.Common
 
         public bool IsTemporary { get; set; }
 
+        public bool IsDynamic { get; set; }
+
         public WorkspaceInfo(string name, string clientPath)
         {
             Id = Guid.NewGuid();

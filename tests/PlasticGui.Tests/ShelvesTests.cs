@@ -6,6 +6,7 @@ using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Merge;
 using PlasticGui.WorkspaceWindow.QueryViews.Shelves;
+using PlasticGui.WorkspaceWindow.Topbar;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -51,6 +52,36 @@ namespace PlasticGui.Tests
             Assert.Contains("-7", error.Message);
             Assert.Empty(view.Calls);
             Assert.Empty(updater.Calls);
+        }
+
+        [Fact]
+        public void DiscardingShelvedChangesAsksUnlessToldNotTo()
+        {
+            CallRecorder notification;
+            CallRecorder updater;
+            CheckShelvedChanges.IUpdateShelvedChangesNotification notificationPanel =
+                CallRecorder.Create<CheckShelvedChanges.IUpdateShelvedChangesNotification>(out notification);
+            IShelvedChangesUpdater shelvedChangesUpdater = CallRecorder.Create<IShelvedChangesUpdater>(out updater);
+            ChangesetInfo shelve = BuildShelve(-3);
+            PlasticGuiConfig.InitAsDefaultInMemory();
+
+            mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Button2;
+            mGuiMessage.CheckBoxAnswer = true;
+            ShelvedChangesNotificationPanelOperations.DiscardShelvedChanges(
+                mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null);
+
+            Assert.Empty(notification.Calls);
+            Assert.Equal(new[] { "Disable", "Enable" }, updater.Calls);
+            Assert.False(PlasticGuiConfig.Get().Configuration.AskForConfirmationToDiscardShelve);
+
+            mGuiMessage.Questions.Clear();
+            Assert.Throws<InvalidOperationException>(() =>
+                ShelvedChangesNotificationPanelOperations.DiscardShelvedChanges(
+                    mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null));
+            Assert.Empty(mGuiMessage.Questions);
+            Assert.Equal(new[] { "Hide" }, notification.Calls);
+
+            PlasticGuiConfig.InitAsDefaultInMemory();
         }
 
         ChangesetInfo BuildShelve(long shelveId)
