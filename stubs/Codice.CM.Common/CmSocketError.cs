@@ -1,4 +1,4 @@
-// Stand-in for CmSocketError of the client core (Codice.CM.Common): tells connection failures from other errors.
+// Stand-in for CmSocketError of the client core (Codice.CM.Common): tells whether an error comes from a lost connection to a server.
 using System;
 using System.Net.Sockets;
 
@@ -13,7 +13,6 @@ namespace Codice.CM.Common
                 if (current is SocketException)
                     return true;
             }
-
             return false;
         }
     }

@@ -11,9 +11,9 @@ namespace Codice.CM.Common
 
         public string ClientPath { get; set; }
 
-        public bool IsTemporary { get; set; }
-
         public bool IsDynamic { get; set; }
+
+        public bool IsTemporary { get; set; }
 
         public WorkspaceInfo(string name, string clientPath)
         {

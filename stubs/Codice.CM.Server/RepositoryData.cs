@@ -211,7 +211,7 @@ namespace Codice.CM.Server
                     case "label":
                         return new List<RepObjectInfo>(mLabels);
                     case "shelve":
-                        return new List<RepObjectInfo>(mShelves);
+                        return mShelves.ConvertAll(shelve => (RepObjectInfo)shelve.Info);
                     case "attributetype":
                         return new List<RepObjectInfo>(mAttributes);
                 }
@@ -238,7 +238,7 @@ namespace Codice.CM.Server
         {
             lock (mLock)
             {
-                ChangesetInfo shelve = mShelves.Find(candidate => candidate.ChangesetId == changesetId);
+                ShelveData shelve = mShelves.Find(candidate => candidate.Info.ChangesetId == changesetId);
                 if (shelve != null)
                 {
                     mShelves.Remove(shelve);
@@ -448,10 +448,10 @@ namespace Codice.CM.Server
         readonly List<BranchInfo> mBranches = new List<BranchInfo>();
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
-        readonly List<ChangesetInfo> mShelves = new List<ChangesetInfo>();
+        readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
+        readonly List<ShelveData> mShelves = new List<ShelveData>();
         readonly List<AttributeInfo> mAttributes = new List<AttributeInfo>();
         readonly List<AttributeRealizationInfo> mAttributeRealizations = new List<AttributeRealizationInfo>();
-        readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
         readonly object mLock = new object();
     }
 }

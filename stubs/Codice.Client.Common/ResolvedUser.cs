@@ -11,9 +11,9 @@ namespace Codice.Client.Common
             Name = name;
         }
 
-        public SEID User { get { return Seid; } }
-
         public readonly SEID Seid;
         public readonly string Name;
+
+        public SEID User { get { return Seid; } }
     }
 }

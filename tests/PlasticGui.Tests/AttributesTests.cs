@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.Attributes;
@@ -28,7 +29,7 @@ namespace PlasticGui.Tests
 
             operations.DeleteAttribute(new List<RepositorySpec> { mRepSpec }, new List<AttributeInfo> { state });
             Assert.Empty(Plastic.API.FindAttributeTypes(mRepSpec));
-            Assert.Equal(3, window.Calls.FindAll(call => call == "RefreshView").Count);
+            Assert.Equal(3, window.CallsTo("RefreshView").Count);
 
             mGuiMessage.Answer = Codice.Client.Common.GuiMessage.GuiMessageResponseButton.Negative;
             operations.CreateAttribute(Confirmed(new AttributeData(mRepSpec, null, "priority", string.Empty)));
@@ -48,7 +49,7 @@ namespace PlasticGui.Tests
             ApplyAttributeDialogOperations.GetValuesForAttribute(
                 mRepSpec, "status", CallRecorder.Create<IProgressControls>(out _),
                 CallRecorder.Create<ApplyAttributeDialogOperations.IApplyAttributeDialog>(out dialog));
-            Assert.Equal(new[] { "open", "in review" }, (IList)dialog.LastArguments["FillValues"][0]);
+            Assert.Equal(new[] { "open", "in review" }, (IList)dialog.CallsTo("FillValues").Last()[0]);
 
             CallRecorder panel;
             AttributesPanelOperations.IAttributesPanel attributesPanel =
@@ -59,7 +60,7 @@ namespace PlasticGui.Tests
                 mRepSpec, main.Id, apply, CallRecorder.Create<IProgressControls>(out _), attributesPanel);
 
             AttributeRealizationInfo value = Assert.Single(
-                (AttributeRealizationInfo[])panel.LastArguments["Fill"][0]);
+                (AttributeRealizationInfo[])panel.CallsTo("Fill").Last()[0]);
             Assert.Equal("open", value.Value);
 
             AttributePanelOperations.ChangeAttributeValue(

@@ -4,9 +4,12 @@ using System.Reflection;
 
 namespace PlasticGui.Tests
 {
-    // Stands in for the window's parts (panels, dialogs, launchers) the operations talk back to: keeps every call.
+    // A view interface handed in by a test: records every call and answers with the values the test set.
     public class CallRecorder : DispatchProxy
     {
+        public readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
+        public readonly Dictionary<string, object> Answers = new Dictionary<string, object>();
+
         public static T Create<T>(out CallRecorder recorder)
         {
             T result = Create<T, CallRecorder>();
@@ -14,18 +17,22 @@ namespace PlasticGui.Tests
             return result;
         }
 
-        public readonly List<string> Calls = new List<string>();
-        public readonly Dictionary<string, object[]> LastArguments = new Dictionary<string, object[]>();
+        public List<object[]> CallsTo(string method)
+        {
+            return Calls.FindAll(call => call.Key == method).ConvertAll(call => call.Value);
+        }
 
         protected override object Invoke(MethodInfo targetMethod, object[] args)
         {
-            Calls.Add(targetMethod.Name);
-            LastArguments[targetMethod.Name] = args;
+            Calls.Add(new KeyValuePair<string, object[]>(targetMethod.Name, args));
 
-            if (targetMethod.ReturnType == typeof(void) || !targetMethod.ReturnType.IsValueType)
-                return null;
+            object answer;
+            if (Answers.TryGetValue(targetMethod.Name, out answer))
+                return answer;
 
-            return Activator.CreateInstance(targetMethod.ReturnType);
+            Type returnType = targetMethod.ReturnType;
+            return returnType.IsValueType && returnType != typeof(void) ?
+                Activator.CreateInstance(returnType) : null;
         }
     }
 }

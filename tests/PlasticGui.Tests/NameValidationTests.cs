@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
@@ -72,10 +73,10 @@ namespace PlasticGui.Tests
             Dialog dialog = new Dialog();
             validation(dialog);
 
-            if (dialog.CloserCalls.Calls.Contains("CloseDialog"))
+            if (dialog.CloserCalls.CallsTo("CloseDialog").Count > 0)
                 return null;
 
-            return (string)dialog.ProgressCalls.LastArguments["ShowError"][0];
+            return (string)dialog.ProgressCalls.CallsTo("ShowError").Last()[0];
         }
 
         class Dialog

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Codice.Client.Common;
 using Codice.CM.Common;
@@ -24,7 +25,7 @@ namespace PlasticGui.Tests
                 CallRecorder.Create<IMergeViewLauncher>(out launcher),
                 CallRecorder.Create<IProgressOperationHandler>(out _));
 
-            object[] arguments = launcher.LastArguments["MergeFrom"];
+            object[] arguments = launcher.CallsTo("MergeFrom").Last();
             Assert.Same(shelve, arguments[1]);
             Assert.Equal(EnumMergeType.ChangesetCherryPick, arguments[2]);
         }
@@ -71,7 +72,7 @@ namespace PlasticGui.Tests
                 mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null);
 
             Assert.Empty(notification.Calls);
-            Assert.Equal(new[] { "Disable", "Enable" }, updater.Calls);
+            Assert.Equal(new[] { "Disable", "Enable" }, updater.Calls.ConvertAll(call => call.Key));
             Assert.False(PlasticGuiConfig.Get().Configuration.AskForConfirmationToDiscardShelve);
 
             mGuiMessage.Questions.Clear();
@@ -79,7 +80,7 @@ namespace PlasticGui.Tests
                 ShelvedChangesNotificationPanelOperations.DiscardShelvedChanges(
                     mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null));
             Assert.Empty(mGuiMessage.Questions);
-            Assert.Equal(new[] { "Hide" }, notification.Calls);
+            Assert.Equal(new[] { "Hide" }, notification.Calls.ConvertAll(call => call.Key));
 
             PlasticGuiConfig.InitAsDefaultInMemory();
         }

@@ -1,6 +1,6 @@
 using Codice.CM.Common;
 
-namespace PlasticGui.WorkspaceWindow.Merge
+namespace PlasticGui.WorkspaceWindow
 {
     public interface IMergeViewLauncher
     {
