@@ -13,6 +13,8 @@ namespace Codice.CM.Common
 
         public DateTime LocalTimeStamp { get; set; }
 
+        public DateTime UtcTimeStamp { get { return LocalTimeStamp.ToUniversalTime(); } }
+
         public string Comment { get; set; }
 
         public RepId RepId;

@@ -190,6 +190,36 @@ namespace Codice.CM.Server
             }
         }
 
+        public List<ChangesetInfo> GetBranchChangesets(long branchId)
+        {
+            lock (mLock)
+            {
+                return mChangesets.FindAll(cset => cset.BranchId == branchId);
+            }
+        }
+
+        // A replicated changeset keeps its GUID, comment, owner and tree; its branch is created
+        // (with the same GUID) when missing.
+        public void ImportChangeset(BranchInfo sourceBranch, ChangesetInfo changeset, ChangesetTree tree)
+        {
+            lock (mLock)
+            {
+                if (GetChangeset(changeset.GUID) != null)
+                    return;
+
+                BranchInfo branch = GetBranch(sourceBranch.GUID) ?? FindBranch(sourceBranch.Name);
+                if (branch == null)
+                {
+                    branch = NewBranch(sourceBranch.Name, -1, -1, sourceBranch.Comment, sourceBranch.Owner.Data);
+                    branch.GUID = sourceBranch.GUID;
+                }
+
+                ChangesetInfo imported = NewChangeset(
+                    branch, branch.Changeset, changeset.Comment, changeset.Owner.Data, tree);
+                imported.GUID = changeset.GUID;
+            }
+        }
+
         public bool IsBranchEmpty(long branchId)
         {
             lock (mLock)

@@ -7,10 +7,14 @@ namespace Codice.CM.Client.Differences.Merge
     public static class FileMerge
     {
         // Each group of source and destination blocks whose base lines overlap is a conflict
-        // (with bIncludeNonConflicts, the blocks that only one side changed are conflicts too).
+        // (Contents); a block only one side changed is a conflict without conflicting lines. With
+        // inverseFileMerge the source blocks are taken as the destination ones and the other way round.
         public static ConflictCollection GenerateConflictsFromBoth(
-            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks, bool bIncludeNonConflicts)
+            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks, bool inverseFileMerge)
         {
+            if (inverseFileMerge)
+                return GenerateConflictsFromBoth(dstBlocks, srcBlocks, false);
+
             ConflictCollection result = new ConflictCollection();
             List<DifferencesBlock> pendingDst = new List<DifferencesBlock>(dstBlocks);
 
@@ -19,30 +23,66 @@ namespace Codice.CM.Client.Differences.Merge
                 List<DifferencesBlock> overlapping = pendingDst.FindAll(dst => Overlap(src, dst));
                 pendingDst.RemoveAll(overlapping.Contains);
 
-                if (overlapping.Count == 0 && !bIncludeNonConflicts)
-                    continue;
-
                 result.Conflicts.Add(new FileConflict {
-                    Type = FileConflictTypes.Contents,
+                    Type = overlapping.Count == 0 ? FileConflictTypes.NoSrcNoDstConflictLines : FileConflictTypes.Contents,
                     SrcDifferencesBlocks = new List<DifferencesBlock> { src },
                     DstDifferencesBlocks = overlapping });
             }
 
-            if (bIncludeNonConflicts)
-                foreach (DifferencesBlock dst in pendingDst)
-                    result.Conflicts.Add(new FileConflict {
-                        Type = FileConflictTypes.Contents,
-                        SrcDifferencesBlocks = new List<DifferencesBlock>(),
-                        DstDifferencesBlocks = new List<DifferencesBlock> { dst } });
+            foreach (DifferencesBlock dst in pendingDst)
+                result.Conflicts.Add(new FileConflict {
+                    Type = FileConflictTypes.NoSrcNoDstConflictLines,
+                    SrcDifferencesBlocks = new List<DifferencesBlock>(),
+                    DstDifferencesBlocks = new List<DifferencesBlock> { dst } });
 
+            result.Conflicts.Sort(new ByBasePosition());
             return result;
         }
 
+        public static ConflictCollection GenerateConflictsFromOne(
+            List<DifferencesBlock> blocks, bool isSourceContributor)
+        {
+            List<DifferencesBlock> none = new List<DifferencesBlock>();
+            return GenerateConflictsFromBoth(blocks, none, !isSourceContributor);
+        }
+
+        // Every changed block is a conflict of the merge; the ones both contributors changed need
+        // the user (Manual).
+        public static ConflictCollection GenerateFileMerge(
+            List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks,
+            MergeResolutionType resolutionType, bool bSplitConflictBlock)
+        {
+            ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, false);
+            foreach (FileConflict conflict in result.Conflicts)
+            {
+                if (conflict.Type == FileConflictTypes.Contents)
+                    conflict.Type = FileConflictTypes.Manual;
+            }
+            return result;
+        }
+
+        class ByBasePosition : System.Collections.IComparer
+        {
+            public int Compare(object x, object y)
+            {
+                return ((FileConflict)x).GetConflictPreviousPosition().CompareTo(
+                    ((FileConflict)y).GetConflictPreviousPosition());
+            }
+        }
+
+        // Base lines are taken as gaps from 0: a block covers the gaps of its lines, an empty one
+        // the gap it comes after; blocks touching an empty one overlap it.
         static bool Overlap(DifferencesBlock a, DifferencesBlock b)
         {
-            int aEnd = System.Math.Max(a.EndBasePosition, a.InitialBasePosition);
-            int bEnd = System.Math.Max(b.EndBasePosition, b.InitialBasePosition);
-            return a.InitialBasePosition <= bEnd && b.InitialBasePosition <= aEnd;
+            int aLow = a.GetBaseLinesBefore();
+            int aHigh = System.Math.Max(a.EndBasePosition, aLow);
+            int bLow = b.GetBaseLinesBefore();
+            int bHigh = System.Math.Max(b.EndBasePosition, bLow);
+
+            if (aLow == aHigh || bLow == bHigh)
+                return aLow <= bHigh && bLow <= aHigh;
+
+            return aLow < bHigh && bLow < aHigh;
         }
     }
 }
