@@ -65,7 +65,7 @@ namespace Codice.CM.Server
             foreach (RepObjectInfo repObject in mRepository.GetObjects(objectType))
             {
                 if (condition(repObject))
-                    result.Add(repObject);
+                    result.Add(WithBranch(repObject));
             }
             return result;
         }
@@ -255,6 +255,48 @@ namespace Codice.CM.Server
                 result = result.Substring(0, result.Length - 1);
 
             return result == "marker" ? "label" : result;
+        }
+
+        // Changesets and labels come back with the branch they are on, as the server answers queries.
+        RepObjectInfo WithBranch(RepObjectInfo repObject)
+        {
+            if (repObject is MarkerInfo)
+            {
+                MarkerInfo label = (MarkerInfo)repObject;
+                BranchInfo branch = mRepository.GetBranch(mRepository.GetChangeset(label.Changeset).BranchId);
+
+                MarkerExtendedInfo result = new MarkerExtendedInfo();
+                CopyRepObject(label, result);
+                result.Name = label.Name;
+                result.Changeset = label.Changeset;
+                result.BranchId = branch.Id;
+                result.BranchName = branch.Name;
+                return result;
+            }
+
+            ChangesetInfo changeset = repObject as ChangesetInfo;
+            if (changeset != null && changeset.ChangesetId >= 0)
+            {
+                ChangesetExtendedInfo result = new ChangesetExtendedInfo();
+                CopyRepObject(changeset, result);
+                result.ChangesetId = changeset.ChangesetId;
+                result.BranchId = changeset.BranchId;
+                result.ParentId = changeset.ParentId;
+                result.BranchName = mRepository.GetBranch(changeset.BranchId).Name;
+                return result;
+            }
+
+            return repObject;
+        }
+
+        static void CopyRepObject(RepObjectInfo source, RepObjectInfo destination)
+        {
+            destination.Id = source.Id;
+            destination.GUID = source.GUID;
+            destination.Owner = source.Owner;
+            destination.LocalTimeStamp = source.LocalTimeStamp;
+            destination.Comment = source.Comment;
+            destination.RepId = source.RepId;
         }
 
         static EnumQueryObjectType GetQueryObjectType(string objectType)

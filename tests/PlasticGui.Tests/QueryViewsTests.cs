@@ -44,6 +44,30 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void LabelsAndChangesetsOfAQueryShowTheirBranch()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            Plastic.API.MkLabel(mRepSpec, "BL002", main.Changeset, string.Empty);
+            Plastic.API.MkLabel(mRepSpec, "BL001", main.Changeset, string.Empty);
+
+            string nameColumn = PlasticLocalization.GetString(PlasticLocalization.Name.NameColumn);
+            string branchColumn = PlasticLocalization.GetString(PlasticLocalization.Name.BranchColumn);
+
+            ViewQueryResult labels = new ViewQueryResult(Plastic.API.FindQuery(mWkInfo, QueryConstants.LabelsQuery));
+            labels.Sort(nameColumn, true);
+            Assert.Equal(
+                new[] { "BL001", "BL002" },
+                labels.GetObjects().ConvertAll(label => ((MarkerInfo)label).Name).ToArray());
+
+            ViewQueryResult changesets = new ViewQueryResult(
+                Plastic.API.FindQuery(mWkInfo, QueryConstants.ChangesetsQuery));
+            changesets.ApplyFilter(new Filter("branch:/main"), new List<string> { branchColumn });
+            Assert.Equal(1, changesets.Count());
+            changesets.ApplyFilter(new Filter("branch:/main/task"), new List<string> { branchColumn });
+            Assert.Equal(0, changesets.Count());
+        }
+
+        [Fact]
         public void StoredQueriesAreKeptPerWorkspaceAndView()
         {
             ViewQueryStorer.Get(mWkInfo).AddQuery(ViewType.BranchesView, " find branch where owner = 'me' ");
