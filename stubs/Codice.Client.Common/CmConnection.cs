@@ -49,7 +49,7 @@ namespace Codice.Client.Common
 
         public IMarkerHandler GetMarkerHandler(string server)
         {
-            throw new NotSupportedException("GetMarkerHandler is not stood in");
+            return new MarkerHandler(server);
         }
 
         public IItemHandler GetItemHandler(string server)
@@ -84,7 +84,7 @@ namespace Codice.Client.Common
 
         public IAttributeHandler GetAttributeHandler(string server)
         {
-            throw new NotSupportedException("GetAttributeHandler is not stood in");
+            return new AttributeHandler(server);
         }
 
         public ICloudDriveWorkspaceHandler GetCloudDriveWorkspaceHandler()

@@ -246,7 +246,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.Conversation
 
         static string GetBranchName(RepositorySpec repSpec, long branchId)
         {
-            return GetShorten.BranchName(
+            return GetShorten.BranchNameFromString(
                 BranchInfoCache.GetProtectedBranchName(repSpec, branchId));
         }
 

@@ -13,7 +13,7 @@ namespace MergetoolGui.Merge
             }
             catch (System.Exception ex)
             {
-                Codice.Client.Common.ExceptionsHandler.
+                Codice.Client.Common.Threading.ExceptionsHandler.
                     DisplayException(ex);
                 return false;
             }
