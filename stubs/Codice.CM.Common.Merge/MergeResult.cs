@@ -4,5 +4,6 @@ namespace Codice.CM.Common.Merge
     public class MergeResult
     {
         public long[] AncestorCsetIds;
+        public MergeTreeResult ResultConflicts;
     }
 }

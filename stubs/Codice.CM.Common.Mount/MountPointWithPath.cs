@@ -13,5 +13,7 @@ namespace Codice.CM.Common.Mount
         }
 
         public MountPoint Mount;
+
+        public bool IsRoot = true;
     }
 }

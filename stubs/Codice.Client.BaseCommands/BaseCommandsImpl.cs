@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Selectors;
 using Codice.CM.Common.Update.Partial;
@@ -356,7 +357,43 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientDiff> DiffChangeset(RepositoryInfo repInfo, long srcCsetId, long dstCsetId)
         {
-            throw new NotSupportedException("DiffChangeset is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            Dictionary<string, RevisionInfo> srcTree = repository.GetTree(srcCsetId).GetRevisionsByPath();
+            Dictionary<string, RevisionInfo> dstTree = repository.GetTree(dstCsetId).GetRevisionsByPath();
+
+            MountPointWithPath mount = new MountPointWithPath();
+            mount.RepSpec = repInfo.GetRepSpec();
+
+            List<ClientDiff> result = new List<ClientDiff>();
+            foreach (KeyValuePair<string, RevisionInfo> dst in dstTree)
+            {
+                RevisionInfo src;
+                srcTree.TryGetValue(dst.Key, out src);
+
+                if (src != null && src.Id == dst.Value.Id)
+                    continue;
+
+                result.Add(NewClientDiff(mount, dst.Key, dst.Value, src, src == null ?
+                    Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed));
+            }
+
+            foreach (KeyValuePair<string, RevisionInfo> src in srcTree)
+            {
+                if (!dstTree.ContainsKey(src.Key))
+                    result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed));
+            }
+
+            return result;
+        }
+
+        static ClientDiff NewClientDiff(
+            MountPointWithPath mount, string path, RevisionInfo revInfo, RevisionInfo baseRevInfo,
+            Difference.DiffNodeStatus status)
+        {
+            ClientDiff result = new ClientDiff();
+            result.Mount = mount;
+            result.Diff = new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0);
+            return result;
         }
 
         public List<ClientDiff> DiffChangesetWithoutMergeTracking(RepositoryInfo repInfo, long baseCsetId, long csetId)

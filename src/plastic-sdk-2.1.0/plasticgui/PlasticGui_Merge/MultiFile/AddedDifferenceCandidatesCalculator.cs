@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 using Codice.CM.Common.Merge;
+using Difference = Codice.CM.Common.Merge.Difference;
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 using Codice.Tree;
 using Codice.Utils;
 

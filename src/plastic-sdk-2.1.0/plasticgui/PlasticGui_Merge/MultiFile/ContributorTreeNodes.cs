@@ -3,6 +3,7 @@ using System.Text;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
+using Difference = Codice.CM.Common.Merge.Difference;
 using Codice.CM.SemanticMerge;
 using Codice.Tree;
 

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 
 using Codice.CM.Common.Merge;
+using ChangeDeleteConflict = Codice.CM.Common.Merge.ChangeDeleteConflict;
 using Codice.CM.Common.Serialization;
 using Codice.Tree;
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 using Codice.Utils;
 
 namespace PlasticGui.WorkspaceWindow.Merge.MultiFile

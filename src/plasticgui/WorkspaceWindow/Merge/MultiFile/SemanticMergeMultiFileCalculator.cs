@@ -2,10 +2,12 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
+using Difference = Codice.CM.Common.Merge.Difference;
+using DiffChanged = Codice.CM.Common.Merge.DiffChanged;
 using Codice.CM.Common.Serialization;
 using Codice.CM.SemanticMerge;
 using Codice.CM.SemanticMerge.MultiFile;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 
 using Codice.LogWrapper;
 using Codice.Tree;

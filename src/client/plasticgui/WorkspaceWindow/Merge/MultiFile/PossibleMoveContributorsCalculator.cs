@@ -4,6 +4,8 @@ using System.Text;
 using Codice.CM.Client.Differences;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
+using Difference = Codice.CM.Common.Merge.Difference;
+using DiffMoved = Codice.CM.Common.Merge.DiffMoved;
 using Codice.CM.Common.Serialization;
 using Codice.CM.SemanticMerge;
 using Codice.CM.SemanticMerge.MultiFile;

@@ -1,4 +1,6 @@
 using Codice.CM.Common.Merge;
+using Difference = Codice.CM.Common.Merge.Difference;
+using DiffMoved = Codice.CM.Common.Merge.DiffMoved;
 using Codice.CM.SemanticMerge;
 
 namespace PlasticGui.WorkspaceWindow.Merge.MultiFile
@@ -39,7 +41,7 @@ namespace PlasticGui.WorkspaceWindow.Merge.MultiFile
         {
             LanguageInfo languageInfo = LanguageInfo.GetLanguageInfo(path);
 
-            return languageInfo.Language != Codice.Tree.Language.Unknown;
+            return languageInfo.Language != Codice.Tree.Language.Unsupported;
         }
     }
 }

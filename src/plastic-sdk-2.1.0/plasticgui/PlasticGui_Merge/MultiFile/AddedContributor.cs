@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.Merge.MultiFile
+{
+    public enum AddedContributor
+    {
+        Src,
+        Dst
+    }
+}

@@ -1,0 +1,9 @@
+using Codice.CM.Common;
+
+namespace PlasticGui.WorkspaceWindow.Merge.MultiFile
+{
+    public interface IGetRevisionContent
+    {
+        void WriteToTemporaryFile(RevisionInfo revInfo, string tmpFile);
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for MergeTreeResult of the client core (Codice.CM.Common.Merge): the conflicts and changes a merge found.
+using System.Collections.Generic;
+
+namespace Codice.CM.Common.Merge
+{
+    public class MergeTreeResult
+    {
+        public MergeConflictArray FileConflicts = new MergeConflictArray();
+        public MergeConflictArray DeleteChangeConflicts = new MergeConflictArray();
+        public MergeConflictArray ChangeDeleteConflicts = new MergeConflictArray();
+        public MergeConflictArray FilesModifiedOnSource = new MergeConflictArray();
+        public List<DiffChanged> AddsToApply = new List<DiffChanged>();
+    }
+}
