@@ -1,7 +1,10 @@
 // Stand-in for BaseRevSpec of the client core (Codice.CM.Common), which is not part of this project.
 namespace Codice.CM.Common
 {
-    public class BaseRevSpec
+    public class BaseRevSpec : ObjectSpec
     {
+        public long revisionId;
+
+        public RepositorySpec repSpec;
     }
 }

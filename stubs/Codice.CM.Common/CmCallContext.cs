@@ -14,6 +14,11 @@ namespace Codice.CM.Common
                 return mContext.Value;
             }
 
+            public void Clean()
+            {
+                mContext.Value = new CmCallContext();
+            }
+
             readonly ThreadLocal<CmCallContext> mContext =
                 new ThreadLocal<CmCallContext>(() => new CmCallContext());
         }

@@ -3,7 +3,7 @@ namespace Codice.CM.Common
 {
     public class ObjectInfo
     {
-        public long Id;
-        public SEID Owner;
+        public long Id { get; set; }
+        public SEID Owner { get; set; }
     }
 }

@@ -3,13 +3,9 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class RepObjectInfo
+    public class RepObjectInfo : ObjectInfo
     {
-        public long Id { get; set; }
-
         public Guid GUID { get; set; }
-
-        public SEID Owner { get; set; }
 
         public DateTime LocalTimeStamp { get; set; }
 

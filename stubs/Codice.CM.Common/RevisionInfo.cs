@@ -23,5 +23,7 @@ namespace Codice.CM.Common
         }
 
         public long Size;
+
+        public string Hash;
     }
 }

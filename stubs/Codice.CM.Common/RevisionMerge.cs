@@ -3,5 +3,7 @@ namespace Codice.CM.Common
 {
     public class RevisionMerge
     {
+        public long SrcRevId;
+        public long DstRevId;
     }
 }

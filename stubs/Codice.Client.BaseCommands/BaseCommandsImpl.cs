@@ -211,12 +211,16 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceTreeNode GetWorkspaceTreeNodeFromPath(WorkspaceInfo wkInfo, string path)
         {
+            if (!System.IO.Path.GetFullPath(path).StartsWith(
+                    System.IO.Path.GetFullPath(wkInfo.ClientPath) + System.IO.Path.DirectorySeparatorChar))
+                return null;
+
             throw new NotSupportedException("GetWorkspaceTreeNodeFromPath is not stood in");
         }
 
         public IList<RevisionMerge> GetRevisionMerges(string serverName, RepId repId, long objId, ObjectType type, MergeChangeType changeType)
         {
-            throw new NotSupportedException("GetRevisionMerges is not stood in");
+            return new List<RevisionMerge>();
         }
 
         public void MoveChangeset(RepositoryInfo repInfo, ChangesetInfo csetInfo, BranchInfo brInfo)
@@ -462,7 +466,35 @@ namespace Codice.Client.BaseCommands
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
         {
-            throw new NotSupportedException("GetRevisionHistory is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            ItemHistory result = new ItemHistory();
+            HashSet<long> added = new HashSet<long>();
+
+            foreach (ChangesetInfo changeset in repository.GetObjects("changeset"))
+            {
+                foreach (RevisionInfo revInfo in repository.GetTree(changeset.ChangesetId).GetRevisionsByPath().Values)
+                {
+                    if (revInfo.ItemId != itemId || !added.Add(revInfo.Id))
+                        continue;
+
+                    HistoryRevision revision = new HistoryRevision();
+                    revision.RepId = revInfo.RepId;
+                    revision.Id = revInfo.Id;
+                    revision.BranchId = revInfo.BranchId;
+                    revision.ChangeSet = revInfo.Changeset;
+                    revision.Comment = repository.GetChangeset(revInfo.Changeset).Comment;
+                    revision.Owner = revInfo.Owner;
+                    revision.ParentRevisionId = revInfo.ParentId;
+                    revision.Type = revInfo.Type;
+                    revision.UtcTimeStamp = revInfo.UtcTimeStamp;
+                    revision.Hash = revInfo.Hash;
+                    revision.Size = revInfo.Size;
+                    result.Revisions.Add(revision);
+                    result.Branches[revInfo.BranchId] = repository.GetBranch(revInfo.BranchId);
+                }
+            }
+
+            return result;
         }
 
         public void Revert(string path, WorkspaceInfo wkInfo, RevisionInfo revInfo, RevisionInfo revToGet, string revisionSpec)

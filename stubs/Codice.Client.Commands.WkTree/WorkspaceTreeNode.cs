@@ -7,6 +7,10 @@ namespace Codice.Client.Commands.WkTree
     {
         public RevisionInfo RevInfo;
 
+        public RepositorySpec RepSpec;
+
+        public LocalInfo LocalInfo;
+
         public bool HasChildren;
     }
 }

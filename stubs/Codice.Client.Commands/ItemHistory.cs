@@ -7,6 +7,8 @@ namespace Codice.Client.Commands
 {
     public class ItemHistory
     {
-        public IEnumerable<HistoryRevision> Revisions;
+        public List<HistoryRevision> Revisions = new List<HistoryRevision>();
+
+        public Dictionary<long, BranchInfo> Branches = new Dictionary<long, BranchInfo>();
     }
 }

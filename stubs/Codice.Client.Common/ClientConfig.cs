@@ -37,6 +37,13 @@ namespace Codice.Client.Common
             return string.IsNullOrEmpty(server) ? DEFAULT_SERVER : server;
         }
 
+        public int GetDownloadPoolSize()
+        {
+            int result;
+            return int.TryParse(ConfigurationManager.GetEntry(CLIENT_CONF, "DownloadPoolSize"), out result) ?
+                result : Environment.ProcessorCount;
+        }
+
         public UserAction GetPendingChangesOnSwitchAction()
         {
             throw new NotSupportedException("GetPendingChangesOnSwitchAction is not stood in");

@@ -52,6 +52,11 @@ namespace Codice.Client.Common
             return new MarkerHandler(server);
         }
 
+        public void InitCallContextWithDefaultUser()
+        {
+            CmCallContext.Current.Clean();
+        }
+
         public IItemHandler GetItemHandler(string server)
         {
             return new ItemHandler(server);

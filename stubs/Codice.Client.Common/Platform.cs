@@ -11,6 +11,11 @@ namespace Codice.Client.Common
             return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
         }
 
+        public static string GetPath(string path)
+        {
+            return Path.GetFullPath(path);
+        }
+
         public static bool IsSymlink(string path)
         {
             FileInfo info = new FileInfo(path);

@@ -17,7 +17,15 @@ namespace Codice.Client.Common
 
         public BaseRevSpec GenRevSpec(bool bIsServerSpec, string revSpec, IUnityOrgResolver unityOrgResolver)
         {
-            throw new NotSupportedException("GenRevSpec is not stood in");
+            const string REVID = "revid:";
+            int repSeparator = revSpec.IndexOf('@');
+            if (!revSpec.StartsWith(REVID) || repSeparator < 0)
+                throw new NotSupportedException(string.Format("The revision spec '{0}' is not stood in", revSpec));
+
+            BaseRevSpec result = new BaseRevSpec();
+            result.revisionId = long.Parse(revSpec.Substring(REVID.Length, repSeparator - REVID.Length));
+            result.repSpec = GenRepositorySpec(bIsServerSpec, revSpec.Substring(repSeparator + 1), unityOrgResolver);
+            return result;
         }
 
         public AttributeSpec GenAttributeSpec(bool bIsServerSpec, string attrName, IUnityOrgResolver unityOrgResolver)

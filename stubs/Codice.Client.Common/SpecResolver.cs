@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -10,7 +11,13 @@ namespace Codice.Client.Common
     {
         public ObjectInfo GetObjectInfoFromSpec(ObjectSpec objectSpec)
         {
-            throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");
+            BaseRevSpec revSpec = objectSpec as BaseRevSpec;
+            if (revSpec == null)
+                throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");
+
+            RevisionInfo result = RepositoryServer.Get().GetRepository(
+                revSpec.repSpec.Server, revSpec.repSpec.Name).FindRevision(revSpec.revisionId);
+            return result == null ? null : RevisionInfoCloner.CloneRevision(result);
         }
 
         public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> revSpecs)

@@ -33,6 +33,11 @@ namespace Codice.Client.Common
             return result;
         }
 
+        public string GetNameFromSeidOnDefaultServer(SEID seid)
+        {
+            return RepositoryServer.Get().GetUserName(seid);
+        }
+
         public string GetNameFromSeidOnServer(string server, SEID seid)
         {
             return RepositoryServer.Get().GetUserName(seid);

@@ -11,5 +11,12 @@ namespace Codice.Utils
             result.IsBackground = true;
             return result;
         }
+
+        public static Thread CreateNewThread(ThreadStart start, string name)
+        {
+            Thread result = CreateNewThread(start);
+            result.Name = name;
+            return result;
+        }
     }
 }

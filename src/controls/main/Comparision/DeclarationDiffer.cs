@@ -7,9 +7,8 @@ using log4net;
 using Codice.Utils;
 using Codice.CM.Common;
 using Codice.CM.SemanticMerge;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 using Codice.Tree;
-using Codice.DiffUtil;
 
 namespace PlasticGui.WorkspaceWindow.MethodHistory
 {

@@ -5,7 +5,6 @@ using Codice.CM.Common;
 
 using Codice.Client.BaseCommands;
 
-using PlasticGui.WorkspaceWindow.PendingChanges.Diff;
 
 namespace PlasticGui.WorkspaceWindow.MethodHistory
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Codice.Client.Common;
 
-using Codice.CM.Client.SemanticViews.Diff;
 using Codice.CM.Common;
 using Codice.CM.SemanticMerge;
 
@@ -32,10 +31,8 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
 
             result.Name = declarationName;
             result.Identifier = declaration.Identifier;
-            result.Start.Line = declaration.LocationSpan.StartLine;
-            result.Start.Column = declaration.LocationSpan.StartColumn;
-            result.End.Line = declaration.LocationSpan.EndLine;
-            result.End.Column = declaration.LocationSpan.EndColumn;
+            result.Start = new Location(declaration.LocationSpan.StartLine, declaration.LocationSpan.StartColumn);
+            result.End = new Location(declaration.LocationSpan.EndLine, declaration.LocationSpan.EndColumn);
             result.Text = declaration.GetText();
 
             return result;

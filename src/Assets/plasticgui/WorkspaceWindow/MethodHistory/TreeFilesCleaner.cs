@@ -2,6 +2,8 @@ using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
+using Codice.Client.Common;
+using Codice.Utils;
 
 namespace PlasticGui.WorkspaceWindow.MethodHistory
 {
