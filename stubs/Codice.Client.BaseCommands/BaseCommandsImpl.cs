@@ -620,7 +620,7 @@ namespace Codice.Client.BaseCommands
 
         public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string localPath, string comparisonMethod, string encoding)
         {
-            throw new NotSupportedException("AnnotateWithExtendedInfo is not stood in");
+            return AnnotateCmdImpl.Annotate(repSpec, revInfo, localPath);
         }
 
         public void SetAttribute(RepositoryInfo repInfo, long attId, long objId, string attributeValue)

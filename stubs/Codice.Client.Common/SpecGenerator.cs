@@ -18,6 +18,7 @@ namespace Codice.Client.Common
         public BaseRevSpec GenRevSpec(bool bIsServerSpec, string revSpec, IUnityOrgResolver unityOrgResolver)
         {
             const string REVID = "revid:";
+            revSpec = revSpec.Replace("rev:revid:", REVID).Replace("@rep:", "@");
             int repSeparator = revSpec.IndexOf('@');
             if (!revSpec.StartsWith(REVID) || repSeparator < 0)
                 throw new NotSupportedException(string.Format("The revision spec '{0}' is not stood in", revSpec));

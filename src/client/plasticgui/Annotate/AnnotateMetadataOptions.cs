@@ -1,5 +1,4 @@
 using Codice.Client.Commands;
-using Codice.Client.Common.Checkin;
 using Codice.CM.Client.Gui;
 
 namespace PlasticGui.WorkspaceWindow.Annotate
