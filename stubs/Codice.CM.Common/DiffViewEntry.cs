@@ -19,6 +19,11 @@ namespace Codice.CM.Common
 
         public CodeReviewData Right;
 
+        public bool HasAnyXlinkEntry()
+        {
+            return Difference is DiffXlinkChanged;
+        }
+
         public bool IsXlinkChangedEntry()
         {
             throw new NotSupportedException("IsXlinkChangedEntry is not stood in");

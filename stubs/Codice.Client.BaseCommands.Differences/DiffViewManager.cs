@@ -5,6 +5,7 @@ using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Common;
 using Codice.Client.Commands;
+using Codice.Client.Common;
 
 namespace Codice.Client.BaseCommands.Differences
 {
@@ -40,6 +41,23 @@ namespace Codice.Client.BaseCommands.Differences
         public string GetRevisionData(CodeReviewData reviewData, string path)
         {
             throw new NotSupportedException("GetRevisionData is not stood in");
+        }
+
+        public string GetLeftRevisionData(DiffViewEntry entry)
+        {
+            return WriteRevisionData(entry.Left, entry.Path);
+        }
+
+        public string GetRightRevisionData(DiffViewEntry entry)
+        {
+            return WriteRevisionData(entry.Right, entry.Path);
+        }
+
+        static string WriteRevisionData(CodeReviewData reviewData, string path)
+        {
+            string result = BaseServices.GetTmpFilePathWithExtension(System.IO.Path.GetExtension(path));
+            new BaseCommandsImpl().GetRevisionDataToFile(reviewData.RepositorySpec, reviewData.Revision, result);
+            return result;
         }
 
         public ChildItem[] GetChildren(RepositorySpec repositorySpec, RevisionInfo revision)

@@ -20,7 +20,7 @@ namespace PlasticGui.WorkspaceWindow.FindInFiles
 
             return new TextFile(
                 leftData,
-                Codice.CM.Client.Differences.ComparisonMethodTypes.Equal,
+                Codice.CM.Client.Differences.ComparisonMethodTypes.RecognizeAll,
                 BaseServices.CalcFileEncoding(leftData, GetDefaultEncoding()));
         }
 
@@ -30,7 +30,7 @@ namespace PlasticGui.WorkspaceWindow.FindInFiles
 
             return new TextFile(
                 rightData,
-                Codice.CM.Client.Differences.ComparisonMethodTypes.Equal,
+                Codice.CM.Client.Differences.ComparisonMethodTypes.RecognizeAll,
                 BaseServices.CalcFileEncoding(rightData, GetDefaultEncoding()));
         }
 

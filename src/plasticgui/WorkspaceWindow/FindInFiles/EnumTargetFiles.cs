@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.FindInFiles
+{
+    public enum EnumTargetFiles
+    {
+        All,
+        Visible,
+        Current
+    }
+}

@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.FindInFiles
+{
+    public enum FindResultType
+    {
+        FoundOnSource,
+        FoundOnDestination
+    }
+}
