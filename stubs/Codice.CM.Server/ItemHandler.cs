@@ -57,7 +57,11 @@ namespace Codice.CM.Server
 
         public void UpdateObject(RepId id, RepObjectInfo repObject)
         {
-            throw new NotSupportedException("UpdateObject is not stood in");
+            RepObjectInfo stored = GetRepository(id).FindObject(repObject.Id);
+            if (stored == null)
+                throw new InvalidOperationException(string.Format("The object {0} does not exist.", repObject.Id));
+
+            stored.Comment = repObject.Comment;
         }
 
         public ChangesetInfo GetParentChangesetForBranch(RepId repId, long branchId)

@@ -1,6 +1,5 @@
-// Stand-in for UpdateChangeRequestsAppliedInChangeset of the client core (Codice.Client.BaseCommands.CheckIn.CodeReview), which is not part of this project.
-using System;
-
+// Stand-in for UpdateChangeRequestsAppliedInChangeset of the client core (Codice.Client.BaseCommands.CheckIn.CodeReview):
+// the in-process review store keeps no change requests, so a changeset's new comment applies none.
 using Codice.CM.Common;
 
 namespace Codice.Client.BaseCommands.CheckIn.CodeReview
@@ -9,7 +8,6 @@ namespace Codice.Client.BaseCommands.CheckIn.CodeReview
     {
         public static void Update(RepositoryInfo repInfo, long changesetId, string newComment)
         {
-            throw new NotSupportedException("Update is not stood in");
         }
     }
 }

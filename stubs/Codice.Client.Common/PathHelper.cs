@@ -29,6 +29,12 @@ namespace Codice.Client.Common
                 || path.StartsWith(parent + Path.DirectorySeparatorChar, comparison);
         }
 
+        public static bool IsParentOf(string parentPath, string path)
+        {
+            return path.StartsWith(
+                parentPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, GetPathComparison());
+        }
+
         public static bool IsSameName(string name1, string name2)
         {
             return string.Equals(name1, name2, GetPathComparison());
