@@ -12,6 +12,16 @@ namespace Codice.CM.Common.Merge
             int itemFSProtection,
             string path,
             long parentItemId,
+            DiffNodeStatus status)
+            : this(revInfo, itemFSProtection, path, parentItemId, status, null, 0)
+        {
+        }
+
+        public DiffChanged(
+            RevisionInfo revInfo,
+            int itemFSProtection,
+            string path,
+            long parentItemId,
             DiffNodeStatus status,
             RevisionInfo baseRevInfo,
             int baseItemFSProtection)
@@ -25,8 +35,6 @@ namespace Codice.CM.Common.Merge
             BaseItemFSProtection = baseItemFSProtection;
         }
 
-        public int ItemFSProtection;
-        public long ParentItemId;
         public int BaseItemFSProtection;
     }
 }

@@ -18,5 +18,9 @@ namespace Codice.CM.Common.Merge
         public DiffNodeStatus Status;
 
         public RevisionInfo Base;
+
+        public int ItemFSProtection;
+        public long ParentItemId;
+        public long ItemId;
     }
 }

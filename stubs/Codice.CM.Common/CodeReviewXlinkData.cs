@@ -4,5 +4,6 @@ namespace Codice.CM.Common
     public class CodeReviewXlinkData : CodeReviewData
     {
         public string XlinkData;
+        public System.Guid XlinkGUID;
     }
 }

@@ -30,5 +30,7 @@ namespace Codice.CM.Common
         }
 
         public RepositorySpec RepSpec;
+
+        public MountPoint Mount;
     }
 }

@@ -7,6 +7,7 @@ namespace Codice.CM.Common
         Changed,
         Deleted,
         Moved,
-        Left
+        Left,
+        Equal
     }
 }

@@ -5,5 +5,7 @@ namespace Codice.CM.Common
     {
         public long SrcRevId;
         public long DstRevId;
+        public LinkRealizationInfo Link;
+        public MergeChangeType Type;
     }
 }

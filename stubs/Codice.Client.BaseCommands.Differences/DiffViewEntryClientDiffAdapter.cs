@@ -12,7 +12,40 @@ namespace Codice.Client.BaseCommands.Differences
     {
         public DiffViewEntry Adapt(MountPoint mount, Difference diff)
         {
-            throw new NotSupportedException("Adapt is not stood in");
+            DiffViewEntry result = diff is DiffMoved ? new MovedCodeReviewEntry() : new DiffViewEntry();
+            result.Path = diff.Path;
+            result.Mount = mount;
+            result.RepSpec = mount == null ? null : mount.RepSpec;
+            result.Type = GetType(diff.Status);
+            result.Left = diff.Status == Difference.DiffNodeStatus.Added ? null : NewData(diff.Base, result.RepSpec);
+            result.Right = diff.Status == Difference.DiffNodeStatus.Removed ? null : NewData(diff.RevInfo, result.RepSpec);
+            return result;
+        }
+
+        static EnumCodeReviewEntryType GetType(Difference.DiffNodeStatus status)
+        {
+            switch (status)
+            {
+                case Difference.DiffNodeStatus.Added:
+                    return EnumCodeReviewEntryType.Added;
+                case Difference.DiffNodeStatus.Removed:
+                    return EnumCodeReviewEntryType.Deleted;
+                case Difference.DiffNodeStatus.RelocatedFrom:
+                    return EnumCodeReviewEntryType.Moved;
+            }
+            return EnumCodeReviewEntryType.Changed;
+        }
+
+        static CodeReviewData NewData(RevisionInfo revision, RepositorySpec repSpec)
+        {
+            if (revision == null)
+                return null;
+
+            CodeReviewData result = new CodeReviewData();
+            result.Revision = revision;
+            result.RepositorySpec = repSpec;
+            result.DataType = revision.Type;
+            return result;
         }
 
         public DiffViewEntryClientDiffAdapter(BranchResolver branchResolver, FileTypeChecker fileTypeChecker, string wkPath)

@@ -397,6 +397,7 @@ namespace Codice.Client.BaseCommands
             ClientDiff result = new ClientDiff();
             result.Mount = mount;
             result.Diff = new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0);
+            result.Diff.ItemId = revInfo.ItemId;
             return result;
         }
 

@@ -12,5 +12,10 @@ namespace Codice.Client.Commands
 
         public ItemMergeInfo ItemMerge;
 
+        public bool HasRelatedMerges()
+        {
+            return ItemMerge != null && ItemMerge.Merges.Count > 0;
+        }
+
     }
 }

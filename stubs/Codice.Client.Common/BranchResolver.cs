@@ -6,6 +6,16 @@ namespace Codice.Client.Common
 {
     public class BranchResolver : IBranchResolverWithPersmissionProtection
     {
+        public BranchInfo GetBranchInfo(RepositorySpec repSpec, long branchId)
+        {
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetBranch(branchId);
+        }
+
+        public BranchInfo GetBranchInfoWithPermissionProtection(RepositorySpec repSpec, long branchId)
+        {
+            return GetBranchInfo(repSpec, branchId);
+        }
+
         public string GetBranchName(RepositorySpec repSpec, long branchId)
         {
             return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetBranch(branchId).Name;

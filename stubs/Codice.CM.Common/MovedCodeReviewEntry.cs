@@ -1,0 +1,7 @@
+// Stand-in for MovedCodeReviewEntry of the client core (Codice.CM.Common): the entry of a moved item in a diff.
+namespace Codice.CM.Common
+{
+    public class MovedCodeReviewEntry : DiffViewEntry
+    {
+    }
+}

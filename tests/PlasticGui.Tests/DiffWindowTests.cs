@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+using Codice.Client.Commands;
+using Codice.Client.Common;
+using Codice.CM.Common;
+using Codice.CM.Server;
+using PlasticGui.Diff;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class DiffWindowTests : RepositoryTest
+    {
+        [Fact]
+        public void ChangesetDifferencesAreSortedIntoCategories()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> {
+                { "/", null }, { "/a.txt", "a" }, { "/b.txt", "b" } });
+            long second = Checkin(repository, new Dictionary<string, string> {
+                { "/a.txt", "changed" }, { "/c.txt", "c" } }, "/b.txt");
+            List<ClientDiff> diffs = Plastic.API.GetChangesetsDifferences(
+                Plastic.API.GetRepositoryInfo(mRepSpec), first, second);
+
+            CalculateDiffViewDifferencesSet calculator = new CalculateDiffViewDifferencesSet(mWkInfo, new BranchResolver());
+            List<DiffViewDifferencesSet> updates = new List<DiffViewDifferencesSet>();
+            calculator.ForClientDiffs(diffs, null, false, false, (clientDiffs, set, fromToggle) => updates.Add(set));
+            calculator.ForClientDiffs(diffs, null, false, false, (clientDiffs, set, fromToggle) => updates.Add(set));
+
+            DiffViewDifferencesSet result = updates[0];
+            Assert.Same(result, updates[1]);
+            Assert.Equal("/a.txt", Assert.Single(result.Changed).Path);
+            Assert.Equal("/c.txt", Assert.Single(result.Added).Path);
+            DiffViewEntry deleted = Assert.Single(result.Deleted);
+            Assert.Equal("/b.txt", deleted.Path);
+            Assert.Null(deleted.Right);
+            Assert.Equal(3, result.Count);
+        }
+
+        static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)
+        {
+            BranchInfo main = repository.GetBranch("/main");
+            Dictionary<string, byte[]> newContents = new Dictionary<string, byte[]>();
+            foreach (KeyValuePair<string, string> content in contents)
+                newContents[content.Key] = content.Value == null ? null : Encoding.UTF8.GetBytes(content.Value);
+            Dictionary<string, RevisionInfo> tree = repository.GetTree(main.Changeset).GetRevisionsByPath();
+            foreach (string path in removed)
+                tree.Remove(path);
+            return repository.Checkin(main, "test data", Environment.UserName, tree, newContents).ChangesetId;
+        }
+    }
+}
