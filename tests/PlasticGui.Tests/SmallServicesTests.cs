@@ -94,6 +94,40 @@ namespace PlasticGui.Tests
             });
         }
 
+        [Fact]
+        public void RepositoriesSortByNameWithDeletedOnesLastAndSettingsKeepTheirValues()
+        {
+            GuiHelpTests.WithConfigFolder(folder =>
+            {
+                List<RepositoryInfo> repositories = new List<RepositoryInfo>
+                {
+                    Repository("zeta", false),
+                    Repository("alpha", true),
+                    Repository("beta", false)
+                };
+                repositories.Sort(new RepositoryNameComparer());
+                Assert.Equal(new[] { "beta", "zeta", "alpha" }, repositories.ConvertAll(r => r.Name));
+
+                List<string> keys = new List<string> { "src;main", "docs/a b" };
+                Assert.Equal(keys, ConvertNodeKeysSetting.ToList(ConvertNodeKeysSetting.ToString(keys)));
+
+                Guid wkGuid = Guid.NewGuid();
+                PendingChangesCommentsStorage.SetConfigFile(Path.Combine(folder, "comments.conf"));
+                PendingChangesCommentsStorage.SaveComment(wkGuid, "Fix the\nbuild");
+                PendingChangesCommentsStorage.LoadFromConfigFile(Path.Combine(folder, "comments.conf"));
+                Assert.Equal("Fix the\nbuild", PendingChangesCommentsStorage.GetComment(wkGuid));
+                Assert.Equal(string.Empty, PendingChangesCommentsStorage.GetComment(Guid.NewGuid()));
+            });
+        }
+
+        static RepositoryInfo Repository(string name, bool deleted)
+        {
+            RepositoryInfo result = new RepositoryInfo(
+                new RepId(1), name, "local", Guid.NewGuid(), RepositoryType.Rep);
+            result.Deleted = deleted;
+            return result;
+        }
+
         class Banner : GetBannerContent.IUpdateBanner
         {
             internal string Content;
