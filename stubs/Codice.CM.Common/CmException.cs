@@ -3,6 +3,11 @@ namespace Codice.CM.Common
 {
     public class CmException : System.Exception
     {
+        public CmException(string key)
+            : this(key, new object[0])
+        {
+        }
+
         public CmException(string key, object[] args)
             : base(string.Format("{0}: {1}", key, string.Join(", ", args)))
         {

@@ -6,7 +6,7 @@ using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
-    public class RepositorySpecResolverProvider
+    public class RepositorySpecResolverProvider : IRepositorySpecResolver
     {
         public static RepositorySpecResolverProvider Get()
         {

@@ -29,6 +29,37 @@ namespace Codice.Client.Common
             throw new NotSupportedException("ExceptIncorrectSpec is not stood in");
         }
 
+        // "br:/main@repo@server", "lb:BL1@repo@server", "cs:12@repo@server", "sh:3@repo@server".
+        public ObjectSpec GetObjectSpec(string spec, IUnityOrgResolver unityOrgResolver)
+        {
+            int prefixEnd = spec.IndexOf(':');
+            int nameEnd = spec.IndexOf('@');
+            if (prefixEnd <= 0 || nameEnd <= prefixEnd)
+                throw new FormatException(string.Format("'{0}' is not an object spec", spec));
+
+            string name = spec.Substring(prefixEnd + 1, nameEnd - prefixEnd - 1);
+            RepositorySpec repSpec = RepositorySpec.Parse(spec.Substring(nameEnd + 1));
+
+            switch (spec.Substring(0, prefixEnd))
+            {
+                case "br":
+                    return new BranchSpec { repSpec = repSpec, name = name };
+                case "lb":
+                    return new MarkerSpec { repSpec = repSpec, name = name };
+                case "cs":
+                    return new ChangesetSpec { repSpec = repSpec, csNumber = long.Parse(name) };
+                case "sh":
+                    return new ShelveSpec { repSpec = repSpec, shNumber = long.Parse(name) };
+            }
+
+            throw new FormatException(string.Format("'{0}' is not an object spec", spec));
+        }
+
+        public ShelveSpec GenShelveSpec(bool bCheckSpec, string spec, IUnityOrgResolver unityOrgResolver)
+        {
+            return GetObjectSpec(spec, unityOrgResolver) as ShelveSpec;
+        }
+
         public SpecGenerator()
         {
         }

@@ -9,8 +9,31 @@ using Codice.Client.Common;
 
 namespace Codice.Client.Common
 {
-    public class SpecResolver
+    public class SpecResolver : IObjectSpecResolver
     {
+        // Branches, labels and changesets are found in the in-process store.
+        RepObjectInfo IObjectSpecResolver.GetObjectInfoFromSpec(ObjectSpec objectSpec)
+        {
+            BranchSpec branch = objectSpec as BranchSpec;
+            if (branch != null)
+                return GetRepository(branch.repSpec).FindBranch(branch.name);
+
+            MarkerSpec label = objectSpec as MarkerSpec;
+            if (label != null)
+                return GetRepository(label.repSpec).GetLabel(label.name);
+
+            ChangesetSpec changeset = objectSpec as ChangesetSpec;
+            if (changeset != null)
+                return GetRepository(changeset.repSpec).GetChangeset(changeset.csNumber);
+
+            return null;
+        }
+
+        static Codice.CM.Server.RepositoryData GetRepository(RepositorySpec repSpec)
+        {
+            return Codice.CM.Server.RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+        }
+
         public ObjectInfo GetObjectInfoFromSpec(ObjectSpec objectSpec)
         {
             throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");

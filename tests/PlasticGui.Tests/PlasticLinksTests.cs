@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
+using Codice.Client.Common;
 using Codice.CM.Common;
 using Xunit;
 
@@ -53,6 +54,33 @@ namespace PlasticGui.Tests
             PlasticArguments arguments = new PlasticArguments(new[] { "--view=nothing", "--username=ann" });
             Assert.False(arguments.ShowView);
             Assert.False(arguments.HasWorkspace);
+        }
+
+        [Fact]
+        public void DiffParametersAreResolvedFromObjectSpecs()
+        {
+            GuiHelpTests.WithConfigFolder(folder =>
+            {
+                PlasticAPI api = new PlasticAPI();
+                api.CreateRepository("diff:8087", "game");
+                RepositorySpecResolverProvider repositories = RepositorySpecResolverProvider.Get();
+                SpecResolver objects = new SpecResolver();
+
+                LaunchDiffParameters.BranchDiff branchDiff = LaunchDiffParameters.Build.ForBranchSpec(
+                    "br:/main@game@diff:8087", repositories, objects);
+                Assert.Equal("/main", branchDiff.BranchInfo.Name);
+                Assert.Equal("game", branchDiff.RepInfo.Name);
+
+                LaunchDiffParameters.ChangesetDiff changesetDiff = LaunchDiffParameters.Build.ForChangesetSpec(
+                    "cs:0@game@diff:8087", repositories, objects);
+                Assert.Equal(0, changesetDiff.ChangesetInfo.ChangesetId);
+
+                CmException missing = Assert.Throws<CmException>(() => LaunchDiffParameters.Build.ForBranchSpec(
+                    "br:/task@game@diff:8087", repositories, objects));
+                Assert.Equal("DOES_NOT_EXIST", missing.KeyMessage);
+                Assert.Equal("INCORRECT_SPEC", Assert.Throws<CmException>(() => LaunchDiffParameters.Build.ForChangesetSpec(
+                    "br:/main@game@diff:8087", repositories, objects)).KeyMessage);
+            });
         }
 
         [Fact]

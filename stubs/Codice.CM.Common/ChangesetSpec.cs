@@ -1,0 +1,9 @@
+// Stand-in for ChangesetSpec of the client core (Codice.CM.Common): an object spec of a repository.
+namespace Codice.CM.Common
+{
+    public class ChangesetSpec : ObjectSpec
+    {
+        public RepositorySpec repSpec;
+        public long csNumber;
+    }
+}
