@@ -33,13 +33,19 @@ namespace PlasticGui.Tests
 
                     Assert.Contains("GET /license/session-1/team ", service.Requests);
 
+                    PlasticAPI api = new PlasticAPI();
+                    api.CreateRepository("licence:8087", "game");
+                    WorkspaceInfo wkInfo = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@licence:8087");
+
                     List<LicenseData> reported = new List<LicenseData>();
-                    LicenseUpdater updater = new LicenseUpdater(new WorkspaceInfo("wk", folder));
-                    updater.AddListener(new Listener(reported));
+                    LicenseUpdater updater = new LicenseUpdater(wkInfo);
+                    Listener listener = new Listener(reported);
+                    updater.AddListener(listener);
                     updater.Start();
                     updater.Dispose();
 
                     Assert.Equal(new LicenseData[] { null }, reported);
+                    Assert.Equal("licence:8087", listener.Server);
                 });
             }
         }
@@ -85,9 +91,12 @@ namespace PlasticGui.Tests
                 mReported = reported;
             }
 
+            internal string Server;
+
             public void Update(LicenseData licenseData, string server)
             {
                 mReported.Add(licenseData);
+                Server = server;
             }
 
             readonly List<LicenseData> mReported;
