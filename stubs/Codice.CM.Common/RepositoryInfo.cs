@@ -55,5 +55,9 @@ namespace Codice.CM.Common
 
         string mServer;
         string mExplicitResolvedServer;
+        public static string GetDeletedRepoCleanName(RepositoryInfo repository)
+        {
+            return repository.Name;
+        }
     }
 }

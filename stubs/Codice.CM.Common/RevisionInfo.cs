@@ -3,12 +3,8 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class RevisionInfo
+    public class RevisionInfo : RepObjectInfo
     {
-        public long Id;
-        public SEID Owner;
-        public DateTime LocalTimeStamp;
-
         public long ItemId;
 
         public long Changeset;
@@ -16,8 +12,6 @@ namespace Codice.CM.Common
         public long BranchId;
 
         public EnumRevisionType Type;
-
-        public RepId RepId;
 
         public long ParentId;
 
@@ -27,5 +21,7 @@ namespace Codice.CM.Common
         {
             return Changeset.ToString();
         }
+
+        public long Size;
     }
 }

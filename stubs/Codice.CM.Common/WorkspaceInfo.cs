@@ -5,6 +5,12 @@ namespace Codice.CM.Common
 {
     public class WorkspaceInfo
     {
+        public enum WorkspaceType
+        {
+            Standard,
+            Dynamic
+        }
+
         public Guid Id { get; set; }
 
         public string Name { get; set; }
@@ -12,6 +18,7 @@ namespace Codice.CM.Common
         public string ClientPath { get; set; }
 
         public bool IsTemporary { get; set; }
+        public bool IsDynamic { get; set; }
 
         public WorkspaceInfo(string name, string clientPath)
         {

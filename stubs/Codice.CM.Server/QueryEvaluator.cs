@@ -1,4 +1,4 @@
-// Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label
+// Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label|removed
 // [where ...] [on repository '...']" from the store, for the fields and operators the GUI's queries use.
 using System;
 using System.Collections;

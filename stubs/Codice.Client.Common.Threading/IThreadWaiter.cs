@@ -14,6 +14,6 @@ namespace Codice.Client.Common.Threading
         void Execute(
             PlasticThreadOperationDelegate threadOperationDelegate,
             PlasticThreadOperationDelegate afterOperationDelegate,
-            PlasticThreadOperationDelegate progressDelegate);
+            PlasticThreadOperationDelegate progressUpdateDelegate);
     }
 }

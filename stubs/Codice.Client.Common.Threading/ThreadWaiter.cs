@@ -20,11 +20,6 @@ namespace Codice.Client.Common.Threading
             return new ThreadWaiter();
         }
 
-        public static IPlasticTimer GetTimer(int interval, TimerTick tick)
-        {
-            return new PlasticTimer(interval, tick);
-        }
-
         public static IThreadWaiter GetModalWaiter()
         {
             return new ThreadWaiter();
@@ -53,17 +48,18 @@ namespace Codice.Client.Common.Threading
             afterOperationDelegate();
         }
 
-        // The work runs on the calling thread, so the progress is shown once, when the work is done.
         public void Execute(
             PlasticThreadOperationDelegate threadOperationDelegate,
             PlasticThreadOperationDelegate afterOperationDelegate,
-            PlasticThreadOperationDelegate progressDelegate)
+            PlasticThreadOperationDelegate progressUpdateDelegate)
         {
-            Execute(threadOperationDelegate, delegate
-            {
-                progressDelegate();
-                afterOperationDelegate();
-            });
+            Execute(
+                delegate
+                {
+                    threadOperationDelegate();
+                    progressUpdateDelegate();
+                },
+                afterOperationDelegate);
         }
 
         Exception mException;

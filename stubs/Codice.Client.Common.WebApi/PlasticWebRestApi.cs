@@ -13,7 +13,7 @@ namespace Codice.Client.Common.WebApi
     {
         public string GetDefaultCloudAlias()
         {
-            return ConfigurationManager.GetEntry(CONFIG_FILE, "defaultcloudalias");
+            return ConfigurationManager.GetEntry(CONFIG_FILE, "defaultcloudalias") ?? DEFAULT_CLOUD_ALIAS;
         }
 
         public NewVersionResponse GetNewVersion(string currentVersion, Edition edition)
@@ -49,5 +49,7 @@ namespace Codice.Client.Common.WebApi
         }
 
         const string CONFIG_FILE = "webrestapi.conf";
+
+        const string DEFAULT_CLOUD_ALIAS = "cloud";
     }
 }

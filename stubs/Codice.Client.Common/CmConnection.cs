@@ -1,15 +1,14 @@
 // Stand-in for CmConnection of the client core (Codice.Client.Common): hands out the handlers of the in-process repository server and workspace server.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Interfaces;
+using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using Codice.Client.Commands;
 using Codice.Client.Common.Connection;
 using Codice.Client.Common.WebApi;
-using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
@@ -37,7 +36,7 @@ namespace Codice.Client.Common
 
         public ISecurityHandler GetSecurityHandler(string server)
         {
-            throw new NotSupportedException("GetSecurityHandler is not stood in");
+            return new SecurityHandler(server);
         }
 
         public IOperationsHandler GetOperationsHandler()
@@ -118,7 +117,7 @@ namespace Codice.Client.Common
 
         public IPlasticWebRestApi GetWebRestApiInstance()
         {
-            throw new NotSupportedException("GetWebRestApiInstance is not stood in");
+            return mWebRestApi;
         }
 
         public SEIDWorkingMode GetServerSecurityWorkingMode(string server)
@@ -126,7 +125,7 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetServerSecurityWorkingMode is not stood in");
         }
 
-        public void GetSEIDFromServer(string server, string user, string arg2)
+        public void GetSEIDFromServer(string server, string user, string cipheredPassword)
         {
             throw new NotSupportedException("GetSEIDFromServer is not stood in");
         }
@@ -186,5 +185,7 @@ namespace Codice.Client.Common
         {
             return RepositoryServer.Get().GetCurrentUser();
         }
+
+        readonly IPlasticWebRestApi mWebRestApi = new PlasticWebRestApi();
     }
 }

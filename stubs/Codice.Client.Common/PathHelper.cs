@@ -1,5 +1,6 @@
 // Stand-in for the product's client core (Codice.Client.Common): path comparison helpers.
 using System;
+using System.IO;
 
 using Codice.Utils;
 
@@ -17,6 +18,26 @@ namespace Codice.Client.Common
         {
             return PlatformIdentifier.IsWindows() || PlatformIdentifier.IsMac() ?
                 StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+        }
+
+        public static bool IsContainedOn(string path, string parentPath)
+        {
+            StringComparison comparison = GetPathComparison();
+            string parent = parentPath.TrimEnd(Path.DirectorySeparatorChar);
+
+            return string.Equals(path.TrimEnd(Path.DirectorySeparatorChar), parent, comparison)
+                || path.StartsWith(parent + Path.DirectorySeparatorChar, comparison);
+        }
+
+        public static bool IsSameName(string name1, string name2)
+        {
+            return string.Equals(name1, name2, GetPathComparison());
+        }
+
+        public static bool IsCaseInsensitiveFsSameName(string name1, string name2)
+        {
+            return GetPathComparison() == StringComparison.OrdinalIgnoreCase
+                && string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
         }
     }
 }

@@ -5,6 +5,11 @@ namespace Codice.Client.Common
 {
     public static class SizeConverter
     {
+        public static string ConvertToSizeString(long size)
+        {
+            return BaseServices.GetFileSizeStr(size);
+        }
+
         public static string ConvertToSizeStringKeepingDecimals(long bytes)
         {
             string[] units = { "bytes", "KB", "MB", "GB", "TB" };

@@ -1,4 +1,4 @@
-// Stand-in for HttpUtility of the client core (Codice.Utils), handing on to System.Web.HttpUtility.
+// Stand-in for HttpUtility of the client core (Codice.Utils): URL encoding with lower-case escapes, handing on to System.Web.HttpUtility.
 namespace Codice.Utils
 {
     public static class HttpUtility
