@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 
-using Codice.Client.Common;
 using Codice.CM.Common;
+using Codice.Client.Common;
 using PlasticGui.PreferencesWindow;
 using Xunit;
 

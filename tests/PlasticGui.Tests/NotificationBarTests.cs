@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 
-using Codice.Client.Common.Threading;
 using Codice.CM.Common;
+using Codice.Client.Common.Threading;
 using PlasticGui.WorkspaceWindow;
 using Xunit;
 

@@ -3,8 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
-using Codice.Client.Common;
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Xunit;
 
 namespace PlasticGui.Tests

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Codice.CM.Common;
 using Codice.Client.BaseCommands.Config;
 using Codice.Client.Common;
-using Codice.CM.Common;
 using GluonGui;
 using PlasticGui.Banner;
 using PlasticGui.Testing;
