@@ -56,9 +56,12 @@ namespace Codice.Client.Common
             return File.Exists(UserConfigFolder.GetConfigFile("client.conf"));
         }
 
+        // FIPS mode is the FIPSCompliant=true line of client.conf.
         public static bool IsFIPSCompliant()
         {
-            throw new NotSupportedException("IsFIPSCompliant is not stood in");
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "FIPSCompliant=true") >= 0;
         }
 
         const string WORKSPACE_SERVER_KEY = "WorkspaceServer";

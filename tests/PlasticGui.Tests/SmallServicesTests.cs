@@ -87,6 +87,13 @@ namespace PlasticGui.Tests
 
                 Assert.Equal("Fix the build on Linux", CommentFormatter.GetFormattedComment("Fix the build\r\non Linux"));
 
+                string avatars = Directory.CreateDirectory(Path.Combine(folder, "avatars")).FullName;
+                File.WriteAllBytes(Path.Combine(avatars, Convert.ToHexString(System.Security.Cryptography.MD5.HashData(
+                    System.Text.Encoding.UTF8.GetBytes("ann@acme.example"))).ToLowerInvariant() + ".png"), new byte[] { 1, 2 });
+                byte[] avatar = null;
+                LoadAvatar.ForEmail(" Ann@Acme.example", null, (email, result, loaded) => avatar = result.Image);
+                Assert.Equal(new byte[] { 1, 2 }, avatar);
+
                 File.WriteAllText(Path.Combine(folder, "client.conf"), "WorkspaceServer=local\n");
                 BackupClientConf.RenameClientConfForTesting();
                 Assert.False(ClientConfig.IsConfigured());
