@@ -3,6 +3,8 @@ namespace Codice.CM.Common
 {
     public static class CloudServer
     {
+        public static readonly string[] Aliases = new string[] { "cloud" };
+
         public static string BuildFullyQualifiedName(string organization, string cloudAlias)
         {
             if (string.IsNullOrEmpty(organization))

@@ -11,6 +11,12 @@ namespace Codice.Client.Common.EventTracking
             return new EventCloudOrganizationInfo();
         }
 
+        public static EventCloudOrganizationInfo FromOrganizationInfo(
+            string organizationName, ServerProfile profile, bool isCloudServer)
+        {
+            return new EventCloudOrganizationInfo();
+        }
+
         public static EventCloudOrganizationInfo FromRepSpec(RepositorySpec repSpec)
         {
             return new EventCloudOrganizationInfo();

@@ -3,7 +3,9 @@ using System.IO;
 
 using Codice.CM.Common;
 using Codice.Client.Common.Threading;
+using Codice.Utils;
 using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.NotificationBar;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -47,6 +49,25 @@ namespace PlasticGui.Tests
                     Plastic.API = null;
                 }
             });
+        }
+
+        [Fact]
+        public void NotificationActionOpensItsPage()
+        {
+            List<string> opened = new List<string>();
+            OpenBrowser.Opener = opened.Add;
+            try
+            {
+                CloudServerInfo cloud = new CloudServerInfo { CloudServer = "acme@cloud", IsCloudServer = true };
+                LaunchNotificationAction.For(cloud, "https://vendor.example/acme/support", true);
+                LaunchNotificationAction.For(cloud, "https://vendor.example/acme/subscription", false);
+            }
+            finally
+            {
+                OpenBrowser.Opener = null;
+            }
+
+            Assert.Equal(new[] { "https://vendor.example/acme/support", "https://vendor.example/acme/subscription" }, opened);
         }
 
         class Panel : WorkspaceModeNotificationUpdater.IWorkspaceModeNotificationPanel
