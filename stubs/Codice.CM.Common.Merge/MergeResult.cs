@@ -4,5 +4,7 @@ namespace Codice.CM.Common.Merge
     public class MergeResult
     {
         public long[] AncestorCsetIds;
+
+        public MergeTreeResult ResultConflicts;
     }
 }

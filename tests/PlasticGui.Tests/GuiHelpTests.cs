@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.Utils;
 using PlasticGui.Help;
 using PlasticGui.Help.Actions;
 using PlasticGui.Help.Conditions;
+using PlasticGui.WorkspaceWindow.Merge;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -95,6 +97,37 @@ namespace PlasticGui.Tests
                     Plastic.API = null;
                 }
             });
+        }
+
+        [Fact]
+        public void MergeHelpFollowsTheMergeKindAndItsConflicts()
+        {
+            GuiHelp guiHelp = GuiHelp.ForPlastic();
+            MergeResult result = new MergeResult { ResultConflicts = new MergeTreeResult(), AncestorCsetIds = new long[] { 4 } };
+
+            Assert.Equal(HelpEntry.PlasticMergeIncomingFromUpdate, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
+                MergeConditions.Get(EnumMergeType.IncomingMerge, result, ShowIncomingChangesFrom.Update, false, false),
+                DateTime.UtcNow));
+
+            result.ResultConflicts.FileConflicts.Add(new MergeConflict());
+            result.ResultConflicts.DirectoryConflicts.Add(new MergeConflict { IsSolved = true });
+            Assert.Equal(HelpEntry.PlasticMergeWithConflicts, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
+                MergeConditions.Get(EnumMergeType.BranchLabelMerge, result, ShowIncomingChangesFrom.Checkin, false, false),
+                DateTime.UtcNow));
+
+            result.ResultConflicts.DirectoryConflicts.Add(new MergeConflict());
+            Assert.Equal(HelpEntry.PlasticMergeWithDirectoryConflicts, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
+                MergeConditions.Get(EnumMergeType.BranchLabelMerge, result, ShowIncomingChangesFrom.Checkin, false, false),
+                DateTime.UtcNow));
+
+            result.AncestorCsetIds = new long[] { 4, 7 };
+            Assert.Equal(HelpEntry.PlasticMergeRecursiveMergeDetected, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
+                MergeConditions.Get(EnumMergeType.BranchLabelMerge, result, ShowIncomingChangesFrom.Checkin, false, false),
+                DateTime.UtcNow));
+
+            Assert.Equal(HelpEntry.PlasticMergeServerSideMergeFinished, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
+                MergeConditions.Get(EnumMergeType.BranchMergeTo, null, ShowIncomingChangesFrom.Checkin, true, false),
+                DateTime.UtcNow));
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using Codice.CM.Common;
+
 namespace PlasticGui.WorkspaceWindow.Merge
 {
     public static class MergeTypeClassifier

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using Codice.Client.BaseCommands.Merge;
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 
 using PlasticGui.WorkspaceWindow.Merge;
 
