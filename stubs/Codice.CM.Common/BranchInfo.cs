@@ -19,6 +19,7 @@ namespace Codice.CM.Common
         public long ParentBranchId { get; set; }
         public long ParentBranch { get { return ParentBranchId; } set { ParentBranchId = value; } }
 
+
         public string Name;
 
         public long Changeset;

@@ -1,18 +1,28 @@
-// Stand-in for CodeReviewCommentInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for CodeReviewCommentInfo of the client core (Codice.CM.Common): a comment of a code review.
+using System;
+
 namespace Codice.CM.Common
 {
-    public class CodeReviewCommentInfo
+    public class CodeReviewCommentInfo : RepObjectInfo
     {
-        public int ParentCommentId;
+        public long ReviewId;
 
-        public string Comment;
+        public long ParentCommentId;
 
-        public int Type;
+        public CodeReviewCommentType Type;
 
         public long RevisionId;
 
         public string LocationSpec;
 
         public long ChangesetId;
+
+        public long AppliedInChangesetId;
+
+        public new SEID Owner;
+
+        public DateTime UtcTimeStamp;
+
+        public DateTime LocalModifiedTimeStamp;
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for ArgumentsCheck of the client core (Codice.Client.Common): checks of the names the user types.
+// Stand-in for ArgumentsCheck of the client core (Codice.Client.Common): checks of object names given by the user.
 using System;
-
-using Codice.CM.Common;
 
 namespace Codice.Client.Common
 {
@@ -9,41 +7,51 @@ namespace Codice.Client.Common
     {
         public static void CheckFieldSize(string value, string field, int maxChars)
         {
-            if (value.Length > maxChars)
+            if (value != null && value.Length > maxChars)
                 throw new ArgumentException(string.Format(
                     "The {0} can't be longer than {1} characters.", field, maxChars));
         }
 
         public static void CheckRepositoryName(string name, string field)
         {
-            CheckObjectName(name, field);
-        }
+            CheckChars(name, field, REPOSITORY_NAME_INVALID_CHARS);
 
-        public static void CheckRepSpec(string repSpec, string field)
-        {
-            try
-            {
-                RepositorySpec.Parse(repSpec);
-            }
-            catch (FormatException ex)
-            {
-                throw new ArgumentException(string.Format("Wrong {0}: {1}", field, ex.Message));
-            }
-        }
-
-        public static void CheckLabelName(string name, string field)
-        {
-            CheckObjectName(name, field);
+            if (name.StartsWith("/", StringComparison.Ordinal) || name.EndsWith("/", StringComparison.Ordinal))
+                throw new ArgumentException(string.Format(
+                    "The {0} can't start or end with '/'.", field));
         }
 
         public static void CheckObjectName(string name, string field)
         {
-            if (name.Trim().Length == 0 || name.IndexOfAny(INVALID_NAME_CHARS) != -1)
-                throw new ArgumentException(string.Format(
-                    "The {0} '{1}' is not valid: it can't be empty nor contain any of @ # / \\ : \" ? '",
-                    field, name));
+            CheckChars(name, field, OBJECT_NAME_INVALID_CHARS);
         }
 
-        static readonly char[] INVALID_NAME_CHARS = new char[] { '@', '#', '/', '\\', ':', '"', '?', '\'', '\n', '\r', '\t' };
+        public static void CheckLabelName(string name, string field)
+        {
+            CheckChars(name, field, OBJECT_NAME_INVALID_CHARS);
+        }
+
+        public static void CheckRepSpec(string repSpec, string field)
+        {
+            string[] parts = repSpec.Split('@');
+            CheckRepositoryName(parts[0], field);
+
+            if (parts.Length > 3 || (parts.Length > 1 && parts[parts.Length - 1].Length == 0))
+                throw new ArgumentException(string.Format("The {0} '{1}' is not valid.", field, repSpec));
+        }
+
+        static void CheckChars(string name, string field, string invalidChars)
+        {
+            if (string.IsNullOrWhiteSpace(name))
+                throw new ArgumentException(string.Format("The {0} can't be empty.", field));
+
+            int index = name.IndexOfAny(invalidChars.ToCharArray());
+            if (index >= 0)
+                throw new ArgumentException(string.Format(
+                    "The {0} can't contain the character '{1}'.", field, name[index]));
+        }
+
+        const string OBJECT_NAME_INVALID_CHARS = "@#/\\:\"?'\n\r\t";
+        const string REPOSITORY_NAME_INVALID_CHARS = "@#\\:\"?'*<>|\n\r\t";
     }
 }

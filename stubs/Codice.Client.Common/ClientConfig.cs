@@ -1,10 +1,10 @@
-// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf.
-// The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
+// Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf
+// (WorkspaceServer=, default localhost:8087; WorkingMode=, SecurityConfig=, CacheServer=, Language=,
+// CurrentWorkspace=). The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
 using System;
 using System.IO;
 
-using Codice.Utils;
-
+using Codice.CM.Common;
 using Codice.Utils;
 
 namespace Codice.Client.Common
@@ -19,6 +19,12 @@ namespace Codice.Client.Common
         public ClientConfigData GetClientConfigData()
         {
             ClientConfigData result = new ClientConfigData();
+            result.WorkspaceServer = ConfigurationManager.GetEntry(CLIENT_CONF, "WorkspaceServer");
+            result.WorkingMode = ConfigurationManager.GetEntry(CLIENT_CONF, "WorkingMode");
+            result.SecurityConfig = ConfigurationManager.GetEntry(CLIENT_CONF, "SecurityConfig");
+            result.CacheServer = ConfigurationManager.GetEntry(CLIENT_CONF, "CacheServer");
+            result.Language = ConfigurationManager.GetEntry(CLIENT_CONF, "Language");
+            result.CurrentWorkspace = ConfigurationManager.GetEntry(CLIENT_CONF, "CurrentWorkspace");
             ToolsEntries.Read(result);
             return result;
         }
@@ -27,7 +33,7 @@ namespace Codice.Client.Common
 
         public string GetDefaultServer()
         {
-            string server = ConfigurationManager.GetEntry(ClientConfigData.CLIENT_CONFIG_FILE, WORKSPACE_SERVER_KEY);
+            string server = GetClientConfigData().WorkspaceServer;
             return string.IsNullOrEmpty(server) ? DEFAULT_SERVER : server;
         }
 
@@ -48,12 +54,21 @@ namespace Codice.Client.Common
 
         public void Save(ClientConfigData config)
         {
+            ConfigurationManager.SetEntry(CLIENT_CONF, "WorkspaceServer", config.WorkspaceServer);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "WorkingMode", config.WorkingMode);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "SecurityConfig", config.SecurityConfig);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "CacheServer", config.CacheServer);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "Language", config.Language);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "CurrentWorkspace", config.CurrentWorkspace);
+            ConfigurationManager.Save(CLIENT_CONF);
+
             ToolsEntries.Write(config);
+            ConfigurationManager.ReloadFile(CLIENT_CONF);
         }
 
         public static bool IsConfigured()
         {
-            return File.Exists(UserConfigFolder.GetConfigFile("client.conf"));
+            return File.Exists(UserConfigFolder.GetConfigFile(CLIENT_CONF));
         }
 
         // FIPS mode is the FIPSCompliant=true line of client.conf.
@@ -64,20 +79,41 @@ namespace Codice.Client.Common
                 Array.IndexOf(File.ReadAllLines(file), "FIPSCompliant=true") >= 0;
         }
 
-        const string WORKSPACE_SERVER_KEY = "WorkspaceServer";
-        const string DEFAULT_SERVER = "localhost:8087";
-
         public ServerProfile GetDefaultProfile()
         {
+            ClientConfigData data = GetClientConfigData();
+
+            if (string.IsNullOrEmpty(data.WorkspaceServer))
+                return null;
+
             ServerProfile result = new ServerProfile();
-            result.Server = GetDefaultServer();
+            result.Server = data.WorkspaceServer;
+            result.WorkingMode = SEIDWorkingModeConverter.GetEnumWorkingMode(data.WorkingMode);
+            result.SecurityConfig = data.SecurityConfig;
             return result;
         }
 
         public string GetCurrentWorkspace()
         {
-            return ConfigurationManager.GetEntry(
-                ClientConfigData.CLIENT_CONFIG_FILE, ClientConfigData.DEFAULT_WORKSPACE_KEY);
+            return GetClientConfigData().CurrentWorkspace;
+        }
+
+        const string CLIENT_CONF = "client.conf";
+        const string DEFAULT_SERVER = "localhost:8087";
+
+        public static bool HasAuthInfoConfigured()
+        {
+            return !string.IsNullOrEmpty(Get().GetClientConfigData().WorkingMode);
+        }
+
+        public SEIDWorkingMode GetSEIDWorkingMode()
+        {
+            return SEIDWorkingModeConverter.GetEnumWorkingMode(GetClientConfigData().WorkingMode);
+        }
+
+        public string GetSecurityConfig()
+        {
+            return GetClientConfigData().SecurityConfig;
         }
     }
 }

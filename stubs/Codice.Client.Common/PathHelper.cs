@@ -39,5 +39,13 @@ namespace Codice.Client.Common
             return GetPathComparison() == StringComparison.OrdinalIgnoreCase
                 && string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
         }
+
+        public static char GetDirectorySeparatorChar(string path)
+        {
+            if (path.IndexOf('\\') >= 0 && path.IndexOf('/') < 0)
+                return '\\';
+
+            return path.IndexOf('/') >= 0 ? '/' : System.IO.Path.DirectorySeparatorChar;
+        }
     }
 }

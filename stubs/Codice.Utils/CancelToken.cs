@@ -13,6 +13,6 @@ namespace Codice.Utils
             mbCancelled = true;
         }
 
-        bool mbCancelled;
+        volatile bool mbCancelled;
     }
 }

@@ -101,6 +101,7 @@ namespace PlasticGui.Tests
             public void ShowError(string message) { Errors.Add(message); }
             public bool ShowQuestion(string title, string message, string positiveButtonText) { return false; }
             public bool ShowYesNoQuestion(string title, string message) { return false; }
+            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return GuiMessage.GuiMessageResponseButton.Negative; }
             public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
                 string title, string message, string positiveButtonText, string negativeButtonText,
                 string neutralButtonText, GuiMessage.GuiMessageType messageType,

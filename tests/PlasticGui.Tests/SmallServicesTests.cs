@@ -170,6 +170,7 @@ namespace PlasticGui.Tests
             }
 
             public bool ShowYesNoQuestion(string title, string message) { return Answer; }
+            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return Answer ? GuiMessage.GuiMessageResponseButton.Positive : GuiMessage.GuiMessageResponseButton.Negative; }
 
             public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
                 string title, string message, string positiveButtonText, string negativeButtonText,

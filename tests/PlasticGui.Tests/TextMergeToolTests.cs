@@ -71,6 +71,8 @@ namespace PlasticGui.Tests
                 Assert.Equal(2, drawingInfo.Conflicts.Count);
                 Assert.Equal(new[] { 0 }, drawingInfo.UnSolvedConflictsIndexes);
                 Assert.Equal("a\nc\nsrc d\ne\n", calculator.ResultText);
+                Assert.Equal(4, drawingInfo.InsideLineRegions.Src[1][0].EndColumn);
+                Assert.Equal(4, drawingInfo.InsideLineRegions.Dst[1][0].EndColumn);
 
                 ConflictNavigation navigation = new ConflictNavigation();
                 navigation.UpdateConflicts(drawingInfo.Conflicts, drawingInfo.UnSolvedConflictsIndexes);
@@ -88,6 +90,10 @@ namespace PlasticGui.Tests
 
                 Assert.Equal(new[] { "a", "src b", "c", "src d", "e" }, resultTextBox.Lines);
                 Assert.Equal(1, resultTextBox.Updates);
+                TextRegion chosenInResult = ((ContributorManagerInfo)conflict.Contributors[0]).DifferenceRegion;
+                Assert.True(chosenInResult.Visible);
+                Assert.Equal(1, chosenInResult.InitialLine);
+                Assert.Equal(2, chosenInResult.EndLine);
                 Assert.True(new ConflictState(conflict).SourceSelected);
                 Assert.True(navigation.SolveConflict());
                 Assert.Equal(0, navigation.NumNotSolvedConflicts);
@@ -98,6 +104,84 @@ namespace PlasticGui.Tests
                 Assert.True(ContributorSaver.SaveFileAs(edited, info.ResultFile));
                 Assert.Equal("a\nsrc b\nc\nsrc d\ne\n", File.ReadAllText(info.ResultFile));
             });
+        }
+
+        class Warnings : Codice.Client.Common.GuiMessage.IGuiMessage
+        {
+            internal readonly List<string> Shown = new List<string>();
+
+            public void ShowMessage(string title, string message, Codice.Client.Common.GuiMessage.GuiMessageType messageType)
+            {
+                Shown.Add(title + ": " + message);
+            }
+
+            public void ShowError(string message)
+            {
+                Shown.Add(message);
+            }
+
+            public bool ShowQuestion(string title, string message, string positiveButtonText)
+            {
+                return false;
+            }
+
+            public bool ShowYesNoQuestion(string title, string message)
+            {
+                return false;
+            }
+
+            public Codice.Client.Common.GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message)
+            {
+                return Codice.Client.Common.GuiMessage.GuiMessageResponseButton.Negative;
+            }
+
+            public Codice.Client.Common.GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
+                string title, string message, string positiveButtonText, string negativeButtonText,
+                string neutralButtonText, Codice.Client.Common.GuiMessage.GuiMessageType messageType,
+                Codice.Client.Common.MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
+            {
+                checkBoxChecked = false;
+                return Codice.Client.Common.GuiMessage.GuiMessageResponseButton.Negative;
+            }
+        }
+
+        [Fact]
+        public void BadMergeToolCommandLinesAreRefusedWithTheirMessage()
+        {
+            Warnings warnings = new Warnings();
+            Codice.Client.Common.GuiMessage.Initialize(warnings);
+            try
+            {
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(new string[] { "-d=dst.txt" }, false));
+                Assert.Empty(warnings.Shown);
+
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(new string[] { "-d=dst.txt" }, true));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-a" }, true));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-r=r.txt", "-m=sometimes" }, false));
+                Assert.Null(MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=src.txt", "-d=dst.txt", "-t=text/cobol" }, false));
+                Assert.Equal(new[] {
+                    "Invalid arguments: The source file is missing or does not exist",
+                    "Invalid arguments: The destination file must be given",
+                    "Invalid arguments: The merge resolution type sometimes is not valid",
+                    "Invalid arguments: The file type text/cobol is not valid" }, warnings.Shown);
+
+                Exception repeated = Assert.Throws<Exception>(() => MergeToolInfoCreator.BuildMergeToolInfo(
+                    new string[] { "-s=a.txt", "-s=b.txt" }, false));
+                Assert.Equal("The argument -s is given more than once", repeated.Message);
+
+                MergeToolInfo info = MergeToolInfoCreator.BuildMergeToolInfo(new string[] {
+                    "-s=src.txt", "-d=dst.txt", "-b=base.txt", "-r=r.txt", "-a", "--silent", "-m=onlysrc", "--progress=2/5" }, true);
+                Assert.True(info.Automatic && info.SilentMode);
+                Assert.Equal(MergeResolutionType.OnlySrc, info.MergeResolutionType);
+                Assert.Equal("2/5", info.Progress.GetTotalString());
+            }
+            finally
+            {
+                Codice.Client.Common.GuiMessage.Initialize(null);
+            }
         }
     }
 }
