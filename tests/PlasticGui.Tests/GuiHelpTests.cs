@@ -9,6 +9,7 @@ using PlasticGui.Help;
 using PlasticGui.Help.Actions;
 using PlasticGui.Help.Conditions;
 using PlasticGui.WorkspaceWindow.Merge;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Summary;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -128,6 +129,19 @@ namespace PlasticGui.Tests
             Assert.Equal(HelpEntry.PlasticMergeServerSideMergeFinished, guiHelp.GetEntryFromHelpButton(ViewType.MergeView,
                 MergeConditions.Get(EnumMergeType.BranchMergeTo, null, ShowIncomingChangesFrom.Checkin, true, false),
                 DateTime.UtcNow));
+        }
+
+        [Fact]
+        public void CodeReviewHelpAsksReviewersForTheirFirstComment()
+        {
+            GuiHelp guiHelp = GuiHelp.ForPlastic();
+            SEID ann = new SEID("ann");
+            GuiHelpEvents events = GuiHelpEvents.BuildEmpty();
+
+            Assert.Equal(HelpEntry.CodeReviewWindowNewComment, guiHelp.GetEntryFromHelpButton(ViewType.MergeRequestWindow,
+                CodeReviewConditions.Get(events, new CommentSummaryData(), ann, new[] { ann }), DateTime.UtcNow));
+            Assert.Equal(HelpEntry.CodeReviewWindowGeneralHelp, guiHelp.GetEntryFromHelpButton(ViewType.MergeRequestWindow,
+                CodeReviewConditions.Get(events, new CommentSummaryData(), ann, new[] { new SEID("bob") }), DateTime.UtcNow));
         }
 
         [Fact]
