@@ -27,5 +27,8 @@ namespace Codice.Client.Common.WebApi
         EmailResponse SendOrganizationsEmail(SendOrganizationEmailRequest request);
 
         SsoProvidersResponse GetSSOProviders(string organization);
+
+        CloudOrganizationHelpActionsResponse GetCloudOrganizationHelpActions(
+            string cloudServer, string applicationName, string clientVersion, string platform);
     }
 }

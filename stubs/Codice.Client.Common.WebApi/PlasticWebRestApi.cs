@@ -146,6 +146,37 @@ namespace Codice.Client.Common.WebApi
             return result;
         }
 
+        // The subscription and support pages of the organization, under the cloud service's web address.
+        public CloudOrganizationHelpActionsResponse GetCloudOrganizationHelpActions(
+            string cloudServer, string applicationName, string clientVersion, string platform)
+        {
+            CloudOrganizationHelpActionsResponse result = new CloudOrganizationHelpActionsResponse();
+            CloudSettings settings = CloudSettings.Load();
+            CloudSettings.User user = FindUser(mToken);
+
+            if (user == null || !user.Organizations.Contains(cloudServer))
+            {
+                result.Error = BuildError("InvalidCredentials", "The user or the password is not valid.");
+                return result;
+            }
+
+            if (string.IsNullOrEmpty(settings.WebUrl))
+                return result;
+
+            string organization = Uri.EscapeDataString(CloudServer.GetOrganizationName(cloudServer));
+            result.Subscription = new CloudOrganizationHelpActionsResponse.HelpAction
+            {
+                Message = "Upgrade your plan",
+                Url = settings.WebUrl.TrimEnd('/') + "/organizations/" + organization + "/subscription"
+            };
+            result.Contact = new CloudOrganizationHelpActionsResponse.HelpAction
+            {
+                Message = "Contact support",
+                Url = settings.WebUrl.TrimEnd('/') + "/support?organization=" + organization
+            };
+            return result;
+        }
+
         static CloudSettings.User FindUser(string token)
         {
             const string BASIC = "Basic ";

@@ -13,6 +13,11 @@ namespace Codice.Client.Common
             return new ServerProfile(server, workingMode, securityConfig);
         }
 
+        public ServerProfile GetProfileForServer(string server)
+        {
+            return ProfilesConfig.GetProfileForServer(server);
+        }
+
         public void SaveTemporaryProfile(ServerProfile profile)
         {
             ProfilesConfig.SaveTemporaryProfile(profile);

@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.CM.Common;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
+using Codice.Client.Common.WebApi;
+using Codice.Client.Common.WebApi.Responses;
 using Codice.Utils;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.NotificationBar;
@@ -52,6 +55,45 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void NotificationBarShowsTheCloudOrganizationActionsOfTheWorkspace()
+        {
+            GuiHelpTests.WithConfigFolder(folder =>
+            {
+                File.WriteAllLines(Path.Combine(folder, "cloud.conf"), new[]
+                {
+                    "user ann@acme.example secret acme@cloud",
+                    "web https://web.vendor.example"
+                });
+                PlasticAPI api = new PlasticAPI();
+                Plastic.API = api;
+                try
+                {
+                    api.CreateRepository("acme@cloud", "game");
+                    api.CreateRepository("local", "tools");
+                    WorkspaceInfo cloudWk = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@acme@cloud");
+                    WorkspaceInfo localWk = api.CreateWorkspace(Path.Combine(folder, "tools"), "tools", "tools@local");
+
+                    Bar bar = new Bar();
+                    NotificationBarUpdater updater = new NotificationBarUpdater(
+                        bar, new PlasticWebRestApi(), new Timers(), new Config(), "plastic", "11.0", "linux");
+
+                    updater.SetWorkspace(cloudWk);
+                    Assert.Equal("acme@cloud", bar.CloudServer.CloudServer);
+                    Assert.Equal("https://web.vendor.example/support?organization=acme", bar.Contact.Url);
+                    Assert.Equal("https://web.vendor.example/organizations/acme/subscription", bar.Subscription.Url);
+
+                    updater.SetWorkspace(localWk);
+                    Assert.Null(bar.CloudServer);
+                    Assert.Null(bar.Contact);
+                }
+                finally
+                {
+                    Plastic.API = null;
+                }
+            });
+        }
+
+        [Fact]
         public void NotificationActionOpensItsPage()
         {
             List<string> opened = new List<string>();
@@ -68,6 +110,35 @@ namespace PlasticGui.Tests
             }
 
             Assert.Equal(new[] { "https://vendor.example/acme/support", "https://vendor.example/acme/subscription" }, opened);
+        }
+
+        class Bar : INotificationBar
+        {
+            internal CloudServerInfo CloudServer;
+            internal CloudOrganizationHelpActionsResponse.HelpAction Subscription;
+            internal CloudOrganizationHelpActionsResponse.HelpAction Contact;
+
+            public void SetActions(
+                CloudServerInfo cloudServerInfo,
+                CloudOrganizationHelpActionsResponse.HelpAction subscription,
+                CloudOrganizationHelpActionsResponse.HelpAction contact)
+            {
+                CloudServer = cloudServerInfo;
+                Subscription = subscription;
+                Contact = contact;
+            }
+        }
+
+        class Config : NotificationBarUpdater.INotificationBarConfig
+        {
+            public string GetDefaultCloudServer() { return null; }
+            public ServerProfile GetDefaultProfile() { return null; }
+
+            public ServerProfile GetProfileForServer(string server)
+            {
+                return new ServerProfile(server, SEIDWorkingMode.LDAPWorkingMode,
+                    "ann@acme.example:" + CryptoServices.GetCipherPassword("secret"));
+            }
         }
 
         class Panel : WorkspaceModeNotificationUpdater.IWorkspaceModeNotificationPanel
