@@ -18,6 +18,12 @@ namespace Codice.Client.Common.EventTracking
                 profile.Server : defaultCloudServer);
         }
 
+        public static EventCloudOrganizationInfo FromOrganizationInfo(
+            string organizationName, ServerProfile profile, bool isCloudServer)
+        {
+            return organizationName;
+        }
+
         static string FromServer(string server)
         {
             if (string.IsNullOrEmpty(server) || !CloudServer.IsCloudServer(server))

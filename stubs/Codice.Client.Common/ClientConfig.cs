@@ -71,9 +71,12 @@ namespace Codice.Client.Common
             return File.Exists(UserConfigFolder.GetConfigFile(CLIENT_CONF));
         }
 
+        // FIPS mode is the FIPSCompliant=true line of client.conf.
         public static bool IsFIPSCompliant()
         {
-            throw new NotSupportedException("IsFIPSCompliant is not stood in");
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "FIPSCompliant=true") >= 0;
         }
 
         public ServerProfile GetDefaultProfile()
