@@ -11,6 +11,10 @@ namespace Codice.CM.Common
 
         public string ClientPath { get; set; }
 
+        public bool IsDynamic { get; set; }
+
+        public bool IsTemporary { get; set; }
+
         public WorkspaceInfo(string name, string clientPath)
         {
             Id = Guid.NewGuid();

@@ -18,6 +18,11 @@ namespace Codice.CM.Server
             return mRevisionsByPath.TryGetValue(path, out result) ? result : null;
         }
 
+        public Dictionary<string, RevisionInfo> GetRevisionsByPath()
+        {
+            return new Dictionary<string, RevisionInfo>(mRevisionsByPath);
+        }
+
         readonly Dictionary<string, RevisionInfo> mRevisionsByPath;
     }
 }

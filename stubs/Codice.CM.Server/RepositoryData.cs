@@ -256,6 +256,84 @@ namespace Codice.CM.Server
             return result;
         }
 
+        public ChangesetInfo Checkin(
+            BranchInfo branch, string comment, string owner,
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> newContents)
+        {
+            lock (mLock)
+            {
+                long changesetId = mChangesets.Count;
+
+                foreach (KeyValuePair<string, byte[]> content in newContents)
+                {
+                    RevisionInfo previous = tree.ContainsKey(content.Key) ? tree[content.Key] : null;
+                    RevisionInfo revision = NewRevision(
+                        previous == null ? NextId() : previous.ItemId,
+                        content.Value == null ? EnumRevisionType.Directory : EnumRevisionType.Text,
+                        changesetId, owner);
+                    revision.ParentId = previous == null ? -1 : previous.Id;
+                    tree[content.Key] = revision;
+                    mContents[revision.Id] = content.Value;
+                }
+
+                return NewChangeset(branch, branch.Changeset, comment, owner, new ChangesetTree(tree));
+            }
+        }
+
+        public ShelveData CreateShelve(
+            long baseChangeset, string comment, string owner, Dictionary<string, byte[]> contents)
+        {
+            lock (mLock)
+            {
+                ShelveData result = new ShelveData();
+                result.Info = new ChangesetInfo();
+                result.Info.Id = NextId();
+                result.Info.GUID = Guid.NewGuid();
+                result.Info.ChangesetId = -(mShelves.Count + 1);
+                result.Info.BranchId = GetChangeset(baseChangeset).BranchId;
+                result.Info.ParentId = baseChangeset;
+                result.Info.Comment = comment;
+                result.Info.Owner = owner;
+                result.Info.LocalTimeStamp = DateTime.Now;
+                result.Info.RepId = Info.Id;
+                result.BaseChangeset = baseChangeset;
+                result.Contents = contents;
+
+                mShelves.Add(result);
+                return result;
+            }
+        }
+
+        public List<ShelveData> GetShelves()
+        {
+            lock (mLock)
+            {
+                return new List<ShelveData>(mShelves);
+            }
+        }
+
+        public byte[] GetContent(long revisionId)
+        {
+            lock (mLock)
+            {
+                byte[] result;
+                return mContents.TryGetValue(revisionId, out result) ? result : null;
+            }
+        }
+
+        RevisionInfo NewRevision(long itemId, EnumRevisionType type, long changesetId, string owner)
+        {
+            RevisionInfo result = new RevisionInfo();
+            result.Id = NextId();
+            result.ItemId = itemId;
+            result.Type = type;
+            result.Changeset = changesetId;
+            result.Owner = new SEID(owner);
+            result.LocalTimeStamp = DateTime.Now;
+            result.RepId = Info.Id;
+            return result;
+        }
+
         long NextId()
         {
             return ++mLastObjectId;
@@ -267,6 +345,8 @@ namespace Codice.CM.Server
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
+        readonly List<ShelveData> mShelves = new List<ShelveData>();
+        readonly Dictionary<long, byte[]> mContents = new Dictionary<long, byte[]>();
         readonly object mLock = new object();
     }
 }

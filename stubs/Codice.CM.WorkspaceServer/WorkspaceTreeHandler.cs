@@ -30,7 +30,7 @@ namespace Codice.CM.WorkspaceServer
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+            return WorkspaceContent.GetLoadedChangeset(wkInfo);
         }
 
         public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath)
@@ -70,12 +70,17 @@ namespace Codice.CM.WorkspaceServer
 
         public bool IsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("IsGameUIWorkspace is not stood in");
+            return System.IO.File.Exists(GetGameUIFile(wkInfo));
         }
 
         public void SetAsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("SetAsGameUIWorkspace is not stood in");
+            System.IO.File.WriteAllText(GetGameUIFile(wkInfo), string.Empty);
+        }
+
+        static string GetGameUIFile(WorkspaceInfo wkInfo)
+        {
+            return System.IO.Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gluon");
         }
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)

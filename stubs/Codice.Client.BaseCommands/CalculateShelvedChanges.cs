@@ -1,7 +1,8 @@
-// Stand-in for CalculateShelvedChanges of the client core (Codice.Client.BaseCommands), which is not part of this project.
-using System;
-
+// Stand-in for CalculateShelvedChanges of the client core (Codice.Client.BaseCommands): the shelves the workspace
+// made before switching away from the branch it is on now.
 using Codice.CM.Common;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
@@ -13,7 +14,19 @@ namespace Codice.Client.BaseCommands
 
         public ShelvedChangesInfo GetShelvedChanges(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetShelvedChanges is not stood in");
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            long branchId = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo)).Id;
+
+            ShelvedChangesInfo result = new ShelvedChangesInfo();
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+
+            foreach (ShelveData shelve in repository.GetShelves())
+            {
+                if (shelve.SwitchWorkspaceId == wkInfo.Id && shelve.Info.BranchId == branchId)
+                    result.ShelvedChanges.Add(shelve.Info);
+            }
+
+            return result;
         }
     }
 }

@@ -1,13 +1,30 @@
-// Stand-in for ChangeInfo of the client core (Codice.Client.BaseCommands), which is not part of this project.
-using System;
+// Stand-in for ChangeInfo of the client core (Codice.Client.BaseCommands): one pending change of a workspace.
+using System.IO;
+
+using Codice.CM.Common;
 
 namespace Codice.Client.BaseCommands
 {
     public class ChangeInfo
     {
+        public string Path;
+        public string OldPath;
+        public ChangeTypes ChangeTypes;
+        public bool IsDirectory;
+        public bool IsXlink;
+        public long Size;
+        public double SimilarityPerUnit;
+        public RepositorySpec RepositorySpec;
+        public RevisionInfo RevInfo;
+
+        public string GetFullPath()
+        {
+            return Path;
+        }
+
         public string GetExtension()
         {
-            throw new NotSupportedException("GetExtension is not stood in");
+            return System.IO.Path.GetExtension(Path);
         }
     }
 }

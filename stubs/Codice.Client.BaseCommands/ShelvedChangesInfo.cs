@@ -1,7 +1,13 @@
-// Stand-in for ShelvedChangesInfo of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for ShelvedChangesInfo of the client core (Codice.Client.BaseCommands): the shelves a workspace left before a switch.
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+
 namespace Codice.Client.BaseCommands
 {
     public class ShelvedChangesInfo
     {
+        public RepositorySpec RepSpec;
+        public List<ChangesetInfo> ShelvedChanges = new List<ChangesetInfo>();
     }
 }

@@ -17,7 +17,13 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, object build)
         {
-            throw new NotSupportedException("GetChanges is not stood in");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+
+            WorkspaceStatusResult result = new WorkspaceStatusResult();
+            result.Changes = Codice.CM.WorkspaceServer.WorkspaceContent.GetChanges(wkInfo, statusOptions);
+            result.ExecutionTimes.GettingChanges = watch.ElapsedMilliseconds;
+            result.ExecutionTimes.Total = watch.ElapsedMilliseconds;
+            return result;
         }
 
         public WorkspaceStatusCmdImpl(ICmdNotifier notifier)

@@ -6,5 +6,6 @@ namespace Codice.Client.BaseCommands
     public class WorkspaceStatusResult
     {
         public List<ChangeInfo> Changes;
+        public WorkspaceStatusExecutionTimes ExecutionTimes = new WorkspaceStatusExecutionTimes();
     }
 }

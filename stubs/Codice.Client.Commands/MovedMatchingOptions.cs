@@ -4,5 +4,8 @@ namespace Codice.Client.Commands
     public class MovedMatchingOptions
     {
         public double AllowedChangesPerUnit;
+        public bool bBinMatchingOnlySameExtension;
+        public bool bTxtMatchingOnlySameExtension;
+        public bool bPreferSameNameMatch;
     }
 }

@@ -42,6 +42,12 @@ namespace Codice.Client.Common
             throw new NotSupportedException("Save is not stood in");
         }
 
+        public bool CheckFileContentForChanged()
+        {
+            return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(
+                "client.conf", "CheckFileContentForChanged"), StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsFIPSCompliant()
         {
             throw new NotSupportedException("IsFIPSCompliant is not stood in");

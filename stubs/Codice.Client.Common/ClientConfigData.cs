@@ -44,6 +44,13 @@ namespace Codice.Client.Common
             throw new NotSupportedException("SaveDefaultWorkspace is not stood in");
         }
 
+        public bool CheckFileContentForChanged;
+
+        public void SetCheckFileContentForChanged(bool value)
+        {
+            CheckFileContentForChanged = value;
+        }
+
         public void SetKeepFilesAsReadOnly(bool value)
         {
             throw new NotSupportedException("SetKeepFilesAsReadOnly is not stood in");

@@ -42,7 +42,7 @@ namespace Codice.Client.Common
 
         public IOperationsHandler GetOperationsHandler()
         {
-            throw new NotSupportedException("GetOperationsHandler is not stood in");
+            return new WorkspaceOperationsHandler();
         }
 
         public IMarkerHandler GetMarkerHandler(string server)

@@ -7,7 +7,7 @@ namespace Codice.Client.Common
     {
         public static string GetHomePath()
         {
-            throw new NotSupportedException("GetHomePath is not stood in");
+            return Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
         }
     }
 }

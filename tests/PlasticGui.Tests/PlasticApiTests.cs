@@ -12,7 +12,7 @@ using Xunit;
 
 namespace PlasticGui.Tests
 {
-    [Collection("PlasticAPI")]
+    [Collection("ConfigFolder")]
     public class PlasticApiTests : IDisposable
     {
         public PlasticApiTests()

@@ -7,6 +7,7 @@ using Codice.CM.Common;
 using Codice.CM.Common.Merge;
 using Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
 using Codice.CM.Common.Mount;
+using Codice.CM.Interfaces;
 
 namespace PlasticGui.WorkspaceWindow.PendingChanges
 {

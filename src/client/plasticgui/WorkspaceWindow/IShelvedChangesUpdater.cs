@@ -1,0 +1,11 @@
+using System;
+
+namespace PlasticGui.WorkspaceWindow
+{
+    public interface IShelvedChangesUpdater
+    {
+        void Update(DateTime now);
+        void Enable();
+        void Disable();
+    }
+}

@@ -1,0 +1,33 @@
+// Stand-in for OverlappedCalculator of the workspace server (Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges):
+// whether files added on disk were also added on the working branch after the loaded changeset.
+using System.Collections.Generic;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
+using Codice.CM.Common;
+
+namespace Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges
+{
+    public static class OverlappedCalculator
+    {
+        public static long GetLoadedChangeset(WorkspaceInfo wkInfo)
+        {
+            return WorkspaceContent.GetLoadedChangeset(wkInfo);
+        }
+
+        public static bool HasOverlappedItems(WorkspaceInfo wkInfo, BranchInfo workingBranchInfo)
+        {
+            Dictionary<string, RevisionInfo> head = WorkspaceContent.GetRepository(wkInfo).
+                GetTree(workingBranchInfo.Changeset).GetRevisionsByPath();
+
+            foreach (ChangeInfo change in WorkspaceContent.GetChanges(
+                wkInfo, WorkspaceStatusOptions.FindPrivates))
+            {
+                if (head.ContainsKey(WorkspaceContent.GetServerPath(wkInfo, change.Path)))
+                    return true;
+            }
+
+            return false;
+        }
+    }
+}

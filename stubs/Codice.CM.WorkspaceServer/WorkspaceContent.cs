@@ -1,0 +1,151 @@
+// Stand-in for the workspace server's tree of loaded items (Codice.CM.WorkspaceServer): the changeset a workspace
+// has loaded (kept in its .plastic folder), and the changes on disk against that changeset's tree.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
+using Codice.CM.Common;
+using Codice.CM.Server;
+
+namespace Codice.CM.WorkspaceServer
+{
+    public static class WorkspaceContent
+    {
+        public static long GetLoadedChangeset(WorkspaceInfo wkInfo)
+        {
+            string file = GetMetadataFile(wkInfo, CHANGESET_FILE);
+            return File.Exists(file) ? long.Parse(File.ReadAllText(file).Trim()) : 0;
+        }
+
+        public static void SetLoadedChangeset(WorkspaceInfo wkInfo, long changesetId)
+        {
+            File.WriteAllText(GetMetadataFile(wkInfo, CHANGESET_FILE), changesetId.ToString());
+        }
+
+        public static RepositoryData GetRepository(WorkspaceInfo wkInfo)
+        {
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+        }
+
+        public static Dictionary<string, RevisionInfo> GetLoadedTree(WorkspaceInfo wkInfo)
+        {
+            return GetRepository(wkInfo).GetTree(GetLoadedChangeset(wkInfo)).GetRevisionsByPath();
+        }
+
+        public static string GetServerPath(WorkspaceInfo wkInfo, string localPath)
+        {
+            string relative = Path.GetRelativePath(wkInfo.ClientPath, Path.GetFullPath(localPath));
+            return relative == "." ? "/" : "/" + relative.Replace(Path.DirectorySeparatorChar, '/');
+        }
+
+        public static string GetLocalPath(WorkspaceInfo wkInfo, string serverPath)
+        {
+            return Path.Combine(wkInfo.ClientPath,
+                serverPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
+        }
+
+        public static List<ChangeInfo> GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions options)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> tree = GetLoadedTree(wkInfo);
+
+            List<ChangeInfo> result = new List<ChangeInfo>();
+            List<ChangeInfo> deleted = new List<ChangeInfo>();
+            List<ChangeInfo> privates = new List<ChangeInfo>();
+
+            foreach (KeyValuePair<string, RevisionInfo> item in tree)
+            {
+                if (item.Value.Type == EnumRevisionType.Directory)
+                    continue;
+
+                string localPath = GetLocalPath(wkInfo, item.Key);
+
+                if (!File.Exists(localPath))
+                {
+                    deleted.Add(NewChange(localPath, ChangeTypes.LocallyDeleted, item.Value));
+                    continue;
+                }
+
+                if (!File.ReadAllBytes(localPath).SequenceEqual(repository.GetContent(item.Value.Id)))
+                    result.Add(NewChange(localPath, ChangeTypes.Changed, item.Value));
+            }
+
+            foreach (string file in Directory.EnumerateFiles(
+                wkInfo.ClientPath, "*", SearchOption.AllDirectories))
+            {
+                if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
+                    continue;
+
+                privates.Add(NewChange(file, ChangeTypes.Private, null));
+            }
+
+            if ((options & WorkspaceStatusOptions.CalculateLocalMoves) != 0)
+                result.AddRange(MatchMoved(repository, deleted, privates));
+
+            if ((options & WorkspaceStatusOptions.FindLocallyDeleted) != 0)
+                result.AddRange(deleted);
+
+            if ((options & WorkspaceStatusOptions.FindPrivates) != 0)
+                result.AddRange(privates);
+
+            if ((options & WorkspaceStatusOptions.FindChanged) == 0)
+                result.RemoveAll(change => change.ChangeTypes == ChangeTypes.Changed);
+
+            result.Sort((x, y) => string.CompareOrdinal(x.Path, y.Path));
+            return result;
+        }
+
+        public static bool IsMetadata(WorkspaceInfo wkInfo, string path)
+        {
+            return GetServerPath(wkInfo, path).StartsWith("/" + WorkspaceStore.METADATA_FOLDER);
+        }
+
+        static List<ChangeInfo> MatchMoved(
+            RepositoryData repository, List<ChangeInfo> deleted, List<ChangeInfo> privates)
+        {
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (ChangeInfo deletedChange in deleted.ToArray())
+            {
+                byte[] content = repository.GetContent(deletedChange.RevInfo.Id);
+
+                ChangeInfo privateChange = privates.Find(
+                    change => File.ReadAllBytes(change.Path).SequenceEqual(content));
+
+                if (privateChange == null)
+                    continue;
+
+                deleted.Remove(deletedChange);
+                privates.Remove(privateChange);
+
+                ChangeInfo moved = NewChange(privateChange.Path, ChangeTypes.MovedChanged, deletedChange.RevInfo);
+                moved.OldPath = deletedChange.Path;
+                moved.SimilarityPerUnit = 1;
+                result.Add(moved);
+            }
+
+            return result;
+        }
+
+        static ChangeInfo NewChange(string path, ChangeTypes types, RevisionInfo revInfo)
+        {
+            ChangeInfo result = new ChangeInfo();
+            result.Path = path;
+            result.ChangeTypes = types;
+            result.RevInfo = revInfo;
+            result.Size = File.Exists(path) ? new FileInfo(path).Length : 0;
+            return result;
+        }
+
+        static string GetMetadataFile(WorkspaceInfo wkInfo, string name)
+        {
+            return Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, name);
+        }
+
+        const string CHANGESET_FILE = "plastic.changeset";
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the workspace server's operations handler (Codice.CM.WorkspaceServer): the merges pending in a
+// workspace (none are recorded: merges are not stood in).
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.CM.Common.Merge;
+using Codice.CM.Common.Mount;
+using Codice.CM.Interfaces;
+
+namespace Codice.CM.WorkspaceServer
+{
+    public class WorkspaceOperationsHandler : IOperationsHandler
+    {
+        public bool IsIncomingChangesInProgress(WorkspaceInfo wkInfo)
+        {
+            throw new NotSupportedException("IsIncomingChangesInProgress is not stood in");
+        }
+
+        public void UpdateCheckoutBranch(WorkspaceInfo wkInfo, BranchInfo branchInfo)
+        {
+            throw new NotSupportedException("UpdateCheckoutBranch is not stood in");
+        }
+
+        public IDictionary<MountPoint, IList<PendingMergeLink>> GetAllPendingMergeLinks(WorkspaceInfo wkInfo)
+        {
+            return new Dictionary<MountPoint, IList<PendingMergeLink>>();
+        }
+
+        public IDictionary<MountPoint, PendingMergeLink> GetInProgressMergeLinks(WorkspaceInfo wkInfo)
+        {
+            return new Dictionary<MountPoint, PendingMergeLink>();
+        }
+    }
+}

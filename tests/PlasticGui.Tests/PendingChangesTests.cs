@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Common.FsNodeReaders;
+using Codice.CM.Common;
+using PlasticGui;
+using PlasticGui.WorkspaceWindow;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class PendingChangesTests : IDisposable
+    {
+        public PendingChangesTests()
+        {
+            mWk = new TestWorkspace();
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void UpdaterShowsFilesChangedOnDiskByCategory()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta", "c.txt=gamma");
+
+            mWk.Write("a.txt", "alpha changed");
+            File.Delete(mWk.GetPath("b.txt"));
+            Directory.CreateDirectory(mWk.GetPath("docs"));
+            File.Move(mWk.GetPath("c.txt"), mWk.GetPath("docs/c.txt"));
+            mWk.Write("new.txt", "new");
+
+            PendingChangesView view = new PendingChangesView();
+            new PendingChangesUpdater(mWk.Info, null, null, view,
+                new CheckPendingChanges.CalculatePendingChanges(), view);
+
+            Assert.Equal(
+                new[]
+                {
+                    "a.txt " + ChangeTypes.Changed,
+                    "b.txt " + ChangeTypes.LocallyDeleted,
+                    "docs/c.txt " + ChangeTypes.MovedChanged + " from c.txt",
+                    "new.txt " + ChangeTypes.Private,
+                },
+                view.Shown.WorkspaceStatusResult.Changes.ConvertAll(c => mWk.Describe(c)));
+        }
+
+        [Fact]
+        public void AutoUpdateWaitsForNewChangesOnDisk()
+        {
+            PendingChangesView view = new PendingChangesView();
+            NewChangesInWk newChanges = new NewChangesInWk();
+            PendingChangesUpdater updater = new PendingChangesUpdater(mWk.Info, newChanges, null, view,
+                new CheckPendingChanges.CalculatePendingChanges(), view);
+            Assert.True(view.Hidden);
+
+            mWk.Write("new.txt", "new");
+            updater.SetAutoUpdateMaxWaitTimeForTesting(0);
+            System.Threading.Thread.Sleep(50);
+            updater.AutoUpdate();
+            Assert.True(view.Hidden);
+
+            newChanges.Changed = true;
+            System.Threading.Thread.Sleep(50);
+            updater.AutoUpdate();
+            Assert.Single(view.Shown.WorkspaceStatusResult.Changes);
+        }
+
+        class NewChangesInWk : INewChangesInWk
+        {
+            internal bool Changed;
+
+            bool INewChangesInWk.Detected()
+            {
+                return Changed;
+            }
+        }
+
+        class PendingChangesView :
+            CheckPendingChanges.IPendingChangesView, CheckPendingChanges.IUpdatePendingChanges
+        {
+            internal PendingChangesStatus Shown;
+            internal bool Hidden;
+
+            bool CheckPendingChanges.IPendingChangesView.HasUnsavedChanges(WorkspaceInfo wkInfo)
+            {
+                return false;
+            }
+
+            void CheckPendingChanges.IPendingChangesView.Refresh(
+                WorkspaceInfo wkInfo, PendingChangesStatus pendingChangesStatus)
+            {
+            }
+
+            void CheckPendingChanges.IUpdatePendingChanges.Show(
+                WorkspaceInfo wkInfo, PendingChangesStatus pendingChangesStatus)
+            {
+                Shown = pendingChangesStatus;
+                Hidden = false;
+            }
+
+            void CheckPendingChanges.IUpdatePendingChanges.Hide(WorkspaceInfo wkInfo)
+            {
+                Hidden = true;
+            }
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
