@@ -35,7 +35,7 @@ namespace Codice.CM.WorkspaceServer
 
         public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath)
         {
-            throw new NotSupportedException("TryGetWorkingBranch is not stood in");
+            return WorkspaceContent.GetRepository(wkInfo).GetBranch(WorkspaceStore.GetBranchName(wkInfo));
         }
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)

@@ -16,6 +16,7 @@ namespace Codice.Client.BaseCommands
         public double SimilarityPerUnit;
         public RepositorySpec RepositorySpec;
         public RevisionInfo RevInfo;
+        public Codice.Client.Commands.Xlinks.ClientXlink ClientXLink;
 
         public string GetFullPath()
         {

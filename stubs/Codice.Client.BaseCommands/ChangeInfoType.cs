@@ -1,10 +1,55 @@
 // Stand-in for ChangeInfoType of the client core (Codice.Client.BaseCommands), which is not part of this project.
 using System;
 
+using Codice.CM.Common;
+
 namespace Codice.Client.BaseCommands
 {
     public static class ChangeInfoType
     {
+        public static bool IsXLink(ChangeInfo changeInfo)
+        {
+            return changeInfo.IsXlink;
+        }
+
+        public static bool IsUnresolvedXLink(ChangeInfo changeInfo)
+        {
+            return changeInfo.IsXlink && changeInfo.ClientXLink != null && changeInfo.ClientXLink.IsUnresolved;
+        }
+
+        public static bool IsHiddenChanged(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.HiddenChanged);
+        }
+
+        public static bool IsMoved(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.Moved | ChangeTypes.MovedChanged);
+        }
+
+        public static bool IsIgnored(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.Ignored);
+        }
+
+        public static bool IsPrivate(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.Private);
+        }
+
+        public static string GetType(ChangeInfo changeInfo)
+        {
+            if (changeInfo.IsXlink)
+                return "xlink";
+
+            return changeInfo.IsDirectory ? "dir" : "file";
+        }
+
+        static bool Has(ChangeInfo changeInfo, ChangeTypes types)
+        {
+            return (changeInfo.ChangeTypes & types) != 0;
+        }
+
         public static bool HasDiffInfo(ChangeInfo changeInfo)
         {
             throw new NotSupportedException("HasDiffInfo is not stood in");

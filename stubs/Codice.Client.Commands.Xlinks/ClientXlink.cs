@@ -14,6 +14,11 @@ namespace Codice.Client.Commands.Xlinks
 
         public bool IsUnresolved;
 
+        public string GetReadableSpec()
+        {
+            return "cs:" + ChangesetId;
+        }
+
         public long ChangesetId;
     }
 }

@@ -32,6 +32,16 @@ namespace Codice.Client.Common
             return RepositoryServer.Get().GetUserName(seid);
         }
 
+        public SEID GetCurrentSEID()
+        {
+            return RepositoryServer.Get().GetCurrentUser();
+        }
+
+        public string GetNameFromSeidOnDefaultServer(SEID seid)
+        {
+            return RepositoryServer.Get().GetUserName(seid);
+        }
+
         static readonly UserInfo mInstance = new UserInfo();
     }
 }

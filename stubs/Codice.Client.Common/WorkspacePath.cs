@@ -5,6 +5,11 @@ namespace Codice.Client.Common
 {
     public static class WorkspacePath
     {
+        public static string GetWorkspaceRelativePath(string wkPath, string path)
+        {
+            return System.IO.Path.GetRelativePath(wkPath, path);
+        }
+
         public static string GetParentDirectory(string wkPath, Char directorySeparatorChar)
         {
             throw new NotSupportedException("GetParentDirectory is not stood in");

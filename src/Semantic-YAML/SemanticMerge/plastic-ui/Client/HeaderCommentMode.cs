@@ -1,0 +1,10 @@
+namespace Codice.CM.Client.Gui
+{
+    public enum HeaderCommentMode
+    {
+        UserName,
+        DateTime,
+        Combination,
+        BranchName
+    }
+}

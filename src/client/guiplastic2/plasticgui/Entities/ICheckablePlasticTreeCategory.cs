@@ -1,0 +1,9 @@
+namespace PlasticGui
+{
+    public interface ICheckablePlasticTreeCategory : IPlasticTreeNode
+    {
+        void UpdateCheckedState(bool isChecked);
+        string GetHeaderText();
+        int GetCheckedChangesCount();
+    }
+}
