@@ -15,6 +15,11 @@ namespace Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChang
             return WorkspaceContent.GetLoadedChangeset(wkInfo);
         }
 
+        public static BranchInfo GetWorkingBranch(WorkspaceInfo wkInfo)
+        {
+            return WorkspaceContent.GetRepository(wkInfo).GetBranch(WorkspaceStore.GetBranchName(wkInfo));
+        }
+
         public static bool HasOverlappedItems(WorkspaceInfo wkInfo, BranchInfo workingBranchInfo)
         {
             Dictionary<string, RevisionInfo> head = WorkspaceContent.GetRepository(wkInfo).

@@ -9,7 +9,15 @@ namespace Codice.CM.WorkspaceServer
     {
         public static bool Check(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("Check is not stood in");
+            try
+            {
+                WorkspaceContent.GetRepository(wkInfo).GetChangeset(WorkspaceContent.GetLoadedChangeset(wkInfo));
+                return false;
+            }
+            catch (InvalidOperationException)
+            {
+                return true;
+            }
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the workspace server's operations handler (Codice.CM.WorkspaceServer): the merges pending in a
-// workspace (none are recorded: merges are not stood in).
+// workspace (none are recorded: merges are not stood in), and no incoming-changes merge is ever left in progress.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +14,7 @@ namespace Codice.CM.WorkspaceServer
     {
         public bool IsIncomingChangesInProgress(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("IsIncomingChangesInProgress is not stood in");
+            return false;
         }
 
         public void UpdateCheckoutBranch(WorkspaceInfo wkInfo, BranchInfo branchInfo)

@@ -20,5 +20,41 @@ namespace Codice.Client.BaseCommands.CheckIn
         public CheckinOperation(WorkspaceInfo wkInfo, CheckinProgress progress, bool bKeepLock, bool bShelve)
         {
         }
+
+        public CheckinOperation()
+        {
+        }
+
+        public CheckinResult Run(WorkspaceInfo wkInfo, CheckinParams checkinParams)
+        {
+            mStatus.Status = EnumCheckinStatus.Running;
+
+            ChangesetInfo changeset = Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(
+                wkInfo, checkinParams.paths, checkinParams.comment);
+
+            mStatus.Status = EnumCheckinStatus.Finished;
+
+            if (changeset == null)
+                return null;
+
+            CheckinResult result = new CheckinResult();
+            result.LastCreatedChangesetId = changeset.ChangesetId;
+            result.RepSpec = Codice.CM.WorkspaceServer.WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.wkInfo = wkInfo;
+            result.WorkingBrId = changeset.BranchId;
+            return result;
+        }
+
+        public CheckinStatus GetCheckinStatus()
+        {
+            return mStatus;
+        }
+
+        public void Cancel()
+        {
+            mStatus.Status = EnumCheckinStatus.Cancelling;
+        }
+
+        readonly CheckinStatus mStatus = new CheckinStatus();
     }
 }

@@ -8,9 +8,10 @@ namespace Codice.Client.BaseCommands.CheckIn
 {
     public static class GetPathsNotCheckedOutWithLockErrors
     {
+        // Locks are not stood in, so none of the errors is a lock error.
         public static List<string> Get(List<ErrorMessage> ignoredErrors)
         {
-            throw new NotSupportedException("Get is not stood in");
+            return new List<string>();
         }
     }
 }

@@ -12,7 +12,17 @@ namespace Codice.Client.BaseCommands.CheckIn
     {
         public static CheckinResult RunShelveOperation(WorkspaceInfo wkInfo, CheckinParams parameters, List<string> localPathsToInclude, object arg3)
         {
-            throw new NotSupportedException("RunShelveOperation is not stood in");
+            Codice.CM.Server.ShelveData shelve = Codice.CM.WorkspaceServer.WorkspaceOperations.Shelve(
+                wkInfo, parameters.paths, parameters.comment);
+
+            if (shelve == null)
+                return null;
+
+            CheckinResult result = new CheckinResult();
+            result.LastCreatedChangesetId = shelve.Info.ChangesetId;
+            result.RepSpec = Codice.CM.WorkspaceServer.WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.wkInfo = wkInfo;
+            return result;
         }
     }
 }

@@ -134,7 +134,7 @@ namespace Codice.Client.BaseCommands
 
         public ICheckinOperation CreateCheckInOperation()
         {
-            throw new NotSupportedException("CreateCheckInOperation is not stood in");
+            return new Codice.Client.BaseCommands.CheckIn.CheckinOperation();
         }
 
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, object arg3, object arg4, out IList checkouts)
@@ -149,17 +149,16 @@ namespace Codice.Client.BaseCommands
 
         public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers arg3)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public void SetNotifier(ICmdNotifier notifier)
         {
-            throw new NotSupportedException("SetNotifier is not stood in");
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, string[] paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public EnumRevisionType ChangeRevisionType(WorkspaceInfo wkInfo, string path, EnumRevisionType type)
@@ -174,7 +173,8 @@ namespace Codice.Client.BaseCommands
 
         public List<string> UncoUnchanged(WorkspaceInfo wkInfo, List<string> paths, UncoUnchangedModifiers modifiers)
         {
-            throw new NotSupportedException("UncoUnchanged is not stood in");
+            // Changes are found on disk, never checked out, so there is no unchanged checkout to undo.
+            return new List<string>();
         }
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool arg2)
@@ -270,12 +270,14 @@ namespace Codice.Client.BaseCommands
 
         public IUpdateResult Update(string path, object arg1, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
         {
-            throw new NotSupportedException("Update is not stood in");
+            WorkspaceInfo wkInfo = WorkspaceStore.FindFromPath(path);
+            return WorkspaceOperations.Update(wkInfo, WorkspaceContent.GetRepository(wkInfo).GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset);
         }
 
         public IUpdateResult UpdateToLatest(WorkspaceInfo wkInfo, object arg1, object arg2, UpdateFlags flags, IRunMergeDuringUpdate mergeController, object arg5)
         {
-            throw new NotSupportedException("UpdateToLatest is not stood in");
+            return Update(wkInfo.ClientPath, arg1, flags, mergeController);
         }
 
         public IList SelectiveUpdate(UpdateFlags flags, IList dirs, IList files, WorkspaceInfo wkInfo)
@@ -570,7 +572,7 @@ namespace Codice.Client.BaseCommands
 
         public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public BranchInfo GetBranchInfo(RepositoryInfo repInfo, long branchId)

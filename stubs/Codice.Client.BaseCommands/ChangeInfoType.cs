@@ -7,6 +7,16 @@ namespace Codice.Client.BaseCommands
 {
     public static class ChangeInfoType
     {
+        public static bool IsControlled(ChangeInfo changeInfo)
+        {
+            return !Has(changeInfo, ChangeTypes.Private | ChangeTypes.Ignored);
+        }
+
+        public static bool IsLocalChange(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.Changed | ChangeTypes.LocallyDeleted | ChangeTypes.MovedChanged);
+        }
+
         public static bool IsXLink(ChangeInfo changeInfo)
         {
             return changeInfo.IsXlink;

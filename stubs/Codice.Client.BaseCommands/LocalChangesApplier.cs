@@ -12,7 +12,17 @@ namespace Codice.Client.BaseCommands
     {
         public LocalChangesApplierResult ApplyLocalChanges(List<ChangeInfo> changes, ChangeTypes typesToApply, bool arg2)
         {
-            throw new NotSupportedException("ApplyLocalChanges is not stood in");
+            LocalChangesApplierResult result = new LocalChangesApplierResult();
+
+            foreach (ChangeInfo change in changes)
+            {
+                result.PendingChangesPaths.Add(change.Path);
+
+                if (change.OldPath != null)
+                    result.PendingChangesPaths.Add(change.OldPath);
+            }
+
+            return result;
         }
 
         public LocalChangesApplier(WorkspaceInfo wkInfo, LocalChangesApplierMode applierMode)

@@ -1,7 +1,7 @@
-// Stand-in for UpdateNotifier of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for UpdateNotifier of the client core (Codice.Client.BaseCommands): the progress of an update.
 namespace Codice.Client.BaseCommands
 {
-    public class UpdateNotifier
+    public class UpdateNotifier : Codice.Client.Commands.ICmdNotifier
     {
     }
 }

@@ -3,5 +3,6 @@ namespace Codice.Client.Commands.CheckIn
 {
     public class CheckinStatus
     {
+        public EnumCheckinStatus Status;
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for IRunMergeDuringUpdate of the client core (Codice.Client.Commands), which is not part of this project.
+// Stand-in for IRunMergeDuringUpdate of the client core (Codice.Client.Commands): told when an update needs a merge.
+using Codice.CM.Common;
+using Codice.CM.Common.Mount;
+
 namespace Codice.Client.Commands
 {
     public interface IRunMergeDuringUpdate
     {
+        void ProcessMerge(WorkspaceInfo wkInfo, MergeSource mergeSource, MountPointWithPath mount);
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for IUpdateResult of the client core (Codice.Client.Commands), which is not part of this project.
+// Stand-in for IUpdateResult of the client core (Codice.Client.Commands): the messages an update leaves.
+using System.Collections;
+
 namespace Codice.Client.Commands
 {
     public interface IUpdateResult
     {
+        IList GetMessages();
     }
 }

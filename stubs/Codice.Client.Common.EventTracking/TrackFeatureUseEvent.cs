@@ -3,5 +3,8 @@ namespace Codice.Client.Common.EventTracking
 {
     public static class TrackFeatureUseEvent
     {
+        public static void For(Codice.CM.Common.RepositorySpec repSpec, string featureName)
+        {
+        }
     }
 }

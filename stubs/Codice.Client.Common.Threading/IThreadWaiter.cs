@@ -10,5 +10,10 @@ namespace Codice.Client.Common.Threading
         void Execute(
             PlasticThreadOperationDelegate threadOperationDelegate,
             PlasticThreadOperationDelegate afterOperationDelegate);
+
+        void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate,
+            PlasticThreadOperationDelegate timerTickDelegate);
     }
 }

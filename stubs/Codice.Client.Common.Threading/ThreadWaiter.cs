@@ -48,6 +48,14 @@ namespace Codice.Client.Common.Threading
             afterOperationDelegate();
         }
 
+        public void Execute(
+            PlasticThreadOperationDelegate threadOperationDelegate,
+            PlasticThreadOperationDelegate afterOperationDelegate,
+            PlasticThreadOperationDelegate timerTickDelegate)
+        {
+            Execute(threadOperationDelegate, afterOperationDelegate);
+        }
+
         Exception mException;
     }
 }

@@ -31,6 +31,15 @@ namespace Codice.Client.Common
             void ShowError(string message);
             bool ShowQuestion(string title, string message, string positiveButtonText);
             bool ShowYesNoQuestion(string title, string message);
+
+            GuiMessageResponseButton ShowQuestionWithCheckBox(
+                string title, string message, string button1Text, string button2Text, string button3Text,
+                GuiMessageType messageType, MultiLinkLabelData checkBoxData, out bool bChecked)
+            {
+                bChecked = false;
+                return ShowYesNoQuestion(title, message) ?
+                    GuiMessageResponseButton.Button1 : GuiMessageResponseButton.Button3;
+            }
         }
 
         public static void Initialize(IGuiMessage guiMessage)
@@ -66,6 +75,19 @@ namespace Codice.Client.Common
         public static bool ShowYesNoQuestion(string title, string message)
         {
             return mGuiMessage.ShowYesNoQuestion(title, message);
+        }
+
+        public static bool ShowYesNoMessage(string title, string message, GuiMessageType messageType)
+        {
+            return mGuiMessage.ShowYesNoQuestion(title, message);
+        }
+
+        public static GuiMessageResponseButton ShowQuestionWithCheckBox(
+            string title, string message, string button1Text, string button2Text, string button3Text,
+            GuiMessageType messageType, MultiLinkLabelData checkBoxData, out bool bChecked)
+        {
+            return mGuiMessage.ShowQuestionWithCheckBox(title, message, button1Text, button2Text,
+                button3Text, messageType, checkBoxData, out bChecked);
         }
 
         static IGuiMessage mGuiMessage;

@@ -9,9 +9,10 @@ namespace Codice.Client.Common
 {
     public static class IssueTrackerExtensionCache
     {
+        // Issue-tracker extensions are not stood in: no repository has one configured.
         public static IIssueTrackerExtension GetIssueTracker(IGlobalConfig globalConfig, RepositorySpec repSpec)
         {
-            throw new NotSupportedException("GetIssueTracker is not stood in");
+            return null;
         }
 
         public static IIssueTrackerExtension GetIssueTracker(IGlobalConfig globalConfig, WorkspaceInfo wkInfo)

@@ -75,10 +75,42 @@ namespace Codice.Utils
             return result;
         }
 
+        // SetEntry writes the file at once, so there is nothing left to save.
         public static void Save(string configFile)
         {
-            throw new NotSupportedException("Save is not stood in");
         }
+
+        public static ConfigurationSection GetSection(string configFile, string section)
+        {
+            Dictionary<string, string> entries = new Dictionary<string, string>();
+            string prefix = section + SECTION_SEPARATOR;
+
+            foreach (KeyValuePair<string, string> entry in Read(configFile))
+            {
+                if (entry.Key.StartsWith(prefix, StringComparison.Ordinal))
+                    entries[entry.Key.Substring(prefix.Length)] = entry.Value;
+            }
+
+            return new ConfigurationSection(entries);
+        }
+
+        public static void SetEntry(string configFile, string section, string key, string value)
+        {
+            string path = Path.IsPathRooted(configFile) ?
+                configFile : UserConfigFolder.GetConfigFile(configFile);
+
+            Dictionary<string, string> entries = Read(configFile);
+            entries[section + SECTION_SEPARATOR + key] = value;
+
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, string> entry in entries)
+                lines.Add(entry.Key + "=" + entry.Value);
+
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllLines(path, lines);
+        }
+
+        const string SECTION_SEPARATOR = ":";
 
         public static bool GetBool(string filename, string cOMMIT_CALCULATE_MANUALLY_MOVED_KEY)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
@@ -22,8 +23,10 @@ namespace PlasticGui.Tests
             TempFolder = Path.Combine(Path.GetTempPath(), "plasticwk-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(TempFolder);
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", Path.Combine(TempFolder, "config"));
-            PlasticGuiConfig.InitAsDefaultInMemory();
+            PlasticGuiConfig.InitAndSetConfigFileForTesting(
+                PlasticGuiConfigData.GetDefaultPlasticGuiConfigData(), PlasticGuiConfig.PLASTIC_GUI_CONFIG_FILE);
 
+            GuiMessage.Initialize(new ErrorThrowingGuiMessage());
             Api = new PlasticAPI();
             Plastic.API = Api;
 
@@ -36,7 +39,7 @@ namespace PlasticGui.Tests
         {
             Plastic.API = null;
             Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
-            PlasticGuiConfig.InitAsDefaultInMemory();
+            PlasticGuiConfig.ResetForTesting();
             Directory.Delete(TempFolder, true);
         }
 
@@ -80,6 +83,31 @@ namespace PlasticGui.Tests
         {
             string result = GetRelative(change.Path) + " " + change.ChangeTypes;
             return change.OldPath == null ? result : result + " from " + GetRelative(change.OldPath);
+        }
+
+        // The operations show their errors through GuiMessage: a test fails with them; questions are answered yes.
+        class ErrorThrowingGuiMessage : GuiMessage.IGuiMessage
+        {
+            void GuiMessage.IGuiMessage.ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType)
+            {
+                if (messageType == GuiMessage.GuiMessageType.Critical)
+                    throw new InvalidOperationException(message);
+            }
+
+            void GuiMessage.IGuiMessage.ShowError(string message)
+            {
+                throw new InvalidOperationException(message);
+            }
+
+            bool GuiMessage.IGuiMessage.ShowQuestion(string title, string message, string positiveButtonText)
+            {
+                return true;
+            }
+
+            bool GuiMessage.IGuiMessage.ShowYesNoQuestion(string title, string message)
+            {
+                return true;
+            }
         }
 
         string GetRelative(string path)

@@ -5,6 +5,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.Threading;
+using Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
 using PlasticGui.WorkspaceWindow.Merge;
 
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 

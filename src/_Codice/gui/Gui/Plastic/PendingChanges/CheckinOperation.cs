@@ -11,7 +11,7 @@ using Codice.Client.BaseCommands;
 using PlasticGui.WorkspaceWindow.MergeRequest;
 using System.Linq;
 
-using Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
+using static Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
 
 namespace PlasticGui.WorkspaceWindow.PendingChanges
 {
@@ -232,7 +232,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
 
             InitializeVars();
 
-            ProgressData progressState = new ProgressData( DateTime.Now);
+            BuildProgressSpeedAndRemainingTime.ProgressData progressState = new BuildProgressSpeedAndRemainingTime.ProgressData( DateTime.Now);
 
             mWindow.ShowCheckinProgress();
             mProgressControls.ShowProgress(PlasticLocalization.GetString(PlasticLocalization.Name.Checkin));
@@ -346,7 +346,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             }
         }
 
-        void UpdateProgress(ProgressData progressState)
+        void UpdateProgress(BuildProgressSpeedAndRemainingTime.ProgressData progressState)
         {
             if (mCheckInOperation == null)
                 return;
@@ -369,7 +369,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             if (mTaskToBeLinkedData != null)
                 return mTaskToBeLinkedData.IssueTrackerExtension;
 
-            return IssueTrackerExtensionCache.GetIssueTracker(
+            return (IssueTrackerExtension)IssueTrackerExtensionCache.GetIssueTracker(
                 Codice.Client.BaseCommands.Config.GlobalConfig.Instance,
                 Plastic.API.GetRepositorySpec(mCheckInResult.wkInfo));
         }

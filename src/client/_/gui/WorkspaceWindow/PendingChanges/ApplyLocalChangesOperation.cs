@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 

@@ -1,0 +1,9 @@
+using System;
+
+namespace PlasticGui.WorkspaceWindow
+{
+    public interface IIncomingChangesUpdater
+    {
+        void Update(DateTime now);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow
+{
+    public interface IWorkspaceModeNotificationUpdater
+    {
+        void Update();
+    }
+}

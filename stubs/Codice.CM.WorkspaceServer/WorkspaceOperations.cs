@@ -1,0 +1,196 @@
+// Stand-in for the workspace server's check-in, undo and shelve (Codice.CM.WorkspaceServer): they act on the
+// pending changes (WorkspaceContent) under the given paths.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
+using Codice.CM.Common;
+using Codice.CM.Server;
+
+namespace Codice.CM.WorkspaceServer
+{
+    public static class WorkspaceOperations
+    {
+        public static ChangesetInfo Checkin(WorkspaceInfo wkInfo, IList<string> paths, string comment)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            BranchInfo branch = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo));
+            long loaded = WorkspaceContent.GetLoadedChangeset(wkInfo);
+
+            if (branch.Changeset != loaded)
+                throw new CmClientMergeNeededException(branch.Changeset);
+
+            Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+
+            foreach (ChangeInfo change in GetChanges(wkInfo, paths))
+            {
+                string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
+
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                {
+                    tree.Remove(serverPath);
+                    continue;
+                }
+
+                if (change.ChangeTypes == ChangeTypes.MovedChanged)
+                {
+                    tree.Remove(WorkspaceContent.GetServerPath(wkInfo, change.OldPath));
+                    tree[serverPath] = change.RevInfo;
+                    AddParents(tree, contents, serverPath);
+                    continue;
+                }
+
+                contents[serverPath] = File.ReadAllBytes(change.Path);
+                AddParents(tree, contents, serverPath);
+            }
+
+            if (contents.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
+                return null;
+
+            ChangesetInfo result = repository.Checkin(
+                branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
+                tree, contents);
+            WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
+            return result;
+        }
+
+        public static void Undo(WorkspaceInfo wkInfo, IList<string> paths)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+
+            foreach (ChangeInfo change in GetChanges(wkInfo, paths))
+            {
+                if (change.ChangeTypes == ChangeTypes.Private)
+                    continue;
+
+                string target = change.OldPath ?? change.Path;
+
+                if (change.OldPath != null)
+                    File.Delete(change.Path);
+
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.WriteAllBytes(target, repository.GetContent(change.RevInfo.Id));
+            }
+        }
+
+        public static ShelveData Shelve(WorkspaceInfo wkInfo, IList<string> paths, string comment)
+        {
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+
+            foreach (ChangeInfo change in GetChanges(wkInfo, paths))
+            {
+                if (change.OldPath != null)
+                    contents[WorkspaceContent.GetServerPath(wkInfo, change.OldPath)] = null;
+
+                contents[WorkspaceContent.GetServerPath(wkInfo, change.Path)] =
+                    change.ChangeTypes == ChangeTypes.LocallyDeleted ? null : File.ReadAllBytes(change.Path);
+            }
+
+            if (contents.Count == 0)
+                return null;
+
+            return WorkspaceContent.GetRepository(wkInfo).CreateShelve(
+                WorkspaceContent.GetLoadedChangeset(wkInfo), comment,
+                RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()), contents);
+        }
+
+        // Loads the given changeset: files that changed between the loaded tree and its tree are written
+        // (unless changed on disk: those are kept and reported), files it has not are deleted.
+        public static UpdateResult Update(WorkspaceInfo wkInfo, long changesetId)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> loaded = WorkspaceContent.GetLoadedTree(wkInfo);
+            Dictionary<string, RevisionInfo> target = repository.GetTree(changesetId).GetRevisionsByPath();
+
+            HashSet<string> changedOnDisk = new HashSet<string>();
+            foreach (ChangeInfo change in WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted))
+                changedOnDisk.Add(WorkspaceContent.GetServerPath(wkInfo, change.Path));
+
+            UpdateResult result = new UpdateResult();
+
+            foreach (KeyValuePair<string, RevisionInfo> item in loaded)
+            {
+                if (item.Value.Type == EnumRevisionType.Directory || target.ContainsKey(item.Key))
+                    continue;
+
+                if (changedOnDisk.Contains(item.Key))
+                {
+                    result.Messages.Add(string.Format("{0} was kept: it has changes", item.Key));
+                    continue;
+                }
+
+                File.Delete(WorkspaceContent.GetLocalPath(wkInfo, item.Key));
+            }
+
+            foreach (KeyValuePair<string, RevisionInfo> item in target)
+            {
+                string localPath = WorkspaceContent.GetLocalPath(wkInfo, item.Key);
+
+                if (item.Value.Type == EnumRevisionType.Directory)
+                {
+                    Directory.CreateDirectory(localPath);
+                    continue;
+                }
+
+                RevisionInfo loadedRevision;
+                if (loaded.TryGetValue(item.Key, out loadedRevision) &&
+                    loadedRevision.Id == item.Value.Id && File.Exists(localPath))
+                    continue;
+
+                if (changedOnDisk.Contains(item.Key))
+                {
+                    result.Messages.Add(string.Format("{0} was kept: it has changes", item.Key));
+                    continue;
+                }
+
+                File.WriteAllBytes(localPath, repository.GetContent(item.Value.Id));
+            }
+
+            WorkspaceContent.SetLoadedChangeset(wkInfo, changesetId);
+            return result;
+        }
+
+        static List<ChangeInfo> GetChanges(WorkspaceInfo wkInfo, IList<string> paths)
+        {
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (ChangeInfo change in WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted |
+                WorkspaceStatusOptions.FindPrivates | WorkspaceStatusOptions.CalculateLocalMoves))
+            {
+                if (IsUnder(change.Path, paths) || (change.OldPath != null && IsUnder(change.OldPath, paths)))
+                    result.Add(change);
+            }
+
+            return result;
+        }
+
+        static bool IsUnder(string path, IList<string> paths)
+        {
+            foreach (string basePath in paths)
+            {
+                string fullBase = Path.GetFullPath(basePath).TrimEnd(Path.DirectorySeparatorChar);
+                if (path == fullBase || path.StartsWith(fullBase + Path.DirectorySeparatorChar))
+                    return true;
+            }
+
+            return false;
+        }
+
+        static void AddParents(
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> contents, string serverPath)
+        {
+            for (int separator = serverPath.LastIndexOf('/'); separator > 0;
+                separator = serverPath.LastIndexOf('/', separator - 1))
+            {
+                string parent = serverPath.Substring(0, separator);
+                if (!tree.ContainsKey(parent))
+                    contents[parent] = null;
+            }
+        }
+    }
+}

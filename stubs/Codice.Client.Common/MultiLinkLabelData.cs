@@ -1,0 +1,24 @@
+// Stand-in for MultiLinkLabelData of the client core (Codice.Client.Common): the text of a dialog's check box and its link.
+using System;
+
+namespace Codice.Client.Common
+{
+    public class MultiLinkLabelData
+    {
+        public readonly string Text;
+        public readonly string LinkText;
+        public readonly Action LinkAction;
+
+        public MultiLinkLabelData(string text)
+        {
+            Text = text;
+        }
+
+        public MultiLinkLabelData(string text, string linkText, Action linkAction)
+        {
+            Text = text;
+            LinkText = linkText;
+            LinkAction = linkAction;
+        }
+    }
+}
