@@ -119,7 +119,7 @@ namespace Codice.CM.WorkspaceServer
 
                 if (changedOnDisk.Contains(item.Key))
                 {
-                    result.Messages.Add(string.Format("{0} was kept: it has changes", item.Key));
+                    result.Messages.Add(NewReportLine(wkInfo, item.Key));
                     continue;
                 }
 
@@ -143,7 +143,7 @@ namespace Codice.CM.WorkspaceServer
 
                 if (changedOnDisk.Contains(item.Key))
                 {
-                    result.Messages.Add(string.Format("{0} was kept: it has changes", item.Key));
+                    result.Messages.Add(NewReportLine(wkInfo, item.Key));
                     continue;
                 }
 
@@ -151,6 +151,29 @@ namespace Codice.CM.WorkspaceServer
             }
 
             WorkspaceContent.SetLoadedChangeset(wkInfo, changesetId);
+            return result;
+        }
+
+        // Writes the given files as they are on the head of the workspace's branch, over their changes on disk.
+        public static void ForceUpdate(WorkspaceInfo wkInfo, IList<string> files)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> head = repository.GetTree(repository.GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset).GetRevisionsByPath();
+
+            foreach (string file in files)
+            {
+                RevisionInfo revision;
+                if (head.TryGetValue(WorkspaceContent.GetServerPath(wkInfo, file), out revision))
+                    File.WriteAllBytes(file, repository.GetContent(revision.Id));
+            }
+        }
+
+        static ReportLine NewReportLine(WorkspaceInfo wkInfo, string serverPath)
+        {
+            ReportLine result = new ReportLine();
+            result.ItemPath = WorkspaceContent.GetLocalPath(wkInfo, serverPath);
+            result.Message = "The item has changes in the workspace: it was kept.";
             return result;
         }
 

@@ -282,7 +282,12 @@ namespace Codice.Client.BaseCommands
 
         public IList SelectiveUpdate(UpdateFlags flags, IList dirs, IList files, WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("SelectiveUpdate is not stood in");
+            List<string> paths = new List<string>();
+            foreach (string file in files)
+                paths.Add(file);
+
+            WorkspaceOperations.ForceUpdate(wkInfo, paths);
+            return new ArrayList();
         }
 
         public List<ErrorMessage> PartialUpdate(WorkspaceInfo wkInfo, List<string> paths)

@@ -1,4 +1,4 @@
-// Stand-in for the client core's update result (Codice.Client.Commands): one message a file the update could not write.
+// Stand-in for the client core's update result (Codice.Client.Commands): one report line a file the update could not write.
 using System.Collections;
 
 namespace Codice.Client.Commands

@@ -43,6 +43,11 @@ namespace PlasticGui.Tests
             Directory.Delete(TempFolder, true);
         }
 
+        internal WorkspaceInfo CreateOtherWorkspace(string name)
+        {
+            return Api.CreateWorkspace(Path.Combine(TempFolder, name), name, RepSpec.ToString());
+        }
+
         internal string GetPath(string relativePath)
         {
             return Path.Combine(Info.ClientPath, relativePath.Replace('/', Path.DirectorySeparatorChar));

@@ -3,6 +3,7 @@ using Codice.CM.Common;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.WorkspaceWindow.Update
