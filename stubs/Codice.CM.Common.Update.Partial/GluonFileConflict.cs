@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Update.Partial
 {
     public class GluonFileConflict
     {
+        public string Path;
     }
 }

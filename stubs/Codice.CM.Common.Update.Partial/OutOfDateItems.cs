@@ -17,6 +17,16 @@ namespace Codice.CM.Common.Update.Partial
             return result;
         }
 
+        public void AddItemsByMount(OutOfDateItemsByMount items)
+        {
+            mItemsByMount.Add(items);
+        }
+
+        public void AddFileConflict(GluonFileConflict conflict)
+        {
+            mFileConflicts.Add(conflict);
+        }
+
         public List<GluonFileConflict> GetFileConflicts()
         {
             return mFileConflicts;

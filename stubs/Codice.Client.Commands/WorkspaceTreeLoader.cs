@@ -8,13 +8,24 @@ using Codice.Client.Commands.Tree;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 
+using Codice.CM.WorkspaceServer;
+
 namespace Codice.Client.Commands
 {
     public static class WorkspaceTreeLoader
     {
         public static TreeChangedNode UnsafeGetInternalChangedTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("tree loading is not stood in");
+            TreeChangedNode result = new TreeChangedNode();
+            foreach (Codice.Client.BaseCommands.ChangeInfo change in WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted |
+                WorkspaceStatusOptions.FindPrivates | WorkspaceStatusOptions.CalculateLocalMoves))
+            {
+                result.ChangedPaths.Add(WorkspaceContent.GetServerPath(wkInfo, change.Path));
+                if (change.OldPath != null)
+                    result.ChangedPaths.Add(WorkspaceContent.GetServerPath(wkInfo, change.OldPath));
+            }
+            return result;
         }
 
         public static ConfigurationTreeNode GetRoot(WorkspaceInfo wkInfo)

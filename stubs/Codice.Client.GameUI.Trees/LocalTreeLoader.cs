@@ -5,13 +5,17 @@ using Codice.CM.Common;
 using Codice.CM.Common.Tree;
 using Codice.Client.Common.GameUI;
 
+using Codice.CM.WorkspaceServer;
+
 namespace Codice.Client.GameUI.Trees
 {
     public static class LocalTreeLoader
     {
         public static TreeNode GetLocalTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("tree loading is not stood in");
+            TreeNode result = new TreeNode();
+            result.RevisionsByPath = WorkspaceContent.GetLoadedTree(wkInfo);
+            return result;
         }
 
         public static ConfigurationTreeNode GetLocalConfigurationTree(WorkspaceInfo wkInfo)

@@ -5,13 +5,22 @@ using Codice.CM.Common;
 using Codice.Client.Common.GameUI;
 using Codice.Client.Common.Tree;
 
+using Codice.CM.WorkspaceServer;
+
 namespace Codice.Client.GameUI.Trees
 {
     public static class TreeLoader
     {
         public static GameUITreeContent GetHeadTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("tree loading is not stood in");
+            Codice.CM.Server.RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+
+            GameUITreeContent result = new GameUITreeContent();
+            result.RootRepInfo = repository.Info;
+            result.Tree = new Codice.CM.Common.Tree.TreeNode();
+            result.Tree.RevisionsByPath = repository.GetTree(repository.GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset).GetRevisionsByPath();
+            return result;
         }
 
         public static ConfigurationTreeNode GetHeadConfigurationTree(WorkspaceInfo wkInfo)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Codice.Client.Commands.Tree;
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.CM.Common.Partial;
 using Codice.CM.Common.Tree;
 using Codice.CM.Common.Update.Partial;
@@ -16,6 +17,17 @@ namespace Codice.Client.GameUI.Update
         {
             None = 0,
             IncludeDependenciesCheckins = 1
+        }
+
+        static Difference NewDifference(
+            string path, RevisionInfo revInfo, RevisionInfo baseRevInfo, Difference.DiffNodeStatus status)
+        {
+            Difference result = new Difference();
+            result.Path = path;
+            result.RevInfo = revInfo;
+            result.Base = baseRevInfo;
+            result.Status = status;
+            return result;
         }
 
         public class InvolvedChangedItems
@@ -35,7 +47,52 @@ namespace Codice.Client.GameUI.Update
             StringComparison pathComparison,
             IComparer<string> pathSorter)
         {
-            throw new NotSupportedException("out-of-date calculation is not stood in");
+            OutOfDateItemsByMount items = new OutOfDateItemsByMount();
+            OutOfDateItems result = new OutOfDateItems();
+
+            Dictionary<long, string> localPathsByItem = new Dictionary<long, string>();
+            foreach (KeyValuePair<string, RevisionInfo> local in localTree.RevisionsByPath)
+                localPathsByItem[local.Value.ItemId] = local.Key;
+
+            Dictionary<long, string> serverPathsByItem = new Dictionary<long, string>();
+            foreach (KeyValuePair<string, RevisionInfo> server in serverTree.RevisionsByPath)
+                serverPathsByItem[server.Value.ItemId] = server.Key;
+
+            foreach (KeyValuePair<string, RevisionInfo> server in serverTree.RevisionsByPath)
+            {
+                string localPath;
+                if (!localPathsByItem.TryGetValue(server.Value.ItemId, out localPath))
+                {
+                    items.Added.Add(NewDifference(server.Key, server.Value, null, Difference.DiffNodeStatus.Added));
+                    continue;
+                }
+
+                RevisionInfo localRevision = localTree.RevisionsByPath[localPath];
+
+                if (localPath != server.Key)
+                    items.Moved.Add(NewDifference(server.Key, server.Value, localRevision, Difference.DiffNodeStatus.RelocatedFrom));
+
+                if (localRevision.Id == server.Value.Id || server.Value.Type == EnumRevisionType.Directory)
+                    continue;
+
+                items.Changed.Add(NewDifference(server.Key, server.Value, localRevision, Difference.DiffNodeStatus.Changed));
+
+                if (changedTree.ChangedPaths.Contains(localPath))
+                {
+                    GluonFileConflict conflict = new GluonFileConflict();
+                    conflict.Path = server.Key;
+                    result.AddFileConflict(conflict);
+                }
+            }
+
+            foreach (KeyValuePair<string, RevisionInfo> local in localTree.RevisionsByPath)
+            {
+                if (!serverPathsByItem.ContainsKey(local.Value.ItemId))
+                    items.Deleted.Add(NewDifference(local.Key, null, local.Value, Difference.DiffNodeStatus.Removed));
+            }
+
+            result.AddItemsByMount(items);
+            return result;
         }
     }
 }

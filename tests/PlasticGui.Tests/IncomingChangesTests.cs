@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+
+using Codice.CM.Common;
+using Codice.CM.WorkspaceServer;
+using PlasticGui.Gluon.WorkspaceWindow;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class IncomingChangesTests : IDisposable
+    {
+        public IncomingChangesTests()
+        {
+            mWk = new TestWorkspace();
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void GluonPollingNotifiesNewerChangesAndConflicts()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            Notification notification = new Notification();
+
+            IncomingChangesUpdater updater = NewUpdater(notification);
+            Assert.Null(notification.Severity);
+
+            mWk.CheckinFiles("a.txt=alpha 2");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+            updater.Update(DateTime.Now);
+            Assert.Equal(CheckIncomingChanges.Severity.Info, notification.Severity);
+
+            mWk.Write("a.txt", "alpha changed here");
+            updater.Update(DateTime.Now);
+            Assert.Equal(CheckIncomingChanges.Severity.Warning, notification.Severity);
+        }
+
+        [Fact]
+        public void GluonPollingStopsForAWhileAfterAnError()
+        {
+            Notification notification = new Notification();
+            IncomingChangesUpdater updater = NewUpdater(notification);
+
+            mWk.CheckinFiles("a.txt=alpha");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, 42);
+            updater.Update(DateTime.Now);
+            Assert.Null(notification.Severity);
+
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, 0);
+            updater.Update(DateTime.Now);
+            Assert.Null(notification.Severity);
+
+            updater.Update(DateTime.Now.AddMinutes(2));
+            Assert.Equal(CheckIncomingChanges.Severity.Info, notification.Severity);
+        }
+
+        IncomingChangesUpdater NewUpdater(Notification notification)
+        {
+            return new IncomingChangesUpdater(mWk.Info, null, notification,
+                new CheckIncomingChanges.CalculateIncomingChanges(), notification);
+        }
+
+        class Notification :
+            CheckIncomingChanges.IUpdateIncomingChanges,
+            CheckIncomingChanges.IAutoRefreshIncomingChangesView
+        {
+            internal CheckIncomingChanges.Severity? Severity;
+
+            void CheckIncomingChanges.IUpdateIncomingChanges.Show(
+                WorkspaceInfo wkInfo, string infoText, string actionText, string tooltipText,
+                CheckIncomingChanges.Severity severity)
+            {
+                Severity = severity;
+            }
+
+            void CheckIncomingChanges.IUpdateIncomingChanges.Hide(WorkspaceInfo wkInfo)
+            {
+                Severity = null;
+            }
+
+            void CheckIncomingChanges.IAutoRefreshIncomingChangesView.IfVisible(WorkspaceInfo wkInfo)
+            {
+            }
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
