@@ -20,5 +20,6 @@ namespace Codice.CM.Common.Merge
         public DiffNodeStatus Status;
 
         public RevisionInfo Base;
+        public bool IsDirectory;
     }
 }

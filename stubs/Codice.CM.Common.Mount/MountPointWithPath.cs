@@ -11,7 +11,15 @@ namespace Codice.CM.Common.Mount
 
         public static MountPointWithPath BuildWorkspaceRootMountPoint(RepositorySpec repSpec)
         {
-            throw new NotSupportedException("BuildWorkspaceRootMountPoint is not stood in");
+            MountPointWithPath result = new MountPointWithPath();
+            result.RepSpec = repSpec;
+            return result;
+        }
+
+        // Only the workspace root is a mount point here, so a path of the mount is a path of the workspace.
+        public string GetFullCmPath(string path)
+        {
+            return path;
         }
 
         public MountPoint Mount;

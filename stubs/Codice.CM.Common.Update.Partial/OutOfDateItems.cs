@@ -1,6 +1,8 @@
 // Stand-in for OutOfDateItems of the client core (Codice.CM.Common.Update.Partial), which is not part of this project.
 using System.Collections.Generic;
 
+using Codice.CM.Common.Partial;
+
 namespace Codice.CM.Common.Update.Partial
 {
     public class OutOfDateItems

@@ -7,6 +7,7 @@ namespace Codice.CM.Common.Update.Partial
     public class OutOfDateItemsByMount
     {
         public string MountPath = "/";
+        public Codice.CM.Common.Mount.MountPointWithPath Mount;
         public List<Difference> Added = new List<Difference>();
         public List<Difference> Moved = new List<Difference>();
         public List<Difference> Deleted = new List<Difference>();

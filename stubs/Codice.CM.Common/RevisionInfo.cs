@@ -20,5 +20,7 @@ namespace Codice.CM.Common
         public long ParentId;
 
         public bool CheckedOut;
+
+        public long Size;
     }
 }

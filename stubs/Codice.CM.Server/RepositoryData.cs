@@ -272,6 +272,7 @@ namespace Codice.CM.Server
                         content.Value == null ? EnumRevisionType.Directory : EnumRevisionType.Text,
                         changesetId, owner);
                     revision.ParentId = previous == null ? -1 : previous.Id;
+                    revision.Size = content.Value == null ? 0 : content.Value.Length;
                     tree[content.Key] = revision;
                     mContents[revision.Id] = content.Value;
                 }

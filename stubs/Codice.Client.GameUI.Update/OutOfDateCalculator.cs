@@ -27,6 +27,7 @@ namespace Codice.Client.GameUI.Update
             result.RevInfo = revInfo;
             result.Base = baseRevInfo;
             result.Status = status;
+            result.IsDirectory = (revInfo ?? baseRevInfo).Type == EnumRevisionType.Directory;
             return result;
         }
 
@@ -48,6 +49,7 @@ namespace Codice.Client.GameUI.Update
             IComparer<string> pathSorter)
         {
             OutOfDateItemsByMount items = new OutOfDateItemsByMount();
+            items.Mount = Codice.CM.Common.Mount.MountPointWithPath.BuildWorkspaceRootMountPoint(repSpec);
             OutOfDateItems result = new OutOfDateItems();
 
             Dictionary<long, string> localPathsByItem = new Dictionary<long, string>();
@@ -70,7 +72,18 @@ namespace Codice.Client.GameUI.Update
                 RevisionInfo localRevision = localTree.RevisionsByPath[localPath];
 
                 if (localPath != server.Key)
-                    items.Moved.Add(NewDifference(server.Key, server.Value, localRevision, Difference.DiffNodeStatus.RelocatedFrom));
+                {
+                    DiffMoved moved = new DiffMoved();
+                    moved.SrcPath = localPath;
+                    moved.DstPath = server.Key;
+                    moved.Path = server.Key;
+                    moved.SrcRevInfo = localRevision;
+                    moved.DstRevInfo = server.Value;
+                    moved.RevInfo = server.Value;
+                    moved.Base = localRevision;
+                    moved.Status = Difference.DiffNodeStatus.RelocatedFrom;
+                    items.Moved.Add(moved);
+                }
 
                 if (localRevision.Id == server.Value.Id || server.Value.Type == EnumRevisionType.Directory)
                     continue;
@@ -80,7 +93,10 @@ namespace Codice.Client.GameUI.Update
                 if (changedTree.ChangedPaths.Contains(localPath))
                 {
                     GluonFileConflict conflict = new GluonFileConflict();
-                    conflict.Path = server.Key;
+                    conflict.CmPath = server.Key;
+                    conflict.Mount = items.Mount;
+                    conflict.Base = localRevision;
+                    conflict.Source = server.Value;
                     result.AddFileConflict(conflict);
                 }
             }

@@ -8,6 +8,8 @@ using Codice.Client.Commands;
 using Codice.CM.Common;
 using Codice.CM.Common.Update.Partial;
 
+using Codice.CM.Common.Partial;
+
 namespace Codice.Client.GameUI.Update
 {
     public class OutOfDateUpdate

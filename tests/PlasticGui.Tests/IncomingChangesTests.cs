@@ -3,7 +3,10 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.WorkspaceServer;
+using Codice.Client.GameUI.Update;
+using Codice.CM.Common.Update.Partial;
 using PlasticGui.Gluon.WorkspaceWindow;
+using PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -58,6 +61,27 @@ namespace PlasticGui.Tests
 
             updater.Update(DateTime.Now.AddMinutes(2));
             Assert.Equal(CheckIncomingChanges.Severity.Info, notification.Severity);
+        }
+
+        [Fact]
+        public void IncomingChangesTreeGroupsTheOutOfDateItemsByCategory()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.CheckinFiles("a.txt=alpha 2", "b.txt=beta 2", "c.txt=gamma");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+            mWk.Write("b.txt", "beta changed here");
+
+            OutOfDateItems items = GluonGui.WorkspaceWindow.Views.OutOfDateUpdater.CalculateOutOfDateItems(
+                mWk.Info, new List<ErrorMessage>(), OutOfDateCalculator.Options.None);
+            IncomingChangesTree tree = IncomingChangesTree.BuildIncomingChangeCategories(
+                new CheckedStateManager(), items.GetOutOfDateItemsByMountList(StringComparer.Ordinal),
+                items.GetFileConflicts());
+
+            Assert.Equal(
+                new[] { "Conflicted /b.txt", "Changed /a.txt /b.txt", "Added /c.txt" },
+                tree.GetNodes().ConvertAll(category => category.CategoryType + " " + string.Join(" ",
+                    category.GetChanges().ConvertAll(change => change.GetPath()))));
         }
 
         IncomingChangesUpdater NewUpdater(Notification notification)
