@@ -14,7 +14,12 @@ namespace Codice.Utils
             return new List<string>(setting.Split(new string[] { separator }, StringSplitOptions.None));
         }
 
-        public static string ToString(List<string> values, string separator)
+        public static List<Guid> ToGuidList(string setting, string separator)
+        {
+            return ToList(setting, separator).ConvertAll(value => new Guid(value));
+        }
+
+        public static string ToString<T>(List<T> values, string separator)
         {
             return string.Join(separator, values);
         }

@@ -52,6 +52,8 @@ namespace PlasticGui.Tests
             Assert.Equal("first files", changeset.Comment);
             Assert.Equal(created, mWk.Api.GetMainBranch(mWk.RepSpec).Changeset);
             Assert.Contains("ClearComments", Fake<IPendingChangesView>.Of(mView).Calls);
+            Assert.Equal(new List<string> { "first files" }, RecentCommentsSettings.GetRecentComments(
+                PlasticGuiConfig.GetConfigFile(), "PendingChangesView", mWk.Info.Id, 10));
 
             mWk.Write("a.txt", "alpha 2");
             File.Delete(mWk.GetPath("src/b.txt"));
