@@ -12,6 +12,9 @@ namespace PlasticGui
 
         public bool IsEmpty { get { return string.IsNullOrEmpty(mText); } }
 
+        // "column:value" words filter each column by its value; any other text filters every column.
+        public bool IsNonParameterizedFilter { get { return GetParameters().Count == 0; } }
+
         public Filter(string text)
         {
             mText = text == null ? string.Empty : text.Trim();
@@ -38,6 +41,36 @@ namespace PlasticGui
 
             return text != null &&
                 text.IndexOf(mText, StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public bool MatchParameter(string text, string columnName)
+        {
+            foreach (KeyValuePair<string, string> parameter in GetParameters())
+            {
+                if (!string.Equals(parameter.Key, columnName, StringComparison.OrdinalIgnoreCase))
+                    continue;
+
+                if (text == null ||
+                    text.IndexOf(parameter.Value, StringComparison.OrdinalIgnoreCase) < 0)
+                    return false;
+            }
+
+            return true;
+        }
+
+        List<KeyValuePair<string, string>> GetParameters()
+        {
+            List<KeyValuePair<string, string>> result = new List<KeyValuePair<string, string>>();
+
+            foreach (string word in mText.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int separator = word.IndexOf(':');
+                if (separator > 0 && separator < word.Length - 1)
+                    result.Add(new KeyValuePair<string, string>(
+                        word.Substring(0, separator), word.Substring(separator + 1)));
+            }
+
+            return result;
         }
 
         readonly string mText;

@@ -5,6 +5,8 @@ namespace Codice.CM.Common
     {
         public string BranchName { get { return Name; } set { Name = value; } }
 
+        public long BranchId { get { return Id; } }
+
         public long ParentBranchId { get; set; }
 
         public string Name;

@@ -1,10 +1,19 @@
-// Stand-in for HistoryRevision of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for HistoryRevision of the client core (Codice.CM.Common): one revision of an item's history.
 namespace Codice.CM.Common
 {
-    public class HistoryRevision
+    public class HistoryRevision : RepObjectInfo
     {
-        public RepId RepId;
+        public enum DataAvailability
+        {
+            AVAILABLE,
+            AVAILABLE_AS_PARTIAL_UP
+        }
 
-        public long Id;
+        public long ItemId;
+        public long ChangeSet;
+        public long BranchId;
+        public long Size;
+        public EnumRevisionType Type;
+        public DataAvailability DataStatus = DataAvailability.AVAILABLE;
     }
 }

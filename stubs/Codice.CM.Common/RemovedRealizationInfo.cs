@@ -1,7 +1,7 @@
-// Stand-in for RemovedRealizationInfo of the client core (Codice.CM.Common), which is not part of this project.
+// Stand-in for RemovedRealizationInfo of the client core (Codice.CM.Common): a removal of an item, for its history.
 namespace Codice.CM.Common
 {
-    public class RemovedRealizationInfo
+    public class RemovedRealizationInfo : RepObjectInfo
     {
         public RevisionInfo DirRev;
 

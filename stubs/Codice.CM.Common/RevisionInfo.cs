@@ -22,5 +22,12 @@ namespace Codice.CM.Common
         public bool CheckedOut;
 
         public long Size;
+
+        public long BranchId;
+
+        public string ChangesetToString()
+        {
+            return Changeset.ToString();
+        }
     }
 }

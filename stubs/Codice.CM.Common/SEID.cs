@@ -21,6 +21,11 @@ namespace Codice.CM.Common
             return Data == null ? 0 : Data.GetHashCode();
         }
 
+        public static implicit operator SEID(string data)
+        {
+            return new SEID(data);
+        }
+
         public override string ToString()
         {
             return Data;

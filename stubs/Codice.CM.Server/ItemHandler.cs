@@ -66,7 +66,7 @@ namespace Codice.CM.Server
 
         public RevisionInfo GetRevisionInfo(RepId repId, long fileRevId)
         {
-            throw new NotSupportedException("GetRevisionInfo is not stood in");
+            return RepositoryServer.Get().GetRepository(mServer, repId).FindRevision(fileRevId);
         }
 
         public List<RevisionInfo> GetRevisionsInfo(RepId repId, List<long> revisionIds)

@@ -133,10 +133,22 @@ namespace Codice.CM.Server
                     return repObject => CompareText("false", op, value.ToLowerInvariant());
                 case "ignorehidden":
                     return repObject => true;
+                case "itemid":
+                    long itemId = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(GetItemId(repObject), op, itemId);
             }
 
             throw new NotSupportedException(string.Format(
                 "the query field '{0}' is not stood in ({1})", field, mQuery));
+        }
+
+        static long GetItemId(RepObjectInfo repObject)
+        {
+            if (repObject is MoveRealizationInfo)
+                return ((MoveRealizationInfo)repObject).ItemId;
+            if (repObject is RemovedRealizationInfo)
+                return ((RemovedRealizationInfo)repObject).ItemId;
+            return -1;
         }
 
         string GetName(RepObjectInfo repObject)

@@ -190,6 +190,9 @@ namespace Codice.CM.Server
                         return new List<RepObjectInfo>(mChangesets);
                     case "label":
                         return new List<RepObjectInfo>(mLabels);
+                    case "moved":
+                    case "removed":
+                        return GetMovesAndRemovals(objectType == "moved");
                 }
 
                 throw new NotSupportedException(string.Format(
@@ -273,6 +276,7 @@ namespace Codice.CM.Server
                         changesetId, owner);
                     revision.ParentId = previous == null ? -1 : previous.Id;
                     revision.Size = content.Value == null ? 0 : content.Value.Length;
+                    revision.BranchId = branch.Id;
                     tree[content.Key] = revision;
                     mContents[revision.Id] = content.Value;
                 }
@@ -311,6 +315,120 @@ namespace Codice.CM.Server
             {
                 return new List<ShelveData>(mShelves);
             }
+        }
+
+        public List<HistoryRevision> GetItemHistory(long itemId)
+        {
+            lock (mLock)
+            {
+                List<HistoryRevision> result = new List<HistoryRevision>();
+
+                foreach (ChangesetInfo changeset in mChangesets)
+                {
+                    foreach (RevisionInfo revision in mTrees[changeset.ChangesetId].GetRevisionsByPath().Values)
+                    {
+                        if (revision.ItemId != itemId || revision.Changeset != changeset.ChangesetId)
+                            continue;
+
+                        HistoryRevision historyRevision = new HistoryRevision();
+                        historyRevision.Id = revision.Id;
+                        historyRevision.ItemId = itemId;
+                        historyRevision.ChangeSet = changeset.ChangesetId;
+                        historyRevision.BranchId = changeset.BranchId;
+                        historyRevision.Size = revision.Size;
+                        historyRevision.Type = revision.Type;
+                        historyRevision.Owner = changeset.Owner;
+                        historyRevision.Comment = changeset.Comment;
+                        historyRevision.LocalTimeStamp = changeset.LocalTimeStamp;
+                        historyRevision.RepId = Info.Id;
+                        result.Add(historyRevision);
+                    }
+                }
+
+                return result;
+            }
+        }
+
+        public RevisionInfo FindRevision(long revisionId)
+        {
+            lock (mLock)
+            {
+                foreach (ChangesetTree tree in mTrees.Values)
+                {
+                    foreach (RevisionInfo revision in tree.GetRevisionsByPath().Values)
+                    {
+                        if (revision.Id == revisionId)
+                            return revision;
+                    }
+                }
+
+                throw new InvalidOperationException(string.Format(
+                    "The revision {0} does not exist in the repository '{1}'.", revisionId, Info.Name));
+            }
+        }
+
+        // The moves (same item, another path) or removals of each changeset against its parent.
+        List<RepObjectInfo> GetMovesAndRemovals(bool bMoves)
+        {
+            List<RepObjectInfo> result = new List<RepObjectInfo>();
+
+            foreach (ChangesetInfo changeset in mChangesets)
+            {
+                if (changeset.ParentId < 0)
+                    continue;
+
+                Dictionary<long, string> newPaths = new Dictionary<long, string>();
+                foreach (KeyValuePair<string, RevisionInfo> item in mTrees[changeset.ChangesetId].GetRevisionsByPath())
+                    newPaths[item.Value.ItemId] = item.Key;
+
+                foreach (KeyValuePair<string, RevisionInfo> item in mTrees[changeset.ParentId].GetRevisionsByPath())
+                {
+                    string newPath;
+                    bool bExists = newPaths.TryGetValue(item.Value.ItemId, out newPath);
+
+                    RepObjectInfo found = null;
+                    if (bMoves && bExists && newPath != item.Key)
+                    {
+                        MoveRealizationInfo move = new MoveRealizationInfo();
+                        move.ItemId = item.Value.ItemId;
+                        move.SrcCmPath = item.Key;
+                        move.DstCmPath = newPath;
+                        move.SrcDirRev = NewDirRevision(changeset);
+                        move.DstDirRev = NewDirRevision(changeset);
+                        found = move;
+                    }
+
+                    if (!bMoves && !bExists)
+                    {
+                        RemovedRealizationInfo removed = new RemovedRealizationInfo();
+                        removed.ItemId = item.Value.ItemId;
+                        removed.CmPath = new object[] { item.Key };
+                        removed.DirRev = NewDirRevision(changeset);
+                        found = removed;
+                    }
+
+                    if (found == null)
+                        continue;
+
+                    found.Id = NextId();
+                    found.Owner = changeset.Owner;
+                    found.Comment = changeset.Comment;
+                    found.LocalTimeStamp = changeset.LocalTimeStamp;
+                    found.RepId = Info.Id;
+                    result.Add(found);
+                }
+            }
+
+            return result;
+        }
+
+        static RevisionInfo NewDirRevision(ChangesetInfo changeset)
+        {
+            RevisionInfo result = new RevisionInfo();
+            result.Type = EnumRevisionType.Directory;
+            result.Changeset = changeset.ChangesetId;
+            result.BranchId = changeset.BranchId;
+            return result;
         }
 
         public byte[] GetContent(long revisionId)

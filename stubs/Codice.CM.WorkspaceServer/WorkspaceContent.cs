@@ -95,6 +95,10 @@ namespace Codice.CM.WorkspaceServer
             if ((options & WorkspaceStatusOptions.FindChanged) == 0)
                 result.RemoveAll(change => change.ChangeTypes == ChangeTypes.Changed);
 
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            foreach (ChangeInfo change in result)
+                change.RepositorySpec = repSpec;
+
             result.Sort((x, y) => string.CompareOrdinal(x.Path, y.Path));
             return result;
         }

@@ -50,7 +50,14 @@ namespace Codice.CM.WorkspaceServer
 
         public WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path)
         {
-            throw new NotSupportedException("WkGetWorkspaceTreeNode is not stood in");
+            RevisionInfo revInfo;
+            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
+                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+                return null;
+
+            WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.RevInfo = revInfo;
+            return result;
         }
 
         public RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath)

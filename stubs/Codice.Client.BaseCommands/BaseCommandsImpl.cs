@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Mount;
@@ -382,17 +383,20 @@ namespace Codice.Client.BaseCommands
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
         {
-            throw new NotSupportedException("GetRevisionHistory is not stood in");
+            ItemHistory result = new ItemHistory();
+            result.Revisions = GetRepository(repInfo).GetItemHistory(itemId);
+            return result;
         }
 
         public void Revert(string path, WorkspaceInfo wkInfo, object revInfo, RevisionInfo revToGet, object revisionSpec)
         {
-            throw new NotSupportedException("Revert is not stood in");
+            File.WriteAllBytes(path, WorkspaceContent.GetRepository(wkInfo).GetContent(revToGet.Id));
         }
 
         public void GetRevisionDataToFile(RepositorySpec repSpec, RevisionInfo revInfo, string tmpFile)
         {
-            throw new NotSupportedException("GetRevisionDataToFile is not stood in");
+            File.WriteAllBytes(tmpFile, RepositoryServer.Get().GetRepository(
+                repSpec.Server, repSpec.Name).GetContent(revInfo.Id));
         }
 
         public void GetRevisionDatasToFiles(RepositorySpec[] repSpecs, RevisionInfo[] revInfos, string[] tmpFiles)

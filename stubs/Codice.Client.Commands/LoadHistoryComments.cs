@@ -9,7 +9,7 @@ namespace Codice.Client.Commands
     {
         public static void ForMovedAndRemovedRealizationInfo(RepositoryInfo repInfo, object arg1, object arg2)
         {
-            throw new NotSupportedException("ForMovedAndRemovedRealizationInfo is not stood in");
+            // The server answers moves and removals with the comments of their changesets already.
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Codice.Client.Commands
 
         public string GetRevisionSpec(RevisionInfo revToGet)
         {
-            throw new NotSupportedException("GetRevisionSpec is not stood in");
+            return string.Format("rev:revid:{0}", revToGet.Id);
         }
     }
 }

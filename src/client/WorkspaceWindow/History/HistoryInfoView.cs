@@ -1,5 +1,6 @@
 using Codice.CM.Common;
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 
 namespace PlasticGui.WorkspaceWindow.History
 {

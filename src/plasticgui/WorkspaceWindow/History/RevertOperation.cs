@@ -6,8 +6,6 @@ using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
-using PlasticGui.WorkspaceWindow.QueryViews.Changes.Incoming;
-using PlasticGui.WorkspaceWindow.Shelves;
 
 namespace PlasticGui.WorkspaceWindow.History
 {

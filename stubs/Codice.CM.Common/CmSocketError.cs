@@ -1,0 +1,20 @@
+// Stand-in for CmSocketError of the client core (Codice.CM.Common): whether an error is a lost connection to a server.
+using System;
+using System.Net.Sockets;
+
+namespace Codice.CM.Common
+{
+    public static class CmSocketError
+    {
+        public static bool IsSocketException(Exception ex)
+        {
+            for (Exception current = ex; current != null; current = current.InnerException)
+            {
+                if (current is SocketException)
+                    return true;
+            }
+
+            return false;
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.CM.Common;
+using GluonGui.WorkspaceWindow.Views.Details.History;
+using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.History;
+using PlasticGui.WorkspaceWindow.PendingChanges;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class HistoryTests : IDisposable
+    {
+        public HistoryTests()
+        {
+            mWk = new TestWorkspace();
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void HistoryOfAFileListsItsRevisionsThatCanBeSavedAndReverted()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.CheckinFiles("a.txt=two", "b.txt=other");
+            mWk.Write("a.txt", "three");
+
+            HistoryRevisionList history = GetHistory(GetChanges()[0]);
+
+            history.Sort(PlasticLocalization.GetString(PlasticLocalization.Name.ChangesetColumn), false);
+            List<HistoryRevision> revisions = history.GetRevisions().ConvertAll(r => (HistoryRevision)r);
+            Assert.Equal(new long[] { 2, 1 }, revisions.ConvertAll(r => r.ChangeSet));
+            Assert.Same(revisions[1], history.GetRevision("1"));
+
+            string saved = Path.Combine(mWk.TempFolder, "saved.txt");
+            SaveRevisionOperation.SaveRevision(mWk.RepSpec, saved, revisions[1], Fake<IProgressControls>.Create());
+            Assert.Equal("one", File.ReadAllText(saved));
+
+            RevertOperation.RevertToThisRevision(mWk.Info, Fake<IProgressControls>.Create(),
+                Fake<IWorkspaceWindow>.Create(), mWk.RepSpec, revisions[1], mWk.GetPath("a.txt"),
+                null, null, null, null);
+            Assert.Equal("one", mWk.Read("a.txt"));
+            Assert.Equal(ChangeTypes.Changed, Assert.Single(GetChanges()).ChangeTypes);
+        }
+
+        [Fact]
+        public void HistoryFilterMatchesTheTextOrTheGivenColumn()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.CheckinFiles("a.txt=two");
+            mWk.Write("a.txt", "three");
+            HistoryRevisionList history = GetHistory(GetChanges()[0]);
+            string changesetColumn = PlasticLocalization.GetString(PlasticLocalization.Name.ChangesetColumn);
+            List<string> columns = new List<string> { changesetColumn };
+
+            history.Filter(new Filter("2"), columns, null, null);
+            Assert.Equal(2, ((HistoryRevision)Assert.Single(history.GetRevisions())).ChangeSet);
+
+            history.Filter(new Filter(changesetColumn + ":1"), columns, null, null);
+            Assert.Equal(1, ((HistoryRevision)Assert.Single(history.GetRevisions())).ChangeSet);
+
+            history.Filter(new Filter(string.Empty), columns, null, null);
+            Assert.Equal(2, history.GetCount());
+        }
+
+        HistoryRevisionList GetHistory(ChangeInfo change)
+        {
+            HistoryDescriptor descriptor = BuildHistoryDescriptor.FromChangeInfo(change);
+            HistoryRetriever retriever = new HistoryRetriever(mWk.Info.ClientPath);
+            retriever.StartHistory(descriptor);
+
+            Assert.False(retriever.Error);
+            return retriever.GetGeneratedHistory(descriptor);
+        }
+
+        List<ChangeInfo> GetChanges()
+        {
+            return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
