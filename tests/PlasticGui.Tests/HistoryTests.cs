@@ -70,6 +70,35 @@ namespace PlasticGui.Tests
             Assert.Equal(2, history.GetCount());
         }
 
+        [Fact]
+        public void HistoryMenuOffersRevertOnlyForARevisionThatIsNotLoaded()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.CheckinFiles("a.txt=two");
+            mWk.Write("a.txt", "three");
+            ChangeInfo change = GetChanges()[0];
+            List<RepObjectInfo> revisions = GetHistory(change).GetRevisions();
+            HistoryRevision older = (HistoryRevision)revisions.Find(r => ((HistoryRevision)r).ChangeSet == 1);
+            HistoryRevision loaded = (HistoryRevision)revisions.Find(r => ((HistoryRevision)r).ChangeSet == 2);
+
+            Assert.Equal(
+                HistoryMenuOperations.SaveAs | HistoryMenuOperations.DiffWithPrevious |
+                    HistoryMenuOperations.DiffChangeset | HistoryMenuOperations.RevertTo,
+                GetOperations(new List<HistoryRevision> { older }, change.RevInfo.Id));
+            Assert.Equal(
+                HistoryMenuOperations.SaveAs | HistoryMenuOperations.DiffWithPrevious |
+                    HistoryMenuOperations.DiffChangeset,
+                GetOperations(new List<HistoryRevision> { loaded }, change.RevInfo.Id));
+            Assert.Equal(HistoryMenuOperations.DiffSelected,
+                GetOperations(new List<HistoryRevision> { older, loaded }, change.RevInfo.Id));
+        }
+
+        static HistoryMenuOperations GetOperations(List<HistoryRevision> selected, long loadedRevisionId)
+        {
+            return HistoryMenuUpdater.GetAvailableMenuOperations(SelectedHistoryGroupInfo.BuildFromSelection(
+                selected.ConvertAll(r => (RepObjectInfo)r), selected, loadedRevisionId, false));
+        }
+
         HistoryRevisionList GetHistory(ChangeInfo change)
         {
             HistoryDescriptor descriptor = BuildHistoryDescriptor.FromChangeInfo(change);
