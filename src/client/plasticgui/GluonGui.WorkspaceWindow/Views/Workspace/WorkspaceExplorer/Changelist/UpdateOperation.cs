@@ -7,7 +7,7 @@ using Codice.Client.BaseCommands.Triggers;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.GameUI.Trees;
 using Codice.Client.GameUI.Update;
@@ -33,7 +33,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             IProgressControls progressControls,
             IGuiMessage guiMessage,
             IUpdateProgress updateProgress,
-            IUpdateReport updateReport,
+            PlasticGui.Gluon.IUpdateReport updateReport,
             IToolLauncher xMergeLauncher,
             IIncomingChangesUpdater incomingChangesUpdater)
         {
@@ -215,7 +215,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
         readonly IProgressControls mProgressControls;
         readonly IGuiMessage mGuiMessage;
         readonly IUpdateProgress mUpdateProgress;
-        readonly IUpdateReport mUpdateReport;
+        readonly PlasticGui.Gluon.IUpdateReport mUpdateReport;
         readonly ViewHost mViewHost;
         readonly WorkspaceInfo mWkInfo;
         readonly IToolLauncher mXMergeLauncher;

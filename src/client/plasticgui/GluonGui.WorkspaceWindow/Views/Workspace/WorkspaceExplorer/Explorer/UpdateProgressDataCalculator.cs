@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using Codice.Client.BaseCommands;
-using Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
+using static Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 
@@ -15,7 +15,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
     {
 
         public static UpdateProgressData CalculateProgressForWorkspaceUpdate(
-            string wkPath, UpdateProgress progress, ProgressData progressState)
+            string wkPath, UpdateProgress progress, BuildProgressSpeedAndRemainingTime.ProgressData progressState)
         {
             UpdateProgressData result = new UpdateProgressData();
 
