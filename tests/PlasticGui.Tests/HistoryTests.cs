@@ -43,11 +43,32 @@ namespace PlasticGui.Tests
             SaveRevisionOperation.SaveRevision(mWk.RepSpec, saved, revisions[1], Fake<IProgressControls>.Create());
             Assert.Equal("one", File.ReadAllText(saved));
 
-            RevertOperation.RevertToThisRevision(mWk.Info, Fake<IProgressControls>.Create(),
+            PlasticGui.WorkspaceWindow.History.RevertOperation.RevertToThisRevision(
+                mWk.Info, Fake<IProgressControls>.Create(),
                 Fake<IWorkspaceWindow>.Create(), mWk.RepSpec, revisions[1], mWk.GetPath("a.txt"),
                 null, null, null, null);
             Assert.Equal("one", mWk.Read("a.txt"));
             Assert.Equal(ChangeTypes.Changed, Assert.Single(GetChanges()).ChangeTypes);
+        }
+
+        [Fact]
+        public void GluonRevertWritesTheRevisionAndRefreshesTheWorkspaceExplorer()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.CheckinFiles("a.txt=two");
+            mWk.Write("a.txt", "three");
+            HistoryDescriptor descriptor = BuildHistoryDescriptor.FromChangeInfo(GetChanges()[0]);
+            HistoryRevision first = (HistoryRevision)GetHistory(GetChanges()[0]).GetRevision("1");
+
+            GluonGui.ViewHost viewHost = new GluonGui.ViewHost();
+            IRefreshableView explorer = Fake<IRefreshableView>.Create();
+            viewHost.AddRefreshableView(ViewType.WorkspaceExplorerView, explorer);
+
+            GluonGui.WorkspaceWindow.Views.Details.History.RevertOperation.RevertToThisRevision(
+                mWk.Info, viewHost, Fake<IProgressControls>.Create(), descriptor, first, null, null, null);
+
+            Assert.Equal("one", mWk.Read("a.txt"));
+            Assert.Contains("Refresh", Fake<IRefreshableView>.Of(explorer).Calls);
         }
 
         [Fact]
