@@ -1,4 +1,5 @@
-// Stand-in for ShelveBeforeSwitchOperations of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for ShelveBeforeSwitchOperations of the client core (Codice.Client.BaseCommands): the pending changes of a
+// workspace go to a shelve that remembers the workspace and its branch, and are undone.
 using System;
 using System.Collections.Generic;
 
@@ -16,17 +17,34 @@ namespace Codice.Client.BaseCommands
 
         public List<string> ApplyLocalChanges(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("ApplyLocalChanges is not stood in");
+            List<string> result = new List<string>();
+
+            foreach (ChangeInfo change in Codice.CM.WorkspaceServer.WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted |
+                WorkspaceStatusOptions.CalculateLocalMoves))
+            {
+                result.Add(change.Path);
+                if (change.OldPath != null)
+                    result.Add(change.OldPath);
+            }
+
+            return result;
         }
 
         public long ShelvePendingChanges(WorkspaceInfo wkInfo, List<string> logicalChangesAppliedToShelve)
         {
-            throw new NotSupportedException("ShelvePendingChanges is not stood in");
+            if (logicalChangesAppliedToShelve.Count == 0)
+                return -1;
+
+            Codice.CM.Server.ShelveData shelve = Codice.CM.WorkspaceServer.WorkspaceOperations.Shelve(
+                wkInfo, logicalChangesAppliedToShelve, "Shelve of the pending changes before a switch");
+            shelve.SwitchWorkspaceId = wkInfo.Id;
+            return shelve.Info.ChangesetId;
         }
 
         public void UndoPendingChanges(WorkspaceInfo wkInfo, List<string> logicalChangesAppliedToShelve)
         {
-            throw new NotSupportedException("UndoPendingChanges is not stood in");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, logicalChangesAppliedToShelve);
         }
     }
 }

@@ -71,6 +71,39 @@ namespace PlasticGui.Tests
             Assert.Single(view.Shown.WorkspaceStatusResult.Changes);
         }
 
+        [Fact]
+        public void ShelvedChangesUpdaterShowsTheShelveLeftBeforeASwitch()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            ShelvedChangesNotification notification = new ShelvedChangesNotification();
+            ShelvedChangesUpdater updater = new ShelvedChangesUpdater(mWk.Info, null, null,
+                new CalculateShelvedChanges(new BaseCommandsImpl()), notification);
+            Assert.Null(notification.Shelve);
+
+            mWk.Write("a.txt", "alpha changed");
+            long shelveId = mWk.Api.ShelvePendingChangesBeforeSwitch(mWk.Info, null);
+            updater.Update(DateTime.Now);
+
+            Assert.Equal(shelveId, notification.Shelve.ChangesetId);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+        }
+
+        class ShelvedChangesNotification : CheckShelvedChanges.IUpdateShelvedChangesNotification
+        {
+            internal ChangesetInfo Shelve;
+
+            void CheckShelvedChanges.IUpdateShelvedChangesNotification.Show(
+                WorkspaceInfo wkInfo, RepositorySpec repSpec, ChangesetInfo shelveInfo)
+            {
+                Shelve = shelveInfo;
+            }
+
+            void CheckShelvedChanges.IUpdateShelvedChangesNotification.Hide(WorkspaceInfo wkInfo)
+            {
+                Shelve = null;
+            }
+        }
+
         class NewChangesInWk : INewChangesInWk
         {
             internal bool Changed;
