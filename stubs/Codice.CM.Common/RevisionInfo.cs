@@ -25,6 +25,8 @@ namespace Codice.CM.Common
 
         public long BranchId;
 
+        public DateTime UtcTimeStamp { get { return LocalTimeStamp.ToUniversalTime(); } }
+
         public string ChangesetToString()
         {
             return Changeset.ToString();

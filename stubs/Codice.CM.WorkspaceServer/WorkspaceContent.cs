@@ -83,6 +83,8 @@ namespace Codice.CM.WorkspaceServer
                 privates.Add(NewChange(file, ChangeTypes.Private, null));
             }
 
+            result.AddRange(MatchRecordedMoves(wkInfo, deleted, privates));
+
             if ((options & WorkspaceStatusOptions.CalculateLocalMoves) != 0)
                 result.AddRange(MatchMoved(repository, deleted, privates));
 
@@ -142,7 +144,94 @@ namespace Codice.CM.WorkspaceServer
             result.ChangeTypes = types;
             result.RevInfo = revInfo;
             result.Size = File.Exists(path) ? new FileInfo(path).Length : 0;
+            result.LocalInfo.IsMissing = !File.Exists(path);
+            result.LocalInfo.LastModifiedUtc = File.GetLastWriteTimeUtc(path);
             return result;
+        }
+
+        // A move applied by hand (a private file that is a deleted one, changed): kept until checked in or undone.
+        public static void AddMove(WorkspaceInfo wkInfo, string oldPath, string newPath)
+        {
+            List<string> lines = ReadMoves(wkInfo);
+            lines.Add(GetServerPath(wkInfo, oldPath) + "\t" + GetServerPath(wkInfo, newPath));
+            File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+        }
+
+        public static void RemoveMoves(WorkspaceInfo wkInfo, ICollection<string> paths)
+        {
+            List<string> lines = ReadMoves(wkInfo);
+            lines.RemoveAll(line => line.Split('\t').Any(
+                serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath))));
+            File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+        }
+
+        // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
+        public static List<ChangeInfo> GetMatches(WorkspaceInfo wkInfo, string path, double allowedChangesPerUnit)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (ChangeInfo deleted in GetChanges(wkInfo, WorkspaceStatusOptions.FindLocallyDeleted))
+            {
+                ChangeInfo match = NewChange(Path.GetFullPath(path), ChangeTypes.MovedChanged, deleted.RevInfo);
+                match.OldPath = deleted.Path;
+                match.RepositorySpec = deleted.RepositorySpec;
+                match.SimilarityPerUnit = GetSimilarity(
+                    repository.GetContent(deleted.RevInfo.Id), File.ReadAllBytes(path));
+
+                if (match.SimilarityPerUnit >= 1 - allowedChangesPerUnit)
+                    result.Add(match);
+            }
+
+            result.Sort((x, y) => y.SimilarityPerUnit.CompareTo(x.SimilarityPerUnit));
+            return result;
+        }
+
+        static double GetSimilarity(byte[] original, byte[] changed)
+        {
+            List<string> originalLines = new List<string>(
+                System.Text.Encoding.UTF8.GetString(original).Split('\n'));
+            string[] changedLines = System.Text.Encoding.UTF8.GetString(changed).Split('\n');
+
+            int kept = 0;
+            foreach (string line in changedLines)
+            {
+                if (originalLines.Remove(line))
+                    kept++;
+            }
+
+            return (double)kept / Math.Max(changedLines.Length, kept + originalLines.Count);
+        }
+
+        static List<ChangeInfo> MatchRecordedMoves(
+            WorkspaceInfo wkInfo, List<ChangeInfo> deleted, List<ChangeInfo> privates)
+        {
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (string line in ReadMoves(wkInfo))
+            {
+                string[] paths = line.Split('\t');
+                ChangeInfo deletedChange = deleted.Find(c => c.Path == GetLocalPath(wkInfo, paths[0]));
+                ChangeInfo privateChange = privates.Find(c => c.Path == GetLocalPath(wkInfo, paths[1]));
+
+                if (deletedChange == null || privateChange == null)
+                    continue;
+
+                deleted.Remove(deletedChange);
+                privates.Remove(privateChange);
+
+                ChangeInfo moved = NewChange(privateChange.Path, ChangeTypes.MovedChanged, deletedChange.RevInfo);
+                moved.OldPath = deletedChange.Path;
+                result.Add(moved);
+            }
+
+            return result;
+        }
+
+        static List<string> ReadMoves(WorkspaceInfo wkInfo)
+        {
+            string file = GetMetadataFile(wkInfo, MOVES_FILE);
+            return File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
         }
 
         static string GetMetadataFile(WorkspaceInfo wkInfo, string name)
@@ -151,5 +240,6 @@ namespace Codice.CM.WorkspaceServer
         }
 
         const string CHANGESET_FILE = "plastic.changeset";
+        const string MOVES_FILE = "plastic.moves";
     }
 }

@@ -40,6 +40,10 @@ namespace Codice.CM.WorkspaceServer
                     tree.Remove(WorkspaceContent.GetServerPath(wkInfo, change.OldPath));
                     tree[serverPath] = change.RevInfo;
                     AddParents(tree, contents, serverPath);
+
+                    byte[] content = File.ReadAllBytes(change.Path);
+                    if (!content.AsSpan().SequenceEqual(repository.GetContent(change.RevInfo.Id)))
+                        contents[serverPath] = content;
                     continue;
                 }
 
@@ -49,6 +53,8 @@ namespace Codice.CM.WorkspaceServer
 
             if (contents.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
                 return null;
+
+            WorkspaceContent.RemoveMoves(wkInfo, GetPaths(GetChanges(wkInfo, paths)));
 
             ChangesetInfo result = repository.Checkin(
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
@@ -60,8 +66,10 @@ namespace Codice.CM.WorkspaceServer
         public static void Undo(WorkspaceInfo wkInfo, IList<string> paths)
         {
             RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            List<ChangeInfo> changes = GetChanges(wkInfo, paths);
+            WorkspaceContent.RemoveMoves(wkInfo, GetPaths(changes));
 
-            foreach (ChangeInfo change in GetChanges(wkInfo, paths))
+            foreach (ChangeInfo change in changes)
             {
                 if (change.ChangeTypes == ChangeTypes.Private)
                     continue;
@@ -189,6 +197,18 @@ namespace Codice.CM.WorkspaceServer
                     result.Add(change);
             }
 
+            return result;
+        }
+
+        static HashSet<string> GetPaths(List<ChangeInfo> changes)
+        {
+            HashSet<string> result = new HashSet<string>();
+            foreach (ChangeInfo change in changes)
+            {
+                result.Add(change.Path);
+                if (change.OldPath != null)
+                    result.Add(change.OldPath);
+            }
             return result;
         }
 

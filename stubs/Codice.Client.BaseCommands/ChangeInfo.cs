@@ -17,6 +17,8 @@ namespace Codice.Client.BaseCommands
         public RepositorySpec RepositorySpec;
         public RevisionInfo RevInfo;
         public Codice.Client.Commands.Xlinks.ClientXlink ClientXLink;
+        public ChangeLocalInfo LocalInfo = new ChangeLocalInfo();
+        public ChangeLocalInfo WkLocalInfo;
 
         public string GetFullPath()
         {

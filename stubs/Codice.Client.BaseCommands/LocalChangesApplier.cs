@@ -1,4 +1,5 @@
-// Stand-in for LocalChangesApplier of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for LocalChangesApplier of the client core (Codice.Client.BaseCommands): local changes become pending
+// changes; a move found by hand (a match) is recorded in the workspace.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +17,10 @@ namespace Codice.Client.BaseCommands
 
             foreach (ChangeInfo change in changes)
             {
+                if (mApplierMode == LocalChangesApplierMode.Default && change.OldPath != null &&
+                    (typesToApply & change.ChangeTypes & ChangeTypes.MovedChanged) != 0)
+                    Codice.CM.WorkspaceServer.WorkspaceContent.AddMove(mWkInfo, change.OldPath, change.Path);
+
                 result.PendingChangesPaths.Add(change.Path);
 
                 if (change.OldPath != null)
@@ -27,6 +32,11 @@ namespace Codice.Client.BaseCommands
 
         public LocalChangesApplier(WorkspaceInfo wkInfo, LocalChangesApplierMode applierMode)
         {
+            mWkInfo = wkInfo;
+            mApplierMode = applierMode;
         }
+
+        readonly WorkspaceInfo mWkInfo;
+        readonly LocalChangesApplierMode mApplierMode;
     }
 }

@@ -12,7 +12,8 @@ namespace Codice.Client.BaseCommands
     {
         public List<ChangeInfo> GetChangeMatches(WorkspaceInfo wkInfo, string path, MovedMatchingOptions matchingOptions)
         {
-            throw new NotSupportedException("GetChangeMatches is not stood in");
+            return Codice.CM.WorkspaceServer.WorkspaceContent.GetMatches(
+                wkInfo, path, matchingOptions.AllowedChangesPerUnit);
         }
 
         public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, object build)

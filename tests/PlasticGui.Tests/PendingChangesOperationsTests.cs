@@ -116,6 +116,58 @@ namespace PlasticGui.Tests
             Assert.Contains("MergeFrom", Fake<IMergeViewLauncher>.Of(mMergeViewLauncher).Calls);
         }
 
+        [Fact]
+        public void SearchMatchesTurnsAPrivateFileIntoAMoveOfADeletedOne()
+        {
+            mWk.CheckinFiles("a.txt=one\ntwo\nthree\nfour");
+            File.Delete(mWk.GetPath("a.txt"));
+            mWk.Write("b.txt", "one\ntwo\nthree\nFOUR");
+            List<ChangeInfo> changes = GetChanges();
+            ChangeInfo privateFile = changes.Find(c => c.ChangeTypes == ChangeTypes.Private);
+
+            MatchesView view = new MatchesView();
+            List<ChangeInfo> applied = null;
+            new SearchMatchesOperation(mWk.Info, Fake<IWorkspaceWindow>.Create(), view,
+                Fake<IProgressControls>.Create(), null, null, null)
+                .SearchMatches(privateFile, changes, result => applied = result);
+
+            Assert.Equal(0.75, view.Matches[0].SimilarityPerUnit);
+            Assert.Single(applied);
+            ChangeInfo moved = Assert.Single(GetChanges());
+            Assert.Equal("b.txt " + ChangeTypes.MovedChanged + " from a.txt", mWk.Describe(moved));
+
+            mOperations.Checkin(GetChanges(), new List<ChangeInfo>(), "renamed", null, null, null);
+            Assert.Empty(GetChanges());
+        }
+
+        class MatchesView : IPendingChangesView
+        {
+            internal List<ChangeInfo> Matches;
+
+            SearchMatchesData IPendingChangesView.AskForMatches(string changePath)
+            {
+                Matches = Plastic.API.SearchMatches(
+                    Plastic.API.GetWorkspaceFromPath(changePath), changePath, 0.5);
+
+                SearchMatchesData result = new SearchMatchesData();
+                result.Result = true;
+                result.SelectedChange = Matches[0];
+                return result;
+            }
+
+            void IPendingChangesView.SetDefaultComment(string defaultComment) { }
+            void IPendingChangesView.ClearComments() { }
+            void IPendingChangesView.CleanLinkedTasks() { }
+            void IPendingChangesView.CleanCheckedElements(List<ChangeInfo> checkedChanges) { }
+            void IPendingChangesView.ClearChangesToCheck(List<string> changes) { }
+
+            bool IPendingChangesView.IncludeDependencies(
+                IList<ChangeDependencies> changesDependencies, string operation)
+            {
+                return true;
+            }
+        }
+
         List<ChangeInfo> GetChanges()
         {
             return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),

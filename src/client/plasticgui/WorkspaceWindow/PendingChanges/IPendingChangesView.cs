@@ -12,5 +12,6 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
         void CleanCheckedElements(List<ChangeInfo> checkedChanges);
         void ClearChangesToCheck(List<string> changes);
         bool IncludeDependencies(IList<ChangeDependencies> changesDependencies, string operation);
+        SearchMatchesData AskForMatches(string changePath);
     }
 }
