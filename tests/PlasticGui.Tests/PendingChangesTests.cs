@@ -7,6 +7,7 @@ using Codice.Client.Common.FsNodeReaders;
 using Codice.CM.Common;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -48,6 +49,23 @@ namespace PlasticGui.Tests
                     "new.txt " + ChangeTypes.Private,
                 },
                 view.Shown.WorkspaceStatusResult.Changes.ConvertAll(c => mWk.Describe(c)));
+        }
+
+        [Fact]
+        public void StatusOptionsFollowThePendingChangesPreferences()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            File.Delete(mWk.GetPath("a.txt"));
+            File.Move(mWk.GetPath("b.txt"), mWk.GetPath("c.txt"));
+            mWk.Write("new.txt", "new");
+
+            PlasticGuiConfig.Get().Configuration.CommitShowPrivates = false;
+            PlasticGuiConfig.Get().Configuration.CommitCalculateManuallyMoved = false;
+
+            Assert.Equal(
+                new[] { "a.txt " + ChangeTypes.LocallyDeleted, "b.txt " + ChangeTypes.LocallyDeleted },
+                GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                    PendingChangesOptions.GetMovedMatchingOptions()).Changes.ConvertAll(c => mWk.Describe(c)));
         }
 
         [Fact]
