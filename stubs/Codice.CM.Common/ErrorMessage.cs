@@ -3,5 +3,6 @@ namespace Codice.CM.Common
 {
     public class ErrorMessage
     {
+        public string Path;
     }
 }

@@ -17,7 +17,14 @@ namespace Codice.Client.Common
 
         public static string GetWorkspacePathFromCmPath(string clientPath, string cmPath, char directorySeparatorChar)
         {
-            throw new NotSupportedException("GetWorkspacePathFromCmPath is not stood in");
+            return System.IO.Path.Combine(clientPath,
+                cmPath.TrimStart('/').Replace('/', directorySeparatorChar));
+        }
+
+        public static string ClientToCM(string path, string clientPath)
+        {
+            string relative = System.IO.Path.GetRelativePath(clientPath, path);
+            return relative == "." ? "/" : "/" + relative.Replace(System.IO.Path.DirectorySeparatorChar, '/');
         }
     }
 }

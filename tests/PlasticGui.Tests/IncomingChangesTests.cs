@@ -84,6 +84,31 @@ namespace PlasticGui.Tests
                     category.GetChanges().ConvertAll(change => change.GetPath()))));
         }
 
+        [Fact]
+        public void GluonUpdateReportListsTheOutOfDateItemsBySection()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            mWk.CheckinFiles("a.txt=alpha 2", "c.txt=gamma");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+
+            OutOfDateItems items = GluonGui.WorkspaceWindow.Views.OutOfDateUpdater.CalculateOutOfDateItems(
+                mWk.Info, new List<ErrorMessage>(), OutOfDateCalculator.Options.None);
+            string report = GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.UpdateReportBuilder.BuildUpdateWorkspaceReport(
+                items.GetOutOfDateItemsByMountList(StringComparer.Ordinal), mWk.Info.ClientPath);
+
+            string nl = Environment.NewLine;
+            Assert.Contains(PlasticLocalization.GetString(PlasticLocalization.Name.ReportChanged) + ":" +
+                nl + "\t" + mWk.GetPath("a.txt") + nl, report);
+            Assert.Contains(PlasticLocalization.GetString(PlasticLocalization.Name.ReportAdded) + ":" +
+                nl + "\t" + mWk.GetPath("c.txt") + nl, report);
+
+            ErrorMessage error = new ErrorMessage();
+            error.Path = mWk.GetPath("a.txt");
+            Assert.Equal("/a.txt", GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Update.ErrorMessageInfoView
+                .GetColumnText(mWk.Info, error, PlasticLocalization.GetString(PlasticLocalization.Name.PathColumn)));
+        }
+
         IncomingChangesUpdater NewUpdater(Notification notification)
         {
             return new IncomingChangesUpdater(mWk.Info, null, notification,
