@@ -3,6 +3,7 @@ namespace Codice.CM.WorkspaceServer
 {
     public enum LockingOperationType
     {
-        TransactionalOperation
+        TransactionalOperation,
+        Command
     }
 }

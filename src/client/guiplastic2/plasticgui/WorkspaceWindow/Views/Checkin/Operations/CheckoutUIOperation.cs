@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using PlasticGui;
@@ -100,8 +100,8 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
             waiter.Execute(
                 /*threadOperationDelegate*/ delegate
             {
-                ApplyLocalChanges.Apply(
-                    mWkInfo, selectedChanges, ApplyLocalChanges.Operation.ApplyLocalChanges);
+                PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges.Apply(
+                    mWkInfo, selectedChanges, PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges.Operation.ApplyLocalChanges);
             },
                 /*afterOperationDelegate*/ delegate
             {

@@ -5,7 +5,7 @@ using Codice.Client.Common;
 using Codice.Client.BaseCommands;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 
 namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
 {

@@ -1,7 +1,7 @@
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
 using Codice.CM.Common;
@@ -183,8 +183,8 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
                         wkInfo, LockingOperationType.Command);
                     try
                     {
-                        LocalChangesApplierResult applyResult = ApplyLocalChanges.Apply(
-                            wkInfo, selectedItems, ApplyLocalChanges.Operation.UndoCheckout);
+                        LocalChangesApplierResult applyResult = PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges.Apply(
+                            wkInfo, selectedItems, PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges.Operation.UndoCheckout);
 
                         if (applyResult == null)
                             return;

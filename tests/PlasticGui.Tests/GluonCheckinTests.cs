@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.CM.Common;
+using GluonGui.WorkspaceWindow.Views.Checkin.Operations;
+using PlasticGui.WorkspaceWindow.PendingChanges;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class GluonCheckinTests : IDisposable
+    {
+        public GluonCheckinTests()
+        {
+            mWk = new TestWorkspace();
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void GluonUndoRestoresTheSelectedChangesOnly()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.Write("a.txt", "alpha changed");
+            mWk.Write("b.txt", "beta changed");
+
+            bool succeeded = false;
+            new UndoUIOperation(mWk.Info, new GluonGui.ViewHost(),
+                Fake<DependenciesHandler.IDependenciesDialog>.Create(), Fake<IProgressControls>.Create(), null, null)
+                .Undo(GetChanges().FindAll(c => c.Path.EndsWith("a.txt")), new List<ChangeInfo>(),
+                    null, () => succeeded = true);
+
+            Assert.True(succeeded);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("b.txt", Path.GetFileName(Assert.Single(GetChanges()).Path));
+        }
+
+        List<ChangeInfo> GetChanges()
+        {
+            return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
