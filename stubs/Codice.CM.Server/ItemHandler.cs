@@ -51,7 +51,11 @@ namespace Codice.CM.Server
 
         public bool DeleteChangeset(RepId repId, long changesetId)
         {
-            throw new NotSupportedException("DeleteChangeset is not stood in");
+            if (changesetId >= 0)
+                throw new NotSupportedException("deleting changesets is not stood in");
+
+            RepositoryServer.Get().GetRepository(mServer, repId).DeleteShelve(changesetId);
+            return true;
         }
 
         public void UpdateObject(RepId id, RepObjectInfo repObject)

@@ -309,6 +309,28 @@ namespace Codice.CM.Server
             }
         }
 
+        public ShelveData GetShelve(long shelveChangesetId)
+        {
+            lock (mLock)
+            {
+                ShelveData result = mShelves.Find(shelve => shelve.Info.ChangesetId == shelveChangesetId);
+
+                if (result == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The shelve {0} does not exist in the repository '{1}'.", shelveChangesetId, Info.Name));
+
+                return result;
+            }
+        }
+
+        public void DeleteShelve(long shelveChangesetId)
+        {
+            lock (mLock)
+            {
+                mShelves.Remove(GetShelve(shelveChangesetId));
+            }
+        }
+
         public List<ShelveData> GetShelves()
         {
             lock (mLock)

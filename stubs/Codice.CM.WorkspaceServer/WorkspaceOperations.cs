@@ -185,6 +185,28 @@ namespace Codice.CM.WorkspaceServer
             return result;
         }
 
+        // Writes the shelved contents over the workspace (deleting the files the shelve deleted).
+        public static List<ErrorMessage> ApplyShelve(WorkspaceInfo wkInfo, long shelveChangesetId)
+        {
+            ShelveData shelve = WorkspaceContent.GetRepository(wkInfo).GetShelve(shelveChangesetId);
+
+            foreach (KeyValuePair<string, byte[]> content in shelve.Contents)
+            {
+                string localPath = WorkspaceContent.GetLocalPath(wkInfo, content.Key);
+
+                if (content.Value == null)
+                {
+                    File.Delete(localPath);
+                    continue;
+                }
+
+                Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+                File.WriteAllBytes(localPath, content.Value);
+            }
+
+            return new List<ErrorMessage>();
+        }
+
         static List<ChangeInfo> GetChanges(WorkspaceInfo wkInfo, IList<string> paths)
         {
             List<ChangeInfo> result = new List<ChangeInfo>();

@@ -169,7 +169,7 @@ namespace Codice.Client.BaseCommands
 
         public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, object arg2, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)
         {
-            throw new NotSupportedException("ApplyPartialShelveset is not stood in");
+            return WorkspaceOperations.ApplyShelve(wkInfo, shelveInfo.ChangesetId);
         }
 
         public List<string> UncoUnchanged(WorkspaceInfo wkInfo, List<string> paths, UncoUnchangedModifiers modifiers)

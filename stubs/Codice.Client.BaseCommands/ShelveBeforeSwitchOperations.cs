@@ -37,7 +37,7 @@ namespace Codice.Client.BaseCommands
                 return -1;
 
             Codice.CM.Server.ShelveData shelve = Codice.CM.WorkspaceServer.WorkspaceOperations.Shelve(
-                wkInfo, logicalChangesAppliedToShelve, "Shelve of the pending changes before a switch");
+                wkInfo, logicalChangesAppliedToShelve, AutomaticShelveComment.Comment);
             shelve.SwitchWorkspaceId = wkInfo.Id;
             return shelve.Info.ChangesetId;
         }

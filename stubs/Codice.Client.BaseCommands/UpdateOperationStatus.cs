@@ -8,5 +8,6 @@ namespace Codice.Client.BaseCommands
         public long UpdatedFiles;
         public long TotalSize;
         public long UpdatedSize;
+        public bool IsFinished;
     }
 }

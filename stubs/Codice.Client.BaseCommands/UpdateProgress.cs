@@ -8,5 +8,11 @@ namespace Codice.Client.BaseCommands
     {
         public List<ErrorMessage> ErrorMessages = new List<ErrorMessage>();
         public bool IsCanceled;
+        public bool IsCalculating;
+        public long FilesToDownload;
+        public long DownloadedFiles;
+        public long SizeToDownload;
+        public long DownloadedSize;
+        public string CurrentFile;
     }
 }

@@ -21,6 +21,11 @@ namespace Codice.Client.Common
                 cmPath.TrimStart('/').Replace('/', directorySeparatorChar));
         }
 
+        public static string CmPathFromWorkspacePath(string path, string clientPath)
+        {
+            return ClientToCM(path, clientPath);
+        }
+
         public static string ClientToCM(string path, string clientPath)
         {
             string relative = System.IO.Path.GetRelativePath(clientPath, path);

@@ -5,6 +5,7 @@ using System.IO;
 using Codice.Client.BaseCommands;
 using Codice.CM.Common;
 using GluonGui.WorkspaceWindow.Views.Checkin.Operations;
+using GluonGui.WorkspaceWindow.Views.Shelves;
 using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
@@ -39,6 +40,28 @@ namespace PlasticGui.Tests
             Assert.True(succeeded);
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.Equal("b.txt", Path.GetFileName(Assert.Single(GetChanges()).Path));
+        }
+
+        [Fact]
+        public void ApplyingTheAutomaticShelveBringsTheChangesBackAndDeletesIt()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            mWk.Write("a.txt", "alpha shelved");
+            mWk.Api.ShelvePendingChangesBeforeSwitch(mWk.Info, null);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+
+            ChangesetInfo shelve = mWk.Api.GetShelvedChanges(mWk.Info).ShelvedChanges[0];
+            ShelveOperations.ICheckinView checkinView = Fake<ShelveOperations.ICheckinView>.Create();
+
+            ShelveOperations.ApplyPartialShelveset(mWk.Info, shelve,
+                Fake<IRefreshView>.Create(), null, Fake<IRefreshableView>.Create(),
+                Fake<IProgressControls>.Create(), checkinView,
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create(),
+                Fake<IProgressOperationHandler>.Create(), Fake<PlasticGui.WorkspaceWindow.IShelvedChangesUpdater>.Create());
+
+            Assert.Equal("alpha shelved", mWk.Read("a.txt"));
+            Assert.Contains("OnShelvesetApplied", Fake<ShelveOperations.ICheckinView>.Of(checkinView).Calls);
+            Assert.Empty(mWk.Api.GetShelvedChanges(mWk.Info).ShelvedChanges);
         }
 
         List<ChangeInfo> GetChanges()

@@ -11,7 +11,7 @@ using Codice.Client.Common.Threading;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 
 using PlasticGui;
-using PlasticGui.Plastic;
+using static PlasticGui.Plastic;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
 

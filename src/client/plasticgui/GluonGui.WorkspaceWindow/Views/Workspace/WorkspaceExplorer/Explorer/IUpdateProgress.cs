@@ -1,0 +1,13 @@
+using Codice.Client.BaseCommands;
+
+namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
+{
+    public interface IUpdateProgress
+    {
+        bool IsCanceled { get; }
+        void ShowNoCancelableProgress();
+        void ShowCancelableProgress();
+        void RefreshProgress(UpdateProgress progress, UpdateProgressData updateProgressData);
+        void EndProgress();
+    }
+}
