@@ -47,6 +47,22 @@ namespace Codice.CM.Server
             return RepositoryServer.Get().GetRepository(mServer, repId);
         }
 
+        // The bytes the revisions downloaded so far had (there is no connection to count them on).
+        public static ulong GetRecvBytes()
+        {
+            lock (mRecvLock)
+                return mRecvBytes;
+        }
+
+        public static void AddRecvBytes(ulong bytes)
+        {
+            lock (mRecvLock)
+                mRecvBytes += bytes;
+        }
+
+        static ulong mRecvBytes;
+        static readonly object mRecvLock = new object();
+
         readonly string mServer;
 
         public bool DeleteChangeset(RepId repId, long changesetId)

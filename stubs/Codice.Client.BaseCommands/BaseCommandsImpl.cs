@@ -13,12 +13,13 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
+using Codice.CM.Interfaces;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
-    public class BaseCommandsImpl
+    public class BaseCommandsImpl : IBaseCommands
     {
         public WorkspaceInfo GetWorkspaceFromPath(string wkPath)
         {
@@ -391,6 +392,13 @@ namespace Codice.Client.BaseCommands
         public void Revert(string path, WorkspaceInfo wkInfo, object revInfo, RevisionInfo revToGet, object revisionSpec)
         {
             File.WriteAllBytes(path, WorkspaceContent.GetRepository(wkInfo).GetContent(revToGet.Id));
+        }
+
+        public void DownloadRevisionToFile(IItemHandler itemHandler, RepositorySpec repSpec, RevisionInfo revInfo, string file)
+        {
+            byte[] content = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetContent(revInfo.Id);
+            File.WriteAllBytes(file, content);
+            ItemHandler.AddRecvBytes((ulong)content.Length);
         }
 
         public void GetRevisionDataToFile(RepositorySpec repSpec, RevisionInfo revInfo, string tmpFile)

@@ -14,5 +14,26 @@ namespace Codice.Client.BaseCommands
         public long SizeToDownload;
         public long DownloadedSize;
         public string CurrentFile;
+
+        public void SetTotals(long sizeToDownload, long filesToDownload, long directoriesToCreate)
+        {
+            SizeToDownload = sizeToDownload;
+            FilesToDownload = filesToDownload;
+        }
+
+        public void SetCurrentFile(string file)
+        {
+            CurrentFile = file;
+        }
+
+        public void AddDownloadedSize(long size)
+        {
+            DownloadedSize += size;
+        }
+
+        public void AddDownloadedFile()
+        {
+            DownloadedFiles++;
+        }
     }
 }

@@ -40,6 +40,11 @@ namespace Codice.Client.Common
             throw new NotSupportedException("GetSecurityHandler is not stood in");
         }
 
+        public static ulong GetRecvBytes(IItemHandler itemHandler)
+        {
+            return ItemHandler.GetRecvBytes();
+        }
+
         public IOperationsHandler GetOperationsHandler()
         {
             return new WorkspaceOperationsHandler();

@@ -40,7 +40,8 @@ namespace PlasticGui.Tests
             Assert.Same(revisions[1], history.GetRevision("1"));
 
             string saved = Path.Combine(mWk.TempFolder, "saved.txt");
-            SaveRevisionOperation.SaveRevision(mWk.RepSpec, saved, revisions[1], Fake<IProgressControls>.Create());
+            PlasticGui.WorkspaceWindow.History.SaveRevisionOperation.SaveRevision(
+                mWk.RepSpec, saved, revisions[1], Fake<IProgressControls>.Create());
             Assert.Equal("one", File.ReadAllText(saved));
 
             PlasticGui.WorkspaceWindow.History.RevertOperation.RevertToThisRevision(
@@ -69,6 +70,25 @@ namespace PlasticGui.Tests
 
             Assert.Equal("one", mWk.Read("a.txt"));
             Assert.Contains("Refresh", Fake<IRefreshableView>.Of(explorer).Calls);
+        }
+
+        [Fact]
+        public void GluonSaveRevisionDownloadsTheRevisionWithProgress()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.CheckinFiles("a.txt=two");
+            mWk.Write("a.txt", "three");
+            HistoryRevision first = (HistoryRevision)GetHistory(GetChanges()[0]).GetRevision("1");
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress progress =
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create();
+
+            string saved = Path.Combine(mWk.TempFolder, "saved.txt");
+            GluonGui.WorkspaceWindow.Views.Details.History.SaveRevisionOperation.SaveRevision(
+                mWk.RepSpec, saved, first, progress);
+
+            Assert.Equal("one", File.ReadAllText(saved));
+            Assert.Equal(new[] { "ShowNoCancelableProgress", "RefreshProgress", "EndProgress" },
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Of(progress).Calls);
         }
 
         [Fact]
