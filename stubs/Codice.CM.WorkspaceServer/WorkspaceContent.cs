@@ -23,6 +23,7 @@ namespace Codice.CM.WorkspaceServer
         public static void SetLoadedChangeset(WorkspaceInfo wkInfo, long changesetId)
         {
             File.WriteAllText(GetMetadataFile(wkInfo, CHANGESET_FILE), changesetId.ToString());
+            ClearPartialRevisions(wkInfo);
         }
 
         public static RepositoryData GetRepository(WorkspaceInfo wkInfo)
@@ -31,9 +32,43 @@ namespace Codice.CM.WorkspaceServer
             return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
         }
 
+        // The tree of the loaded changeset, with the revisions a partial (Gluon) update loaded item by item.
         public static Dictionary<string, RevisionInfo> GetLoadedTree(WorkspaceInfo wkInfo)
         {
-            return GetRepository(wkInfo).GetTree(GetLoadedChangeset(wkInfo)).GetRevisionsByPath();
+            RepositoryData repository = GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> result = repository.GetTree(GetLoadedChangeset(wkInfo)).GetRevisionsByPath();
+
+            foreach (string line in ReadLines(wkInfo, PARTIAL_FILE))
+            {
+                string[] fields = line.Split('\t');
+                long revisionId = long.Parse(fields[1]);
+
+                if (revisionId == -1)
+                    result.Remove(fields[0]);
+                else
+                    result[fields[0]] = repository.FindRevision(revisionId);
+            }
+
+            return result;
+        }
+
+        public static void SetPartialRevision(WorkspaceInfo wkInfo, string serverPath, RevisionInfo revision)
+        {
+            List<string> lines = ReadLines(wkInfo, PARTIAL_FILE);
+            lines.RemoveAll(line => line.Split('\t')[0] == serverPath);
+            lines.Add(serverPath + "\t" + (revision == null ? -1 : revision.Id));
+            File.WriteAllLines(GetMetadataFile(wkInfo, PARTIAL_FILE), lines);
+        }
+
+        public static void ClearPartialRevisions(WorkspaceInfo wkInfo)
+        {
+            File.Delete(GetMetadataFile(wkInfo, PARTIAL_FILE));
+        }
+
+        static List<string> ReadLines(WorkspaceInfo wkInfo, string name)
+        {
+            string file = GetMetadataFile(wkInfo, name);
+            return File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
         }
 
         public static string GetServerPath(WorkspaceInfo wkInfo, string localPath)
@@ -241,5 +276,6 @@ namespace Codice.CM.WorkspaceServer
 
         const string CHANGESET_FILE = "plastic.changeset";
         const string MOVES_FILE = "plastic.moves";
+        const string PARTIAL_FILE = "plastic.partial";
     }
 }

@@ -5,6 +5,7 @@ namespace Codice.Client.BaseCommands.Merge
     {
         Incoming,
         Outgoing,
-        yours
+        yours,
+        Update
     }
 }

@@ -181,7 +181,15 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool arg2)
         {
-            throw new NotSupportedException("GetWorkspaceTree is not stood in");
+            RevisionInfo revInfo;
+            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
+                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+                return null;
+
+            WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.RevInfo = revInfo;
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return result;
         }
 
         public WorkspaceTreeNode GetWorkspaceTreeNodeFromPath(WorkspaceInfo wkInfo, string path)
@@ -294,7 +302,20 @@ namespace Codice.Client.BaseCommands
 
         public List<ErrorMessage> PartialUpdate(WorkspaceInfo wkInfo, List<string> paths)
         {
-            throw new NotSupportedException("PartialUpdate is not stood in");
+            WorkspaceOperations.ForceUpdate(wkInfo, paths);
+
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> head = repository.GetTree(repository.GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset).GetRevisionsByPath();
+
+            foreach (string path in paths)
+            {
+                RevisionInfo revision;
+                if (head.TryGetValue(WorkspaceContent.GetServerPath(wkInfo, path), out revision))
+                    WorkspaceContent.SetPartialRevision(wkInfo, WorkspaceContent.GetServerPath(wkInfo, path), revision);
+            }
+
+            return new List<ErrorMessage>();
         }
 
         public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo arg1, BranchInfo brInfo, UpdateFlags flags, object arg4, object arg5)

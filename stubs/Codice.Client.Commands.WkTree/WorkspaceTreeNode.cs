@@ -6,5 +6,7 @@ namespace Codice.Client.Commands.WkTree
     public class WorkspaceTreeNode
     {
         public RevisionInfo RevInfo;
+        public RepositorySpec RepSpec;
+        public int ItemFsProtection;
     }
 }

@@ -11,7 +11,7 @@ namespace Codice.Client.GameUI.Update
         public static IUpdateDownloader ForWorkspace(
             WorkspaceInfo wkInfo, IWorkspaceTreeHandler wkTreeHandler, UpdateProgress progress)
         {
-            throw new NotSupportedException("update download is not stood in");
+            return new UpdateDownloader(wkInfo);
         }
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for OutOfDateUpdate of the client core (Codice.Client.GameUI.Update), which is not part of this project.
+// Stand-in for OutOfDateUpdate of the client core (Codice.Client.GameUI.Update): writes the out-of-date items (but
+// the conflicted ones) to disk and loads their revisions item by item; all of the head loaded is the head changeset.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.Merge;
 using Codice.Client.BaseCommands.Triggers;
@@ -9,6 +11,9 @@ using Codice.CM.Common;
 using Codice.CM.Common.Update.Partial;
 
 using Codice.CM.Common.Partial;
+using Codice.CM.Common.Merge;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.GameUI.Update
 {
@@ -22,6 +27,8 @@ namespace Codice.Client.GameUI.Update
             MergeSolvedFileConflicts solvedFileConflicts,
             IToolLauncher xMergeLauncher)
         {
+            mWkInfo = wkInfo;
+            mProgress = progress;
         }
 
         public List<OutOfDateItemsByMount> Run(
@@ -29,7 +36,86 @@ namespace Codice.Client.GameUI.Update
             List<GluonFileConflict> fileConflicts,
             MergeContributorType contributorType)
         {
-            throw new NotSupportedException("partial update is not stood in");
+            RepositoryData repository = WorkspaceContent.GetRepository(mWkInfo);
+            HashSet<string> conflicted = new HashSet<string>();
+            foreach (GluonFileConflict conflict in fileConflicts)
+                conflicted.Add(conflict.CmPath);
+
+            foreach (OutOfDateItemsByMount items in outOfDateItems)
+            {
+                foreach (Difference diff in items.Moved)
+                {
+                    DiffMoved moved = (DiffMoved)diff;
+                    string srcPath = WorkspaceContent.GetLocalPath(mWkInfo, moved.SrcPath);
+                    string dstPath = WorkspaceContent.GetLocalPath(mWkInfo, moved.DstPath);
+
+                    if (File.Exists(srcPath))
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(dstPath));
+                        File.Move(srcPath, dstPath);
+                    }
+
+                    WorkspaceContent.SetPartialRevision(mWkInfo, moved.SrcPath, null);
+                    WorkspaceContent.SetPartialRevision(mWkInfo, moved.DstPath, moved.RevInfo);
+                }
+
+                List<Difference> written = new List<Difference>(items.Added);
+                written.AddRange(items.Changed);
+
+                foreach (Difference diff in written)
+                {
+                    if (conflicted.Contains(diff.Path))
+                        continue;
+
+                    string localPath = WorkspaceContent.GetLocalPath(mWkInfo, diff.Path);
+
+                    if (diff.IsDirectory)
+                        Directory.CreateDirectory(localPath);
+                    else
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+                        File.WriteAllBytes(localPath, repository.GetContent(diff.RevInfo.Id));
+                        mProgress.AddDownloadedSize(diff.RevInfo.Size);
+                        mProgress.AddDownloadedFile();
+                    }
+
+                    WorkspaceContent.SetPartialRevision(mWkInfo, diff.Path, diff.RevInfo);
+                }
+
+                foreach (Difference diff in items.Deleted)
+                {
+                    string localPath = WorkspaceContent.GetLocalPath(mWkInfo, diff.Path);
+
+                    if (File.Exists(localPath))
+                        File.Delete(localPath);
+
+                    WorkspaceContent.SetPartialRevision(mWkInfo, diff.Path, null);
+                }
+            }
+
+            long head = repository.GetBranch(WorkspaceStore.GetBranchName(mWkInfo)).Changeset;
+            if (AreSameTree(WorkspaceContent.GetLoadedTree(mWkInfo), repository.GetTree(head).GetRevisionsByPath()))
+                WorkspaceContent.SetLoadedChangeset(mWkInfo, head);
+
+            return outOfDateItems;
         }
+
+        static bool AreSameTree(Dictionary<string, RevisionInfo> x, Dictionary<string, RevisionInfo> y)
+        {
+            if (x.Count != y.Count)
+                return false;
+
+            foreach (KeyValuePair<string, RevisionInfo> item in x)
+            {
+                RevisionInfo other;
+                if (!y.TryGetValue(item.Key, out other) || other.Id != item.Value.Id)
+                    return false;
+            }
+
+            return true;
+        }
+
+        readonly WorkspaceInfo mWkInfo;
+        readonly UpdateProgress mProgress;
     }
 }

@@ -109,6 +109,47 @@ namespace PlasticGui.Tests
                 .GetColumnText(mWk.Info, error, PlasticLocalization.GetString(PlasticLocalization.Name.PathColumn)));
         }
 
+        [Fact]
+        public void GluonUpdateOfSelectedItemsLoadsThemOneByOne()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            long second = mWk.CheckinFiles("a.txt=alpha 2", "b.txt=beta 2");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+            mWk.Write("b.txt", "beta");
+            PlasticGui.Gluon.IUpdateReport report = Fake<PlasticGui.Gluon.IUpdateReport>.Create();
+
+            UpdateItems(report, mWk.GetPath("a.txt"));
+
+            Assert.Equal("alpha 2", mWk.Read("a.txt"));
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            Assert.Empty(GetChanges());
+            Assert.Equal(first, mWk.Api.GetLoadedChangeset(mWk.Info));
+            Assert.Contains("AppendReport", Fake<PlasticGui.Gluon.IUpdateReport>.Of(report).Calls);
+
+            UpdateItems(report, mWk.Info.ClientPath);
+
+            Assert.Equal("beta 2", mWk.Read("b.txt"));
+            Assert.Empty(GetChanges());
+            Assert.Equal(second, mWk.Api.GetLoadedChangeset(mWk.Info));
+        }
+
+        void UpdateItems(PlasticGui.Gluon.IUpdateReport report, string path)
+        {
+            new GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateOperation(
+                mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                Fake<Codice.Client.Common.GuiMessage.IGuiMessage>.Create(),
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create(),
+                report, null, null).Update(new List<string> { path }, false);
+        }
+
+        List<Codice.Client.BaseCommands.ChangeInfo> GetChanges()
+        {
+            return PlasticGui.WorkspaceWindow.PendingChanges.GetStatus.ForWorkspace(mWk.Info,
+                PlasticGui.WorkspaceWindow.PendingChanges.GetStatus.DefaultOptions(),
+                PlasticGui.WorkspaceWindow.PendingChanges.PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
         IncomingChangesUpdater NewUpdater(Notification notification)
         {
             return new IncomingChangesUpdater(mWk.Info, null, notification,

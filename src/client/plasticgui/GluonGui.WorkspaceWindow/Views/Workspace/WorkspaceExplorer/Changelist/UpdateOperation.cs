@@ -139,7 +139,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             UpdateProgress progress,
             List<FullyCheckedDirectory> fullyCheckedDirs)
         {
-            GameUITreeContent headTree = TreeLoader.GetHeadTree(wkInfo);
+            Codice.Client.Common.Tree.GameUITreeContent headTree = TreeLoader.GetHeadTree(wkInfo);
 
             Codice.Client.Commands.IWorkspaceTreeHandler repTreeHandler =
                 CmConnection.Get().GetWorkspaceTreeHandler();
