@@ -18,5 +18,6 @@ namespace Codice.CM.Common.Merge
         public DiffNodeStatus Status;
 
         public RevisionInfo Base;
+        public bool IsDirectory;
     }
 }

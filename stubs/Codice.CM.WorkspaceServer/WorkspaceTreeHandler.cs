@@ -31,14 +31,12 @@ namespace Codice.CM.WorkspaceServer
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo)
         {
-            return TryGetWorkingBranch(wkInfo, wkInfo.ClientPath).Changeset;
+            return WorkspaceContent.GetLoadedChangeset(wkInfo);
         }
 
         public BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath)
         {
-            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
-            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).
-                FindBranch(WorkspaceStore.GetBranchName(wkInfo));
+            return WorkspaceContent.GetRepository(wkInfo).GetBranch(WorkspaceStore.GetBranchName(wkInfo));
         }
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)
@@ -53,7 +51,14 @@ namespace Codice.CM.WorkspaceServer
 
         public WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path)
         {
-            throw new NotSupportedException("WkGetWorkspaceTreeNode is not stood in");
+            RevisionInfo revInfo;
+            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
+                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+                return null;
+
+            WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.RevInfo = revInfo;
+            return result;
         }
 
         public RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath)
@@ -75,18 +80,17 @@ namespace Codice.CM.WorkspaceServer
         // A Gluon (partial) workspace has the plastic.gameui mark in its metadata folder.
         public bool IsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            return System.IO.File.Exists(GetGameUIMark(wkInfo));
+            return System.IO.File.Exists(GetGameUIFile(wkInfo));
         }
 
         public void SetAsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
-            System.IO.File.WriteAllText(GetGameUIMark(wkInfo), string.Empty);
+            System.IO.File.WriteAllText(GetGameUIFile(wkInfo), string.Empty);
         }
 
-        static string GetGameUIMark(WorkspaceInfo wkInfo)
+        static string GetGameUIFile(WorkspaceInfo wkInfo)
         {
-            return System.IO.Path.Combine(
-                wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gameui");
+            return System.IO.Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gluon");
         }
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)

@@ -8,5 +8,32 @@ namespace Codice.Client.BaseCommands
     {
         public List<ErrorMessage> ErrorMessages = new List<ErrorMessage>();
         public bool IsCanceled;
+        public bool IsCalculating;
+        public long FilesToDownload;
+        public long DownloadedFiles;
+        public long SizeToDownload;
+        public long DownloadedSize;
+        public string CurrentFile;
+
+        public void SetTotals(long sizeToDownload, long filesToDownload, long directoriesToCreate)
+        {
+            SizeToDownload = sizeToDownload;
+            FilesToDownload = filesToDownload;
+        }
+
+        public void SetCurrentFile(string file)
+        {
+            CurrentFile = file;
+        }
+
+        public void AddDownloadedSize(long size)
+        {
+            DownloadedSize += size;
+        }
+
+        public void AddDownloadedFile()
+        {
+            DownloadedFiles++;
+        }
     }
 }

@@ -8,5 +8,7 @@ namespace Codice.Client.Commands.WkTree
         public RevisionInfo RevInfo;
 
         public bool HasChildren;
+        public RepositorySpec RepSpec;
+        public int ItemFsProtection;
     }
 }

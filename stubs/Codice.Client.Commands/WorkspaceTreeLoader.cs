@@ -11,13 +11,24 @@ using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 using Codice.Client.GameUI.Trees;
 
+using Codice.CM.WorkspaceServer;
+
 namespace Codice.Client.Commands
 {
     public static class WorkspaceTreeLoader
     {
         public static TreeChangedNode UnsafeGetInternalChangedTree(WorkspaceInfo wkInfo)
         {
-            return new TreeChangedNode();
+            TreeChangedNode result = new TreeChangedNode();
+            foreach (Codice.Client.BaseCommands.ChangeInfo change in WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted |
+                WorkspaceStatusOptions.FindPrivates | WorkspaceStatusOptions.CalculateLocalMoves))
+            {
+                result.ChangedPaths.Add(WorkspaceContent.GetServerPath(wkInfo, change.Path));
+                if (change.OldPath != null)
+                    result.ChangedPaths.Add(WorkspaceContent.GetServerPath(wkInfo, change.OldPath));
+            }
+            return result;
         }
 
         public static ConfigurationTreeNode GetRoot(WorkspaceInfo wkInfo)

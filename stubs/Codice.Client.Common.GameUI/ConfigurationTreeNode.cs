@@ -10,6 +10,7 @@ namespace Codice.Client.Common.GameUI
     public class ConfigurationTreeNode
     {
         public bool IsAdded;
+        public RepositorySpec RepSpec;
 
         public MountPoint Mount;
 

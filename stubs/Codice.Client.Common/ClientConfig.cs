@@ -66,6 +66,12 @@ namespace Codice.Client.Common
             ConfigurationManager.ReloadFile(CLIENT_CONF);
         }
 
+        public bool CheckFileContentForChanged()
+        {
+            return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(
+                "client.conf", "CheckFileContentForChanged"), StringComparison.OrdinalIgnoreCase);
+        }
+
         public static bool IsConfigured()
         {
             return File.Exists(UserConfigFolder.GetConfigFile(CLIENT_CONF));

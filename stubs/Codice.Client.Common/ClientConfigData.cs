@@ -18,6 +18,13 @@ namespace Codice.Client.Common
             ClientConfig.Get().Save(data);
         }
 
+        public bool CheckFileContentForChanged;
+
+        public void SetCheckFileContentForChanged(bool value)
+        {
+            CheckFileContentForChanged = value;
+        }
+
         public void SetKeepFilesAsReadOnly(bool value)
         {
             throw new NotSupportedException("SetKeepFilesAsReadOnly is not stood in");

@@ -42,9 +42,14 @@ namespace Codice.Client.Common
             return new SecurityHandler(server);
         }
 
+        public static ulong GetRecvBytes(IItemHandler itemHandler)
+        {
+            return ItemHandler.GetRecvBytes();
+        }
+
         public IOperationsHandler GetOperationsHandler()
         {
-            throw new NotSupportedException("GetOperationsHandler is not stood in");
+            return new WorkspaceOperationsHandler();
         }
 
         public IMarkerHandler GetMarkerHandler(string server)

@@ -89,6 +89,11 @@ namespace Codice.Client.Common
             return mGuiMessage.ShowYesNoQuestion(title, message);
         }
 
+        public static bool ShowYesNoMessage(string title, string message, GuiMessageType messageType)
+        {
+            return mGuiMessage.ShowYesNoQuestion(title, message);
+        }
+
         public static GuiMessageResponseButton ShowQuestionWithCheckBox(
             string title, string message, string positiveButtonText, string negativeButtonText,
             string neutralButtonText, GuiMessageType messageType, MultiLinkLabelData checkBoxText,

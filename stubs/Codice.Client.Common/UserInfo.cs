@@ -38,6 +38,11 @@ namespace Codice.Client.Common
             return RepositoryServer.Get().GetUserName(seid);
         }
 
+        public string GetNameFromSeidOnDefaultServer(SEID seid)
+        {
+            return RepositoryServer.Get().GetUserName(seid);
+        }
+
         static readonly UserInfo mInstance = new UserInfo();
 
         // The user and the encoded password, for the working modes that take them; empty for the others.

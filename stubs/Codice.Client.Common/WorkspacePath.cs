@@ -60,5 +60,11 @@ namespace Codice.Client.Common
         {
             return System.IO.Path.DirectorySeparatorChar;
         }
+
+        public static string ClientToCM(string path, string clientPath)
+        {
+            string relative = System.IO.Path.GetRelativePath(clientPath, path);
+            return relative == "." ? "/" : "/" + relative.Replace(System.IO.Path.DirectorySeparatorChar, '/');
+        }
     }
 }

@@ -16,6 +16,8 @@ namespace Codice.ThemeImages
         Retained = 1 << 6,
         OutOfDate = 1 << 7,
         Xlink = 1 << 8,
-        Xlink_Unresolved = 1 << 9
+        Xlink_Unresolved = 1 << 9,
+        Deleted = 1 << 10,
+        HiddenChanged = 1 << 11
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for ConvertSetting of the client core (Codice.Utils): lists kept as one setting, joined by a separator.
+// Stand-in for ConvertSetting of the product's client core (Codice.Utils): a list kept in one setting, joined by a separator.
 using System;
 using System.Collections.Generic;
 
@@ -6,16 +6,22 @@ namespace Codice.Utils
 {
     public static class ConvertSetting
     {
-        public static string ToString(List<string> values, string separator)
+        public static List<string> ToList(string setting, string separator)
         {
-            return values == null ? string.Empty : string.Join(separator, values);
+            if (string.IsNullOrEmpty(setting))
+                return new List<string>();
+
+            return new List<string>(setting.Split(new string[] { separator }, StringSplitOptions.None));
         }
 
-        public static List<string> ToList(string value, string separator)
+        public static List<Guid> ToGuidList(string setting, string separator)
         {
-            return string.IsNullOrEmpty(value) ?
-                new List<string>() :
-                new List<string>(value.Split(new[] { separator }, StringSplitOptions.RemoveEmptyEntries));
+            return ToList(setting, separator).ConvertAll(value => new Guid(value));
+        }
+
+        public static string ToString<T>(List<T> values, string separator)
+        {
+            return string.Join(separator, values);
         }
     }
 }

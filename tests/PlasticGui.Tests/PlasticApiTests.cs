@@ -13,7 +13,7 @@ using Xunit;
 
 namespace PlasticGui.Tests
 {
-    [Collection("PlasticAPI")]
+    [Collection("ConfigFolder")]
     public class PlasticApiTests : IDisposable
     {
         public PlasticApiTests()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.GameUI.Update;
 
@@ -89,7 +89,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             foreach (string path in updateForcedPaths)
             {
                 Codice.Client.Commands.WkTree.WorkspaceTreeNode node =
-                    Plastic.API.GetWorkspaceTree(mWkInfo, path);
+                    PlasticGui.Plastic.API.GetWorkspaceTree(mWkInfo, path);
 
                 if (node == null ||
                     node.RevInfo == null)
@@ -114,7 +114,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             waiter.Execute(
                 () =>
                 {
-                    updateForcedErrors = Plastic.API.PartialUpdate(mWkInfo, updateForcedPaths);
+                    updateForcedErrors = PlasticGui.Plastic.API.PartialUpdate(mWkInfo, updateForcedPaths);
                 },
                 () =>
                 {
