@@ -61,26 +61,26 @@ namespace PlasticGui.Tests
             {
                 File.WriteAllLines(Path.Combine(folder, "cloud.conf"), new[]
                 {
-                    "user ann@acme.example secret acme@cloud",
+                    "user ann@acme.example secret notifybar@cloud",
                     "web https://web.vendor.example"
                 });
                 PlasticAPI api = new PlasticAPI();
                 Plastic.API = api;
                 try
                 {
-                    api.CreateRepository("acme@cloud", "game");
-                    api.CreateRepository("local", "tools");
-                    WorkspaceInfo cloudWk = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@acme@cloud");
-                    WorkspaceInfo localWk = api.CreateWorkspace(Path.Combine(folder, "tools"), "tools", "tools@local");
+                    api.CreateRepository("notifybar@cloud", "game");
+                    api.CreateRepository("notifybar:8087", "tools");
+                    WorkspaceInfo cloudWk = api.CreateWorkspace(Path.Combine(folder, "wk"), "wk", "game@notifybar@cloud");
+                    WorkspaceInfo localWk = api.CreateWorkspace(Path.Combine(folder, "tools"), "tools", "tools@notifybar:8087");
 
                     Bar bar = new Bar();
                     NotificationBarUpdater updater = new NotificationBarUpdater(
                         bar, new PlasticWebRestApi(), new Timers(), new Config(), "plastic", "11.0", "linux");
 
                     updater.SetWorkspace(cloudWk);
-                    Assert.Equal("acme@cloud", bar.CloudServer.CloudServer);
-                    Assert.Equal("https://web.vendor.example/support?organization=acme", bar.Contact.Url);
-                    Assert.Equal("https://web.vendor.example/organizations/acme/subscription", bar.Subscription.Url);
+                    Assert.Equal("notifybar@cloud", bar.CloudServer.CloudServer);
+                    Assert.Equal("https://web.vendor.example/support?organization=notifybar", bar.Contact.Url);
+                    Assert.Equal("https://web.vendor.example/organizations/notifybar/subscription", bar.Subscription.Url);
 
                     updater.SetWorkspace(localWk);
                     Assert.Null(bar.CloudServer);
