@@ -11,5 +11,7 @@ namespace Codice.CM.Common
 
         public readonly int Port;
         public readonly bool IsSsl;
+
+        public bool IsHttps { get { return IsSsl; } }
     }
 }

@@ -13,6 +13,7 @@ namespace Codice.CM.SEIDInfo
             result.username = separator < 0 ? securityConfig : securityConfig.Substring(0, separator);
             result.password = separator < 0 ?
                 string.Empty : CryptoServices.GetDecryptedPassword(securityConfig.Substring(separator + 1));
+            result.cipherPassword = separator < 0 ? string.Empty : securityConfig.Substring(separator + 1);
             return result;
         }
     }

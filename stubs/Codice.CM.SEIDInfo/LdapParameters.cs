@@ -5,5 +5,6 @@ namespace Codice.CM.SEIDInfo
     {
         public string username;
         public string password;
+        public string cipherPassword;
     }
 }

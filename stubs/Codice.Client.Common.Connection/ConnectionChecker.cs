@@ -5,6 +5,12 @@ namespace Codice.Client.Common.Connection
 {
     public static class ConnectionChecker
     {
+        public static bool IsInValidClientVersion(Exception ex)
+        {
+            Codice.CM.Common.CmException cmException = ex as Codice.CM.Common.CmException;
+            return cmException != null && cmException.KeyMessage == "INVALID_CLIENT_VERSION";
+        }
+
         public static bool CheckConnection(string repServer)
         {
             return CmConnection.Get().IsValidServer(repServer);

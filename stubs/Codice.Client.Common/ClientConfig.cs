@@ -66,6 +66,14 @@ namespace Codice.Client.Common
             ConfigurationManager.ReloadFile(CLIENT_CONF);
         }
 
+        // Cloud server profiles are on with the CloudProfilesEnabled=true line of client.conf.
+        public bool IsCloudProfilesEnabled()
+        {
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "CloudProfilesEnabled=true") >= 0;
+        }
+
         public static bool IsConfigured()
         {
             return File.Exists(UserConfigFolder.GetConfigFile(CLIENT_CONF));

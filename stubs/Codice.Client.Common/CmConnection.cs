@@ -232,6 +232,37 @@ namespace Codice.Client.Common
             }
         }
 
+        public PlasticPipe.BuildPlasticServer GetBuildPlasticServer()
+        {
+            return new PlasticPipe.BuildPlasticServer();
+        }
+
+        // A cloud organization's web server is the web address of the cloud settings.
+        public bool TryGetCloudOrganizationRegion(
+            string server, out Codice.CM.Common.CloudRegion.CloudOrganizationRegion region)
+        {
+            region = null;
+            string webUrl = CloudSettings.Load().WebUrl;
+
+            if (!IsCloud(server) || string.IsNullOrEmpty(webUrl))
+                return false;
+
+            region = new Codice.CM.Common.CloudRegion.CloudOrganizationRegion { WebServer = webUrl };
+            return true;
+        }
+
+        // The profile's security configuration is "user:ciphered password".
+        public Codice.Client.Common.Connection.Credentials GetRemoteCredsForProfile(ServerProfile profile)
+        {
+            Codice.CM.SEIDInfo.LdapParameters parameters =
+                Codice.CM.SEIDInfo.ConvertLdapParameter.FromSecurityConfigString(profile.SecurityConfig);
+
+            SEID user = new SEID(parameters.username);
+            user.Password = parameters.password;
+
+            return new Codice.Client.Common.Connection.Credentials { User = user, Mode = profile.WorkingMode };
+        }
+
         public ProfileManager GetProfileManager()
         {
             return mProfileManager;

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 
+using Codice.Utils;
 using PlasticGui.Api;
+using PlasticGui.PreferencesWindow;
 using PlasticGui.Profile;
 using WebAdmin.WebApi.Controllers.Config;
 using WebAdmin.WebApi.Controllers.ConfigUi;
@@ -64,6 +67,68 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ProfilePanelLoadsAndSavesTheProfileOfTheServersUser()
+        {
+            string patched = null;
+
+            using (LocalHttpServer webAdmin = new LocalHttpServer((method, path, body) =>
+            {
+                if (path == "/api/v1/login/accesstoken")
+                    return Answer(body.Contains("\"ann\"") && body.Contains("\"|SoC|secret\"") ?
+                        "{\"accessToken\":\"tk-2\"}" : null);
+
+                if (path == "/api/v1/users/profiletemplate")
+                    return Answer(Template);
+
+                if (method == "GET")
+                    return Answer("{\"fullName\":\"Ann\",\"notify\":\"false\",\"chat\":{\"port\":\"5222\"}}");
+
+                patched = body;
+                return Answer("{}");
+            }))
+            {
+                GuiHelpTests.WithConfigFolder(folder =>
+                {
+                    string server = "127.0.0.1:8087";
+                    File.WriteAllLines(Path.Combine(folder, "client.conf"), new[]
+                    {
+                        "WorkspaceServer=" + server,
+                        "WorkingMode=UsersWorkingMode",
+                        "SecurityConfig=ann:" + CryptoServices.GetCipherPassword("secret")
+                    });
+                    File.WriteAllText(Path.Combine(folder, "serverinfo.conf"),
+                        server + ".webadminport=" + new Uri(webAdmin.BaseAddress).Port + "\n");
+                    Plastic.API = new PlasticAPI();
+                    try
+                    {
+                        Window window = new Window();
+                        UserProfilePanelOperations.Refresh(server, window, window);
+
+                        Assert.Null(window.Error);
+                        Assert.Equal(3, window.Entries.Count);
+                        Assert.Equal("Bearer tk-2", webAdmin.Authorizations[1]);
+
+                        UserProfilePanelOperations.Save(
+                            server, ProfileUIResult.Build(window.Entries), window, window, window);
+
+                        Assert.Null(window.Error);
+                        Assert.True(window.Closed);
+                        Assert.Equal("{\"fullName\":\"Ann\",\"notify\":\"false\",\"chat\":{\"port\":\"5222\"}}", patched);
+
+                        Window unknown = new Window();
+                        UserProfilePanelOperations.Refresh("other:8087", unknown, unknown);
+                        Assert.Equal(PlasticLocalization.GetString(
+                            PlasticLocalization.Name.UserProfileServerProfileNotFound, "other:8087"), unknown.Error);
+                    }
+                    finally
+                    {
+                        Plastic.API = null;
+                    }
+                });
+            }
+        }
+
+        [Fact]
         public void RefusedLoginIsReportedWithTheServerMessage()
         {
             using (LocalHttpServer webAdmin = new LocalHttpServer((method, path, body) =>
@@ -76,6 +141,24 @@ namespace PlasticGui.Tests
                 Assert.Equal("Wrong user or password", ex.Message);
                 Assert.StartsWith("POST /api/v1/organizations/acme/login/accesstoken", webAdmin.Requests[0]);
             }
+        }
+
+        class Window : IProgressControls, UserProfilePanelOperations.IUserProfilePanel, IPlasticDialogCloser
+        {
+            internal List<object> Entries;
+            internal string Error;
+            internal bool Closed;
+
+            public void ShowProgress(string message) { }
+            public void HideProgress() { }
+            public void ShowNotification(string message) { }
+            public void ShowError(string message) { Error = message; }
+            public void ShowWarning(string message) { }
+            public void ShowSuccess(string message) { }
+            public void Fill(List<object> uiTemplateEntries) { Entries = uiTemplateEntries; }
+            public void Clear() { Entries = null; }
+            public void ClearUserProfileDirty() { }
+            public void CloseDialog() { Closed = true; }
         }
 
         static KeyValuePair<int, string> Answer(string body)
