@@ -2,6 +2,7 @@
 using System;
 
 using Codice.CM.Common;
+using Codice.CM.Server;
 
 namespace Codice.Client.BaseCommands
 {

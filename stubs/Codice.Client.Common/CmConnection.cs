@@ -49,7 +49,7 @@ namespace Codice.Client.Common
 
         public IMarkerHandler GetMarkerHandler(string server)
         {
-            throw new NotSupportedException("GetMarkerHandler is not stood in");
+            return new MarkerHandler(server);
         }
 
         public IItemHandler GetItemHandler(string server)
@@ -84,7 +84,7 @@ namespace Codice.Client.Common
 
         public IAttributeHandler GetAttributeHandler(string server)
         {
-            throw new NotSupportedException("GetAttributeHandler is not stood in");
+            return new AttributeHandler(server);
         }
 
         public ICloudDriveWorkspaceHandler GetCloudDriveWorkspaceHandler()
@@ -99,7 +99,7 @@ namespace Codice.Client.Common
 
         public ILockHandler GetLockHandler(string server)
         {
-            throw new NotSupportedException("GetLockHandler is not stood in");
+            return new LockHandler(server);
         }
 
         public ITriggerHandler GetTriggerHandler(string server)

@@ -76,7 +76,12 @@ namespace Codice.Utils
             SetString(key, value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public IEnumerable<string> GetKeys()
+        public void Clear()
+        {
+            mEntries.Clear();
+        }
+
+        public List<string> GetKeys()
         {
             return new List<string>(mEntries.Keys);
         }

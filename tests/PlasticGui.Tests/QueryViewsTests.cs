@@ -16,37 +16,8 @@ using Xunit;
 
 namespace PlasticGui.Tests
 {
-    [Collection("PlasticAPI")]
-    public class QueryViewsTests : IDisposable
+    public class QueryViewsTests : RepositoryTest
     {
-        public QueryViewsTests()
-        {
-            mTempFolder = Path.Combine(Path.GetTempPath(), "queryviews-" + Guid.NewGuid().ToString("N"));
-            mConfigFolder = Path.Combine(mTempFolder, "config");
-            Directory.CreateDirectory(mConfigFolder);
-            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", mConfigFolder);
-            ViewQueryStorer.ResetForTesting();
-            WorkspaceUIConfiguration.ResetForTesting();
-
-            GuiMessage.Initialize(mGuiMessage);
-
-            PlasticAPI api = new PlasticAPI();
-            Plastic.API = api;
-
-            string server = "server-" + Guid.NewGuid().ToString("N") + ":8087";
-            mRepSpec = api.CreateRepository(server, "game").GetRepSpec();
-            mWkInfo = api.CreateWorkspace(Path.Combine(mTempFolder, "wk"), "wk", mRepSpec.ToString());
-        }
-
-        public void Dispose()
-        {
-            ViewQueryStorer.ResetForTesting();
-            WorkspaceUIConfiguration.ResetForTesting();
-            Plastic.API = null;
-            Environment.SetEnvironmentVariable("PLASTIC_CONFIG_FOLDER", null);
-            Directory.Delete(mTempFolder, true);
-        }
-
         [Fact]
         public void BranchesQueryResultIsSortedAndFiltered()
         {
@@ -70,6 +41,30 @@ namespace PlasticGui.Tests
 
             result.ApplyFilter(new Filter("comment:menu"), new List<string> { nameColumn, commentColumn });
             Assert.Equal(new[] { "/main/task001" }, GetNames(result));
+        }
+
+        [Fact]
+        public void LabelsAndChangesetsOfAQueryShowTheirBranch()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            Plastic.API.MkLabel(mRepSpec, "BL002", main.Changeset, string.Empty);
+            Plastic.API.MkLabel(mRepSpec, "BL001", main.Changeset, string.Empty);
+
+            string nameColumn = PlasticLocalization.GetString(PlasticLocalization.Name.NameColumn);
+            string branchColumn = PlasticLocalization.GetString(PlasticLocalization.Name.BranchColumn);
+
+            ViewQueryResult labels = new ViewQueryResult(Plastic.API.FindQuery(mWkInfo, QueryConstants.LabelsQuery));
+            labels.Sort(nameColumn, true);
+            Assert.Equal(
+                new[] { "BL001", "BL002" },
+                labels.GetObjects().ConvertAll(label => ((MarkerInfo)label).Name).ToArray());
+
+            ViewQueryResult changesets = new ViewQueryResult(
+                Plastic.API.FindQuery(mWkInfo, QueryConstants.ChangesetsQuery));
+            changesets.ApplyFilter(new Filter("branch:/main"), new List<string> { branchColumn });
+            Assert.Equal(1, changesets.Count());
+            changesets.ApplyFilter(new Filter("branch:/main/task"), new List<string> { branchColumn });
+            Assert.Equal(0, changesets.Count());
         }
 
         [Fact]
@@ -195,6 +190,25 @@ namespace PlasticGui.Tests
                 parts.EmptyStateText);
         }
 
+        [Fact]
+        public void BranchMenuOffersWhatTheSelectionAndWorkspaceAllow()
+        {
+            BranchMenuOperations single = BranchMenuUpdater.GetAvailableMenuOperations(
+                1, false, false, false, BranchSelectionHiddenState.AllVisible);
+            Assert.True(single.HasFlag(BranchMenuOperations.MergeBranch | BranchMenuOperations.SwitchToBranch |
+                BranchMenuOperations.CreateMergeRequest | BranchMenuOperations.HideUnhide));
+
+            BranchMenuOperations gluonTopLevel = BranchMenuUpdater.GetAvailableMenuOperations(
+                1, true, false, true, BranchSelectionHiddenState.AllVisible);
+            Assert.True(gluonTopLevel.HasFlag(BranchMenuOperations.SwitchToBranch));
+            Assert.False(gluonTopLevel.HasFlag(BranchMenuOperations.MergeBranch));
+            Assert.False(gluonTopLevel.HasFlag(BranchMenuOperations.CreateMergeRequest));
+
+            Assert.Equal(
+                BranchMenuOperations.Delete | BranchMenuOperations.FilterSelected,
+                BranchMenuUpdater.GetAvailableMenuOperations(2, false, true, false, BranchSelectionHiddenState.Mixed));
+        }
+
         class ViewParts : IGetQueryText, IGetFilter, FillShelvesView.IShowContentView,
             FillShelvesView.IShelvesList, IProgressControls, IFiltersPanel, IQueryPanel
         {
@@ -234,51 +248,6 @@ namespace PlasticGui.Tests
             string mQuery;
         }
 
-        class TestGuiMessage : GuiMessage.IGuiMessage
-        {
-            internal bool CheckBoxAnswer;
-            internal GuiMessage.GuiMessageResponseButton Answer = GuiMessage.GuiMessageResponseButton.Positive;
-            internal List<string> Questions = new List<string>();
-
-            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType)
-            {
-                throw new InvalidOperationException(message);
-            }
-
-            public void ShowError(string message)
-            {
-                throw new InvalidOperationException(message);
-            }
-
-            public bool ShowQuestion(string title, string message, string positiveButtonText)
-            {
-                Questions.Add(message);
-                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
-            }
-
-            public bool ShowYesNoQuestion(string title, string message)
-            {
-                Questions.Add(message);
-                return Answer == GuiMessage.GuiMessageResponseButton.Positive;
-            }
-
-            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message)
-            {
-                Questions.Add(message);
-                return Answer;
-            }
-
-            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
-                string title, string message, string positiveButtonText, string negativeButtonText,
-                string neutralButtonText, GuiMessage.GuiMessageType messageType,
-                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
-            {
-                Questions.Add(message);
-                checkBoxChecked = CheckBoxAnswer;
-                return Answer;
-            }
-        }
-
         static string[] GetShortNames(IEnumerable<IPlasticTreeNode> nodes)
         {
             List<string> result = new List<string>();
@@ -291,11 +260,5 @@ namespace PlasticGui.Tests
         {
             return result.GetObjects().ConvertAll(obj => ((BranchInfo)obj).Name).ToArray();
         }
-
-        readonly TestGuiMessage mGuiMessage = new TestGuiMessage();
-        readonly string mTempFolder;
-        readonly string mConfigFolder;
-        readonly RepositorySpec mRepSpec;
-        readonly WorkspaceInfo mWkInfo;
     }
 }
