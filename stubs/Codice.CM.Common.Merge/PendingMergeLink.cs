@@ -3,5 +3,8 @@ namespace Codice.CM.Common.Merge
 {
     public class PendingMergeLink
     {
+        public MergeType MergeType;
+        public long SourceChangesetId;
+        public long BaseChangesetId = -1;
     }
 }

@@ -4,5 +4,6 @@ namespace Codice.CM.Common.Mount
     public class MountPoint
     {
         public MountPointId Id;
+        public RepositorySpec RepSpec;
     }
 }

@@ -3,5 +3,7 @@ namespace Codice.CM.Common.Mount
 {
     public class MountPointId
     {
+        public bool IsWorkspaceRoot;
+        public bool IsRoot;
     }
 }

@@ -10,5 +10,6 @@ namespace Codice.CM.Common
         public DateTime ExpirationDate;
         public int NumberOfDays;
         public EnumLicenseType LicenseType;
+        public EnumLicenseEdition Edition;
     }
 }

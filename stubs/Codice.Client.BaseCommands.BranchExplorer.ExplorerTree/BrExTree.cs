@@ -33,6 +33,11 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
             return mBranches;
         }
 
+        public int GetChangesetCount()
+        {
+            return mChangesets.Count;
+        }
+
         public List<BrExChangeset> GetChangesetsSortedByDate()
         {
             return mChangesets;

@@ -14,6 +14,7 @@ namespace Codice.Client.BaseCommands.BranchExplorer
         public DateTime Date;
         public long ObjectId;
         public long ParentId;
+        public bool IsRelevant = true;
 
         public DateTime TimeStamp { get { return Date; } }
     }

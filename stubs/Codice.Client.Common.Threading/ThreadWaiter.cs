@@ -21,6 +21,11 @@ namespace Codice.Client.Common.Threading
             return new ThreadWaiter();
         }
 
+        public static IPlasticTimer GetTimer(int interval, TimerTick tick)
+        {
+            return new PlasticTimer(interval, tick);
+        }
+
         public static IThreadWaiter GetModalWaiter()
         {
             return new ThreadWaiter();

@@ -32,7 +32,7 @@ namespace PlasticGui.Help.Conditions
         static bool IsTeamEnterpriseEdition(string server, IPlasticAPI api)
         {
             return api.GetLicenseData(server).Edition !=
-                Api.LicenseData.EnumLicenseEdition.Personal;
+                Codice.CM.Common.EnumLicenseEdition.Personal;
         }
     }
 }
