@@ -58,7 +58,7 @@ namespace PlasticGui.Help
             result.Add(MovesTime, status == null ?
                 UNKNOWN : status.ExecutionTimes.ProcessingMoved.ToString() + " ms");
             result.Add(Description, status == null ?
-                string.Empty : GetStatusDescriptionTime(status.ExecutionTimes.Total));
+                string.Empty : GetStatusDescriptionTime((int)status.ExecutionTimes.Total));
             result.Add(InProgressMergeFrom, inProgressMergeLink == null ?
                 string.Empty : GetInProgressMerge(inProgressMergeLink));
             return result;
