@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 
 using PlasticGui;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Merge;
 
 namespace PlasticGui.Help.Actions
