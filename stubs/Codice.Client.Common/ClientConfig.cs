@@ -31,6 +31,11 @@ namespace Codice.Client.Common
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
+        public string GetWorkspaceServer()
+        {
+            return GetClientConfigData().WorkspaceServer;
+        }
+
         public string GetDefaultServer()
         {
             string server = GetClientConfigData().WorkspaceServer;

@@ -20,6 +20,12 @@ namespace Codice.Client.Common
             return RepositoryServer.Get().GetCurrentUser();
         }
 
+        public bool IsCurrentUserAdministrator()
+        {
+            return CmConnection.Get().GetSecurityHandler(
+                ClientConfig.Get().GetWorkspaceServer()).IsAdministrator(GetCurrentSEID());
+        }
+
         public SEID GetCurrentSEID()
         {
             return RepositoryServer.Get().GetCurrentUser();

@@ -102,6 +102,14 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AdministratorIsTheServersOwner()
+        {
+            Assert.True(AdministratorActions.IsCurrentUserAdmin("admin:8087"));
+            Assert.False(AdministratorActions.IsUserAdministrator(new SEID("mallory"), "admin:8087"));
+            Assert.False(AdministratorActions.TryToMakeUserAdmin(new SEID("mallory"), "admin:8087"));
+        }
+
+        [Fact]
         public void RepositoriesSortByNameWithDeletedOnesLastAndSettingsKeepTheirValues()
         {
             GuiHelpTests.WithConfigFolder(folder =>

@@ -42,8 +42,7 @@ namespace PlasticGui
             Codice.CM.Interfaces.ISecurityHandler securityHandler =
                 CmConnection.Get().GetSecurityHandler(server);
 
-            RepositoryServerInfo serverInfo = new RepositoryServerInfo();
-            serverInfo.ServerName = server;
+            RepositoryServerInfo serverInfo = new RepositoryServerInfo(server);
 
             SEID seids = securityHandler.GetOwner(serverInfo);
 
