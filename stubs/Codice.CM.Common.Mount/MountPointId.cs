@@ -3,5 +3,8 @@ namespace Codice.CM.Common.Mount
 {
     public class MountPointId
     {
+        public bool IsWorkspaceRoot;
+        public bool IsRoot;
+        public MountPointId Parent;
     }
 }

@@ -31,6 +31,11 @@ namespace Codice.Client.Common
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
+        public string GetWorkspaceServer()
+        {
+            return GetClientConfigData().WorkspaceServer;
+        }
+
         public string GetDefaultServer()
         {
             string server = GetClientConfigData().WorkspaceServer;
@@ -70,6 +75,14 @@ namespace Codice.Client.Common
         {
             return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(
                 "client.conf", "CheckFileContentForChanged"), StringComparison.OrdinalIgnoreCase);
+        }
+
+        // Cloud server profiles are on with the CloudProfilesEnabled=true line of client.conf.
+        public bool IsCloudProfilesEnabled()
+        {
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "CloudProfilesEnabled=true") >= 0;
         }
 
         public static bool IsConfigured()
