@@ -22,5 +22,6 @@ namespace Codice.CM.Common.Merge
         public int ItemFSProtection;
         public long ParentItemId;
         public long ItemId;
+        public bool IsDirectory;
     }
 }

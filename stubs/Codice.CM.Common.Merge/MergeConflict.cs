@@ -1,10 +1,13 @@
-// Stand-in for MergeConflict of the client core (Codice.CM.Common.Merge): a conflict of a merge and the differences of both contributors.
+// Stand-in for MergeConflict of the client core (Codice.CM.Common.Merge): a conflict of a merge, the differences of
+// both contributors and whether it is solved already.
 using Codice.CM.Common;
 
 namespace Codice.CM.Common.Merge
 {
     public class MergeConflict
     {
+        public bool IsSolved;
+
         public Difference SrcDiff;
         public Difference DstDiff;
 

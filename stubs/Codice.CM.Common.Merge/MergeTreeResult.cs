@@ -1,4 +1,5 @@
-// Stand-in for MergeTreeResult of the client core (Codice.CM.Common.Merge): the conflicts and changes a merge found.
+// Stand-in for MergeTreeResult of the client core (Codice.CM.Common.Merge): the file and directory conflicts and the
+// changes a merge found.
 using System.Collections.Generic;
 
 namespace Codice.CM.Common.Merge
@@ -10,5 +11,11 @@ namespace Codice.CM.Common.Merge
         public MergeConflictArray ChangeDeleteConflicts = new MergeConflictArray();
         public MergeConflictArray FilesModifiedOnSource = new MergeConflictArray();
         public List<DiffChanged> AddsToApply = new List<DiffChanged>();
+        public List<MergeConflict> DirectoryConflicts = new List<MergeConflict>();
+
+        public List<MergeConflict> GetUnsolvedDirectoryConflicts()
+        {
+            return DirectoryConflicts.FindAll(conflict => !conflict.IsSolved);
+        }
     }
 }

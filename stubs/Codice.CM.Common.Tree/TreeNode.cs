@@ -5,6 +5,10 @@ namespace Codice.CM.Common.Tree
 {
     public class TreeNode
     {
+        public TreeNode()
+        {
+        }
+
         public TreeNode(string name, RevisionInfo revInfo)
         {
             Name = name;
@@ -24,5 +28,7 @@ namespace Codice.CM.Common.Tree
         public readonly string Name;
         public readonly RevisionInfo RevInfo;
         public readonly List<TreeNode> Children = new List<TreeNode>();
+
+        public Dictionary<string, RevisionInfo> RevisionsByPath = new Dictionary<string, RevisionInfo>();
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for OutOfDateItems of the client core (Codice.CM.Common.Update.Partial), which is not part of this project.
 using System.Collections.Generic;
 
+using Codice.CM.Common.Partial;
+
 namespace Codice.CM.Common.Update.Partial
 {
     public class OutOfDateItems
@@ -15,6 +17,16 @@ namespace Codice.CM.Common.Update.Partial
             List<OutOfDateItemsByMount> result = new List<OutOfDateItemsByMount>(mItemsByMount);
             result.Sort((a, b) => pathSorter.Compare(a.MountPath, b.MountPath));
             return result;
+        }
+
+        public void AddItemsByMount(OutOfDateItemsByMount items)
+        {
+            mItemsByMount.Add(items);
+        }
+
+        public void AddFileConflict(GluonFileConflict conflict)
+        {
+            mFileConflicts.Add(conflict);
         }
 
         public List<GluonFileConflict> GetFileConflicts()

@@ -40,6 +40,7 @@ namespace Codice.CM.Common
             return Data == null ? 0 : Data.GetHashCode();
         }
 
+
         public override string ToString()
         {
             return Data;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
@@ -16,13 +17,14 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
+using Codice.CM.Interfaces;
 using Codice.CM.Server;
 using Codice.Client.Common;
 using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.BaseCommands
 {
-    public class BaseCommandsImpl
+    public class BaseCommandsImpl : IBaseCommands
     {
         public WorkspaceInfo GetWorkspaceFromPath(string wkPath)
         {
@@ -140,7 +142,7 @@ namespace Codice.Client.BaseCommands
 
         public ICheckinOperation CreateCheckInOperation()
         {
-            throw new NotSupportedException("CreateCheckInOperation is not stood in");
+            return new Codice.Client.BaseCommands.CheckIn.CheckinOperation();
         }
 
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
@@ -176,17 +178,16 @@ namespace Codice.Client.BaseCommands
 
         public void UndoCheckout(WorkspaceInfo wkInfo, List<string> paths, List<string> skippedLocks, UndoCheckoutModifiers flags)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public void SetNotifier(ICmdNotifier notifier)
         {
-            throw new NotSupportedException("SetNotifier is not stood in");
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, string[] paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public EnumRevisionType ChangeRevisionType(WorkspaceInfo wkInfo, string path, EnumRevisionType type)
@@ -196,17 +197,26 @@ namespace Codice.Client.BaseCommands
 
         public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, MergeResolutionOptions resolutionOptions, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)
         {
-            throw new NotSupportedException("ApplyPartialShelveset is not stood in");
+            return WorkspaceOperations.ApplyShelve(wkInfo, shelveInfo.ChangesetId);
         }
 
         public List<string> UncoUnchanged(WorkspaceInfo wkInfo, List<string> paths, UncoUnchangedModifiers modifiers)
         {
-            throw new NotSupportedException("UncoUnchanged is not stood in");
+            // Changes are found on disk, never checked out, so there is no unchanged checkout to undo.
+            return new List<string>();
         }
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)
         {
-            throw new NotSupportedException("GetWorkspaceTree is not stood in");
+            RevisionInfo revInfo;
+            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
+                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+                return null;
+
+            WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.RevInfo = revInfo;
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return result;
         }
 
         public WorkspaceTreeNode GetWorkspaceTreeNodeFromPath(WorkspaceInfo wkInfo, string path)
@@ -301,22 +311,42 @@ namespace Codice.Client.BaseCommands
 
         public IUpdateResult Update(string path, UpdateProgress progress, UpdateFlags flags, IRunMergeDuringUpdate mergeController)
         {
-            throw new NotSupportedException("Update is not stood in");
+            WorkspaceInfo wkInfo = WorkspaceStore.FindFromPath(path);
+            return WorkspaceOperations.Update(wkInfo, WorkspaceContent.GetRepository(wkInfo).GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset);
         }
 
         public IUpdateResult UpdateToLatest(WorkspaceInfo wkInfo, UpdateProgress progress, IList<string> paths, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
-            throw new NotSupportedException("UpdateToLatest is not stood in");
+            return Update(wkInfo.ClientPath, progress, flags, mergeController);
         }
 
         public IList SelectiveUpdate(UpdateFlags flags, IList dirs, IList files, WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("SelectiveUpdate is not stood in");
+            List<string> paths = new List<string>();
+            foreach (string file in files)
+                paths.Add(file);
+
+            WorkspaceOperations.ForceUpdate(wkInfo, paths);
+            return new ArrayList();
         }
 
         public List<ErrorMessage> PartialUpdate(WorkspaceInfo wkInfo, List<string> paths)
         {
-            throw new NotSupportedException("PartialUpdate is not stood in");
+            WorkspaceOperations.ForceUpdate(wkInfo, paths);
+
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> head = repository.GetTree(repository.GetBranch(
+                WorkspaceStore.GetBranchName(wkInfo)).Changeset).GetRevisionsByPath();
+
+            foreach (string path in paths)
+            {
+                RevisionInfo revision;
+                if (head.TryGetValue(WorkspaceContent.GetServerPath(wkInfo, path), out revision))
+                    WorkspaceContent.SetPartialRevision(wkInfo, WorkspaceContent.GetServerPath(wkInfo, path), revision);
+            }
+
+            return new List<ErrorMessage>();
         }
 
         public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, BranchInfo brInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
@@ -467,40 +497,24 @@ namespace Codice.Client.BaseCommands
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
         {
-            RepositoryData repository = GetRepository(repInfo);
             ItemHistory result = new ItemHistory();
-            HashSet<long> added = new HashSet<long>();
-
-            foreach (ChangesetInfo changeset in repository.GetObjects("changeset"))
-            {
-                foreach (RevisionInfo revInfo in repository.GetTree(changeset.ChangesetId).GetRevisionsByPath().Values)
-                {
-                    if (revInfo.ItemId != itemId || !added.Add(revInfo.Id))
-                        continue;
-
-                    HistoryRevision revision = new HistoryRevision();
-                    revision.RepId = revInfo.RepId;
-                    revision.Id = revInfo.Id;
-                    revision.BranchId = revInfo.BranchId;
-                    revision.ChangeSet = revInfo.Changeset;
-                    revision.Comment = repository.GetChangeset(revInfo.Changeset).Comment;
-                    revision.Owner = revInfo.Owner;
-                    revision.ParentRevisionId = revInfo.ParentId;
-                    revision.Type = revInfo.Type;
-                    revision.UtcTimeStamp = revInfo.UtcTimeStamp;
-                    revision.Hash = revInfo.Hash;
-                    revision.Size = revInfo.Size;
-                    result.Revisions.Add(revision);
-                    result.Branches[revInfo.BranchId] = repository.GetBranch(revInfo.BranchId);
-                }
-            }
-
+            RepositoryData repository = GetRepository(repInfo);
+            result.Revisions = repository.GetItemHistory(itemId);
+            foreach (HistoryRevision revision in result.Revisions)
+                result.Branches[revision.BranchId] = repository.GetBranch(revision.BranchId);
             return result;
         }
 
         public void Revert(string path, WorkspaceInfo wkInfo, RevisionInfo revInfo, RevisionInfo revToGet, string revisionSpec)
         {
-            throw new NotSupportedException("Revert is not stood in");
+            File.WriteAllBytes(path, WorkspaceContent.GetRepository(wkInfo).GetContent(revToGet.Id));
+        }
+
+        public void DownloadRevisionToFile(IItemHandler itemHandler, RepositorySpec repSpec, RevisionInfo revInfo, string file)
+        {
+            byte[] content = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetContent(revInfo.Id);
+            File.WriteAllBytes(file, content);
+            ItemHandler.AddRecvBytes((ulong)content.Length);
         }
 
         public void GetRevisionDataToFile(RepositorySpec repSpec, RevisionInfo revInfo, string tmpFile)
@@ -736,7 +750,7 @@ namespace Codice.Client.BaseCommands
 
         public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)
         {
-            throw new NotSupportedException("UndoCheckout is not stood in");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, paths);
         }
 
         public BranchInfo GetBranchInfo(RepositoryInfo repInfo, long branchId)

@@ -11,12 +11,19 @@ namespace Codice.Client.BaseCommands
     {
         public List<ChangeInfo> GetChangeMatches(WorkspaceInfo wkInfo, string path, MovedMatchingOptions matchingOptions)
         {
-            throw new NotSupportedException("GetChangeMatches is not stood in");
+            return Codice.CM.WorkspaceServer.WorkspaceContent.GetMatches(
+                wkInfo, path, matchingOptions.AllowedChangesPerUnit);
         }
 
         public WorkspaceStatusResult GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions statusOptions, MovedMatchingOptions matchingOptions)
         {
-            throw new NotSupportedException("GetChanges is not stood in");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+
+            WorkspaceStatusResult result = new WorkspaceStatusResult();
+            result.Changes = Codice.CM.WorkspaceServer.WorkspaceContent.GetChanges(wkInfo, statusOptions);
+            result.ExecutionTimes.GettingChanges = watch.ElapsedMilliseconds;
+            result.ExecutionTimes.Total = watch.ElapsedMilliseconds;
+            return result;
         }
 
         public WorkspaceStatusCmdImpl(ICmdNotifier notifier)

@@ -10,7 +10,7 @@ namespace Codice.Client.Commands
     {
         public static void ForMovedAndRemovedRealizationInfo(RepositoryInfo repInfo, IList movedRealizations, IList removedRealizations)
         {
-            throw new NotSupportedException("ForMovedAndRemovedRealizationInfo is not stood in");
+            // The server answers moves and removals with the comments of their changesets already.
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the client core's thread pool (Codice.Client.Common.Threading): runs work on the
-// .NET thread pool.
+// Stand-in for PlasticThreadPool of the client core (Codice.Client.Common.Threading): like ThreadWaiter here, it runs
+// the work on the calling thread.
 using System.Threading;
 
 namespace Codice.Client.Common.Threading
@@ -8,7 +8,7 @@ namespace Codice.Client.Common.Threading
     {
         public static void Run(WaitCallback callback, object state)
         {
-            ThreadPool.QueueUserWorkItem(callback, state);
+            callback(state);
         }
     }
 }

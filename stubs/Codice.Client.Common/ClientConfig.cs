@@ -31,6 +31,11 @@ namespace Codice.Client.Common
 
         static readonly ClientConfig mInstance = new ClientConfig();
 
+        public string GetWorkspaceServer()
+        {
+            return GetClientConfigData().WorkspaceServer;
+        }
+
         public string GetDefaultServer()
         {
             string server = GetClientConfigData().WorkspaceServer;
@@ -73,14 +78,31 @@ namespace Codice.Client.Common
             ConfigurationManager.ReloadFile(CLIENT_CONF);
         }
 
+        public bool CheckFileContentForChanged()
+        {
+            return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(
+                "client.conf", "CheckFileContentForChanged"), StringComparison.OrdinalIgnoreCase);
+        }
+
+        // Cloud server profiles are on with the CloudProfilesEnabled=true line of client.conf.
+        public bool IsCloudProfilesEnabled()
+        {
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "CloudProfilesEnabled=true") >= 0;
+        }
+
         public static bool IsConfigured()
         {
             return File.Exists(UserConfigFolder.GetConfigFile(CLIENT_CONF));
         }
 
+        // FIPS mode is the FIPSCompliant=true line of client.conf.
         public static bool IsFIPSCompliant()
         {
-            throw new NotSupportedException("IsFIPSCompliant is not stood in");
+            string file = UserConfigFolder.GetConfigFile("client.conf");
+            return File.Exists(file) &&
+                Array.IndexOf(File.ReadAllLines(file), "FIPSCompliant=true") >= 0;
         }
 
         public ServerProfile GetDefaultProfile()

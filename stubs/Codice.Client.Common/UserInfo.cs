@@ -20,6 +20,12 @@ namespace Codice.Client.Common
             return RepositoryServer.Get().GetCurrentUser();
         }
 
+        public bool IsCurrentUserAdministrator()
+        {
+            return CmConnection.Get().GetSecurityHandler(
+                ClientConfig.Get().GetWorkspaceServer()).IsAdministrator(GetCurrentSEID());
+        }
+
         public SEID GetCurrentSEID()
         {
             return RepositoryServer.Get().GetCurrentUser();
@@ -33,12 +39,12 @@ namespace Codice.Client.Common
             return result;
         }
 
-        public string GetNameFromSeidOnDefaultServer(SEID seid)
+        public string GetNameFromSeidOnServer(string server, SEID seid)
         {
             return RepositoryServer.Get().GetUserName(seid);
         }
 
-        public string GetNameFromSeidOnServer(string server, SEID seid)
+        public string GetNameFromSeidOnDefaultServer(SEID seid)
         {
             return RepositoryServer.Get().GetUserName(seid);
         }

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Codice.CM.Common;
 using Codice.Client.BaseCommands.Config;
 using Codice.Client.Common;
-using Codice.CM.Common;
 using GluonGui;
 using PlasticGui.Banner;
 using PlasticGui.Testing;
@@ -87,11 +87,60 @@ namespace PlasticGui.Tests
 
                 Assert.Equal("Fix the build on Linux", CommentFormatter.GetFormattedComment("Fix the build\r\non Linux"));
 
+                string avatars = Directory.CreateDirectory(Path.Combine(folder, "avatars")).FullName;
+                File.WriteAllBytes(Path.Combine(avatars, Convert.ToHexString(System.Security.Cryptography.MD5.HashData(
+                    System.Text.Encoding.UTF8.GetBytes("ann@acme.example"))).ToLowerInvariant() + ".png"), new byte[] { 1, 2 });
+                byte[] avatar = null;
+                LoadAvatar.ForEmail(" Ann@Acme.example", null, (email, result, loaded) => avatar = result.Image);
+                Assert.Equal(new byte[] { 1, 2 }, avatar);
+
                 File.WriteAllText(Path.Combine(folder, "client.conf"), "WorkspaceServer=local\n");
                 BackupClientConf.RenameClientConfForTesting();
                 Assert.False(ClientConfig.IsConfigured());
                 Assert.Equal("WorkspaceServer=local\n", File.ReadAllText(Path.Combine(folder, "client.conf.bak")));
             });
+        }
+
+        [Fact]
+        public void AdministratorIsTheServersOwner()
+        {
+            Assert.True(AdministratorActions.IsCurrentUserAdmin("admin:8087"));
+            Assert.False(AdministratorActions.IsUserAdministrator(new SEID("mallory"), "admin:8087"));
+            Assert.False(AdministratorActions.TryToMakeUserAdmin(new SEID("mallory"), "admin:8087"));
+        }
+
+        [Fact]
+        public void RepositoriesSortByNameWithDeletedOnesLastAndSettingsKeepTheirValues()
+        {
+            GuiHelpTests.WithConfigFolder(folder =>
+            {
+                List<RepositoryInfo> repositories = new List<RepositoryInfo>
+                {
+                    Repository("zeta", false),
+                    Repository("alpha", true),
+                    Repository("beta", false)
+                };
+                repositories.Sort(new RepositoryNameComparer());
+                Assert.Equal(new[] { "beta", "zeta", "alpha" }, repositories.ConvertAll(r => r.Name));
+
+                List<string> keys = new List<string> { "src;main", "docs/a b" };
+                Assert.Equal(keys, ConvertNodeKeysSetting.ToList(ConvertNodeKeysSetting.ToString(keys)));
+
+                Guid wkGuid = Guid.NewGuid();
+                PendingChangesCommentsStorage.SetConfigFile(Path.Combine(folder, "comments.conf"));
+                PendingChangesCommentsStorage.SaveComment(wkGuid, "Fix the\nbuild");
+                PendingChangesCommentsStorage.LoadFromConfigFile(Path.Combine(folder, "comments.conf"));
+                Assert.Equal("Fix the\nbuild", PendingChangesCommentsStorage.GetComment(wkGuid));
+                Assert.Equal(string.Empty, PendingChangesCommentsStorage.GetComment(Guid.NewGuid()));
+            });
+        }
+
+        static RepositoryInfo Repository(string name, bool deleted)
+        {
+            RepositoryInfo result = new RepositoryInfo(
+                new RepId(1), name, "local", Guid.NewGuid(), RepositoryType.Rep);
+            result.Deleted = deleted;
+            return result;
         }
 
         class Banner : GetBannerContent.IUpdateBanner

@@ -46,7 +46,7 @@ namespace PlasticGui.Tests.Home
                 Plastic.API.CreateRepository(env.Server, "game");
                 WorkspaceInfo wkInfo = Plastic.API.CreateWorkspace(
                     Path.Combine(env.TempFolder, "wk"), "wk", "game@" + env.Server);
-                File.WriteAllLines(Path.Combine(wkInfo.ClientPath, ".plastic", "plastic.changelists"), new[] { "docs" });
+                File.WriteAllLines(Path.Combine(wkInfo.ClientPath, ".plastic", "plastic.changelists"), new[] { "docs\t\tFalse\t" });
 
                 Assert.True(InputValidator.CheckChangelistExists(wkInfo, "docs", out error));
                 Assert.False(InputValidator.CheckChangelistExists(wkInfo, "art", out error));

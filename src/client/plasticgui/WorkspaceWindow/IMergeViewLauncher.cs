@@ -1,4 +1,5 @@
 using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow.Merge;
 
 namespace PlasticGui.WorkspaceWindow
 {
@@ -8,6 +9,13 @@ namespace PlasticGui.WorkspaceWindow
             RepositorySpec repSpec,
             RepObjectInfo objectInfo,
             EnumMergeType mergeType,
+            bool showDiscardChangesButton);
+
+        void MergeFrom(
+            RepositorySpec repSpec,
+            BranchInfo branchInfo,
+            EnumMergeType mergeType,
+            ShowIncomingChangesFrom from,
             bool showDiscardChangesButton);
 
         void MergeFromInterval(

@@ -112,9 +112,9 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             if (ChangeInfoType.IsXLink(changeInfo))
             {
                 if (ChangeInfoType.IsUnresolvedXLink(changeInfo))
-                    result |= ItemIconImageType.UnresolvedXLink;
+                    result |= ItemIconImageType.Xlink_Unresolved;
                 else
-                    result |= ItemIconImageType.XLink;
+                    result |= ItemIconImageType.Xlink;
             }
 
             if (ChangeInfoType.IsHiddenChanged(changeInfo))

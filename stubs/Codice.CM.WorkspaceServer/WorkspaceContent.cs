@@ -1,0 +1,281 @@
+// Stand-in for the workspace server's tree of loaded items (Codice.CM.WorkspaceServer): the changeset a workspace
+// has loaded (kept in its .plastic folder), and the changes on disk against that changeset's tree.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
+using Codice.CM.Common;
+using Codice.CM.Server;
+
+namespace Codice.CM.WorkspaceServer
+{
+    public static class WorkspaceContent
+    {
+        public static long GetLoadedChangeset(WorkspaceInfo wkInfo)
+        {
+            string file = GetMetadataFile(wkInfo, CHANGESET_FILE);
+            return File.Exists(file) ? long.Parse(File.ReadAllText(file).Trim()) : 0;
+        }
+
+        public static void SetLoadedChangeset(WorkspaceInfo wkInfo, long changesetId)
+        {
+            File.WriteAllText(GetMetadataFile(wkInfo, CHANGESET_FILE), changesetId.ToString());
+            ClearPartialRevisions(wkInfo);
+        }
+
+        public static RepositoryData GetRepository(WorkspaceInfo wkInfo)
+        {
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+        }
+
+        // The tree of the loaded changeset, with the revisions a partial (Gluon) update loaded item by item.
+        public static Dictionary<string, RevisionInfo> GetLoadedTree(WorkspaceInfo wkInfo)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> result = repository.GetTree(GetLoadedChangeset(wkInfo)).GetRevisionsByPath();
+
+            foreach (string line in ReadLines(wkInfo, PARTIAL_FILE))
+            {
+                string[] fields = line.Split('\t');
+                long revisionId = long.Parse(fields[1]);
+
+                if (revisionId == -1)
+                    result.Remove(fields[0]);
+                else
+                    result[fields[0]] = repository.FindRevision(revisionId);
+            }
+
+            return result;
+        }
+
+        public static void SetPartialRevision(WorkspaceInfo wkInfo, string serverPath, RevisionInfo revision)
+        {
+            List<string> lines = ReadLines(wkInfo, PARTIAL_FILE);
+            lines.RemoveAll(line => line.Split('\t')[0] == serverPath);
+            lines.Add(serverPath + "\t" + (revision == null ? -1 : revision.Id));
+            File.WriteAllLines(GetMetadataFile(wkInfo, PARTIAL_FILE), lines);
+        }
+
+        public static void ClearPartialRevisions(WorkspaceInfo wkInfo)
+        {
+            File.Delete(GetMetadataFile(wkInfo, PARTIAL_FILE));
+        }
+
+        static List<string> ReadLines(WorkspaceInfo wkInfo, string name)
+        {
+            string file = GetMetadataFile(wkInfo, name);
+            return File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
+        }
+
+        public static string GetServerPath(WorkspaceInfo wkInfo, string localPath)
+        {
+            string relative = Path.GetRelativePath(wkInfo.ClientPath, Path.GetFullPath(localPath));
+            return relative == "." ? "/" : "/" + relative.Replace(Path.DirectorySeparatorChar, '/');
+        }
+
+        public static string GetLocalPath(WorkspaceInfo wkInfo, string serverPath)
+        {
+            return Path.Combine(wkInfo.ClientPath,
+                serverPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
+        }
+
+        public static List<ChangeInfo> GetChanges(WorkspaceInfo wkInfo, WorkspaceStatusOptions options)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            Dictionary<string, RevisionInfo> tree = GetLoadedTree(wkInfo);
+
+            List<ChangeInfo> result = new List<ChangeInfo>();
+            List<ChangeInfo> deleted = new List<ChangeInfo>();
+            List<ChangeInfo> privates = new List<ChangeInfo>();
+
+            foreach (KeyValuePair<string, RevisionInfo> item in tree)
+            {
+                if (item.Value.Type == EnumRevisionType.Directory)
+                    continue;
+
+                string localPath = GetLocalPath(wkInfo, item.Key);
+
+                if (!File.Exists(localPath))
+                {
+                    deleted.Add(NewChange(localPath, ChangeTypes.LocallyDeleted, item.Value));
+                    continue;
+                }
+
+                if (!File.ReadAllBytes(localPath).SequenceEqual(repository.GetContent(item.Value.Id)))
+                    result.Add(NewChange(localPath, ChangeTypes.Changed, item.Value));
+            }
+
+            foreach (string file in Directory.EnumerateFiles(
+                wkInfo.ClientPath, "*", SearchOption.AllDirectories))
+            {
+                if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
+                    continue;
+
+                privates.Add(NewChange(file, ChangeTypes.Private, null));
+            }
+
+            result.AddRange(MatchRecordedMoves(wkInfo, deleted, privates));
+
+            if ((options & WorkspaceStatusOptions.CalculateLocalMoves) != 0)
+                result.AddRange(MatchMoved(repository, deleted, privates));
+
+            if ((options & WorkspaceStatusOptions.FindLocallyDeleted) != 0)
+                result.AddRange(deleted);
+
+            if ((options & WorkspaceStatusOptions.FindPrivates) != 0)
+                result.AddRange(privates);
+
+            if ((options & WorkspaceStatusOptions.FindChanged) == 0)
+                result.RemoveAll(change => change.ChangeTypes == ChangeTypes.Changed);
+
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            foreach (ChangeInfo change in result)
+                change.RepositorySpec = repSpec;
+
+            result.Sort((x, y) => string.CompareOrdinal(x.Path, y.Path));
+            return result;
+        }
+
+        public static bool IsMetadata(WorkspaceInfo wkInfo, string path)
+        {
+            return GetServerPath(wkInfo, path).StartsWith("/" + WorkspaceStore.METADATA_FOLDER);
+        }
+
+        static List<ChangeInfo> MatchMoved(
+            RepositoryData repository, List<ChangeInfo> deleted, List<ChangeInfo> privates)
+        {
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (ChangeInfo deletedChange in deleted.ToArray())
+            {
+                byte[] content = repository.GetContent(deletedChange.RevInfo.Id);
+
+                ChangeInfo privateChange = privates.Find(
+                    change => File.ReadAllBytes(change.Path).SequenceEqual(content));
+
+                if (privateChange == null)
+                    continue;
+
+                deleted.Remove(deletedChange);
+                privates.Remove(privateChange);
+
+                ChangeInfo moved = NewChange(privateChange.Path, ChangeTypes.MovedChanged, deletedChange.RevInfo);
+                moved.OldPath = deletedChange.Path;
+                moved.SimilarityPerUnit = 1;
+                result.Add(moved);
+            }
+
+            return result;
+        }
+
+        static ChangeInfo NewChange(string path, ChangeTypes types, RevisionInfo revInfo)
+        {
+            ChangeInfo result = new ChangeInfo();
+            result.Path = path;
+            result.ChangeTypes = types;
+            result.RevInfo = revInfo;
+            result.Size = File.Exists(path) ? new FileInfo(path).Length : 0;
+            result.LocalInfo.IsMissing = !File.Exists(path);
+            result.LocalInfo.LastModifiedUtc = File.GetLastWriteTimeUtc(path);
+            return result;
+        }
+
+        // A move applied by hand (a private file that is a deleted one, changed): kept until checked in or undone.
+        public static void AddMove(WorkspaceInfo wkInfo, string oldPath, string newPath)
+        {
+            List<string> lines = ReadMoves(wkInfo);
+            lines.Add(GetServerPath(wkInfo, oldPath) + "\t" + GetServerPath(wkInfo, newPath));
+            File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+        }
+
+        public static void RemoveMoves(WorkspaceInfo wkInfo, ICollection<string> paths)
+        {
+            List<string> lines = ReadMoves(wkInfo);
+            lines.RemoveAll(line => line.Split('\t').Any(
+                serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath))));
+            File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+        }
+
+        // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
+        public static List<ChangeInfo> GetMatches(WorkspaceInfo wkInfo, string path, double allowedChangesPerUnit)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (ChangeInfo deleted in GetChanges(wkInfo, WorkspaceStatusOptions.FindLocallyDeleted))
+            {
+                ChangeInfo match = NewChange(Path.GetFullPath(path), ChangeTypes.MovedChanged, deleted.RevInfo);
+                match.OldPath = deleted.Path;
+                match.RepositorySpec = deleted.RepositorySpec;
+                match.SimilarityPerUnit = GetSimilarity(
+                    repository.GetContent(deleted.RevInfo.Id), File.ReadAllBytes(path));
+
+                if (match.SimilarityPerUnit >= 1 - allowedChangesPerUnit)
+                    result.Add(match);
+            }
+
+            result.Sort((x, y) => y.SimilarityPerUnit.CompareTo(x.SimilarityPerUnit));
+            return result;
+        }
+
+        static double GetSimilarity(byte[] original, byte[] changed)
+        {
+            List<string> originalLines = new List<string>(
+                System.Text.Encoding.UTF8.GetString(original).Split('\n'));
+            string[] changedLines = System.Text.Encoding.UTF8.GetString(changed).Split('\n');
+
+            int kept = 0;
+            foreach (string line in changedLines)
+            {
+                if (originalLines.Remove(line))
+                    kept++;
+            }
+
+            return (double)kept / Math.Max(changedLines.Length, kept + originalLines.Count);
+        }
+
+        static List<ChangeInfo> MatchRecordedMoves(
+            WorkspaceInfo wkInfo, List<ChangeInfo> deleted, List<ChangeInfo> privates)
+        {
+            List<ChangeInfo> result = new List<ChangeInfo>();
+
+            foreach (string line in ReadMoves(wkInfo))
+            {
+                string[] paths = line.Split('\t');
+                ChangeInfo deletedChange = deleted.Find(c => c.Path == GetLocalPath(wkInfo, paths[0]));
+                ChangeInfo privateChange = privates.Find(c => c.Path == GetLocalPath(wkInfo, paths[1]));
+
+                if (deletedChange == null || privateChange == null)
+                    continue;
+
+                deleted.Remove(deletedChange);
+                privates.Remove(privateChange);
+
+                ChangeInfo moved = NewChange(privateChange.Path, ChangeTypes.MovedChanged, deletedChange.RevInfo);
+                moved.OldPath = deletedChange.Path;
+                result.Add(moved);
+            }
+
+            return result;
+        }
+
+        static List<string> ReadMoves(WorkspaceInfo wkInfo)
+        {
+            string file = GetMetadataFile(wkInfo, MOVES_FILE);
+            return File.Exists(file) ? new List<string>(File.ReadAllLines(file)) : new List<string>();
+        }
+
+        static string GetMetadataFile(WorkspaceInfo wkInfo, string name)
+        {
+            return Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, name);
+        }
+
+        const string CHANGESET_FILE = "plastic.changeset";
+        const string MOVES_FILE = "plastic.moves";
+        const string PARTIAL_FILE = "plastic.partial";
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.CM.Common;
+using GluonGui.WorkspaceWindow.Views.Checkin.Operations;
+using GluonGui.WorkspaceWindow.Views.Shelves;
+using PlasticGui.WorkspaceWindow.PendingChanges;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class GluonCheckinTests : IDisposable
+    {
+        public GluonCheckinTests()
+        {
+            mWk = new TestWorkspace();
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void GluonUndoRestoresTheSelectedChangesOnly()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.Write("a.txt", "alpha changed");
+            mWk.Write("b.txt", "beta changed");
+
+            bool succeeded = false;
+            new UndoUIOperation(mWk.Info, new GluonGui.ViewHost(),
+                Fake<GluonGui.WorkspaceWindow.Views.Checkin.Operations.DependenciesHandler.IDependenciesDialog>.Create(), Fake<IProgressControls>.Create(), null, null)
+                .Undo(GetChanges().FindAll(c => c.Path.EndsWith("a.txt")), new List<ChangeInfo>(),
+                    null, () => succeeded = true);
+
+            Assert.True(succeeded);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("b.txt", Path.GetFileName(Assert.Single(GetChanges()).Path));
+        }
+
+        [Fact]
+        public void ApplyingTheAutomaticShelveBringsTheChangesBackAndDeletesIt()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            mWk.Write("a.txt", "alpha shelved");
+            mWk.Api.ShelvePendingChangesBeforeSwitch(mWk.Info, null);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+
+            ChangesetInfo shelve = mWk.Api.GetShelvedChanges(mWk.Info).ShelvedChanges[0];
+            ShelveOperations.ICheckinView checkinView = Fake<ShelveOperations.ICheckinView>.Create();
+
+            ShelveOperations.ApplyPartialShelveset(mWk.Info, shelve,
+                Fake<IRefreshView>.Create(), null, Fake<IRefreshableView>.Create(),
+                Fake<IProgressControls>.Create(), checkinView,
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create(),
+                Fake<IProgressOperationHandler>.Create(), Fake<PlasticGui.WorkspaceWindow.IShelvedChangesUpdater>.Create());
+
+            Assert.Equal("alpha shelved", mWk.Read("a.txt"));
+            Assert.Contains("OnShelvesetApplied", Fake<ShelveOperations.ICheckinView>.Of(checkinView).Calls);
+            Assert.Empty(mWk.Api.GetShelvedChanges(mWk.Info).ShelvedChanges);
+        }
+
+        List<ChangeInfo> GetChanges()
+        {
+            return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
