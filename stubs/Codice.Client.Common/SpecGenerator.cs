@@ -72,7 +72,8 @@ namespace Codice.Client.Common
                 throw new FormatException(string.Format("'{0}' is not an object spec", spec));
 
             string name = spec.Substring(prefixEnd + 1, nameEnd - prefixEnd - 1);
-            RepositorySpec repSpec = RepositorySpec.Parse(spec.Substring(nameEnd + 1));
+            string repPart = spec.Substring(nameEnd + 1);
+            RepositorySpec repSpec = RepositorySpec.Parse(repPart.StartsWith("rep:") ? repPart.Substring(4) : repPart);
 
             switch (spec.Substring(0, prefixEnd))
             {

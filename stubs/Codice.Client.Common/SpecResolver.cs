@@ -7,8 +7,13 @@ using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
-    public class SpecResolver : IObjectSpecResolver
+    public class SpecResolver : IObjectSpecResolver, IRepositorySpecResolver
     {
+        RepositoryInfo IRepositorySpecResolver.GetRepInfo(RepositorySpec repSpec)
+        {
+            return GetRepository(repSpec).Info;
+        }
+
         // Branches, labels and changesets are found in the in-process store.
         RepObjectInfo IObjectSpecResolver.GetObjectInfoFromSpec(ObjectSpec objectSpec)
         {
@@ -36,7 +41,7 @@ namespace Codice.Client.Common
         {
             BaseRevSpec revSpec = objectSpec as BaseRevSpec;
             if (revSpec == null)
-                throw new NotSupportedException("GetObjectInfoFromSpec is not stood in");
+                return ((IObjectSpecResolver)this).GetObjectInfoFromSpec(objectSpec);
 
             RevisionInfo result = RepositoryServer.Get().GetRepository(
                 revSpec.repSpec.Server, revSpec.repSpec.Name).FindRevision(revSpec.revisionId);

@@ -39,6 +39,26 @@ namespace PlasticGui.Tests
             Assert.Equal(3, result.Count);
         }
 
+        [Fact]
+        public void TwoChangesetsDiffLinkLaunchesTheirDiff()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "a" } });
+            CallRecorder launcher;
+
+            LaunchDiffWindow.FromArgs(
+                new PlasticArguments(string.Format("plastic://{0}/repos/{1}/changesets/{2}..{3}/diff",
+                    mRepSpec.Server, mRepSpec.Name, first, second)),
+                CallRecorder.Create<LaunchDiffWindow.ILauncher>(out launcher));
+
+            LaunchDiffParameters.TwoChangesetsDiff diff = (LaunchDiffParameters.TwoChangesetsDiff)
+                Assert.Single(launcher.CallsTo("LaunchTwoChangesetDiff"))[0];
+            Assert.Equal(new[] { first, second },
+                new[] { diff.SourceChangesetInfo.ChangesetId, diff.DestinationChangesetInfo.ChangesetId });
+            Assert.Equal(mRepSpec.Name, diff.RepInfo.Name);
+        }
+
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)
         {
             BranchInfo main = repository.GetBranch("/main");

@@ -159,6 +159,60 @@ namespace PlasticGui
                 };
             }
 
+            public static TwoChangesetsDiff ForTwoChangesetsSpecs(
+                string srcFullCsSpec,
+                string dstFullCsSpec,
+                IObjectSpecResolver objSpecResolver,
+                IRepositorySpecResolver repSpecResolver)
+            {
+                ChangesetDiff src = ForChangesetSpec(srcFullCsSpec, repSpecResolver, objSpecResolver);
+                ChangesetDiff dst = ForChangesetSpec(dstFullCsSpec, repSpecResolver, objSpecResolver);
+
+                return new TwoChangesetsDiff()
+                {
+                    SourceChangesetInfo = src.ChangesetInfo,
+                    DestinationChangesetInfo = dst.ChangesetInfo,
+                    RepInfo = dst.RepInfo
+                };
+            }
+
+            public static TwoLabelsDiff ForTwoLabelSpecs(
+                string srcFullLabelSpec,
+                string dstFullLabelSpec,
+                IObjectSpecResolver objSpecResolver,
+                IRepositorySpecResolver repSpecResolver)
+            {
+                RepositorySpec repSpec;
+                MarkerInfo srcLabel = GetLabel(srcFullLabelSpec, objSpecResolver, out repSpec);
+                MarkerInfo dstLabel = GetLabel(dstFullLabelSpec, objSpecResolver, out repSpec);
+
+                return new TwoLabelsDiff()
+                {
+                    SourceLabelInfo = srcLabel,
+                    DestinationLabelInfo = dstLabel,
+                    RepInfo = repSpecResolver.GetRepInfo(repSpec)
+                };
+            }
+
+            static MarkerInfo GetLabel(
+                string fullLabelSpec, IObjectSpecResolver objSpecResolver, out RepositorySpec repSpec)
+            {
+                MarkerSpec labelSpec = new SpecGenerator().GetObjectSpec(
+                    fullLabelSpec, CmConnection.Get().UnityOrgResolver) as MarkerSpec;
+
+                if (labelSpec == null)
+                    throw new CmException("INCORRECT_SPEC");
+
+                repSpec = labelSpec.repSpec;
+
+                MarkerInfo result = objSpecResolver.GetObjectInfoFromSpec(labelSpec) as MarkerInfo;
+
+                if (result == null)
+                    throw new CmException("DOES_NOT_EXIST", new[]{fullLabelSpec});
+
+                return result;
+            }
+
             public static ChangesetDiff ForChangesetSpec(
                 string fullCsSpec,
                 IRepositorySpecResolver repSpecResolver,
