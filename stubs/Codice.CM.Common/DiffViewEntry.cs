@@ -26,7 +26,7 @@ namespace Codice.CM.Common
 
         public bool IsXlinkChangedEntry()
         {
-            throw new NotSupportedException("IsXlinkChangedEntry is not stood in");
+            return Difference is DiffXlinkChanged && Difference.Status == Difference.DiffNodeStatus.Changed;
         }
 
         public RepositorySpec RepSpec;

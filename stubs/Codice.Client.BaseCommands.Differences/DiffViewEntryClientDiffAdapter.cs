@@ -17,8 +17,8 @@ namespace Codice.Client.BaseCommands.Differences
             result.Mount = mount;
             result.RepSpec = mount == null ? null : mount.RepSpec;
             result.Type = GetType(diff.Status);
-            result.Left = diff.Status == Difference.DiffNodeStatus.Added ? null : NewData(diff.Base, result.RepSpec);
-            result.Right = diff.Status == Difference.DiffNodeStatus.Removed ? null : NewData(diff.RevInfo, result.RepSpec);
+            result.Left = NewData(diff.Status == Difference.DiffNodeStatus.Added ? null : diff.Base, result.RepSpec);
+            result.Right = NewData(diff.Status == Difference.DiffNodeStatus.Removed ? null : diff.RevInfo, result.RepSpec);
             return result;
         }
 
@@ -38,12 +38,13 @@ namespace Codice.Client.BaseCommands.Differences
 
         static CodeReviewData NewData(RevisionInfo revision, RepositorySpec repSpec)
         {
-            if (revision == null)
-                return null;
-
             CodeReviewData result = new CodeReviewData();
-            result.Revision = revision;
             result.RepositorySpec = repSpec;
+            if (revision == null)
+                return result;
+
+            result.Revision = revision;
+            result.RevSpec = string.Format("revid:{0}@{1}", revision.Id, repSpec);
             result.DataType = revision.Type;
             return result;
         }

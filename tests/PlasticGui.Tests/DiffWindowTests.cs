@@ -7,6 +7,7 @@ using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Server;
 using PlasticGui.Diff;
+using PlasticGui.WorkspaceWindow.Diff;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -35,8 +36,18 @@ namespace PlasticGui.Tests
             Assert.Equal("/c.txt", Assert.Single(result.Added).Path);
             DiffViewEntry deleted = Assert.Single(result.Deleted);
             Assert.Equal("/b.txt", deleted.Path);
-            Assert.Null(deleted.Right);
+            Assert.Null(deleted.Right.Revision);
             Assert.Equal(3, result.Count);
+
+            Assert.Equal(DiffViewerType.TextDiff, GetDiffViewerType.From(result.Changed[0], null));
+            Assert.Equal(DiffViewerType.TextContent, GetDiffViewerType.From(result.Added[0], null));
+            DiffTree tree = new DiffTree();
+            tree.BuildCategories(result, new BranchResolver());
+            Assert.Equal(3, tree.GetNodes().Count);
+            tree.Filter(new Filter("c.txt"), new List<string> { "Path" });
+            ChangeCategory added = (ChangeCategory)Assert.Single(tree.GetNodes());
+            Assert.Equal(string.Format(PlasticLocalization.GetString(
+                PlasticLocalization.Name.DiffCategoryHeaderSingular), added.CategoryName), added.GetHeaderText());
         }
 
         [Fact]

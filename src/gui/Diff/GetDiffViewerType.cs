@@ -1,5 +1,6 @@
 using Codice.Client.BaseCommands.Differences;
 using Codice.Utils;
+using Codice.Client.Common;
 using Codice.CM.Common;
 
 namespace PlasticGui.Diff
@@ -49,20 +50,20 @@ namespace PlasticGui.Diff
 
                 switch (entry.Right.DataType)
                 {
-                    case EnumRevisionType.enDir:
+                    case EnumRevisionType.enDirectory:
                         return DiffViewerType.DirContent;
-                    case EnumRevisionType.enTxt:
+                    case EnumRevisionType.Text:
                         return DiffViewerType.TextContent;
                     default:
                         return DiffViewerType.BinContent;
                 }
             }
 
-            if (entry.Left.DataType == EnumRevisionType.enDir)
+            if (entry.Left.DataType == EnumRevisionType.enDirectory)
                 return DiffViewerType.DirDiff;
 
-            if (entry.Left.DataType == EnumRevisionType.enTxt ||
-                entry.Left.DataType == EnumRevisionType.enSymLink)
+            if (entry.Left.DataType == EnumRevisionType.Text ||
+                entry.Left.DataType == EnumRevisionType.enLink)
                 return DiffViewerType.TextDiff;
 
             if (SupportedImageDiffFormats.IsSupported(
