@@ -70,6 +70,25 @@ namespace PlasticGui.Tests
             Assert.Equal(mRepSpec.Name, diff.RepInfo.Name);
         }
 
+        [Fact]
+        public void LabelsDiffWindowGoesFromTheOlderLabelsChangeset()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null } });
+            MarkerInfo older = repository.CreateLabel("v1", first, "", Environment.UserName);
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "a" } });
+            MarkerInfo newer = repository.CreateLabel("v2", second, "second release", Environment.UserName);
+
+            DiffWindowParameters parameters = DiffWindowParametersBuilder.Build(
+                mWkInfo, mRepSpec, null, null, null, null, null, newer, older);
+
+            Assert.Equal(first, ((ChangesetInfo)parameters.Source).ChangesetId);
+            Assert.Equal(second, ((ChangesetInfo)parameters.Destination).ChangesetId);
+            Assert.Equal(string.Format(PlasticLocalization.GetString(
+                PlasticLocalization.Name.ChangesetsDiffWindowTitle), "lb:v1", "lb:v2"), parameters.Title);
+            Assert.Equal("second release", parameters.Comment);
+        }
+
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)
         {
             BranchInfo main = repository.GetBranch("/main");

@@ -1,0 +1,6 @@
+namespace PlasticGui.WorkspaceWindow.Diff
+{
+    public interface IRegisterDiffWindows
+    {
+    }
+}
