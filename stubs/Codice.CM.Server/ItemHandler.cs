@@ -85,8 +85,12 @@ namespace Codice.CM.Server
             throw new NotSupportedException("GetParentChangesetForBranch is not stood in");
         }
 
+        // A negative id (the parent of a first revision) names no revision.
         public RevisionInfo GetRevisionInfo(RepId repId, long fileRevId)
         {
+            if (fileRevId < 0)
+                return null;
+
             return GetRepository(repId).FindRevision(fileRevId);
         }
 

@@ -45,6 +45,31 @@ namespace PlasticGui.Tests
             Assert.NotEqual(data.Metadata.Regions[0].Color, data.Metadata.Regions[1].Color);
         }
 
+        [Fact]
+        public void AnnotateParentRevisionRefreshesTheViewOrSaysThereIsNone()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            Checkin(repository, "/", null);
+            long first = Checkin(repository, "/notes.txt", "one\n");
+            long second = Checkin(repository, "/notes.txt", "two\n");
+            RevisionInfo firstRev = repository.GetTree(first).GetRevision("/notes.txt");
+            CallRecorder view;
+            CallRecorder message;
+            AnnotateViewOperations.IAnnotateView annotateView =
+                CallRecorder.Create<AnnotateViewOperations.IAnnotateView>(out view);
+            GuiMessage.IGuiMessage guiMessage = CallRecorder.Create<GuiMessage.IGuiMessage>(out message);
+
+            AnnotateMenuOperations.AnnotateParentRevision(annotateView, new AnnotateViewParams(
+                mRepSpec, repository.GetTree(second).GetRevision("/notes.txt"), "/notes.txt", null), guiMessage);
+            AnnotateMenuOperations.AnnotateParentRevision(annotateView, new AnnotateViewParams(
+                mRepSpec, firstRev, "/notes.txt", null), guiMessage);
+
+            AnnotateViewParams parent = (AnnotateViewParams)Assert.Single(view.CallsTo("Refresh"))[0];
+            Assert.Equal(firstRev.Id, parent.RevInfo.Id);
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.AnnotateNoPreviousRevision),
+                Assert.Single(message.CallsTo("ShowMessage"))[1]);
+        }
+
         static long Checkin(RepositoryData repository, string path, string content)
         {
             BranchInfo main = repository.GetBranch("/main");

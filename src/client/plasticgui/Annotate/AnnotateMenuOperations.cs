@@ -1,10 +1,9 @@
 using System;
 
-using Codice.UI;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.CM.Common;
 using Codice.LogWrapper;
 using Codice.CM.SemanticMerge;
