@@ -193,7 +193,7 @@ namespace PlasticGui.Help.Conditions
                 (
                     options.HasFlag(WorkspaceStatusOptions.FindChanged) ||
                     options.HasFlag(WorkspaceStatusOptions.FindLocallyDeleted) ||
-                    options.HasFlag(WorkspaceStatusOptions.FindLocallyMoved)
+                    options.HasFlag(WorkspaceStatusOptions.CalculateLocalMoves)
                 );
         }
 
