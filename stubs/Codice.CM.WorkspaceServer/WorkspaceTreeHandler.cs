@@ -77,7 +77,7 @@ namespace Codice.CM.WorkspaceServer
             throw new NotSupportedException("GetWorkspaceContentForItem is not stood in");
         }
 
-        // A Gluon (partial) workspace has the plastic.gameui mark in its metadata folder.
+        // A Gluon (partial) workspace has the plastic.gluon mark in its metadata folder.
         public bool IsGameUIWorkspace(WorkspaceInfo wkInfo)
         {
             return System.IO.File.Exists(GetGameUIFile(wkInfo));
