@@ -12,5 +12,7 @@ namespace Codice.CM.Interfaces
         void UpdateLicense(byte[] licenseData);
 
         string GetCustomClientMessage();
+
+        void SetServerEncryption(string server, EnumCompressionType compressionType, string encryptedPassword);
     }
 }

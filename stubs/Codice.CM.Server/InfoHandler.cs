@@ -17,6 +17,14 @@ namespace Codice.CM.Server
             mServer = server;
         }
 
+        // The key the data sent to another server is encrypted with ("<server>.encryption.<other server>=").
+        public void SetServerEncryption(string server, EnumCompressionType compressionType, string encryptedPassword)
+        {
+            ConfigurationManager.SetEntry(CONFIG_FILE, mServer + ".encryption." + server,
+                compressionType + ":" + encryptedPassword);
+            ConfigurationManager.Save(CONFIG_FILE);
+        }
+
         public WebadminAddress GetWebadminPortAndProtocol()
         {
             int port;

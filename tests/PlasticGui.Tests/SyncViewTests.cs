@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
-using Codice.Client.BaseCommands.Replication;
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Replication;
 using PlasticGui.WorkspaceWindow.Sync;
 using PlasticGui.WorkspaceWindow.Sync.Details;
@@ -94,10 +94,10 @@ namespace PlasticGui.Tests
             push.SourceRepSpec = mSource;
             push.DestinationRepSpec = mTarget;
             push.BranchInfo = outgoing[0].Branch;
-            DirectReplicationOperation operation = new DirectReplicationOperation(null);
-            Plastic.API.RunReplica(operation, push);
+            IWorkspaceWindow window = Fake<IWorkspaceWindow>.Create();
+            new ReplicationRunner(window, true).Replicate(new List<BranchReplicationData> { push });
 
-            Assert.Equal(EnumReplicationStatus.Finished, operation.GetStatus().Status);
+            Assert.Contains("EndReplicationProgress", Fake<IWorkspaceWindow>.Of(window).Calls);
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
             Assert.Single(incoming);
