@@ -6,6 +6,7 @@ using Codice.Client.BaseCommands;
 using Codice.CM.Common;
 using GluonGui.WorkspaceWindow.Views.Checkin.Operations;
 using GluonGui.WorkspaceWindow.Views.Shelves;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
@@ -62,6 +63,25 @@ namespace PlasticGui.Tests
             Assert.Equal("alpha shelved", mWk.Read("a.txt"));
             Assert.Contains("OnShelvesetApplied", Fake<ShelveOperations.ICheckinView>.Of(checkinView).Calls);
             Assert.Empty(mWk.Api.GetShelvedChanges(mWk.Info).ShelvedChanges);
+        }
+
+        [Fact]
+        public void DeletingPrivateChangesRemovesThemFromDiskAndUpdatesThePendingChanges()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            mWk.Write("new.txt", "private");
+            Directory.CreateDirectory(mWk.GetPath("newdir"));
+            mWk.Write("newdir/inner.txt", "private too");
+
+            IPendingChangesUpdater updater = Fake<IPendingChangesUpdater>.Create();
+            CheckinViewDeleteOperation.DeletePrivate(
+                GetChanges().FindAll(c => !c.Path.EndsWith("a.txt")), Fake<IProgressControls>.Create(),
+                new GluonGui.ViewHost(), null, null, updater);
+
+            Assert.False(File.Exists(mWk.GetPath("new.txt")));
+            Assert.False(File.Exists(mWk.GetPath("newdir/inner.txt")));
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
         }
 
         List<ChangeInfo> GetChanges()

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.BaseCommands;
 using PlasticGui;
