@@ -209,6 +209,32 @@ namespace PlasticGui.Tests
                 BranchMenuUpdater.GetAvailableMenuOperations(2, false, true, false, BranchSelectionHiddenState.Mixed));
         }
 
+        [Fact]
+        public void GluonChangesetMenuOffersDiffAndSwitchForOneChangesetOnly()
+        {
+            Assert.Equal(
+                PlasticGui.WorkspaceWindow.QueryViews.Changesets.ChangesetMenuOperations.DiffChangeset |
+                PlasticGui.WorkspaceWindow.QueryViews.Changesets.ChangesetMenuOperations.SwitchToChangeset,
+                GluonGui.WorkspaceWindow.Views.Changesets.ChangesetMenuUpdater.GetAvailableMenuOperations(1));
+            Assert.Equal(
+                PlasticGui.WorkspaceWindow.QueryViews.Changesets.ChangesetMenuOperations.None,
+                GluonGui.WorkspaceWindow.Views.Changesets.ChangesetMenuUpdater.GetAvailableMenuOperations(2));
+        }
+
+        [Fact]
+        public void SidebarNamesTheIncomingMergeApartFromOtherMerges()
+        {
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.MainSidebarIncomingChangesItem),
+                PlasticGui.WorkspaceWindow.GetSidebarButtonText.ForMergeView(EnumMergeType.IncomingMerge));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.MainSidebarMergeItem),
+                PlasticGui.WorkspaceWindow.GetSidebarButtonText.ForMergeView(EnumMergeType.ChangesetMerge));
+            Assert.Equal(
+                PlasticLocalization.GetString(PlasticLocalization.Name.MainSidebarItemsItem),
+                PlasticGui.WorkspaceWindow.GetSidebarButtonText.ForView(ViewType.ItemsView));
+        }
+
         class ViewParts : IGetQueryText, IGetFilter, FillShelvesView.IShowContentView,
             FillShelvesView.IShelvesList, IProgressControls, IFiltersPanel, IQueryPanel
         {

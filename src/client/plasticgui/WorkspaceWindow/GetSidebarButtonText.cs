@@ -1,3 +1,4 @@
+using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow.Merge;
 
 namespace PlasticGui.WorkspaceWindow

@@ -1,3 +1,5 @@
+using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
+
 namespace GluonGui.WorkspaceWindow.Views.Changesets
 {
     public static class ChangesetMenuUpdater

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using PlasticGui.IncomingChanges;
+using PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges;
 
 namespace PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges
 {
