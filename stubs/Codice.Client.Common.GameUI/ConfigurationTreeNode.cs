@@ -20,6 +20,8 @@ namespace Codice.Client.Common.GameUI
 
         public bool IsLoaded;
 
+        public bool IsChecked;
+
         public RevisionInfo RevInfo;
 
         public object Xlink;

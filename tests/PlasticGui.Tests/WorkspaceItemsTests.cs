@@ -12,6 +12,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Configuration;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
@@ -317,6 +318,24 @@ namespace PlasticGui.Tests
                 ExpansionRuleInfoView.GetColumnText(Assert.Single(loaded), repSpec, target.GetRepSpec(),
                     PlasticLocalization.GetString(PlasticLocalization.Name.DestinationBranch)));
             Assert.Same(rule, configurator.GetSourceBranchRule(rule.SourceBranch.GUID));
+        }
+
+        [Fact]
+        public void GluonConfigurationCheckFollowsTheLoadedAndCheckedChildren()
+        {
+            ConfigurationTreeNode root = new ConfigurationTreeNode { IsDirectory = true, IsLoaded = true, IsChecked = true };
+            ConfigurationTreeNode unloaded = new ConfigurationTreeNode { IsLoaded = true, IsChecked = false };
+            ConfigurationTreeNode toLoad = new ConfigurationTreeNode { IsLoaded = false, IsChecked = true };
+            root.AddChild(toLoad);
+
+            Assert.True(ConfigurationTreeNodeCheck.IsFullCheck(root));
+            root.AddChild(unloaded);
+            Assert.Equal(DirectoryUpdateMode.Manual, ConfigurationTreeNodeCheck.GetDirectoryUpdateMode(root));
+            Assert.False(ConfigurationTreeNodeCheck.IsFullCheck(root));
+
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Small, ConfigurationTreeNodeCheck.GetCheckSize(unloaded));
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Medium, ConfigurationTreeNodeCheck.GetCheckSize(toLoad));
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Big, ConfigurationTreeNodeCheck.GetCheckSize(root));
         }
 
         static string ValidateNewName(NewNameData data)

@@ -1,4 +1,4 @@
-using Codice.CM.Common.Locks;
+using Codice.CM.Common;
 
 namespace PlasticGui.WorkspaceWindow.Items.LockRules
 {
