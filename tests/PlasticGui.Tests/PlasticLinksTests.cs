@@ -57,6 +57,30 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void RepositoryLinkNamesServerAndEncodedRepositoryAndIsTakenAsOne()
+        {
+            RepositorySpec repSpec = RepositorySpec.BuildFromNameAndResolvedServer("game art", "build.example:9095");
+            string link = PlasticGui.WorkspaceWindow.Home.Repositories.GetRepositoryPlasticLink.FromRepositorySpec(repSpec, true);
+
+            Assert.Equal("plastic://build.example:9095/repos/game+art?ui=gluon", link);
+            Assert.True(IsRepositoryPlasticLink.Check(link));
+        }
+
+        [Fact]
+        public void ProjectIconColorIsPickedByTheLastCharacterOfTheProject()
+        {
+            Assert.Same(
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId(null),
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId("p0"));
+            Assert.Same(
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId("a1"),
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId("b1"));
+            Assert.NotSame(
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId("a1"),
+                PlasticGui.WorkspaceWindow.Home.ProjectIconColor.FromProjectId("a2"));
+        }
+
+        [Fact]
         public void DiffParametersAreResolvedFromObjectSpecs()
         {
             GuiHelpTests.WithConfigFolder(folder =>
