@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 using Codice.CM.Common;
@@ -100,6 +101,33 @@ namespace PlasticGui.Tests.Home
                     PlasticLocalization.GetString(PlasticLocalization.Name.EnterRepository),
                     PlasticLocalization.GetString(PlasticLocalization.Name.RepositoryNameAlreadyExists).Replace("{0}", "engine"),
                 }, env.ProgressControls.Errors);
+            }
+        }
+
+        [Fact]
+        public void RepositoriesTableIsFilledWithTheServersRepositories()
+        {
+            using (HomeTestEnvironment env = new HomeTestEnvironment())
+            {
+                Plastic.API.CreateRepository(env.Server, "game");
+                Plastic.API.CreateRepository(env.Server, "engine");
+
+                CallRecorder table;
+                CallRecorder filterText;
+                IPlasticTable<RepositoryInfo> tableView = CallRecorder.Create<IPlasticTable<RepositoryInfo>>(out table);
+                FillRepositoriesTable.IGetFilterText getFilterText =
+                    CallRecorder.Create<FillRepositoriesTable.IGetFilterText>(out filterText);
+                filterText.Answers["Get"] = string.Empty;
+                IRepositoriesViewRefreshListener listener = Fake<IRepositoriesViewRefreshListener>.Create();
+
+                new FillRepositoriesTable(new LocalRepositoriesProvider()).FillTable(
+                    tableView, null, env.ProgressControls, listener,
+                    new FillRepositoriesTable.SaveLastUsedServer(false), null, PlasticGui.Help.GuiHelp.ForPlastic(),
+                    Fake<PlasticGui.Help.ShowHelp.IHelpPanel>.Create(), getFilterText, env.Server, false, false, false);
+
+                IList<RepositoryInfo> shown = (IList<RepositoryInfo>)Assert.Single(table.CallsTo("FillEntriesAndSelectRows"))[0];
+                Assert.Equal(new[] { "engine", "game" }, shown.Select(r => r.Name).OrderBy(n => n));
+                Assert.Contains("OnViewRefreshed", Fake<IRepositoriesViewRefreshListener>.Of(listener).Calls);
             }
         }
 

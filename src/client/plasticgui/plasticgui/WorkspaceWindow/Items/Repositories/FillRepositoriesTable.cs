@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Codice.Client.Common;
 using Codice.Client.Common.Servers;
 using Codice.Client.Common.Threading;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.CM.Common;
 
 using PlasticGui.Help;

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.Home.Repositories
+{
+    public interface IRepositoriesViewRefreshListener
+    {
+        void OnViewRefreshed();
+    }
+}

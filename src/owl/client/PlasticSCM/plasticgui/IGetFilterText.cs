@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews
+{
+    public interface IGetFilterText
+    {
+        string Get();
+        void Clear();
+    }
+}
