@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 using Codice.Client.BaseCommands.LayoutFilters;
 using Codice.Client.Common;
@@ -207,6 +208,34 @@ namespace PlasticGui.Tests
             Assert.Equal(
                 BranchMenuOperations.Delete | BranchMenuOperations.FilterSelected,
                 BranchMenuUpdater.GetAvailableMenuOperations(2, false, true, false, BranchSelectionHiddenState.Mixed));
+        }
+
+        [Fact]
+        public void LabelsViewIsFilledWithTheRepositoryLabels()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            Plastic.API.MkLabel(mRepSpec, "BL001", main.Changeset, string.Empty);
+            Plastic.API.MkLabel(mRepSpec, "BL002", main.Changeset, string.Empty);
+
+            ViewParts parts = new ViewParts(QueryConstants.LabelsBeginningQuery);
+            CallRecorder filterText;
+            CallRecorder table;
+            IGetFilterText getFilterText = CallRecorder.Create<IGetFilterText>(out filterText);
+            filterText.Answers["Get"] = string.Empty;
+            IPlasticTable<object> labelsTable = CallRecorder.Create<IPlasticTable<object>>(out table);
+
+            PlasticGui.WorkspaceWindow.Views.QueryViews.Labels.FillLabelsView view =
+                new PlasticGui.WorkspaceWindow.Views.QueryViews.Labels.FillLabelsView(
+                    mWkInfo, PlasticGui.Help.GuiHelp.ForPlastic(),
+                    PlasticGui.Help.GuiHelpEvents.InitFromFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))),
+                    parts, getFilterText, null);
+            view.InitializeFiltersAndFillView(labelsTable, parts,
+                Fake<PlasticGui.Help.ShowHelp.IHelpPanel>.Create(), parts, parts, null);
+
+            IList<object> shown = (IList<object>)Assert.Single(table.CallsTo("FillEntriesAndSelectRows"))[0];
+            Assert.Equal(new[] { "BL001", "BL002" },
+                shown.Select(label => ((MarkerInfo)label).Name).OrderBy(name => name).ToArray());
+            Assert.NotNull(parts.Config);
         }
 
         [Fact]
