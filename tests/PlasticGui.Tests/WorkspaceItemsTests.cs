@@ -321,6 +321,22 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void NewFileTakesAFreeNameAndIsSelectedInTheItemsView()
+        {
+            File.WriteAllText(Path.Combine(mWkInfo.ClientPath, "notes.txt"), "taken");
+            string name = NewOperation.GetAvailableName(mWkInfo.ClientPath, "notes.txt", false);
+            Assert.Equal("notes.txt (1)", name);
+
+            CallRecorder view;
+            string path = Path.Combine(mWkInfo.ClientPath, name);
+            NewOperation.NewFile(null, CallRecorder.Create<IItemsRefreshableView>(out view), path, null);
+
+            Assert.True(File.Exists(path));
+            Assert.Equal(new List<string> { path }, Assert.Single(view.CallsTo("RefreshAndSelect"))[0]);
+            Assert.Equal("docs", NewOperation.GetAvailableName(mWkInfo.ClientPath, "docs", true));
+        }
+
+        [Fact]
         public void GluonConfigurationCheckFollowsTheLoadedAndCheckedChildren()
         {
             ConfigurationTreeNode root = new ConfigurationTreeNode { IsDirectory = true, IsLoaded = true, IsChecked = true };

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace PlasticGui.WorkspaceWindow.Items
+{
+    public interface IItemsRefreshableView
+    {
+        void RefreshAndSelect();
+        void RefreshAndSelect(List<string> paths);
+    }
+}
