@@ -84,6 +84,23 @@ namespace PlasticGui.Tests
             Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
         }
 
+        [Fact]
+        public void GluonRenameOfAPrivateFileMovesItOnDiskAndSelectsTheNewPath()
+        {
+            mWk.Write("a.txt", "alpha");
+            CallRecorder tree;
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IExplorerTreeRefreshableView treeView =
+                CallRecorder.Create<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IExplorerTreeRefreshableView>(out tree);
+
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations.RenameOperation.Rename(
+                mWk.Info, new GluonGui.ViewHost(), treeView, Fake<IProgressControls>.Create(), false, false,
+                mWk.GetPath("a.txt"), mWk.GetPath("b.txt"), false, null, null, null, null, null);
+
+            Assert.Equal("alpha", mWk.Read("b.txt"));
+            Assert.False(File.Exists(mWk.GetPath("a.txt")));
+            Assert.Equal(new List<string> { mWk.GetPath("b.txt") }, Assert.Single(tree.CallsTo("RefreshAndSelect"))[0]);
+        }
+
         List<ChangeInfo> GetChanges()
         {
             return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),

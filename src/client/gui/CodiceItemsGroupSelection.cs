@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Codice.Client.Commands;
+using PlasticGui.Diff;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
 
@@ -147,8 +148,8 @@ namespace PlasticGui.WorkspaceWindow.Diff
             if (diff.RevInfo == null)
                 return false;
 
-            return diff.RevInfo.Type == EnumRevisionType.enTextFile
-                || diff.RevInfo.Type == EnumRevisionType.enBinaryFile;
+            return diff.RevInfo.Type == EnumRevisionType.Text
+                || diff.RevInfo.Type == EnumRevisionType.Binary;
         }
     }
 }
