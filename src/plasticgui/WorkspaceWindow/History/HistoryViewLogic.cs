@@ -5,7 +5,6 @@ using System.Threading;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
-using Codice.CM.WorkspaceServer.DataStore.Branches;
 using Codice.Utils;
 using PlasticGui.WorkspaceWindow.Configuration;
 using PlasticGui.WorkspaceWindow.Items;
