@@ -101,6 +101,29 @@ namespace PlasticGui.Tests
             Assert.Equal(new List<string> { mWk.GetPath("b.txt") }, Assert.Single(tree.CallsTo("RefreshAndSelect"))[0]);
         }
 
+        [Fact]
+        public void GluonExplorerUpdateRefreshesTheModelAndAppendsTheReport()
+        {
+            CallRecorder model;
+            CallRecorder report;
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateExplorerOperation.IModelOperations operations =
+                CallRecorder.Create<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateExplorerOperation.IModelOperations>(out model);
+            model.Answers["Update"] = "a.txt updated";
+            model.Answers["GetUpdateProgress"] = new UpdateProgress();
+            bool succeeded = false;
+
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateExplorerOperation.UpdateExplorerTree(
+                mWk.Info, new GluonGui.ViewHost(), operations, Fake<IProgressControls>.Create(), null,
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create(),
+                CallRecorder.Create<PlasticGui.Gluon.IUpdateReport>(out report), null, null, null, null, null,
+                () => succeeded = true);
+
+            Assert.True(succeeded);
+            Assert.Single(model.CallsTo("RefreshModel"));
+            Assert.Equal("a.txt updated", Assert.Single(report.CallsTo("AppendReport"))[0]);
+            Assert.Empty(report.CallsTo("ShowUpdateReport"));
+        }
+
         List<ChangeInfo> GetChanges()
         {
             return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),

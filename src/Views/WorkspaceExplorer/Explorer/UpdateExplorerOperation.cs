@@ -1,5 +1,5 @@
 using Codice.Client.BaseCommands;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow;
@@ -11,6 +11,8 @@ using Codice.Client.Common;
 using PlasticGui.Gluon;
 using PlasticGui.Help;
 using static PlasticGui.Help.ShowHelp;
+
+using IUpdateReport = PlasticGui.Gluon.IUpdateReport;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {
