@@ -12,6 +12,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Configuration;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
 using PlasticGui;
@@ -317,6 +318,40 @@ namespace PlasticGui.Tests
                 ExpansionRuleInfoView.GetColumnText(Assert.Single(loaded), repSpec, target.GetRepSpec(),
                     PlasticLocalization.GetString(PlasticLocalization.Name.DestinationBranch)));
             Assert.Same(rule, configurator.GetSourceBranchRule(rule.SourceBranch.GUID));
+        }
+
+        [Fact]
+        public void NewFileTakesAFreeNameAndIsSelectedInTheItemsView()
+        {
+            File.WriteAllText(Path.Combine(mWkInfo.ClientPath, "notes.txt"), "taken");
+            string name = NewOperation.GetAvailableName(mWkInfo.ClientPath, "notes.txt", false);
+            Assert.Equal("notes.txt (1)", name);
+
+            CallRecorder view;
+            string path = Path.Combine(mWkInfo.ClientPath, name);
+            NewOperation.NewFile(null, CallRecorder.Create<IItemsRefreshableView>(out view), path, null);
+
+            Assert.True(File.Exists(path));
+            Assert.Equal(new List<string> { path }, Assert.Single(view.CallsTo("RefreshAndSelect"))[0]);
+            Assert.Equal("docs", NewOperation.GetAvailableName(mWkInfo.ClientPath, "docs", true));
+        }
+
+        [Fact]
+        public void GluonConfigurationCheckFollowsTheLoadedAndCheckedChildren()
+        {
+            ConfigurationTreeNode root = new ConfigurationTreeNode { IsDirectory = true, IsLoaded = true, IsChecked = true };
+            ConfigurationTreeNode unloaded = new ConfigurationTreeNode { IsLoaded = true, IsChecked = false };
+            ConfigurationTreeNode toLoad = new ConfigurationTreeNode { IsLoaded = false, IsChecked = true };
+            root.AddChild(toLoad);
+
+            Assert.True(ConfigurationTreeNodeCheck.IsFullCheck(root));
+            root.AddChild(unloaded);
+            Assert.Equal(DirectoryUpdateMode.Manual, ConfigurationTreeNodeCheck.GetDirectoryUpdateMode(root));
+            Assert.False(ConfigurationTreeNodeCheck.IsFullCheck(root));
+
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Small, ConfigurationTreeNodeCheck.GetCheckSize(unloaded));
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Medium, ConfigurationTreeNodeCheck.GetCheckSize(toLoad));
+            Assert.Equal(ConfigurationTreeNodeCheck.Size.Big, ConfigurationTreeNodeCheck.GetCheckSize(root));
         }
 
         static string ValidateNewName(NewNameData data)
