@@ -70,52 +70,10 @@ namespace PlasticGui.Tests
             BranchCreationValidation.AsyncValidation(data, mDialog, mProgress);
         }
 
-        class DialogCloser : IPlasticDialogCloser
-        {
-            public bool Closed;
-
-            public void CloseDialog()
-            {
-                Closed = true;
-            }
-        }
-
-        class ProgressControls : IProgressControls
-        {
-            public readonly List<string> Errors = new List<string>();
-            public bool InProgress;
-
-            public void ShowProgress(string message) { InProgress = true; }
-            public void HideProgress() { InProgress = false; }
-            public void ShowNotification(string message) { }
-            public void ShowError(string message) { Errors.Add(message); }
-            public void ShowWarning(string message) { }
-            public void ShowSuccess(string message) { }
-        }
-
-        class RecordedGuiMessage : GuiMessage.IGuiMessage
-        {
-            public readonly List<string> Errors = new List<string>();
-
-            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType) { }
-            public void ShowError(string message) { Errors.Add(message); }
-            public bool ShowQuestion(string title, string message, string positiveButtonText) { return false; }
-            public bool ShowYesNoQuestion(string title, string message) { return false; }
-            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return GuiMessage.GuiMessageResponseButton.Negative; }
-            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
-                string title, string message, string positiveButtonText, string negativeButtonText,
-                string neutralButtonText, GuiMessage.GuiMessageType messageType,
-                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
-            {
-                checkBoxChecked = false;
-                return GuiMessage.GuiMessageResponseButton.Negative;
-            }
-        }
-
         readonly RepositorySpec mRepSpec;
         readonly BranchInfo mMain;
-        readonly DialogCloser mDialog = new DialogCloser();
-        readonly ProgressControls mProgress = new ProgressControls();
-        readonly RecordedGuiMessage mGuiMessage = new RecordedGuiMessage();
+        readonly RecordingDialogCloser mDialog = new RecordingDialogCloser();
+        readonly RecordingProgressControls mProgress = new RecordingProgressControls();
+        readonly RecordingGuiMessage mGuiMessage = new RecordingGuiMessage();
     }
 }

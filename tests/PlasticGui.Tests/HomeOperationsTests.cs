@@ -78,21 +78,8 @@ namespace PlasticGui.Tests
             public void RefreshAndSelect(RepositoryInfo repInfo) { Selected = repInfo; }
         }
 
-        class ProgressControls : IProgressControls
-        {
-            public readonly List<string> Errors = new List<string>();
-            public bool InProgress;
-
-            public void ShowProgress(string message) { InProgress = true; }
-            public void HideProgress() { InProgress = false; }
-            public void ShowNotification(string message) { }
-            public void ShowError(string message) { Errors.Add(message); }
-            public void ShowWarning(string message) { }
-            public void ShowSuccess(string message) { }
-        }
-
         readonly string mTempFolder;
         readonly string mServer;
-        readonly ProgressControls mProgress = new ProgressControls();
+        readonly RecordingProgressControls mProgress = new RecordingProgressControls();
     }
 }

@@ -116,37 +116,10 @@ namespace PlasticGui.Tests
             public void Refresh() { Refreshed = true; }
         }
 
-        class ProgressControls : IProgressControls
-        {
-            public void ShowProgress(string message) { }
-            public void HideProgress() { }
-            public void ShowNotification(string message) { }
-            public void ShowError(string message) { }
-            public void ShowWarning(string message) { }
-            public void ShowSuccess(string message) { }
-        }
-
-        class ConfirmingGuiMessage : GuiMessage.IGuiMessage
-        {
-            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType) { }
-            public void ShowError(string message) { throw new InvalidOperationException(message); }
-            public bool ShowQuestion(string title, string message, string positiveButtonText) { return true; }
-            public bool ShowYesNoQuestion(string title, string message) { return true; }
-            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return GuiMessage.GuiMessageResponseButton.Positive; }
-            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
-                string title, string message, string positiveButtonText, string negativeButtonText,
-                string neutralButtonText, GuiMessage.GuiMessageType messageType,
-                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
-            {
-                checkBoxChecked = false;
-                return GuiMessage.GuiMessageResponseButton.Positive;
-            }
-        }
-
         readonly string mTempFolder;
         readonly RepositorySpec mRepSpec;
         readonly WorkspaceInfo mWkInfo;
-        readonly ProgressControls mProgress = new ProgressControls();
-        readonly ConfirmingGuiMessage mGuiMessage = new ConfirmingGuiMessage();
+        readonly RecordingProgressControls mProgress = new RecordingProgressControls();
+        readonly RecordingGuiMessage mGuiMessage = new RecordingGuiMessage { Answer = true, ThrowOnError = true };
     }
 }

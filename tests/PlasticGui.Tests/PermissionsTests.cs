@@ -194,30 +194,11 @@ namespace PlasticGui.Tests
             }
         }
 
-        class RecordedGuiMessage : GuiMessage.IGuiMessage
-        {
-            public readonly List<string> Errors = new List<string>();
-
-            public void ShowMessage(string title, string message, GuiMessage.GuiMessageType messageType) { }
-            public void ShowError(string message) { Errors.Add(message); }
-            public bool ShowQuestion(string title, string message, string positiveButtonText) { return false; }
-            public bool ShowYesNoQuestion(string title, string message) { return false; }
-            public GuiMessage.GuiMessageResponseButton ShowYesNoCancelQuestion(string title, string message) { return GuiMessage.GuiMessageResponseButton.Negative; }
-            public GuiMessage.GuiMessageResponseButton ShowQuestionWithCheckBox(
-                string title, string message, string positiveButtonText, string negativeButtonText,
-                string neutralButtonText, GuiMessage.GuiMessageType messageType,
-                MultiLinkLabelData checkBoxText, out bool checkBoxChecked)
-            {
-                checkBoxChecked = false;
-                return GuiMessage.GuiMessageResponseButton.Negative;
-            }
-        }
-
         readonly string mTempFolder;
         readonly string mServer;
         readonly RepositorySpec mRepSpec;
         readonly WorkspaceInfo mWkInfo;
         readonly SEID mAlice = new SEID("alice");
-        readonly RecordedGuiMessage mGuiMessage = new RecordedGuiMessage();
+        readonly RecordingGuiMessage mGuiMessage = new RecordingGuiMessage();
     }
 }

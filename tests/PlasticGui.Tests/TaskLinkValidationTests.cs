@@ -37,30 +37,7 @@ namespace PlasticGui.Tests
             }
         }
 
-        class DialogCloser : IPlasticDialogCloser
-        {
-            public bool Closed;
-
-            public void CloseDialog()
-            {
-                Closed = true;
-            }
-        }
-
-        class ProgressControls : IProgressControls
-        {
-            public readonly List<string> Errors = new List<string>();
-            public bool InProgress;
-
-            public void ShowProgress(string message) { InProgress = true; }
-            public void HideProgress() { InProgress = false; }
-            public void ShowNotification(string message) { }
-            public void ShowError(string message) { Errors.Add(message); }
-            public void ShowWarning(string message) { }
-            public void ShowSuccess(string message) { }
-        }
-
-        readonly DialogCloser mDialog = new DialogCloser();
-        readonly ProgressControls mProgress = new ProgressControls();
+        readonly RecordingDialogCloser mDialog = new RecordingDialogCloser();
+        readonly RecordingProgressControls mProgress = new RecordingProgressControls();
     }
 }
