@@ -5,7 +5,6 @@ namespace Codice.CM.Common
     {
         All,
         Approved,
-        Enum,
         None,
         Pending,
         Rejected,

@@ -1,4 +1,4 @@
-// Stand-in for CloakedFilesFilter of the client core (Codice.Client.BaseCommands): tells whether a path is filtered by the Cloaked rules of its workspace.
+// Stand-in for CloakedFilesFilter of the client core (Codice.Client.BaseCommands): the cloaked rules of a workspace.
 using Codice.Client.BaseCommands.Config;
 
 namespace Codice.Client.BaseCommands
@@ -7,11 +7,6 @@ namespace Codice.Client.BaseCommands
     {
         public CloakedFilesFilter(IGlobalConfig globalConfig, bool bUseCache)
         {
-        }
-
-        public bool IsCloaked(string fullPath)
-        {
-            return FilterRules.Matches(FilterTypes.Cloaked, fullPath);
         }
     }
 }
