@@ -132,6 +132,7 @@ namespace Codice.CM.WorkspaceServer
                 }
 
                 File.Delete(WorkspaceContent.GetLocalPath(wkInfo, item.Key));
+                result.UpdatedItems.Add(WorkspaceContent.GetLocalPath(wkInfo, item.Key));
             }
 
             foreach (KeyValuePair<string, RevisionInfo> item in target)
@@ -156,10 +157,18 @@ namespace Codice.CM.WorkspaceServer
                 }
 
                 File.WriteAllBytes(localPath, repository.GetContent(item.Value.Id));
+                result.UpdatedItems.Add(localPath);
             }
 
             WorkspaceContent.SetLoadedChangeset(wkInfo, changesetId);
             return result;
+        }
+
+        // Sets the workspace on the given branch and loads the given changeset of it.
+        public static UpdateResult Switch(WorkspaceInfo wkInfo, string branchName, long changesetId)
+        {
+            WorkspaceStore.SetBranchName(wkInfo, branchName);
+            return Update(wkInfo, changesetId);
         }
 
         // Writes the given files as they are on the head of the workspace's branch, over their changes on disk.

@@ -151,6 +151,12 @@ namespace Codice.CM.WorkspaceServer
             return ReadSelector(wkInfo)[1];
         }
 
+        public static void SetBranchName(WorkspaceInfo wkInfo, string branchName)
+        {
+            File.WriteAllLines(Path.Combine(wkInfo.ClientPath, METADATA_FOLDER, SELECTOR_FILE),
+                new string[] { ReadSelector(wkInfo)[0], branchName });
+        }
+
         static string[] ReadSelector(WorkspaceInfo wkInfo)
         {
             string file = Path.Combine(wkInfo.ClientPath, METADATA_FOLDER, SELECTOR_FILE);

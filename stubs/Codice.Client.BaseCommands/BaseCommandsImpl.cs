@@ -351,17 +351,21 @@ namespace Codice.Client.BaseCommands
 
         public IUpdateResult SwitchToBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, BranchInfo brInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
-            throw new NotSupportedException("SwitchToBranch is not stood in");
+            return WorkspaceOperations.Switch(wkInfo, brInfo.Name,
+                WorkspaceContent.GetRepository(wkInfo).GetBranch(brInfo.Name).Changeset);
         }
 
         public IUpdateResult SwitchToChangeset(WorkspaceInfo wkInfo, RepositoryInfo repInfo, BranchInfo brInfo, ChangesetInfo csInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
-            throw new NotSupportedException("SwitchToChangeset is not stood in");
+            return WorkspaceOperations.Switch(wkInfo, brInfo.Name, csInfo.ChangesetId);
         }
 
         public IUpdateResult SwitchToLabel(WorkspaceInfo wkInfo, RepositoryInfo repInfo, MarkerInfo labelInfo, UpdateFlags flags, IRunMergeDuringUpdate mergeController, IToolLauncher xMergeLauncher)
         {
-            throw new NotSupportedException("SwitchToLabel is not stood in");
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            return WorkspaceOperations.Switch(wkInfo,
+                repository.GetBranch(repository.GetChangeset(labelInfo.Changeset).BranchId).Name,
+                labelInfo.Changeset);
         }
 
         public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)

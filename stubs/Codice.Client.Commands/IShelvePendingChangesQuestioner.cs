@@ -1,7 +1,9 @@
-// Stand-in for IShelvePendingChangesQuestioner of the client core (Codice.Client.Commands), which is not part of this project.
+// Stand-in for IShelvePendingChangesQuestioner of the client core (Codice.Client.Commands): asks whether the pending
+// changes are shelved before switching to the named object.
 namespace Codice.Client.Commands
 {
     public interface IShelvePendingChangesQuestioner
     {
+        bool ShelvePendingChanges(string dstObjectName);
     }
 }

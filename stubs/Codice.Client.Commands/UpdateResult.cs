@@ -1,5 +1,6 @@
 // Stand-in for the client core's update result (Codice.Client.Commands): one report line a file the update could not write.
 using System.Collections;
+using System.Collections.Generic;
 
 namespace Codice.Client.Commands
 {
@@ -7,9 +8,21 @@ namespace Codice.Client.Commands
     {
         public readonly ArrayList Messages = new ArrayList();
 
+        public readonly List<string> UpdatedItems = new List<string>();
+
         public IList GetMessages()
         {
             return Messages;
+        }
+
+        public List<string> GetUpdatedItems()
+        {
+            return UpdatedItems;
+        }
+
+        public bool HasErrors()
+        {
+            return Messages.Count > 0;
         }
     }
 }

@@ -25,6 +25,7 @@ namespace Codice.Client.Common
             result.CacheServer = ConfigurationManager.GetEntry(CLIENT_CONF, "CacheServer");
             result.Language = ConfigurationManager.GetEntry(CLIENT_CONF, "Language");
             result.CurrentWorkspace = ConfigurationManager.GetEntry(CLIENT_CONF, "CurrentWorkspace");
+            result.PendingChangesOnSwitchAction = ConfigurationManager.GetEntry(CLIENT_CONF, "PendingChangesOnSwitchAction");
             ToolsEntries.Read(result);
             return result;
         }
@@ -51,7 +52,9 @@ namespace Codice.Client.Common
 
         public UserAction GetPendingChangesOnSwitchAction()
         {
-            throw new NotSupportedException("GetPendingChangesOnSwitchAction is not stood in");
+            UserAction result;
+            return Enum.TryParse(GetClientConfigData().PendingChangesOnSwitchAction, out result) ?
+                result : UserAction.Ask;
         }
 
         public bool DumpStackTrace()
@@ -72,6 +75,7 @@ namespace Codice.Client.Common
             ConfigurationManager.SetEntry(CLIENT_CONF, "CacheServer", config.CacheServer);
             ConfigurationManager.SetEntry(CLIENT_CONF, "Language", config.Language);
             ConfigurationManager.SetEntry(CLIENT_CONF, "CurrentWorkspace", config.CurrentWorkspace);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "PendingChangesOnSwitchAction", config.PendingChangesOnSwitchAction);
             ConfigurationManager.Save(CLIENT_CONF);
 
             ToolsEntries.Write(config);

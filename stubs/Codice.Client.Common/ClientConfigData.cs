@@ -37,5 +37,10 @@ namespace Codice.Client.Common
         public string Language;
         public string CurrentWorkspace;
         public string PendingChangesOnSwitchAction;
+
+        public void SetPendingChangesOnSwitchAction(UserAction action)
+        {
+            PendingChangesOnSwitchAction = action.ToString();
+        }
     }
 }

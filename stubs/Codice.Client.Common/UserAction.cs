@@ -1,8 +1,11 @@
-// Stand-in for UserAction of the client core (Codice.Client.Common), which is not part of this project.
+// Stand-in for UserAction of the client core (Codice.Client.Common): the pending-changes-on-switch setting.
 namespace Codice.Client.Common
 {
     public enum UserAction
     {
-        Ask
+        Ask,
+        Shelve,
+        BringChanges,
+        Interrupt
     }
 }

@@ -6,12 +6,12 @@ using Codice.CM.Common;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.GameUI.Update;
 using PlasticGui;
 using PlasticGui.Gluon;
-using PlasticGui.SwitchAndShelve;
+using static PlasticGui.SwitchAndShelve;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
 
@@ -232,7 +232,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
                 return null;
 
             List<Codice.CM.Common.Update.Partial.OutOfDateItemsByMount> outOfDateItemsByMount =
-                Plastic.API.SetSelectorAndUpdate(wkInfo, branchName, changesetId, progress);
+                PlasticGui.Plastic.API.SetSelectorAndUpdate(wkInfo, branchName, changesetId, progress);
 
             mUpdateReportString = UpdateReportBuilder.BuildUpdateWorkspaceReport(
                 outOfDateItemsByMount, wkInfo.ClientPath);
@@ -255,13 +255,13 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
             IEnableSwitchAndShelveFeatureDialog enableSwitchAndShelveFeatureDialog)
         {
             PendingChangesBeforeSwitchAction.Action switchAction =
-                Plastic.API.GetPendingChangesActionBeforePartialSwitch(wkInfo, notifier);
+                PlasticGui.Plastic.API.GetPendingChangesActionBeforePartialSwitch(wkInfo, notifier);
 
             switch(switchAction)
             {
-                case PendingChangesBeforeSwitchAction.Action.SwitchAllowed:
-                case PendingChangesBeforeSwitchAction.Action.SwitchDenied:
-                case PendingChangesBeforeSwitchAction.Action.AskUser:
+                case PendingChangesBeforeSwitchAction.Action.Continue:
+                case PendingChangesBeforeSwitchAction.Action.Interrupt:
+                case PendingChangesBeforeSwitchAction.Action.AskToContinue:
                     if (SwitchAndShelve.ShouldEnableSwitchAndShelve(enableSwitchAndShelveFeatureDialog))
                     {
                         ClientConfigData configData = ClientConfig.Get().GetClientConfigData();
@@ -280,15 +280,15 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
                             enableSwitchAndShelveFeatureDialog);
                     }
 
-                    if (switchAction == PendingChangesBeforeSwitchAction.Action.SwitchAllowed)
+                    if (switchAction == PendingChangesBeforeSwitchAction.Action.Continue)
                         return PendingChangesBeforeSwitchResult.SwitchAllowed;
 
-                    if (switchAction == PendingChangesBeforeSwitchAction.Action.SwitchDenied)
+                    if (switchAction == PendingChangesBeforeSwitchAction.Action.Interrupt)
                         throw new PendingChangesException("CANNOT_SWITCH_WITH_PENDING_CHANGES");
 
                     throw new PendingChangesException("CANNOT_SWITCH_WITH_PENDING_CHANGES");
-                case PendingChangesBeforeSwitchAction.Action.Checkin:
-                case PendingChangesBeforeSwitchAction.Action.Shelve:
+                case PendingChangesBeforeSwitchAction.Action.ContinueShelve:
+                case PendingChangesBeforeSwitchAction.Action.ContinueShelveAndBringChanges:
                     if (shelvePendingChangesQuestionerBuilder == null)
                         throw new PendingChangesException("CANNOT_SWITCH_WITH_PENDING_CHANGES");
 

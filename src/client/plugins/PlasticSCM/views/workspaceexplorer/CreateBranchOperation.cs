@@ -3,12 +3,12 @@ using PlasticGui.Gluon;
 using PlasticGui.Gluon.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
-using PlasticGui.SwitchAndShelve;
+using static PlasticGui.SwitchAndShelve;
 
 using Codice.CM.Common;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {

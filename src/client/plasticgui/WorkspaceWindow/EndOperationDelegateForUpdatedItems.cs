@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+namespace PlasticGui.WorkspaceWindow
+{
+    public delegate void EndOperationDelegateForUpdatedItems(List<string> updatedItems);
+}

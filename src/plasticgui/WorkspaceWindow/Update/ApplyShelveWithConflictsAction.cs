@@ -1,0 +1,8 @@
+namespace PlasticGui.WorkspaceWindow.Update
+{
+    public enum ApplyShelveWithConflictsAction
+    {
+        DoNothing,
+        ResolveConflicts
+    }
+}

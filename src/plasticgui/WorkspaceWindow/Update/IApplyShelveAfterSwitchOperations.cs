@@ -1,0 +1,11 @@
+namespace PlasticGui.WorkspaceWindow.Update
+{
+    public interface IApplyShelveAfterSwitchOperations
+    {
+        bool HasConflicts { get; }
+
+        void ApplyShelve();
+
+        void PrintConflicts();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.Update
+{
+    public interface IApplyShelveWithConflictsQuestioner
+    {
+        ApplyShelveWithConflictsAction ApplyShelveWithConflicts(string branchName, long shelvesetId);
+    }
+}

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.Update
+{
+    public interface IContinueWithPendingChangesQuestioner
+    {
+        bool ContinueWithPendingChanges();
+    }
+}

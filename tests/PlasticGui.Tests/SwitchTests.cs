@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.Commands;
+using Codice.Client.Common;
+using Codice.CM.Common;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
+using PlasticGui.WorkspaceWindow;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class SwitchTests : IDisposable
+    {
+        public SwitchTests()
+        {
+            mWk = new TestWorkspace();
+            mRepository = WorkspaceContent.GetRepository(mWk.Info);
+
+            mFirst = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mTask = mRepository.CreateBranch("/main/task", mFirst, string.Empty, Environment.UserName);
+            WorkspaceStore.SetBranchName(mWk.Info, mTask.Name);
+            mWk.CheckinFiles("a.txt=task", "c.txt=new");
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void SwitchWritesTheTargetTreeToTheWorkspace()
+        {
+            List<string> updated = Switch(mRepository.GetBranch("/main"), null, null);
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.False(File.Exists(mWk.GetPath("c.txt")));
+            Assert.Equal(mFirst, mWk.Api.GetLoadedChangeset(mWk.Info));
+            Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Contains(mWk.GetPath("c.txt"), updated);
+
+            Switch(mRepository.GetBranch(mTask.Name), null, null);
+
+            Assert.Equal("new", mWk.Read("c.txt"));
+            Assert.Contains(mTask.GUID, RecentBranchesSettings.GetRecentBranches(
+                PlasticGuiConfig.GetConfigFile(), mWk.Info.Id));
+        }
+
+        [Fact]
+        public void BringChangesPolicyShelvesThePendingChangesAndAppliesThemAfterTheSwitch()
+        {
+            SetPolicy(UserAction.BringChanges);
+            mWk.Write("b.txt", "mine");
+
+            Switch(mRepository.GetBranch("/main"), new Questioner(true), null);
+
+            Assert.Equal("mine", mWk.Read("b.txt"));
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Empty(mRepository.GetShelves());
+        }
+
+        [Fact]
+        public void DeclinedShelveKeepsTheWorkspaceOnItsBranch()
+        {
+            SetPolicy(UserAction.Shelve);
+            mWk.Write("a.txt", "mine");
+
+            Switch(mRepository.GetBranch("/main"), new Questioner(false), null);
+
+            Assert.Equal("mine", mWk.Read("a.txt"));
+            Assert.Equal(mTask.Name, mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Empty(mRepository.GetShelves());
+        }
+
+        [Fact]
+        public void PendingChangesRefuseTheSwitchWhenThePolicyAsks()
+        {
+            mWk.Write("a.txt", "mine");
+            GuiMessage.IGuiMessage guiMessage = Fake<GuiMessage.IGuiMessage>.Create();
+
+            Switch(mRepository.GetBranch("/main"), new Questioner(true), guiMessage);
+
+            Assert.Equal(new List<string> { "ShowError" }, Fake<GuiMessage.IGuiMessage>.Of(guiMessage).Calls);
+            Assert.Equal("mine", mWk.Read("a.txt"));
+            Assert.Equal(mTask.Name, mWk.Api.GetWorkingBranch(mWk.Info).Name);
+        }
+
+        List<string> Switch(BranchInfo branch, Questioner questioner, GuiMessage.IGuiMessage guiMessage)
+        {
+            List<string> result = null;
+
+            new SwitchToUIOperation().SwitchToBranch(
+                mWk.Info, branch, new GluonGui.ViewHost(), null, null,
+                guiMessage ?? Fake<GuiMessage.IGuiMessage>.Create(),
+                Fake<IProgressControls>.Create(),
+                Fake<IUpdateProgress>.Create(),
+                Fake<PlasticGui.Gluon.IUpdateReport>.Create(),
+                Fake<PlasticGui.Gluon.IWorkspaceStatusChangeListener>.Create(),
+                questioner, null, null, null,
+                updatedItems => result = updatedItems);
+
+            return result;
+        }
+
+        static void SetPolicy(UserAction action)
+        {
+            ClientConfigData configData = ClientConfig.Get().GetClientConfigData();
+            configData.SetPendingChangesOnSwitchAction(action);
+            ClientConfig.Get().Save(configData);
+        }
+
+        class Questioner : IShelvePendingChangesQuestionerBuilder, IShelvePendingChangesQuestioner
+        {
+            internal Questioner(bool answer)
+            {
+                mAnswer = answer;
+            }
+
+            IShelvePendingChangesQuestioner IShelvePendingChangesQuestionerBuilder.Get()
+            {
+                return this;
+            }
+
+            bool IShelvePendingChangesQuestioner.ShelvePendingChanges(string dstObjectName)
+            {
+                return mAnswer;
+            }
+
+            readonly bool mAnswer;
+        }
+
+        readonly TestWorkspace mWk;
+        readonly RepositoryData mRepository;
+        readonly long mFirst;
+        readonly BranchInfo mTask;
+    }
+}
