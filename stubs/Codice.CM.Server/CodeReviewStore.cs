@@ -41,6 +41,23 @@ namespace Codice.CM.Server
             }
         }
 
+        public List<ReviewInfo> GetReviews(RepositoryInfo repInfo)
+        {
+            lock (mLock)
+            {
+                string prefix = Key(repInfo, string.Empty);
+                List<ReviewInfo> result = new List<ReviewInfo>();
+
+                foreach (KeyValuePair<string, ReviewInfo> review in mReviews)
+                {
+                    if (review.Key.StartsWith(prefix))
+                        result.Add(review.Value);
+                }
+
+                return result;
+            }
+        }
+
         public ReviewInfo GetReview(RepositoryInfo repInfo, long reviewId)
         {
             lock (mLock)

@@ -1,5 +1,5 @@
 // Stand-in for the product's repository server (Codice.CM.Server): answers "find branch|changeset|label|removed
-// [where ...] [on repository '...']" from the store, for the fields and operators the GUI's queries use.
+// |review [where ...] [on repository '...']" from the store, for the fields and operators the GUI's queries use.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -139,6 +139,14 @@ namespace Codice.CM.Server
                 case "itemid":
                     long itemId = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(GetItemId(repObject), op, itemId);
+                case "reviewer":
+                    string reviewer = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
+                    return repObject => ((ReviewInfo)repObject).Reviewers.Exists(
+                        candidate => CompareText(candidate.Reviewer.Data, op, reviewer));
+                case "mergerequeststatus":
+                    long mergeRequestStatus = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(
+                        (long)((ReviewInfo)repObject).MergeRequestStatus, op, mergeRequestStatus);
             }
 
             throw new NotSupportedException(string.Format(
@@ -325,6 +333,8 @@ namespace Codice.CM.Server
                     return EnumQueryObjectType.Shelf;
                 case "attributetype":
                     return EnumQueryObjectType.AttributeType;
+                case "review":
+                    return EnumQueryObjectType.CodeReview;
                 default:
                     return EnumQueryObjectType.Unknown;
             }

@@ -266,6 +266,8 @@ namespace Codice.CM.Server
                         return new List<RepObjectInfo>(mAttributes);
                     case "moved":
                         return GetMovesAndRemovals(true);
+                    case "review":
+                        return CodeReviewStore.Get().GetReviews(Info).ConvertAll(review => (RepObjectInfo)review);
                 }
 
                 throw new NotSupportedException(string.Format(

@@ -9,6 +9,8 @@ using PlasticGui;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Configuration;
 
+using CodeReviewStatus = PlasticGui.WorkspaceWindow.Configuration.CodeReviewStatus;
+
 namespace PlasticGui.WorkspaceWindow.QueryViews.MergeRequests
 {
     public static class MergeRequestsSidebarPresetOperations

@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.QueryViews.MergeRequests
+{
+    public enum MergeRequestsSidebarPreset
+    {
+        None,
+        NeedsMyReview,
+        OpenedByMe
+    }
+}
