@@ -7,7 +7,7 @@ namespace Codice.CM.WorkspaceServer.DataStore.Merge
     {
         public static ChangedItemsMergesFinder BuildChangedItemsMergesFinder(WorkspaceInfo wkInfo)
         {
-            return new ChangedItemsMergesFinder();
+            return new ChangedItemsMergesFinder(wkInfo);
         }
     }
 }

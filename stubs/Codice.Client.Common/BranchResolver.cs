@@ -4,7 +4,7 @@ using Codice.CM.Server;
 
 namespace Codice.Client.Common
 {
-    public class BranchResolver : IBranchResolverWithPersmissionProtection
+    public class BranchResolver : IBranchResolverWithPersmissionProtection, IBranchResolver
     {
         public BranchInfo GetBranchInfo(RepositorySpec repSpec, long branchId)
         {

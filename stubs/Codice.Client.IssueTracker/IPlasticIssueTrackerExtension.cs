@@ -7,6 +7,8 @@ namespace Codice.Client.IssueTracker
     {
         void MarkTaskAsOpen(string taskId, string assignee);
 
+        string GetExtensionName();
+
         List<PlasticTask> LoadTasks(List<string> taskIds);
     }
 }

@@ -31,6 +31,11 @@ namespace PlasticGui.Tests
             {
             }
 
+            public string GetExtensionName()
+            {
+                return "unreachable";
+            }
+
             public List<PlasticTask> LoadTasks(List<string> taskIds)
             {
                 throw new InvalidOperationException("The issue tracker can't be reached");

@@ -9,6 +9,7 @@ using PlasticGui;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.IssueTrackers;
 using PlasticGui.WorkspaceWindow.MergeRequest;
+using ILaunchCodeReviewWindow = PlasticGui.WorkspaceWindow.CodeReview.ILaunchCodeReviewWindow;
 using PlasticGui.WorkspaceWindow.Update;
 using PlasticGui.WorkspaceWindow.Merge;
 

@@ -13,9 +13,8 @@ using Codice.Utils;
 using PlasticGui.WorkspaceWindow.IssueTrackers;
 using PlasticGui.WorkspaceWindow.Merge;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
-using PlasticGui.WorkspaceWindow.QueryViews.Commits;
 using PlasticGui.WorkspaceWindow.Update;
-using PlasticGui.WorkspaceWindow.SwitchAndShelve;
+using static PlasticGui.SwitchAndShelve;
 
 namespace PlasticGui.WorkspaceWindow.QueryViews.Labels
 {

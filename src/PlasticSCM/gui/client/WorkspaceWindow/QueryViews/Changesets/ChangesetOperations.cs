@@ -18,7 +18,8 @@ using PlasticGui.WorkspaceWindow.QueryViews;
 using PlasticGui.WorkspaceWindow.Update;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using PlasticGui.WorkspaceWindow.MergeRequest;
-using PlasticGui.SwitchAndShelve;
+using ILaunchCodeReviewWindow = PlasticGui.WorkspaceWindow.CodeReview.ILaunchCodeReviewWindow;
+using static PlasticGui.SwitchAndShelve;
 
 namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
 {

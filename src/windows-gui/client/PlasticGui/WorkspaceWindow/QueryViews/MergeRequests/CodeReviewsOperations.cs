@@ -7,15 +7,14 @@ using Codice.CM.Common;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.MergeRequest;
+using ILaunchCodeReviewWindow = PlasticGui.WorkspaceWindow.CodeReview.ILaunchCodeReviewWindow;
 using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
 using PlasticGui.WorkspaceWindow.Merge;
 using PlasticGui.WorkspaceWindow.Update;
 using PlasticGui.WorkspaceWindow.PendingChanges;
-using PlasticGui.WorkspaceWindow.ShelvedChanges;
 using PlasticGui.WorkspaceWindow.QueryViews;
 using Codice.Client.Common.EventTracking;
-using SwitchAndShelve;
-using PlasticGui.WorkspaceWindow.Update.Blockers.Messages;
+using static PlasticGui.SwitchAndShelve;
 
 namespace PlasticGui.WorkspaceWindow.QueryViews.MergeRequests
 {
