@@ -3,9 +3,9 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class RepositoryInfo
+    public class RepositoryInfo : ObjectInfo
     {
-        public RepId Id;
+        public new RepId Id;
         public string Name;
         public string Server
         {
@@ -14,7 +14,6 @@ namespace Codice.CM.Common
         }
         public Guid GUID;
         public RepositoryType Type;
-        public SEID Owner;
         public bool Deleted;
 
         public RepositoryInfo(RepId id, string name, string server, Guid guid, RepositoryType type)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Replication;
 using Codice.Client.Commands;
 
 namespace Codice.CM.Server
@@ -220,6 +221,26 @@ namespace Codice.CM.Server
                     branch, branch.Changeset, changeset.Comment, changeset.Owner.Data, tree);
                 imported.GUID = changeset.GUID;
             }
+        }
+
+        public void AddReplicationLog(long branchId, RepositoryInfo source)
+        {
+            ReplicationLogEntryInfo entry = new ReplicationLogEntryInfo();
+            entry.BranchId = branchId;
+            entry.Source = new ReplicationSourceInfo();
+            entry.Source.RepositoryName = source.Name;
+            entry.Source.Server = source.Server;
+            entry.Date = DateTime.Now;
+
+            lock (mLock)
+                mReplicationLogs.Add(entry);
+        }
+
+        // Oldest first.
+        public List<ReplicationLogEntryInfo> GetReplicationLogs()
+        {
+            lock (mLock)
+                return new List<ReplicationLogEntryInfo>(mReplicationLogs);
         }
 
         public RevisionInfo GetRevision(long revisionId)
@@ -795,6 +816,7 @@ namespace Codice.CM.Server
         long mLastObjectId;
 
         readonly List<BranchInfo> mBranches = new List<BranchInfo>();
+        readonly List<ReplicationLogEntryInfo> mReplicationLogs = new List<ReplicationLogEntryInfo>();
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();

@@ -14,6 +14,11 @@ namespace Codice.CM.WorkspaceServer
             return mInstance;
         }
 
+        public List<WorkspaceInfo> GetWorkspaces()
+        {
+            return new List<WorkspaceInfo>(WorkspaceStore.GetAll());
+        }
+
         public List<WorkspaceInfo> GetWorkspaces(
             string workspacesFile,
             Func<string, string> getInsideWkConfigPath,

@@ -18,6 +18,13 @@ namespace Codice.Client.BaseCommands.Config
                 repSpec.Name, subFolder, fileName);
         }
 
+        public string GetGlobalConfigFileNameForWorkspace(
+            WorkspaceInfo wkInfo, string subFolder, string fileName, bool refresh)
+        {
+            return GetGlobalConfigFileNameForRepository(
+                Plastic.API.GetRepositorySpec(wkInfo), subFolder, fileName, refresh);
+        }
+
         public void DownloadGlobalConfigIfNeeded(RepositorySpec repSpec)
         {
         }

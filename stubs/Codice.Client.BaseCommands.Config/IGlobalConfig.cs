@@ -7,5 +7,8 @@ namespace Codice.Client.BaseCommands.Config
     {
         string GetGlobalConfigFileNameForRepository(
             RepositorySpec repSpec, string subFolder, string fileName, bool refresh);
+
+        string GetGlobalConfigFileNameForWorkspace(
+            WorkspaceInfo wkInfo, string subFolder, string fileName, bool refresh);
     }
 }

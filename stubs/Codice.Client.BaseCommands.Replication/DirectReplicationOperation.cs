@@ -34,6 +34,10 @@ namespace Codice.Client.BaseCommands.Replication
                 dst.ImportChangeset(branch, changeset, src.GetTree(changeset.ChangesetId));
             }
 
+            BranchInfo replicated = dst.GetBranch(branch.GUID) ?? dst.FindBranch(branch.Name);
+            if (replicated != null)
+                dst.AddReplicationLog(replicated.Id, src.Info);
+
             mStatus.Progress = 100;
             mStatus.Status = EnumReplicationStatus.Finished;
         }

@@ -1,8 +1,10 @@
-// Stand-in for ReplicationQuerier of the client core (Codice.Client.BaseCommands.Replication), which is not part of this project.
-using System;
+// Stand-in for ReplicationQuerier of the client core (Codice.Client.BaseCommands.Replication): the replication
+// logs the in-process store keeps of a repository, oldest first.
+using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using Codice.CM.Server;
 
 namespace Codice.Client.BaseCommands.Replication
 {
@@ -10,12 +12,18 @@ namespace Codice.Client.BaseCommands.Replication
     {
         public static ReplicationLogEntryInfo[] GetSortedReplicationLogsFromBranch(RepositoryInfo repInfo, long id)
         {
-            throw new NotSupportedException("GetSortedReplicationLogsFromBranch is not stood in");
+            List<ReplicationLogEntryInfo> logs = GetLogs(repInfo);
+            return logs.FindAll(entry => entry.BranchId == id).ToArray();
         }
 
         public static ReplicationLogEntryInfo[] GetSortedReplicationLogsFromRepository(RepositoryInfo repInfo)
         {
-            throw new NotSupportedException("GetSortedReplicationLogsFromRepository is not stood in");
+            return GetLogs(repInfo).ToArray();
+        }
+
+        static List<ReplicationLogEntryInfo> GetLogs(RepositoryInfo repInfo)
+        {
+            return RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Name).GetReplicationLogs();
         }
     }
 }

@@ -18,6 +18,11 @@ namespace Codice.Client.Common
             return ProfilesConfig.GetProfileForServer(server);
         }
 
+        public List<string> GetProfileServers()
+        {
+            return ProfilesConfig.GetPersistentProfiles().ConvertAll(profile => profile.Server);
+        }
+
         public void SaveTemporaryProfile(ServerProfile profile)
         {
             ProfilesConfig.SaveTemporaryProfile(profile);

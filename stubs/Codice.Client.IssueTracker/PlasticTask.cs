@@ -5,5 +5,6 @@ namespace Codice.Client.IssueTracker
     {
         public string Id;
         public string Title;
+        public string Owner;
     }
 }

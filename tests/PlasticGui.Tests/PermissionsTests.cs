@@ -96,6 +96,23 @@ namespace PlasticGui.Tests
             Assert.False(logic.OnSecurePathDialogClose());
         }
 
+        [Fact]
+        public void PermissionsTitleNamesTheObjectWithItsRepositoryAndServer()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            RepositoryInfo repInfo = Plastic.API.GetRepositoryInfo(mRepSpec);
+            string repServer = "rep:game@repserver:" + mServer;
+
+            Assert.Equal("Permissions for: br:/main@" + repServer,
+                PermissionsDialogTitle.GetTitle(mRepSpec, main, null, false));
+            Assert.Equal("Permissions for: " + repServer,
+                PermissionsDialogTitle.GetTitle(mRepSpec, repInfo, null, false));
+            Assert.Equal("Permissions for: path:/src@" + repServer,
+                PermissionsDialogTitle.GetTitle(mRepSpec, main, "/src", false));
+            Assert.Equal("Permissions for: repserver:" + mServer,
+                PermissionsDialogTitle.GetTitle(mRepSpec, repInfo, null, true));
+        }
+
         Views OpenDialog(string cmPath, bool bServerPermissions, bool bSecuredPaths)
         {
             Views views = new Views(mGuiMessage);

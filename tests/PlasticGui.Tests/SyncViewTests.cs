@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
+using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
 using PlasticGui.WorkspaceWindow;
@@ -116,6 +117,50 @@ namespace PlasticGui.Tests
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
             Assert.Single(incoming);
+        }
+
+        [Fact]
+        public void LatestReplicationSourceComesFromTheLogsAndServersAlsoFromTheProfiles()
+        {
+            ProfilesConfig.SaveProfile("remote:8087", SEIDWorkingMode.UPWorkingMode, "ann", "secret");
+            ProfilesConfig.SaveProfile(mServer.ToUpperInvariant(), SEIDWorkingMode.UPWorkingMode, "ann", "secret");
+            List<string> servers;
+
+            Assert.Null(ReplicationSourcesQuerier.GetLatestReplicationSource(mTarget, null, out servers));
+            Assert.Equal(new[] { "remote:8087", mServer.ToUpperInvariant() }, servers);
+
+            PushMain();
+
+            ReplicationSourceInfo latest = ReplicationSourcesQuerier.GetLatestReplicationSource(
+                mTarget, Plastic.API.GetMainBranch(mTarget), out servers);
+            Assert.Equal("game", latest.RepositoryName);
+            Assert.Equal(mServer, latest.Server);
+            Assert.Equal(new[] { mServer, "remote:8087" }, servers);
+        }
+
+        [Fact]
+        public void BranchNeverReplicatedTakesTheLatestSourceOfItsRepository()
+        {
+            PushMain();
+            BranchInfo task = Plastic.API.MkBranch(mTarget, "/main/task", 0, "local only");
+
+            List<string> servers;
+            ReplicationSourceInfo latest = ReplicationSourcesQuerier.GetLatestReplicationSource(
+                mTarget, task, out servers);
+
+            Assert.Equal("game", latest.RepositoryName);
+            Assert.Null(ReplicationSourcesQuerier.GetLatestReplicationSource(mSource, null, out servers));
+        }
+
+        void PushMain()
+        {
+            BranchReplicationData push = new BranchReplicationData();
+            push.Type = ReplicationType.Push;
+            push.SourceRepSpec = mSource;
+            push.DestinationRepSpec = mTarget;
+            push.BranchInfo = Plastic.API.GetMainBranch(mSource);
+            new ReplicationRunner(Fake<IWorkspaceWindow>.Create(), true).Replicate(
+                new List<BranchReplicationData> { push });
         }
 
         ReplicationSyncStatus CalculateStatus()

@@ -25,6 +25,33 @@ namespace PlasticGui.Tests
             Assert.Empty(tasksToBeLinked);
         }
 
+        [Fact]
+        public void TasksAreSortedByNumericIdAndByAssigneeWithTheIdBreakingTies()
+        {
+            List<PlasticTask> tasks = new List<PlasticTask>
+            {
+                NewTask("10", "bob"), NewTask("9", null), NewTask("2", "ann"), NewTask("1", "bob")
+            };
+
+            tasks.Sort(new PlasticTaskViewComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.TaskIdColumn)));
+            Assert.Equal(new[] { "1", "2", "9", "10" }, tasks.ConvertAll(task => task.Id));
+
+            string assignee = PlasticLocalization.GetString(PlasticLocalization.Name.AssigneeColumn);
+            tasks.Sort(new PlasticTaskViewComparer(assignee));
+            Assert.Equal(new[] { "9", "2", "1", "10" }, tasks.ConvertAll(task => task.Id));
+            Assert.Equal(string.Empty, PlasticTaskView.GetColumnText(tasks[0], assignee));
+        }
+
+        static PlasticTask NewTask(string id, string owner)
+        {
+            PlasticTask result = new PlasticTask();
+            result.Id = id;
+            result.Title = "Task " + id;
+            result.Owner = owner;
+            return result;
+        }
+
         class UnreachableIssueTracker : IPlasticIssueTrackerExtension
         {
             public void MarkTaskAsOpen(string taskId, string assignee)

@@ -35,16 +35,16 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                     {
                         PlasticGui.Help.Actions.AddIgnoreRules.WriteRules(
                             wkPath,
-                            PlasticGui.Help.Conditions.UnityConditions.GetMissingIgnoredRuleForUnityDirMonSyncFile(wkPath));
+                            PlasticGui.Help.Conditions.UnityConditions.GetMissingIgnoredRuleForUnityDirMonSyncFile(Plastic.API.GetWorkspaceFromPath(wkPath)));
                         return;
                     }
 
-                    if (IsIgnoreConfigDefined.InGlobalConfig(wkPath))
+                    if (IsIgnoreConfigDefined.InGlobalConfig(Plastic.API.GetWorkspaceFromPath(wkPath)))
                         return;
 
                     PlasticGui.Help.Actions.AddIgnoreRules.WriteRules(
                         wkPath,
-                        PlasticGui.Help.Conditions.UnityConditions.GetMissingIgnoredRules(wkPath));
+                        PlasticGui.Help.Conditions.UnityConditions.GetMissingIgnoredRules(Plastic.API.GetWorkspaceFromPath(wkPath)));
                 },
                 delegate ()
                 {
