@@ -21,7 +21,17 @@ namespace Codice.CM.Server
 
         public IList GetReplicationSourcesForObjects(RepId repId, List<long> ids)
         {
-            return new ArrayList();
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mServer, repId);
+            ArrayList result = new ArrayList();
+
+            foreach (long id in ids)
+            {
+                ReplicationSourceInfo source = repository.GetReplicationSource(id);
+                if (source != null)
+                    result.Add(source);
+            }
+
+            return result;
         }
 
         public SerializedReplicationSyncStatus GetReplicationSyncStatus(

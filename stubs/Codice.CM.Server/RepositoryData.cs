@@ -223,7 +223,8 @@ namespace Codice.CM.Server
             }
         }
 
-        public void AddReplicationLog(long branchId, RepositoryInfo source)
+        // The objects replicated remember their source.
+        public void AddReplicationLog(long branchId, RepositoryInfo source, List<long> replicatedObjectIds)
         {
             ReplicationLogEntryInfo entry = new ReplicationLogEntryInfo();
             entry.BranchId = branchId;
@@ -233,7 +234,21 @@ namespace Codice.CM.Server
             entry.Date = DateTime.Now;
 
             lock (mLock)
+            {
                 mReplicationLogs.Add(entry);
+                foreach (long objectId in replicatedObjectIds)
+                    mReplicationSources[objectId] = entry.Source;
+            }
+        }
+
+        public ReplicationSourceInfo GetReplicationSource(long objectId)
+        {
+            lock (mLock)
+            {
+                ReplicationSourceInfo result;
+                mReplicationSources.TryGetValue(objectId, out result);
+                return result;
+            }
         }
 
         // Oldest first.
@@ -817,6 +832,7 @@ namespace Codice.CM.Server
 
         readonly List<BranchInfo> mBranches = new List<BranchInfo>();
         readonly List<ReplicationLogEntryInfo> mReplicationLogs = new List<ReplicationLogEntryInfo>();
+        readonly Dictionary<long, ReplicationSourceInfo> mReplicationSources = new Dictionary<long, ReplicationSourceInfo>();
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();

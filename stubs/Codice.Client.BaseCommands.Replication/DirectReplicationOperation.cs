@@ -1,6 +1,7 @@
 // Stand-in for the client core's replication (Codice.Client.BaseCommands.Replication): copies the
 // changesets of a branch that the destination repository of the in-process store lacks.
 using System;
+using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
@@ -25,18 +26,23 @@ namespace Codice.Client.BaseCommands.Replication
 
             mStatus.Status = EnumReplicationStatus.Running;
             BranchInfo branch = src.GetBranch(branchInfo.GUID) ?? src.GetBranch(branchInfo.Name);
+            List<long> imported = new List<long>();
 
             foreach (ChangesetInfo changeset in src.GetBranchChangesets(branch.Id))
             {
                 if (mStatus.Status == EnumReplicationStatus.Cancelled)
                     return;
 
+                if (dst.GetChangeset(changeset.GUID) != null)
+                    continue;
+
                 dst.ImportChangeset(branch, changeset, src.GetTree(changeset.ChangesetId));
+                imported.Add(dst.GetChangeset(changeset.GUID).Id);
             }
 
             BranchInfo replicated = dst.GetBranch(branch.GUID) ?? dst.FindBranch(branch.Name);
             if (replicated != null)
-                dst.AddReplicationLog(replicated.Id, src.Info);
+                dst.AddReplicationLog(replicated.Id, src.Info, imported);
 
             mStatus.Progress = 100;
             mStatus.Status = EnumReplicationStatus.Finished;

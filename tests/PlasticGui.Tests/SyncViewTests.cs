@@ -6,6 +6,7 @@ using System.Threading;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Replication;
 using PlasticGui.WorkspaceWindow.Sync;
@@ -136,6 +137,18 @@ namespace PlasticGui.Tests
             Assert.Equal("game", latest.RepositoryName);
             Assert.Equal(mServer, latest.Server);
             Assert.Equal(new[] { mServer, "remote:8087" }, servers);
+        }
+
+        [Fact]
+        public void PropertiesOfAReplicatedChangesetNameItsSource()
+        {
+            PushMain();
+            ChangesetInfo replicated = Plastic.API.GetChangesetInfoFromId(
+                mTarget, Plastic.API.GetMainBranch(mTarget).Changeset);
+            ChangesetInfo own = Plastic.API.GetChangesetInfoFromId(mTarget, 0);
+
+            Assert.Equal("game@" + mServer, RepObjectPropertiesView.GetReplicationSource(mTarget, replicated));
+            Assert.Equal(string.Empty, RepObjectPropertiesView.GetReplicationSource(mTarget, own));
         }
 
         [Fact]
