@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Merge
 {
     public class DiffXlinkChanged : DiffChanged
     {
+        public Codice.CM.Common.Tree.Xlink Xlink;
     }
 }

@@ -23,5 +23,9 @@ namespace Codice.CM.Common.Mount
         public MountPoint Mount;
 
         public bool IsRoot = true;
+
+        public MountPointId Id = new MountPointId();
+
+        public string MountPath = "/";
     }
 }

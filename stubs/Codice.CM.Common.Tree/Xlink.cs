@@ -12,5 +12,7 @@ namespace Codice.CM.Common.Tree
         public RepositorySpec RepSpec;
 
         public Guid ChangesetGuid;
+
+        public Guid GUID;
     }
 }

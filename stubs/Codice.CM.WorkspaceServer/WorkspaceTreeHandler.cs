@@ -115,5 +115,22 @@ namespace Codice.CM.WorkspaceServer
                 mountPointWithPath.RepSpec.Server, mountPointWithPath.RepSpec.Name).FindBranch(
                     WorkspaceStore.GetBranchName(wkInfo));
         }
+
+        // Only the workspace root is a mount point here.
+        public MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bUseCache)
+        {
+            return MountPointWithPath.BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
+        }
+
+        public bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId mountId, string cmPath, long itemId)
+        {
+            RevisionInfo revInfo;
+            return WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(cmPath, out revInfo) && revInfo.ItemId == itemId;
+        }
+
+        // Items are looked up in the loaded tree each time: there is no finder cache to drop.
+        public void InvalidateItemFinder(WorkspaceInfo wkInfo)
+        {
+        }
     }
 }

@@ -364,9 +364,67 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("SwitchToLabel is not stood in");
         }
 
+        // The two revisions go to temp files (a revspec that is no revid: names a workspace file); the tool is the
+        // first diff tool of client.conf for the extension, or the built-in one.
         public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
-            throw new NotSupportedException("GetDiffInfo is not stood in");
+            string extension = fileExtension ?? Path.GetExtension(defaultPath2);
+
+            DiffInfo result = new DiffInfo();
+            result.Left = GetDiffRevisionData(revspec1, symbolicName1, defaultPath1 ?? defaultPath2, extension);
+            result.Right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
+            result.Type = SupportedImageDiffFormats.IsSupportedExtension(extension, null) ?
+                EnumRevisionType.Image : EnumRevisionType.Text;
+            result.Tool = GetDiffTool(extension);
+            return result;
+        }
+
+        static DiffRevisionData GetDiffRevisionData(string revspec, string symbolicName, string defaultPath, string extension)
+        {
+            DiffRevisionData result = new DiffRevisionData();
+            result.symbolicName = symbolicName;
+            result.fileExt = extension;
+
+            if (revspec != null && !revspec.StartsWith("revid:"))
+            {
+                result.file = revspec;
+                result.bLocal = true;
+                return result;
+            }
+
+            string folder = Path.Combine(Path.GetTempPath(), "plastic-diff", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            result.file = Path.Combine(folder, Path.GetFileName(defaultPath));
+            result.IsEmptyRevision = revspec == null;
+
+            if (revspec == null)
+            {
+                File.WriteAllBytes(result.file, new byte[0]);
+                return result;
+            }
+
+            string[] parts = revspec.Split('@');
+            File.WriteAllBytes(result.file, RepositoryServer.Get().GetRepository(
+                parts[2].Substring("repserver:".Length), parts[1].Substring("rep:".Length)).GetContent(
+                    long.Parse(parts[0].Substring("revid:".Length))));
+            return result;
+        }
+
+        static string GetDiffTool(string extension)
+        {
+            DiffToolData[] tools = ClientConfig.Get().GetClientConfigData().DiffTools ?? new DiffToolData[0];
+
+            foreach (DiffToolData tool in tools)
+            {
+                if (tool.Tools == null || tool.Tools.Length == 0)
+                    continue;
+
+                if (tool.FileExtensions == "*" || Array.IndexOf(
+                        (tool.FileExtensions ?? string.Empty).Split(';'), extension) >= 0)
+                    return tool.Tools[0];
+            }
+
+            return "$internal_builtin_tool";
         }
 
         public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)

@@ -74,5 +74,10 @@ namespace Codice.Client.BaseCommands
         {
             throw new NotSupportedException("IsDeleted is not stood in");
         }
+
+        public static bool IsCopied(ChangeInfo changeInfo)
+        {
+            return Has(changeInfo, ChangeTypes.Copy);
+        }
     }
 }

@@ -13,6 +13,8 @@ namespace Codice.Client.Commands
 
         public EnumRevisionType Type;
 
+        public string Tool;
+
         public bool IsEditable()
         {
             throw new NotSupportedException("IsEditable is not stood in");

@@ -38,5 +38,11 @@ namespace Codice.Client.Commands
         MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path);
 
         BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath);
+
+        MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bUseCache);
+
+        bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId mountId, string cmPath, long itemId);
+
+        void InvalidateItemFinder(WorkspaceInfo wkInfo);
     }
 }

@@ -12,6 +12,11 @@ namespace Codice.Client.Commands
             throw new NotSupportedException("GetRemoteRevInfo is not stood in");
         }
 
+        public static string GetRevSpecBasedOnId(RepositorySpec repSpec, long revId)
+        {
+            return string.Format("revid:{0}@rep:{1}@repserver:{2}", revId, repSpec.Name, repSpec.Server);
+        }
+
         public string GetRevisionSpec(RevisionInfo revToGet)
         {
             return string.Format("rev:revid:{0}", revToGet.Id);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
 
 using Codice.Client.Commands;
@@ -87,6 +88,47 @@ namespace PlasticGui.Tests
             Assert.Equal(string.Format(PlasticLocalization.GetString(
                 PlasticLocalization.Name.ChangesetsDiffWindowTitle), "lb:v1", "lb:v2"), parameters.Title);
             Assert.Equal("second release", parameters.Comment);
+        }
+
+        [Fact]
+        public void ImageRevisionsDiffGoesToTheImageDiffWindow()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/logo.png", "v1" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/logo.png", "v2" } });
+            CallRecorder imageLauncher;
+            DiffOperation.IImageDiffLauncher launcher =
+                CallRecorder.Create<DiffOperation.IImageDiffLauncher>(out imageLauncher);
+            imageLauncher.Answers["IsImageExtension"] = true;
+
+            DiffOperation.DiffRevisions(mWkInfo, mRepSpec,
+                repository.GetTree(first).GetRevisionsByPath()["/logo.png"],
+                repository.GetTree(second).GetRevisionsByPath()["/logo.png"],
+                "/logo.png", "/logo.png", true, null, launcher);
+
+            DiffInfo diffInfo = (DiffInfo)Assert.Single(imageLauncher.CallsTo("LaunchDifferences"))[0];
+            Assert.Equal("v1", File.ReadAllText(diffInfo.Left.file));
+            Assert.Equal("v2", File.ReadAllText(diffInfo.Right.file));
+            Assert.EndsWith(PlasticLocalization.GetString(PlasticLocalization.Name.IncomingSymbolicName),
+                diffInfo.Right.symbolicName);
+        }
+
+        [Fact]
+        public void ImageTheWindowCannotShowIsAnError()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/logo.tif", "v1" } });
+            RevisionInfo revision = repository.GetTree(first).GetRevisionsByPath()["/logo.tif"];
+            CallRecorder imageLauncher;
+            DiffOperation.IImageDiffLauncher launcher =
+                CallRecorder.Create<DiffOperation.IImageDiffLauncher>(out imageLauncher);
+
+            InvalidOperationException error = Assert.Throws<InvalidOperationException>(() =>
+                DiffOperation.DiffRevisions(mWkInfo, mRepSpec, revision, revision,
+                    "/logo.tif", "/logo.tif", false, null, launcher));
+
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.NoDiffToolDefined), error.Message);
+            Assert.Empty(imageLauncher.CallsTo("LaunchDifferences"));
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

@@ -2,6 +2,7 @@ using System;
 
 using Codice.CM.Client.Differences.Graphic;
 using Codice.Client.BaseCommands.Differences;
+using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 
 namespace PlasticGui.Diff

@@ -1,7 +1,7 @@
 using System.IO;
 
 using Codice.Client.BaseCommands;
-using Codice.Client.BaseCommands.Merge.IncomingChanges;
+using Difference = Codice.CM.Common.Merge.Difference;
 using Codice.Client.Commands;
 using Codice.Client.Commands.Merge;
 using Codice.Client.Commands.WkTree;
@@ -398,7 +398,7 @@ namespace PlasticGui.WorkspaceWindow.Diff
             IToolLauncher xDiffLauncher,
             IImageDiffLauncher imageDiffLauncher)
         {
-            if (diffInfo.Type == EnumRevisionType.eImage
+            if (diffInfo.Type == EnumRevisionType.Image
                 && IsPlasticTool(diffInfo.Tool)
                 && imageDiffLauncher != null)
             {
