@@ -20,6 +20,11 @@ namespace Codice.CM.Common.Tree
             return RevInfo.Type == EnumRevisionType.Directory;
         }
 
+        public bool IsSymlink()
+        {
+            return RevInfo.Type == EnumRevisionType.enLink;
+        }
+
         public bool HasChildren
         {
             get { return Children.Count > 0; }

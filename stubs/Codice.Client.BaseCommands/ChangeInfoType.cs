@@ -60,19 +60,20 @@ namespace Codice.Client.BaseCommands
             return (changeInfo.ChangeTypes & types) != 0;
         }
 
+        // Files under version control have revisions to compare; directories, xlinks and private files have none.
         public static bool HasDiffInfo(ChangeInfo changeInfo)
         {
-            throw new NotSupportedException("HasDiffInfo is not stood in");
+            return !changeInfo.IsDirectory && !changeInfo.IsXlink && IsControlled(changeInfo);
         }
 
         public static bool IsAdded(ChangeInfo changeInfo)
         {
-            throw new NotSupportedException("IsAdded is not stood in");
+            return Has(changeInfo, ChangeTypes.Added);
         }
 
         public static bool IsDeleted(ChangeInfo changeInfo)
         {
-            throw new NotSupportedException("IsDeleted is not stood in");
+            return Has(changeInfo, ChangeTypes.Deleted | ChangeTypes.LocallyDeleted);
         }
 
         public static bool IsCopied(ChangeInfo changeInfo)

@@ -8,5 +8,10 @@ namespace Codice.Client.BaseCommands
         public CloakedFilesFilter(IGlobalConfig globalConfig, bool bUseCache)
         {
         }
+
+        public bool IsCloaked(string fullPath)
+        {
+            return FilterRules.Matches(FilterTypes.Cloaked, fullPath);
+        }
     }
 }

@@ -26,5 +26,11 @@ namespace Codice.Client.Common
         {
             return new FileInfo(path).LinkTarget;
         }
+
+        public static string GetSymLinkPath(string path)
+        {
+            string target = GetSymlinkTarget(path);
+            return target == null ? path : Path.GetFullPath(target, Path.GetDirectoryName(path));
+        }
     }
 }

@@ -97,7 +97,7 @@ namespace PlasticGui.WorkspaceWindow.BrowseRepository
         static bool IsSymlink(BrowseRepositoryTreeNode node)
         {
             return node.Node != null ?
-                node.Node.RevInfo.Type == Codice.CM.Common.EnumRevisionType.eLink :
+                node.Node.RevInfo.Type == Codice.CM.Common.EnumRevisionType.enLink :
                 node.Node.IsSymlink();
         }
     }
