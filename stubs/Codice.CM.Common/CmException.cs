@@ -8,6 +8,11 @@ namespace Codice.CM.Common
         {
         }
 
+        public CmException(string key, string arg)
+            : this(key, new object[] { arg })
+        {
+        }
+
         public CmException(string key, object[] args)
             : base(string.Format("{0}: {1}", key, string.Join(", ", args)))
         {

@@ -46,6 +46,11 @@ namespace Codice.Client.Common
                 && string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
         }
 
+        public static string GetParentPath(string path)
+        {
+            return Path.GetDirectoryName(path.TrimEnd(GetDirectorySeparatorChar(path)));
+        }
+
         public static char GetDirectorySeparatorChar(string path)
         {
             if (path.IndexOf('\\') >= 0 && path.IndexOf('/') < 0)

@@ -4,6 +4,8 @@ using System.IO;
 
 using Codice.CM.Common;
 using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Diff;
 using Xunit;
 
@@ -55,6 +57,86 @@ namespace PlasticGui.Tests
                 CallRecorder.Create<IPlasticDialogCloser>(out dialog), CallRecorder.Create<IProgressControls>(out _));
 
             Assert.Single(dialog.CallsTo("CloseDialog"));
+        }
+
+        [Fact]
+        public void RevertingAChangedDiffPutsItsBaseRevisionInTheWorkspace()
+        {
+            long first = CheckinFile("/a.txt", "old");
+            long second = CheckinFile("/a.txt", "new");
+            WorkspaceContent.SetLoadedChangeset(mWkInfo, second);
+            File.WriteAllText(Path.Combine(mWkInfo.ClientPath, "a.txt"), "new");
+            CallRecorder window;
+            bool ended = false;
+
+            RevertClientDiffsOperation.RevertChanges(mWkInfo, GetDiffs(first, second, "/a.txt"),
+                CallRecorder.Create<IWorkspaceWindow>(out window), new RecordingProgressControls(), mGuiMessage,
+                null, null, () => ended = true);
+
+            Assert.Equal("old", File.ReadAllText(Path.Combine(mWkInfo.ClientPath, "a.txt")));
+            Assert.True(ended);
+            Assert.Equal(2, window.CallsTo("RefreshView").Count);
+        }
+
+        [Fact]
+        public void UndeletingADeletedDiffRestoresItsLastContent()
+        {
+            CheckinFile("/a.txt", "alpha");
+            long first = CheckinFile("/b.txt", "beta");
+            long second = CheckinFile("/b.txt", null);
+            CallRecorder dialog;
+
+            UndeleteClientDiffsOperation.Undelete(mWkInfo, GetDiffs(first, second, "/b.txt"), null,
+                new RecordingProgressControls(), CallRecorder.Create<UndeleteClientDiffsOperation.IGetRestorePathDialog>(
+                    out dialog), mGuiMessage, null, null, null);
+
+            Assert.Equal("beta", File.ReadAllText(Path.Combine(mWkInfo.ClientPath, "b.txt")));
+            Assert.Empty(dialog.CallsTo("GetRestorePath"));
+        }
+
+        [Fact]
+        public void UndeleteOnAUsedPathAsksForAnotherOne()
+        {
+            long first = CheckinFile("/b.txt", "beta");
+            long second = CheckinFile("/b.txt", null);
+            string usedPath = Path.Combine(mWkInfo.ClientPath, "b.txt");
+            File.WriteAllText(usedPath, "private");
+            CallRecorder dialog;
+            UndeleteClientDiffsOperation.IGetRestorePathDialog restorePathDialog =
+                CallRecorder.Create<UndeleteClientDiffsOperation.IGetRestorePathDialog>(out dialog);
+            dialog.Answers["GetRestorePath"] = new GetRestorePathData(null, GetRestorePathData.ResultType.Cancel);
+
+            UndeleteClientDiffsOperation.Undelete(mWkInfo, GetDiffs(first, second, "/b.txt"), null,
+                new RecordingProgressControls(), restorePathDialog, mGuiMessage, null, null, null);
+
+            Assert.Equal(PlasticLocalization.GetString(
+                PlasticLocalization.Name.EnterRestorePathFormIsPathAlreadyUsedExplanation),
+                Assert.Single(dialog.CallsTo("GetRestorePath"))[2]);
+            Assert.Equal("private", File.ReadAllText(usedPath));
+            Assert.Equal(Path.Combine(mWkInfo.ClientPath, "b_2.txt"),
+                GetProposedRestorePath.For(Path.Combine(mWkInfo.ClientPath, "docs", "b.txt")));
+        }
+
+        List<ClientDiffInfo> GetDiffs(long first, long second, string path)
+        {
+            return Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)
+                .FindAll(diff => diff.Diff.Path == path)
+                .ConvertAll(diff => new ClientDiffInfo(null, new DiffWithMount(diff.Mount, diff.Diff)));
+        }
+
+        long CheckinFile(string path, string content)
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            BranchInfo main = repository.GetBranch("/main");
+            Dictionary<string, RevisionInfo> tree = repository.GetTree(main.Changeset).GetRevisionsByPath();
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]> { { "/", null } };
+
+            if (content == null)
+                tree.Remove(path);
+            else
+                contents[path] = System.Text.Encoding.UTF8.GetBytes(content);
+
+            return repository.Checkin(main, "test data", Environment.UserName, tree, contents).ChangesetId;
         }
     }
 }
