@@ -1,7 +1,7 @@
 // Stand-in for ChangeDeleteConflict of the client core (Codice.CM.Common.Merge): an item changed by one contributor and deleted by the other.
 namespace Codice.CM.Common.Merge
 {
-    public class ChangeDeleteConflict : MergeConflict
+    public class ChangeDeleteConflict : DirectoryConflict
     {
         public ChangeDeleteConflict(Difference srcDiff, Difference dstDiff)
         {

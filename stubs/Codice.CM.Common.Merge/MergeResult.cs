@@ -5,5 +5,6 @@ namespace Codice.CM.Common.Merge
     {
         public long[] AncestorCsetIds;
         public MergeTreeResult ResultConflicts;
+        public MergeResultStatus ResultStatus;
     }
 }

@@ -11,6 +11,7 @@ namespace Codice.CM.Common.Merge
         public MergeConflictArray ChangeDeleteConflicts = new MergeConflictArray();
         public MergeConflictArray FilesModifiedOnSource = new MergeConflictArray();
         public List<DiffChanged> AddsToApply = new List<DiffChanged>();
+        public List<Difference> DeletesToApply = new List<Difference>();
         public List<MergeConflict> DirectoryConflicts = new List<MergeConflict>();
 
         public List<MergeConflict> GetUnsolvedDirectoryConflicts()

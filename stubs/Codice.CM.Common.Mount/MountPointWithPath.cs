@@ -14,6 +14,16 @@ namespace Codice.CM.Common.Mount
             return result;
         }
 
+        public static MountPointWithPath BuildWorkspaceRootMountPoint(RepositoryInfo repInfo)
+        {
+            return BuildWorkspaceRootMountPoint(repInfo.GetRepSpec());
+        }
+
+        public static MountPointWithPath BuildNotLoadedRootMountPoint(RepositoryInfo repInfo)
+        {
+            return BuildWorkspaceRootMountPoint(repInfo);
+        }
+
         // Only the workspace root is a mount point here, so a path of the mount is a path of the workspace.
         public string GetFullCmPath(string path)
         {

@@ -1,9 +1,8 @@
 // Stand-in for BranchSpec of the client core (Codice.CM.Common): an object spec of a repository.
 namespace Codice.CM.Common
 {
-    public class BranchSpec : ObjectSpec
+    public class BranchSpec : RepObjectSpec
     {
-        public RepositorySpec repSpec;
         public string name;
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for ChangesetSpec of the client core (Codice.CM.Common): an object spec of a repository.
 namespace Codice.CM.Common
 {
-    public class ChangesetSpec : ObjectSpec
+    public class ChangesetSpec : RepObjectSpec
     {
-        public RepositorySpec repSpec;
         public long csNumber;
     }
 }

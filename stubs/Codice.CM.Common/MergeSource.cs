@@ -8,5 +8,7 @@ namespace Codice.CM.Common
         public long dstCsetId;
         public long ancestorCsetId;
         public MergeType mergeType;
+        public MergeOptions mergeOptions;
+        public Merge.MergeConflictArray PreviousSolvedConflicts;
     }
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace Codice.CM.Common
 {
-    public class RepObjectInfo : ObjectInfo
+    public class RepObjectInfo : ObjectInRepInfo
     {
         public Guid GUID { get; set; }
 
@@ -18,7 +18,5 @@ namespace Codice.CM.Common
         public long FIdAcl { get; set; }
 
         public string Comment { get; set; }
-
-        public RepId RepId;
     }
 }

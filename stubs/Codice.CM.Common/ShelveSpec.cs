@@ -1,9 +1,8 @@
 // Stand-in for ShelveSpec of the client core (Codice.CM.Common): an object spec of a repository.
 namespace Codice.CM.Common
 {
-    public class ShelveSpec : ObjectSpec
+    public class ShelveSpec : RepObjectSpec
     {
-        public RepositorySpec repSpec;
         public long shNumber;
     }
 }

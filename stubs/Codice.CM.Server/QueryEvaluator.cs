@@ -119,6 +119,12 @@ namespace Codice.CM.Server
                 case "date":
                 case "modifieddate":
                     DateTime date = ParseDate(value);
+                    if (op == "between")
+                    {
+                        Expect("and");
+                        DateTime to = ParseDate(Unquote(Next()));
+                        return repObject => repObject.LocalTimeStamp >= date && repObject.LocalTimeStamp <= to;
+                    }
                     return repObject => CompareNumber(repObject.LocalTimeStamp.Ticks, op, date.Ticks);
                 case "id":
                     long id = long.Parse(value, CultureInfo.InvariantCulture);
@@ -129,6 +135,10 @@ namespace Codice.CM.Server
                     long changesetId = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(GetChangesetNumber(repObject), op, changesetId);
                 case "branch":
+                    long branchId;
+                    if (long.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out branchId))
+                        return repObject => repObject is ChangesetInfo &&
+                            CompareNumber(((ChangesetInfo)repObject).BranchId, op, branchId);
                     return repObject => CompareText(GetBranchName(repObject), op, value);
                 case "parent":
                     return repObject => CompareText(GetParentBranchName(repObject), op, value);

@@ -1,5 +1,6 @@
 // Stand-in for OverlappedCalculator of the workspace server (Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges):
-// whether files added on disk were also added on the working branch after the loaded changeset.
+// whether the head of the working branch changed or removed items of the loaded tree, or added files that were also
+// added on disk.
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
@@ -24,6 +25,13 @@ namespace Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChang
         {
             Dictionary<string, RevisionInfo> head = WorkspaceContent.GetRepository(wkInfo).
                 GetTree(workingBranchInfo.Changeset).GetRevisionsByPath();
+
+            foreach (KeyValuePair<string, RevisionInfo> loaded in WorkspaceContent.GetLoadedTree(wkInfo))
+            {
+                RevisionInfo headRevision;
+                if (!head.TryGetValue(loaded.Key, out headRevision) || headRevision.Id != loaded.Value.Id)
+                    return true;
+            }
 
             foreach (ChangeInfo change in WorkspaceContent.GetChanges(
                 wkInfo, WorkspaceStatusOptions.FindPrivates))

@@ -41,7 +41,7 @@ namespace Codice.CM.WorkspaceServer
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)
         {
-            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+            return WorkspaceContent.GetLoadedChangeset(wkInfo);
         }
 
         public WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo)
@@ -95,7 +95,7 @@ namespace Codice.CM.WorkspaceServer
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetChangesTree is not stood in");
+            return WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);
         }
 
         public MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path)

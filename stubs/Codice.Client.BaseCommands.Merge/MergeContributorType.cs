@@ -6,6 +6,9 @@ namespace Codice.Client.BaseCommands.Merge
         Incoming,
         Outgoing,
         yours,
-        Update
+        Update,
+        Both,
+        OnlyDest,
+        OnlySource
     }
 }

@@ -95,6 +95,11 @@ namespace Codice.Client.Common
             return GetObjectSpec(spec, unityOrgResolver) as ShelveSpec;
         }
 
+        public ChangesetSpec GenChangesetSpec(bool bCheckSpec, string spec, IUnityOrgResolver unityOrgResolver)
+        {
+            return GetObjectSpec(spec, unityOrgResolver) as ChangesetSpec;
+        }
+
         public SpecGenerator()
         {
         }

@@ -64,6 +64,32 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void PlasticPollingShowsANewChangesetOfTheBranchAsIncomingChanges()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            PlasticNotification notification = new PlasticNotification();
+            PlasticGui.WorkspaceWindow.IncomingChangesUpdater updater = new PlasticGui.WorkspaceWindow.IncomingChangesUpdater(
+                mWk.Info, null, null, new PlasticGui.WorkspaceWindow.CheckIncomingChanges.CalculateIncomingChanges(),
+                notification);
+            Assert.Equal("Hide", notification.Shown);
+
+            mWk.CheckinFiles("a.txt=alpha 2");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+            updater.Update(DateTime.Now);
+
+            Assert.Equal(PlasticLocalization.GetString(
+                PlasticLocalization.Name.IncomingChangesAvailableSingular) + " Info ShowIncomingChanges",
+                notification.Shown);
+
+            mWk.Write("a.txt", "alpha changed here");
+            updater.Update(DateTime.Now);
+            Assert.Equal(PlasticLocalization.GetString(
+                PlasticLocalization.Name.IncomingChangesConflictsSingular) + " Warning ShowIncomingChanges",
+                notification.Shown);
+        }
+
+        [Fact]
         public void IncomingChangesTreeGroupsTheOutOfDateItemsByCategory()
         {
             long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
@@ -176,6 +202,24 @@ namespace PlasticGui.Tests
 
             void CheckIncomingChanges.IAutoRefreshIncomingChangesView.IfVisible(WorkspaceInfo wkInfo)
             {
+            }
+        }
+
+        class PlasticNotification : PlasticGui.WorkspaceWindow.CheckIncomingChanges.IUpdateIncomingChanges
+        {
+            internal string Shown;
+
+            void PlasticGui.WorkspaceWindow.CheckIncomingChanges.IUpdateIncomingChanges.Show(
+                WorkspaceInfo wkInfo, string infoText, string actionText, string tooltipText,
+                PlasticGui.WorkspaceWindow.CheckIncomingChanges.Severity severity,
+                PlasticGui.WorkspaceWindow.CheckIncomingChanges.Action action)
+            {
+                Shown = infoText + " " + severity + " " + action;
+            }
+
+            void PlasticGui.WorkspaceWindow.CheckIncomingChanges.IUpdateIncomingChanges.Hide(WorkspaceInfo wkInfo)
+            {
+                Shown = "Hide";
             }
         }
 

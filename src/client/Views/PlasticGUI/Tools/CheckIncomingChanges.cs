@@ -11,6 +11,8 @@ using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using Codice.CM.Common.Mount;
 using Codice.CM.WorkspaceServer.DataStore.IncomingChanges;
+using Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
+using StoreIncomingChanges = Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
 
 namespace PlasticGui.WorkspaceWindow
 {

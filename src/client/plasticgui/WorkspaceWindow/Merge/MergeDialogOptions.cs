@@ -1,4 +1,5 @@
 using Codice.Client.Commands;
+using Codice.Client.BaseCommands.Merge;
 using Codice.CM.Client.Differences.Merge;
 
 

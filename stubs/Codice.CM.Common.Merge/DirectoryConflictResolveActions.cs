@@ -1,0 +1,14 @@
+// Stand-in for DirectoryConflictResolveActions of the client core (Codice.CM.Common.Merge): how a directory conflict is solved.
+namespace Codice.CM.Common.Merge
+{
+    public enum DirectoryConflictResolveActions
+    {
+        None,
+        KeepSource,
+        KeepDestination,
+        Rename,
+        RenameOnDst,
+        KeepSrcChanges,
+        KeepDstChanges
+    }
+}
