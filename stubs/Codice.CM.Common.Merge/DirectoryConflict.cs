@@ -10,12 +10,17 @@ namespace Codice.CM.Common.Merge
 
         public void KeepSource()
         {
-            Solve(DirectoryConflictResolveActions.KeepSource, null);
+            Solve(DirectoryConflictResolveActions.KeepSrcChanges, null);
         }
 
         public void KeepDestination()
         {
-            Solve(DirectoryConflictResolveActions.KeepDestination, null);
+            Solve(DirectoryConflictResolveActions.KeepDstChanges, null);
+        }
+
+        public bool IsResolved()
+        {
+            return IsSolved;
         }
 
         public void SetAsUnsolved()
@@ -27,7 +32,7 @@ namespace Codice.CM.Common.Merge
 
         public bool HasDestinationResolution()
         {
-            return IsSolved && Resolution == DirectoryConflictResolveActions.Rename;
+            return IsSolved && Resolution == DirectoryConflictResolveActions.RenameOnDst;
         }
 
         public bool ResolutionChangesMergeResult()

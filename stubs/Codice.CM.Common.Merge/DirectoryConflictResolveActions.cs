@@ -4,11 +4,8 @@ namespace Codice.CM.Common.Merge
     public enum DirectoryConflictResolveActions
     {
         None,
-        KeepSource,
-        KeepDestination,
-        Rename,
-        RenameOnDst,
         KeepSrcChanges,
-        KeepDstChanges
+        KeepDstChanges,
+        RenameOnDst
     }
 }

@@ -16,7 +16,7 @@ namespace Codice.CM.Common.Merge
 
         public void RenameDestination(string newName)
         {
-            Solve(DirectoryConflictResolveActions.Rename, newName);
+            Solve(DirectoryConflictResolveActions.RenameOnDst, newName);
         }
     }
 }

@@ -12,6 +12,11 @@ namespace Codice.CM.Common.Merge
         CANTCALCULATEANCESTOR,
         INVALID,
         InvalidDestinationBranch,
-        NoBaseLayout
+        NoBaseLayout,
+        NO_CHANGES_INVOLVED,
+        CHANGES_ALREADY_SUBTRACTED,
+        CHANGES_ALREADY_CONNECTED,
+        NO_SRC_CHANGES_CONNECTED,
+        INVALID_INTERVAL
     }
 }

@@ -13,6 +13,45 @@ namespace Codice.CM.Common.Merge
         public List<DiffChanged> AddsToApply = new List<DiffChanged>();
         public List<Difference> DeletesToApply = new List<Difference>();
         public List<MergeConflict> DirectoryConflicts = new List<MergeConflict>();
+        public MergeConflictArray WritableXlinkConflicts = new MergeConflictArray();
+        public List<DiffMoved> MovesToApply = new List<DiffMoved>();
+        public List<Difference> FSProtectionsToApply = new List<Difference>();
+        public List<DiffChanged> DiscardedChangedsWarnings = new List<DiffChanged>();
+        public List<DiffMoved> DiscardedMovesWarnings = new List<DiffMoved>();
+        public List<DiffChanged> DiscardedDeletesWarnings = new List<DiffChanged>();
+        public List<DiffChanged> DiscardedAddsWarnings = new List<DiffChanged>();
+        public List<DiffChanged> DiscardedFSProtectionsWarnings = new List<DiffChanged>();
+        public List<DeleteDeleteWarning> DeleteDeleteWarnings = new List<DeleteDeleteWarning>();
+        public List<PathInConflictWarning> PathInConflicWarnings = new List<PathInConflictWarning>();
+
+        public List<MergeConflict> GetSolvedDirectoryConflicts()
+        {
+            return DirectoryConflicts.FindAll(conflict => conflict.IsSolved);
+        }
+
+        public List<MergeConflict> GetAllDirectoryConflicts()
+        {
+            return new List<MergeConflict>(DirectoryConflicts);
+        }
+
+        public MergeTreeResult Clone()
+        {
+            MergeTreeResult result = (MergeTreeResult)MemberwiseClone();
+            result.FileConflicts = new MergeConflictArray();
+            result.FileConflicts.AddRange(FileConflicts);
+            result.FilesModifiedOnSource = new MergeConflictArray();
+            result.FilesModifiedOnSource.AddRange(FilesModifiedOnSource);
+            result.AddsToApply = new List<DiffChanged>(AddsToApply);
+            result.DeletesToApply = new List<Difference>(DeletesToApply);
+            result.DirectoryConflicts = new List<MergeConflict>(DirectoryConflicts);
+            result.MovesToApply = new List<DiffMoved>(MovesToApply);
+            return result;
+        }
+
+        public bool HasConflicts()
+        {
+            return FileConflicts.Count > 0 || DirectoryConflicts.Count > 0;
+        }
 
         public List<MergeConflict> GetUnsolvedDirectoryConflicts()
         {

@@ -30,7 +30,14 @@ namespace Codice.CM.Common.Mount
             return path;
         }
 
-        public MountPoint Mount;
+        public MountPoint Mount = new MountPoint { Id = new MountPointId { IsWorkspaceRoot = true, IsRoot = true } };
+
+        public MountPointId Id
+        {
+            get { return Mount.Id; }
+        }
+
+        public string MountPath = "/";
 
         public bool IsRoot = true;
     }

@@ -6,6 +6,7 @@ namespace Codice.CM.Common
         public RepositoryInfo repInfo;
         public long srcCsetId;
         public long dstCsetId;
+        public long dstBrId;
         public long ancestorCsetId;
         public MergeType mergeType;
         public MergeOptions mergeOptions;

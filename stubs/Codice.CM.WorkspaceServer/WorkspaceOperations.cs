@@ -60,6 +60,7 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 tree, contents);
             WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
+            DataStore.Merge.PendingMergeLinks.Clear(wkInfo);
             return result;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the workspace server's operations handler (Codice.CM.WorkspaceServer): the merges pending in a
-// workspace (none are recorded: merges are not stood in), and no incoming-changes merge is ever left in progress.
+// workspace (PendingMergeLinks), and no incoming-changes merge is ever left in progress.
 using System;
 using System.Collections.Generic;
 
@@ -24,7 +24,13 @@ namespace Codice.CM.WorkspaceServer
 
         public IDictionary<MountPoint, IList<PendingMergeLink>> GetAllPendingMergeLinks(WorkspaceInfo wkInfo)
         {
-            return new Dictionary<MountPoint, IList<PendingMergeLink>>();
+            Dictionary<MountPoint, IList<PendingMergeLink>> result = new Dictionary<MountPoint, IList<PendingMergeLink>>();
+            List<PendingMergeLink> links = DataStore.Merge.PendingMergeLinks.Get(wkInfo);
+
+            if (links.Count > 0)
+                result.Add(new MountPoint { RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo) }, links);
+
+            return result;
         }
 
         public IDictionary<MountPoint, PendingMergeLink> GetInProgressMergeLinks(WorkspaceInfo wkInfo)

@@ -1,5 +1,6 @@
 // Stand-in for BuildMerge of the client core (Codice.Client.BaseCommands.Merge): the progress and the applier of
 // a merge into a workspace.
+using Codice.Client.Interfaces;
 using Codice.CM.Common;
 
 namespace Codice.Client.BaseCommands.Merge
@@ -9,6 +10,34 @@ namespace Codice.Client.BaseCommands.Merge
         public static StoreMergeProgress ProgressForIncomingChanges(WorkspaceInfo wkInfo)
         {
             return new StoreMergeProgress(wkInfo);
+        }
+
+        public static StoreMergeProgress ProgressForMerge(WorkspaceInfo wkInfo)
+        {
+            return new StoreMergeProgress(wkInfo);
+        }
+
+        public static StoreMergeProgress ProgressForShelve(WorkspaceInfo wkInfo)
+        {
+            return new StoreMergeProgress(wkInfo);
+        }
+
+        public static ApplyMerge ApplyMergeForRegularMergeWithMergeProgressAndProgressNotifier(
+            WorkspaceInfo wkInfo, StoreMergeProgress mergeProgress, IProgressNotifier notifier)
+        {
+            return new ApplyMerge(wkInfo, notifier);
+        }
+
+        public static ApplyMerge ApplyMergeForIncomingChangesWithMergeProgressAndProgressNotifier(
+            WorkspaceInfo wkInfo, StoreMergeProgress mergeProgress, IProgressNotifier notifier)
+        {
+            return new ApplyMerge(wkInfo, notifier);
+        }
+
+        public static ApplyMerge ApplyMergeForShelveWithMergeProgressAndProgressNotifier(
+            WorkspaceInfo wkInfo, StoreMergeProgress mergeProgress, IProgressNotifier notifier)
+        {
+            return new ApplyMerge(wkInfo, notifier);
         }
     }
 }

@@ -2,7 +2,8 @@
 // into a workspace. Items are compared by item id in the source's tree, the common ancestor's tree (the first
 // parent of the destination that is also a parent of the source, unless the source names it) and the workspace's
 // loaded tree: items changed only on the source are applied, files changed on both sides are file conflicts, and
-// clashes of adds, deletes and moves are directory conflicts.
+// clashes of adds, deletes and moves are directory conflicts. A source already merged (a pending merge link of the
+// workspace) leaves nothing to merge.
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands.Filters;
@@ -14,6 +15,7 @@ using Codice.CM.Common.Mount;
 using Codice.CM.Interfaces;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
+using Codice.CM.WorkspaceServer.DataStore.Merge;
 
 namespace Codice.Client.BaseCommands.Merge
 {
@@ -32,6 +34,9 @@ namespace Codice.Client.BaseCommands.Merge
             ICloakedRulesLoader cloakedRulesLoader)
         {
             MergeResult result = Calculate(wkInfo, mergeSource, cloakedRulesLoader);
+
+            if (result.ResultConflicts == null)
+                return result;
 
             foreach (DirectoryConflict conflict in result.ResultConflicts.DirectoryConflicts)
             {
@@ -100,8 +105,12 @@ namespace Codice.Client.BaseCommands.Merge
 
             MergeResult result = new MergeResult();
             result.AncestorCsetIds = new long[] { ancestorId };
-            result.ResultConflicts = new MergeTreeResult();
             result.ResultStatus = MergeResultStatus.OK;
+
+            if (wkInfo != null && PendingMergeLinks.Get(wkInfo).Exists(link => link.SourceChangesetId == source.srcCsetId))
+                return result;
+
+            result.ResultConflicts = new MergeTreeResult();
 
             Dictionary<long, KeyValuePair<string, RevisionInfo>> baseItems =
                 ByItem(repository.GetTree(ancestorId).GetRevisionsByPath());
@@ -143,8 +152,15 @@ namespace Codice.Client.BaseCommands.Merge
             Difference srcDiff = NewDiff(s, b);
             Difference dstDiff = NewDiff(d, b);
 
-            if (Same(s, d) || (s.Value == null && d.Value == null && b.Value != null))
+            if (Same(s, d))
                 return;
+
+            if (s.Value == null && d.Value == null)
+            {
+                result.DeleteDeleteWarnings.Add(new DeleteDeleteWarning {
+                    SrcDelete = (DiffChanged)srcDiff, DstDelete = (DiffChanged)dstDiff });
+                return;
+            }
 
             if (b.Value == null)
             {
@@ -167,6 +183,8 @@ namespace Codice.Client.BaseCommands.Merge
                 else if (s.Key != b.Key && dstTree.ContainsKey(s.Key))
                     result.DirectoryConflicts.Add(new EvilTwinConflict(srcDiff, NewDiff(
                         new KeyValuePair<string, RevisionInfo>(s.Key, dstTree[s.Key]), b)));
+                else if (s.Value.Id == b.Value.Id)
+                    result.MovesToApply.Add((DiffMoved)srcDiff);
                 else
                     result.FilesModifiedOnSource.Add(new FileConflict((DiffChanged)srcDiff, null, b.Value));
                 return;
@@ -248,6 +266,9 @@ namespace Codice.Client.BaseCommands.Merge
 
         static Difference NewDiff(KeyValuePair<string, RevisionInfo> item, KeyValuePair<string, RevisionInfo> baseItem)
         {
+            if (item.Value == null && baseItem.Value == null)
+                return null;
+
             Difference.DiffNodeStatus status = item.Value == null ? Difference.DiffNodeStatus.Removed :
                 baseItem.Value == null ? Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed;
 

@@ -1,4 +1,4 @@
-// Stand-in for GetMountPointForRep of the client core (Codice.Client.BaseCommands.Merge), which is not part of this project.
+// Stand-in for GetMountPointForRep of the client core (Codice.Client.BaseCommands.Merge), the mount point of a repository in a workspace (only its root here).
 using System;
 
 using Codice.CM.Common;
@@ -11,7 +11,7 @@ namespace Codice.Client.BaseCommands.Merge
     {
         public static MountPointWithPath Get(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string xlinkPath, IWorkspaceTreeHandler workspaceTreeHandler)
         {
-            throw new NotSupportedException("Get is not stood in");
+            return MountPointWithPath.BuildWorkspaceRootMountPoint(repInfo);
         }
     }
 }

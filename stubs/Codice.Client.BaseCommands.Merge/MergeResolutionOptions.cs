@@ -5,6 +5,16 @@ namespace Codice.Client.BaseCommands.Merge
     {
         public MergeResolutionOptions(string resolutionType, MergeContributorType contributor, bool bMergeForced, bool bKeepSource)
         {
+            Contributor = contributor;
         }
+
+        public MergeResolutionOptions(
+            string resolutionType, MergeContributorType contributor, string comparisonMethod,
+            string encoding, string resultEncoding, bool bMergeForced, bool bKeepSource)
+        {
+            Contributor = contributor;
+        }
+
+        public readonly MergeContributorType Contributor;
     }
 }

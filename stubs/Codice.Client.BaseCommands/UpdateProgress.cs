@@ -14,6 +14,9 @@ namespace Codice.Client.BaseCommands
         public long SizeToDownload;
         public long DownloadedSize;
         public string CurrentFile;
+        public long CurrentSize;
+        public long AppliedOperations;
+        public long OperationsToApply;
 
         public void SetTotals(long sizeToDownload, long filesToDownload, long directoriesToCreate)
         {

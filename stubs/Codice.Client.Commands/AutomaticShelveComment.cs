@@ -8,8 +8,9 @@ namespace Codice.Client.Commands
     {
         public const string Comment = "Shelve of the pending changes before a switch";
 
-        public static bool IsAutomaticShelve(RepObjectInfo repObject)
+        public static bool IsAutomaticShelve(ObjectInfo objectInfo)
         {
+            RepObjectInfo repObject = objectInfo as RepObjectInfo;
             return repObject != null && repObject.Comment == Comment;
         }
     }

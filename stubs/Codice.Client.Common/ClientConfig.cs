@@ -78,6 +78,13 @@ namespace Codice.Client.Common
             ConfigurationManager.ReloadFile(CLIENT_CONF);
         }
 
+        // A merge is let start with pending changes in the workspace with the MergeWithPendingChanges=true line of client.conf.
+        public bool MergeWithPendingChanges()
+        {
+            return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(
+                CLIENT_CONF, "MergeWithPendingChanges"), StringComparison.OrdinalIgnoreCase);
+        }
+
         public bool CheckFileContentForChanged()
         {
             return "true".Equals(Codice.Utils.ConfigurationManager.GetEntry(

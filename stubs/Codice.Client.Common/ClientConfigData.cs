@@ -20,6 +20,12 @@ namespace Codice.Client.Common
 
         public bool CheckFileContentForChanged;
 
+        // The stand-in server has no server-side merge: a merge-to with conflicts is refused.
+        public bool IsServerSideMergeEnabled()
+        {
+            return false;
+        }
+
         public void SetCheckFileContentForChanged(bool value)
         {
             CheckFileContentForChanged = value;

@@ -77,6 +77,14 @@ namespace Codice.Client.Common
                 GuiMessageResponseButton.Positive : GuiMessageResponseButton.Negative;
         }
 
+        // Asks the installed IGuiMessage with the positive button; yes is the primary answer.
+        public static GuiMessageResponseButton ShowQuestion(
+            string title, string message, string negativeButtonText, string positiveButtonText, string neutralButtonText)
+        {
+            return mGuiMessage.ShowQuestion(title, message, positiveButtonText) ?
+                GuiMessageResponseButton.Primary : GuiMessageResponseButton.Negative;
+        }
+
         public static bool ShowQuestionWithLearnMore(
             string title, string message, string positiveButtonText, string negativeButtonText,
             MultiLinkLabelData learnMoreLink)

@@ -63,6 +63,25 @@ namespace Codice.Client.Common
             return "repserver:" + server;
         }
 
+        // The spec of a branch, label, changeset or shelve (a changeset of negative id) of a repository.
+        public static string GetSpecFromRepObjectInfo(
+            RepositorySpec repSpec, ObjectInfo obj, WorkspaceInfo wkInfo, IUnityOrgResolver unityOrgResolver)
+        {
+            if (obj == null)
+                return null;
+
+            if (obj is BranchInfo)
+                return string.Format("br:{0}@{1}", ((BranchInfo)obj).Name, repSpec);
+
+            if (obj is MarkerInfo)
+                return string.Format("lb:{0}@{1}", ((MarkerInfo)obj).Name, repSpec);
+
+            long changesetId = ((ChangesetInfo)obj).ChangesetId;
+            return changesetId < 0 ?
+                string.Format("sh:{0}@{1}", -changesetId, repSpec) :
+                string.Format("cs:{0}@{1}", changesetId, repSpec);
+        }
+
         // "br:/main@repo@server", "lb:BL1@repo@server", "cs:12@repo@server", "sh:3@repo@server".
         public ObjectSpec GetObjectSpec(string spec, IUnityOrgResolver unityOrgResolver)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.Client.Commands.Merge;
 
 namespace PlasticGui.WorkspaceWindow.BranchExplorer

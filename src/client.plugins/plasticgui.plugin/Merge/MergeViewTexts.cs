@@ -1,4 +1,5 @@
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using PlasticGui;
 
 namespace PlasticGui.WorkspaceWindow.Merge

@@ -1,4 +1,5 @@
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Serialization;
 

@@ -11,6 +11,10 @@ namespace Codice.CM.Client.Gui
         public string Encoding = string.Empty;
         public string MergeResolutionType = "Forced";
         public bool CloseViewAndShowPendingChangesAfterMerge = true;
+        public bool CommitCalculateManuallyMoved;
+        public double AllowedChangesPerUnit;
+        public bool CommitMovedBinOnlySameExtension;
+        public bool CommitMovedTxtOnlySameExtension;
         public bool ErrorPendingChangesOnSwitch = true;
         public bool WarnMergeWithChangedItems;
     }

@@ -6,6 +6,7 @@ using Codice.CM.Common.Merge;
 using Codice.Client.BaseCommands.Merge;
 using Codice.Client.Commands.Merge;
 using PlasticGui.WorkspaceWindow.Diff;
+using Mount = Codice.CM.Common.Mount;
 
 namespace PlasticGui.WorkspaceWindow.Merge
 {

@@ -12,6 +12,7 @@ using Codice.Client.Common.Threading;
 using Codice.Client.Common.EventTracking;
 using Codice.Client.Common.FsNodeReaders;
 using Codice.Client.Commands;
+using Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
 using PlasticGui;
 using PlasticGui.Help;
 using PlasticGui.WorkspaceWindow.BranchExplorer;

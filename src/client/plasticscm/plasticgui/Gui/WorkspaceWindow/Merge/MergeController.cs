@@ -18,6 +18,7 @@ using Codice.Client.BaseCommands.Merge.MergeTo;
 using Codice.Client.Interfaces;
 using Codice.CM.Common;
 using Codice.CM.Common.Merge;
+using Codice.CM.Interfaces;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Serialization;
 using Codice.CM.Client.Differences.Merge;
@@ -25,6 +26,8 @@ using Codice.LogWrapper;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow.Merge;
+
+using ApplyWorkspaceLocalChanges = Codice.Client.BaseCommands.Merge.ApplyWorkspaceLocalChanges;
 
 namespace PlasticGui.WorkspaceWindow.Merge
 {
@@ -791,13 +794,13 @@ namespace PlasticGui.WorkspaceWindow.Merge
         {
             switch (resolveAction)
             {
-                case DirectoryConflictResolveActions.KeepSource:
+                case DirectoryConflictResolveActions.KeepSrcChanges:
                     KeepSource(conflict);
                     break;
-                case DirectoryConflictResolveActions.KeepDestination:
+                case DirectoryConflictResolveActions.KeepDstChanges:
                     KeepDestination(conflict);
                     break;
-                case DirectoryConflictResolveActions.Rename:
+                case DirectoryConflictResolveActions.RenameOnDst:
                     RenameDestination(conflict, newName);
                     break;
             }

@@ -1,0 +1,36 @@
+// Stand-in for ApplyWorkspaceLocalChanges of the client core (Codice.Client.BaseCommands.Merge): the local changes of
+// a workspace that a merge calculation takes into account (they stay on disk: the merge reads the files there).
+using System.Collections.Generic;
+
+using Codice.Client.Commands;
+using Codice.Client.Commands.Tree;
+using Codice.CM.Common;
+using Codice.CM.WorkspaceServer;
+
+namespace Codice.Client.BaseCommands.Merge
+{
+    public static class ApplyWorkspaceLocalChanges
+    {
+        public class ResultForFindMerge
+        {
+            public static readonly ResultForFindMerge Empty = new ResultForFindMerge();
+
+            public TreeChangedNode ChangedTree;
+            public List<ChangeInfo> AppliedChanges = new List<ChangeInfo>();
+        }
+
+        public static ResultForFindMerge ApplyInMemoryForFindMerge(WorkspaceInfo wkInfo, MovedMatchingOptions options)
+        {
+            ResultForFindMerge result = new ResultForFindMerge();
+            result.ChangedTree = WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);
+            result.AppliedChanges = WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted);
+            return result;
+        }
+
+        public static void ApplyForProcessMerge(
+            WorkspaceInfo wkInfo, List<ChangeInfo> localChanges, MovedMatchingOptions options, bool bIsShelve)
+        {
+        }
+    }
+}
