@@ -40,9 +40,5 @@ namespace Codice.CM.Common.Mount
         public string MountPath = "/";
 
         public bool IsRoot = true;
-
-        public MountPointId Id = new MountPointId();
-
-        public string MountPath = "/";
     }
 }
