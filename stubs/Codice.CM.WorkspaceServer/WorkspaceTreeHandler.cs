@@ -41,7 +41,7 @@ namespace Codice.CM.WorkspaceServer
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath)
         {
-            throw new NotSupportedException("GetLoadedChangeset is not stood in");
+            return WorkspaceContent.GetLoadedChangeset(wkInfo);
         }
 
         public WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo)
@@ -95,7 +95,7 @@ namespace Codice.CM.WorkspaceServer
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetChangesTree is not stood in");
+            return WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);
         }
 
         public MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path)
@@ -114,6 +114,23 @@ namespace Codice.CM.WorkspaceServer
             return Codice.CM.Server.RepositoryServer.Get().GetRepository(
                 mountPointWithPath.RepSpec.Server, mountPointWithPath.RepSpec.Name).FindBranch(
                     WorkspaceStore.GetBranchName(wkInfo));
+        }
+
+        // Only the workspace root is a mount point here.
+        public MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bUseCache)
+        {
+            return MountPointWithPath.BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
+        }
+
+        public bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId mountId, string cmPath, long itemId)
+        {
+            RevisionInfo revInfo;
+            return WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(cmPath, out revInfo) && revInfo.ItemId == itemId;
+        }
+
+        // Items are looked up in the loaded tree each time: there is no finder cache to drop.
+        public void InvalidateItemFinder(WorkspaceInfo wkInfo)
+        {
         }
     }
 }

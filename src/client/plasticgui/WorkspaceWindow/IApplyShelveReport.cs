@@ -6,6 +6,6 @@ namespace PlasticGui.WorkspaceWindow
 {
     public interface IApplyShelveReport
     {
-        void Show(WorkspaceInfo wkInfo, IList<ItemError> errors);
+        void Show(WorkspaceInfo wkInfo, List<ItemError> errors);
     }
 }
