@@ -19,7 +19,7 @@ namespace Codice.CM.WorkspaceServer
 
         public void UpdateCheckoutBranch(WorkspaceInfo wkInfo, BranchInfo branchInfo)
         {
-            throw new NotSupportedException("UpdateCheckoutBranch is not stood in");
+            WorkspaceStore.SetBranchName(wkInfo, branchInfo.Name);
         }
 
         public IDictionary<MountPoint, IList<PendingMergeLink>> GetAllPendingMergeLinks(WorkspaceInfo wkInfo)

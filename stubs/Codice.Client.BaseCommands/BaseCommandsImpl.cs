@@ -132,12 +132,24 @@ namespace Codice.Client.BaseCommands
 
         public string SwitchWorkspaceSelector(WorkspaceInfo wkInfo, SwitchToSelectorEntry[] entries)
         {
-            throw new NotSupportedException("SwitchWorkspaceSelector is not stood in");
+            SwitchToSelectorEntry entry = entries[entries.Length - 1];
+            string result = string.Format("repository \"{0}\"\n  path \"/\"\n", entry.RepInfo.GetRepSpec());
+
+            if (entry is SwitchToLabelSelectorEntry)
+                return result + string.Format("    label \"{0}\"\n", ((SwitchToLabelSelectorEntry)entry).LabelName);
+
+            result += string.Format("    br \"{0}\"", ((SwitchToBranchSelectorEntry)entry).BranchName);
+
+            if (entry is SwitchToChangesetSelectorEntry)
+                result += string.Format(" changeset \"{0}\"", ((SwitchToChangesetSelectorEntry)entry).Changeset);
+
+            return result + "\n";
         }
 
         public void SetSelector(WorkspaceInfo wkInfo, string selector, SetSelectorFlags flags)
         {
-            throw new NotSupportedException("SetSelector is not stood in");
+            WorkspaceStore.SetBranchName(wkInfo,
+                new WorkspaceSelectorHandler().GetSelectorFromText(selector, true).BranchName);
         }
 
         public ICheckinOperation CreateCheckInOperation()

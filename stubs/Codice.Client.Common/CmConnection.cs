@@ -79,7 +79,7 @@ namespace Codice.Client.Common
 
         public ISelectorHandler GetSelectorHandler()
         {
-            throw new NotSupportedException("GetSelectorHandler is not stood in");
+            return new Codice.CM.WorkspaceServer.WorkspaceSelectorHandler();
         }
 
         public IRepositoryHandler GetRepositoryHandler(string server)

@@ -90,6 +90,23 @@ namespace PlasticGui.Tests
             Assert.Equal(mTask.Name, mWk.Api.GetWorkingBranch(mWk.Info).Name);
         }
 
+        [Fact]
+        public void MovingThePendingChangesToABranchKeepsThemOnDisk()
+        {
+            mWk.Write("a.txt", "mine");
+            RepositoryInfo repInfo = mWk.Api.GetRepositoryInfo(mWk.RepSpec);
+
+            Assert.Equal(PendingChangesBeforeSwitchAction.Action.AskToContinue,
+                mWk.Api.GetPendingChangesActionBeforeSwitch(
+                    mWk.Info, new SwitchToBranchSelectorEntry(repInfo, "/main"), null));
+
+            mWk.Api.SwitchToBranch(mWk.Info, mRepository.GetBranch("/main"));
+
+            Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Equal("mine", mWk.Read("a.txt"));
+            Assert.Equal("new", mWk.Read("c.txt"));
+        }
+
         List<string> Switch(BranchInfo branch, Questioner questioner, GuiMessage.IGuiMessage guiMessage)
         {
             List<string> result = null;
