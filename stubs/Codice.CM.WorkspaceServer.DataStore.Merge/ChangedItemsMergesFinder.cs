@@ -1,5 +1,5 @@
 // Stand-in for the workspace server's finder of merged items (Codice.CM.WorkspaceServer.DataStore.Merge): the source
-// changesets of the merges pending in the workspace (the workspace records none yet: merges are not stood in).
+// changesets of the merges pending in the workspace (the operations handler's pending merge links).
 using System.Collections.Generic;
 
 using Codice.CM.Common;
