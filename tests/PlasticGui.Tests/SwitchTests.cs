@@ -107,6 +107,29 @@ namespace PlasticGui.Tests
             Assert.Equal("new", mWk.Read("c.txt"));
         }
 
+        [Fact]
+        public void GluonBranchCreatedFromAChangesetIsSwitchedTo()
+        {
+            PlasticGui.WorkspaceWindow.QueryViews.Branches.BranchCreationData data =
+                new PlasticGui.WorkspaceWindow.QueryViews.Branches.BranchCreationData(
+                    mWk.RepSpec, mTask, mFirst, " fix ", "from the first changeset", null, true);
+            data.Result = true;
+            List<string> updated = null;
+
+            CreateBranchOperation.CreateBranch(
+                mWk.Info, data, new GluonGui.ViewHost(), null, null, Fake<GuiMessage.IGuiMessage>.Create(),
+                Fake<IProgressControls>.Create(), Fake<IUpdateProgress>.Create(),
+                Fake<PlasticGui.Gluon.IUpdateReport>.Create(),
+                Fake<PlasticGui.Gluon.IWorkspaceStatusChangeListener>.Create(),
+                null, null, null, null, updatedItems => updated = updatedItems);
+
+            BranchInfo fix = mWk.Api.GetWorkingBranch(mWk.Info);
+            Assert.Equal("/main/task/fix", fix.Name);
+            Assert.Equal("from the first changeset", fix.Comment);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Contains(mWk.GetPath("c.txt"), updated);
+        }
+
         List<string> Switch(BranchInfo branch, Questioner questioner, GuiMessage.IGuiMessage guiMessage)
         {
             List<string> result = null;
