@@ -10,7 +10,8 @@ namespace Codice.CM.Common.Merge
             Changed,
             Removed,
             RelocatedFrom,
-            CHANGED
+            CHANGED,
+            ChangedDestination
         }
 
         public string Path;

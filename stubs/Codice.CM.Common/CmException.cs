@@ -8,7 +8,7 @@ namespace Codice.CM.Common
         {
         }
 
-        public CmException(string key, string arg)
+        public CmException(string key, object arg)
             : this(key, new object[] { arg })
         {
         }

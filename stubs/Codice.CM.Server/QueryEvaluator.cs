@@ -136,6 +136,8 @@ namespace Codice.CM.Server
                     return repObject => CompareText("false", op, value.ToLowerInvariant());
                 case "ignorehidden":
                     return repObject => true;
+                case "onlywithrevisions":
+                    return repObject => CompareText(HasRevisions(repObject) ? "t" : "f", op, value.ToLowerInvariant());
                 case "itemid":
                     long itemId = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(GetItemId(repObject), op, itemId);
@@ -143,6 +145,22 @@ namespace Codice.CM.Server
 
             throw new NotSupportedException(string.Format(
                 "the query field '{0}' is not stood in ({1})", field, mQuery));
+        }
+
+        // A changeset has revisions when its tree holds a revision it wrote.
+        bool HasRevisions(RepObjectInfo repObject)
+        {
+            ChangesetInfo changeset = repObject as ChangesetInfo;
+            if (changeset == null)
+                return false;
+
+            foreach (RevisionInfo revision in mRepository.GetTree(changeset.ChangesetId).GetRevisionsByPath().Values)
+            {
+                if (revision.Changeset == changeset.ChangesetId)
+                    return true;
+            }
+
+            return false;
         }
 
         static long GetItemId(RepObjectInfo repObject)

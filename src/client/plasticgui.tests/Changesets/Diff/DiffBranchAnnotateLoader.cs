@@ -24,7 +24,7 @@ namespace PlasticGui.Diff.Annotate
             string encoding)
         {
             mBrByMount.Add(mount, brId);
-            ComparisonMethod.TryGetTypeFromString(comparisongMethod, out mComparisonMethod);
+            ComparisonMethod.TryGetTypeFromString(comparisongMethod, ref mComparisonMethod);
             mEncoding = EncodingManager.GetEncodingFromType(encoding);
         }
 

@@ -23,7 +23,7 @@ namespace PlasticGui.Diff.Annotate
             string encoding)
         {
             mCsetByMount.Add(mount, csetId);
-            ComparisonMethod.TryGetTypeFromString(comparisongMethod, out mComparisonMethod);
+            ComparisonMethod.TryGetTypeFromString(comparisongMethod, ref mComparisonMethod);
             mEncoding = EncodingManager.GetEncodingFromType(encoding);
         }
 

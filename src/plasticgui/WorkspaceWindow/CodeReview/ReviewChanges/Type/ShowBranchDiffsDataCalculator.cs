@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.CM.Common;
-using Codice.CM.Common.Diff;
 using Codice.CM.Common.Mount;
 using PlasticGui.Diff;
 using PlasticGui.Diff.Annotate;

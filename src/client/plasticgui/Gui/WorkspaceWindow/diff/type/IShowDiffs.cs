@@ -1,0 +1,17 @@
+using System;
+
+using PlasticGui.Diff;
+
+namespace PlasticGui.WorkspaceWindow.Diff.Type
+{
+    public interface IShowDiffs
+    {
+        void ShowWaitingAnimation();
+        void HideWaitingAnimation();
+        void For(
+            ShowDiffsData showDiffsData,
+            DiffViewEntryDescriptor selectedItem,
+            bool selectItem,
+            Action afterUpdateDiffs);
+    }
+}
