@@ -3,5 +3,6 @@ namespace Codice.CM.Common
 {
     public class MovedCodeReviewEntry : DiffViewEntry
     {
+        public string MovedFromPath;
     }
 }

@@ -51,7 +51,7 @@ namespace Codice.CM.Common
 
         public bool EqualsToRepInfo(RepositoryInfo rootRepInfo)
         {
-            throw new NotSupportedException("EqualsToRepInfo is not stood in");
+            return Equals(rootRepInfo.GetRepSpec());
         }
     }
 }

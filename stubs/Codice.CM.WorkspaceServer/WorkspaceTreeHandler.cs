@@ -74,7 +74,17 @@ namespace Codice.CM.WorkspaceServer
 
         public WorkspaceTreeNode GetWorkspaceContentForItem(WorkspaceInfo wkInfo, MountPointWithPath mountPoint, long itemId)
         {
-            throw new NotSupportedException("GetWorkspaceContentForItem is not stood in");
+            foreach (RevisionInfo revInfo in WorkspaceContent.GetLoadedTree(wkInfo).Values)
+            {
+                if (revInfo.ItemId != itemId)
+                    continue;
+
+                WorkspaceTreeNode result = new WorkspaceTreeNode();
+                result.RevInfo = revInfo;
+                return result;
+            }
+
+            return null;
         }
 
         // A Gluon (partial) workspace has the plastic.gluon mark in its metadata folder.

@@ -364,15 +364,18 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("SwitchToLabel is not stood in");
         }
 
-        // The two revisions go to temp files (a revspec that is no revid: names a workspace file); the tool is the
-        // first diff tool of client.conf for the extension, or the built-in one.
+        // The two revisions go to temp files (a revspec that is no revid: names a workspace file); without a left
+        // revspec the left side is the previous revision (a workspace file's loaded revision, or the revision's
+        // parent). The tool is the first diff tool of client.conf for the extension, or the built-in one.
         public DiffInfo GetDiffInfo(string revspec1, string revspec2, string symbolicName1, string symbolicName2, string defaultPath1, string defaultPath2, string comparisonMethod, string encoding, string fileExtension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
             string extension = fileExtension ?? Path.GetExtension(defaultPath2);
 
             DiffInfo result = new DiffInfo();
-            result.Left = GetDiffRevisionData(revspec1, symbolicName1, defaultPath1 ?? defaultPath2, extension);
             result.Right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
+            result.Left = revspec1 != null ?
+                GetDiffRevisionData(revspec1, symbolicName1, defaultPath1 ?? defaultPath2, extension) :
+                GetPreviousDiffRevisionData(revspec2, symbolicName1, defaultPath2, extension);
             result.Type = SupportedImageDiffFormats.IsSupportedExtension(extension, null) ?
                 EnumRevisionType.Image : EnumRevisionType.Text;
             result.Tool = GetDiffTool(extension);
@@ -381,32 +384,79 @@ namespace Codice.Client.BaseCommands
 
         static DiffRevisionData GetDiffRevisionData(string revspec, string symbolicName, string defaultPath, string extension)
         {
-            DiffRevisionData result = new DiffRevisionData();
-            result.symbolicName = symbolicName;
-            result.fileExt = extension;
+            RepositoryData repository;
+            RevisionInfo revision = FindDiffRevision(revspec, out repository);
 
-            if (revspec != null && !revspec.StartsWith("revid:"))
+            if (revision != null)
+                return WriteDiffRevisionData(repository.GetContent(revision.Id), symbolicName, defaultPath, extension);
+
+            DiffRevisionData local = NewDiffRevisionData(symbolicName, extension);
+            local.file = revspec;
+            local.bLocal = true;
+            return local;
+        }
+
+        static DiffRevisionData GetPreviousDiffRevisionData(string revspec, string symbolicName, string defaultPath, string extension)
+        {
+            RepositoryData repository;
+            RevisionInfo revision = FindDiffRevision(revspec, out repository);
+
+            if (revision == null)
             {
-                result.file = revspec;
-                result.bLocal = true;
-                return result;
+                WorkspaceInfo wkInfo = WorkspaceStore.FindFromPath(revspec);
+                repository = WorkspaceContent.GetRepository(wkInfo);
+                WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
+                    WorkspaceContent.GetServerPath(wkInfo, revspec), out revision);
+            }
+            else
+            {
+                revision = revision.ParentId == -1 ? null : repository.GetRevision(revision.ParentId);
             }
 
+            return WriteDiffRevisionData(revision == null ? null : repository.GetContent(revision.Id),
+                symbolicName, defaultPath, extension);
+        }
+
+        // "revid:N@rep:R@repserver:S" or "rev:<workspace path>#cs:N"; null for a workspace file.
+        static RevisionInfo FindDiffRevision(string revspec, out RepositoryData repository)
+        {
+            repository = null;
+
+            if (revspec.StartsWith("revid:"))
+            {
+                string[] parts = revspec.Split('@');
+                repository = RepositoryServer.Get().GetRepository(
+                    parts[2].Substring("repserver:".Length), parts[1].Substring("rep:".Length));
+                return repository.GetRevision(long.Parse(parts[0].Substring("revid:".Length)));
+            }
+
+            if (!revspec.StartsWith("rev:"))
+                return null;
+
+            int changesetStart = revspec.LastIndexOf("#cs:");
+            string path = revspec.Substring("rev:".Length, changesetStart - "rev:".Length);
+            WorkspaceInfo wkInfo = WorkspaceStore.FindFromPath(path);
+            repository = WorkspaceContent.GetRepository(wkInfo);
+            return repository.GetTree(long.Parse(revspec.Substring(changesetStart + "#cs:".Length)))
+                .GetRevision(WorkspaceContent.GetServerPath(wkInfo, path));
+        }
+
+        static DiffRevisionData WriteDiffRevisionData(byte[] content, string symbolicName, string defaultPath, string extension)
+        {
+            DiffRevisionData result = NewDiffRevisionData(symbolicName, extension);
             string folder = Path.Combine(Path.GetTempPath(), "plastic-diff", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             result.file = Path.Combine(folder, Path.GetFileName(defaultPath));
-            result.IsEmptyRevision = revspec == null;
+            result.IsEmptyRevision = content == null;
+            File.WriteAllBytes(result.file, content ?? new byte[0]);
+            return result;
+        }
 
-            if (revspec == null)
-            {
-                File.WriteAllBytes(result.file, new byte[0]);
-                return result;
-            }
-
-            string[] parts = revspec.Split('@');
-            File.WriteAllBytes(result.file, RepositoryServer.Get().GetRepository(
-                parts[2].Substring("repserver:".Length), parts[1].Substring("rep:".Length)).GetContent(
-                    long.Parse(parts[0].Substring("revid:".Length))));
+        static DiffRevisionData NewDiffRevisionData(string symbolicName, string extension)
+        {
+            DiffRevisionData result = new DiffRevisionData();
+            result.symbolicName = symbolicName;
+            result.fileExt = extension;
             return result;
         }
 

@@ -5,8 +5,10 @@ using System.Text;
 
 using Codice.Client.Commands;
 using Codice.Client.Common;
+using Codice.Client.Common.GameUI;
 using Codice.CM.Common;
 using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using PlasticGui.Diff;
 using PlasticGui.WorkspaceWindow.Diff;
 using Xunit;
@@ -129,6 +131,44 @@ namespace PlasticGui.Tests
 
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.NoDiffToolDefined), error.Message);
             Assert.Empty(imageLauncher.CallsTo("LaunchDifferences"));
+        }
+
+        [Fact]
+        public void DiffWithPreviousOfAChangedWorkspaceFileComparesItWithItsLoadedRevision()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long loaded = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/logo.png", "v1" } });
+            WorkspaceContent.SetLoadedChangeset(mWkInfo, loaded);
+            string localPath = Path.Combine(mWkInfo.ClientPath, "logo.png");
+            File.WriteAllText(localPath, "v2");
+            RevisionInfo revision = repository.GetTree(loaded).GetRevisionsByPath()["/logo.png"];
+            CallRecorder imageLauncher;
+            DiffOperation.IImageDiffLauncher launcher =
+                CallRecorder.Create<DiffOperation.IImageDiffLauncher>(out imageLauncher);
+            imageLauncher.Answers["IsImageExtension"] = true;
+
+            DiffOperation.DiffWithPrevious(mWkInfo, mRepSpec, "/logo.png", localPath, revision.Id,
+                revision.ItemId, loaded, new RecordingProgressControls(), null, launcher);
+
+            DiffInfo diffInfo = (DiffInfo)Assert.Single(imageLauncher.CallsTo("LaunchDifferences"))[0];
+            Assert.Equal("v1", File.ReadAllText(diffInfo.Left.file));
+            Assert.Equal(localPath, diffInfo.Right.file);
+        }
+
+        [Fact]
+        public void GluonDiffWithPreviousOfADeletedFileTakesItsChangesetRevision()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "one" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "two" } });
+            ConfigurationTreeNode node = new ConfigurationTreeNode();
+            node.RevInfo = repository.GetTree(second).GetRevisionsByPath()["/a.txt"];
+
+            DiffInfo diffInfo = GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.DiffInfoBuilder
+                .GetSelectedDiffInfoForDiffWithPrevious(mWkInfo, node, Path.Combine(mWkInfo.ClientPath, "a.txt"));
+
+            Assert.Equal("one", File.ReadAllText(diffInfo.Left.file));
+            Assert.Equal("two", File.ReadAllText(diffInfo.Right.file));
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

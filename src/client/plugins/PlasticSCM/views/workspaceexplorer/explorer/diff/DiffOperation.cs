@@ -3,13 +3,11 @@ using System.IO;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Diff;
-using PlasticGui.WorkspaceWindow.PendingChanges.Diff;
 
 using Codice.CM.Common;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
-using Codice.Client.GameUI.UnityPackage;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {
