@@ -505,6 +505,7 @@ namespace Codice.Client.BaseCommands
 
             MountPointWithPath mount = new MountPointWithPath();
             mount.RepSpec = repInfo.GetRepSpec();
+            mount.Mount = MountPoint.BuildNotLoadedRootMountPoint(mount.RepSpec);
 
             List<ClientDiff> result = new List<ClientDiff>();
             foreach (KeyValuePair<string, RevisionInfo> dst in dstTree)

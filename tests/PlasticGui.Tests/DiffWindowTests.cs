@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
+using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
+using Codice.CM.Client.Differences;
 using Codice.CM.Common;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using PlasticGui.Diff;
+using PlasticGui.Diff.Semantic;
 using PlasticGui.WorkspaceWindow.Diff;
 using Xunit;
 
@@ -169,6 +172,33 @@ namespace PlasticGui.Tests
 
             Assert.Equal("one", File.ReadAllText(diffInfo.Left.file));
             Assert.Equal("two", File.ReadAllText(diffInfo.Right.file));
+        }
+
+        [Fact]
+        public void MethodMovedBetweenFilesOfAChangesetMakesARefactorGroup()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null },
+                { "/A.cs", "class A\n{\n    int Count(int x)\n    {\n        x = x * 2;\n        return x + 1;\n    }\n\n    void Run() { }\n}\n" },
+                { "/B.cs", "class B\n{\n    void Stop() { }\n}\n" } });
+            long second = Checkin(repository, new Dictionary<string, string> {
+                { "/A.cs", "class A\n{\n    void Run() { }\n}\n" },
+                { "/B.cs", "class B\n{\n    void Stop() { }\n\n    int Count(int x)\n    {\n        x = x * 2;\n        return x + 1;\n    }\n}\n" } });
+            List<ClientDiff> diffs = Plastic.API.GetChangesetsDifferences(
+                Plastic.API.GetRepositoryInfo(mRepSpec), first, second);
+            DiffViewDifferencesSet set = null;
+            new CalculateDiffViewDifferencesSet(mWkInfo, new BranchResolver()).ForClientDiffs(
+                diffs, null, false, false, (clientDiffs, result, fromToggle) => set = result);
+            ProgressStatus progress = new ProgressStatus();
+            SemanticDifferencesCalculator calculator = new SemanticDifferencesCalculator(set,
+                new DiffViewDataProvider(), CallRecorder.Create<IBigFileChecker>(out _), null, Encoding.UTF8, progress);
+
+            calculator.CalculateRefactorGroups();
+
+            Assert.Single(calculator.RefactorGroups);
+            Assert.NotNull(calculator.GetRefactorGroupMultiFileDiffs(set.Changed[0]));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.SemanticDifferencesCalculated),
+                progress.StatusMessage);
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

@@ -7,7 +7,7 @@ using Codice.CM.Client.Differences;
 using Codice.CM.Common;
 using Codice.CM.SemanticMerge;
 using Codice.CM.SemanticMerge.MultiFile;
-using Codice.CM.SemanticMerge.TextComparer;
+using static Codice.CM.SemanticMerge.TextComparer;
 using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Common.EventTracking;
