@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
 using Codice.CM.Common;
+using Codice.CM.Common.Tree;
+using Codice.CM.WorkspaceServer;
+using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
 using PlasticGui.WorkspaceWindow.Open;
 using PlasticGui.WorkspaceWindow.PendingChanges;
@@ -59,6 +62,25 @@ namespace PlasticGui.Tests
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemName), actions.FilterByName);
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemExtension),
                 actions.FilterByExtension);
+        }
+
+        [Fact]
+        public void CloakedFileOfABrowsedTreeOffersToUncloakIt()
+        {
+            mWk.Write("cloaked.conf", "*.txt");
+            RevisionInfo revision = WorkspaceContent.GetLoadedTree(mWk.Info)["/a.txt"];
+            SelectedBrowseRepositoryGroupInfo info = SelectedBrowseRepositoryGroupInfo.BuildFromSelection(
+                new List<BrowseRepositoryTreeNode> { new BrowseRepositoryTreeNode(
+                    new TreeNode("a.txt", revision), mWk.RepSpec, "a.txt", null) }, mWk.Info);
+
+            Assert.Equal(BrowseRepositoryMenuOperations.SaveAs | BrowseRepositoryMenuOperations.DiffWithPrevious |
+                BrowseRepositoryMenuOperations.ShowHistory, BrowseRepositoryMenuUpdater.GetAvailableMenuOperations(info));
+            FilterMenuActions actions = FilterMenuUpdater.GetMenuActions(info);
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.MenuRemoveFromCloakedList),
+                actions.CloakedTitle);
+            Assert.Equal("/a.txt", actions.FilterByFullPath);
+            Assert.Equal(OpenMenuOperations.Open | OpenMenuOperations.OpenWith | OpenMenuOperations.OpenWithCustom,
+                GetOpenMenuOperations.ForBrowseRepositoryView(info));
         }
 
         ChangeInfo GetChange(string relativePath)
