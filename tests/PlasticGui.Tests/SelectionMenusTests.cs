@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
 using Codice.CM.Common;
 using Codice.CM.Common.Tree;
 using Codice.CM.WorkspaceServer;
@@ -9,6 +10,8 @@ using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
 using PlasticGui.WorkspaceWindow.Open;
 using PlasticGui.WorkspaceWindow.PendingChanges;
+using PlasticGui.WorkspaceWindow.PendingChanges.Changelists;
+using GluonGui.WorkspaceWindow.Views.Checkin;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -62,6 +65,20 @@ namespace PlasticGui.Tests
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemName), actions.FilterByName);
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemExtension),
                 actions.FilterByExtension);
+        }
+
+        [Fact]
+        public void OnlyAPrivateFileSelectionCanBeDeleted()
+        {
+            SelectedChangesGroupInfo info = SelectedChangesGroupInfo.BuildFromChangeInfos(
+                mWk.Info.ClientPath, new List<ChangeInfo> { GetChange("new.cs") }, null);
+
+            Assert.Equal(PendingChangesMenuOperations.CopyFilePath | PendingChangesMenuOperations.SearchMatches |
+                PendingChangesMenuOperations.Delete, PendingChangesMenuUpdater.GetAvailableMenuOperations(info));
+            Assert.Equal(CheckinViewMenuOperations.CopyFilePath | CheckinViewMenuOperations.Delete,
+                CheckinViewMenuUpdater.GetAvailableMenuOperations(info));
+            Assert.Equal(ChangelistMenuOperations.None, ChangelistMenuUpdater.GetAvailableMenuOperations(
+                info, new List<ChangeListInfo>()));
         }
 
         [Fact]
