@@ -3,11 +3,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
+using Codice.Client.BaseCommands.Differences;
 using Codice.Client.Commands;
 using Codice.Client.Common;
+using Codice.Client.Common.GameUI;
+using Codice.CM.Client.Differences;
 using Codice.CM.Common;
 using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using PlasticGui.Diff;
+using PlasticGui.Diff.Semantic;
 using PlasticGui.WorkspaceWindow.Diff;
 using Xunit;
 
@@ -129,6 +134,71 @@ namespace PlasticGui.Tests
 
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.NoDiffToolDefined), error.Message);
             Assert.Empty(imageLauncher.CallsTo("LaunchDifferences"));
+        }
+
+        [Fact]
+        public void DiffWithPreviousOfAChangedWorkspaceFileComparesItWithItsLoadedRevision()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long loaded = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/logo.png", "v1" } });
+            WorkspaceContent.SetLoadedChangeset(mWkInfo, loaded);
+            string localPath = Path.Combine(mWkInfo.ClientPath, "logo.png");
+            File.WriteAllText(localPath, "v2");
+            RevisionInfo revision = repository.GetTree(loaded).GetRevisionsByPath()["/logo.png"];
+            CallRecorder imageLauncher;
+            DiffOperation.IImageDiffLauncher launcher =
+                CallRecorder.Create<DiffOperation.IImageDiffLauncher>(out imageLauncher);
+            imageLauncher.Answers["IsImageExtension"] = true;
+
+            DiffOperation.DiffWithPrevious(mWkInfo, mRepSpec, "/logo.png", localPath, revision.Id,
+                revision.ItemId, loaded, new RecordingProgressControls(), null, launcher);
+
+            DiffInfo diffInfo = (DiffInfo)Assert.Single(imageLauncher.CallsTo("LaunchDifferences"))[0];
+            Assert.Equal("v1", File.ReadAllText(diffInfo.Left.file));
+            Assert.Equal(localPath, diffInfo.Right.file);
+        }
+
+        [Fact]
+        public void GluonDiffWithPreviousOfADeletedFileTakesItsChangesetRevision()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "one" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "two" } });
+            ConfigurationTreeNode node = new ConfigurationTreeNode();
+            node.RevInfo = repository.GetTree(second).GetRevisionsByPath()["/a.txt"];
+
+            DiffInfo diffInfo = GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.DiffInfoBuilder
+                .GetSelectedDiffInfoForDiffWithPrevious(mWkInfo, node, Path.Combine(mWkInfo.ClientPath, "a.txt"));
+
+            Assert.Equal("one", File.ReadAllText(diffInfo.Left.file));
+            Assert.Equal("two", File.ReadAllText(diffInfo.Right.file));
+        }
+
+        [Fact]
+        public void MethodMovedBetweenFilesOfAChangesetMakesARefactorGroup()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null },
+                { "/A.cs", "class A\n{\n    int Count(int x)\n    {\n        x = x * 2;\n        return x + 1;\n    }\n\n    void Run() { }\n}\n" },
+                { "/B.cs", "class B\n{\n    void Stop() { }\n}\n" } });
+            long second = Checkin(repository, new Dictionary<string, string> {
+                { "/A.cs", "class A\n{\n    void Run() { }\n}\n" },
+                { "/B.cs", "class B\n{\n    void Stop() { }\n\n    int Count(int x)\n    {\n        x = x * 2;\n        return x + 1;\n    }\n}\n" } });
+            List<ClientDiff> diffs = Plastic.API.GetChangesetsDifferences(
+                Plastic.API.GetRepositoryInfo(mRepSpec), first, second);
+            DiffViewDifferencesSet set = null;
+            new CalculateDiffViewDifferencesSet(mWkInfo, new BranchResolver()).ForClientDiffs(
+                diffs, null, false, false, (clientDiffs, result, fromToggle) => set = result);
+            ProgressStatus progress = new ProgressStatus();
+            SemanticDifferencesCalculator calculator = new SemanticDifferencesCalculator(set,
+                new DiffViewDataProvider(), CallRecorder.Create<IBigFileChecker>(out _), null, Encoding.UTF8, progress);
+
+            calculator.CalculateRefactorGroups();
+
+            Assert.Single(calculator.RefactorGroups);
+            Assert.NotNull(calculator.GetRefactorGroupMultiFileDiffs(set.Changed[0]));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.SemanticDifferencesCalculated),
+                progress.StatusMessage);
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

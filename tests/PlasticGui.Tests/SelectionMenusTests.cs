@@ -2,10 +2,16 @@ using System;
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Commands;
 using Codice.CM.Common;
+using Codice.CM.Common.Tree;
+using Codice.CM.WorkspaceServer;
+using PlasticGui.WorkspaceWindow.BrowseRepository;
 using PlasticGui.WorkspaceWindow.Items;
 using PlasticGui.WorkspaceWindow.Open;
 using PlasticGui.WorkspaceWindow.PendingChanges;
+using PlasticGui.WorkspaceWindow.PendingChanges.Changelists;
+using GluonGui.WorkspaceWindow.Views.Checkin;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -59,6 +65,39 @@ namespace PlasticGui.Tests
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemName), actions.FilterByName);
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.UsingItemExtension),
                 actions.FilterByExtension);
+        }
+
+        [Fact]
+        public void OnlyAPrivateFileSelectionCanBeDeleted()
+        {
+            SelectedChangesGroupInfo info = SelectedChangesGroupInfo.BuildFromChangeInfos(
+                mWk.Info.ClientPath, new List<ChangeInfo> { GetChange("new.cs") }, null);
+
+            Assert.Equal(PendingChangesMenuOperations.CopyFilePath | PendingChangesMenuOperations.SearchMatches |
+                PendingChangesMenuOperations.Delete, PendingChangesMenuUpdater.GetAvailableMenuOperations(info));
+            Assert.Equal(CheckinViewMenuOperations.CopyFilePath | CheckinViewMenuOperations.Delete,
+                CheckinViewMenuUpdater.GetAvailableMenuOperations(info));
+            Assert.Equal(ChangelistMenuOperations.None, ChangelistMenuUpdater.GetAvailableMenuOperations(
+                info, new List<ChangeListInfo>()));
+        }
+
+        [Fact]
+        public void CloakedFileOfABrowsedTreeOffersToUncloakIt()
+        {
+            mWk.Write("cloaked.conf", "*.txt");
+            RevisionInfo revision = WorkspaceContent.GetLoadedTree(mWk.Info)["/a.txt"];
+            SelectedBrowseRepositoryGroupInfo info = SelectedBrowseRepositoryGroupInfo.BuildFromSelection(
+                new List<BrowseRepositoryTreeNode> { new BrowseRepositoryTreeNode(
+                    new TreeNode("a.txt", revision), mWk.RepSpec, "a.txt", null) }, mWk.Info);
+
+            Assert.Equal(BrowseRepositoryMenuOperations.SaveAs | BrowseRepositoryMenuOperations.DiffWithPrevious |
+                BrowseRepositoryMenuOperations.ShowHistory, BrowseRepositoryMenuUpdater.GetAvailableMenuOperations(info));
+            FilterMenuActions actions = FilterMenuUpdater.GetMenuActions(info);
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.MenuRemoveFromCloakedList),
+                actions.CloakedTitle);
+            Assert.Equal("/a.txt", actions.FilterByFullPath);
+            Assert.Equal(OpenMenuOperations.Open | OpenMenuOperations.OpenWith | OpenMenuOperations.OpenWithCustom,
+                GetOpenMenuOperations.ForBrowseRepositoryView(info));
         }
 
         ChangeInfo GetChange(string relativePath)
