@@ -22,6 +22,8 @@ namespace Codice.CM.Common.Mount
 
         public MountPoint Mount;
 
+        public MountPointId Id;
+
         public bool IsRoot = true;
     }
 }

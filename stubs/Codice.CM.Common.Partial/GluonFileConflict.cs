@@ -6,6 +6,7 @@ namespace Codice.CM.Common.Partial
     public class GluonFileConflict
     {
         public string CmPath;
+        public long ItemId;
         public Codice.CM.Common.Mount.MountPointWithPath Mount;
         public RevisionInfo Base;
         public RevisionInfo Source;

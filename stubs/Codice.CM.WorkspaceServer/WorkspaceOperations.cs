@@ -207,6 +207,102 @@ namespace Codice.CM.WorkspaceServer
             return new List<ErrorMessage>();
         }
 
+        // A Gluon (partial) check-in: the changes under the given paths go on top of the branch head, and the
+        // workspace loads the revisions it created item by item. An item the head changed since the workspace
+        // loaded it is a conflict (a file conflict when it is a changed file), unless its item id is skipped.
+        public static ChangesetInfo PartialCheckin(WorkspaceInfo wkInfo, IList<string> paths, string comment,
+            ICollection<long> skippedItemIds, Codice.Client.GameUI.Checkin.CheckinProgress progress)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            BranchInfo branch = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo));
+            Dictionary<string, RevisionInfo> head = repository.GetTree(branch.Changeset).GetRevisionsByPath();
+            Dictionary<string, RevisionInfo> loaded = WorkspaceContent.GetLoadedTree(wkInfo);
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            List<string> removed = new List<string>();
+            List<ChangeInfo> changes = GetChanges(wkInfo, paths);
+            Codice.CM.Common.Checkin.Partial.CheckinConflictsException conflicts =
+                new Codice.CM.Common.Checkin.Partial.CheckinConflictsException();
+            Codice.CM.Common.Mount.MountPointWithPath mount = Codice.CM.Common.Mount.MountPointWithPath
+                .BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
+            mount.Id = new Codice.CM.Common.Mount.MountPointId();
+
+            foreach (ChangeInfo change in changes)
+            {
+                string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
+                string oldServerPath = change.OldPath == null ?
+                    serverPath : WorkspaceContent.GetServerPath(wkInfo, change.OldPath);
+                RevisionInfo mine = loaded.ContainsKey(oldServerPath) ? loaded[oldServerPath] : null;
+                RevisionInfo theirs = head.ContainsKey(oldServerPath) ? head[oldServerPath] : null;
+
+                if ((mine == null) != (theirs == null) || (mine != null && mine.Id != theirs.Id))
+                {
+                    long itemId = (mine ?? theirs).ItemId;
+                    if (skippedItemIds.Contains(itemId))
+                        continue;
+
+                    Codice.CM.Common.Checkin.Partial.CheckinConflict conflict =
+                        new Codice.CM.Common.Checkin.Partial.CheckinConflict();
+                    conflict.ItemId = itemId;
+                    conflict.Mount = mount;
+                    conflict.CmPath = oldServerPath;
+                    conflicts.Conflicts.Add(conflict);
+
+                    if (change.ChangeTypes != ChangeTypes.Changed || mine == null || theirs == null)
+                        continue;
+
+                    Codice.CM.Common.Partial.GluonFileConflict fileConflict =
+                        new Codice.CM.Common.Partial.GluonFileConflict();
+                    fileConflict.CmPath = serverPath;
+                    fileConflict.ItemId = itemId;
+                    fileConflict.Mount = mount;
+                    fileConflict.Base = mine;
+                    fileConflict.Source = theirs;
+                    conflicts.FileConflicts.Add(fileConflict);
+                    continue;
+                }
+
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                {
+                    head.Remove(serverPath);
+                    removed.Add(serverPath);
+                    continue;
+                }
+
+                if (change.OldPath != null)
+                {
+                    head.Remove(oldServerPath);
+                    removed.Add(oldServerPath);
+                    head[serverPath] = change.RevInfo;
+                }
+
+                contents[serverPath] = File.ReadAllBytes(change.Path);
+                AddParents(head, contents, serverPath);
+                progress.SizeToUpload += contents[serverPath].Length;
+                progress.FilesToUpload++;
+            }
+
+            if (conflicts.Conflicts.Count > 0)
+                throw conflicts;
+
+            if (contents.Count == 0 && removed.Count == 0)
+                return null;
+
+            WorkspaceContent.RemoveMoves(wkInfo, GetPaths(changes));
+
+            ChangesetInfo result = repository.Checkin(
+                branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
+                head, contents);
+            progress.UploadedSize = progress.SizeToUpload;
+
+            foreach (string serverPath in removed)
+                WorkspaceContent.SetPartialRevision(wkInfo, serverPath, null);
+
+            foreach (string serverPath in contents.Keys)
+                WorkspaceContent.SetPartialRevision(wkInfo, serverPath, head[serverPath]);
+
+            return result;
+        }
+
         static List<ChangeInfo> GetChanges(WorkspaceInfo wkInfo, IList<string> paths)
         {
             List<ChangeInfo> result = new List<ChangeInfo>();

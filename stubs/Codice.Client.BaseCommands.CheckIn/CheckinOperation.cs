@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
+using Codice.CM.Common.Checkin.Partial;
 using Codice.Client.Commands;
 using Codice.Client.Commands.CheckIn;
 using Codice.Client.GameUI.Checkin;
@@ -17,6 +18,50 @@ namespace Codice.Client.BaseCommands.CheckIn
         }
 
         public CheckinOperation(WorkspaceInfo wkInfo, CheckinProgress progress, bool bKeepLock, bool bShelve)
+        {
+            mWkInfo = wkInfo;
+            mProgress = progress;
+            mbShelve = bShelve;
+        }
+
+        // A Gluon (partial) check-in, or shelve, of the changes under the given paths.
+        public CheckinTree Checkin(
+            string[] paths, string comment, List<string> localPathsToInclude,
+            IList<CheckinConflict> conflictingChangesToFilter, IUnityOrgResolver unityOrgResolver,
+            ref string logCheckinInIssueTrackerErrorMessage)
+        {
+            if (paths == null || paths.Length == 0)
+                return null;
+
+            CheckinTree result = new CheckinTree();
+            result.RepInfo = Codice.CM.WorkspaceServer.WorkspaceContent.GetRepository(mWkInfo).Info;
+
+            if (mbShelve)
+            {
+                Codice.CM.Server.ShelveData shelve = Codice.CM.WorkspaceServer.WorkspaceOperations.Shelve(
+                    mWkInfo, paths, comment);
+                if (shelve == null)
+                    return null;
+
+                result.CreatedChangesetId = shelve.Info.ChangesetId;
+                return result;
+            }
+
+            List<long> skippedItemIds = new List<long>();
+            if (conflictingChangesToFilter != null)
+                foreach (CheckinConflict conflict in conflictingChangesToFilter)
+                    skippedItemIds.Add(conflict.ItemId);
+
+            ChangesetInfo changeset = Codice.CM.WorkspaceServer.WorkspaceOperations.PartialCheckin(
+                mWkInfo, paths, comment, skippedItemIds, mProgress);
+            if (changeset == null)
+                return null;
+
+            result.CreatedChangesetId = changeset.ChangesetId;
+            return result;
+        }
+
+        public void UpdateCurrentUploadBlock()
         {
         }
 
@@ -55,5 +100,8 @@ namespace Codice.Client.BaseCommands.CheckIn
         }
 
         readonly CheckinStatus mStatus = new CheckinStatus();
+        readonly WorkspaceInfo mWkInfo;
+        readonly CheckinProgress mProgress;
+        readonly bool mbShelve;
     }
 }

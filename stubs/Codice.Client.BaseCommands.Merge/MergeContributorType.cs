@@ -6,6 +6,7 @@ namespace Codice.Client.BaseCommands.Merge
         Incoming,
         Outgoing,
         yours,
-        Update
+        Update,
+        Theirish
     }
 }

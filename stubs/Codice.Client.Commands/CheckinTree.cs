@@ -4,5 +4,6 @@ namespace Codice.Client.Commands
     public class CheckinTree
     {
         public long CreatedChangesetId;
+        public Codice.CM.Common.RepositoryInfo RepInfo;
     }
 }

@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.CM.Common;
+using Codice.CM.Common.Checkin.Partial;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using GluonGui.WorkspaceWindow.Views.Checkin.Operations;
 using GluonGui.WorkspaceWindow.Views.Shelves;
 using PlasticGui.WorkspaceWindow;
@@ -18,6 +23,7 @@ namespace PlasticGui.Tests
         public GluonCheckinTests()
         {
             mWk = new TestWorkspace();
+            mConflictsDialogView = CallRecorder.Create<CheckinUIOperation.ICheckinConflictsDialog>(out mConflictsDialog);
         }
 
         public void Dispose()
@@ -124,6 +130,102 @@ namespace PlasticGui.Tests
             Assert.Empty(report.CallsTo("ShowUpdateReport"));
         }
 
+        [Fact]
+        public void GluonCheckinCreatesAChangesetWithTheSelectedChangesOnly()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.Write("a.txt", "alpha changed");
+            mWk.Write("b.txt", "beta changed");
+
+            long created = Checkin(GetChanges().FindAll(c => c.Path.EndsWith("a.txt")), GluonGui.Dialog.Result.Ok);
+
+            Assert.Equal("alpha changed", GetContent(created, "/a.txt"));
+            Assert.Equal("beta", GetContent(created, "/b.txt"));
+            Assert.Equal("b.txt", Path.GetFileName(Assert.Single(GetChanges()).Path));
+            Assert.Empty(mConflictsDialog.Calls);
+        }
+
+        [Fact]
+        public void AFileChangedOnTheHeadTooIsMergedIntoTheWorkspaceBeforeItIsCheckedIn()
+        {
+            mWk.CheckinFiles("a.txt=one\ntwo\nthree\n");
+            CheckinOnHead("/a.txt", "ONE\ntwo\nthree\n");
+            mWk.Write("a.txt", "one\ntwo\nTHREE\n");
+
+            long created = Checkin(GetChanges(), GluonGui.Dialog.Result.Ok);
+
+            Assert.Equal(-1, created);
+            Assert.Equal(PlasticLocalization.Name.CheckinConflictsToMergeTitle,
+                Assert.Single(mConflictsDialog.CallsTo("Show"))[1]);
+            Assert.Equal("ONE\ntwo\nTHREE\n", mWk.Read("a.txt"));
+
+            created = Checkin(GetChanges(), GluonGui.Dialog.Result.Ok);
+            Assert.Equal("ONE\ntwo\nTHREE\n", GetContent(created, "/a.txt"));
+        }
+
+        [Fact]
+        public void AConflictTheUserAcceptsIsLeftOutOfTheCheckin()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            CheckinOnHead("/b.txt", "beta on head");
+            mWk.Write("a.txt", "alpha changed");
+            File.Delete(mWk.GetPath("b.txt"));
+
+            long created = Checkin(GetChanges(), GluonGui.Dialog.Result.Ok);
+
+            object[] show = Assert.Single(mConflictsDialog.CallsTo("Show"));
+            Assert.Equal(PlasticLocalization.Name.CheckinConflictsTitle, show[1]);
+            Assert.Equal("/b.txt", Assert.Single((IList<CheckinConflict>)show[0]).CmPath);
+            Assert.Equal("alpha changed", GetContent(created, "/a.txt"));
+            Assert.Equal("beta on head", GetContent(created, "/b.txt"));
+        }
+
+        [Fact]
+        public void ACancelledConflictCreatesNoChangeset()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            CheckinOnHead("/a.txt", "alpha on head");
+            File.Delete(mWk.GetPath("a.txt"));
+            long head = WorkspaceContent.GetRepository(mWk.Info).GetBranch(WorkspaceStore.GetBranchName(mWk.Info)).Changeset;
+
+            Assert.Equal(-1, Checkin(GetChanges(), GluonGui.Dialog.Result.Cancel));
+            Assert.Equal(head, WorkspaceContent.GetRepository(mWk.Info).GetBranch(WorkspaceStore.GetBranchName(mWk.Info)).Changeset);
+        }
+
+        long Checkin(List<ChangeInfo> changes, GluonGui.Dialog.Result conflictsAnswer)
+        {
+            mConflictsDialog.Calls.Clear();
+            mConflictsDialog.Answers["Show"] = conflictsAnswer;
+            CallRecorder messages;
+            long created = -1;
+
+            new CheckinUIOperation(mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                CallRecorder.Create<GuiMessage.IGuiMessage>(out messages), mConflictsDialogView,
+                Fake<GluonGui.WorkspaceWindow.Views.Checkin.Operations.DependenciesHandler.IDependenciesDialog>.Create(),
+                Fake<CheckinUIOperation.ICheckinView>.Create(), Fake<ICheckinProgress>.Create(), null, null)
+                .Checkin(changes, new List<ChangeInfo>(), "comment", false, false, null, null, null,
+                    (repSpec, changesetId) => created = changesetId);
+
+            Assert.Empty(messages.Calls);
+            return created;
+        }
+
+        void CheckinOnHead(string serverPath, string text)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(mWk.Info);
+            BranchInfo branch = repository.GetBranch(WorkspaceStore.GetBranchName(mWk.Info));
+            repository.Checkin(branch, "head", Environment.UserName,
+                repository.GetTree(branch.Changeset).GetRevisionsByPath(),
+                new Dictionary<string, byte[]> { { serverPath, Encoding.UTF8.GetBytes(text) } });
+        }
+
+        string GetContent(long changesetId, string serverPath)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(mWk.Info);
+            return Encoding.UTF8.GetString(repository.GetContent(
+                repository.GetTree(changesetId).GetRevisionsByPath()[serverPath].Id));
+        }
+
         List<ChangeInfo> GetChanges()
         {
             return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
@@ -131,5 +233,7 @@ namespace PlasticGui.Tests
         }
 
         readonly TestWorkspace mWk;
+        readonly CheckinUIOperation.ICheckinConflictsDialog mConflictsDialogView;
+        readonly CallRecorder mConflictsDialog;
     }
 }

@@ -17,9 +17,8 @@ using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.Config;
 using Codice.Client.Common;
 using Codice.Client.GameUI.Checkin;
-using Codice.Client.Common.GuiMessage;
-
-using BranchesStatus = PlasticGui.WorkspaceWindow.PendingChanges.BranchesStatus;
+using static Codice.Client.Common.GuiMessage;
+using ApplyLocalChanges = PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges;
 
 namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
 {
@@ -406,7 +405,7 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
                             mWkInfo.ClientPath, fileConflict.CmPath, Path.DirectorySeparatorChar);
 
                         if (!MergeGluonFileConflict.Merge(
-                                mWkInfo, MergeContributorType.Theirish,
+                                mWkInfo, Codice.Client.BaseCommands.Merge.MergeContributorType.Theirish,
                                 fileConflict, workspaceItem,
                                 fileTypeChecker, mXMergeLauncher))
                         {

@@ -1,4 +1,4 @@
-using Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
+using ProgressData = Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime.ProgressData;
 using Codice.Client.BaseCommands.CheckIn.Progress;
 using Codice.Client.GameUI.Checkin;
 using PlasticGui.WorkspaceWindow;

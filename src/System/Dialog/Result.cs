@@ -1,0 +1,8 @@
+namespace GluonGui.Dialog
+{
+    public enum Result
+    {
+        Ok,
+        Cancel
+    }
+}
