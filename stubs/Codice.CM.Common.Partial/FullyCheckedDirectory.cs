@@ -3,5 +3,6 @@ namespace Codice.CM.Common.Partial
 {
     public class FullyCheckedDirectory
     {
+        public string Path;
     }
 }

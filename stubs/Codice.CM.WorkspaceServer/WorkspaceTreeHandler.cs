@@ -95,7 +95,7 @@ namespace Codice.CM.WorkspaceServer
 
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetChangesTree is not stood in");
+            return Codice.Client.Commands.WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);
         }
 
         public MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path)

@@ -28,7 +28,7 @@ namespace Codice.Client.GameUI.Trees
 
         internal static ConfigurationTreeNode GetConfigurationTree(WorkspaceInfo wkInfo, string serverPath)
         {
-            Dictionary<string, RevisionInfo> tree = WorkspaceLoadedTree.Get(wkInfo);
+            Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
             return BuildNode(tree, serverPath, serverPath == "/" ?
                 wkInfo.Name : serverPath.Substring(serverPath.LastIndexOf('/') + 1), BuildRootMount());
         }

@@ -1,0 +1,7 @@
+namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer
+{
+    public interface IWorkspaceExplorerView
+    {
+        void ExitConfigurationMode();
+    }
+}
