@@ -24,7 +24,14 @@ namespace Codice.Client.Common.GameUI
 
         public RevisionInfo RevInfo;
 
-        public object Xlink;
+        public Codice.CM.Common.Tree.Xlink Xlink;
+
+        public bool IsUnresolvedXlink
+        {
+            get { return Codice.Client.Commands.Xlinks.ClientXlink.IsUnresolvedClientXlink(Xlink); }
+        }
+
+        public System.DateTime Timestamp;
 
         public List<ConfigurationTreeNode> Children;
 

@@ -13,6 +13,7 @@ namespace Codice.Client.Common.GameUI
             IsDirectory = fsNode.IsDir;
             ParentPath = parentPath;
             mFileSize = fsNode.Size;
+            Timestamp = fsNode.LastModifiedUtc;
         }
 
         public override long GetSize()

@@ -80,6 +80,19 @@ namespace PlasticGui.Tests
             Assert.False(GetNode("d.txt").IsLoaded);
         }
 
+        [Fact]
+        public void TheItemColumnTellsWhatApplyingWillDo()
+        {
+            ConfigurationTreeModel model = LoadModel();
+            model.Toggle(GetNode("b.txt"));
+            model.Toggle(GetNode("c.txt"));
+
+            string itemColumn = PlasticLocalization.GetString(PlasticLocalization.Name.ItemColumn);
+            Assert.Equal("a.txt", ConfigurationTreeInfoView.GetColumnText(GetNode("a.txt"), null, itemColumn));
+            Assert.Equal("b.txt (unload)", ConfigurationTreeInfoView.GetColumnText(GetNode("b.txt"), null, itemColumn));
+            Assert.Equal("c.txt (load)", ConfigurationTreeInfoView.GetColumnText(GetNode("c.txt"), null, itemColumn));
+        }
+
         ConfigurationTreeModel LoadModel()
         {
             ConfigurationTreeModel model = new ConfigurationTreeModel(mWk.Info, Fake<IProgressControls>.Create(),
