@@ -475,9 +475,19 @@ namespace Codice.Client.BaseCommands
                 "The item {0} is not in changeset {1}.", revSpec.itemId, revSpec.changesetNumber));
         }
 
+        // Moves the item on disk; a moved controlled file is recorded as moved in the workspace.
         public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)
         {
-            throw new NotSupportedException("Move is not stood in");
+            if (System.IO.Directory.Exists(source))
+            {
+                System.IO.Directory.Move(source, destination);
+                return;
+            }
+
+            System.IO.File.Move(source, destination);
+
+            if (WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, source)))
+                WorkspaceContent.AddMove(wkInfo, source, destination);
         }
 
         public void Delete(WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)

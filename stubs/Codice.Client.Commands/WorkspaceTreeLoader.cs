@@ -31,6 +31,14 @@ namespace Codice.Client.Commands
             return result;
         }
 
+        // Only the workspace root is a mount point here.
+        public static MountPoint GetMountPointFromPath(WorkspaceInfo wkInfo, string path)
+        {
+            MountPoint result = LocalTreeLoader.BuildRootMount();
+            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            return result;
+        }
+
         public static ConfigurationTreeNode GetRoot(WorkspaceInfo wkInfo)
         {
             return LocalTreeLoader.GetLocalConfigurationTree(wkInfo);

@@ -1,6 +1,5 @@
-// Stand-in for WorkspaceWatcherFsNodeReadersCache of the client core (Codice.Client.Common.FsNodeReaders), which is not part of this project.
-using System;
-
+// Stand-in for WorkspaceWatcherFsNodeReadersCache of the client core (Codice.Client.Common.FsNodeReaders): the file
+// system watchers of the workspaces. The stand-in watches no workspace, so items are read from disk.
 using Codice.CM.Common;
 
 namespace Codice.Client.Common.FsNodeReaders
@@ -9,12 +8,26 @@ namespace Codice.Client.Common.FsNodeReaders
     {
         public static WorkspaceWatcherFsNodeReadersCache Get()
         {
-            throw new NotSupportedException("Get is not stood in");
+            return mInstance;
         }
 
         public bool TryGetWorkspaceFsNodeReader(WorkspaceInfo wkInfo, out IWatcherFsReader watcherFsReader)
         {
-            throw new NotSupportedException("TryGetWorkspaceFsNodeReader is not stood in");
+            watcherFsReader = null;
+            return false;
         }
+
+        public bool IsWatcherEnabled(WorkspaceInfo wkInfo)
+        {
+            return false;
+        }
+
+        public FsReader.IFsNodeReader GetWorkspaceWatcherFsReader(
+            WorkspaceInfo wkInfo, BuildWorkspacekIsRelevantNewChange isRelevantNewChange)
+        {
+            return new CachedFsNodeReader();
+        }
+
+        static readonly WorkspaceWatcherFsNodeReadersCache mInstance = new WorkspaceWatcherFsNodeReadersCache();
     }
 }

@@ -9,6 +9,20 @@ namespace Codice.Client.Common
 {
     public class FsReader
     {
+        public interface IFsNodeReader
+        {
+            IReadOnlyList<FsNode> GetNodes(string path);
+        }
+
+        public FsReader()
+        {
+        }
+
+        public FsReader(IFsNodeReader fsNodeReader)
+        {
+            mFsNodeReader = fsNodeReader;
+        }
+
         public FsNode GetFsNodeFromPath(string path)
         {
             FileSystemInfo info = Directory.Exists(path) ?
@@ -25,6 +39,9 @@ namespace Codice.Client.Common
 
         public IReadOnlyList<FsNode> GetNodes(string path)
         {
+            if (mFsNodeReader != null)
+                return mFsNodeReader.GetNodes(path);
+
             List<FsNode> result = new List<FsNode>();
 
             if (!Directory.Exists(path))
@@ -50,5 +67,7 @@ namespace Codice.Client.Common
 
             return result;
         }
+
+        readonly IFsNodeReader mFsNodeReader;
     }
 }

@@ -3,6 +3,14 @@ namespace Codice.Client.Common
 {
     public static class WorkspacePath
     {
+        // The directory of a workspace item, and the item's name.
+        public static string GetWorkspaceItemDirectory(string path, string wkPath, out string itemName)
+        {
+            string trimmed = System.IO.Path.TrimEndingDirectorySeparator(path);
+            itemName = System.IO.Path.GetFileName(trimmed);
+            return System.IO.Path.GetDirectoryName(trimmed);
+        }
+
         public static string GetParentDirectory(string path, char directorySeparatorChar)
         {
             string trimmed = path.TrimEnd(directorySeparatorChar);

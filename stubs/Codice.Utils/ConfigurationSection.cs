@@ -45,6 +45,18 @@ namespace Codice.Utils
                 result : defaultValue;
         }
 
+        public double GetDouble(string key, double defaultValue)
+        {
+            double result;
+            return double.TryParse(GetString(key), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ?
+                result : defaultValue;
+        }
+
+        public void SetDouble(string key, double value)
+        {
+            SetString(key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
         public void SetString(string key, string value)
         {
             if (value == null)

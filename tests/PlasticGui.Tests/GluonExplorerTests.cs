@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Common.GameUI;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
+using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations;
+using PlasticGui.WorkspaceWindow.PendingChanges;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    [Collection("ConfigFolder")]
+    public class GluonExplorerTests : IDisposable
+    {
+        public GluonExplorerTests()
+        {
+            mWk = new TestWorkspace();
+            mWk.CheckinFiles("a.txt=alpha");
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void TheExplorerModelListsTheLoadedAndPrivateItemsOfTheWorkspace()
+        {
+            mWk.Write("new.txt", "private");
+            CallRecorder tree;
+            ExplorerTreeModel model = NewModel(false, out tree);
+
+            Assert.Single(tree.CallsTo("FillRoot"));
+            Assert.Equal("alpha", Read(model.GetChild(mWk.Info.ClientPath, "a.txt")));
+            Assert.IsType<PrivateConfigurationTreeNode>(model.GetChild(mWk.Info.ClientPath, "new.txt"));
+        }
+
+        [Fact]
+        public void HiddenPrivateItemsAreLeftOutOfTheExplorer()
+        {
+            mWk.Write("new.txt", "private");
+            CallRecorder tree;
+            ExplorerTreeModel model = NewModel(true, out tree);
+
+            Assert.NotNull(model.GetChild(mWk.Info.ClientPath, "a.txt"));
+            Assert.Null(model.GetChild(mWk.Info.ClientPath, "new.txt"));
+        }
+
+        [Fact]
+        public void PastingCutItemsMovesThemIntoTheDirectory()
+        {
+            Directory.CreateDirectory(mWk.GetPath("dest"));
+            MoveOperation.Cut(new List<string> { mWk.GetPath("a.txt") });
+            CallRecorder treeView;
+
+            MoveOperation.Paste(mWk.Info, new GluonGui.ViewHost(),
+                CallRecorder.Create<IExplorerTreeRefreshableView>(out treeView), Fake<IProgressControls>.Create(),
+                mWk.GetPath("dest"), null, null, null, null, null);
+
+            Assert.Equal("alpha", mWk.Read("dest/a.txt"));
+            Assert.False(File.Exists(mWk.GetPath("a.txt")));
+            Assert.False(MoveOperation.HasCutItems);
+            Assert.Equal(new List<string> { mWk.GetPath("dest/a.txt") },
+                Assert.Single(treeView.CallsTo("RefreshAndSelect"))[0]);
+            Assert.Equal("dest/a.txt MovedChanged from a.txt", mWk.Describe(Assert.Single(GetChanges())));
+        }
+
+        [Fact]
+        public void ExplorerSettingsAreKeptForEachWorkspace()
+        {
+            Guid otherWorkspace = Guid.NewGuid();
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings.SaveExpandedPaths(
+                "gluon.conf", mWk.Info.Id, new List<string> { mWk.GetPath("dest"), mWk.GetPath("src") });
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings.SaveScrollYPosition(
+                "gluon.conf", mWk.Info.Id, 12.5);
+
+            Assert.Equal(new List<string> { mWk.GetPath("dest"), mWk.GetPath("src") },
+                GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings.GetExpandedPaths(
+                    "gluon.conf", mWk.Info.Id));
+            Assert.Equal(12.5, GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings
+                .GetScrollYPosition("gluon.conf", mWk.Info.Id));
+            Assert.Equal(0, GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings
+                .GetScrollYPosition("gluon.conf", otherWorkspace));
+        }
+
+        ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)
+        {
+            ExplorerTreeModel model = new ExplorerTreeModel(mWk.RepSpec, mWk.Info, Fake<IProgressControls>.Create(),
+                CallRecorder.Create<ExplorerTreeModel.IExplorerTree>(out tree), null, bArePrivateItemsHidden, false);
+            model.Refresh(false, null, null, null);
+            return model;
+        }
+
+        string Read(ConfigurationTreeNode node)
+        {
+            return System.Text.Encoding.UTF8.GetString(
+                Codice.CM.WorkspaceServer.WorkspaceContent.GetRepository(mWk.Info).GetContent(node.RevInfo.Id));
+        }
+
+        List<ChangeInfo> GetChanges()
+        {
+            return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
+        readonly TestWorkspace mWk;
+    }
+}
