@@ -6,6 +6,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Common.GameUI;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
@@ -83,6 +84,45 @@ namespace PlasticGui.Tests
                 .GetScrollYPosition("gluon.conf", mWk.Info.Id));
             Assert.Equal(0, GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.WorkspaceExplorerSettings
                 .GetScrollYPosition("gluon.conf", otherWorkspace));
+        }
+
+        [Fact]
+        public void IgnoringByExtensionWritesOneRuleForTheSelectedFiles()
+        {
+            CallRecorder dialog;
+            AddFilesFilterPatternsOperation.IConfirmFilterDialog dialogView =
+                CallRecorder.Create<AddFilesFilterPatternsOperation.IConfirmFilterDialog>(out dialog);
+            dialog.Answers["Confirm"] = true;
+            dialog.Answers["GetRules"] = new[] { "*.log" };
+            IPendingChangesUpdater updater = Fake<IPendingChangesUpdater>.Create();
+
+            AddFilesFilterPatternsOperation.Run(new GluonGui.ViewHost(),
+                new List<string> { mWk.GetPath("build.log"), mWk.GetPath("out/test.log") }, FilterTypes.Ignored,
+                PlasticGui.WorkspaceWindow.Items.FilterActions.ByExtension,
+                PlasticGui.WorkspaceWindow.Items.FilterOperationType.Add, mWk.Info, dialogView, updater);
+
+            Assert.Equal(new[] { "*.log" }, (string[])Assert.Single(dialog.CallsTo("Confirm"))[0]);
+            Assert.Equal(new[] { "*.log" }, File.ReadAllLines(mWk.GetPath("ignore.conf")));
+            Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
+        }
+
+        [Fact]
+        public void RemovingAPathFromTheIgnoredListKeepsTheOtherRules()
+        {
+            File.WriteAllLines(mWk.GetPath("ignore.conf"), new[] { "/build.log", "*.tmp" });
+            CallRecorder dialog;
+            AddFilesFilterPatternsOperation.IConfirmFilterDialog dialogView =
+                CallRecorder.Create<AddFilesFilterPatternsOperation.IConfirmFilterDialog>(out dialog);
+            dialog.Answers["Confirm"] = true;
+            dialog.Answers["GetRules"] = new[] { "/build.log" };
+
+            AddFilesFilterPatternsOperation.Run(new GluonGui.ViewHost(),
+                new List<string> { mWk.GetPath("build.log") }, FilterTypes.Ignored,
+                PlasticGui.WorkspaceWindow.Items.FilterActions.ByFullPath,
+                PlasticGui.WorkspaceWindow.Items.FilterOperationType.Remove, mWk.Info, dialogView, null);
+
+            Assert.Equal(new[] { "/build.log" }, (string[])Assert.Single(dialog.CallsTo("Confirm"))[0]);
+            Assert.Equal(new[] { "*.tmp" }, File.ReadAllLines(mWk.GetPath("ignore.conf")));
         }
 
         ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)

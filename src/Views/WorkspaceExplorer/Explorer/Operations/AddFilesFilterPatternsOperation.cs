@@ -7,6 +7,7 @@ using Codice.Client.Common;
 using Codice.CM.Common;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.Items;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
 {
@@ -34,12 +35,12 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             if (!confirmFilterDialog.Confirm(rules))
                 return;
 
-            if (operation == FilterOperationType.Adding)
+            if (operation == FilterOperationType.Add)
             {
                 FilterWriter.AddPatterns(
                     confirmFilterDialog.GetRules(),
                     type,
-                    FilterMode.Ignored,
+                    FilterMode.CurrentWorkspace,
                     wkInfo);
             }
             else //remove from ignored
@@ -47,7 +48,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
                 FilterWriter.RemovePatterns(
                     confirmFilterDialog.GetRules(),
                     type,
-                    FilterMode.Ignored,
+                    FilterMode.CurrentWorkspace,
                     wkInfo);
             }
 

@@ -1,0 +1,9 @@
+namespace PlasticGui.WorkspaceWindow.Items
+{
+    public enum FilterActions
+    {
+        ByName,
+        ByExtension,
+        ByFullPath
+    }
+}
