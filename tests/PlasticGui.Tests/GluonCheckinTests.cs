@@ -192,7 +192,22 @@ namespace PlasticGui.Tests
             Assert.Equal(head, WorkspaceContent.GetRepository(mWk.Info).GetBranch(WorkspaceStore.GetBranchName(mWk.Info)).Changeset);
         }
 
-        long Checkin(List<ChangeInfo> changes, GluonGui.Dialog.Result conflictsAnswer)
+        [Fact]
+        public void AGluonShelveKeepsTheSelectedChangesAndUndoesThemWhenConfiguredSo()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            mWk.Write("a.txt", "alpha shelved");
+            PlasticGuiConfig.Get().Configuration.ShelvingUndoBehavior = UndoShelveBehavior.UndoChanges;
+
+            long shelve = Checkin(GetChanges(), GluonGui.Dialog.Result.Ok, true);
+
+            Assert.True(shelve < 0);
+            Assert.Equal("alpha shelved", Encoding.UTF8.GetString(
+                WorkspaceContent.GetRepository(mWk.Info).GetShelve(shelve).Contents["/a.txt"]));
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+        }
+
+        long Checkin(List<ChangeInfo> changes, GluonGui.Dialog.Result conflictsAnswer, bool bShelve = false)
         {
             mConflictsDialog.Calls.Clear();
             mConflictsDialog.Answers["Show"] = conflictsAnswer;
@@ -203,7 +218,7 @@ namespace PlasticGui.Tests
                 CallRecorder.Create<GuiMessage.IGuiMessage>(out messages), mConflictsDialogView,
                 Fake<GluonGui.WorkspaceWindow.Views.Checkin.Operations.DependenciesHandler.IDependenciesDialog>.Create(),
                 Fake<CheckinUIOperation.ICheckinView>.Create(), Fake<ICheckinProgress>.Create(), null, null)
-                .Checkin(changes, new List<ChangeInfo>(), "comment", false, false, null, null, null,
+                .Checkin(changes, new List<ChangeInfo>(), "comment", false, bShelve, null, null, null,
                     (repSpec, changesetId) => created = changesetId);
 
             Assert.Empty(messages.Calls);
