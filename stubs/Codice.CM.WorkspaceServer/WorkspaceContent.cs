@@ -91,6 +91,7 @@ namespace Codice.CM.WorkspaceServer
             List<ChangeInfo> result = new List<ChangeInfo>();
             List<ChangeInfo> deleted = new List<ChangeInfo>();
             List<ChangeInfo> privates = new List<ChangeInfo>();
+            HashSet<string> added = new HashSet<string>(ReadLines(wkInfo, ADDED_FILE));
 
             foreach (KeyValuePair<string, RevisionInfo> item in tree)
             {
@@ -115,7 +116,8 @@ namespace Codice.CM.WorkspaceServer
                 if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
                     continue;
 
-                privates.Add(NewChange(file, ChangeTypes.Private, null));
+                privates.Add(NewChange(file, added.Contains(GetServerPath(wkInfo, file)) ?
+                    ChangeTypes.Added : ChangeTypes.Private, null));
             }
 
             result.AddRange(MatchRecordedMoves(wkInfo, deleted, privates));
@@ -190,6 +192,22 @@ namespace Codice.CM.WorkspaceServer
             List<string> lines = ReadMoves(wkInfo);
             lines.Add(GetServerPath(wkInfo, oldPath) + "\t" + GetServerPath(wkInfo, newPath));
             File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+        }
+
+        // A private file added to version control: kept until checked in or undone.
+        public static void AddAdded(WorkspaceInfo wkInfo, string path)
+        {
+            List<string> lines = ReadLines(wkInfo, ADDED_FILE);
+            if (!lines.Contains(GetServerPath(wkInfo, path)))
+                lines.Add(GetServerPath(wkInfo, path));
+            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), lines);
+        }
+
+        public static void RemoveAdded(WorkspaceInfo wkInfo, ICollection<string> paths)
+        {
+            List<string> lines = ReadLines(wkInfo, ADDED_FILE);
+            lines.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), lines);
         }
 
         public static void RemoveMoves(WorkspaceInfo wkInfo, ICollection<string> paths)
@@ -276,6 +294,7 @@ namespace Codice.CM.WorkspaceServer
 
         const string CHANGESET_FILE = "plastic.changeset";
         const string MOVES_FILE = "plastic.moves";
+        const string ADDED_FILE = "plastic.added";
         const string PARTIAL_FILE = "plastic.partial";
     }
 }

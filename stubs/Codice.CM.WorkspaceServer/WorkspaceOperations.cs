@@ -55,6 +55,7 @@ namespace Codice.CM.WorkspaceServer
                 return null;
 
             WorkspaceContent.RemoveMoves(wkInfo, GetPaths(GetChanges(wkInfo, paths)));
+            WorkspaceContent.RemoveAdded(wkInfo, GetPaths(GetChanges(wkInfo, paths)));
 
             ChangesetInfo result = repository.Checkin(
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
@@ -68,10 +69,11 @@ namespace Codice.CM.WorkspaceServer
             RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
             List<ChangeInfo> changes = GetChanges(wkInfo, paths);
             WorkspaceContent.RemoveMoves(wkInfo, GetPaths(changes));
+            WorkspaceContent.RemoveAdded(wkInfo, GetPaths(changes));
 
             foreach (ChangeInfo change in changes)
             {
-                if (change.ChangeTypes == ChangeTypes.Private)
+                if (change.ChangeTypes == ChangeTypes.Private || change.ChangeTypes == ChangeTypes.Added)
                     continue;
 
                 string target = change.OldPath ?? change.Path;
@@ -288,6 +290,7 @@ namespace Codice.CM.WorkspaceServer
                 return null;
 
             WorkspaceContent.RemoveMoves(wkInfo, GetPaths(changes));
+            WorkspaceContent.RemoveAdded(wkInfo, GetPaths(changes));
 
             ChangesetInfo result = repository.Checkin(
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),

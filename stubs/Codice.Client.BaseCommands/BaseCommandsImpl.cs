@@ -145,9 +145,28 @@ namespace Codice.Client.BaseCommands
             return new Codice.Client.BaseCommands.CheckIn.CheckinOperation();
         }
 
+        // Adds private files (and, recursively, the private files under a directory) to version control.
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
         {
-            throw new NotSupportedException("Add is not stood in");
+            checkouts = new List<string>();
+
+            foreach (string path in paths)
+            {
+                if (System.IO.Directory.Exists(path) && !options.Recurse)
+                    continue;
+
+                string[] files = System.IO.Directory.Exists(path) ?
+                    System.IO.Directory.GetFiles(path, "*", System.IO.SearchOption.AllDirectories) : new[] { path };
+
+                foreach (string file in files)
+                {
+                    if (!WorkspaceContent.IsMetadata(wkInfo, file) &&
+                        !WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, file)))
+                        WorkspaceContent.AddAdded(wkInfo, file);
+                }
+            }
+
+            return new WkAddResult();
         }
 
         // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock

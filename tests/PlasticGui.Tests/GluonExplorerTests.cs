@@ -125,6 +125,24 @@ namespace PlasticGui.Tests
             Assert.Equal(new[] { "*.tmp" }, File.ReadAllLines(mWk.GetPath("ignore.conf")));
         }
 
+        [Fact]
+        public void AddingADirectoryAddsThePrivateFilesUnderIt()
+        {
+            Directory.CreateDirectory(mWk.GetPath("src"));
+            mWk.Write("src/b.txt", "beta");
+            mWk.Write("c.txt", "gamma");
+            CallRecorder messages;
+            bool bEnded = false;
+
+            AddOperation.Add(mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                CallRecorder.Create<Codice.Client.Common.GuiMessage.IGuiMessage>(out messages),
+                new[] { mWk.GetPath("src") }, true, null, null, () => bEnded = true);
+
+            Assert.True(bEnded);
+            Assert.Empty(messages.Calls);
+            Assert.Equal(new List<string> { "c.txt Private", "src/b.txt Added" }, GetChanges().ConvertAll(mWk.Describe));
+        }
+
         ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)
         {
             ExplorerTreeModel model = new ExplorerTreeModel(mWk.RepSpec, mWk.Info, Fake<IProgressControls>.Create(),

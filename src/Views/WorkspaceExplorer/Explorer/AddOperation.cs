@@ -4,7 +4,8 @@ using PlasticGui;
 using Codice.CM.Common;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
+using Plastic = PlasticGui.Plastic;
 using Codice.Client.Common.Threading;
 using PlasticGui.WorkspaceWindow;
 
