@@ -8,6 +8,7 @@ using GluonGui.Dialog;
 using PlasticGui;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
+using Codice.Client.Commands.CheckIn;
 using Codice.CM.Common;
 using Codice.CM.Common.Checkin.Partial;
 using Codice.CM.Common.Partial;

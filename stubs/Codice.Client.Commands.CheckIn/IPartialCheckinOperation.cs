@@ -1,11 +1,10 @@
-// Stand-in for IPartialCheckinOperation of the client core (Codice.Client.GameUI.Checkin): a Gluon check-in or shelve.
+// Stand-in for IPartialCheckinOperation of the client core (Codice.Client.Commands.CheckIn), which is not part of this project.
 using System.Collections.Generic;
 
-using Codice.Client.Commands;
 using Codice.CM.Common;
 using Codice.CM.Common.Checkin.Partial;
 
-namespace Codice.Client.GameUI.Checkin
+namespace Codice.Client.Commands.CheckIn
 {
     public interface IPartialCheckinOperation
     {
