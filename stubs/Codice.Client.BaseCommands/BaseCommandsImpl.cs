@@ -157,9 +157,28 @@ namespace Codice.Client.BaseCommands
             return new Codice.Client.BaseCommands.CheckIn.CheckinOperation();
         }
 
+        // Adds private files (and, recursively, the private files under a directory) to version control.
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
         {
-            throw new NotSupportedException("Add is not stood in");
+            checkouts = new List<string>();
+
+            foreach (string path in paths)
+            {
+                if (System.IO.Directory.Exists(path) && !options.Recurse)
+                    continue;
+
+                string[] files = System.IO.Directory.Exists(path) ?
+                    System.IO.Directory.GetFiles(path, "*", System.IO.SearchOption.AllDirectories) : new[] { path };
+
+                foreach (string file in files)
+                {
+                    if (!WorkspaceContent.IsMetadata(wkInfo, file) &&
+                        !WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, file)))
+                        WorkspaceContent.AddAdded(wkInfo, file);
+                }
+            }
+
+            return new WkAddResult();
         }
 
         // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
@@ -600,9 +619,19 @@ namespace Codice.Client.BaseCommands
                 "The item {0} is not in changeset {1}.", revSpec.itemId, revSpec.changesetNumber));
         }
 
+        // Moves the item on disk; a moved controlled file is recorded as moved in the workspace.
         public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)
         {
-            throw new NotSupportedException("Move is not stood in");
+            if (System.IO.Directory.Exists(source))
+            {
+                System.IO.Directory.Move(source, destination);
+                return;
+            }
+
+            System.IO.File.Move(source, destination);
+
+            if (WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, source)))
+                WorkspaceContent.AddMove(wkInfo, source, destination);
         }
 
         public void Delete(WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)

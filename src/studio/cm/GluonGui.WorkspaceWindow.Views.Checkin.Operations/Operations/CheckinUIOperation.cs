@@ -8,6 +8,7 @@ using GluonGui.Dialog;
 using PlasticGui;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
+using Codice.Client.Commands.CheckIn;
 using Codice.CM.Common;
 using Codice.CM.Common.Checkin.Partial;
 using Codice.CM.Common.Partial;
@@ -17,9 +18,8 @@ using Codice.Client.BaseCommands;
 using Codice.Client.BaseCommands.Config;
 using Codice.Client.Common;
 using Codice.Client.GameUI.Checkin;
-using Codice.Client.Common.GuiMessage;
-
-using BranchesStatus = PlasticGui.WorkspaceWindow.PendingChanges.BranchesStatus;
+using static Codice.Client.Common.GuiMessage;
+using ApplyLocalChanges = PlasticGui.WorkspaceWindow.PendingChanges.ApplyLocalChanges;
 
 namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
 {
@@ -406,7 +406,7 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
                             mWkInfo.ClientPath, fileConflict.CmPath, Path.DirectorySeparatorChar);
 
                         if (!MergeGluonFileConflict.Merge(
-                                mWkInfo, MergeContributorType.Theirish,
+                                mWkInfo, Codice.Client.BaseCommands.Merge.MergeContributorType.Theirish,
                                 fileConflict, workspaceItem,
                                 fileTypeChecker, mXMergeLauncher))
                         {
