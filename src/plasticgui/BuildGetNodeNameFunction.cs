@@ -1,7 +1,6 @@
 using PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges;
 using PlasticGui.WorkspaceWindow.Merge;
 using PlasticGui.WorkspaceWindow.PendingChanges;
-using PlasticGui.WorkspaceWindow.Status;
 
 using Codice.CM.Common;
 using Codice.Client.Commands;

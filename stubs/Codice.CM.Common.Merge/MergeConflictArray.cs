@@ -5,5 +5,9 @@ namespace Codice.CM.Common.Merge
 {
     public class MergeConflictArray : List<MergeConflict>
     {
+        public bool Contains(object item)
+        {
+            return Contains(item as MergeConflict);
+        }
     }
 }

@@ -24,6 +24,41 @@ namespace Codice.CM.Common.Merge
         public List<DeleteDeleteWarning> DeleteDeleteWarnings = new List<DeleteDeleteWarning>();
         public List<PathInConflictWarning> PathInConflicWarnings = new List<PathInConflictWarning>();
 
+        public List<MergeConflict> EvilTwins
+        {
+            get { return DirectoryConflicts.FindAll(c => c is EvilTwinConflict && !((EvilTwinConflict)c).IsMovedEvilTwin); }
+        }
+
+        public List<MergeConflict> MovedEvilTwins
+        {
+            get { return DirectoryConflicts.FindAll(c => c is EvilTwinConflict && ((EvilTwinConflict)c).IsMovedEvilTwin); }
+        }
+
+        public List<MergeConflict> AddMoveConflicts
+        {
+            get { return DirectoryConflicts.FindAll(c => c is AddMoveConflict && ((AddMoveConflict)c).IsAddMove); }
+        }
+
+        public List<MergeConflict> MoveAddConflicts
+        {
+            get { return DirectoryConflicts.FindAll(c => c is AddMoveConflict && !((AddMoveConflict)c).IsAddMove); }
+        }
+
+        public List<MergeConflict> CyleMoveConflicts
+        {
+            get { return DirectoryConflicts.FindAll(c => c is CycleMoveConflict); }
+        }
+
+        public List<MergeConflict> MoveDeleteConflicts
+        {
+            get { return DirectoryConflicts.FindAll(c => c is MoveDeleteConflict && ((MoveDeleteConflict)c).IsMoveDelete); }
+        }
+
+        public List<MergeConflict> DeleteMoveConflicts
+        {
+            get { return DirectoryConflicts.FindAll(c => c is MoveDeleteConflict && !((MoveDeleteConflict)c).IsMoveDelete); }
+        }
+
         public List<MergeConflict> GetSolvedDirectoryConflicts()
         {
             return DirectoryConflicts.FindAll(conflict => conflict.IsSolved);

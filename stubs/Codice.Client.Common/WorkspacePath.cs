@@ -20,6 +20,11 @@ namespace Codice.Client.Common
                 clientPath, cmPath.Trim('/').Replace('/', directorySeparatorChar), directorySeparatorChar);
         }
 
+        public static string GetWorkspaceRelativePathFromCmPath(string cmPath, char directorySeparatorChar)
+        {
+            return cmPath.TrimStart('/').Replace('/', directorySeparatorChar);
+        }
+
         public static string CmPathFromWorkspacePath(string fullPath, string wkPath)
         {
             string relative = System.IO.Path.GetRelativePath(wkPath, fullPath);

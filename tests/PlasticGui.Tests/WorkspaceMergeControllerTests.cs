@@ -92,6 +92,41 @@ namespace PlasticGui.Tests
             Assert.Equal("from task", mWk.Read("n.txt"));
         }
 
+        [Fact]
+        public void MergeViewShowsTheMergeByCategoryAndProcessesItAfterSolvingTheDirectoryConflict()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=ONE\ntwo\n", "/b.txt=bee 2", "/n.txt=from task");
+            mWk.CheckinFiles("a.txt=one\nTWO\n", "n.txt=from main");
+            RecordingMergeView view = new RecordingMergeView();
+            MergeController controller = NewController(task, EnumMergeType.ChangesetMerge);
+            MergeViewLogic logic = new MergeViewLogic(mWk.Info, mWk.RepSpec, EnumMergeType.ChangesetMerge, false,
+                controller, null, new PlasticNotifier(), ShowIncomingChangesFrom.NotificationBar,
+                new MergeViewCheckedStateManager(), null, null, null, null, view, null,
+                new RecordingProgressControls(), null, null);
+
+            logic.Refresh();
+
+            Assert.Equal(new[] { "DirectoryConflicts 1", "FileConflicts 1", "Changed 1" },
+                view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
+            Assert.Equal(1, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
+            Assert.Equal(1, MergeChangesTreeParser.GetFileConflictsCount(view.Tree));
+
+            DirectoryConflict conflict = view.Tree.GetNodes()[0].GetChanges()[0].DirectoryConflict;
+            logic.ResolveDirectoryConflicts(new List<DirectoryConflictResolutionData> {
+                new DirectoryConflictResolutionData(conflict, null, controller.GetRootMountPoint().Mount,
+                    DirectoryConflictResolveActions.KeepSrcChanges, null) });
+            Assert.Equal(0, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
+
+            logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
+                null, view.Tree.GetCheckedPaths(), MergeContributorType.Both, null, false, null, null, null);
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("bee 2", mWk.Read("b.txt"));
+            Assert.Equal("from task", mWk.Read("n.txt"));
+            Assert.True(view.HasMergeFinished);
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());
@@ -112,6 +147,33 @@ namespace PlasticGui.Tests
 
             return mRepository.Checkin(mRepository.GetBranch(branch.Name), "task", Environment.UserName,
                 mRepository.GetTree(mRepository.GetBranch(branch.Name).Changeset).GetRevisionsByPath(), contents);
+        }
+
+        class RecordingMergeView : IMergeView
+        {
+            internal MergeChangesTree Tree;
+            internal bool HasMergeFinished;
+
+            ObjectInfo IMergeView.GetObjectInfo() { return null; }
+            void IMergeView.UpdateTitle(string title) { }
+
+            void IMergeView.UpdateData(
+                MergeChangesTree mergeChangesTree, PlasticGui.WorkspaceWindow.BranchExplorer.ExplainMergeData explainMergeData,
+                MergeSolvedFileConflicts solvedFileConflicts, bool isIncomingMerge, bool isMergeTo, bool mergeHasFinished)
+            {
+                Tree = mergeChangesTree;
+                HasMergeFinished = mergeHasFinished;
+            }
+
+            void IMergeView.UpdateSolvedDirectoryConflicts() { }
+            void IMergeView.UpdateSolvedFileConflicts(MergeSolvedFileConflicts solvedFileConflicts) { }
+            void IMergeView.ShowMessage(string title, string message, bool isErrorMessage) { }
+            string IMergeView.GetComments(out bool userCancelled) { userCancelled = false; return string.Empty; }
+            void IMergeView.DisableProcessMergesButton() { }
+            void IMergeView.ShowCancelButton() { }
+            void IMergeView.HideCancelButton() { }
+            void IMergeView.EnableResolveDirectoryConflictsControls() { }
+            void IMergeView.DisableResolveDirectoryConflictsControls() { }
         }
 
         readonly TestWorkspace mWk;

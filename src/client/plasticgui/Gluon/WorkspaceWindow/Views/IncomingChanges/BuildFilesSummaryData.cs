@@ -41,7 +41,7 @@ namespace PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges
                         if (revInfo == null)
                             continue;
 
-                        if (revInfo.Type == EnumRevisionType.eDirectory)
+                        if (revInfo.Type == EnumRevisionType.Directory)
                             continue;
 
                         if (changeCategory.CategoryType == IncomingChangeCategory.Type.Changed)
@@ -69,7 +69,7 @@ namespace PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges
                     if (revInfo == null)
                         continue;
 
-                    if (revInfo.Type == EnumRevisionType.eDirectory)
+                    if (revInfo.Type == EnumRevisionType.Directory)
                         continue;
 
                     result.FilesToDelete++;
