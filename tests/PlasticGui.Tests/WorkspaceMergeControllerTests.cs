@@ -127,6 +127,37 @@ namespace PlasticGui.Tests
             Assert.True(view.HasMergeFinished);
         }
 
+        [Fact]
+        public void EachDirectoryConflictKindTellsItsWaysToBeSolved()
+        {
+            long baseCset = mWk.CheckinFiles("c.txt=see", "d.txt=dee", "m.txt=em", "v.txt=vee");
+            BranchInfo task = mRepository.CreateBranch("/main/task", baseCset, "", Environment.UserName);
+            CheckinTree(task, tree => { Move(tree, "/m.txt", "/m2.txt"); Move(tree, "/v.txt", "/v2.txt"); tree.Remove("/d.txt"); },
+                "/c.txt=see 2", "/n.txt=from task");
+            CheckinTree(mRepository.GetBranch("/main"), tree => { Move(tree, "/v.txt", "/v3.txt");
+                tree.Remove("/c.txt"); tree.Remove("/m.txt"); }, "/d.txt=dee 2", "/n.txt=from main");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, mRepository.GetBranch("/main").Changeset);
+
+            MergeController controller = NewController(mRepository.GetBranch("/main/task"), EnumMergeType.ChangesetMerge);
+            controller.CalculateMerge(true, false, null, null, null);
+
+            List<string> kinds = new List<string>();
+            foreach (DirectoryConflict conflict in controller.MergeResult.ResultConflicts.DirectoryConflicts)
+            {
+                DirectoryConflictUserInfo userInfo;
+                DirectoryConflictAction[] actions;
+                DirectoryConflictResolutionInfo.FromDirectoryConflict(
+                    controller.GetRootMountPoint(), conflict, false, out userInfo, out actions);
+                kinds.Add(userInfo.Title + (DirectoryConflictResolutionInfo.HasRenameOption(actions) ? " +rename" : ""));
+            }
+            kinds.Sort(StringComparer.Ordinal);
+
+            Assert.Equal(new[] { "Change/delete conflict", "Delete/change conflict", "Divergent move conflict",
+                "Evil twin +rename", "Move/delete conflict" }, kinds);
+            Assert.Equal("n_2.txt", DirectoryConflictResolutionInfo.GetProposeNewItemName(
+                controller.MergeResult.ResultConflicts.EvilTwins[0] as DirectoryConflict, "2"));
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());
@@ -174,6 +205,22 @@ namespace PlasticGui.Tests
             void IMergeView.HideCancelButton() { }
             void IMergeView.EnableResolveDirectoryConflictsControls() { }
             void IMergeView.DisableResolveDirectoryConflictsControls() { }
+        }
+
+        void CheckinTree(BranchInfo branch, Action<Dictionary<string, RevisionInfo>> edit, params string[] files)
+        {
+            Dictionary<string, RevisionInfo> tree = mRepository.GetTree(branch.Changeset).GetRevisionsByPath();
+            edit(tree);
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            foreach (string file in files)
+                contents[file.Split('=')[0]] = Encoding.UTF8.GetBytes(file.Split('=')[1]);
+            mRepository.Checkin(branch, "edit", Environment.UserName, tree, contents);
+        }
+
+        static void Move(Dictionary<string, RevisionInfo> tree, string from, string to)
+        {
+            tree[to] = tree[from];
+            tree.Remove(from);
         }
 
         readonly TestWorkspace mWk;
