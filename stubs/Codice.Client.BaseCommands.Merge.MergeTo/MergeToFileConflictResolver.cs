@@ -14,7 +14,7 @@ namespace Codice.Client.BaseCommands.Merge.MergeTo
 {
     public static class MergeToFileConflictResolver
     {
-        // True when a conflict is left unsolved.
+        // True when every conflict is solved.
         public static bool TrySolveMergeToFileConflicts(
             MergeSource mergeSource,
             MergeResult mergeResult,
@@ -26,7 +26,7 @@ namespace Codice.Client.BaseCommands.Merge.MergeTo
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(
                 mergeSource.repInfo.Server, mergeSource.repInfo.Name);
-            bool bUnsolved = false;
+            bool bAllSolved = true;
 
             foreach (FileConflict conflict in mergeResult.ResultConflicts.FileConflicts)
             {
@@ -44,10 +44,10 @@ namespace Codice.Client.BaseCommands.Merge.MergeTo
                         ComparisonMethodTypes.RecognizeAll, out result))
                     solvedFiles.Add(conflict.Dst.ItemId, Encoding.UTF8.GetBytes(result));
                 else
-                    bUnsolved = true;
+                    bAllSolved = false;
             }
 
-            return bUnsolved;
+            return bAllSolved;
         }
     }
 }

@@ -116,7 +116,8 @@ namespace Codice.Client.BaseCommands.Merge
                 ByItem(repository.GetTree(ancestorId).GetRevisionsByPath());
             Dictionary<long, KeyValuePair<string, RevisionInfo>> srcItems =
                 ByItem(GetTree(repository, source.srcCsetId));
-            Dictionary<string, RevisionInfo> dstTree = wkInfo != null ?
+            Dictionary<string, RevisionInfo> dstTree =
+                wkInfo != null && WorkspaceContent.GetLoadedChangeset(wkInfo) == source.dstCsetId ?
                 WorkspaceContent.GetLoadedTree(wkInfo) : repository.GetTree(source.dstCsetId).GetRevisionsByPath();
             Dictionary<long, KeyValuePair<string, RevisionInfo>> dstItems = ByItem(dstTree);
 

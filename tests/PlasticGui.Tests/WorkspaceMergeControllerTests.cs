@@ -158,6 +158,46 @@ namespace PlasticGui.Tests
                 controller.MergeResult.ResultConflicts.EvilTwins[0] as DirectoryConflict, "2"));
         }
 
+        [Fact]
+        public void ApplyingAShelveMergesItsChangesIntoTheWorkspace()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            mWk.Write("a.txt", "ONE\ntwo\n");
+            ShelveData shelve = WorkspaceOperations.Shelve(mWk.Info, new List<string> { mWk.Info.ClientPath }, "shelved");
+            WorkspaceOperations.Undo(mWk.Info, new List<string> { mWk.Info.ClientPath });
+            mWk.CheckinFiles("a.txt=one\nTWO\n");
+
+            MergeController controller = NewController(shelve.Info, EnumMergeType.ChangesetCherryPick);
+            Assert.True(controller.IsShelvesetMerge());
+            controller.CalculateMerge(true, false, null, null, null);
+            controller.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("bee", mWk.Read("b.txt"));
+        }
+
+        [Fact]
+        public void MergeToChecksInTheMergeOnTheDestinationBranch()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=ONE\ntwo\n", "/b.txt=bee 2");
+            mWk.CheckinFiles("a.txt=one\nTWO\n");
+            BranchInfo main = mRepository.GetBranch("/main");
+
+            MergeController controller = new MergeController(mWk.Info, mWk.RepSpec, task, main,
+                EnumMergeType.BranchMergeTo, false, new PlasticNotifier());
+            controller.CalculateMerge(true, false, null, null, null);
+            Assert.False(controller.CanMerge());
+            Assert.True(controller.SolveMergeToFileConflicts(null, MergeContributorType.Both, null));
+            ClientMergeToResult result = controller.ApplyMergeTo("merge from task");
+
+            Dictionary<string, RevisionInfo> head = mRepository.GetTree(
+                mRepository.GetBranch("/main").Changeset).GetRevisionsByPath();
+            Assert.Equal(result.Changeset.ChangesetId, mRepository.GetBranch("/main").Changeset);
+            Assert.Equal("ONE\nTWO\n", Encoding.UTF8.GetString(mRepository.GetContent(head["/a.txt"].Id)));
+            Assert.Equal("bee 2", Encoding.UTF8.GetString(mRepository.GetContent(head["/b.txt"].Id)));
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());
