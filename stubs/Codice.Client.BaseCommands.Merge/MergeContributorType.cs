@@ -7,6 +7,7 @@ namespace Codice.Client.BaseCommands.Merge
         Outgoing,
         yours,
         Update,
+        Revert,
         Both,
         OnlyDest,
         OnlySource

@@ -198,6 +198,27 @@ namespace PlasticGui.Tests
             Assert.Equal("bee 2", Encoding.UTF8.GetString(mRepository.GetContent(head["/b.txt"].Id)));
         }
 
+        [Fact]
+        public void RevertToAnOlderChangesetUndoesThePendingChangesAndSubtractsTheNewerOnes()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.CheckinFiles("a.txt=alpha 2", "c.txt=gamma");
+            mWk.Write("b.txt", "beta changed here");
+            RecordingGuiMessage guiMessage = new RecordingGuiMessage();
+            guiMessage.Answer = true;
+
+            PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.RevertTo(mWk.Info,
+                Fake<IViewSwitcher>.Create(), Fake<IWorkspaceWindow>.Create(), new RecordingProgressControls(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.GetStatusFromWorkspace(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.UndoCheckout(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.RevertToChangesetMergeController(),
+                guiMessage, mRepository.GetChangeset(first), null, null, null, null);
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            Assert.False(System.IO.File.Exists(mWk.GetPath("c.txt")));
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());

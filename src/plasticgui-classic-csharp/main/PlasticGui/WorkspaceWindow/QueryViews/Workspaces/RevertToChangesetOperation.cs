@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.BaseCommands.Merge;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using static Codice.Client.Common.GuiMessage;
