@@ -6,5 +6,6 @@ namespace Codice.CM.Common.Mount
         public bool IsWorkspaceRoot;
         public bool IsRoot;
         public MountPointId Parent;
+        public long Id;
     }
 }

@@ -93,6 +93,22 @@ namespace Codice.CM.WorkspaceServer
             return System.IO.Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gluon");
         }
 
+        // Only the workspace root is a mount point here.
+        public MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bFromCache)
+        {
+            return MountPointWithPath.BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
+        }
+
+        public bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId parentMountId, string cmPath, long itemId)
+        {
+            RevisionInfo revision;
+            return WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(cmPath, out revision) && revision.ItemId == itemId;
+        }
+
+        public void InvalidateItemFinder(WorkspaceInfo wkInfo)
+        {
+        }
+
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
         {
             return WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);

@@ -34,6 +34,9 @@ namespace Codice.Client.Commands
         void SetAsGameUIWorkspace(WorkspaceInfo wkInfo);
 
         TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo);
+        MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bFromCache);
+        bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId parentMountId, string cmPath, long itemId);
+        void InvalidateItemFinder(WorkspaceInfo wkInfo);
 
         MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path);
 

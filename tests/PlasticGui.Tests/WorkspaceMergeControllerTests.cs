@@ -219,6 +219,21 @@ namespace PlasticGui.Tests
             Assert.False(System.IO.File.Exists(mWk.GetPath("c.txt")));
         }
 
+        [Fact]
+        public void TheWorkspacePathOfADifferenceIsWhereTheWorkspaceHasItsItem()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            Dictionary<string, RevisionInfo> tree = mRepository.GetTree(first).GetRevisionsByPath();
+            CheckinTree(mRepository.GetBranch("/main"), t => Move(t, "/a.txt", "/b.txt"));
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, mRepository.GetBranch("/main").Changeset);
+
+            DiffChanged difference = new DiffChanged(tree["/a.txt"], 0, "/a.txt", -1, Difference.DiffNodeStatus.Changed);
+            difference.ItemId = tree["/a.txt"].ItemId;
+
+            Assert.Equal(mWk.GetPath("b.txt"), PlasticGui.WorkspaceWindow.Diff.CalculateItemWorkspacePath.FromDifference(
+                mWk.Info, Codice.CM.Common.Mount.MountPointWithPath.BuildWorkspaceRootMountPoint(mWk.RepSpec), difference));
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());
