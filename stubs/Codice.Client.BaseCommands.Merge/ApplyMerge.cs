@@ -67,6 +67,7 @@ namespace Codice.Client.BaseCommands.Merge
         {
             bool result = Apply(mergeSource, filteredMergeResult, solvedFiles, options, new List<ItemError>());
             WorkspaceContent.SetLoadedChangeset(mWkInfo, mergeSource.srcCsetId);
+            mergeSource.dstCsetId = mergeSource.srcCsetId;
             return result;
         }
 

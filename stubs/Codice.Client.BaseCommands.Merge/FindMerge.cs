@@ -1,9 +1,9 @@
 // Stand-in for FindMerge of the client core (Codice.Client.BaseCommands.Merge): the merge of a source changeset
 // into a workspace. Items are compared by item id in the source's tree, the common ancestor's tree (the first
 // parent of the destination that is also a parent of the source, unless the source names it) and the workspace's
-// loaded tree: items changed only on the source are applied, files changed on both sides are file conflicts, and
-// clashes of adds, deletes and moves are directory conflicts. A source already merged (a pending merge link of the
-// workspace) leaves nothing to merge.
+// loaded tree with the files changed on disk: items changed only on the source are applied, files changed on both
+// sides are file conflicts, and clashes of adds, deletes and moves are directory conflicts. A source that is the
+// ancestor, or already merged (a pending merge link of the workspace), leaves nothing to merge.
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands.Filters;
@@ -62,7 +62,8 @@ namespace Codice.Client.BaseCommands.Merge
             IOperationsHandler opHandler,
             IWorkspaceTreeHandler treeHandler)
         {
-            return Calculate(wkInfo, mergeSource, null).ResultConflicts.FileConflicts.Count > 0;
+            MergeTreeResult result = Calculate(wkInfo, mergeSource, null).ResultConflicts;
+            return result != null && result.FileConflicts.Count > 0;
         }
 
         internal static Dictionary<string, RevisionInfo> GetTree(RepositoryData repository, long changesetId)
@@ -107,7 +108,8 @@ namespace Codice.Client.BaseCommands.Merge
             result.AncestorCsetIds = new long[] { ancestorId };
             result.ResultStatus = MergeResultStatus.OK;
 
-            if (wkInfo != null && PendingMergeLinks.Get(wkInfo).Exists(link => link.SourceChangesetId == source.srcCsetId))
+            if (ancestorId == source.srcCsetId || (wkInfo != null &&
+                    PendingMergeLinks.Get(wkInfo).Exists(link => link.SourceChangesetId == source.srcCsetId)))
                 return result;
 
             result.ResultConflicts = new MergeTreeResult();
@@ -119,6 +121,9 @@ namespace Codice.Client.BaseCommands.Merge
             Dictionary<string, RevisionInfo> dstTree =
                 wkInfo != null && WorkspaceContent.GetLoadedChangeset(wkInfo) == source.dstCsetId ?
                 WorkspaceContent.GetLoadedTree(wkInfo) : repository.GetTree(source.dstCsetId).GetRevisionsByPath();
+            if (wkInfo != null && WorkspaceContent.GetLoadedChangeset(wkInfo) == source.dstCsetId)
+                ApplyLocalChanges(wkInfo, dstTree);
+
             Dictionary<long, KeyValuePair<string, RevisionInfo>> dstItems = ByItem(dstTree);
 
             HashSet<long> itemIds = new HashSet<long>(baseItems.Keys);
@@ -219,6 +224,29 @@ namespace Codice.Client.BaseCommands.Merge
             }
 
             result.FileConflicts.Add(new FileConflict((DiffChanged)srcDiff, (DiffChanged)dstDiff, b.Value));
+        }
+
+        // Files changed on disk are changed on the destination (the merge reads them there); deleted ones are deleted.
+        static void ApplyLocalChanges(WorkspaceInfo wkInfo, Dictionary<string, RevisionInfo> dstTree)
+        {
+            foreach (ChangeInfo change in WorkspaceContent.GetChanges(wkInfo,
+                WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted))
+            {
+                string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
+
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                {
+                    dstTree.Remove(serverPath);
+                    continue;
+                }
+
+                RevisionInfo local = new RevisionInfo();
+                local.Id = -1;
+                local.ItemId = change.RevInfo.ItemId;
+                local.Type = change.RevInfo.Type;
+                local.Changeset = -1;
+                dstTree[serverPath] = local;
+            }
         }
 
         static long FindAncestor(RepositoryData repository, long srcCsetId, long dstCsetId)

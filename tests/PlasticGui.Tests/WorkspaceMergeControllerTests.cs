@@ -128,6 +128,36 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void IncomingChangesViewMergesTheBranchHeadWithTheLocalChangesAndLoadsIt()
+        {
+            long first = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            long head = mWk.CheckinFiles("a.txt=one\nTWO\n", "c.txt=sea");
+            WorkspaceOperations.Update(mWk.Info, first);
+            mWk.Write("a.txt", "ONE\ntwo\n");
+            RecordingMergeView view = new RecordingMergeView();
+            PlasticNotifier notifier = new PlasticNotifier();
+            MergeController controller = new MergeController(mWk.Info, mWk.RepSpec, mRepository.GetBranch("/main"),
+                null, EnumMergeType.IncomingMerge, true, notifier);
+            MergeViewLogic logic = new MergeViewLogic(mWk.Info, mWk.RepSpec, EnumMergeType.IncomingMerge, true,
+                controller, new MergeViewLogic.GetWorkingBranch(), notifier, ShowIncomingChangesFrom.NotificationBar,
+                new MergeViewCheckedStateManager(), null, null, null, null, view, null,
+                new RecordingProgressControls(), null, null);
+
+            logic.Refresh();
+
+            Assert.Equal(new[] { "FileConflicts 1", "Added 1" },
+                view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
+
+            logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
+                null, new List<string>(), MergeContributorType.Both, null, false, null, null, null);
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("sea", mWk.Read("c.txt"));
+            Assert.Equal(head, mWk.Api.GetLoadedChangeset(mWk.Info));
+            Assert.True(view.HasMergeFinished);
+        }
+
+        [Fact]
         public void EachDirectoryConflictKindTellsItsWaysToBeSolved()
         {
             long baseCset = mWk.CheckinFiles("c.txt=see", "d.txt=dee", "m.txt=em", "v.txt=vee");
@@ -136,7 +166,7 @@ namespace PlasticGui.Tests
                 "/c.txt=see 2", "/n.txt=from task");
             CheckinTree(mRepository.GetBranch("/main"), tree => { Move(tree, "/v.txt", "/v3.txt");
                 tree.Remove("/c.txt"); tree.Remove("/m.txt"); }, "/d.txt=dee 2", "/n.txt=from main");
-            WorkspaceContent.SetLoadedChangeset(mWk.Info, mRepository.GetBranch("/main").Changeset);
+            WorkspaceOperations.Update(mWk.Info, mRepository.GetBranch("/main").Changeset);
 
             MergeController controller = NewController(mRepository.GetBranch("/main/task"), EnumMergeType.ChangesetMerge);
             controller.CalculateMerge(true, false, null, null, null);
@@ -225,7 +255,7 @@ namespace PlasticGui.Tests
             long first = mWk.CheckinFiles("a.txt=alpha");
             Dictionary<string, RevisionInfo> tree = mRepository.GetTree(first).GetRevisionsByPath();
             CheckinTree(mRepository.GetBranch("/main"), t => Move(t, "/a.txt", "/b.txt"));
-            WorkspaceContent.SetLoadedChangeset(mWk.Info, mRepository.GetBranch("/main").Changeset);
+            WorkspaceOperations.Update(mWk.Info, mRepository.GetBranch("/main").Changeset);
 
             DiffChanged difference = new DiffChanged(tree["/a.txt"], 0, "/a.txt", -1, Difference.DiffNodeStatus.Changed);
             difference.ItemId = tree["/a.txt"].ItemId;
