@@ -1,8 +1,9 @@
 // Stand-in for ApplyMerge of the client core (Codice.Client.BaseCommands.Merge): writes a calculated merge into the
 // workspace. Changes of the source only are written; file conflicts are merged by the 3-way text merge (or take the
-// source or keep the workspace's file when the options say so); solved directory conflicts take the source's item,
-// keep the workspace's, or write the source's item under the new name. The merge is kept as a pending merge link; an
-// incoming-changes merge loads the source changeset instead.
+// source or keep the workspace's file when the options say so; one the text merge can't solve is reported and kept);
+// solved directory conflicts take the source's item, keep the workspace's, or write the source's item under the new
+// name. A merge with nothing left is kept as a pending merge link; an incoming-changes merge loads the source
+// changeset instead.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -46,6 +47,9 @@ namespace Codice.Client.BaseCommands.Merge
             List<ItemError> errors)
         {
             bool result = Apply(mergeSource, filteredMergeResult, solvedFiles, options, errors);
+
+            if (!result)
+                return false;
 
             PendingMergeLink link = new PendingMergeLink();
             link.MergeType = mergeSource.mergeType;

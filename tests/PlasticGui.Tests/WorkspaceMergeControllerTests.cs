@@ -55,6 +55,29 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AConflictTheTextMergeCantSolveIsReportedUntilTheSourceIsKept()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=task\n", "/b.txt=bee 2");
+            mWk.CheckinFiles("a.txt=main\n");
+            MergeController controller = NewController(task, EnumMergeType.ChangesetMerge);
+            controller.CalculateMerge(true, false, null, null, null);
+
+            List<ItemError> errors = new List<ItemError>();
+            controller.ProcessMerges(null, MergeContributorType.Both, null, errors);
+
+            Assert.Equal("/a.txt", Assert.Single(errors).Path);
+            Assert.Equal("main\n", mWk.Read("a.txt"));
+            Assert.Equal("bee 2", mWk.Read("b.txt"));
+            Assert.False(controller.HasMergeFinished());
+            Assert.Empty(mWk.Api.GetPendingMergeLinks(mWk.Info));
+
+            controller.ProcessMerges(null, MergeContributorType.OnlySource, null, errors);
+            Assert.Equal("task\n", mWk.Read("a.txt"));
+            Assert.True(controller.HasMergeFinished());
+        }
+
+        [Fact]
         public void ChangesetCherryPickTakesOnlyThatChangesetsChanges()
         {
             long baseCset = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
