@@ -103,6 +103,22 @@ namespace Codice.CM.WorkspaceServer
             return System.IO.Path.Combine(wkInfo.ClientPath, WorkspaceStore.METADATA_FOLDER, "plastic.gluon");
         }
 
+        // Only the workspace root is a mount point here.
+        public MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bFromCache)
+        {
+            return MountPointWithPath.BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
+        }
+
+        public bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId parentMountId, string cmPath, long itemId)
+        {
+            RevisionInfo revision;
+            return WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(cmPath, out revision) && revision.ItemId == itemId;
+        }
+
+        public void InvalidateItemFinder(WorkspaceInfo wkInfo)
+        {
+        }
+
         public TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo)
         {
             return WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo);
@@ -124,23 +140,6 @@ namespace Codice.CM.WorkspaceServer
             return Codice.CM.Server.RepositoryServer.Get().GetRepository(
                 mountPointWithPath.RepSpec.Server, mountPointWithPath.RepSpec.Name).FindBranch(
                     WorkspaceStore.GetBranchName(wkInfo));
-        }
-
-        // Only the workspace root is a mount point here.
-        public MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bUseCache)
-        {
-            return MountPointWithPath.BuildWorkspaceRootMountPoint(WorkspaceStore.GetRepositorySpec(wkInfo));
-        }
-
-        public bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId mountId, string cmPath, long itemId)
-        {
-            RevisionInfo revInfo;
-            return WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(cmPath, out revInfo) && revInfo.ItemId == itemId;
-        }
-
-        // Items are looked up in the loaded tree each time: there is no finder cache to drop.
-        public void InvalidateItemFinder(WorkspaceInfo wkInfo)
-        {
         }
     }
 }

@@ -34,15 +34,12 @@ namespace Codice.Client.Commands
         void SetAsGameUIWorkspace(WorkspaceInfo wkInfo);
 
         TreeChangedNode GetChangesTree(WorkspaceInfo wkInfo);
+        MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bFromCache);
+        bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId parentMountId, string cmPath, long itemId);
+        void InvalidateItemFinder(WorkspaceInfo wkInfo);
 
         MountPointWithPath GetMountPointFromPath(WorkspaceInfo wkInfo, string path);
 
         BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, MountPointWithPath mountPointWithPath);
-
-        MountPointWithPath GetMountPointFromId(WorkspaceInfo wkInfo, MountPointId mountId, bool bUseCache);
-
-        bool IsValidCmPathForItem(WorkspaceInfo wkInfo, MountPointId mountId, string cmPath, long itemId);
-
-        void InvalidateItemFinder(WorkspaceInfo wkInfo);
     }
 }

@@ -55,6 +55,29 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AConflictTheTextMergeCantSolveIsReportedUntilTheSourceIsKept()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=task\n", "/b.txt=bee 2");
+            mWk.CheckinFiles("a.txt=main\n");
+            MergeController controller = NewController(task, EnumMergeType.ChangesetMerge);
+            controller.CalculateMerge(true, false, null, null, null);
+
+            List<ItemError> errors = new List<ItemError>();
+            controller.ProcessMerges(null, MergeContributorType.Both, null, errors);
+
+            Assert.Equal("/a.txt", Assert.Single(errors).Path);
+            Assert.Equal("main\n", mWk.Read("a.txt"));
+            Assert.Equal("bee 2", mWk.Read("b.txt"));
+            Assert.False(controller.HasMergeFinished());
+            Assert.Empty(mWk.Api.GetPendingMergeLinks(mWk.Info));
+
+            controller.ProcessMerges(null, MergeContributorType.OnlySource, null, errors);
+            Assert.Equal("task\n", mWk.Read("a.txt"));
+            Assert.True(controller.HasMergeFinished());
+        }
+
+        [Fact]
         public void ChangesetCherryPickTakesOnlyThatChangesetsChanges()
         {
             long baseCset = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
@@ -92,6 +115,178 @@ namespace PlasticGui.Tests
             Assert.Equal("from task", mWk.Read("n.txt"));
         }
 
+        [Fact]
+        public void MergeViewShowsTheMergeByCategoryAndProcessesItAfterSolvingTheDirectoryConflict()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=ONE\ntwo\n", "/b.txt=bee 2", "/n.txt=from task");
+            mWk.CheckinFiles("a.txt=one\nTWO\n", "n.txt=from main");
+            RecordingMergeView view = new RecordingMergeView();
+            MergeController controller = NewController(task, EnumMergeType.ChangesetMerge);
+            MergeViewLogic logic = new MergeViewLogic(mWk.Info, mWk.RepSpec, EnumMergeType.ChangesetMerge, false,
+                controller, null, new PlasticNotifier(), ShowIncomingChangesFrom.NotificationBar,
+                new MergeViewCheckedStateManager(), null, null, null, null, view, null,
+                new RecordingProgressControls(), null, null);
+
+            logic.Refresh();
+
+            Assert.Equal(new[] { "DirectoryConflicts 1", "FileConflicts 1", "Changed 1" },
+                view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
+            Assert.Equal(1, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
+            Assert.Equal(1, MergeChangesTreeParser.GetFileConflictsCount(view.Tree));
+
+            DirectoryConflict conflict = view.Tree.GetNodes()[0].GetChanges()[0].DirectoryConflict;
+            logic.ResolveDirectoryConflicts(new List<DirectoryConflictResolutionData> {
+                new DirectoryConflictResolutionData(conflict, null, controller.GetRootMountPoint().Mount,
+                    DirectoryConflictResolveActions.KeepSrcChanges, null) });
+            Assert.Equal(0, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
+
+            logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
+                null, view.Tree.GetCheckedPaths(), MergeContributorType.Both, null, false, null, null, null);
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("bee 2", mWk.Read("b.txt"));
+            Assert.Equal("from task", mWk.Read("n.txt"));
+            Assert.True(view.HasMergeFinished);
+        }
+
+        [Fact]
+        public void IncomingChangesViewMergesTheBranchHeadWithTheLocalChangesAndLoadsIt()
+        {
+            long first = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            long head = mWk.CheckinFiles("a.txt=one\nTWO\n", "c.txt=sea");
+            WorkspaceOperations.Update(mWk.Info, first);
+            mWk.Write("a.txt", "ONE\ntwo\n");
+            RecordingMergeView view = new RecordingMergeView();
+            PlasticNotifier notifier = new PlasticNotifier();
+            MergeController controller = new MergeController(mWk.Info, mWk.RepSpec, mRepository.GetBranch("/main"),
+                null, EnumMergeType.IncomingMerge, true, notifier);
+            MergeViewLogic logic = new MergeViewLogic(mWk.Info, mWk.RepSpec, EnumMergeType.IncomingMerge, true,
+                controller, new MergeViewLogic.GetWorkingBranch(), notifier, ShowIncomingChangesFrom.NotificationBar,
+                new MergeViewCheckedStateManager(), null, null, null, null, view, null,
+                new RecordingProgressControls(), null, null);
+
+            logic.Refresh();
+
+            Assert.Equal(new[] { "FileConflicts 1", "Added 1" },
+                view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
+
+            logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
+                null, new List<string>(), MergeContributorType.Both, null, false, null, null, null);
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("sea", mWk.Read("c.txt"));
+            Assert.Equal(head, mWk.Api.GetLoadedChangeset(mWk.Info));
+            Assert.True(view.HasMergeFinished);
+        }
+
+        [Fact]
+        public void EachDirectoryConflictKindTellsItsWaysToBeSolved()
+        {
+            long baseCset = mWk.CheckinFiles("c.txt=see", "d.txt=dee", "m.txt=em", "v.txt=vee");
+            BranchInfo task = mRepository.CreateBranch("/main/task", baseCset, "", Environment.UserName);
+            CheckinTree(task, tree => { Move(tree, "/m.txt", "/m2.txt"); Move(tree, "/v.txt", "/v2.txt"); tree.Remove("/d.txt"); },
+                "/c.txt=see 2", "/n.txt=from task");
+            CheckinTree(mRepository.GetBranch("/main"), tree => { Move(tree, "/v.txt", "/v3.txt");
+                tree.Remove("/c.txt"); tree.Remove("/m.txt"); }, "/d.txt=dee 2", "/n.txt=from main");
+            WorkspaceOperations.Update(mWk.Info, mRepository.GetBranch("/main").Changeset);
+
+            MergeController controller = NewController(mRepository.GetBranch("/main/task"), EnumMergeType.ChangesetMerge);
+            controller.CalculateMerge(true, false, null, null, null);
+
+            List<string> kinds = new List<string>();
+            foreach (DirectoryConflict conflict in controller.MergeResult.ResultConflicts.DirectoryConflicts)
+            {
+                DirectoryConflictUserInfo userInfo;
+                DirectoryConflictAction[] actions;
+                DirectoryConflictResolutionInfo.FromDirectoryConflict(
+                    controller.GetRootMountPoint(), conflict, false, out userInfo, out actions);
+                kinds.Add(userInfo.Title + (DirectoryConflictResolutionInfo.HasRenameOption(actions) ? " +rename" : ""));
+            }
+            kinds.Sort(StringComparer.Ordinal);
+
+            Assert.Equal(new[] { "Change/delete conflict", "Delete/change conflict", "Divergent move conflict",
+                "Evil twin +rename", "Move/delete conflict" }, kinds);
+            Assert.Equal("n_2.txt", DirectoryConflictResolutionInfo.GetProposeNewItemName(
+                controller.MergeResult.ResultConflicts.EvilTwins[0] as DirectoryConflict, "2"));
+        }
+
+        [Fact]
+        public void ApplyingAShelveMergesItsChangesIntoTheWorkspace()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            mWk.Write("a.txt", "ONE\ntwo\n");
+            ShelveData shelve = WorkspaceOperations.Shelve(mWk.Info, new List<string> { mWk.Info.ClientPath }, "shelved");
+            WorkspaceOperations.Undo(mWk.Info, new List<string> { mWk.Info.ClientPath });
+            mWk.CheckinFiles("a.txt=one\nTWO\n");
+
+            MergeController controller = NewController(shelve.Info, EnumMergeType.ChangesetCherryPick);
+            Assert.True(controller.IsShelvesetMerge());
+            controller.CalculateMerge(true, false, null, null, null);
+            controller.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal("ONE\nTWO\n", mWk.Read("a.txt"));
+            Assert.Equal("bee", mWk.Read("b.txt"));
+        }
+
+        [Fact]
+        public void MergeToChecksInTheMergeOnTheDestinationBranch()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=ONE\ntwo\n", "/b.txt=bee 2");
+            mWk.CheckinFiles("a.txt=one\nTWO\n");
+            BranchInfo main = mRepository.GetBranch("/main");
+
+            MergeController controller = new MergeController(mWk.Info, mWk.RepSpec, task, main,
+                EnumMergeType.BranchMergeTo, false, new PlasticNotifier());
+            controller.CalculateMerge(true, false, null, null, null);
+            Assert.False(controller.CanMerge());
+            Assert.True(controller.SolveMergeToFileConflicts(null, MergeContributorType.Both, null));
+            ClientMergeToResult result = controller.ApplyMergeTo("merge from task");
+
+            Dictionary<string, RevisionInfo> head = mRepository.GetTree(
+                mRepository.GetBranch("/main").Changeset).GetRevisionsByPath();
+            Assert.Equal(result.Changeset.ChangesetId, mRepository.GetBranch("/main").Changeset);
+            Assert.Equal("ONE\nTWO\n", Encoding.UTF8.GetString(mRepository.GetContent(head["/a.txt"].Id)));
+            Assert.Equal("bee 2", Encoding.UTF8.GetString(mRepository.GetContent(head["/b.txt"].Id)));
+        }
+
+        [Fact]
+        public void RevertToAnOlderChangesetUndoesThePendingChangesAndSubtractsTheNewerOnes()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.CheckinFiles("a.txt=alpha 2", "c.txt=gamma");
+            mWk.Write("b.txt", "beta changed here");
+            RecordingGuiMessage guiMessage = new RecordingGuiMessage();
+            guiMessage.Answer = true;
+
+            PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.RevertTo(mWk.Info,
+                Fake<IViewSwitcher>.Create(), Fake<IWorkspaceWindow>.Create(), new RecordingProgressControls(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.GetStatusFromWorkspace(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.UndoCheckout(),
+                new PlasticGui.WorkspaceWindow.QueryViews.Changesets.RevertToChangesetOperation.RevertToChangesetMergeController(),
+                guiMessage, mRepository.GetChangeset(first), null, null, null, null);
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            Assert.False(System.IO.File.Exists(mWk.GetPath("c.txt")));
+        }
+
+        [Fact]
+        public void TheWorkspacePathOfADifferenceIsWhereTheWorkspaceHasItsItem()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            Dictionary<string, RevisionInfo> tree = mRepository.GetTree(first).GetRevisionsByPath();
+            CheckinTree(mRepository.GetBranch("/main"), t => Move(t, "/a.txt", "/b.txt"));
+            WorkspaceOperations.Update(mWk.Info, mRepository.GetBranch("/main").Changeset);
+
+            DiffChanged difference = new DiffChanged(tree["/a.txt"], 0, "/a.txt", -1, Difference.DiffNodeStatus.Changed);
+            difference.ItemId = tree["/a.txt"].ItemId;
+
+            Assert.Equal(mWk.GetPath("b.txt"), PlasticGui.WorkspaceWindow.Diff.CalculateItemWorkspacePath.FromDifference(
+                mWk.Info, Codice.CM.Common.Mount.MountPointWithPath.BuildWorkspaceRootMountPoint(mWk.RepSpec), difference));
+        }
+
         MergeController NewController(ObjectInfo source, EnumMergeType mergeType)
         {
             return new MergeController(mWk.Info, mWk.RepSpec, source, null, mergeType, false, new PlasticNotifier());
@@ -112,6 +307,49 @@ namespace PlasticGui.Tests
 
             return mRepository.Checkin(mRepository.GetBranch(branch.Name), "task", Environment.UserName,
                 mRepository.GetTree(mRepository.GetBranch(branch.Name).Changeset).GetRevisionsByPath(), contents);
+        }
+
+        class RecordingMergeView : IMergeView
+        {
+            internal MergeChangesTree Tree;
+            internal bool HasMergeFinished;
+
+            ObjectInfo IMergeView.GetObjectInfo() { return null; }
+            void IMergeView.UpdateTitle(string title) { }
+
+            void IMergeView.UpdateData(
+                MergeChangesTree mergeChangesTree, PlasticGui.WorkspaceWindow.BranchExplorer.ExplainMergeData explainMergeData,
+                MergeSolvedFileConflicts solvedFileConflicts, bool isIncomingMerge, bool isMergeTo, bool mergeHasFinished)
+            {
+                Tree = mergeChangesTree;
+                HasMergeFinished = mergeHasFinished;
+            }
+
+            void IMergeView.UpdateSolvedDirectoryConflicts() { }
+            void IMergeView.UpdateSolvedFileConflicts(MergeSolvedFileConflicts solvedFileConflicts) { }
+            void IMergeView.ShowMessage(string title, string message, bool isErrorMessage) { }
+            string IMergeView.GetComments(out bool userCancelled) { userCancelled = false; return string.Empty; }
+            void IMergeView.DisableProcessMergesButton() { }
+            void IMergeView.ShowCancelButton() { }
+            void IMergeView.HideCancelButton() { }
+            void IMergeView.EnableResolveDirectoryConflictsControls() { }
+            void IMergeView.DisableResolveDirectoryConflictsControls() { }
+        }
+
+        void CheckinTree(BranchInfo branch, Action<Dictionary<string, RevisionInfo>> edit, params string[] files)
+        {
+            Dictionary<string, RevisionInfo> tree = mRepository.GetTree(branch.Changeset).GetRevisionsByPath();
+            edit(tree);
+            Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            foreach (string file in files)
+                contents[file.Split('=')[0]] = Encoding.UTF8.GetBytes(file.Split('=')[1]);
+            mRepository.Checkin(branch, "edit", Environment.UserName, tree, contents);
+        }
+
+        static void Move(Dictionary<string, RevisionInfo> tree, string from, string to)
+        {
+            tree[to] = tree[from];
+            tree.Remove(from);
         }
 
         readonly TestWorkspace mWk;
