@@ -11,6 +11,7 @@ namespace Codice.CM.Common.Mount
         {
             MountPointWithPath result = new MountPointWithPath();
             result.RepSpec = repSpec;
+            result.Mount.RepSpec = repSpec;
             return result;
         }
 
