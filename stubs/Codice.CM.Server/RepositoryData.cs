@@ -184,6 +184,27 @@ namespace Codice.CM.Server
             }
         }
 
+        // A merge checked in: the changeset has the merged source as a second parent.
+        public void AddMergeLink(long changesetId, long sourceChangesetId)
+        {
+            lock (mLock)
+            {
+                if (!mMergeSources.ContainsKey(changesetId))
+                    mMergeSources[changesetId] = new List<long>();
+
+                mMergeSources[changesetId].Add(sourceChangesetId);
+            }
+        }
+
+        public List<long> GetMergeSources(long changesetId)
+        {
+            lock (mLock)
+            {
+                List<long> result;
+                return mMergeSources.TryGetValue(changesetId, out result) ? new List<long>(result) : new List<long>();
+            }
+        }
+
         public ChangesetTree GetTree(long changesetId)
         {
             lock (mLock)
@@ -798,6 +819,7 @@ namespace Codice.CM.Server
         readonly List<ChangesetInfo> mChangesets = new List<ChangesetInfo>();
         readonly List<MarkerInfo> mLabels = new List<MarkerInfo>();
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
+        readonly Dictionary<long, List<long>> mMergeSources = new Dictionary<long, List<long>>();
         readonly Dictionary<long, byte[]> mContents = new Dictionary<long, byte[]>();
         readonly List<ShelveData> mShelves = new List<ShelveData>();
         readonly List<AttributeInfo> mAttributes = new List<AttributeInfo>();

@@ -60,6 +60,13 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 tree, contents);
             WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
+
+            foreach (Codice.CM.Common.Merge.PendingMergeLink link in DataStore.Merge.PendingMergeLinks.Get(wkInfo))
+            {
+                if (link.MergeType == MergeType.Merge)
+                    repository.AddMergeLink(result.ChangesetId, link.SourceChangesetId);
+            }
+
             DataStore.Merge.PendingMergeLinks.Clear(wkInfo);
             return result;
         }

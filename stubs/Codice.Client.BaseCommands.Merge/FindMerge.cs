@@ -249,19 +249,40 @@ namespace Codice.Client.BaseCommands.Merge
             }
         }
 
+        // The nearest changeset of the destination's parents (and merged sources) that is also one of the source's.
         static long FindAncestor(RepositoryData repository, long srcCsetId, long dstCsetId)
         {
-            HashSet<long> srcParents = new HashSet<long>();
-            for (long cset = ToChangeset(repository, srcCsetId); cset >= 0; cset = repository.GetChangeset(cset).ParentId)
-                srcParents.Add(cset);
+            HashSet<long> srcParents = new HashSet<long>(GetParents(repository, ToChangeset(repository, srcCsetId)));
 
-            for (long cset = dstCsetId; cset >= 0; cset = repository.GetChangeset(cset).ParentId)
+            foreach (long cset in GetParents(repository, dstCsetId))
             {
                 if (srcParents.Contains(cset))
                     return cset;
             }
 
             return 0;
+        }
+
+        static List<long> GetParents(RepositoryData repository, long csetId)
+        {
+            List<long> result = new List<long>();
+            Queue<long> pending = new Queue<long>();
+            pending.Enqueue(csetId);
+
+            while (pending.Count > 0)
+            {
+                long cset = pending.Dequeue();
+                if (cset < 0 || result.Contains(cset))
+                    continue;
+
+                result.Add(cset);
+                pending.Enqueue(repository.GetChangeset(cset).ParentId);
+
+                foreach (long source in repository.GetMergeSources(cset))
+                    pending.Enqueue(source);
+            }
+
+            return result;
         }
 
         static long ToChangeset(RepositoryData repository, long csetId)

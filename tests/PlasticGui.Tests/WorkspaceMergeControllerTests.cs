@@ -78,6 +78,27 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ACheckedInMergeIsTheAncestorOfTheNextMergeFromTheSameBranch()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=ONE\ntwo\n");
+            mWk.CheckinFiles("a.txt=one\nTWO\n");
+            MergeController first = NewController(task, EnumMergeType.ChangesetMerge);
+            first.CalculateMerge(true, false, null, null, null);
+            first.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+            WorkspaceOperations.Checkin(mWk.Info, new List<string> { mWk.Info.ClientPath }, "merge");
+            long mergedTaskHead = task.Changeset;
+            CheckinOn(task, "/b.txt=bee 2");
+
+            MergeController second = NewController(mRepository.GetBranch("/main/task"), EnumMergeType.ChangesetMerge);
+            second.CalculateMerge(true, false, null, null, null);
+
+            Assert.Equal(mergedTaskHead, second.MergeResult.AncestorCsetIds[0]);
+            Assert.Empty(second.MergeResult.ResultConflicts.FileConflicts);
+            Assert.Equal("/b.txt", Assert.Single(second.MergeResult.ResultConflicts.FilesModifiedOnSource).SrcDiff.Path);
+        }
+
+        [Fact]
         public void ChangesetCherryPickTakesOnlyThatChangesetsChanges()
         {
             long baseCset = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
