@@ -82,7 +82,12 @@ namespace Codice.CM.Server
 
         public ChangesetInfo GetParentChangesetForBranch(RepId repId, long branchId)
         {
-            throw new NotSupportedException("GetParentChangesetForBranch is not stood in");
+            RepositoryData repository = GetRepository(repId);
+            List<ChangesetInfo> changesets = repository.GetBranchChangesets(branchId);
+            long parentId = changesets.Count == 0 ?
+                repository.GetBranch(branchId).Changeset : changesets[0].ParentId;
+
+            return parentId < 0 ? null : repository.GetChangeset(parentId);
         }
 
         // A negative id (the parent of a first revision) names no revision.

@@ -542,6 +542,13 @@ namespace Codice.Client.BaseCommands
                     result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed));
             }
 
+            foreach (ClientDiff diff in result)
+            {
+                diff.RepId = repInfo.Id;
+                diff.ChangesetId = srcCsetId;
+                diff.DstChangesetId = dstCsetId;
+            }
+
             return result;
         }
 

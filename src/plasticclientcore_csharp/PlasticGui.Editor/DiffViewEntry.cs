@@ -130,6 +130,8 @@ namespace PlasticGui.Diff
         public long ItemId = -1;
         public long RevId = -1;
         public Codice.CM.Common.RepId RepId;
+        public long ChangesetId = -1;
+        public long DstChangesetId = -1;
     }
 
     public class DiffViewXlinkEntryDescriptor : DiffViewEntryDescriptor
