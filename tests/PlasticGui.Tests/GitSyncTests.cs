@@ -9,6 +9,7 @@ using Codice.CM.Common;
 using Codice.CM.Server;
 using Codice.Foreign;
 using Codice.Utils;
+using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Replication.GitSync;
 using Xunit;
 
@@ -39,17 +40,19 @@ namespace PlasticGui.Tests
         {
             Git("config", "receive.denyCurrentBranch", "updateInstead");
 
-            StatusContainer status = Sync(mGit);
-            Assert.Equal("Receiving references... OK | Importing... 1/1", GetSyncProgress.DetailsString(status.GetUpdates()));
+            CallRecorder window;
+            Assert.Equal("Receiving references... OK | Importing... 1/1", Sync(mGit, out window).Details);
+            Assert.Single(window.CallsTo("EndProgress"));
+            Assert.Contains(ViewType.BranchExplorerView, window.CallsTo("RefreshView").ConvertAll(args => args[0]));
             BranchInfo main = Plastic.API.GetMainBranch(mWk.RepSpec);
             Assert.Equal("first", Plastic.API.GetChangesetInfoFromId(mWk.RepSpec, main.Changeset).Comment);
 
             CheckinOnMain("/b.txt", "two");
-            status = Sync(mGit);
+            ProgressData progress = Sync(mGit, out window);
 
-            Assert.Equal(SyncStatus.Finished, status.Status);
-            Assert.Equal("Receiving references... OK | Exporting... 1/1 | Uploading... OK",
-                GetSyncProgress.DetailsString(status.GetUpdates()));
+            Assert.Equal("Receiving references... OK | Exporting... 1/1 | Uploading... OK", progress.Details);
+            Assert.Equal(new double[] { 100, 0, 100 }, progress.PhasesProgressValues);
+            Assert.Single(window.CallsTo("EndProgress"));
             Assert.Equal("two", Git("show", "master:b.txt"));
             Assert.Equal("one", Git("show", "master:a.txt"));
         }
@@ -57,16 +60,17 @@ namespace PlasticGui.Tests
         [Fact]
         public void PushRejectedByGitListsTheReferencesAndBothSidesChangedIsAConflict()
         {
-            Sync(mGit);
+            CallRecorder window;
+            Sync(mGit, out window);
             CheckinOnMain("/b.txt", "two");
 
-            StatusContainer status = Sync(mGit);
-            Assert.True(status.Result.PushResult.AllReferencesRejected);
             Assert.StartsWith("The Git repository rejected every reference:" + Environment.NewLine +
-                "- refs/heads/master -> [remote rejected]", GetSyncProgress.AllRefsRejectedMessage(status.Result.PushResult));
+                "- refs/heads/master -> [remote rejected]", Sync(mGit, out window).WarningMessage);
+            Assert.Empty(window.CallsTo("EndProgress"));
 
             Git("commit", "-q", "--allow-empty", "-m", "git side");
-            Assert.Equal(SyncStatus.Conflict, Sync(mGit).Status);
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.SyncStatusConflict),
+                Sync(mGit, out window).WarningMessage);
         }
 
         [Fact]
@@ -78,19 +82,22 @@ namespace PlasticGui.Tests
             Assert.False(GitSyncDataValidation.Validate(
                 new GitSyncData(repInfo, HashAlgorithmType.Sha256, string.Empty, "ann", "secret"), progress));
             Assert.Equal("The Git repository URL cannot be empty.", Assert.Single(progress.Errors));
-            Assert.NotNull(Sync(Path.Combine(mWk.TempFolder, "missing")).Exception);
+
+            CallRecorder window;
+            Assert.True(Sync(Path.Combine(mWk.TempFolder, "missing"), out window).HasExceptionOccurred);
+            Assert.Empty(window.CallsTo("EndProgress"));
         }
 
-        StatusContainer Sync(string url)
+        ProgressData Sync(string url, out CallRecorder window)
         {
             GitSyncData data = new GitSyncData(
                 Plastic.API.GetRepositoryInfo(mWk.RepSpec), HashAlgorithmType.Sha256, url, null, null);
-            SyncSettings settings = new SyncSettings();
-            settings.SetRepositoryFromString(data.GitUrl);
 
-            SyncRunner runner = new SyncRunner(data.RepositoryInfo, data.HashAlgorithmType, settings);
-            runner.Sync();
-            return runner.StatusContainer;
+            SyncWithProgress.Run(CallRecorder.Create<IWorkspaceWindow>(out window),
+                Fake<IProgressOperation>.Create(), null, null, data);
+
+            List<object[]> refreshes = window.CallsTo("RefreshProgress");
+            return (ProgressData)refreshes[refreshes.Count - 1][0];
         }
 
         void CheckinOnMain(string path, string text)
