@@ -64,6 +64,7 @@ namespace PlasticGui
             CancelButton,
             Canceling,
             CancelingMerge,
+            CannotAddLockRule,
             CannotConnectToWebadmin,
             CannotDeleteCsetWithPendingChanges,
             CannotGetComment,

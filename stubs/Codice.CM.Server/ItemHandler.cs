@@ -106,12 +106,17 @@ namespace Codice.CM.Server
 
         public LockRule GetLockRule(string name)
         {
-            throw new NotSupportedException("GetLockRule is not stood in");
+            LockRule result = new LockRule();
+            result.Rules = string.Join(Environment.NewLine, LockRules.GetRules(name));
+            return result;
         }
 
         public void AddLockRule(RepId id, string newRule, bool bDryRun)
         {
-            throw new NotSupportedException("AddLockRule is not stood in");
+            string repositoryName = GetRepository(id).Info.Name;
+
+            if (!bDryRun)
+                LockRules.AddRule(repositoryName, newRule);
         }
     }
 }

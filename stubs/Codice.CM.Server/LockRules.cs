@@ -16,11 +16,32 @@ namespace Codice.CM.Server
 
         public static bool IsLockable(string repositoryName, string path)
         {
+            string fileName = System.IO.Path.GetFileName(path);
+
+            foreach (string rule in GetRules(repositoryName))
+            {
+                if (Regex.IsMatch(fileName, "^" + Regex.Escape(rule).Replace("\\*", ".*").Replace("\\?", ".") + "$",
+                        RegexOptions.IgnoreCase))
+                    return true;
+            }
+
+            return false;
+        }
+
+        // The rules of a repository are appended to the file under its own "rep:" line.
+        public static void AddRule(string repositoryName, string rule)
+        {
+            File.AppendAllLines(UserConfigFolder.GetConfigFile(LOCK_CONF_FILE),
+                new string[] { "rep:" + repositoryName, rule });
+        }
+
+        public static List<string> GetRules(string repositoryName)
+        {
+            List<string> result = new List<string>();
             string file = UserConfigFolder.GetConfigFile(LOCK_CONF_FILE);
             if (!File.Exists(file))
-                return false;
+                return result;
 
-            string fileName = System.IO.Path.GetFileName(path);
             string ruleRepository = null;
 
             foreach (string line in File.ReadAllLines(file))
@@ -39,12 +60,10 @@ namespace Codice.CM.Server
                     !string.Equals(ruleRepository, repositoryName, StringComparison.OrdinalIgnoreCase))
                     continue;
 
-                if (Regex.IsMatch(fileName, "^" + Regex.Escape(rule).Replace("\\*", ".*").Replace("\\?", ".") + "$",
-                        RegexOptions.IgnoreCase))
-                    return true;
+                result.Add(rule);
             }
 
-            return false;
+            return result;
         }
     }
 }

@@ -115,6 +115,12 @@ namespace Codice.CM.WorkspaceServer
                 if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
                     continue;
 
+                if (ReadLines(wkInfo, ADDED_FILE).Contains(GetServerPath(wkInfo, file)))
+                {
+                    result.Add(NewChange(file, ChangeTypes.Added, null));
+                    continue;
+                }
+
                 privates.Add(NewChange(file, ChangeTypes.Private, null));
             }
 
@@ -192,12 +198,24 @@ namespace Codice.CM.WorkspaceServer
             File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
         }
 
+        // Private files put under source control: they are added until checked in or undone.
+        public static void AddAdded(WorkspaceInfo wkInfo, string path)
+        {
+            List<string> lines = ReadLines(wkInfo, ADDED_FILE);
+            lines.Add(GetServerPath(wkInfo, path));
+            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), lines);
+        }
+
         public static void RemoveMoves(WorkspaceInfo wkInfo, ICollection<string> paths)
         {
             List<string> lines = ReadMoves(wkInfo);
             lines.RemoveAll(line => line.Split('\t').Any(
                 serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath))));
             File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+
+            List<string> added = ReadLines(wkInfo, ADDED_FILE);
+            added.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), added);
         }
 
         // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
@@ -276,6 +294,7 @@ namespace Codice.CM.WorkspaceServer
 
         const string CHANGESET_FILE = "plastic.changeset";
         const string MOVES_FILE = "plastic.moves";
+        const string ADDED_FILE = "plastic.added";
         const string PARTIAL_FILE = "plastic.partial";
     }
 }

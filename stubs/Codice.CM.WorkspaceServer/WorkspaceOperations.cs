@@ -72,7 +72,7 @@ namespace Codice.CM.WorkspaceServer
 
             foreach (ChangeInfo change in changes)
             {
-                if (change.ChangeTypes == ChangeTypes.Private)
+                if (change.ChangeTypes == ChangeTypes.Private || change.ChangeTypes == ChangeTypes.Added)
                     continue;
 
                 string target = change.OldPath ?? change.Path;

@@ -147,7 +147,8 @@ namespace Codice.Client.BaseCommands
 
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
         {
-            throw new NotSupportedException("Add is not stood in");
+            checkouts = new ArrayList();
+            return WorkspaceItemOperations.Add(wkInfo, paths, options.Recurse);
         }
 
         // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
@@ -535,12 +536,12 @@ namespace Codice.Client.BaseCommands
 
         public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)
         {
-            throw new NotSupportedException("Move is not stood in");
+            WorkspaceItemOperations.Move(wkInfo, source, destination);
         }
 
         public void Delete(WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)
         {
-            throw new NotSupportedException("Delete is not stood in");
+            WorkspaceItemOperations.Delete(wkInfo, paths, options, progress);
         }
 
         public bool IsOnChangedTree(string path, WorkspaceInfo wkInfo)
@@ -803,7 +804,7 @@ namespace Codice.Client.BaseCommands
 
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, CheckoutModifiers options)
         {
-            throw new NotSupportedException("CheckOut is not stood in");
+            return CheckOut(wkInfo, paths, false);
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)

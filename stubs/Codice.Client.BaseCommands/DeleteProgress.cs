@@ -3,5 +3,7 @@ namespace Codice.Client.BaseCommands
 {
     public class DeleteProgress
     {
+        public string CurrentItem;
+        public int DeletedItems;
     }
 }

@@ -12,5 +12,7 @@ namespace Codice.Client.Commands.WkTree
         public bool HasChildren;
         public RepositorySpec RepSpec;
         public int ItemFsProtection;
+        public string Name;
+        public System.Collections.Generic.List<WorkspaceTreeNode> Children;
     }
 }

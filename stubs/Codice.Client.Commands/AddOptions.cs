@@ -3,5 +3,11 @@ namespace Codice.Client.Commands
 {
     public class AddOptions
     {
+        public bool AddPrivateParents;
+        public bool CheckoutParent;
+        public bool NeedCheckPlatformPath;
+        public bool Recurse;
+        public bool SearchForPrivatePaths;
+        public bool HandleMetaFiles;
     }
 }

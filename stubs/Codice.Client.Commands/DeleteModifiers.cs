@@ -6,10 +6,10 @@ namespace Codice.Client.Commands
     [Flags]
     public enum DeleteModifiers
     {
-        ForceControlled,
-        ForceLocalDeletion,
-        KeepCheckouts,
-        None,
-        RemoveItemsFromDisk
+        ForceControlled = 1,
+        ForceLocalDeletion = 2,
+        KeepCheckouts = 4,
+        None = 0,
+        RemoveItemsFromDisk = 8
     }
 }

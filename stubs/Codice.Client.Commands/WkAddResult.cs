@@ -3,5 +3,7 @@ namespace Codice.Client.Commands
 {
     public class WkAddResult
     {
+        public Codice.Client.BaseCommands.AddWorkspaceTreeNode[] AddWkTreeNode;
+        public string AfterTriggerMessage;
     }
 }

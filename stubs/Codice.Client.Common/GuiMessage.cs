@@ -81,6 +81,14 @@ namespace Codice.Client.Common
         public static GuiMessageResponseButton ShowQuestion(
             string title, string message, string negativeButtonText, string positiveButtonText, string neutralButtonText)
         {
+            // With a third button, the installed IGuiMessage answers which button (Button1, Button2, Button3).
+            if (neutralButtonText != null)
+            {
+                bool checkBoxChecked;
+                return mGuiMessage.ShowQuestionWithCheckBox(title, message, negativeButtonText, positiveButtonText,
+                    neutralButtonText, GuiMessageType.Question, null, out checkBoxChecked);
+            }
+
             return mGuiMessage.ShowQuestion(title, message, positiveButtonText) ?
                 GuiMessageResponseButton.Primary : GuiMessageResponseButton.Negative;
         }

@@ -56,6 +56,13 @@ namespace Codice.Client.Common
             return index <= 0 ? "/" : cmPath.Substring(0, index);
         }
 
+        public static string GetWorkspaceItemDirectory(string path, string wkPath, out string itemName)
+        {
+            string trimmed = path.TrimEnd(System.IO.Path.DirectorySeparatorChar);
+            itemName = System.IO.Path.GetFileName(trimmed);
+            return System.IO.Path.GetDirectoryName(trimmed);
+        }
+
         public static char GetDirectorySeparator(string wkPath)
         {
             return System.IO.Path.DirectorySeparatorChar;

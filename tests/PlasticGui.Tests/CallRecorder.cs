@@ -26,6 +26,13 @@ namespace PlasticGui.Tests
         {
             Calls.Add(new KeyValuePair<string, object[]>(targetMethod.Name, args));
 
+            foreach (ParameterInfo parameter in targetMethod.GetParameters())
+            {
+                Type outType = parameter.ParameterType.GetElementType();
+                if (parameter.IsOut && outType.IsValueType)
+                    args[parameter.Position] = Activator.CreateInstance(outType);
+            }
+
             object answer;
             if (Answers.TryGetValue(targetMethod.Name, out answer))
                 return answer;

@@ -1,0 +1,7 @@
+namespace PlasticGui.WorkspaceWindow.Items.LockRules
+{
+    public interface IGetLockRuleDataDialog
+    {
+        LockRuleData GetLockRuleData(string serverPath);
+    }
+}

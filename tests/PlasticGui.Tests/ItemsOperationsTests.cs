@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+using Codice.Client.BaseCommands;
+using Codice.Client.Common;
+using Codice.CM.Common;
+using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.Items;
+using PlasticGui.WorkspaceWindow.Items.LockRules;
+using PlasticGui.WorkspaceWindow.PendingChanges;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    // The items view operations on a workspace folder: add, checkout, delete, cut/paste and rename.
+    [Collection("ConfigFolder")]
+    public class ItemsOperationsTests : IDisposable
+    {
+        public ItemsOperationsTests()
+        {
+            mWk = new TestWorkspace();
+            mItemsView = CallRecorder.Create<IItemsRefreshableView>(out mItemsViewCalls);
+        }
+
+        public void Dispose()
+        {
+            mWk.Dispose();
+        }
+
+        [Fact]
+        public void AddPutsThePrivateItemsUnderControlAndChecksThemInThePendingChanges()
+        {
+            Directory.CreateDirectory(mWk.GetPath("src"));
+            mWk.Write("src/a.txt", "alpha");
+            CallRecorder pendingChangesView;
+
+            AddOperation.Run(mWk.Info, Fake<IWorkspaceWindow>.Create(), new RecordingProgressControls(), mItemsView,
+                CallRecorder.Create<AddOperation.IShowDynamicPendingChangesView>(out pendingChangesView),
+                new List<string> { mWk.GetPath("src") }, true, null, null, null, null);
+
+            Assert.Equal(new List<string> { mWk.GetPath("src"), mWk.GetPath("src/a.txt") },
+                pendingChangesView.CallsTo("CheckChanges")[0][0]);
+            ChangeInfo added = Assert.Single(GetChanges());
+            Assert.Equal(ChangeTypes.Added, added.ChangeTypes);
+            Assert.Single(mItemsViewCalls.CallsTo("RefreshAndSelect"));
+        }
+
+        [Fact]
+        public void AddLockRuleAndCheckoutAsksTheRuleOnlyForFilesNoRuleLocks()
+        {
+            mWk.CheckinFiles("art.psd=a", "more.psd=b");
+            CallRecorder dialog;
+            IGetLockRuleDataDialog dialogProxy = CallRecorder.Create<IGetLockRuleDataDialog>(out dialog);
+            dialog.Answers["GetLockRuleData"] = new LockRuleData("*.psd", true);
+
+            foreach (string file in new[] { "art.psd", "more.psd" })
+            {
+                CheckoutOperation.AddLockRuleAndCheckout(mWk.Info, Fake<IWorkspaceWindow>.Create(), mItemsView,
+                    new RecordingProgressControls(), dialogProxy, new RecordingGuiMessage(), mWk.GetPath(file),
+                    null, null, null);
+            }
+
+            Assert.Equal(new object[] { "/art.psd" }, Assert.Single(dialog.CallsTo("GetLockRuleData")));
+            Assert.Equal(new[] { "/art.psd", "/more.psd" },
+                Plastic.API.ListLocks(mWk.RepSpec).ConvertAll(lockInfo => lockInfo.CmPath));
+        }
+
+        [Fact]
+        public void DeleteRemovesPrivateItemsAndControlledOnesOnlyWhenDiskDeletionIsChosen()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            mWk.Write("private.txt", "mine");
+            Directory.CreateDirectory(mWk.GetPath("build"));
+
+            DeleteOperation.Delete(Fake<IWorkspaceWindow>.Create(), new RecordingProgressControls(), mWk.Info,
+                new List<string> { mWk.GetPath("build") }, new List<string> { mWk.GetPath("private.txt") },
+                null, null, null, null);
+
+            Assert.False(File.Exists(mWk.GetPath("private.txt")));
+            Assert.False(Directory.Exists(mWk.GetPath("build")));
+
+            CallRecorder guiMessage;
+            GuiMessage.Initialize(CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage));
+            guiMessage.Answers["ShowQuestionWithCheckBox"] = GuiMessage.GuiMessageResponseButton.Button2;
+            DeleteControlled("a.txt");
+            Assert.True(File.Exists(mWk.GetPath("a.txt")));
+
+            guiMessage.Answers["ShowQuestionWithCheckBox"] = GuiMessage.GuiMessageResponseButton.Button1;
+            DeleteControlled("a.txt");
+            Assert.Equal(ChangeTypes.LocallyDeleted, Assert.Single(GetChanges()).ChangeTypes);
+            Assert.Empty(guiMessage.CallsTo("ShowError"));
+        }
+
+        [Fact]
+        public void CutAndPasteMovesTheItemsIntoTheDirectory()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            Directory.CreateDirectory(mWk.GetPath("docs"));
+
+            MoveOperation.Cut(new List<string> { mWk.GetPath("a.txt") });
+            MoveOperation.Paste(mWk.Info, Fake<IWorkspaceWindow>.Create(), mItemsView,
+                new RecordingProgressControls(), mWk.GetPath("docs"), null, null, null);
+
+            Assert.False(MoveOperation.IsPathCut(mWk.GetPath("a.txt")));
+            Assert.Equal(new List<string> { mWk.GetPath("docs/a.txt") }, mItemsViewCalls.CallsTo("RefreshAndSelect")[0][0]);
+            ChangeInfo moved = Assert.Single(GetChanges());
+            Assert.Equal(mWk.GetPath("a.txt"), moved.OldPath);
+            Assert.Equal(mWk.GetPath("docs/a.txt"), moved.Path);
+        }
+
+        [Fact]
+        public void RenameToANameAlreadyTakenIsRefused()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            RecordingGuiMessage guiMessage = new RecordingGuiMessage();
+            GuiMessage.Initialize(guiMessage);
+
+            RenameOperation.Rename(mWk.Info, Fake<IWorkspaceWindow>.Create(), mItemsView,
+                new RecordingProgressControls(), true, false, mWk.GetPath("a.txt"), mWk.GetPath("b.txt"), false,
+                null, null, null);
+
+            Assert.Single(guiMessage.Errors);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            Assert.Empty(GetChanges());
+        }
+
+        void DeleteControlled(string file)
+        {
+            DeleteOperation.Delete(Fake<IWorkspaceWindow>.Create(), mItemsView, new RecordingProgressControls(),
+                mWk.Info, new List<string> { mWk.GetPath(file) }, new List<string>(), new List<string>(),
+                new List<string>(), null, null, null, null);
+        }
+
+        List<ChangeInfo> GetChanges()
+        {
+            return GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes;
+        }
+
+        readonly TestWorkspace mWk;
+        readonly IItemsRefreshableView mItemsView;
+        readonly CallRecorder mItemsViewCalls;
+    }
+}
