@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PlasticGui;
+using Plastic = PlasticGui.Plastic;
 using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer;
 using PlasticGui.WorkspaceWindow.Home.Workspaces;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
