@@ -14,5 +14,6 @@ namespace Codice.Client.Commands.WkTree
         public int ItemFsProtection;
         public string Name;
         public System.Collections.Generic.List<WorkspaceTreeNode> Children;
+        public WorkspaceTreeNode Parent;
     }
 }

@@ -67,6 +67,25 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void LockStatusCacheTellsTheLockedFilesAndTheirOwner()
+        {
+            mWk.CheckinFiles("art.psd=a", "code.cs=b");
+            Plastic.API.AddLockRule(mWk.RepSpec, "*.psd", false);
+            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("art.psd"), mWk.GetPath("code.cs") });
+
+            LockStatusCache cache = new LockStatusCache();
+            cache.FillCache(mWk.Info);
+
+            LockStatus status = cache.GetLockStatus(
+                Plastic.API.GetWorkspaceTree(mWk.Info, mWk.GetPath("art.psd")), mWk.GetPath("art.psd"));
+            Assert.True(status.IsLocked);
+            Assert.Equal(Plastic.API.GetUserName(mWk.RepSpec.Server,
+                Codice.CM.Server.RepositoryServer.Get().GetCurrentUser()), status.LockOwnerName);
+            Assert.Null(cache.GetLockStatus(
+                Plastic.API.GetWorkspaceTree(mWk.Info, mWk.GetPath("code.cs")), mWk.GetPath("code.cs")));
+        }
+
+        [Fact]
         public void DeleteRemovesPrivateItemsAndControlledOnesOnlyWhenDiskDeletionIsChosen()
         {
             mWk.CheckinFiles("a.txt=alpha");

@@ -8,7 +8,6 @@ using Codice.Client.Common.Locks;
 using Codice.Client.Common.Threading;
 using Codice.Client.Common.WkTree;
 
-using PlasticGui.WorkspaceWindow.Items.Locks;
 
 namespace PlasticGui.WorkspaceWindow.Items
 {
