@@ -11,7 +11,7 @@ namespace Codice.CM.Common
         TYPE_ITEM,
         Text,
         Xml,
-        enDirectory,
-        enLink
+        enDirectory = Directory,
+        enLink = 9
     }
 }

@@ -209,14 +209,57 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)
         {
+            Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
+            string cmPath = WorkspaceContent.GetServerPath(wkInfo, path);
+
             RevisionInfo revInfo;
-            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
-                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+            if (!tree.TryGetValue(cmPath, out revInfo))
                 return null;
 
+            WorkspaceTreeNode result = NewWorkspaceTreeNode(wkInfo, tree, cmPath, revInfo);
+
+            // The direct children of a directory, each one knowing how many children it has.
+            foreach (KeyValuePair<string, RevisionInfo> item in tree)
+            {
+                if (item.Key == "/" || WorkspacePath.GetParentDirectory(item.Key) != cmPath)
+                    continue;
+
+                WorkspaceTreeNode child = NewWorkspaceTreeNode(wkInfo, tree, item.Key, item.Value);
+                child.Parent = result;
+                result.Children.Add(child);
+            }
+
+            return result;
+        }
+
+        static WorkspaceTreeNode NewWorkspaceTreeNode(
+            WorkspaceInfo wkInfo, Dictionary<string, RevisionInfo> tree, string cmPath, RevisionInfo revInfo)
+        {
             WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.Name = cmPath.Substring(cmPath.LastIndexOf('/') + 1);
             result.RevInfo = revInfo;
             result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.Children = new List<WorkspaceTreeNode>();
+
+            foreach (string other in tree.Keys)
+            {
+                if (other != "/" && WorkspacePath.GetParentDirectory(other) == cmPath)
+                    result.ChildrenCount++;
+            }
+
+            result.HasChildren = result.ChildrenCount > 0;
+
+            // The workspace knows a loaded file's size and time only while its content is the loaded one.
+            string localPath = WorkspaceContent.GetLocalPath(wkInfo, cmPath);
+            if (revInfo.Type != EnumRevisionType.Directory && File.Exists(localPath) &&
+                File.ReadAllBytes(localPath).AsSpan().SequenceEqual(
+                    WorkspaceContent.GetRepository(wkInfo).GetContent(revInfo.Id)))
+            {
+                result.LocalInfo = new LocalInfo();
+                result.LocalInfo.Size = new FileInfo(localPath).Length;
+                result.LocalInfo.LastModifiedUtc = File.GetLastWriteTimeUtc(localPath);
+            }
+
             return result;
         }
 
@@ -546,7 +589,11 @@ namespace Codice.Client.BaseCommands
 
         public bool IsOnChangedTree(string path, WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("IsOnChangedTree is not stood in");
+            // A directory holding controlled items changed, deleted or moved on disk.
+            return WorkspaceContent.GetChanges(wkInfo, WorkspaceStatusOptions.FindChanged |
+                WorkspaceStatusOptions.FindLocallyDeleted | WorkspaceStatusOptions.CalculateLocalMoves).Exists(
+                    change => PathHelper.IsParentOf(path, change.Path) ||
+                        (change.OldPath != null && PathHelper.IsParentOf(path, change.OldPath)));
         }
 
         public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)

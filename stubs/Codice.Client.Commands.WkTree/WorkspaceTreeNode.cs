@@ -15,5 +15,6 @@ namespace Codice.Client.Commands.WkTree
         public string Name;
         public System.Collections.Generic.List<WorkspaceTreeNode> Children;
         public WorkspaceTreeNode Parent;
+        public int ChildrenCount;
     }
 }

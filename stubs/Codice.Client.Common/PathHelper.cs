@@ -35,6 +35,17 @@ namespace Codice.Client.Common
                 parentPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, GetPathComparison());
         }
 
+        public static bool IsSamePath(string path1, string path2)
+        {
+            return string.Equals(Path.GetFullPath(path1).TrimEnd(Path.DirectorySeparatorChar),
+                Path.GetFullPath(path2).TrimEnd(Path.DirectorySeparatorChar), GetPathComparison());
+        }
+
+        public static StringComparer GetPathComparer()
+        {
+            return GetPathSorter();
+        }
+
         public static bool IsSameName(string name1, string name2)
         {
             return string.Equals(name1, name2, GetPathComparison());

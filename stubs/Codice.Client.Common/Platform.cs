@@ -16,6 +16,11 @@ namespace Codice.Client.Common
             return Path.GetFullPath(path);
         }
 
+        public static bool PathIsContainedOnExcludingItself(string path, string parentPath)
+        {
+            return PathHelper.IsParentOf(parentPath, path);
+        }
+
         public static bool IsSymlink(string path)
         {
             FileInfo info = new FileInfo(path);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
@@ -64,6 +65,30 @@ namespace PlasticGui.Tests
             Assert.Equal(new object[] { "/art.psd" }, Assert.Single(dialog.CallsTo("GetLockRuleData")));
             Assert.Equal(new[] { "/art.psd", "/more.psd" },
                 Plastic.API.ListLocks(mWk.RepSpec).ConvertAll(lockInfo => lockInfo.CmPath));
+        }
+
+        [Fact]
+        public void ItemsTreeListsTheWorkspaceItemsSortedWithTheirStatus()
+        {
+            Directory.CreateDirectory(mWk.GetPath("src"));
+            mWk.Write("src/b.cs", "beta");
+            mWk.Write("a.txt", "alpha");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWk.Info, new[] { mWk.Info.ClientPath }, "files");
+            mWk.Write("a.txt", "alpha changed");
+            mWk.Write("notes.md", "mine");
+
+            LockStatusCache locks = new LockStatusCache();
+            ExpandedTree tree = new ExpandedTree(mWk.Info, locks, null);
+            tree.Reload();
+            tree.Sort(PlasticLocalization.GetString(PlasticLocalization.Name.ItemColumn), false);
+
+            Assert.Equal(new[] { "notes.md", "a.txt", "src" },
+                tree.GetRootNode().GetChildren().ConvertAll(node => ExpandedTreeNode.GetName(node)));
+            ExpandedTreeNode source = tree.GetNodeFromRelativePath(Path.Combine("src", "b.cs"));
+            Assert.Equal(mWk.GetPath("src/b.cs"), tree.GetFullPath(source));
+            Assert.Equal(new[] { "Changed on disk", "Private", "Controlled", "Controlled" }, new[] { "a.txt", "notes.md", "src", "src/b.cs" }
+                .Select(path => ExpandedTreeNode.GetColumnText(mWk.Info, tree.GetNodeFromRelativePath(path), locks,
+                    PlasticLocalization.GetString(PlasticLocalization.Name.StatusColumn))));
         }
 
         [Fact]

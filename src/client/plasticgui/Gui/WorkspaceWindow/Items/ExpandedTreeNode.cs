@@ -10,10 +10,8 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Commands.Xlinks;
 using Codice.Client.Common;
-using Codice.Client.Common.Icons;
 
 using PlasticGui;
-using ImagesGui.ItemPreview.Descriptors;
 
 namespace PlasticGui.WorkspaceWindow.Items
 {
@@ -415,7 +413,7 @@ namespace PlasticGui.WorkspaceWindow.Items
             if (node.ControlledNode == null)
                 return false;
 
-            return node.ControlledNode.RevInfo.Type == EnumRevisionType.enText;
+            return node.ControlledNode.RevInfo.Type == EnumRevisionType.Text;
         }
 
         internal static bool IsBin(ExpandedTreeNode node)
@@ -423,7 +421,7 @@ namespace PlasticGui.WorkspaceWindow.Items
             if (node.ControlledNode == null)
                 return false;
 
-            return node.ControlledNode.RevInfo.Type == EnumRevisionType.enBinary;
+            return node.ControlledNode.RevInfo.Type == EnumRevisionType.Binary;
         }
 
         internal static bool IsCheckedout(ExpandedTreeNode node)
@@ -896,13 +894,13 @@ namespace PlasticGui.WorkspaceWindow.Items
         {
             switch (type)
             {
-                case EnumRevisionType.enBinary:
+                case EnumRevisionType.Binary:
                     return PlasticLocalization.Name.BinaryFile;
                 case EnumRevisionType.enDirectory:
                     return PlasticLocalization.Name.Directory;
                 case EnumRevisionType.enLink:
                     return PlasticLocalization.Name.LinkFile;
-                case EnumRevisionType.enText:
+                case EnumRevisionType.Text:
                     return PlasticLocalization.Name.TextFile;
                 default:
                     return PlasticLocalization.Name.Unknown;
@@ -993,7 +991,7 @@ namespace PlasticGui.WorkspaceWindow.Items
         public string RelativePath;
         public WorkspaceInfo WkInfo;
         public WorkspaceTreeNode ControlledNode;
-        public VfsFileState VfsFileState;
+        public Codice.Client.Common.VfsCommunication.VfsFileState VfsFileState;
         public object Tag;
 
 #pragma warning restore 0414

@@ -296,7 +296,7 @@ namespace PlasticGui.WorkspaceWindow.Items
                 return;
             }
 
-            if (node.ControlledNode.RevInfo.Type != RevisionInfo.RevType.Directory)
+            if (node.ControlledNode.RevInfo.Type != EnumRevisionType.enDirectory)
                 return;
 
             ExpandControlledDirectoryNode(node, nodeFullPath);
