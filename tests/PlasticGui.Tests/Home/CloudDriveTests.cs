@@ -9,13 +9,14 @@ using Codice.Utils;
 using PlasticGui.CloudDrive;
 using PlasticGui.CloudDrive.Workspaces;
 using PlasticGui.Configuration.TeamEdition;
+using PlasticGui.WorkspaceWindow.Items;
 using Xunit;
 
 namespace PlasticGui.Tests.Home
 {
     [Collection("PlasticAPI")]
     public class CloudDriveTests : FillCreateWorkspaceView.ICreateWorkspaceView, FillOrganizationsAndProjects.INotify,
-        INotifyUpdatePaths, CopyPathsOperation.IAskUserForExistingFile
+        INotifyUpdatePaths, CopyPathsOperation.IAskUserForExistingFile, FillCloudWorkspaces.ICloudWorkspacesTree
     {
         [Fact]
         public void DriveIsCreatedSharedFilledAndDeleted()
@@ -54,6 +55,12 @@ namespace PlasticGui.Tests.Home
                     this, this, env.ProgressControls, null, null, true);
                 Assert.Equal("meow", File.ReadAllText(Path.Combine(drive.ClientPath, "album", "cat.txt")));
                 Assert.True(Directory.Exists(Path.Combine(drive.ClientPath, "album", "empty")));
+
+                new FillCloudWorkspaces().LoadExpandedTrees(organization, null, this, env.ProgressControls);
+                ExpandedTree driveTree = Assert.Single(mMyDrives);
+                Assert.Equal(drive.ClientPath, driveTree.GetRootNode().GetFullPath());
+                Assert.Equal("cat.txt", ExpandedTreeNode.GetName(driveTree.GetNodeFromRelativePath(
+                    Path.Combine("album", "cat.txt"))));
 
                 DeletePathsOperation.DeleteRecursively(new[] { Path.Combine(drive.ClientPath, "album") },
                     drive.Name, this, env.ProgressControls);
@@ -97,6 +104,12 @@ namespace PlasticGui.Tests.Home
             mOrganizations = organizations;
         }
 
+        void FillCloudWorkspaces.ICloudWorkspacesTree.ExpandedTreesRetrieved(
+            List<ExpandedTree> myDrives, List<ExpandedTree> drivesSharedWithMe)
+        {
+            mMyDrives = myDrives;
+        }
+
         void FillOrganizationsAndProjects.INotify.ProjectsRetrieved(List<string> projects)
         {
         }
@@ -119,6 +132,7 @@ namespace PlasticGui.Tests.Home
         }
 
         string mWorkspaceName;
+        List<ExpandedTree> mMyDrives;
         List<string> mOrganizations;
         int mRefreshes;
     }

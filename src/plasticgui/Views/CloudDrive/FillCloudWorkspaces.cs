@@ -101,7 +101,7 @@ namespace PlasticGui.CloudDrive.Workspaces
                     {
                         ExpandedTree expandedTree = new ExpandedTree(
                             workspace.WorkspaceInfo,
-                            new LockStatusCache());
+                            new LockStatusCache(), null);
                         expandedTree.Reload();
                         expandedTree.Sort(
                             PlasticLocalization.GetString(PlasticLocalization.Name.ItemColumn),
