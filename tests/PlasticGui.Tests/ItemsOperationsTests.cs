@@ -89,6 +89,13 @@ namespace PlasticGui.Tests
             Assert.Equal(new[] { "Changed on disk", "Private", "Controlled", "Controlled" }, new[] { "a.txt", "notes.md", "src", "src/b.cs" }
                 .Select(path => ExpandedTreeNode.GetColumnText(mWk.Info, tree.GetNodeFromRelativePath(path), locks,
                     PlasticLocalization.GetString(PlasticLocalization.Name.StatusColumn))));
+
+            ItemMenuOperations privateOperations = ItemsMenuUpdater.GetAvailableMenuOperations(
+                tree.GetSelectedGroupInfo(new List<ExpandedTreeNode> { tree.GetNodeFromRelativePath("notes.md") }));
+            ItemMenuOperations mixedOperations = ItemsMenuUpdater.GetAvailableMenuOperations(tree.GetSelectedGroupInfo(
+                new List<ExpandedTreeNode> { tree.GetNodeFromRelativePath("notes.md"), source }));
+            Assert.True(privateOperations.HasFlag(ItemMenuOperations.Add));
+            Assert.False(mixedOperations.HasFlag(ItemMenuOperations.Add));
         }
 
         [Fact]
