@@ -216,6 +216,10 @@ namespace Codice.CM.WorkspaceServer
             lines.RemoveAll(line => line.Split('\t').Any(
                 serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath))));
             File.WriteAllLines(GetMetadataFile(wkInfo, MOVES_FILE), lines);
+
+            List<string> added = ReadLines(wkInfo, ADDED_FILE);
+            added.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), added);
         }
 
         // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.

@@ -160,25 +160,8 @@ namespace Codice.Client.BaseCommands
         // Adds private files (and, recursively, the private files under a directory) to version control.
         public WkAddResult Add(WorkspaceInfo wkInfo, string[] paths, AddOptions options, ICmdNotifier notifier, IList<string> skippedPaths, out IList checkouts)
         {
-            checkouts = new List<string>();
-
-            foreach (string path in paths)
-            {
-                if (System.IO.Directory.Exists(path) && !options.Recurse)
-                    continue;
-
-                string[] files = System.IO.Directory.Exists(path) ?
-                    System.IO.Directory.GetFiles(path, "*", System.IO.SearchOption.AllDirectories) : new[] { path };
-
-                foreach (string file in files)
-                {
-                    if (!WorkspaceContent.IsMetadata(wkInfo, file) &&
-                        !WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, file)))
-                        WorkspaceContent.AddAdded(wkInfo, file);
-                }
-            }
-
-            return new WkAddResult();
+            checkouts = new ArrayList();
+            return WorkspaceItemOperations.Add(wkInfo, paths, options.Recurse);
         }
 
         // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
@@ -239,14 +222,57 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)
         {
+            Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
+            string cmPath = WorkspaceContent.GetServerPath(wkInfo, path);
+
             RevisionInfo revInfo;
-            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(
-                    WorkspaceContent.GetServerPath(wkInfo, path), out revInfo))
+            if (!tree.TryGetValue(cmPath, out revInfo))
                 return null;
 
+            WorkspaceTreeNode result = NewWorkspaceTreeNode(wkInfo, tree, cmPath, revInfo);
+
+            // The direct children of a directory, each one knowing how many children it has.
+            foreach (KeyValuePair<string, RevisionInfo> item in tree)
+            {
+                if (item.Key == "/" || WorkspacePath.GetParentDirectory(item.Key) != cmPath)
+                    continue;
+
+                WorkspaceTreeNode child = NewWorkspaceTreeNode(wkInfo, tree, item.Key, item.Value);
+                child.Parent = result;
+                result.Children.Add(child);
+            }
+
+            return result;
+        }
+
+        static WorkspaceTreeNode NewWorkspaceTreeNode(
+            WorkspaceInfo wkInfo, Dictionary<string, RevisionInfo> tree, string cmPath, RevisionInfo revInfo)
+        {
             WorkspaceTreeNode result = new WorkspaceTreeNode();
+            result.Name = cmPath.Substring(cmPath.LastIndexOf('/') + 1);
             result.RevInfo = revInfo;
             result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.Children = new List<WorkspaceTreeNode>();
+
+            foreach (string other in tree.Keys)
+            {
+                if (other != "/" && WorkspacePath.GetParentDirectory(other) == cmPath)
+                    result.ChildrenCount++;
+            }
+
+            result.HasChildren = result.ChildrenCount > 0;
+
+            // The workspace knows a loaded file's size and time only while its content is the loaded one.
+            string localPath = WorkspaceContent.GetLocalPath(wkInfo, cmPath);
+            if (revInfo.Type != EnumRevisionType.Directory && File.Exists(localPath) &&
+                File.ReadAllBytes(localPath).AsSpan().SequenceEqual(
+                    WorkspaceContent.GetRepository(wkInfo).GetContent(revInfo.Id)))
+            {
+                result.LocalInfo = new LocalInfo();
+                result.LocalInfo.Size = new FileInfo(localPath).Length;
+                result.LocalInfo.LastModifiedUtc = File.GetLastWriteTimeUtc(localPath);
+            }
+
             return result;
         }
 
@@ -629,26 +655,21 @@ namespace Codice.Client.BaseCommands
         // Moves the item on disk; a moved controlled file is recorded as moved in the workspace.
         public void Move(WorkspaceInfo wkInfo, string source, string destination, MoveModifiers options)
         {
-            if (System.IO.Directory.Exists(source))
-            {
-                System.IO.Directory.Move(source, destination);
-                return;
-            }
-
-            System.IO.File.Move(source, destination);
-
-            if (WorkspaceContent.GetLoadedTree(wkInfo).ContainsKey(WorkspaceContent.GetServerPath(wkInfo, source)))
-                WorkspaceContent.AddMove(wkInfo, source, destination);
+            WorkspaceItemOperations.Move(wkInfo, source, destination);
         }
 
         public void Delete(WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)
         {
-            throw new NotSupportedException("Delete is not stood in");
+            WorkspaceItemOperations.Delete(wkInfo, paths, options, progress);
         }
 
         public bool IsOnChangedTree(string path, WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("IsOnChangedTree is not stood in");
+            // A directory holding controlled items changed, deleted or moved on disk.
+            return WorkspaceContent.GetChanges(wkInfo, WorkspaceStatusOptions.FindChanged |
+                WorkspaceStatusOptions.FindLocallyDeleted | WorkspaceStatusOptions.CalculateLocalMoves).Exists(
+                    change => PathHelper.IsParentOf(path, change.Path) ||
+                        (change.OldPath != null && PathHelper.IsParentOf(path, change.OldPath)));
         }
 
         public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)
@@ -906,7 +927,7 @@ namespace Codice.Client.BaseCommands
 
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, CheckoutModifiers options)
         {
-            throw new NotSupportedException("CheckOut is not stood in");
+            return CheckOut(wkInfo, paths, false);
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)

@@ -5,6 +5,7 @@ namespace Codice.Client.Commands
     {
         public bool AddPrivateParents;
         public bool CheckoutParent;
+        public bool NeedCheckPlatformPath;
         public bool Recurse;
         public bool SearchForPrivatePaths;
         public bool HandleMetaFiles;
