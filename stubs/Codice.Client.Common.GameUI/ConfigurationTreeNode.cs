@@ -22,6 +22,8 @@ namespace Codice.Client.Common.GameUI
 
         public bool IsChecked;
 
+        public string Status = string.Empty;
+
         public RevisionInfo RevInfo;
 
         public Codice.CM.Common.Tree.Xlink Xlink;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 
 using PlasticGui;
 
