@@ -5,5 +5,6 @@ namespace Codice.CM.Client.Differences.Graphic
     {
         public DiffRegions DiffRegions = new DiffRegions();
         public VirtualLinesMapping OriginalMapping = new VirtualLinesMapping();
+        public MoveDrawingInfo MoveInfo = new MoveDrawingInfo();
     }
 }

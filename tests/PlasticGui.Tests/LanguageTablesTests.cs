@@ -42,5 +42,20 @@ namespace PlasticGui.Tests
             Assert.True(supported.TrueForAll(l => l == Language.PlainText || TextMateLanguageId.Get(l) != null));
             Assert.True(supported.Count < Enum.GetValues(typeof(Language)).Length);
         }
+
+        [Fact]
+        public void MimeTypeFollowsTheSyntaxLanguageAndABigFileIsPlainText()
+        {
+            TextDiffToolTests.WithConfigFolder("mergetool.conf", "big_file_size=20\n", () =>
+            {
+                string small = UserConfigFolder.GetSubFolderFile("src", "small.cs");
+                string big = UserConfigFolder.GetSubFolderFile("src", "big.cs");
+                File.WriteAllText(small, "class A { }");
+                File.WriteAllText(big, "class B { int mValue; }");
+
+                Assert.Equal("text/x-csharp", XDiffGui.MimeType.GetMimeType(small));
+                Assert.Equal("text/plain", XDiffGui.MimeType.GetMimeType(big));
+            });
+        }
     }
 }
