@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using Codice.CM.Client.Differences;
 using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Client.Differences.Merge;
 using MergetoolGui.Merge;
@@ -103,6 +104,33 @@ namespace PlasticGui.Tests
                 string edited = Write("edited.txt", string.Join("\n", resultTextBox.Lines) + "\n");
                 Assert.True(ContributorSaver.SaveFileAs(edited, info.ResultFile));
                 Assert.Equal("a\nsrc b\nc\nsrc d\ne\n", File.ReadAllText(info.ResultFile));
+            });
+        }
+
+        [Fact]
+        public void TextTheSourceMovedIsFoundInTheResult()
+        {
+            Directory.CreateDirectory(mDir);
+            TextDiffToolTests.WithConfigFolder("mergetool.conf", "", () =>
+            {
+                MergeToolInfo info = MergeToolInfoCreator.BuildMergeToolInfo(new string[] {
+                    "-s=" + Write("src.txt", "a\nb\nc\nd\nm1\nm2\nm3\n"),
+                    "-d=" + Write("dst.txt", "m1\nm2\nm3\na\nb\nc\nd\n"),
+                    "-b=" + Write("base.txt", "m1\nm2\nm3\na\nb\nc\nd\n"),
+                    "-r=" + Path.Combine(mDir, "result.txt") }, true);
+                MergeCalculator calculator = new MergeCalculator(info, ColorConfiguration.Value);
+                calculator.CalculateMerge(null);
+                MergeDrawingInfo drawingInfo = calculator.MergeDrawingInfo;
+
+                XMergeManager manager = new XMergeManager(calculator.SrcFile, calculator.BaseFile, calculator.DstFile);
+                manager.Conflict = drawingInfo.Conflicts[0];
+                manager.XConflictType = XMergeManager.ClassifyXMergeConflict(manager.Conflict);
+                DifferenceRange moved = manager.GetMovedFragment(0, calculator.FileConflicts,
+                    drawingInfo.Conflicts, drawingInfo.Mapping.Result, ComparisonMethodTypes.IgnoreEol);
+
+                Assert.Equal(XMergeConflictType.SourceMoved, manager.XConflictType);
+                Assert.Equal(new[] { 5, 7 }, new[] { moved.StartLine, moved.EndLine });
+                Assert.Equal("m1\nm2\nm3\n", manager.GetContributorText(ContributorTypes.Base, null));
             });
         }
 

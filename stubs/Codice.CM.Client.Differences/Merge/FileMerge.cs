@@ -61,6 +61,30 @@ namespace Codice.CM.Client.Differences.Merge
             return result;
         }
 
+        // Where the contributor moved the base lines it deleted in the conflict currentConflict: the
+        // lines (on the contributor, from 1) of another of its blocks adding them (see FileDiff.GetMoveInfo).
+        public static DifferenceRange FoundMoveText(
+            bool isSourceContributor, int currentConflict, ConflictCollection fileConflicts,
+            ComparisonMethodTypes comparisonMethod, double errorRate, int minLines)
+        {
+            List<DifferencesBlock> blocks = new List<DifferencesBlock>();
+            foreach (FileConflict conflict in fileConflicts.Conflicts)
+                blocks.AddRange(isSourceContributor ? conflict.SrcDifferencesBlocks : conflict.DstDifferencesBlocks);
+
+            FileConflict current = (FileConflict)fileConflicts.Conflicts[currentConflict];
+            List<DifferencesBlock> deleting = isSourceContributor ?
+                current.SrcDifferencesBlocks : current.DstDifferencesBlocks;
+
+            foreach (MoveBlock move in FileDiff.GetMoveInfo(blocks, comparisonMethod, errorRate, minLines))
+            {
+                if (deleting.Exists(block => block.InitialBasePosition <= move.BaseRange.StartLine
+                        && move.BaseRange.EndLine <= block.EndBasePosition))
+                    return move.CompareRange;
+            }
+
+            return null;
+        }
+
         class ByBasePosition : System.Collections.IComparer
         {
             public int Compare(object x, object y)
