@@ -4,6 +4,7 @@ namespace Codice.CM.WorkspaceServer
     public enum LockingOperationType
     {
         TransactionalOperation,
-        Command
+        Command,
+        LockUndoing
     }
 }

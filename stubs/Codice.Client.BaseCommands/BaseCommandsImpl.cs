@@ -276,7 +276,12 @@ namespace Codice.Client.BaseCommands
 
         public bool IsCopied(WorkspaceInfo wkInfo, string path, out bool bReplaced)
         {
-            throw new NotSupportedException("IsCopied is not stood in");
+            ChangeInfo change = WorkspaceContent.GetChanges(wkInfo, WorkspaceStatusOptions.FindChanged)
+                .Find(candidate => candidate.Path == Path.GetFullPath(path));
+            ChangeTypes types = change == null ? ChangeTypes.None : change.ChangeTypes;
+
+            bReplaced = (types & ChangeTypes.Replaced) != 0;
+            return (types & ChangeTypes.Copy) != 0;
         }
 
         public MarkerInfo MkLabel(RepositoryInfo repInfo, string labelName, long changeset, string comment)

@@ -24,6 +24,8 @@ namespace Codice.Client.Common.GameUI
 
         public RevisionInfo RevInfo;
 
+        public int ItemFsProtection;
+
         public Codice.CM.Common.Tree.Xlink Xlink;
 
         public bool IsUnresolvedXlink

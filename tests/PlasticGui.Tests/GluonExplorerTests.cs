@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations;
+using PlasticGui.Gluon.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
@@ -141,6 +143,55 @@ namespace PlasticGui.Tests
             Assert.True(bEnded);
             Assert.Empty(messages.Calls);
             Assert.Equal(new List<string> { "c.txt Private", "src/b.txt Added" }, GetChanges().ConvertAll(mWk.Describe));
+        }
+
+        [Fact]
+        public void UndoingTheChangesOfAChangedFileSelectedInTheExplorerBringsBackItsLoadedContent()
+        {
+            mWk.Write("a.txt", "edited");
+            List<ConfigurationTreeNodeWithFullPath> selection = Select("a.txt");
+            IPendingChangesUpdater updater = Fake<IPendingChangesUpdater>.Create();
+
+            Assert.True(GetMenu(selection).HasFlag(ExplorerViewMenuOperations.UndoChanges));
+            Assert.False(GetMenu(selection).HasFlag(ExplorerViewMenuOperations.UndoCheckout));
+
+            new UndoChangesOperation(mWk.Info, new GluonGui.ViewHost(), new RecordingProgressControls(),
+                Fake<IUpdateProgress>.Create(), updater, null).UndoChanges(selection, false);
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
+        }
+
+        [Fact]
+        public void APrivateFileSelectionOffersToAddItButNotToCheckItInOrUndoIt()
+        {
+            mWk.Write("new.txt", "private");
+
+            ExplorerViewMenuOperations menu = GetMenu(Select("new.txt"));
+
+            Assert.True(menu.HasFlag(ExplorerViewMenuOperations.Add));
+            Assert.False(menu.HasFlag(ExplorerViewMenuOperations.Checkin));
+            Assert.False(menu.HasFlag(ExplorerViewMenuOperations.UndoChanges));
+            Assert.False(menu.HasFlag(ExplorerViewMenuOperations.Checkout));
+        }
+
+        List<ConfigurationTreeNodeWithFullPath> Select(string name)
+        {
+            CallRecorder tree;
+            ExplorerTreeModel model = NewModel(false, out tree);
+            return new List<ConfigurationTreeNodeWithFullPath> {
+                new ConfigurationTreeNodeWithFullPath(
+                    model.GetChild(mWk.Info.ClientPath, name), name, mWk.Info.ClientPath) };
+        }
+
+        ExplorerViewMenuOperations GetMenu(List<ConfigurationTreeNodeWithFullPath> selection)
+        {
+            StatusLoader status = null;
+            new CalculatedFieldsUpdater(mWk.Info).UpdateStatusAndSize(false, false, new FsReader(),
+                (calculatedStatus, calculatedSizes) => status = calculatedStatus);
+
+            return ExplorerViewMenuUpdater.GetAvailableMenuOperations(
+                ExplorerTreeSelectedPathsGroupInfo.Get(mWk.Info, selection, status));
         }
 
         ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)

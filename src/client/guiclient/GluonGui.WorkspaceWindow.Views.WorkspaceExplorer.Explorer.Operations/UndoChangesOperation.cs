@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands;
-using Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
+using static Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
 using Codice.Client.Commands;
@@ -41,7 +41,8 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             mProgressControls.ShowProgress(
                 PlasticLocalization.GetString(PlasticLocalization.Name.UndoingChangedFiles));
 
-            ProgressData progressState = new ProgressData(System.DateTime.Now);
+            BuildProgressSpeedAndRemainingTime.ProgressData progressState =
+                new BuildProgressSpeedAndRemainingTime.ProgressData(System.DateTime.Now);
 
             IThreadWaiter waiter = isModal ?
                 ThreadWaiter.GetModalWaiter() :
@@ -86,16 +87,16 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             {
                 try
                 {
-                    trManager.CreateWorkspaceTransaction(
+                    trManager.CreateMainWorkspaceTransaction(
                         wkInfo, LockingOperationType.LockUndoing);
 
                     DoUndoChanges(selectedNodes);
 
-                    trManager.CommitWorkspaceTransaction(wkInfo);
+                    trManager.CommitMainWorkspaceTransaction(wkInfo);
                 }
                 catch
                 {
-                    trManager.RollbackWorkspaceTransaction(wkInfo);
+                    trManager.RollbackMainWorkspaceTransaction(wkInfo);
                     throw;
                 }
             } finally {
@@ -165,7 +166,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
                 msg += Environment.NewLine + string.Format(
                     " '{0}' - {1}",
                     error.Path,
-                    error.Error);
+                    error.Message);
             }
 
             return msg;

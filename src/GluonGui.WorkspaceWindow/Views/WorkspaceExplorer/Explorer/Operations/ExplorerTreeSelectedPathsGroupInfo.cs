@@ -127,7 +127,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             if (node.Node.IsDirectory)
                 return true;
 
-            bool bIsCopied = Plastic.API.IsCopied(wkInfo, node.FullPath, 
+            bool bIsCopied = PlasticGui.Plastic.API.IsCopied(wkInfo, node.FullPath, 
                 out bool bCopiedFlag);
             if (bIsCopied | bCopiedFlag)
                 return false;
@@ -166,7 +166,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             if (node.Node == null)
                 return true;
 
-            bool bIsCopied = Plastic.API.IsCopied(wkInfo, node.FullPath,
+            bool bIsCopied = PlasticGui.Plastic.API.IsCopied(wkInfo, node.FullPath,
                 out bool bCopiedFlag);
 
             if (node.Node.RevInfo == null ||

@@ -8,9 +8,7 @@ using PlasticGui.WorkspaceWindow.BrowseRepository;
 using Codice.CM.Common;
 using Codice.CM.Common.Mount;
 using Codice.Client.Common;
-using Codice.Client.Common.Menu;
 using Codice.Client.Commands;
-using Codice.Client.GameUI.PendingChanges;
 
 namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {
