@@ -13,6 +13,11 @@ namespace Codice.CM.Common
             Message = message;
         }
 
+        public void UpdatePath(string path)
+        {
+            Path = path;
+        }
+
         public string Path;
         public string Message;
     }

@@ -29,6 +29,17 @@ namespace Codice.CM.WorkspaceServer
             throw new NotSupportedException("HasChanges is not stood in");
         }
 
+        public object GetItemIdWithMountPointIdFromPath(WorkspaceInfo wkInfo, string path, out MountPointId mountId)
+        {
+            mountId = new MountPointWithPath().Id;
+
+            RevisionInfo loaded;
+            if (!WorkspaceContent.GetLoadedTree(wkInfo).TryGetValue(WorkspaceContent.GetServerPath(wkInfo, path), out loaded))
+                return null;
+
+            return loaded.ItemId;
+        }
+
         public long GetLoadedChangeset(WorkspaceInfo wkInfo)
         {
             return WorkspaceContent.GetLoadedChangeset(wkInfo);

@@ -28,6 +28,32 @@ namespace Codice.Client.BaseCommands.Merge
             return result;
         }
 
+        public class ResultForGluon
+        {
+            public Codice.Client.Common.GameUI.ConfigurationTreeNode LocalTree;
+            public TreeChangedNode ChangedTree;
+            public List<ChangeInfo> AppliedChanges = new List<ChangeInfo>();
+        }
+
+        public static ResultForGluon ApplyInMemoryForGluon(WorkspaceInfo wkInfo, MovedMatchingOptions options)
+        {
+            ResultForFindMerge applied = ApplyInMemoryForFindMerge(wkInfo, options);
+
+            ResultForGluon result = new ResultForGluon();
+            result.LocalTree = Codice.Client.GameUI.Trees.LocalTreeLoader.GetLocalConfigurationTree(wkInfo);
+            result.ChangedTree = applied.ChangedTree;
+            result.AppliedChanges = applied.AppliedChanges;
+            return result;
+        }
+
+        public static bool ApplyForGluon(WorkspaceInfo wkInfo, List<ChangeInfo> localChanges,
+            MovedMatchingOptions options, out List<ItemError> ignoredErrors)
+        {
+            ignoredErrors = new List<ItemError>();
+            ApplyForProcessMerge(wkInfo, localChanges, options, false);
+            return localChanges.Count > 0;
+        }
+
         public static void ApplyForProcessMerge(
             WorkspaceInfo wkInfo, List<ChangeInfo> localChanges, MovedMatchingOptions options, bool bIsShelve)
         {

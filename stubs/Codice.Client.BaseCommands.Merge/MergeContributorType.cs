@@ -4,6 +4,7 @@ namespace Codice.Client.BaseCommands.Merge
     public enum MergeContributorType
     {
         Incoming,
+        TotalChanges,
         Outgoing,
         yours,
         Update,

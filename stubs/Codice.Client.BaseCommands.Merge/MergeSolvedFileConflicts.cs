@@ -23,10 +23,34 @@ namespace Codice.Client.BaseCommands.Merge
             return mSolved[itemId];
         }
 
+        public class CurrentConflict
+        {
+            public MountPointId MountId;
+            public long ItemId;
+            public int Num;
+        }
+
+        public void SetCurrentConflict(MountPointId mountId, long itemId, int num)
+        {
+            CurrentConflict current = new CurrentConflict();
+            current.MountId = mountId;
+            current.ItemId = itemId;
+            current.Num = num;
+            mCurrent = current;
+        }
+
+        public bool TryGetCurrentConflict(out CurrentConflict currentConflict)
+        {
+            currentConflict = mCurrent;
+            return currentConflict != null;
+        }
+
         public void Clear()
         {
             mSolved.Clear();
         }
+
+        volatile CurrentConflict mCurrent;
 
         readonly Dictionary<long, byte[]> mSolved = new Dictionary<long, byte[]>();
     }

@@ -18,6 +18,11 @@ namespace Codice.Client.BaseCommands
         public long AppliedOperations;
         public long OperationsToApply;
 
+        public void Cancel()
+        {
+            IsCanceled = true;
+        }
+
         public void SetTotals(long sizeToDownload, long filesToDownload, long directoriesToCreate)
         {
             SizeToDownload = sizeToDownload;

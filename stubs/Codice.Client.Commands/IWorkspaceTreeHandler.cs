@@ -13,6 +13,8 @@ namespace Codice.Client.Commands
 
         bool HasChanges(WorkspaceInfo wkInfo);
 
+        object GetItemIdWithMountPointIdFromPath(WorkspaceInfo wkInfo, string path, out MountPointId mountId);
+
         long GetLoadedChangeset(WorkspaceInfo wkInfo);
 
         BranchInfo TryGetWorkingBranch(WorkspaceInfo wkInfo, string clientPath);

@@ -22,7 +22,7 @@ namespace Codice.Client.GameUI.Update
         static Difference NewDifference(
             string path, RevisionInfo revInfo, RevisionInfo baseRevInfo, Difference.DiffNodeStatus status)
         {
-            Difference result = new Difference();
+            Difference result = new DiffChanged();
             result.Path = path;
             result.RevInfo = revInfo;
             result.Base = baseRevInfo;
@@ -33,6 +33,7 @@ namespace Codice.Client.GameUI.Update
 
         public class InvolvedChangedItems
         {
+            public readonly HashSet<string> Paths = new HashSet<string>();
         }
 
         public static OutOfDateItems CalculateOutOfDateItems(
@@ -98,6 +99,8 @@ namespace Codice.Client.GameUI.Update
                     conflict.Base = localRevision;
                     conflict.Source = server.Value;
                     result.AddFileConflict(conflict);
+                    involvedChangedItems.Paths.Add(System.IO.Path.GetFullPath(System.IO.Path.Combine(
+                        wkPath, localPath.TrimStart('/').Replace('/', System.IO.Path.DirectorySeparatorChar))));
                 }
             }
 

@@ -100,6 +100,46 @@ namespace Codice.Client.GameUI.Update
             return outOfDateItems;
         }
 
+        // Merges each conflicted file (its loaded revision, the incoming one and the file on disk) and loads the
+        // incoming revision; a file the automatic merge can't solve is kept and reported.
+        public static void ResolveFileConflicts(
+            WorkspaceInfo wkInfo,
+            MergeContributorType contributorType,
+            List<GluonFileConflict> fileConflicts,
+            UpdateProgress progress,
+            MergeSolvedFileConflicts solvedFileConflicts,
+            IWorkspaceTreeHandler wkTreeHandler,
+            IToolLauncher toolLauncher)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            int num = 0;
+
+            foreach (GluonFileConflict conflict in fileConflicts)
+            {
+                if (progress.IsCanceled)
+                    return;
+
+                solvedFileConflicts.SetCurrentConflict(conflict.Mount.Id, conflict.Source.ItemId, ++num);
+                string localPath = WorkspaceContent.GetLocalPath(wkInfo, conflict.CmPath);
+
+                string result;
+                if (!Codice.CM.Client.Differences.Merge.Automatic3WayMerge.TryMerge(
+                        System.Text.Encoding.UTF8.GetString(repository.GetContent(conflict.Base.Id)),
+                        System.Text.Encoding.UTF8.GetString(repository.GetContent(conflict.Source.Id)),
+                        File.ReadAllText(localPath),
+                        Codice.CM.Client.Differences.ComparisonMethodTypes.RecognizeAll, out result))
+                {
+                    progress.ErrorMessages.Add(new ErrorMessage(localPath,
+                        "The file has conflicts the automatic merge can't solve."));
+                    continue;
+                }
+
+                File.WriteAllText(localPath, result);
+                WorkspaceContent.SetPartialRevision(wkInfo, conflict.CmPath, conflict.Source);
+                solvedFileConflicts.Add(conflict.Source.ItemId, null);
+            }
+        }
+
         static bool AreSameTree(Dictionary<string, RevisionInfo> x, Dictionary<string, RevisionInfo> y)
         {
             if (x.Count != y.Count)

@@ -160,6 +160,67 @@ namespace PlasticGui.Tests
             Assert.Equal(second, mWk.Api.GetLoadedChangeset(mWk.Info));
         }
 
+        [Fact]
+        public void GluonIncomingChangesViewShowsANewChangesetOfTheBranchAndProcessingItBringsTheFiles()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            long second = mWk.CheckinFiles("a.txt=alpha 2", "c.txt=gamma");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha");
+            System.IO.File.Delete(mWk.GetPath("c.txt"));
+            CallRecorder view;
+            IncomingChangesViewLogic logic = NewViewLogic(out view);
+
+            logic.Refresh();
+
+            Assert.Equal(new[] { "Changed /a.txt", "Added /c.txt" }, Describe(
+                (IncomingChangesTree)Assert.Single(view.CallsTo("UpdateData"))[0]));
+
+            logic.ProcessMergesForItems(logic.GetCheckedChanges(), null, null, null, null);
+
+            Assert.Equal("alpha 2", mWk.Read("a.txt"));
+            Assert.Equal("gamma", mWk.Read("c.txt"));
+            Assert.Equal(second, mWk.Api.GetLoadedChangeset(mWk.Info));
+        }
+
+        [Fact]
+        public void AGluonFileChangedOnDiskAndOnTheBranchIsMergedWithBothChanges()
+        {
+            long first = mWk.CheckinFiles("a.txt=one\ntwo\nthree\n");
+            mWk.CheckinFiles("a.txt=ONE\ntwo\nthree\n");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "one\ntwo\nTHREE\n");
+            CallRecorder view;
+            IncomingChangesViewLogic logic = NewViewLogic(out view);
+
+            logic.Refresh();
+            List<IncomingChangeInfo> conflicts = logic.GetCheckedChanges().FindAll(
+                change => change.CategoryType == IncomingChangeCategory.Type.Conflicted);
+            logic.ProcessMergesForConflicts(Codice.Client.BaseCommands.Merge.MergeContributorType.TotalChanges,
+                null, conflicts, null, null, null);
+
+            Assert.Equal("/a.txt", Assert.Single(conflicts).GetPath());
+            Assert.Equal("ONE\ntwo\nTHREE\n", mWk.Read("a.txt"));
+        }
+
+        IncomingChangesViewLogic NewViewLogic(out CallRecorder view)
+        {
+            return new IncomingChangesViewLogic(mWk.Info, new GluonGui.ViewHost(),
+                CallRecorder.Create<IncomingChangesViewLogic.IIncomingChangesView>(out view), new RecordingGuiMessage(),
+                new RecordingProgressControls(), null, null, new Notification(),
+                Fake<GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.IUpdateProgress>.Create(),
+                Fake<PlasticGui.Gluon.IUpdateReport>.Create(),
+                new IncomingChangesViewLogic.ApplyGluonWorkspaceLocalChanges(),
+                new IncomingChangesViewLogic.OutOfDateItemsOperations(), new IncomingChangesViewLogic.GetWorkingBranch(),
+                new IncomingChangesViewLogic.ResolveUserName(), new ResolveChangeset(), null, e => { throw e; });
+        }
+
+        static string[] Describe(IncomingChangesTree tree)
+        {
+            return tree.GetNodes().ConvertAll(category => category.CategoryType + " " + string.Join(" ",
+                category.GetChanges().ConvertAll(change => change.GetPath()))).ToArray();
+        }
+
         void UpdateItems(PlasticGui.Gluon.IUpdateReport report, string path)
         {
             new GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateOperation(

@@ -3,15 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.Client.BaseCommands;
-using Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
+using static Codice.Client.BaseCommands.BuildProgressSpeedAndRemainingTime;
 using Codice.Client.BaseCommands.Merge;
+using ApplyWorkspaceLocalChanges = Codice.Client.BaseCommands.Merge.ApplyWorkspaceLocalChanges;
+using ApplyLocalChanges = PlasticGui.WorkspaceWindow.Merge.ApplyLocalChanges;
 using Codice.Client.Commands;
 using Codice.Client.Commands.Tree;
 using Codice.Client.Common;
 using Codice.Client.Common.FsNodeReaders;
 using Codice.Client.Common.GameUI;
-using Codice.Client.Common.GuiMessage;
-using Codice.Client.Common.Icons;
+using Codice.Client.Common.Tree;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.Client.GameUI;
 using Codice.Client.GameUI.Trees;
@@ -21,7 +23,8 @@ using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Partial;
 using Codice.CM.Common.Update.Partial;
-using Codice.CM.Common.Update.Partial.OutOfDateCalculator;
+using Codice.CM.WorkspaceServer.DataStore.IncomingChanges.StoreIncomingChanges;
+using static Codice.Client.GameUI.Update.OutOfDateCalculator;
 using Codice.LogWrapper;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views;
@@ -323,7 +326,7 @@ namespace PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges
                         {
                             errorMessages.Add(new ErrorMessage(
                                 itemError.Path,
-                                itemError.Error.Message));
+                                itemError.Error));
                         }
 
                         mOutOfDateItemsOperations.FilterItemsThatCannotBeCheckedout(
@@ -433,7 +436,8 @@ namespace PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges
 
             MergeSolvedFileConflicts solvedFileConflicts = new MergeSolvedFileConflicts();
 
-            ProgressData progressState = new ProgressData(DateTime.Now);
+            BuildProgressSpeedAndRemainingTime.ProgressData progressState =
+                new BuildProgressSpeedAndRemainingTime.ProgressData(DateTime.Now);
 
             IThreadWaiter waiter = ThreadWaiter.GetWaiter();
             waiter.Execute(
