@@ -22,6 +22,8 @@ namespace Codice.Client.Common.GameUI
 
         public bool IsChecked;
 
+        public ConfigurationTreeNodeStatus Status;
+
         public RevisionInfo RevInfo;
 
         public int ItemFsProtection;

@@ -12,6 +12,7 @@ namespace Codice.Client.GameUI.Explorer
         public static ConfigurationTreeNode CombineTrees(ConfigurationTreeNode local, ConfigurationTreeNode head)
         {
             head.IsLoaded = local != null;
+            head.Status = GetStatus(local, head);
 
             Dictionary<string, ConfigurationTreeNode> localChildren = new Dictionary<string, ConfigurationTreeNode>();
             if (local != null && local.HasChildren)
@@ -30,9 +31,34 @@ namespace Codice.Client.GameUI.Explorer
             }
 
             foreach (ConfigurationTreeNode localChild in localChildren.Values)
+            {
+                SetDeletedOnServer(localChild);
                 head.AddChild(localChild);
+            }
 
             return head;
+        }
+
+        static ConfigurationTreeNodeStatus GetStatus(ConfigurationTreeNode local, ConfigurationTreeNode head)
+        {
+            if (local == null)
+                return ConfigurationTreeNodeStatus.NotLoaded;
+
+            if (local.RevInfo != null && head.RevInfo != null && local.RevInfo.Id != head.RevInfo.Id)
+                return ConfigurationTreeNodeStatus.OutOfDate;
+
+            return ConfigurationTreeNodeStatus.Loaded;
+        }
+
+        static void SetDeletedOnServer(ConfigurationTreeNode node)
+        {
+            node.Status = ConfigurationTreeNodeStatus.DeletedOnServer;
+
+            if (!node.HasChildren)
+                return;
+
+            foreach (ConfigurationTreeNode child in node.Children)
+                SetDeletedOnServer(child);
         }
     }
 }

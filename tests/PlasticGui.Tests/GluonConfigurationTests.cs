@@ -93,6 +93,20 @@ namespace PlasticGui.Tests
             Assert.Equal("c.txt (load)", ConfigurationTreeInfoView.GetColumnText(GetNode("c.txt"), null, itemColumn));
         }
 
+        [Fact]
+        public void SortingByStatusPutsTheLoadedItemsBeforeTheOutOfDateAndNotLoadedOnes()
+        {
+            CheckinOnHead("/a.txt", "alpha 2");
+            LoadModel();
+            List<ConfigurationTreeNode> items = new List<ConfigurationTreeNode> {
+                GetNode("c.txt"), GetNode("a.txt"), GetNode("b.txt") };
+
+            items.Sort(new ConfigurationTreeComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.StatusColumn)));
+
+            Assert.Equal(new[] { "b.txt", "a.txt", "c.txt" }, items.ConvertAll(item => item.Name).ToArray());
+        }
+
         ConfigurationTreeModel LoadModel()
         {
             ConfigurationTreeModel model = new ConfigurationTreeModel(mWk.Info, Fake<IProgressControls>.Create(),
