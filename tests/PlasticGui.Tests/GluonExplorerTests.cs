@@ -163,6 +163,20 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void UndoingChangesIsAskedFirstAndAnsweringNoKeepsTheFile()
+        {
+            mWk.Write("a.txt", "edited");
+            GuiMessage.Initialize(new RecordingGuiMessage { Answer = false });
+            RecordingProgressControls progress = new RecordingProgressControls();
+
+            new UndoChangesOperation(mWk.Info, new GluonGui.ViewHost(), progress,
+                Fake<IUpdateProgress>.Create(), null, null).UndoChanges(Select("a.txt"), false);
+
+            Assert.Equal("edited", mWk.Read("a.txt"));
+            Assert.False(progress.InProgress);
+        }
+
+        [Fact]
         public void APrivateFileSelectionOffersToAddItButNotToCheckItInOrUndoIt()
         {
             mWk.Write("new.txt", "private");

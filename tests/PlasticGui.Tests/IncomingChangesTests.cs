@@ -203,6 +203,21 @@ namespace PlasticGui.Tests
             Assert.Equal("ONE\ntwo\nTHREE\n", mWk.Read("a.txt"));
         }
 
+        [Fact]
+        public void GluonIncomingChangesViewOfAWorkspaceOnTheHeadHasNothingToProcess()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            CallRecorder view;
+            IncomingChangesViewLogic logic = NewViewLogic(out view);
+
+            logic.Refresh();
+
+            Assert.Empty(logic.GetCheckedChanges());
+            Assert.Single(view.CallsTo("DisableProcessMergesButton"));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.MergeNothingToDownloadForIncomingView),
+                Assert.Single(view.CallsTo("ShowMessage"))[0]);
+        }
+
         IncomingChangesViewLogic NewViewLogic(out CallRecorder view)
         {
             return new IncomingChangesViewLogic(mWk.Info, new GluonGui.ViewHost(),
