@@ -22,9 +22,11 @@ namespace Codice.Client.Common.GameUI
 
         public bool IsChecked;
 
-        public string Status = string.Empty;
+        public ConfigurationTreeNodeStatus Status;
 
         public RevisionInfo RevInfo;
+
+        public int ItemFsProtection;
 
         public Codice.CM.Common.Tree.Xlink Xlink;
 
