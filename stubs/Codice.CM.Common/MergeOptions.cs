@@ -9,6 +9,7 @@ namespace Codice.CM.Common
         None = 0,
         AutoWeb = 1,
         Updateworkspace = 2,
-        ShowShelveProgress = 4
+        ShowShelveProgress = 4,
+        BranchForCherrypicking = 8
     }
 }

@@ -29,6 +29,9 @@ namespace Codice.CM.Server
 
         public ChangesetInfo GetChangesetInfo(RepId id, long csId)
         {
+            if (csId < 0)
+                return GetRepository(id).GetShelve(csId).Info;
+
             return GetRepository(id).GetChangeset(csId);
         }
 

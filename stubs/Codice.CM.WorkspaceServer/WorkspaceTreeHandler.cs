@@ -10,7 +10,7 @@ using Codice.Client.Commands.WkTree;
 
 namespace Codice.CM.WorkspaceServer
 {
-    public class WorkspaceTreeHandler : IWorkspaceTreeHandler
+    public class WorkspaceTreeHandler : IWorkspaceTreeHandler, IWorkspaceLoadedChangesetFinder
     {
         public void AcquireReaderLock(WorkspaceInfo wkInfo)
         {

@@ -39,5 +39,11 @@ namespace Codice.Client.BaseCommands.Merge
         {
             return new ApplyMerge(wkInfo, notifier);
         }
+
+        public static ApplyMerge ApplyMergeImplForShelve(
+            WorkspaceInfo wkInfo, Codice.Client.Commands.ICmdNotifier cmdNotifier, IProgressNotifier notifier)
+        {
+            return new ApplyMerge(wkInfo, notifier);
+        }
     }
 }

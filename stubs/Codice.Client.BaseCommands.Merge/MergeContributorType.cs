@@ -9,6 +9,7 @@ namespace Codice.Client.BaseCommands.Merge
         Update,
         Both,
         OnlyDest,
-        OnlySource
+        OnlySource,
+        Forced
     }
 }

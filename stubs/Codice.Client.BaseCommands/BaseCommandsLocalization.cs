@@ -6,7 +6,8 @@ namespace Codice.Client.BaseCommands
         public enum Name
         {
             Granted,
-            Locked
+            Locked,
+            CherryPickingChangeset
         }
 
         public static string GetString(Name name)

@@ -1,12 +1,19 @@
 // Stand-in for UpdateNotifier of the client core (Codice.Client.BaseCommands): the progress of an update (the
-// stand-in operations report no stages, so there is no stage message).
+// stage message is the last stage a command notified).
 namespace Codice.Client.BaseCommands
 {
     public class UpdateNotifier : Codice.Client.Commands.ICmdNotifier
     {
         public string GetNotificationMessage()
         {
-            return string.Empty;
+            return mMessage ?? string.Empty;
         }
+
+        public void SetNotificationMessage(string message)
+        {
+            mMessage = message;
+        }
+
+        string mMessage;
     }
 }

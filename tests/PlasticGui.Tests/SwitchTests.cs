@@ -9,6 +9,7 @@ using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.Update;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -62,6 +63,47 @@ namespace PlasticGui.Tests
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
             Assert.Empty(mRepository.GetShelves());
+        }
+
+        [Fact]
+        public void SwitchControllerBringsTheShelvedChangesToTheBranch()
+        {
+            SetPolicy(UserAction.BringChanges);
+            mWk.Write("b.txt", "mine");
+            List<string> updated = null;
+
+            BuildSwitchController(null, null).SwitchToBranch(
+                mWk.RepSpec, mRepository.GetBranch("/main"), null, updatedItems => updated = updatedItems);
+
+            Assert.Equal("mine", mWk.Read("b.txt"));
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Contains(mWk.GetPath("c.txt"), updated);
+            Assert.Empty(mRepository.GetShelves());
+            Assert.Empty(Codice.CM.WorkspaceServer.DataStore.Merge.PendingMergeLinks.Get(mWk.Info));
+        }
+
+        [Fact]
+        public void ShelveConflictingWithTheSwitchedToBranchIsAskedAboutAndMergedInTheMergeView()
+        {
+            SetPolicy(UserAction.BringChanges);
+            mWk.Write("a.txt", "mine");
+            CallRecorder questioner;
+            CallRecorder launcher;
+            IApplyShelveWithConflictsQuestioner applyQuestioner =
+                CallRecorder.Create<IApplyShelveWithConflictsQuestioner>(out questioner);
+            questioner.Answers["ApplyShelveWithConflicts"] = ApplyShelveWithConflictsAction.ResolveConflicts;
+
+            BuildSwitchController(applyQuestioner, CallRecorder.Create<IMergeViewLauncher>(out launcher))
+                .SwitchToBranch(mWk.RepSpec, mRepository.GetBranch("/main"), null, null);
+
+            Assert.Equal("/main", questioner.CallsTo("ApplyShelveWithConflicts")[0][0]);
+            object[] merge = launcher.CallsTo("FromCalculatedMerge")[0];
+            Assert.Equal(EnumMergeType.ChangesetCherryPick, merge[2]);
+            Assert.Single(((PlasticGui.WorkspaceWindow.Merge.CalculatedMergeResult)merge[3])
+                .MergeResult.ResultConflicts.FileConflicts);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Single(mRepository.GetShelves());
         }
 
         [Fact]
@@ -145,6 +187,21 @@ namespace PlasticGui.Tests
                 updatedItems => result = updatedItems);
 
             return result;
+        }
+
+        SwitchController BuildSwitchController(
+            IApplyShelveWithConflictsQuestioner applyQuestioner, IMergeViewLauncher launcher)
+        {
+            IApplyShelveWithConflictsQuestionerBuilder applyQuestionerBuilder =
+                CallRecorder.Create<IApplyShelveWithConflictsQuestionerBuilder>(out CallRecorder builder);
+            builder.Answers["Get"] = applyQuestioner;
+
+            return new SwitchController(
+                mWk.Info, Fake<IWorkspaceWindow>.Create(), Fake<IUpdateReport>.Create(),
+                Fake<IApplyShelveReport>.Create(),
+                Fake<SwitchController.IContinueWithPendingChangesQuestionerBuilder>.Create(),
+                new Questioner(true), applyQuestionerBuilder,
+                null, null, null, launcher, null);
         }
 
         static void SetPolicy(UserAction action)

@@ -24,5 +24,12 @@ namespace PlasticGui.WorkspaceWindow
             RepObjectInfo endOrDestinationObjectInfo,
             EnumMergeType mergeType,
             bool showDiscardChangesButton);
+
+        void FromCalculatedMerge(
+            RepositorySpec repSpec,
+            ObjectInfo objectInfo,
+            EnumMergeType mergeType,
+            CalculatedMergeResult calculatedMergeResult,
+            bool showDiscardChangesButton);
     }
 }

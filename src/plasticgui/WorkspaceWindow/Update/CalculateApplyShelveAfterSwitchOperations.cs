@@ -4,6 +4,7 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.Tree;
 using Codice.Client.Common;
 using Codice.CM.Common;
+using Codice.CM.Common.Merge;
 using Codice.CM.Common.Mount;
 using Codice.CM.Common.Serialization;
 using PlasticGui.WorkspaceWindow.Merge;
