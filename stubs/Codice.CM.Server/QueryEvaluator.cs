@@ -143,7 +143,9 @@ namespace Codice.CM.Server
                 case "parent":
                     return repObject => CompareText(GetParentBranchName(repObject), op, value);
                 case "hidden":
-                    return repObject => CompareText("false", op, value.ToLowerInvariant());
+                    return repObject => CompareText(
+                        repObject is BranchInfo && mRepository.IsBranchHidden(repObject.Id) ? "true" : "false",
+                        op, value.ToLowerInvariant());
                 case "ignorehidden":
                     return repObject => true;
                 case "itemid":

@@ -282,6 +282,108 @@ namespace Codice.CM.Server
             }
         }
 
+        public BranchInfo RenameBranch(long branchId, string newShortName)
+        {
+            lock (mLock)
+            {
+                BranchInfo branch = GetBranch(branchId);
+                string oldName = branch.Name;
+                string newName = oldName.Substring(0, oldName.LastIndexOf('/') + 1) + newShortName;
+
+                if (FindBranch(newName) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The branch '{0}' already exists in the repository '{1}'.", newName, Info.Name));
+
+                foreach (BranchInfo candidate in mBranches)
+                {
+                    if (candidate.Name == oldName || candidate.Name.StartsWith(oldName + "/"))
+                        candidate.Name = newName + candidate.Name.Substring(oldName.Length);
+                }
+
+                return branch;
+            }
+        }
+
+        // Only an empty branch without child branches can be deleted; /main never.
+        public void DeleteBranch(long branchId)
+        {
+            lock (mLock)
+            {
+                BranchInfo branch = GetBranch(branchId);
+
+                if (branch.Name == MAIN_BRANCH || !IsBranchEmpty(branchId) ||
+                    mBranches.Exists(child => child.ParentBranchId == branchId))
+                    throw new InvalidOperationException(string.Format(
+                        "The branch '{0}' can't be deleted because it has changesets or child branches.",
+                        branch.Name));
+
+                mBranches.Remove(branch);
+                mHiddenBranchIds.Remove(branchId);
+            }
+        }
+
+        public void SetBranchHidden(long branchId, bool bHidden)
+        {
+            lock (mLock)
+            {
+                GetBranch(branchId);
+
+                if (bHidden)
+                    mHiddenBranchIds.Add(branchId);
+                else
+                    mHiddenBranchIds.Remove(branchId);
+            }
+        }
+
+        public bool IsBranchHidden(long branchId)
+        {
+            lock (mLock)
+            {
+                return mHiddenBranchIds.Contains(branchId);
+            }
+        }
+
+        // Moves a changeset and the ones after it on its branch to an empty branch.
+        public void MoveChangeset(long changesetId, long dstBranchId)
+        {
+            lock (mLock)
+            {
+                ChangesetInfo changeset = GetChangeset(changesetId);
+                BranchInfo src = GetBranch(changeset.BranchId);
+                BranchInfo dst = GetBranch(dstBranchId);
+
+                if (changeset.ParentId == -1 || !IsBranchEmpty(dstBranchId))
+                    throw new InvalidOperationException(string.Format(
+                        "The changeset {0} can't be moved to '{1}': only a changeset with a parent can be moved, " +
+                        "to an empty branch.", changesetId, dst.Name));
+
+                foreach (ChangesetInfo moved in mChangesets.FindAll(
+                    cset => cset.BranchId == src.Id && cset.ChangesetId >= changesetId))
+                    moved.BranchId = dst.Id;
+
+                dst.Changeset = src.Changeset;
+                src.Changeset = changeset.ParentId;
+            }
+        }
+
+        public MarkerInfo RenameLabel(long labelId, string newName)
+        {
+            lock (mLock)
+            {
+                if (FindLabel(newName) != null)
+                    throw new InvalidOperationException(string.Format(
+                        "The label '{0}' already exists in the repository '{1}'.", newName, Info.Name));
+
+                MarkerInfo label = mLabels.Find(candidate => candidate.Id == labelId);
+                if (label == null)
+                    throw new InvalidOperationException(string.Format(
+                        "The label {0} does not exist in the repository '{1}'.", labelId, Info.Name));
+
+                label.Name = newName;
+                return label;
+            }
+        }
+
         public List<RepObjectInfo> GetObjects(string objectType)
         {
             lock (mLock)
@@ -840,6 +942,7 @@ namespace Codice.CM.Server
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
         readonly Dictionary<long, byte[]> mContents = new Dictionary<long, byte[]>();
         readonly List<ShelveData> mShelves = new List<ShelveData>();
+        readonly HashSet<long> mHiddenBranchIds = new HashSet<long>();
         readonly List<AttributeInfo> mAttributes = new List<AttributeInfo>();
         readonly List<AttributeRealizationInfo> mAttributeRealizations = new List<AttributeRealizationInfo>();
         readonly object mLock = new object();

@@ -247,12 +247,12 @@ namespace Codice.Client.BaseCommands
 
         public void MoveChangeset(RepositoryInfo repInfo, ChangesetInfo csetInfo, BranchInfo brInfo)
         {
-            throw new NotSupportedException("MoveChangeset is not stood in");
+            GetRepository(repInfo).MoveChangeset(csetInfo.ChangesetId, brInfo.Id);
         }
 
         public MarkerInfo RenameLabel(RepositoryInfo repInfo, long labelId, string newName)
         {
-            throw new NotSupportedException("RenameLabel is not stood in");
+            return GetRepository(repInfo).RenameLabel(labelId, newName);
         }
 
         public bool IsCopied(WorkspaceInfo wkInfo, string path, out bool bReplaced)
@@ -280,12 +280,20 @@ namespace Codice.Client.BaseCommands
 
         public void DeleteBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, DeleteBranchOptions deleteBranchOptions)
         {
-            throw new NotSupportedException("DeleteBranch is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            repository.DeleteBranch(repository.GetBranch(branchSpec.Substring("br:".Length)).Id);
         }
 
         public BranchInfo RenameBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, string newName)
         {
-            throw new NotSupportedException("RenameBranch is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            string oldName = branchSpec.Substring("br:".Length);
+            BranchInfo result = repository.RenameBranch(repository.GetBranch(oldName).Id, newName);
+
+            if (wkInfo != null && Codice.CM.WorkspaceServer.WorkspaceStore.GetBranchName(wkInfo) == oldName)
+                Codice.CM.WorkspaceServer.WorkspaceStore.SetBranchName(wkInfo, result.Name);
+
+            return result;
         }
 
         public BranchInfo GetBranch(string fullBranchName, RepositoryInfo repInfo)

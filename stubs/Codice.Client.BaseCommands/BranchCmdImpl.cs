@@ -1,4 +1,5 @@
-// Stand-in for BranchCmdImpl of the client core (Codice.Client.BaseCommands), which is not part of this project.
+// Stand-in for BranchCmdImpl of the client core (Codice.Client.BaseCommands): hides and unhides branches of the
+// stand-in server.
 using System;
 using System.Collections.Generic;
 
@@ -10,12 +11,21 @@ namespace Codice.Client.BaseCommands
     {
         public static void HideBranches(RepositoryInfo repInfo, List<long> branchIds)
         {
-            throw new NotSupportedException("HideBranches is not stood in");
+            SetHidden(repInfo, branchIds, true);
         }
 
         public static void UnhideBranches(RepositoryInfo repInfo, List<long> branchIds)
         {
-            throw new NotSupportedException("UnhideBranches is not stood in");
+            SetHidden(repInfo, branchIds, false);
+        }
+
+        static void SetHidden(RepositoryInfo repInfo, List<long> branchIds, bool bHidden)
+        {
+            Codice.CM.Server.RepositoryData repository =
+                Codice.CM.Server.RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id);
+
+            foreach (long branchId in branchIds)
+                repository.SetBranchHidden(branchId, bHidden);
         }
     }
 }
