@@ -26,7 +26,8 @@ namespace Codice.CM.WorkspaceServer
 
         public bool HasChanges(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("HasChanges is not stood in");
+            return WorkspaceContent.GetChanges(wkInfo, WorkspaceStatusOptions.FindChanged |
+                WorkspaceStatusOptions.FindLocallyDeleted | WorkspaceStatusOptions.CalculateLocalMoves).Count > 0;
         }
 
         public long GetLoadedChangeset(WorkspaceInfo wkInfo)

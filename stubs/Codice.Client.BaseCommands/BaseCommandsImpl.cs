@@ -270,7 +270,14 @@ namespace Codice.Client.BaseCommands
 
         public IList MkLabelInAllXlinkedRepositories(string labelName, string comment, IList<ClientXlink> targetXlinks)
         {
-            throw new NotSupportedException("MkLabelInAllXlinkedRepositories is not stood in");
+            RepositoryServer server = RepositoryServer.Get();
+            List<MarkerInfo> result = new List<MarkerInfo>();
+
+            foreach (ClientXlink xlink in targetXlinks)
+                result.Add(server.GetRepository(xlink.RepSpec.Server, xlink.RepSpec.Name).CreateLabel(
+                    labelName, xlink.ChangesetId, comment, server.GetUserName(server.GetCurrentUser())));
+
+            return result;
         }
 
         public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long labelId, int changesetId)
@@ -574,7 +581,9 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)
         {
-            throw new NotSupportedException("GetXlinksInChangesetTree is not stood in");
+            // The trees of the stand-in server hold no Xlinks.
+            RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetChangeset(changesetId);
+            return new List<ClientXlink>();
         }
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
