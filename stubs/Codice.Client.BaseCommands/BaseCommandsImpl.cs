@@ -282,7 +282,12 @@ namespace Codice.Client.BaseCommands
 
         public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long labelId, int changesetId)
         {
-            throw new NotSupportedException("LabelChangeset is not stood in");
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            MarkerInfo label = (MarkerInfo)repository.FindObject(labelId);
+            long changeset = changesetId == -1 ? WorkspaceContent.GetLoadedChangeset(wkInfo) : changesetId;
+
+            repository.GetChangeset(changeset);
+            label.Changeset = changeset;
         }
 
         public void DeleteBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, DeleteBranchOptions deleteBranchOptions)
