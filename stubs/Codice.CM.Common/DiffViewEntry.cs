@@ -29,6 +29,12 @@ namespace Codice.CM.Common
             return Difference is DiffXlinkChanged && Difference.Status == Difference.DiffNodeStatus.Changed;
         }
 
+        // An added or deleted item: only one side of the diff has it.
+        public bool IsSingleContributor()
+        {
+            return Left == null || Right == null;
+        }
+
         public RepositorySpec RepSpec;
 
         public MountPoint Mount;

@@ -33,6 +33,13 @@ namespace Codice.Client.Common.Threading
             return ex.Message;
         }
 
+        // A server older than the new code review refuses its calls asking to be upgraded.
+        public static bool IsUpgradeServerForNewCodeReviewError(Exception ex)
+        {
+            return GetCorrectExceptionMessage(ex).IndexOf(
+                "upgrade the server", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
         static readonly ILog mLog = LogManager.GetLogger("ExceptionsHandler");
     }
 }

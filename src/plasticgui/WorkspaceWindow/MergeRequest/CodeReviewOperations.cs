@@ -187,7 +187,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
 
         string IHeaderPanelOperations.GetCodeReviewLink()
         {
-            int codeReviewId = mReviewInfo.Id;
+            long codeReviewId = mReviewInfo.Id;
             return GetCodeReviewPlasticLink.From(
                 mRepSpec, codeReviewId, false, mReviewInfo.IsMergeRequest);
         }
