@@ -114,7 +114,7 @@ namespace Codice.Client.Common
 
         public ITriggerHandler GetTriggerHandler(string server)
         {
-            throw new NotSupportedException("GetTriggerHandler is not stood in");
+            return new TriggerHandler();
         }
 
         public ISubscriptionHandler GetSubscriptionHandler(string server)

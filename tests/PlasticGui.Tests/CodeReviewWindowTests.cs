@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Codice.Client.BaseCommands.Differences;
+using Codice.Client.Common;
+using Codice.CM.Common;
+using PlasticGui.Help;
+using PlasticGui.WorkspaceWindow.MergeRequest;
+using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
+using PlasticGui.WorkspaceWindow.QueryViews.Branches;
+using PlasticGui.WorkspaceWindow.Security;
+using Xunit;
+
+namespace PlasticGui.Tests
+{
+    public class CodeReviewWindowTests : RepositoryTest
+    {
+        public CodeReviewWindowTests()
+        {
+            mMain = Plastic.API.GetMainBranch(mRepSpec);
+            mTask = Plastic.API.CreateChildBranch(mRepSpec, mMain, "task", string.Empty);
+            MergeRequestCreationData data = new MergeRequestCreationData();
+            data.SourceBranch = mTask;
+            data.DestinationBranch = mMain;
+            data.Title = "Task";
+            mReview = Plastic.API.CreateReview(mRepSpec, BuildReviewInfo.ForMergeRequest(data));
+
+            mOperations = new CodeReviewOperations(
+                GuiHelpEvents.InitFromFile(Path.Combine(mTempFolder, "guihelp")),
+                CallRecorder.Create<CodeReviewOperations.IMergeRequestWindow>(out mWindow),
+                Fake<IPreviewGeneratorFactory>.Create(), Fake<PlasticGui.Diff.IGetDifferences>.Create(),
+                Fake<IProgressControls>.Create(), Fake<IProgressControls>.Create(), mGuiMessage);
+            mOperations.Initialize(
+                mRepSpec, mTask, mReview, new BranchResolver(), Fake<ShowHelp.IHelpPanel>.Create(),
+                new CodeReviewState(), Fake<OpenedCodeReviewWindows.IRefreshableCodeReviewWindow>.Create(),
+                Fake<IRefreshableView>.Create(), Fake<IWorkspaceWindow>.Create());
+        }
+
+        [Fact]
+        public void ReviewWindowManagesReviewersStatusSubscriptionCommentsAndTheMergeRequestState()
+        {
+            mOperations.LoadReview();
+
+            object[] subtitle = mWindow.CallsTo("SetSubtitle").Last();
+            Assert.Equal(mTask.Id, subtitle[1]);
+            Assert.Contains(((List<BranchInfo>)subtitle[2]), branch => branch.Id == mMain.Id);
+
+            UserGroupData bob = new UserGroupData(new SEID("bob"));
+            bob.Result = true;
+            mWindow.Answers["AskForUser"] = bob;
+            ((IReviewersPanelOperations)mOperations).AddReviewer();
+            ((PlasticGui.WorkspaceWindow.CodeReview.IEmailSubscriptionStatusOperations)mOperations).SubscribeCurrentUser();
+
+            IConversationDetailsPanelOperations conversation = mOperations;
+            conversation.AddComment("Looks fine", Fake<IProgressControls>.Create(), () => { });
+            conversation.CloseMergeRequest("done", Fake<IProgressControls>.Create(), () => { });
+
+            Assert.Equal("bob", Assert.Single(Plastic.API.GetReviewers(mRepSpec, mReview.Id)).Reviewer.Data);
+            Assert.True(((SubscriptionStatus)mWindow.CallsTo("SetSubscriptionStatus").Last()[0]).IsSubscribed);
+            Assert.Contains(Plastic.API.GetReviewComments(mRepSpec, mReview.Id).Cast<CodeReviewCommentInfo>(),
+                comment => comment.Comment == "Looks fine");
+            Assert.Equal(MergeRequestStatus.Closed, Plastic.API.GetReview(mRepSpec, mReview.Id).MergeRequestStatus);
+        }
+
+        readonly BranchInfo mMain;
+        readonly BranchInfo mTask;
+        readonly ReviewInfo mReview;
+        readonly CodeReviewOperations mOperations;
+        readonly CallRecorder mWindow;
+    }
+}
