@@ -63,6 +63,33 @@ namespace PlasticGui.Tests
             Assert.Equal(MergeRequestStatus.Closed, Plastic.API.GetReview(mRepSpec, mReview.Id).MergeRequestStatus);
         }
 
+        [Fact]
+        public void ReviewerStatusDraftStateAndTheHiddenBranchAreShownAfterEachChange()
+        {
+            SEID me = Plastic.API.GetCurrentUser(mRepSpec.Server).User;
+            Plastic.API.AddReviewer(mRepSpec, mReview.Id, me);
+            mOperations.LoadReview();
+            IConversationDetailsPanelOperations conversation = mOperations;
+
+            ((IStatusPanelOperations)mOperations).UpdateCurrentReviewerStatus(CodeReviewStatus.Approved, "ok");
+            Assert.Equal(CodeReviewStatus.Approved, mWindow.CallsTo("SetReviewInfo").Last()[1]);
+
+            ((IReviewersPanelOperations)mOperations).ReRequestReview(me);
+            Assert.Equal(CodeReviewStatus.Unknown,
+                Assert.Single(Plastic.API.GetReviewers(mRepSpec, mReview.Id)).Status);
+
+            conversation.ConvertToDraft(null, Fake<IProgressControls>.Create(), () => { });
+            Assert.Equal(MergeRequestStatus.Draft, mWindow.CallsTo("SetMergeInfo").Last()[1]);
+
+            ((ICompletedMergeRequestStatusPanelOperations)mOperations).HideBranch();
+            Assert.True((bool)mWindow.CallsTo("SetMergeInfo").Last()[6]);
+
+            conversation.UnhideBranch();
+            ((IReviewersPanelOperations)mOperations).RemoveReviewer(me);
+            Assert.False((bool)mWindow.CallsTo("SetMergeInfo").Last()[6]);
+            Assert.Empty(Plastic.API.GetReviewers(mRepSpec, mReview.Id));
+        }
+
         readonly BranchInfo mMain;
         readonly BranchInfo mTask;
         readonly ReviewInfo mReview;
