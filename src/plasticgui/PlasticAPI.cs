@@ -3322,6 +3322,12 @@ namespace PlasticGui
             return GetBaseCommandsImpl().UpdateReviewer(GetRepositoryInfo(repSpec), reviewId, reviewer, status, statusChangeComment);
         }
 
+        public CodeReviewerInfo UpdateReviewer(
+            RepositorySpec repSpec, long reviewId, SEID reviewer, CodeReviewStatus status)
+        {
+            return UpdateReviewer(repSpec, reviewId, reviewer, status, string.Empty);
+        }
+
         public void EditReviewTitle(RepositorySpec repSpec, long reviewId, string title)
         {
             GetBaseCommandsImpl().EditReviewTitle(GetRepositoryInfo(repSpec), reviewId, title);

@@ -40,6 +40,17 @@ namespace Codice.Client.Common.Threading
                 "upgrade the server", StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
+        public static bool IsNewCodeReviewVersionIncompatibility(Exception ex)
+        {
+            return IsUpgradeServerForNewCodeReviewError(ex);
+        }
+
+        public static void HandleError(string message)
+        {
+            mLog.Error(message);
+            GuiMessage.ShowError(message);
+        }
+
         static readonly ILog mLog = LogManager.GetLogger("ExceptionsHandler");
     }
 }

@@ -507,6 +507,8 @@ namespace PlasticGui
         CodeReviewerInfo UpdateReviewer(
             RepositorySpec repSpec, long reviewId, SEID reviewer,
             CodeReviewStatus status, string statusChangeComment);
+        CodeReviewerInfo UpdateReviewer(
+            RepositorySpec repSpec, long reviewId, SEID reviewer, CodeReviewStatus status);
 
         void EditReviewTitle(RepositorySpec repSpec, long reviewId, string title);
         void EditMergeRequestDestinationBranch(RepositorySpec repSpec, long reviewId, long newMergeDestinationBranchId);

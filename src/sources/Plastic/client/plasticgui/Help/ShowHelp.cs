@@ -269,6 +269,30 @@ namespace PlasticGui.Help
                 SecondsToCloseHelpPanel);
         }
 
+        public static void ForCodeReview(
+            GuiHelpEvents events,
+            GuiHelp guiHelp,
+            PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Summary.CommentSummaryData comments,
+            SEID currentSEID,
+            IEnumerable<SEID> reviewers,
+            IHelpPanel helpPanel,
+            bool bFromHelpButton)
+        {
+            ForView(
+                guiHelp,
+                ViewType.MergeRequestWindow,
+                () => CodeReviewConditions.Get(
+                    events,
+                    comments,
+                    currentSEID,
+                    reviewers),
+                null,
+                helpPanel,
+                bFromHelpButton,
+                null,
+                SecondsToCloseHelpPanel);
+        }
+
         public static void ForGluonWorkspaceExplorer(
             GuiHelpEvents events,
             GuiHelp guiHelp,

@@ -14,6 +14,24 @@ namespace PlasticGui.Help.Conditions
             SEID currentSEID,
             IEnumerable<SEID> reviewers)
         {
+            return Get(events, comments != null && comments.HasPendingComments(), currentSEID, reviewers);
+        }
+
+        public static List<Condition> Get(
+            GuiHelpEvents events,
+            PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Summary.CommentSummaryData comments,
+            SEID currentSEID,
+            IEnumerable<SEID> reviewers)
+        {
+            return Get(events, comments != null && comments.HasPendingComments(), currentSEID, reviewers);
+        }
+
+        static List<Condition> Get(
+            GuiHelpEvents events,
+            bool bHasPendingComments,
+            SEID currentSEID,
+            IEnumerable<SEID> reviewers)
+        {
             List<Condition> result = new List<Condition>();
 
             SecureCondition.Add(
@@ -26,9 +44,7 @@ namespace PlasticGui.Help.Conditions
                 () => events.GetEventCount("codereview-apply-change"),
                 result);
 
-            bool commentsHasPendingComments = false;
-            if (comments != null)
-                commentsHasPendingComments = comments.HasPendingComments();
+            bool commentsHasPendingComments = bHasPendingComments;
 
             SecureCondition.Add(
                 "codereview-with-pending-comments",
