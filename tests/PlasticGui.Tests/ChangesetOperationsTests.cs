@@ -90,6 +90,28 @@ namespace PlasticGui.Tests
             Assert.Same(taskCset, mRepository.GetChangeset(taskCset.ChangesetId));
         }
 
+        [Fact]
+        public void WorkingChangesetWithPendingChangesIsNeitherMovedNorDeleted()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            ChangesetInfo second = mRepository.GetChangeset(mWk.CheckinFiles("a.txt=beta"));
+            BranchInfo moved = mRepository.CreateBranch("/main/moved", first, string.Empty, Environment.UserName);
+            mWk.Write("a.txt", "mine");
+            CallRecorder guiMessage;
+            GuiMessage.Initialize(CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage));
+            guiMessage.Answers["ShowQuestion"] = true;
+
+            mOperations.MoveChangeset(mWk.RepSpec, second, moved, null, null);
+            mOperations.DeleteChangeset(mWk.RepSpec, second, null, null);
+
+            Assert.Equal(new[] {
+                PlasticLocalization.GetString(PlasticLocalization.Name.CannotMoveCsetWithPendingChanges),
+                PlasticLocalization.GetString(PlasticLocalization.Name.CannotDeleteCsetWithPendingChanges) },
+                guiMessage.CallsTo("ShowMessage").ConvertAll(arguments => (string)arguments[1]));
+            Assert.Equal(second.ChangesetId, mRepository.GetBranch("/main").Changeset);
+            Assert.Equal("mine", mWk.Read("a.txt"));
+        }
+
         readonly TestWorkspace mWk;
         readonly RepositoryData mRepository;
         readonly ChangesetOperations mOperations;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 using Codice.Client.Commands;
 using Codice.Client.Common;
@@ -104,6 +105,22 @@ namespace PlasticGui.Tests
                 .MergeResult.ResultConflicts.FileConflicts);
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.Single(mRepository.GetShelves());
+        }
+
+        [Fact]
+        public void ConflictingShelveLeftAloneStaysShelved()
+        {
+            SetPolicy(UserAction.BringChanges);
+            mWk.Write("a.txt", "mine");
+            CallRecorder launcher;
+
+            BuildSwitchController(CallRecorder.Create<IApplyShelveWithConflictsQuestioner>(out _),
+                CallRecorder.Create<IMergeViewLauncher>(out launcher))
+                .SwitchToBranch(mWk.RepSpec, mRepository.GetBranch("/main"), null, null);
+
+            Assert.Empty(launcher.Calls);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("mine", Encoding.UTF8.GetString(Assert.Single(mRepository.GetShelves()).Contents["/a.txt"]));
         }
 
         [Fact]
