@@ -10,7 +10,7 @@ using Codice.Client.Commands.WkTree;
 
 namespace Codice.CM.WorkspaceServer
 {
-    public class WorkspaceTreeHandler : IWorkspaceTreeHandler
+    public class WorkspaceTreeHandler : IWorkspaceTreeHandler, IWorkspaceLoadedChangesetFinder
     {
         public void AcquireReaderLock(WorkspaceInfo wkInfo)
         {
@@ -26,7 +26,8 @@ namespace Codice.CM.WorkspaceServer
 
         public bool HasChanges(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("HasChanges is not stood in");
+            return WorkspaceContent.GetChanges(wkInfo, WorkspaceStatusOptions.FindChanged |
+                WorkspaceStatusOptions.FindLocallyDeleted | WorkspaceStatusOptions.CalculateLocalMoves).Count > 0;
         }
 
         public object GetItemIdWithMountPointIdFromPath(WorkspaceInfo wkInfo, string path, out MountPointId mountId)

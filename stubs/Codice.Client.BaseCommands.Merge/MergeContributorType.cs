@@ -12,6 +12,7 @@ namespace Codice.Client.BaseCommands.Merge
         Both,
         OnlyDest,
         OnlySource,
-        Theirish
+        Theirish,
+        Forced
     }
 }

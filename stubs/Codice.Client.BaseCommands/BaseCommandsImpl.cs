@@ -292,12 +292,12 @@ namespace Codice.Client.BaseCommands
 
         public void MoveChangeset(RepositoryInfo repInfo, ChangesetInfo csetInfo, BranchInfo brInfo)
         {
-            throw new NotSupportedException("MoveChangeset is not stood in");
+            GetRepository(repInfo).MoveChangeset(csetInfo.ChangesetId, brInfo.Id);
         }
 
         public MarkerInfo RenameLabel(RepositoryInfo repInfo, long labelId, string newName)
         {
-            throw new NotSupportedException("RenameLabel is not stood in");
+            return GetRepository(repInfo).RenameLabel(labelId, newName);
         }
 
         public bool IsCopied(WorkspaceInfo wkInfo, string path, out bool bReplaced)
@@ -320,22 +320,42 @@ namespace Codice.Client.BaseCommands
 
         public IList MkLabelInAllXlinkedRepositories(string labelName, string comment, IList<ClientXlink> targetXlinks)
         {
-            throw new NotSupportedException("MkLabelInAllXlinkedRepositories is not stood in");
+            RepositoryServer server = RepositoryServer.Get();
+            List<MarkerInfo> result = new List<MarkerInfo>();
+
+            foreach (ClientXlink xlink in targetXlinks)
+                result.Add(server.GetRepository(xlink.RepSpec.Server, xlink.RepSpec.Name).CreateLabel(
+                    labelName, xlink.ChangesetId, comment, server.GetUserName(server.GetCurrentUser())));
+
+            return result;
         }
 
         public void LabelChangeset(RepositorySpec repSpec, WorkspaceInfo wkInfo, long labelId, int changesetId)
         {
-            throw new NotSupportedException("LabelChangeset is not stood in");
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            MarkerInfo label = (MarkerInfo)repository.FindObject(labelId);
+            long changeset = changesetId == -1 ? WorkspaceContent.GetLoadedChangeset(wkInfo) : changesetId;
+
+            repository.GetChangeset(changeset);
+            label.Changeset = changeset;
         }
 
         public void DeleteBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, DeleteBranchOptions deleteBranchOptions)
         {
-            throw new NotSupportedException("DeleteBranch is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            repository.DeleteBranch(repository.GetBranch(branchSpec.Substring("br:".Length)).Id);
         }
 
         public BranchInfo RenameBranch(WorkspaceInfo wkInfo, RepositoryInfo repInfo, string branchSpec, string newName)
         {
-            throw new NotSupportedException("RenameBranch is not stood in");
+            RepositoryData repository = GetRepository(repInfo);
+            string oldName = branchSpec.Substring("br:".Length);
+            BranchInfo result = repository.RenameBranch(repository.GetBranch(oldName).Id, newName);
+
+            if (wkInfo != null && Codice.CM.WorkspaceServer.WorkspaceStore.GetBranchName(wkInfo) == oldName)
+                Codice.CM.WorkspaceServer.WorkspaceStore.SetBranchName(wkInfo, result.Name);
+
+            return result;
         }
 
         public BranchInfo GetBranch(string fullBranchName, RepositoryInfo repInfo)
@@ -679,7 +699,9 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)
         {
-            throw new NotSupportedException("GetXlinksInChangesetTree is not stood in");
+            // The trees of the stand-in server hold no Xlinks.
+            RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetChangeset(changesetId);
+            return new List<ClientXlink>();
         }
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)

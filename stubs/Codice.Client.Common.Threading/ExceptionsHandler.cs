@@ -33,6 +33,24 @@ namespace Codice.Client.Common.Threading
             return ex.Message;
         }
 
+        // A server older than the new code review refuses its calls asking to be upgraded.
+        public static bool IsUpgradeServerForNewCodeReviewError(Exception ex)
+        {
+            return GetCorrectExceptionMessage(ex).IndexOf(
+                "upgrade the server", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public static bool IsNewCodeReviewVersionIncompatibility(Exception ex)
+        {
+            return IsUpgradeServerForNewCodeReviewError(ex);
+        }
+
+        public static void HandleError(string message)
+        {
+            mLog.Error(message);
+            GuiMessage.ShowError(message);
+        }
+
         static readonly ILog mLog = LogManager.GetLogger("ExceptionsHandler");
     }
 }
