@@ -92,6 +92,7 @@ namespace Codice.CM.WorkspaceServer
             List<ChangeInfo> deleted = new List<ChangeInfo>();
             List<ChangeInfo> privates = new List<ChangeInfo>();
             HashSet<string> added = new HashSet<string>(ReadLines(wkInfo, ADDED_FILE));
+            HashSet<string> removed = new HashSet<string>(ReadLines(wkInfo, DELETED_FILE));
 
             foreach (KeyValuePair<string, RevisionInfo> item in tree)
             {
@@ -99,6 +100,12 @@ namespace Codice.CM.WorkspaceServer
                     continue;
 
                 string localPath = GetLocalPath(wkInfo, item.Key);
+
+                if (removed.Contains(item.Key))
+                {
+                    result.Add(NewChange(localPath, ChangeTypes.Deleted, item.Value));
+                    continue;
+                }
 
                 if (!File.Exists(localPath))
                 {
@@ -113,7 +120,8 @@ namespace Codice.CM.WorkspaceServer
             foreach (string file in Directory.EnumerateFiles(
                 wkInfo.ClientPath, "*", SearchOption.AllDirectories))
             {
-                if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
+                if (IsMetadata(wkInfo, file) ||
+                    (tree.ContainsKey(GetServerPath(wkInfo, file)) && !removed.Contains(GetServerPath(wkInfo, file))))
                     continue;
 
                 privates.Add(NewChange(file, added.Contains(GetServerPath(wkInfo, file)) ?
@@ -197,10 +205,21 @@ namespace Codice.CM.WorkspaceServer
         // A private file added to version control: kept until checked in or undone.
         public static void AddAdded(WorkspaceInfo wkInfo, string path)
         {
-            List<string> lines = ReadLines(wkInfo, ADDED_FILE);
+            AddLine(wkInfo, ADDED_FILE, path);
+        }
+
+        // A controlled file deleted while kept on disk: a deleted change, its file private, until checked in or undone.
+        public static void AddDeleted(WorkspaceInfo wkInfo, string path)
+        {
+            AddLine(wkInfo, DELETED_FILE, path);
+        }
+
+        static void AddLine(WorkspaceInfo wkInfo, string name, string path)
+        {
+            List<string> lines = ReadLines(wkInfo, name);
             if (!lines.Contains(GetServerPath(wkInfo, path)))
                 lines.Add(GetServerPath(wkInfo, path));
-            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), lines);
+            File.WriteAllLines(GetMetadataFile(wkInfo, name), lines);
         }
 
         public static void RemoveAdded(WorkspaceInfo wkInfo, ICollection<string> paths)
@@ -220,6 +239,10 @@ namespace Codice.CM.WorkspaceServer
             List<string> added = ReadLines(wkInfo, ADDED_FILE);
             added.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
             File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), added);
+
+            List<string> removed = ReadLines(wkInfo, DELETED_FILE);
+            removed.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, DELETED_FILE), removed);
         }
 
         // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
@@ -300,5 +323,6 @@ namespace Codice.CM.WorkspaceServer
         const string MOVES_FILE = "plastic.moves";
         const string ADDED_FILE = "plastic.added";
         const string PARTIAL_FILE = "plastic.partial";
+        const string DELETED_FILE = "plastic.deleted";
     }
 }

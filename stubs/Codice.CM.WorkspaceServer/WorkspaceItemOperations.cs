@@ -101,25 +101,40 @@ namespace Codice.CM.WorkspaceServer
             }
         }
 
-        // Removes controlled items from disk; their files read as deleted until checked in or undone.
+        // Removes controlled items from disk, or keeps them there as private files; their files read as deleted
+        // until checked in or undone.
         public static void Delete(
             WorkspaceInfo wkInfo, List<string> paths, DeleteModifiers options, DeleteProgress progress)
         {
-            if (paths.Count > 0 && (options & DeleteModifiers.RemoveItemsFromDisk) == 0)
-                throw new System.NotSupportedException("Deleting items while keeping them on disk is not stood in");
+            bool bRemoveFromDisk = (options &
+                (DeleteModifiers.RemoveItemsFromDisk | DeleteModifiers.ForceLocalDeletion)) != 0;
+            Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
 
             foreach (string path in paths)
             {
                 progress.CurrentItem = path;
 
-                if (Directory.Exists(path))
-                    Directory.Delete(path, true);
-                else if (File.Exists(path))
-                    File.Delete(path);
-                else
+                if (!File.Exists(path) && !Directory.Exists(path))
                     throw new CmException("ITEM_NOT_FOUND", new object[] { path });
 
+                if (!bRemoveFromDisk)
+                    KeepDeleted(wkInfo, tree, WorkspaceContent.GetServerPath(wkInfo, path));
+                else if (Directory.Exists(path))
+                    Directory.Delete(path, true);
+                else
+                    File.Delete(path);
+
                 progress.DeletedItems++;
+            }
+        }
+
+        static void KeepDeleted(WorkspaceInfo wkInfo, Dictionary<string, RevisionInfo> tree, string serverPath)
+        {
+            foreach (KeyValuePair<string, RevisionInfo> item in tree)
+            {
+                if (item.Value.Type != EnumRevisionType.Directory &&
+                    (item.Key == serverPath || item.Key.StartsWith(serverPath.TrimEnd('/') + "/")))
+                    WorkspaceContent.AddDeleted(wkInfo, WorkspaceContent.GetLocalPath(wkInfo, item.Key));
             }
         }
     }

@@ -29,7 +29,7 @@ namespace Codice.CM.WorkspaceServer
             {
                 string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
 
-                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     tree.Remove(serverPath);
                     continue;
@@ -104,7 +104,8 @@ namespace Codice.CM.WorkspaceServer
                     contents[WorkspaceContent.GetServerPath(wkInfo, change.OldPath)] = null;
 
                 contents[WorkspaceContent.GetServerPath(wkInfo, change.Path)] =
-                    change.ChangeTypes == ChangeTypes.LocallyDeleted ? null : File.ReadAllBytes(change.Path);
+                    change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted ?
+                    null : File.ReadAllBytes(change.Path);
             }
 
             if (contents.Count == 0)
@@ -279,7 +280,7 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
-                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     head.Remove(serverPath);
                     removed.Add(serverPath);

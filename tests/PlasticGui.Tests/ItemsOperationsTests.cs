@@ -144,6 +144,21 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void DeleteKeepingTheItemOnDiskLeavesItsFileAsPrivate()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            CallRecorder guiMessage;
+            GuiMessage.Initialize(CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage));
+            guiMessage.Answers["ShowQuestionWithCheckBox"] = GuiMessage.GuiMessageResponseButton.Button3;
+
+            DeleteControlled("a.txt");
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal(new[] { ChangeTypes.Deleted, ChangeTypes.Private },
+                GetChanges().ConvertAll(change => change.ChangeTypes).OrderBy(type => type));
+        }
+
+        [Fact]
         public void CutAndPasteMovesTheItemsIntoTheDirectory()
         {
             mWk.CheckinFiles("a.txt=alpha");
