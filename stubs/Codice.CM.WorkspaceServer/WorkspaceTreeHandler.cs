@@ -61,6 +61,28 @@ namespace Codice.CM.WorkspaceServer
             return result;
         }
 
+        // The item at the path with its children (their children too when recursive).
+        public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)
+        {
+            WorkspaceTreeNode result = new Codice.Client.BaseCommands.BaseCommandsImpl().GetWorkspaceTree(
+                wkInfo, path, false);
+
+            if (result == null || !bRecurse)
+                return result;
+
+            for (int i = 0; i < result.Children.Count; i++)
+            {
+                if (!result.Children[i].HasChildren)
+                    continue;
+
+                result.Children[i] = GetWorkspaceTree(
+                    wkInfo, System.IO.Path.Combine(path, result.Children[i].Name), true);
+                result.Children[i].Parent = result;
+            }
+
+            return result;
+        }
+
         public RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath)
         {
             RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);

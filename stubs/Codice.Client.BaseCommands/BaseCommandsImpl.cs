@@ -925,9 +925,33 @@ namespace Codice.Client.BaseCommands
             throw new NotSupportedException("DiffChangeset is not stood in");
         }
 
+        // Files locked on another branch or by another user fail all the checkout, or are left out when told so.
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, CheckoutModifiers options)
         {
-            return CheckOut(wkInfo, paths, false);
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            long branchId = repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo)).Id;
+            string user = RepositoryServer.Get().GetCurrentUser().Data;
+
+            List<string> free = new List<string>();
+            string failed = "Some items are locked:";
+
+            foreach (string path in paths)
+            {
+                string cmPath = WorkspaceContent.GetServerPath(wkInfo, path);
+                LockInfo held = new LockHandler(repSpec.Server).ListLocks(repository.Info.Id, -1, ListLockOptions.Private)
+                    .Find(l => l.CmPath == cmPath && (l.SEIDData != user || l.HolderBranchId != branchId));
+
+                if (held == null)
+                    free.Add(path);
+                else
+                    failed += string.Format("\n{0} (wk:branch {1} owner:{2})", cmPath, held.HolderBranchId, held.SEIDData);
+            }
+
+            if (free.Count < paths.Length && (options & CheckoutModifiers.IgnoreFailedLocks) == 0)
+                throw new CmException("ITEMS_ALREADY_LOCKED", failed);
+
+            return CheckOut(wkInfo, free.ToArray(), false);
         }
 
         public void UndoCheckout(WorkspaceInfo wkInfo, IList<string> paths, IList<string> skippedLocks, UndoCheckoutModifiers flags, ICmdNotifier notifier)

@@ -6,8 +6,8 @@ namespace Codice.Client.Commands
     [Flags]
     public enum CheckoutModifiers
     {
-        IgnoreFailedLocks,
-        ProcessSymlinks,
-        RemovePrivatedFile
+        IgnoreFailedLocks = 1,
+        ProcessSymlinks = 2,
+        RemovePrivatedFile = 4
     }
 }

@@ -23,6 +23,8 @@ namespace Codice.Client.Commands
 
         WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path);
 
+        WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse);
+
         RepositoryInfo GetRepositoryFromPath(WorkspaceInfo wkInfo, string clientPath);
 
         TreeChangedNode GetChangedNodeForPath(WorkspaceInfo wkInfo, string path);

@@ -143,6 +143,47 @@ namespace PlasticGui.Tests
             Assert.Equal(new List<string> { "c.txt Private", "src/b.txt Added" }, GetChanges().ConvertAll(mWk.Describe));
         }
 
+        [Fact]
+        public void CheckoutOfADirectoryOffersToSkipTheFilesLockedByOthers()
+        {
+            Directory.CreateDirectory(mWk.GetPath("art"));
+            mWk.Write("art/a.psd", "a");
+            mWk.Write("art/b.psd", "b");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWk.Info, new[] { mWk.Info.ClientPath }, "art");
+            Plastic.API.AddLockRule(mWk.RepSpec, "*.psd", false);
+            Codice.CM.Server.RepositoryData repository = Codice.CM.WorkspaceServer.WorkspaceContent.GetRepository(mWk.Info);
+            new Codice.CM.Server.LockHandler(mWk.RepSpec.Server).Lock(repository.Info.Id, "/art/a.psd",
+                new Codice.CM.Common.SEID("maria"), repository.GetBranch("/main").Id, repository.GetBranch("/main").Id);
+            CallRecorder messages;
+            Codice.Client.Common.GuiMessage.IGuiMessage guiMessage =
+                CallRecorder.Create<Codice.Client.Common.GuiMessage.IGuiMessage>(out messages);
+            messages.Answers["ShowYesNoQuestion"] = true;
+
+            CheckoutOperation.CheckoutRecursive(mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                guiMessage, new[] { mWk.GetPath("art") }, null, null, null);
+
+            Assert.EndsWith("a.psd (locked by maria).", (string)Assert.Single(messages.CallsTo("ShowYesNoQuestion"))[1]);
+            Assert.Equal(new[] { "/art/a.psd maria", "/art/b.psd " + Environment.UserName },
+                Plastic.API.ListLocks(mWk.RepSpec).ConvertAll(l => l.CmPath + " " + l.SEIDData));
+        }
+
+        [Fact]
+        public void DeleteFromDiskRemovesThePrivateFileAndLeavesTheControlledOneDeleted()
+        {
+            mWk.Write("new.txt", "private");
+            CallRecorder messages;
+            Codice.Client.Common.GuiMessage.Initialize(
+                CallRecorder.Create<Codice.Client.Common.GuiMessage.IGuiMessage>(out messages));
+            messages.Answers["ShowQuestionWithCheckBox"] = Codice.Client.Common.GuiMessage.GuiMessageResponseButton.Button1;
+
+            DeleteOperation.Delete(mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                new List<string> { mWk.GetPath("a.txt") }, new List<string>(), new List<string> { mWk.GetPath("new.txt") },
+                null, null);
+
+            Assert.False(File.Exists(mWk.GetPath("new.txt")));
+            Assert.Equal(new List<string> { "a.txt LocallyDeleted" }, GetChanges().ConvertAll(mWk.Describe));
+        }
+
         ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)
         {
             ExplorerTreeModel model = new ExplorerTreeModel(mWk.RepSpec, mWk.Info, Fake<IProgressControls>.Create(),

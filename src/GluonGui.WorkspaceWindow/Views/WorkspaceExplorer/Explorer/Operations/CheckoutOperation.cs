@@ -10,11 +10,12 @@ using Codice.Client.Commands;
 using Codice.Client.Commands.WkTree;
 using Codice.Client.Common;
 using Codice.Client.Common.EventTracking;
-using Codice.Client.Common.GuiMessage;
+using static Codice.Client.Common.GuiMessage;
 using Codice.Client.Common.Threading;
 using Codice.CM.Common;
 
 using PlasticGui;
+using Plastic = PlasticGui.Plastic;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Items.LockRules;
 
@@ -404,7 +405,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
             string path,
             List<string> filePaths)
         {
-            if (treeNode.RevInfo.Type != EnumRevisionType.EnumRevisionType_Directory &&
+            if (treeNode.RevInfo.Type != EnumRevisionType.Directory &&
                 !treeNode.RevInfo.CheckedOut)
             {
                 filePaths.Add(path);

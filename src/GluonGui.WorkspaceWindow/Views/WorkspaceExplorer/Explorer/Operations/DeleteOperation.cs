@@ -6,11 +6,11 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.Threading;
-using Codice.Client.Common.WkStatus;
 using Codice.CM.Common;
 using Codice.LogWrapper;
 
 using PlasticGui;
+using Plastic = PlasticGui.Plastic;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Items;
 using static PlasticGui.WorkspaceWindow.Items.DeleteOperation;
