@@ -117,10 +117,15 @@ namespace Codice.CM.WorkspaceServer
                     result.Add(NewChange(localPath, ChangeTypes.Changed, item.Value));
             }
 
+            List<string[]> xlinks = GetXlinks(wkInfo);
+            foreach (string[] xlink in xlinks)
+                result.Add(NewXlinkChange(wkInfo, xlink));
+
             foreach (string file in Directory.EnumerateFiles(
                 wkInfo.ClientPath, "*", SearchOption.AllDirectories))
             {
                 if (IsMetadata(wkInfo, file) ||
+                    xlinks.Exists(xlink => GetServerPath(wkInfo, file).StartsWith(xlink[0] + "/")) ||
                     (tree.ContainsKey(GetServerPath(wkInfo, file)) && !removed.Contains(GetServerPath(wkInfo, file))))
                     continue;
 
@@ -194,6 +199,33 @@ namespace Codice.CM.WorkspaceServer
             return result;
         }
 
+        // An xlink added or edited: "server path, repository spec, changeset, writable", until undone.
+        public static List<string[]> GetXlinks(WorkspaceInfo wkInfo)
+        {
+            return ReadLines(wkInfo, XLINKS_FILE).ConvertAll(line => line.Split('\t'));
+        }
+
+        public static void SetXlink(WorkspaceInfo wkInfo, string path, string repSpec, long changesetId, bool bWritable)
+        {
+            List<string> lines = ReadLines(wkInfo, XLINKS_FILE);
+            lines.RemoveAll(line => line.Split('\t')[0] == GetServerPath(wkInfo, path));
+            lines.Add(string.Join("\t", GetServerPath(wkInfo, path), repSpec, changesetId, bWritable));
+            File.WriteAllLines(GetMetadataFile(wkInfo, XLINKS_FILE), lines);
+        }
+
+        static ChangeInfo NewXlinkChange(WorkspaceInfo wkInfo, string[] xlink)
+        {
+            ChangeInfo result = NewChange(GetLocalPath(wkInfo, xlink[0]), ChangeTypes.Added, null);
+            result.IsXlink = true;
+            result.LocalInfo.IsMissing = !Directory.Exists(result.Path);
+            result.ClientXLink = new Codice.Client.Commands.Xlinks.ClientXlink();
+            result.ClientXLink.Root = "/";
+            result.ClientXLink.RepSpec = RepositorySpec.Parse(xlink[1]);
+            result.ClientXLink.ChangesetId = long.Parse(xlink[2]);
+            result.ClientXLink.Writable = bool.Parse(xlink[3]);
+            return result;
+        }
+
         // A move applied by hand (a private file that is a deleted one, changed): kept until checked in or undone.
         public static void AddMove(WorkspaceInfo wkInfo, string oldPath, string newPath)
         {
@@ -239,6 +271,10 @@ namespace Codice.CM.WorkspaceServer
             List<string> added = ReadLines(wkInfo, ADDED_FILE);
             added.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
             File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), added);
+
+            List<string> xlinks = ReadLines(wkInfo, XLINKS_FILE);
+            xlinks.RemoveAll(line => paths.Contains(GetLocalPath(wkInfo, line.Split('\t')[0])));
+            File.WriteAllLines(GetMetadataFile(wkInfo, XLINKS_FILE), xlinks);
 
             List<string> removed = ReadLines(wkInfo, DELETED_FILE);
             removed.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
@@ -324,5 +360,6 @@ namespace Codice.CM.WorkspaceServer
         const string ADDED_FILE = "plastic.added";
         const string PARTIAL_FILE = "plastic.partial";
         const string DELETED_FILE = "plastic.deleted";
+        const string XLINKS_FILE = "plastic.xlinks";
     }
 }

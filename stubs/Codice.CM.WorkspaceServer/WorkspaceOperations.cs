@@ -29,6 +29,9 @@ namespace Codice.CM.WorkspaceServer
             {
                 string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
 
+                if (change.IsXlink)
+                    throw new NotSupportedException("Checking in xlinks is not stood in");
+
                 if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     tree.Remove(serverPath);

@@ -192,6 +192,40 @@ namespace PlasticGui.Tests
             Assert.Empty(GetChanges());
         }
 
+        [Fact]
+        public void CreatingAnXlinkLoadsItsTargetAndEditingItChangesTheTarget()
+        {
+            RepositorySpec libSpec = mWk.Api.CreateRepository(mWk.RepSpec.Server, "lib").GetRepSpec();
+            Codice.CM.Server.RepositoryData lib = Codice.CM.Server.RepositoryServer.Get().GetRepository(libSpec.Server, "lib");
+            long first = CheckinToLib(lib, "v1");
+            long second = CheckinToLib(lib, "v2");
+            IItemsRefreshableView itemsView = Fake<IItemsRefreshableView>.Create();
+            XLinkCmdImpl.XlinkParams xlinkParams = new XLinkCmdImpl.XlinkParams();
+            xlinkParams.path = mWk.GetPath("ext");
+            xlinkParams.repSpec = libSpec;
+            xlinkParams.changesetId = first;
+
+            XlinkOperations.CreateXlink(Fake<IWorkspaceWindow>.Create(), itemsView, xlinkParams, null);
+            Assert.Equal("v1", mWk.Read("ext/lib.h"));
+
+            xlinkParams.changesetId = second;
+            XlinkOperations.EditXlink(Fake<IWorkspaceWindow>.Create(), itemsView, xlinkParams, null);
+
+            Assert.Equal("v2", mWk.Read("ext/lib.h"));
+            ChangeInfo xlink = Assert.Single(GetChanges());
+            Assert.Equal(new object[] { mWk.GetPath("ext"), ChangeTypes.Added, true, second, "lib" },
+                new object[] { xlink.Path, xlink.ChangeTypes, xlink.IsXlink, xlink.ClientXLink.ChangesetId,
+                    xlink.ClientXLink.RepSpec.Name });
+            Assert.Equal(2, Fake<IItemsRefreshableView>.Of(itemsView).Calls.Count(call => call == "RefreshAndSelect"));
+        }
+
+        static long CheckinToLib(Codice.CM.Server.RepositoryData lib, string text)
+        {
+            BranchInfo main = lib.GetBranch("/main");
+            return lib.Checkin(main, text, Environment.UserName, lib.GetTree(main.Changeset).GetRevisionsByPath(),
+                new Dictionary<string, byte[]> { { "/lib.h", System.Text.Encoding.UTF8.GetBytes(text) } }).ChangesetId;
+        }
+
         void DeleteControlled(string file)
         {
             DeleteOperation.Delete(Fake<IWorkspaceWindow>.Create(), mItemsView, new RecordingProgressControls(),
