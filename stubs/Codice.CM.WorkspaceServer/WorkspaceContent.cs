@@ -92,6 +92,7 @@ namespace Codice.CM.WorkspaceServer
             List<ChangeInfo> deleted = new List<ChangeInfo>();
             List<ChangeInfo> privates = new List<ChangeInfo>();
             HashSet<string> added = new HashSet<string>(ReadLines(wkInfo, ADDED_FILE));
+            HashSet<string> removed = new HashSet<string>(ReadLines(wkInfo, DELETED_FILE));
 
             foreach (KeyValuePair<string, RevisionInfo> item in tree)
             {
@@ -99,6 +100,12 @@ namespace Codice.CM.WorkspaceServer
                     continue;
 
                 string localPath = GetLocalPath(wkInfo, item.Key);
+
+                if (removed.Contains(item.Key))
+                {
+                    result.Add(NewChange(localPath, ChangeTypes.Deleted, item.Value));
+                    continue;
+                }
 
                 if (!File.Exists(localPath))
                 {
@@ -110,10 +117,16 @@ namespace Codice.CM.WorkspaceServer
                     result.Add(NewChange(localPath, ChangeTypes.Changed, item.Value));
             }
 
+            List<string[]> xlinks = GetXlinks(wkInfo);
+            foreach (string[] xlink in xlinks)
+                result.Add(NewXlinkChange(wkInfo, xlink));
+
             foreach (string file in Directory.EnumerateFiles(
                 wkInfo.ClientPath, "*", SearchOption.AllDirectories))
             {
-                if (IsMetadata(wkInfo, file) || tree.ContainsKey(GetServerPath(wkInfo, file)))
+                if (IsMetadata(wkInfo, file) ||
+                    xlinks.Exists(xlink => GetServerPath(wkInfo, file).StartsWith(xlink[0] + "/")) ||
+                    (tree.ContainsKey(GetServerPath(wkInfo, file)) && !removed.Contains(GetServerPath(wkInfo, file))))
                     continue;
 
                 privates.Add(NewChange(file, added.Contains(GetServerPath(wkInfo, file)) ?
@@ -186,6 +199,33 @@ namespace Codice.CM.WorkspaceServer
             return result;
         }
 
+        // An xlink added or edited: "server path, repository spec, changeset, writable", until undone.
+        public static List<string[]> GetXlinks(WorkspaceInfo wkInfo)
+        {
+            return ReadLines(wkInfo, XLINKS_FILE).ConvertAll(line => line.Split('\t'));
+        }
+
+        public static void SetXlink(WorkspaceInfo wkInfo, string path, string repSpec, long changesetId, bool bWritable)
+        {
+            List<string> lines = ReadLines(wkInfo, XLINKS_FILE);
+            lines.RemoveAll(line => line.Split('\t')[0] == GetServerPath(wkInfo, path));
+            lines.Add(string.Join("\t", GetServerPath(wkInfo, path), repSpec, changesetId, bWritable));
+            File.WriteAllLines(GetMetadataFile(wkInfo, XLINKS_FILE), lines);
+        }
+
+        static ChangeInfo NewXlinkChange(WorkspaceInfo wkInfo, string[] xlink)
+        {
+            ChangeInfo result = NewChange(GetLocalPath(wkInfo, xlink[0]), ChangeTypes.Added, null);
+            result.IsXlink = true;
+            result.LocalInfo.IsMissing = !Directory.Exists(result.Path);
+            result.ClientXLink = new Codice.Client.Commands.Xlinks.ClientXlink();
+            result.ClientXLink.Root = "/";
+            result.ClientXLink.RepSpec = RepositorySpec.Parse(xlink[1]);
+            result.ClientXLink.ChangesetId = long.Parse(xlink[2]);
+            result.ClientXLink.Writable = bool.Parse(xlink[3]);
+            return result;
+        }
+
         // A move applied by hand (a private file that is a deleted one, changed): kept until checked in or undone.
         public static void AddMove(WorkspaceInfo wkInfo, string oldPath, string newPath)
         {
@@ -197,10 +237,21 @@ namespace Codice.CM.WorkspaceServer
         // A private file added to version control: kept until checked in or undone.
         public static void AddAdded(WorkspaceInfo wkInfo, string path)
         {
-            List<string> lines = ReadLines(wkInfo, ADDED_FILE);
+            AddLine(wkInfo, ADDED_FILE, path);
+        }
+
+        // A controlled file deleted while kept on disk: a deleted change, its file private, until checked in or undone.
+        public static void AddDeleted(WorkspaceInfo wkInfo, string path)
+        {
+            AddLine(wkInfo, DELETED_FILE, path);
+        }
+
+        static void AddLine(WorkspaceInfo wkInfo, string name, string path)
+        {
+            List<string> lines = ReadLines(wkInfo, name);
             if (!lines.Contains(GetServerPath(wkInfo, path)))
                 lines.Add(GetServerPath(wkInfo, path));
-            File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), lines);
+            File.WriteAllLines(GetMetadataFile(wkInfo, name), lines);
         }
 
         public static void RemoveAdded(WorkspaceInfo wkInfo, ICollection<string> paths)
@@ -220,6 +271,14 @@ namespace Codice.CM.WorkspaceServer
             List<string> added = ReadLines(wkInfo, ADDED_FILE);
             added.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
             File.WriteAllLines(GetMetadataFile(wkInfo, ADDED_FILE), added);
+
+            List<string> xlinks = ReadLines(wkInfo, XLINKS_FILE);
+            xlinks.RemoveAll(line => paths.Contains(GetLocalPath(wkInfo, line.Split('\t')[0])));
+            File.WriteAllLines(GetMetadataFile(wkInfo, XLINKS_FILE), xlinks);
+
+            List<string> removed = ReadLines(wkInfo, DELETED_FILE);
+            removed.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, DELETED_FILE), removed);
         }
 
         // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
@@ -300,5 +359,7 @@ namespace Codice.CM.WorkspaceServer
         const string MOVES_FILE = "plastic.moves";
         const string ADDED_FILE = "plastic.added";
         const string PARTIAL_FILE = "plastic.partial";
+        const string DELETED_FILE = "plastic.deleted";
+        const string XLINKS_FILE = "plastic.xlinks";
     }
 }

@@ -29,7 +29,10 @@ namespace Codice.CM.WorkspaceServer
             {
                 string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
 
-                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                if (change.IsXlink)
+                    throw new NotSupportedException("Checking in xlinks is not stood in");
+
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     tree.Remove(serverPath);
                     continue;
@@ -104,7 +107,8 @@ namespace Codice.CM.WorkspaceServer
                     contents[WorkspaceContent.GetServerPath(wkInfo, change.OldPath)] = null;
 
                 contents[WorkspaceContent.GetServerPath(wkInfo, change.Path)] =
-                    change.ChangeTypes == ChangeTypes.LocallyDeleted ? null : File.ReadAllBytes(change.Path);
+                    change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted ?
+                    null : File.ReadAllBytes(change.Path);
             }
 
             if (contents.Count == 0)
@@ -279,7 +283,7 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
-                if (change.ChangeTypes == ChangeTypes.LocallyDeleted)
+                if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     head.Remove(serverPath);
                     removed.Add(serverPath);
