@@ -204,9 +204,11 @@ namespace Codice.Client.BaseCommands
             Codice.CM.WorkspaceServer.WorkspaceOperations.Undo(wkInfo, paths);
         }
 
+        // Changes the type of the revision the workspace has loaded at the path, on the server.
         public EnumRevisionType ChangeRevisionType(WorkspaceInfo wkInfo, string path, EnumRevisionType type)
         {
-            throw new NotSupportedException("ChangeRevisionType is not stood in");
+            WorkspaceContent.GetLoadedTree(wkInfo)[WorkspaceContent.GetServerPath(wkInfo, path)].Type = type;
+            return type;
         }
 
         public List<ErrorMessage> ApplyPartialShelveset(WorkspaceInfo wkInfo, ChangesetInfo shelveInfo, MergeResolutionOptions resolutionOptions, IToolLauncher xMergeLauncher, UpdateProgress updateProgress)

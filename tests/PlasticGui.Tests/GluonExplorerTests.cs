@@ -249,6 +249,53 @@ namespace PlasticGui.Tests
             Assert.Equal(new List<string> { "a.txt LocallyDeleted" }, GetChanges().ConvertAll(mWk.Describe));
         }
 
+        [Fact]
+        public void RenamingAControlledFileMovesItsMetaFileWithIt()
+        {
+            mWk.CheckinFiles("a.txt.meta=guid");
+            CallRecorder treeView;
+
+            RenameOperation.Rename(mWk.Info, new GluonGui.ViewHost(),
+                CallRecorder.Create<IExplorerTreeRefreshableView>(out treeView), Fake<IProgressControls>.Create(),
+                true, false, mWk.GetPath("a.txt"), mWk.GetPath("b.txt"), true, null, null, null, null, null);
+
+            Assert.Equal(new List<string> { "b.txt MovedChanged from a.txt", "b.txt.meta MovedChanged from a.txt.meta" },
+                GetChanges().ConvertAll(mWk.Describe));
+            Assert.Equal(new List<string> { mWk.GetPath("b.txt") },
+                Assert.Single(treeView.CallsTo("RefreshAndSelect"))[0]);
+        }
+
+        [Fact]
+        public void NewFileTakesAFreeNameAndIsSelectedInTheExplorer()
+        {
+            string name = NewOperation.GetAvailableName(mWk.Info.ClientPath, "a.txt", false);
+            CallRecorder treeView;
+            IPendingChangesUpdater updater = Fake<IPendingChangesUpdater>.Create();
+
+            NewOperation.NewFile(new GluonGui.ViewHost(), CallRecorder.Create<IExplorerTreeRefreshableView>(out treeView),
+                mWk.GetPath(name), null, null, null, updater);
+
+            Assert.Equal("a.txt (1)", name);
+            Assert.Equal(new List<string> { "a.txt (1) Private" }, GetChanges().ConvertAll(mWk.Describe));
+            Assert.Equal(new List<string> { mWk.GetPath(name) }, Assert.Single(treeView.CallsTo("RefreshAndSelect"))[0]);
+            Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
+        }
+
+        [Fact]
+        public void UndoingACheckoutBringsBackTheLoadedContent()
+        {
+            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("a.txt") });
+            mWk.Write("a.txt", "edited");
+            bool bEnded = false;
+
+            UndoCheckoutOperation.UndoCheckout(mWk.Info, new GluonGui.ViewHost(), Fake<IProgressControls>.Create(),
+                new[] { mWk.GetPath("a.txt") }, false, null, null, () => bEnded = true);
+
+            Assert.True(bEnded);
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Empty(GetChanges());
+        }
+
         ExplorerTreeModel NewModel(bool bArePrivateItemsHidden, out CallRecorder tree)
         {
             ExplorerTreeModel model = new ExplorerTreeModel(mWk.RepSpec, mWk.Info, Fake<IProgressControls>.Create(),

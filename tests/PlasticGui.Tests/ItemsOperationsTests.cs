@@ -176,7 +176,7 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void RenameToANameAlreadyTakenIsRefused()
+        public void RenameMovesTheItemButANameAlreadyTakenIsRefused()
         {
             mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
             RecordingGuiMessage guiMessage = new RecordingGuiMessage();
@@ -190,6 +190,34 @@ namespace PlasticGui.Tests
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.Equal("beta", mWk.Read("b.txt"));
             Assert.Empty(GetChanges());
+
+            RenameOperation.Rename(mWk.Info, Fake<IWorkspaceWindow>.Create(), mItemsView,
+                new RecordingProgressControls(), true, false, mWk.GetPath("a.txt"), mWk.GetPath("c.txt"), false,
+                null, null, null);
+
+            Assert.Equal("c.txt MovedChanged from a.txt", mWk.Describe(Assert.Single(GetChanges())));
+            Assert.Equal(new List<string> { mWk.GetPath("c.txt") }, mItemsViewCalls.CallsTo("RefreshAndSelect")[0][0]);
+        }
+
+        [Fact]
+        public void ChangingTheRevisionTypeToBinaryShowsInTheItemsViewAndOffersTextBack()
+        {
+            mWk.CheckinFiles("art.dat=a");
+
+            ChangeRevisionTypeOperation.Run(mWk.Info, mItemsView, new RecordingProgressControls(),
+                EnumRevisionType.Binary, new List<string> { mWk.GetPath("art.dat") });
+
+            ExpandedTree tree = new ExpandedTree(mWk.Info, new LockStatusCache(), null);
+            tree.Reload();
+            ExpandedTreeNode node = tree.GetNodeFromRelativePath("art.dat");
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.BinaryFile),
+                ExpandedTreeNode.GetColumnText(mWk.Info, node, new LockStatusCache(),
+                    PlasticLocalization.GetString(PlasticLocalization.Name.TypeColumn)));
+            ItemMenuOperations operations = ItemsMenuUpdater.GetAvailableMenuOperations(
+                tree.GetSelectedGroupInfo(new List<ExpandedTreeNode> { node }));
+            Assert.True(operations.HasFlag(ItemMenuOperations.SetTxtRevisionType));
+            Assert.False(operations.HasFlag(ItemMenuOperations.SetBinRevisionType));
+            Assert.Equal(new List<string> { mWk.GetPath("art.dat") }, mItemsViewCalls.CallsTo("RefreshAndSelect")[0][0]);
         }
 
         [Fact]

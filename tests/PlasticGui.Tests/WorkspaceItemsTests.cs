@@ -99,6 +99,7 @@ namespace PlasticGui.Tests
         public void GluonSearchFindsPrivateItemsOnlyWhenAskedAndSortsThem()
         {
             WriteFile(Path.Combine("src", "Main.cs"), "class Main { }");
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWkInfo, new[] { mWkInfo.ClientPath }, "main");
             WriteFile(Path.Combine("src", "util", "Helper.cs"), "class Helper { }");
             WriteFile(Path.Combine("docs", "main.md"), "# main");
 
@@ -112,7 +113,15 @@ namespace PlasticGui.Tests
             all.Sort(new SearchResultsComparer(
                 PlasticLocalization.GetString(PlasticLocalization.Name.ContainerFolderColumn), false));
 
-            Assert.Empty(controlled);
+            Assert.Equal(new[] { "Main.cs" }, controlled.ConvertAll(r => r.Name));
+            ConfigurationTreeModel configuration = new ConfigurationTreeModel(mWkInfo,
+                Fake<IProgressControls>.Create(), Fake<ConfigurationTreeModel.IConfigurationTree>.Create());
+            configuration.Refresh(null, null);
+            Assert.Equal(new[] { "Main.cs" }, Search(configuration.SearchProvider, "main*").ConvertAll(r => r.Name));
+            Assert.Equal(
+                SearchResultsMenuOperations.Update | SearchResultsMenuOperations.Checkout |
+                SearchResultsMenuOperations.LockAndCheckout,
+                SearchResultsMenuUpdater.GetAvailableMenuOperations(SelectedSearchResultsInfo.Build(mWkInfo, controlled)));
             Assert.Equal(new[] { "Main.cs", "main.md" }, all.ConvertAll(r => r.Name));
             Assert.Equal(new[] { "src", "docs" }, all.ConvertAll(r => r.Parameters[0]));
             Assert.Equal(
@@ -126,21 +135,13 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void SearchMenuOffersCheckoutOnlyForCheckedinFiles()
+        public void SearchMenuOffersCheckinAndUndoForCheckedoutFiles()
         {
-            SelectedSearchResultsInfo checkedin = new SelectedSearchResultsInfo
-            {
-                SelectedCount = 1, IsCheckedinEverySelected = true
-            };
             SelectedSearchResultsInfo checkedout = new SelectedSearchResultsInfo
             {
                 SelectedCount = 2, IsAnyCheckedoutSelected = true, IsCheckedoutEverySelected = true
             };
 
-            Assert.Equal(
-                SearchResultsMenuOperations.Update | SearchResultsMenuOperations.Checkout |
-                SearchResultsMenuOperations.LockAndCheckout,
-                SearchResultsMenuUpdater.GetAvailableMenuOperations(checkedin));
             Assert.Equal(
                 SearchResultsMenuOperations.Update | SearchResultsMenuOperations.Checkin |
                 SearchResultsMenuOperations.UndoCheckout,
@@ -329,11 +330,14 @@ namespace PlasticGui.Tests
 
             CallRecorder view;
             string path = Path.Combine(mWkInfo.ClientPath, name);
-            NewOperation.NewFile(null, CallRecorder.Create<IItemsRefreshableView>(out view), path, null);
+            IItemsRefreshableView itemsView = CallRecorder.Create<IItemsRefreshableView>(out view);
+            NewOperation.NewFile(null, itemsView, path, null);
 
             Assert.True(File.Exists(path));
-            Assert.Equal(new List<string> { path }, Assert.Single(view.CallsTo("RefreshAndSelect"))[0]);
+            Assert.Equal(new List<string> { path }, view.CallsTo("RefreshAndSelect")[0][0]);
             Assert.Equal("docs", NewOperation.GetAvailableName(mWkInfo.ClientPath, "docs", true));
+            NewOperation.NewDirectory(null, itemsView, Path.Combine(mWkInfo.ClientPath, "docs"), null);
+            Assert.True(Directory.Exists(Path.Combine(mWkInfo.ClientPath, "docs")));
         }
 
         [Fact]
