@@ -1,8 +1,10 @@
 // Stand-in for ConfigurationTreeNodeChangedStatus of the client core (Codice.Client.GameUI.Status): a loaded file is
-// changed when it was written on disk after the time of its loaded revision.
+// changed when its content on disk differs from the content of its loaded revision.
 using System.IO;
+using System.Linq;
 
 using Codice.Client.Common.GameUI;
+using Codice.CM.WorkspaceServer;
 
 namespace Codice.Client.GameUI.Status
 {
@@ -13,7 +15,8 @@ namespace Codice.Client.GameUI.Status
             if (node.RevInfo == null || node.IsDirectory || !File.Exists(path))
                 return false;
 
-            return File.GetLastWriteTimeUtc(path) > node.RevInfo.LocalTimeStamp.ToUniversalTime();
+            byte[] loaded = WorkspaceContent.GetRepository(WorkspaceStore.FindFromPath(path)).GetContent(node.RevInfo.Id);
+            return loaded != null && !File.ReadAllBytes(path).SequenceEqual(loaded);
         }
     }
 }

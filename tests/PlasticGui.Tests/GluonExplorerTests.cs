@@ -29,7 +29,7 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void TheExplorerModelListsTheLoadedAndPrivateItemsOfTheWorkspace()
+        public void TheExplorerModelListsTheLoadedAndPrivateItemsUnlessPrivateOnesAreHidden()
         {
             mWk.Write("new.txt", "private");
             CallRecorder tree;
@@ -38,15 +38,8 @@ namespace PlasticGui.Tests
             Assert.Single(tree.CallsTo("FillRoot"));
             Assert.Equal("alpha", Read(model.GetChild(mWk.Info.ClientPath, "a.txt")));
             Assert.IsType<PrivateConfigurationTreeNode>(model.GetChild(mWk.Info.ClientPath, "new.txt"));
-        }
 
-        [Fact]
-        public void HiddenPrivateItemsAreLeftOutOfTheExplorer()
-        {
-            mWk.Write("new.txt", "private");
-            CallRecorder tree;
-            ExplorerTreeModel model = NewModel(true, out tree);
-
+            model = NewModel(true, out tree);
             Assert.NotNull(model.GetChild(mWk.Info.ClientPath, "a.txt"));
             Assert.Null(model.GetChild(mWk.Info.ClientPath, "new.txt"));
         }
