@@ -11,6 +11,7 @@ using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Merge;
+using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using PlasticGui.WorkspaceWindow.QueryViews.Changesets;
 using PlasticGui.WorkspaceWindow.Update;
 using Xunit;
@@ -52,7 +53,12 @@ namespace PlasticGui.Tests
             Assert.Equal(second.ChangesetId, mRepository.GetLabel("v1").Changeset);
             Assert.Equal(0, RepositoryServer.Get().GetRepository(lib.Server, lib.Name).GetLabel("v1").Changeset);
 
-            BranchInfo moved = mRepository.CreateBranch("/main/moved", first, string.Empty, Environment.UserName);
+            BranchCreationData creation = new BranchCreationData(
+                mWk.RepSpec, mRepository.GetBranch("/main"), first, "moved", string.Empty, null, false);
+            creation.Result = true;
+            mOperations.CreateBranch(creation, null, null);
+            BranchInfo moved = mRepository.GetBranch("/main/moved");
+            Assert.Equal(first, moved.Changeset);
             mOperations.MoveChangeset(mWk.RepSpec, second, moved, null, null);
 
             Assert.Equal(first, mRepository.GetBranch("/main").Changeset);
@@ -61,10 +67,14 @@ namespace PlasticGui.Tests
 
             mOperations.SwitchToChangeset(mWk.RepSpec, second, null, null);
             mOperations.CherryPickChangeset(mWk.RepSpec, second);
+            mOperations.MergeChangeset(mWk.RepSpec, second);
+            mOperations.SubtractiveChangesetInterval(mWk.RepSpec, mRepository.GetChangeset(first), second);
 
             Assert.Equal("beta", mWk.Read("b.txt"));
             Assert.Equal("/main/moved", mWk.Api.GetWorkingBranch(mWk.Info).Name);
             Assert.Equal(EnumMergeType.ChangesetCherryPick, mLauncher.CallsTo("MergeFrom")[0][2]);
+            Assert.Equal(EnumMergeType.ChangesetMerge, mLauncher.CallsTo("MergeFrom")[1][2]);
+            Assert.Equal(EnumMergeType.IntervalCherrypickSubtractiveMerge, mLauncher.CallsTo("MergeFromInterval")[0][3]);
         }
 
         [Fact]

@@ -83,6 +83,9 @@ namespace PlasticGui.Tests
                 storer.GetQueriesOrderedByDate(ViewType.BranchesView));
             Assert.Equal("find shelves where owner = 'me'", storer.GetDefaultQuery(ViewType.ShelvesView));
             Assert.Equal("find label", storer.GetDefaultQuery(ViewType.LabelsView));
+            Assert.Equal(
+                "find removed where owner = 'me' and date > '15 days ago'",
+                storer.GetDefaultQuery(ViewType.UndeleteView));
             Assert.True(File.Exists(Path.Combine(mConfigFolder, "queries.conf")));
         }
 
@@ -142,21 +145,28 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void BranchesTreeNestsChildBranchesAndFiltersByTextAndUser()
+        public void BranchesViewIsFilledAsATreeOrAListAndFilteredByTextAndUser()
         {
             BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
             BranchInfo task = Plastic.API.CreateChildBranch(mRepSpec, main, "task001", string.Empty);
             Plastic.API.CreateChildBranch(mRepSpec, task, "fix", string.Empty);
             Plastic.API.CreateChildBranch(mRepSpec, main, "task002", string.Empty);
 
-            List<object> branches = new ViewQueryResult(Plastic.API.FindQuery(
-                mWkInfo, QueryConstants.BranchesQuery)).GetObjects();
+            ViewParts parts = new ViewParts(QueryConstants.BranchesQuery);
+            CallRecorder table;
+            IPlasticTree<BranchTreeNode> branchesTable = CallRecorder.Create<IPlasticTree<BranchTreeNode>>(out table);
+            FillBranchesView view = new FillBranchesView(
+                mWkInfo, PlasticGui.Help.GuiHelp.ForPlastic(),
+                PlasticGui.Help.GuiHelpEvents.InitFromFile(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))),
+                null, parts, parts, null);
+            view.InitializeFiltersAndFillView(branchesTable, parts,
+                Fake<PlasticGui.Help.ShowHelp.IHelpPanel>.Create(), parts, parts, null,
+                FillBranchesView.ViewMode.Tree, false);
 
-            Assert.Equal(4, new BranchesTree(BranchTreeNodeBuilder.GenerateList(mRepSpec, branches)).GetNodesCount());
-
-            BranchesTree tree = new BranchesTree(BranchTreeNodeBuilder.GenerateTree(mRepSpec, branches));
+            BranchesTree tree = (BranchesTree)table.CallsTo("FillItemsAndSelectRows")[0][0];
             BranchTreeNode root = (BranchTreeNode)Assert.Single(tree.GetNodes());
             Assert.Equal(new[] { "task001", "task002" }, GetShortNames(root.GetChildren()));
+            Assert.Equal("/main", view.GetWorkingBranch().Name);
 
             ((IPlasticTree)tree).Filter(
                 new Filter("fix"),
@@ -164,9 +174,17 @@ namespace PlasticGui.Tests
             BranchTreeNode taskNode = (BranchTreeNode)Assert.Single(root.GetChildren());
             Assert.Equal(new[] { "fix" }, GetShortNames(taskNode.GetChildren()));
 
-            ((IPlasticTree)tree).Filter(new Filter(string.Empty), new List<string>());
-            tree.ApplyDisplayFilter(null, new List<SEID> { new SEID("someone-else") });
-            Assert.Equal(0, tree.GetNodesCount());
+            view.SwitchViewMode(branchesTable, FillBranchesView.ViewMode.List, null);
+            Assert.Equal(4, ((IPlasticTree)table.CallsTo("FillItemsAndSelectRows")[1][0]).GetNodesCount());
+
+            parts.Config.BranchesViewFilters.UserFilter = new UserFilter(new List<SEID> { new SEID("someone-else") }, null);
+            view.UpdateView(branchesTable);
+            Assert.Equal(0, ((IPlasticTree)table.CallsTo("FillItemsAndSelectRows")[2][0]).GetNodesCount());
+
+            view.InitializeFiltersAndFillView(branchesTable, parts,
+                Fake<PlasticGui.Help.ShowHelp.IHelpPanel>.Create(), parts, parts, null,
+                FillBranchesView.ViewMode.List, false, true);
+            Assert.Equal(QueryConstants.BuildHiddenBranchesQuery(), ((IGetQueryText)parts).Get());
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace PlasticGui.Tests
         [Fact]
         public void ApplyingAShelveCherryPicksItThroughTheMergeView()
         {
-            ChangesetInfo shelve = BuildShelve(-1);
+            ChangesetInfo shelve = BuildShelve();
 
             CallRecorder launcher;
             ShelveOperations.ApplyShelveInWorkspace(
@@ -31,28 +31,35 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void DeletingAShelveAsksFirstAndReportsAMissingShelve()
+        public void DeletingAShelveAsksFirstThenDeletesItAndReportsAMissingShelve()
         {
             CallRecorder view;
             CallRecorder updater;
             IRefreshableView refreshableView = CallRecorder.Create<IRefreshableView>(out view);
             IShelvedChangesUpdater shelvedChangesUpdater = CallRecorder.Create<IShelvedChangesUpdater>(out updater);
-            List<ChangesetInfo> shelves = new List<ChangesetInfo> { BuildShelve(-7) };
+            List<ChangesetInfo> shelves = new List<ChangesetInfo> { BuildShelve() };
 
             mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Negative;
             ShelveOperations.DeleteShelve(
                 new List<RepositorySpec> { mRepSpec }, shelves, refreshableView,
                 CallRecorder.Create<IProgressControls>(out _), shelvedChangesUpdater);
             Assert.Single(mGuiMessage.Questions);
+            Assert.Single(GetRepository().GetShelves());
 
             mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Positive;
+            ShelveOperations.DeleteShelve(
+                new List<RepositorySpec> { mRepSpec }, shelves, refreshableView,
+                CallRecorder.Create<IProgressControls>(out _), shelvedChangesUpdater);
+            Assert.Empty(GetRepository().GetShelves());
+            Assert.Equal(new[] { "Refresh" }, view.Calls.ConvertAll(call => call.Key));
+            Assert.Equal(new[] { "Update" }, updater.Calls.ConvertAll(call => call.Key));
+
             InvalidOperationException error = Assert.Throws<InvalidOperationException>(() =>
                 ShelveOperations.DeleteShelve(
                     new List<RepositorySpec> { mRepSpec }, shelves, refreshableView,
                     CallRecorder.Create<IProgressControls>(out _), shelvedChangesUpdater));
-            Assert.Contains("-7", error.Message);
-            Assert.Empty(view.Calls);
-            Assert.Empty(updater.Calls);
+            Assert.Contains(shelves[0].ChangesetId.ToString(), error.Message);
+            Assert.Single(view.Calls);
         }
 
         [Fact]
@@ -63,7 +70,7 @@ namespace PlasticGui.Tests
             CheckShelvedChanges.IUpdateShelvedChangesNotification notificationPanel =
                 CallRecorder.Create<CheckShelvedChanges.IUpdateShelvedChangesNotification>(out notification);
             IShelvedChangesUpdater shelvedChangesUpdater = CallRecorder.Create<IShelvedChangesUpdater>(out updater);
-            ChangesetInfo shelve = BuildShelve(-3);
+            ChangesetInfo shelve = BuildShelve();
             PlasticGuiConfig.InitAsDefaultInMemory();
 
             mGuiMessage.Answer = GuiMessage.GuiMessageResponseButton.Button2;
@@ -76,21 +83,24 @@ namespace PlasticGui.Tests
             Assert.False(PlasticGuiConfig.Get().Configuration.AskForConfirmationToDiscardShelve);
 
             mGuiMessage.Questions.Clear();
-            Assert.Throws<InvalidOperationException>(() =>
-                ShelvedChangesNotificationPanelOperations.DiscardShelvedChanges(
-                    mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null));
+            ShelvedChangesNotificationPanelOperations.DiscardShelvedChanges(
+                mWkInfo, shelve, notificationPanel, shelvedChangesUpdater, null, null);
             Assert.Empty(mGuiMessage.Questions);
+            Assert.Empty(GetRepository().GetShelves());
             Assert.Equal(new[] { "Hide" }, notification.Calls.ConvertAll(call => call.Key));
 
             PlasticGuiConfig.InitAsDefaultInMemory();
         }
 
-        ChangesetInfo BuildShelve(long shelveId)
+        ChangesetInfo BuildShelve()
         {
-            ChangesetInfo result = new ChangesetInfo();
-            result.ChangesetId = shelveId;
-            result.RepId = Plastic.API.GetRepositoryInfo(mRepSpec).Id;
-            return result;
+            return GetRepository().CreateShelve(Plastic.API.GetMainBranch(mRepSpec).Changeset, "for later",
+                Environment.UserName, new Dictionary<string, byte[]>()).Info;
+        }
+
+        Codice.CM.Server.RepositoryData GetRepository()
+        {
+            return Codice.CM.Server.RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
         }
     }
 }
