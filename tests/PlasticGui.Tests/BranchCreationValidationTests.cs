@@ -30,23 +30,19 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void NewBranchNameClosesTheDialog()
-        {
-            Validate(mRepSpec, "task001");
-
-            Assert.True(mDialog.Closed);
-            Assert.Empty(mProgress.Errors);
-        }
-
-        [Fact]
-        public void ExistingBranchNameIsShownAsAnError()
+        public void NewBranchNameClosesTheDialogAndAnEmptyOrTakenOneIsShownAsAnError()
         {
             Plastic.API.CreateChildBranch(mRepSpec, mMain, "task001", string.Empty);
 
+            Validate(mRepSpec, string.Empty);
             Validate(mRepSpec, "task001");
-
             Assert.False(mDialog.Closed);
-            Assert.Contains("task001", Assert.Single(mProgress.Errors));
+            Assert.Equal(2, mProgress.Errors.Count);
+            Assert.Contains("task001", mProgress.Errors[1]);
+
+            Validate(mRepSpec, "task002");
+            Assert.True(mDialog.Closed);
+            Assert.Equal(2, mProgress.Errors.Count);
         }
 
         [Fact]

@@ -98,14 +98,21 @@ namespace PlasticGui.Tests
             mOperations.MergeBranch(mRepSpec, task);
             mOperations.CherrypickBranch(mRepSpec, task);
             mOperations.MergeToBranch(mRepSpec, task, mMain);
-            mOperations.CreateReview(mRepSpec, task, CallRecorder.Create<ILaunchCodeReviewWindow>(out reviewWindow));
+            ILaunchCodeReviewWindow launcher = CallRecorder.Create<ILaunchCodeReviewWindow>(out reviewWindow);
+            mOperations.CreateReview(mRepSpec, task, launcher);
+            MergeRequestCreationData mergeRequest = new MergeRequestCreationData();
+            mergeRequest.SourceBranch = task;
+            mergeRequest.DestinationBranch = mMain;
+            mergeRequest.Title = "task";
+            mOperations.CreateMergeRequest(mRepSpec, mergeRequest, launcher);
 
             Assert.Equal(EnumMergeType.BranchLabelMerge, mLauncher.CallsTo("MergeFrom")[0][2]);
             Assert.Equal(EnumMergeType.BranchCherryPick, mLauncher.CallsTo("MergeFrom")[1][2]);
             Assert.Same(mMain, mLauncher.CallsTo("MergeFromInterval")[0][2]);
             ReviewInfo review = (ReviewInfo)reviewWindow.CallsTo("Show")[0][2];
             Assert.Equal(task.Id, review.TargetId);
-            Assert.Single(Plastic.API.FindQuery(mRepSpec, "find review").Result[0]);
+            Assert.Equal(MergeRequestStatus.Open, ((ReviewInfo)reviewWindow.CallsTo("Show")[1][2]).MergeRequestStatus);
+            Assert.Equal(2, Plastic.API.FindQuery(mRepSpec, "find review").Result[0].Count);
         }
 
         System.Collections.IList HiddenBranches()

@@ -46,9 +46,7 @@ namespace PlasticGui.Tests
             FillMergeRequestsView view = new FillMergeRequestsView(parts, parts, parts);
             IFiltersPanel filtersPanel = Fake<IFiltersPanel>.Create();
 
-            view.FillView(parts, mWkInfo, null, Fake<IProgressControls>.Create(), GuiHelp.ForPlastic(),
-                GuiHelpEvents.InitFromFile(Path.Combine(mTempFolder, "guihelp")),
-                Fake<ShowHelp.IHelpPanel>.Create(), filtersPanel, Fake<IQueryPanel>.Create());
+            FillView(view, parts, filtersPanel);
 
             Assert.Equal(new[] { "needs my review", "opened by me", "plain review" }, parts.ShownTitles());
             Assert.False(view.CurrentFiltersMatch(MergeRequestsSidebarPreset.NeedsMyReview));
@@ -57,6 +55,31 @@ namespace PlasticGui.Tests
 
             Assert.Equal(new[] { "needs my review" }, parts.ShownTitles());
             Assert.True(view.CurrentFiltersMatch(MergeRequestsSidebarPreset.NeedsMyReview));
+        }
+
+        [Fact]
+        public void UserAndLastActivityFiltersOfTheConfigurationNarrowTheList()
+        {
+            Parts parts = new Parts();
+            FillMergeRequestsView view = new FillMergeRequestsView(parts, parts, parts);
+            IFiltersPanel filtersPanel = Fake<IFiltersPanel>.Create();
+            CodeReviewFilters filters = WorkspaceUIConfiguration.Get(mWkInfo).CodeReviewsViewFilters;
+            filters.UserFilter = new UserFilter(new List<SEID> { new SEID("someone-else") }, null);
+            filters.DateFilter = new DateFilter(SinceTimeType.OneWeekAgo, DateTime.Now, false, DateTime.Now, "week");
+
+            FillView(view, parts, filtersPanel);
+            Assert.Empty(parts.ShownTitles());
+            Assert.Equal("find reviews where modifieddate > '1 weeks ago'", ((IGetQueryText)parts).Get());
+
+            filters.UserFilter = new UserFilter(new List<SEID> { mMe }, null);
+            view.UpdateView(parts, filtersPanel);
+            Assert.Equal(new[] { "needs my review", "opened by me", "plain review" }, parts.ShownTitles());
+
+            filters.DateFilter = new DateFilter(
+                SinceTimeType.PickDate, DateTime.Now.AddDays(1), false, DateTime.Now, "tomorrow");
+            ((IQueryPanel)parts).LoadQuery(QueryConstants.BuildQueryFromLastActivityFilter("find reviews", filters.DateFilter));
+            FillView(view, parts, filtersPanel);
+            Assert.Empty(parts.ShownTitles());
         }
 
         [Fact]
@@ -88,6 +111,13 @@ namespace PlasticGui.Tests
                 .Select(review => ((ReviewInfo)review).Title).ToArray());
         }
 
+        void FillView(FillMergeRequestsView view, Parts parts, IFiltersPanel filtersPanel)
+        {
+            view.FillView(parts, mWkInfo, null, Fake<IProgressControls>.Create(), GuiHelp.ForPlastic(),
+                GuiHelpEvents.InitFromFile(Path.Combine(mTempFolder, "guihelp")),
+                Fake<ShowHelp.IHelpPanel>.Create(), filtersPanel, parts);
+        }
+
         ReviewInfo NewReview(string title, MergeRequestStatus status, bool reviewedByMe)
         {
             ReviewInfo review = new ReviewInfo();
@@ -102,14 +132,16 @@ namespace PlasticGui.Tests
         }
 
         class Parts : IGetQueryText, IGetFilter, FillMergeRequestsView.IShowContentView,
-            FillMergeRequestsView.IMergeRequestsList
+            FillMergeRequestsView.IMergeRequestsList, IQueryPanel
         {
             internal string[] ShownTitles()
             {
                 return mShown.Select(review => ((ReviewInfo)review).Title).OrderBy(title => title).ToArray();
             }
 
-            string IGetQueryText.Get() { return "find reviews"; }
+            string IGetQueryText.Get() { return mQuery; }
+            void IQueryPanel.LoadQuery(string query) { mQuery = query; }
+            void IQueryPanel.UpdateBeginningQuery(string query) { }
             Filter IGetFilter.Get() { return new Filter(string.Empty); }
             void IGetFilter.Clear() { }
             void FillMergeRequestsView.IShowContentView.ShowContentPanel() { }
@@ -121,6 +153,7 @@ namespace PlasticGui.Tests
             }
 
             IList<object> mShown;
+            string mQuery = "find reviews";
         }
 
         class Counts : MergeRequestsSidebarPresetOperations.IUpdatePresetCounts
