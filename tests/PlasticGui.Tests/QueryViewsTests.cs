@@ -190,12 +190,18 @@ namespace PlasticGui.Tests
         [Fact]
         public void ShelvesViewShowsOnlyMineByDefault()
         {
+            Codice.CM.Server.RepositoryServer server = Codice.CM.Server.RepositoryServer.Get();
+            Codice.CM.Server.RepositoryData repository = server.GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long head = Plastic.API.GetMainBranch(mRepSpec).Changeset;
+            repository.CreateShelve(head, "mine", server.GetCurrentUser().Data, new Dictionary<string, byte[]>());
+            repository.CreateShelve(head, "theirs", "someone-else", new Dictionary<string, byte[]>());
+
             ViewParts parts = new ViewParts(QueryConstants.ShelvesQuery);
             FillShelvesView view = new FillShelvesView(mWkInfo, parts, parts, parts);
 
             view.InitializeFiltersAndFillView(parts, parts, parts, parts, null);
 
-            Assert.Empty(parts.Shown);
+            Assert.Equal("mine", ((ChangesetInfo)Assert.Single(parts.Shown)).Comment);
             Assert.Equal(
                 Plastic.API.GetCurrentUser(mRepSpec.Server).Name,
                 parts.CurrentUser.Name);
@@ -203,7 +209,7 @@ namespace PlasticGui.Tests
                 PlasticLocalization.GetString(PlasticLocalization.Name.FilterByMeButton),
                 parts.Config.ShelvesViewFilters.UserFilter.FilterName);
 
-            view.ShowContentOrEmptyState(parts.Shown);
+            view.ShowContentOrEmptyState(new List<object>());
             Assert.Equal(
                 PlasticLocalization.GetString(PlasticLocalization.Name.NoShelvesCreatedYet),
                 parts.EmptyStateText);
