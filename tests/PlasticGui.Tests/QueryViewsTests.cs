@@ -181,6 +181,14 @@ namespace PlasticGui.Tests
             view.UpdateView(branchesTable);
             Assert.Equal(0, ((IPlasticTree)table.CallsTo("FillItemsAndSelectRows")[2][0]).GetNodesCount());
 
+            parts.Config.BranchesViewFilters.UserFilter = null;
+            parts.Config.BranchesViewFilters.BranchFilter = new BranchFilter(
+                new List<Guid> { task.GUID }, new List<string> { task.Name }, null);
+            view.UpdateView(branchesTable);
+            BranchTreeNode onlyTask = (BranchTreeNode)Assert.Single(
+                ((IPlasticTree)table.CallsTo("FillItemsAndSelectRows")[3][0]).GetNodes());
+            Assert.Equal("task001", onlyTask.ShortBranchName);
+
             view.InitializeFiltersAndFillView(branchesTable, parts,
                 Fake<PlasticGui.Help.ShowHelp.IHelpPanel>.Create(), parts, parts, null,
                 FillBranchesView.ViewMode.List, false, true);
