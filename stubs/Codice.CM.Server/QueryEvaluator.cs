@@ -157,6 +157,9 @@ namespace Codice.CM.Server
                     string reviewer = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
                     return repObject => ((ReviewInfo)repObject).Reviewers.Exists(
                         candidate => CompareText(candidate.Reviewer.Data, op, reviewer));
+                case "targetid":
+                    long targetId = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(((ReviewInfo)repObject).TargetId, op, targetId);
                 case "mergerequeststatus":
                     long mergeRequestStatus = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(

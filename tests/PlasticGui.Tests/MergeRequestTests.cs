@@ -390,6 +390,30 @@ namespace PlasticGui.Tests
                 ((CodeReviewCommentInfo)Plastic.API.GetReviewComments(mRepSpec, review.Id)[2]).Comment));
         }
 
+        [Fact]
+        public void LoaderKeepsTheMergeRequestsOfABranchUntilCleaned()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+            AsyncMergeRequestLoader loader = new AsyncMergeRequestLoader(mRepSpec);
+            using (System.Threading.ManualResetEventSlim loaded = new System.Threading.ManualResetEventSlim())
+            {
+                loader.MergeRequestsLoaded += loaded.Set;
+                loader.MergeRequestsLoadFailed += loaded.Set;
+                loader.RequestMergeRequestsForBranch(mTask.Id);
+                Assert.True(loaded.Wait(10000));
+                Assert.Null(loader.LoadErrorMessage);
+            }
+
+            MergeRequestData data = Assert.Single(loader.GetMergeRequests(mTask.Id));
+            Assert.Equal(review.Id, data.Info.Id);
+            Assert.Equal("/main", data.DestinationBranchName);
+            Assert.Equal(MergeRequestStatus.Open, loader.GetMergeRequestStatusForBranch(mTask.Id));
+            Assert.Equal(0, loader.GetAdditionalMergeRequestsCount(mTask.Id));
+
+            loader.Clean();
+            Assert.False(loader.IsLoaded(mTask.Id));
+        }
+
         long CreateLineComment(long reviewId, long revisionId, int line, CodeReviewCommentType type, string text)
         {
             CodeReviewCommentInfo comment = NewCodeReviewComment.Create(
