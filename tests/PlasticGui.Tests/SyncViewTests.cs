@@ -165,6 +165,36 @@ namespace PlasticGui.Tests
             Assert.Null(ReplicationSourcesQuerier.GetLatestReplicationSource(mSource, null, out servers));
         }
 
+        [Fact]
+        public void AFailedReplicationIsRetriedAndThenSkippedToTheNextBranch()
+        {
+            BranchReplicationData bad = new BranchReplicationData();
+            bad.Type = ReplicationType.Push;
+            bad.SourceRepSpec = mSource;
+            bad.DestinationRepSpec = RepositorySpec.BuildFromNameAndResolvedServer("missing", mServer);
+            bad.BranchInfo = Plastic.API.GetMainBranch(mSource);
+            BranchReplicationData good = new BranchReplicationData();
+            good.Type = ReplicationType.Push;
+            good.SourceRepSpec = mSource;
+            good.DestinationRepSpec = mTarget;
+            good.BranchInfo = bad.BranchInfo;
+
+            CallRecorder window;
+            ReplicationRunner runner = new ReplicationRunner(CallRecorder.Create<IWorkspaceWindow>(out window), true);
+            runner.Replicate(new List<BranchReplicationData> { bad, good });
+            runner.Retry(bad);
+            Assert.True(runner.IsSkipOptionAvailable());
+            runner.Skip();
+
+            List<object[]> ends = window.CallsTo("EndReplicationProgress");
+            Assert.Equal(
+                new[] { EnumReplicationStatus.Failed, EnumReplicationStatus.Failed, EnumReplicationStatus.Finished },
+                ends.ConvertAll(args => ((ReplicationStatus)args[0]).Status));
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Empty(outgoing);
+        }
+
         void PushMain()
         {
             BranchReplicationData push = new BranchReplicationData();
