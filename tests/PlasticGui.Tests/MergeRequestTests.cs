@@ -292,6 +292,11 @@ namespace PlasticGui.Tests
             Assert.Equal(new[] { 1, 1, 1 }, new[] { summary.Comments.Count, summary.Changes.Count, summary.Questions.Count });
             Assert.Equal(1, summary.GetNumOfPendingChanges(me));
             Assert.Equal(0, summary.GetNumOfPendingQuestions(me));
+            StatusWarningOperations warning = new StatusWarningOperations();
+            warning.SetData(summary.GetNumOfPendingChanges(me), summary.GetNumOfPendingQuestions(me));
+            Assert.True(warning.ShouldShowWarning(CodeReviewStatus.Review));
+            Assert.StartsWith(PlasticLocalization.GetString(
+                PlasticLocalization.Name.UpdateStatusPendingChangesSingular), warning.GetWarningMessage());
 
             Assert.Throws<CmException>(() => LaunchCodeReviewParameters.FromPlasticLink(
                 link.Replace("/" + review.Id + "/", "/" + (review.Id + 1000) + "/")));

@@ -195,6 +195,18 @@ namespace PlasticGui.Tests
             Assert.Empty(outgoing);
         }
 
+        [Fact]
+        public void FetchNoDataIsAllowedToTheServerAdministrator()
+        {
+            RecordingDialogCloser dialog = new RecordingDialogCloser();
+            RecordingProgressControls progress = new RecordingProgressControls();
+
+            FetchNoDataValidation.AsyncValidate(mServer, true, dialog, progress);
+
+            Assert.True(dialog.Closed);
+            Assert.Empty(progress.Errors);
+        }
+
         void PushMain()
         {
             BranchReplicationData push = new BranchReplicationData();
