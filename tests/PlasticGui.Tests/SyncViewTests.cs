@@ -6,6 +6,7 @@ using System.Threading;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using Codice.CM.Server;
 using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Replication;
@@ -205,6 +206,40 @@ namespace PlasticGui.Tests
 
             Assert.True(dialog.Closed);
             Assert.Empty(progress.Errors);
+        }
+
+        [Fact]
+        public void PendingBranchesSortNewestFirstAndByName()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mServer, mSource.Name);
+            repository.Checkin(Plastic.API.MkBranch(mSource, "/main/task", 0, "task"), "task", "bob",
+                new Dictionary<string, RevisionInfo>(repository.GetTree(0).GetRevisionsByPath()),
+                new Dictionary<string, byte[]> { { "/a.txt", new byte[] { 65 } } });
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+
+            outgoing.Sort(new PendingBranchComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.CreationDateColumn), mServer));
+            Assert.Equal(new[] { "/main/task", "/main" }, outgoing.ConvertAll(branch => branch.Branch.Name));
+
+            outgoing.Sort(new PendingBranchComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ObjectNameColumn), mServer));
+            Assert.Equal(new[] { "/main", "/main/task" }, outgoing.ConvertAll(branch => branch.Branch.Name));
+        }
+
+        [Fact]
+        public void ASyncViewIsRenamedOnlyToAnotherNonEmptyName()
+        {
+            RecordingDialogCloser dialog = new RecordingDialogCloser();
+            RecordingProgressControls progress = new RecordingProgressControls();
+
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", "mirror"), dialog, progress);
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", string.Empty), dialog, progress);
+            Assert.False(dialog.Closed);
+            Assert.Equal(2, progress.Errors.Count);
+
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", "backup"), dialog, progress);
+            Assert.True(dialog.Closed);
         }
 
         void PushMain()
