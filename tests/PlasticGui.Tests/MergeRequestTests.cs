@@ -238,6 +238,8 @@ namespace PlasticGui.Tests
             comments = LoadLineComments(review.Id);
             List<CodeReviewCommentIndented> thread = comments.GetIndentedComments(12);
             Assert.Equal(new long[] { changeId, changeId }, new[] { thread[0].Comment.Id, thread[1].Comment.ParentCommentId });
+            Assert.Equal(thread[0].Indent, thread[1].Indent);
+            Assert.Equal(new HashSet<long> { changeId, thread[1].Comment.Id }, GetCommentIds.From(thread));
             Assert.True(HasCommentReply.AnyDiscarded(changeId, thread));
             Assert.Equal(
                 new[] { CodeReviewIconType.ChangeRequest, CodeReviewIconType.Discard },
