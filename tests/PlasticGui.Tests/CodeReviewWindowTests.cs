@@ -8,6 +8,7 @@ using Codice.CM.Common;
 using PlasticGui.Help;
 using PlasticGui.WorkspaceWindow.MergeRequest;
 using PlasticGui.WorkspaceWindow.MergeRequest.Conversation;
+using PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments;
 using PlasticGui.WorkspaceWindow.QueryViews.Branches;
 using PlasticGui.WorkspaceWindow.Security;
 using Xunit;
@@ -54,13 +55,27 @@ namespace PlasticGui.Tests
 
             IConversationDetailsPanelOperations conversation = mOperations;
             conversation.AddComment("Looks fine", Fake<IProgressControls>.Create(), () => { });
+            CodeReviewCommentInfo question = new CodeReviewCommentInfo();
+            question.Id = Plastic.API.CreateComment(mRepSpec, mReview.Id, NewCodeReviewComment.CreateTimelineComment("Why?"));
+            conversation.AddReplyComment("Speed", question, Fake<IProgressControls>.Create(), () => { });
+            CodeReviewCommentInfo reply = Plastic.API.GetReviewComments(mRepSpec, mReview.Id).Cast<CodeReviewCommentInfo>()
+                .Single(comment => comment.ParentCommentId == question.Id);
+            reply.Comment = "Speed and size";
+            conversation.Edit(reply, Fake<IProgressControls>.Create());
+            Assert.Equal("Speed and size", Plastic.API.GetReviewComment(mRepSpec, mReview.Id, reply.Id).Comment);
+            conversation.Delete(reply);
+            Assert.DoesNotContain(Plastic.API.GetReviewComments(mRepSpec, mReview.Id).Cast<CodeReviewCommentInfo>(),
+                comment => comment.Id == reply.Id);
+
             conversation.CloseMergeRequest("done", Fake<IProgressControls>.Create(), () => { });
+            Assert.Equal(MergeRequestStatus.Closed, Plastic.API.GetReview(mRepSpec, mReview.Id).MergeRequestStatus);
+            conversation.ReopenMergeRequest(null, Fake<IProgressControls>.Create(), () => { });
 
             Assert.Equal("bob", Assert.Single(Plastic.API.GetReviewers(mRepSpec, mReview.Id)).Reviewer.Data);
             Assert.True(((SubscriptionStatus)mWindow.CallsTo("SetSubscriptionStatus").Last()[0]).IsSubscribed);
             Assert.Contains(Plastic.API.GetReviewComments(mRepSpec, mReview.Id).Cast<CodeReviewCommentInfo>(),
                 comment => comment.Comment == "Looks fine");
-            Assert.Equal(MergeRequestStatus.Closed, Plastic.API.GetReview(mRepSpec, mReview.Id).MergeRequestStatus);
+            Assert.Equal(MergeRequestStatus.Open, Plastic.API.GetReview(mRepSpec, mReview.Id).MergeRequestStatus);
         }
 
         [Fact]
@@ -80,6 +95,8 @@ namespace PlasticGui.Tests
 
             conversation.ConvertToDraft(null, Fake<IProgressControls>.Create(), () => { });
             Assert.Equal(MergeRequestStatus.Draft, mWindow.CallsTo("SetMergeInfo").Last()[1]);
+            conversation.MarkAsOpen(null, Fake<IProgressControls>.Create(), () => { });
+            Assert.Equal(MergeRequestStatus.Open, mWindow.CallsTo("SetMergeInfo").Last()[1]);
 
             ((ICompletedMergeRequestStatusPanelOperations)mOperations).HideBranch();
             Assert.True((bool)mWindow.CallsTo("SetMergeInfo").Last()[6]);
