@@ -130,6 +130,11 @@ namespace Codice.CM.Server
                     long id = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(repObject.Id, op, id);
                 case "guid":
+                    if (value.StartsWith("list "))
+                    {
+                        List<string> guids = new List<string>(value.Substring(5).Split(','));
+                        return repObject => guids.Contains(repObject.GUID.ToString());
+                    }
                     return repObject => CompareText(repObject.GUID.ToString(), op, value);
                 case "changesetid":
                     long changesetId = long.Parse(value, CultureInfo.InvariantCulture);

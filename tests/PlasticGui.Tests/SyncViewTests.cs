@@ -119,6 +119,16 @@ namespace PlasticGui.Tests
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
             Assert.Single(incoming);
+
+            ExcludedBranchesCalculator reloaded = new ExcludedBranchesCalculator();
+            reloaded.Launch(target);
+            ExcludedBranchesToCalculate calculated = Assert.Single(reloaded.GetCalculatedExcludedBranches());
+            Assert.Null(calculated.Error);
+            Assert.Equal("/main", Assert.Single(calculated.ExcludedBranches).Name);
+
+            reloaded.IncludeBranches(target, calculated.ExcludedBranches);
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Single(outgoing);
         }
 
         [Fact]
