@@ -51,6 +51,8 @@ namespace PlasticGui.Tests
             bob.Result = true;
             mWindow.Answers["AskForUser"] = bob;
             ((IReviewersPanelOperations)mOperations).AddReviewer();
+            Reviewer shown = Assert.Single((List<Reviewer>)mWindow.CallsTo("SetReviewInfo").Last()[2]);
+            Assert.Equal(new object[] { "bob", false }, new object[] { shown.Name, shown.IsAuthor });
             ((PlasticGui.WorkspaceWindow.CodeReview.IEmailSubscriptionStatusOperations)mOperations).SubscribeCurrentUser();
 
             IConversationDetailsPanelOperations conversation = mOperations;
