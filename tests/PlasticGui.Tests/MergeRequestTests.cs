@@ -175,6 +175,25 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ACommentOnAFileOfTheReviewedBranchShowsItsPathInTheConversation()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, "game");
+            ChangesetInfo changeset = repository.Checkin(mTask, "add", Environment.UserName,
+                new Dictionary<string, RevisionInfo>(repository.GetTree(0).GetRevisionsByPath()),
+                new Dictionary<string, byte[]> { { "/a.txt", new byte[] { 65 } } });
+            ReviewInfo review = CreateMergeRequestReview();
+            CreateLineComment(review.Id, repository.GetTree(changeset.ChangesetId).GetRevision("/a.txt").Id,
+                1, CodeReviewCommentType.Comment, "Nice");
+
+            IGetDifferences differences = new GetDifferences();
+            differences.ForBranch(mRepSpec, mTask);
+            ConversationComment comment = Assert.Single(BuildConversationComments.FromList(
+                mRepSpec, mTask, Plastic.API.GetReviewComments(mRepSpec, review.Id), differences));
+
+            Assert.Equal("/a.txt", comment.ItemPath);
+        }
+
+        [Fact]
         public void CommentsAreClassifiedByDayFromTheDayItIsNow()
         {
             CodeReviewCommentInfo info = new CodeReviewCommentInfo();
