@@ -357,6 +357,9 @@ namespace PlasticGui.Tests
             navigate.ToComment(repId, 5, 9, 4, 78, 13);
             Assert.Equal(4L, Assert.Single(branchPanel.CallsTo("ShowChangesetByChangesetTab"))[0]);
             Assert.Equal(78, state.CommentIdToSelect);
+
+            navigate.ToAppliedChangeset(repId, 6);
+            Assert.Equal(6L, branchPanel.CallsTo("ShowChangesetByChangesetTab").Last()[0]);
         }
 
         [Fact]
