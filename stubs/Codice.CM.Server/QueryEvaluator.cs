@@ -130,6 +130,11 @@ namespace Codice.CM.Server
                     long id = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(repObject.Id, op, id);
                 case "guid":
+                    if (value.StartsWith("list "))
+                    {
+                        List<string> guids = new List<string>(value.Substring(5).Split(','));
+                        return repObject => guids.Contains(repObject.GUID.ToString());
+                    }
                     return repObject => CompareText(repObject.GUID.ToString(), op, value);
                 case "changesetid":
                     long changesetId = long.Parse(value, CultureInfo.InvariantCulture);
@@ -157,6 +162,9 @@ namespace Codice.CM.Server
                     string reviewer = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
                     return repObject => ((ReviewInfo)repObject).Reviewers.Exists(
                         candidate => CompareText(candidate.Reviewer.Data, op, reviewer));
+                case "targetid":
+                    long targetId = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(((ReviewInfo)repObject).TargetId, op, targetId);
                 case "mergerequeststatus":
                     long mergeRequestStatus = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(

@@ -175,6 +175,25 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ACommentOnAFileOfTheReviewedBranchShowsItsPathInTheConversation()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, "game");
+            ChangesetInfo changeset = repository.Checkin(mTask, "add", Environment.UserName,
+                new Dictionary<string, RevisionInfo>(repository.GetTree(0).GetRevisionsByPath()),
+                new Dictionary<string, byte[]> { { "/a.txt", new byte[] { 65 } } });
+            ReviewInfo review = CreateMergeRequestReview();
+            CreateLineComment(review.Id, repository.GetTree(changeset.ChangesetId).GetRevision("/a.txt").Id,
+                1, CodeReviewCommentType.Comment, "Nice");
+
+            IGetDifferences differences = new GetDifferences();
+            differences.ForBranch(mRepSpec, mTask);
+            ConversationComment comment = Assert.Single(BuildConversationComments.FromList(
+                mRepSpec, mTask, Plastic.API.GetReviewComments(mRepSpec, review.Id), differences));
+
+            Assert.Equal("/a.txt", comment.ItemPath);
+        }
+
+        [Fact]
         public void CommentsAreClassifiedByDayFromTheDayItIsNow()
         {
             CodeReviewCommentInfo info = new CodeReviewCommentInfo();
@@ -238,6 +257,8 @@ namespace PlasticGui.Tests
             comments = LoadLineComments(review.Id);
             List<CodeReviewCommentIndented> thread = comments.GetIndentedComments(12);
             Assert.Equal(new long[] { changeId, changeId }, new[] { thread[0].Comment.Id, thread[1].Comment.ParentCommentId });
+            Assert.Equal(thread[0].Indent, thread[1].Indent);
+            Assert.Equal(new HashSet<long> { changeId, thread[1].Comment.Id }, GetCommentIds.From(thread));
             Assert.True(HasCommentReply.AnyDiscarded(changeId, thread));
             Assert.Equal(
                 new[] { CodeReviewIconType.ChangeRequest, CodeReviewIconType.Discard },
@@ -292,6 +313,11 @@ namespace PlasticGui.Tests
             Assert.Equal(new[] { 1, 1, 1 }, new[] { summary.Comments.Count, summary.Changes.Count, summary.Questions.Count });
             Assert.Equal(1, summary.GetNumOfPendingChanges(me));
             Assert.Equal(0, summary.GetNumOfPendingQuestions(me));
+            StatusWarningOperations warning = new StatusWarningOperations();
+            warning.SetData(summary.GetNumOfPendingChanges(me), summary.GetNumOfPendingQuestions(me));
+            Assert.True(warning.ShouldShowWarning(CodeReviewStatus.Review));
+            Assert.StartsWith(PlasticLocalization.GetString(
+                PlasticLocalization.Name.UpdateStatusPendingChangesSingular), warning.GetWarningMessage());
 
             Assert.Throws<CmException>(() => LaunchCodeReviewParameters.FromPlasticLink(
                 link.Replace("/" + review.Id + "/", "/" + (review.Id + 1000) + "/")));
@@ -331,6 +357,9 @@ namespace PlasticGui.Tests
             navigate.ToComment(repId, 5, 9, 4, 78, 13);
             Assert.Equal(4L, Assert.Single(branchPanel.CallsTo("ShowChangesetByChangesetTab"))[0]);
             Assert.Equal(78, state.CommentIdToSelect);
+
+            navigate.ToAppliedChangeset(repId, 6);
+            Assert.Equal(6L, branchPanel.CallsTo("ShowChangesetByChangesetTab").Last()[0]);
         }
 
         [Fact]
@@ -388,6 +417,30 @@ namespace PlasticGui.Tests
             Assert.Equal(MergeRequestHealth.Status.None, MergeRequestHealth.Calculate(Plastic.API.GetReview(mRepSpec, review.Id)));
             Assert.True(TimelineCommentSpec.IsMergeRequestStatusOpenToClosed(
                 ((CodeReviewCommentInfo)Plastic.API.GetReviewComments(mRepSpec, review.Id)[2]).Comment));
+        }
+
+        [Fact]
+        public void LoaderKeepsTheMergeRequestsOfABranchUntilCleaned()
+        {
+            ReviewInfo review = CreateMergeRequestReview();
+            AsyncMergeRequestLoader loader = new AsyncMergeRequestLoader(mRepSpec);
+            using (System.Threading.ManualResetEventSlim loaded = new System.Threading.ManualResetEventSlim())
+            {
+                loader.MergeRequestsLoaded += loaded.Set;
+                loader.MergeRequestsLoadFailed += loaded.Set;
+                loader.RequestMergeRequestsForBranch(mTask.Id);
+                Assert.True(loaded.Wait(10000));
+                Assert.Null(loader.LoadErrorMessage);
+            }
+
+            MergeRequestData data = Assert.Single(loader.GetMergeRequests(mTask.Id));
+            Assert.Equal(review.Id, data.Info.Id);
+            Assert.Equal("/main", data.DestinationBranchName);
+            Assert.Equal(MergeRequestStatus.Open, loader.GetMergeRequestStatusForBranch(mTask.Id));
+            Assert.Equal(0, loader.GetAdditionalMergeRequestsCount(mTask.Id));
+
+            loader.Clean();
+            Assert.False(loader.IsLoaded(mTask.Id));
         }
 
         long CreateLineComment(long reviewId, long revisionId, int line, CodeReviewCommentType type, string text)

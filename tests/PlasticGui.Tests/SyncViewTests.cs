@@ -6,6 +6,7 @@ using System.Threading;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using Codice.CM.Server;
 using PlasticGui.WorkspaceWindow.BranchExplorer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Replication;
@@ -118,6 +119,16 @@ namespace PlasticGui.Tests
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
             Assert.Single(incoming);
+
+            ExcludedBranchesCalculator reloaded = new ExcludedBranchesCalculator();
+            reloaded.Launch(target);
+            ExcludedBranchesToCalculate calculated = Assert.Single(reloaded.GetCalculatedExcludedBranches());
+            Assert.Null(calculated.Error);
+            Assert.Equal("/main", Assert.Single(calculated.ExcludedBranches).Name);
+
+            reloaded.IncludeBranches(target, calculated.ExcludedBranches);
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Single(outgoing);
         }
 
         [Fact]
@@ -163,6 +174,82 @@ namespace PlasticGui.Tests
 
             Assert.Equal("game", latest.RepositoryName);
             Assert.Null(ReplicationSourcesQuerier.GetLatestReplicationSource(mSource, null, out servers));
+        }
+
+        [Fact]
+        public void AFailedReplicationIsRetriedAndThenSkippedToTheNextBranch()
+        {
+            BranchReplicationData bad = new BranchReplicationData();
+            bad.Type = ReplicationType.Push;
+            bad.SourceRepSpec = mSource;
+            bad.DestinationRepSpec = RepositorySpec.BuildFromNameAndResolvedServer("missing", mServer);
+            bad.BranchInfo = Plastic.API.GetMainBranch(mSource);
+            BranchReplicationData good = new BranchReplicationData();
+            good.Type = ReplicationType.Push;
+            good.SourceRepSpec = mSource;
+            good.DestinationRepSpec = mTarget;
+            good.BranchInfo = bad.BranchInfo;
+
+            CallRecorder window;
+            ReplicationRunner runner = new ReplicationRunner(CallRecorder.Create<IWorkspaceWindow>(out window), true);
+            runner.Replicate(new List<BranchReplicationData> { bad, good });
+            runner.Retry(bad);
+            Assert.True(runner.IsSkipOptionAvailable());
+            runner.Skip();
+
+            List<object[]> ends = window.CallsTo("EndReplicationProgress");
+            Assert.Equal(
+                new[] { EnumReplicationStatus.Failed, EnumReplicationStatus.Failed, EnumReplicationStatus.Finished },
+                ends.ConvertAll(args => ((ReplicationStatus)args[0]).Status));
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+            Assert.Empty(outgoing);
+        }
+
+        [Fact]
+        public void FetchNoDataIsAllowedToTheServerAdministrator()
+        {
+            RecordingDialogCloser dialog = new RecordingDialogCloser();
+            RecordingProgressControls progress = new RecordingProgressControls();
+
+            FetchNoDataValidation.AsyncValidate(mServer, true, dialog, progress);
+
+            Assert.True(dialog.Closed);
+            Assert.Empty(progress.Errors);
+        }
+
+        [Fact]
+        public void PendingBranchesSortNewestFirstAndByName()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mServer, mSource.Name);
+            repository.Checkin(Plastic.API.MkBranch(mSource, "/main/task", 0, "task"), "task", "bob",
+                new Dictionary<string, RevisionInfo>(repository.GetTree(0).GetRevisionsByPath()),
+                new Dictionary<string, byte[]> { { "/a.txt", new byte[] { 65 } } });
+            List<PendingBranch> outgoing, incoming, conflicts;
+            ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
+
+            outgoing.Sort(new PendingBranchComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.CreationDateColumn), mServer));
+            Assert.Equal(new[] { "/main/task", "/main" }, outgoing.ConvertAll(branch => branch.Branch.Name));
+
+            outgoing.Sort(new PendingBranchComparer(
+                PlasticLocalization.GetString(PlasticLocalization.Name.ObjectNameColumn), mServer));
+            Assert.Equal(new[] { "/main", "/main/task" }, outgoing.ConvertAll(branch => branch.Branch.Name));
+        }
+
+        [Fact]
+        public void ASyncViewIsRenamedOnlyToAnotherNonEmptyName()
+        {
+            RecordingDialogCloser dialog = new RecordingDialogCloser();
+            RecordingProgressControls progress = new RecordingProgressControls();
+
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", "mirror"), dialog, progress);
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", string.Empty), dialog, progress);
+            Assert.False(dialog.Closed);
+            Assert.Equal(2, progress.Errors.Count);
+
+            NewNameValidation.AsyncValidation(new NewNameData("mirror", "backup"), dialog, progress);
+            Assert.True(dialog.Closed);
         }
 
         void PushMain()
