@@ -65,7 +65,12 @@ namespace Codice.Client.GameUI.Update
                 foreach (Difference diff in written)
                 {
                     if (conflicted.Contains(diff.Path))
+                    {
+                        if (contributorType == MergeContributorType.Update)
+                            mProgress.ErrorMessages.Add(new ErrorMessage(
+                                WorkspaceContent.GetLocalPath(mWkInfo, diff.Path), "The item is changed in the workspace."));
                         continue;
+                    }
 
                     string localPath = WorkspaceContent.GetLocalPath(mWkInfo, diff.Path);
 

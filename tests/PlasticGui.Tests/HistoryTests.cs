@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using Codice.Client.BaseCommands;
+using Codice.Client.Common;
 using Codice.CM.Common;
 using GluonGui.WorkspaceWindow.Views.Details.History;
 using PlasticGui.WorkspaceWindow;
@@ -32,7 +33,13 @@ namespace PlasticGui.Tests
             mWk.CheckinFiles("a.txt=two", "b.txt=other");
             mWk.Write("a.txt", "three");
 
-            HistoryRevisionList history = GetHistory(GetChanges()[0]);
+            ChangeInfo change = GetChanges()[0];
+            HistoryView view = new HistoryView();
+            new HistoryViewLogic(mWk.Info, view, new RecordingProgressControls()).RefreshForItem(
+                mWk.RepSpec, change.RevInfo.ItemId, new Codice.Utils.CancelToken());
+            HistoryRevisionList history = view.List;
+            Assert.Equal(change.RevInfo.Id, view.LoadedRevisionId);
+            Assert.Equal("/main", view.WorkingBranch.Name);
 
             history.Sort(PlasticLocalization.GetString(PlasticLocalization.Name.ChangesetColumn), false);
             List<HistoryRevision> revisions = history.GetRevisions().ConvertAll(r => (HistoryRevision)r);
@@ -138,6 +145,24 @@ namespace PlasticGui.Tests
         {
             return HistoryMenuUpdater.GetAvailableMenuOperations(SelectedHistoryGroupInfo.BuildFromSelection(
                 selected.ConvertAll(r => (RepObjectInfo)r), selected, loadedRevisionId, false));
+        }
+
+        class HistoryView : HistoryViewLogic.IHistoryView
+        {
+            internal HistoryRevisionList List;
+            internal long LoadedRevisionId;
+            internal BranchInfo WorkingBranch;
+
+            void HistoryViewLogic.IHistoryView.UpdateData(
+                List<ResolvedUser> resolvedUsers, ResolvedUser currentUser,
+                Dictionary<BranchInfo, ChangesetInfo> branchesAndChangesets, BranchInfo workingBranch,
+                HistoryRevisionList list, long loadedRevisionId,
+                PlasticGui.WorkspaceWindow.Configuration.WorkspaceUIConfiguration config)
+            {
+                List = list;
+                LoadedRevisionId = loadedRevisionId;
+                WorkingBranch = workingBranch;
+            }
         }
 
         HistoryRevisionList GetHistory(ChangeInfo change)

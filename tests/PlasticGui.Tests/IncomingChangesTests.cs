@@ -161,6 +161,43 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void GluonUpdateForcedOverwritesAChangedFileTheReportListed()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            mWk.CheckinFiles("a.txt=alpha 2");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha here");
+            ForcingReport report = new ForcingReport();
+
+            UpdateItems(report, mWk.Info.ClientPath);
+
+            Assert.Equal(new List<string> { mWk.GetPath("a.txt") }, report.Errors.ConvertAll(e => e.Path));
+            Assert.Equal("alpha 2", mWk.Read("a.txt"));
+            Assert.Empty(GetChanges());
+        }
+
+        class ForcingReport : PlasticGui.Gluon.IUpdateReport
+        {
+            internal List<ErrorMessage> Errors;
+
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult
+                PlasticGui.Gluon.IUpdateReport.ShowUpdateReport(WorkspaceInfo wkInfo, List<ErrorMessage> errors)
+            {
+                Errors = errors;
+                GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult result =
+                    new GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult();
+                result.Result = true;
+                result.UpdateForcedPaths = errors.ConvertAll(e => e.Path);
+                result.UnaffectedErrors = new List<ErrorMessage>();
+                return result;
+            }
+
+            void PlasticGui.Gluon.IUpdateReport.AppendReport(string updateReport)
+            {
+            }
+        }
+
+        [Fact]
         public void GluonIncomingChangesViewShowsANewChangesetOfTheBranchAndProcessingItBringsTheFiles()
         {
             long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");

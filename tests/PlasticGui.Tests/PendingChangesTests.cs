@@ -106,6 +106,19 @@ namespace PlasticGui.Tests
             Assert.Equal("alpha", mWk.Read("a.txt"));
         }
 
+        [Fact]
+        public void NewerChangesAreDetectedWhenAChangedFileHasANewerRevisionOnTheBranch()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            mWk.Write("a.txt", "alpha here");
+            Assert.False(NewerChangesDetector.AreNewerChangesDetected(mWk.Info, mWk.Api.GetWorkingBranch(mWk.Info)));
+
+            mWk.CheckinFiles("a.txt=alpha there");
+            Codice.CM.WorkspaceServer.WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha here");
+            Assert.True(NewerChangesDetector.AreNewerChangesDetected(mWk.Info, mWk.Api.GetWorkingBranch(mWk.Info)));
+        }
+
         class ShelvedChangesNotification : CheckShelvedChanges.IUpdateShelvedChangesNotification
         {
             internal ChangesetInfo Shelve;

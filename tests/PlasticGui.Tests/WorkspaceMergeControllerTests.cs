@@ -8,6 +8,7 @@ using Codice.CM.Common.Merge;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using PlasticGui.WorkspaceWindow;
+using PlasticGui.WorkspaceWindow.IncomingChanges;
 using PlasticGui.WorkspaceWindow.Merge;
 using Xunit;
 
@@ -191,6 +192,14 @@ namespace PlasticGui.Tests
 
             Assert.Equal(new[] { "FileConflicts 1", "Added 1" },
                 view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
+            Assert.Equal(IncomingChangesMenuOperations.MergeContributors |
+                IncomingChangesMenuOperations.MergeKeepingSourceChanges |
+                IncomingChangesMenuOperations.MergeKeepingWorkspaceChanges |
+                IncomingChangesMenuOperations.DiffYoursWithIncoming | IncomingChangesMenuOperations.DiffIncomingChanges,
+                UpdateIncomingChangesMenu.GetAvailableMenuOperations(
+                    GetSelectedIncomingChangesGroupInfo.For(view.Tree.GetNodes()[0].GetChanges())));
+            Assert.Equal(IncomingChangesMenuOperations.None, UpdateIncomingChangesMenu.GetAvailableMenuOperations(
+                GetSelectedIncomingChangesGroupInfo.For(view.Tree.GetNodes()[1].GetChanges())));
 
             logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
                 null, new List<string>(), MergeContributorType.Both, null, false, null, null, null);
