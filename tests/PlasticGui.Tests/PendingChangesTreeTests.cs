@@ -47,6 +47,10 @@ namespace PlasticGui.Tests
             PendingChangesTree tree = BuildPendingChangesTree.FromChanges(mWk.Info, GetChanges(),
                 new PendingChangesViewCheckedStateManager(), true, true, true);
 
+            CategorizedChanges categorized = GetCategorizedChanges.ForChanges(GetChanges());
+            Assert.Equal(new[] { 1, 1, 1, 0 }, new[] { categorized.Added.Count, categorized.Deleted.Count,
+                categorized.Changed.Count, categorized.Moved.Count });
+
             List<IPendingChangesNode> nodes = tree.GetNodes();
             ChangelistNode defaultNode = (ChangelistNode)nodes[0];
             ChangelistNode featureNode = (ChangelistNode)nodes[1];
@@ -89,6 +93,14 @@ namespace PlasticGui.Tests
 
             Assert.Equal(new[] { "kept", "Default" },
                 GetTargetChangelists.ForInvolvedChangelists(mWk.Info, null));
+
+            RecordingProgressControls progress = new RecordingProgressControls();
+            RecordingDialogCloser dialog = new RecordingDialogCloser();
+            ChangelistCreationValidation.Validation(mWk.Info, "kept", true, dialog, progress);
+            Assert.Single(progress.Errors);
+            Assert.False(dialog.Closed);
+            ChangelistCreationValidation.Validation(mWk.Info, "other", true, dialog, progress);
+            Assert.True(dialog.Closed);
         }
 
         [Fact]
