@@ -50,6 +50,25 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void GluonCheckoutOfAMovedFileKeepsTheMoveWhenMovesAreNoLongerSearched()
+        {
+            mWk.CheckinFiles("a.txt=alpha");
+            File.Move(mWk.GetPath("a.txt"), mWk.GetPath("b.txt"));
+            IPendingChangesUpdater updater = Fake<IPendingChangesUpdater>.Create();
+
+            List<ChangeInfo> checkedOut = null;
+            new CheckoutUIOperation(mWk.Info, new GluonGui.ViewHost(),
+                Fake<GluonGui.WorkspaceWindow.Views.Checkin.Operations.DependenciesHandler.IDependenciesDialog>.Create(),
+                Fake<IProgressControls>.Create(), Fake<GuiMessage.IGuiMessage>.Create(), updater)
+                .Checkout(GetChanges(), new List<ChangeInfo>(), changes => checkedOut = changes);
+
+            PlasticGuiConfig.Get().Configuration.CommitCalculateManuallyMoved = false;
+            Assert.Single(checkedOut);
+            Assert.Contains("Update", Fake<IPendingChangesUpdater>.Of(updater).Calls);
+            Assert.Equal("b.txt " + ChangeTypes.MovedChanged + " from a.txt", mWk.Describe(Assert.Single(GetChanges())));
+        }
+
+        [Fact]
         public void ApplyingTheAutomaticShelveBringsTheChangesBackAndDeletesIt()
         {
             mWk.CheckinFiles("a.txt=alpha");

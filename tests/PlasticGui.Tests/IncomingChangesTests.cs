@@ -42,6 +42,12 @@ namespace PlasticGui.Tests
             mWk.Write("a.txt", "alpha changed here");
             updater.Update(DateTime.Now);
             Assert.Equal(CheckIncomingChanges.Severity.Warning, notification.Severity);
+
+            Notification twinNotification = new Notification();
+            new NewIncomingChangesUpdater(mWk.Info, null,
+                Fake<CheckIncomingChanges.IAutoRefreshIncomingChangesView>.Create(),
+                new CheckIncomingChanges.CalculateIncomingChanges(), twinNotification);
+            Assert.Equal(CheckIncomingChanges.Severity.Warning, twinNotification.Severity);
         }
 
         [Fact]
@@ -77,10 +83,15 @@ namespace PlasticGui.Tests
             WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
             mWk.Write("a.txt", "alpha");
             updater.Update(DateTime.Now);
+            PlasticNotification twinNotification = new PlasticNotification();
+            new PlasticGui.WorkspaceWindow.NewIncomingChangesUpdater(mWk.Info, null,
+                Fake<PlasticGui.WorkspaceWindow.CheckIncomingChanges.IAutoRefreshIncomingChangesView>.Create(),
+                new PlasticGui.WorkspaceWindow.CheckIncomingChanges.CalculateIncomingChanges(), twinNotification);
 
             Assert.Equal(PlasticLocalization.GetString(
                 PlasticLocalization.Name.IncomingChangesAvailableSingular) + " Info ShowIncomingChanges",
                 notification.Shown);
+            Assert.Equal(notification.Shown, twinNotification.Shown);
 
             mWk.Write("a.txt", "alpha changed here");
             updater.Update(DateTime.Now);
