@@ -1,5 +1,5 @@
 // Stand-in for ConfigurationTreeNodeChangedStatus of the client core (Codice.Client.GameUI.Status): a loaded file is
-// changed when it was written on disk after the time of its loaded revision.
+// changed when it was written on disk after the time of its loaded revision, or its size is not the revision's.
 using System.IO;
 
 using Codice.Client.Common.GameUI;
@@ -13,7 +13,8 @@ namespace Codice.Client.GameUI.Status
             if (node.RevInfo == null || node.IsDirectory || !File.Exists(path))
                 return false;
 
-            return File.GetLastWriteTimeUtc(path) > node.RevInfo.LocalTimeStamp.ToUniversalTime();
+            return File.GetLastWriteTimeUtc(path) > node.RevInfo.LocalTimeStamp.ToUniversalTime() ||
+                new FileInfo(path).Length != node.RevInfo.Size;
         }
     }
 }

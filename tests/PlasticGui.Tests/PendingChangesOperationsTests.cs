@@ -65,6 +65,25 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void CheckinToADifferentBranchMovesThePendingChangesThereAndChecksThemIn()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            Codice.CM.Server.RepositoryData repository = Codice.CM.WorkspaceServer.WorkspaceContent.GetRepository(mWk.Info);
+            BranchInfo task = repository.CreateBranch("/main/task", first, string.Empty, Environment.UserName);
+            mWk.Write("a.txt", "mine");
+
+            long created = -1;
+            mOperations.CheckinChangesToADifferentBranch(MoveChangesMode.MoveAndCheckin, task, GetChanges(),
+                new List<ChangeInfo>(), "moved", null, null, (repSpec, changesetId) => created = changesetId);
+
+            Assert.Equal("/main/task", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Equal(created, repository.GetBranch("/main/task").Changeset);
+            Assert.Equal(first, mWk.Api.GetMainBranch(mWk.RepSpec).Changeset);
+            Assert.Equal("mine", mWk.Read("a.txt"));
+            Assert.Empty(GetChanges());
+        }
+
+        [Fact]
         public void UndoRestoresChangedDeletedAndMovedFiles()
         {
             mWk.CheckinFiles("a.txt=alpha", "b.txt=beta", "c.txt=gamma");

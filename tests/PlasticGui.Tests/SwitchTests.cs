@@ -124,7 +124,7 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void DeclinedShelveKeepsTheWorkspaceOnItsBranch()
+        public void ShelvePolicyShelvesThePendingChangesAndSwitchesOnlyWhenAccepted()
         {
             SetPolicy(UserAction.Shelve);
             mWk.Write("a.txt", "mine");
@@ -134,6 +134,12 @@ namespace PlasticGui.Tests
             Assert.Equal("mine", mWk.Read("a.txt"));
             Assert.Equal(mTask.Name, mWk.Api.GetWorkingBranch(mWk.Info).Name);
             Assert.Empty(mRepository.GetShelves());
+
+            Switch(mRepository.GetBranch("/main"), new Questioner(true), null);
+
+            Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
+            Assert.Equal("mine", Encoding.UTF8.GetString(Assert.Single(mRepository.GetShelves()).Contents["/a.txt"]));
         }
 
         [Fact]
@@ -150,20 +156,28 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void MovingThePendingChangesToABranchKeepsThemOnDisk()
+        public void AskPolicyKeepsThePendingChangesOnDiskWhenTheUserContinues()
         {
+            SetPolicy(UserAction.Ask);
             mWk.Write("a.txt", "mine");
-            RepositoryInfo repInfo = mWk.Api.GetRepositoryInfo(mWk.RepSpec);
+            IContinueWithPendingChangesQuestioner continueQuestioner =
+                CallRecorder.Create<IContinueWithPendingChangesQuestioner>(out CallRecorder questioner);
+            questioner.Answers["ContinueWithPendingChanges"] = true;
+            SwitchController.IContinueWithPendingChangesQuestionerBuilder continueBuilder =
+                CallRecorder.Create<SwitchController.IContinueWithPendingChangesQuestionerBuilder>(out CallRecorder builder);
+            builder.Answers["Get"] = continueQuestioner;
 
-            Assert.Equal(PendingChangesBeforeSwitchAction.Action.AskToContinue,
-                mWk.Api.GetPendingChangesActionBeforeSwitch(
-                    mWk.Info, new SwitchToBranchSelectorEntry(repInfo, "/main"), null));
+            new SwitchController(
+                mWk.Info, Fake<IWorkspaceWindow>.Create(), Fake<IUpdateReport>.Create(),
+                Fake<IApplyShelveReport>.Create(), continueBuilder, new Questioner(false),
+                Fake<IApplyShelveWithConflictsQuestionerBuilder>.Create(), null, null, null, null, null)
+                .SwitchToBranch(mWk.RepSpec, mRepository.GetBranch("/main"), null, null);
 
-            mWk.Api.SwitchToBranch(mWk.Info, mRepository.GetBranch("/main"));
-
+            Assert.Single(questioner.CallsTo("ContinueWithPendingChanges"));
             Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
             Assert.Equal("mine", mWk.Read("a.txt"));
-            Assert.Equal("new", mWk.Read("c.txt"));
+            Assert.False(File.Exists(mWk.GetPath("c.txt")));
+            Assert.Empty(mRepository.GetShelves());
         }
 
         [Fact]
