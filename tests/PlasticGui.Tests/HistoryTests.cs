@@ -51,6 +51,14 @@ namespace PlasticGui.Tests
                 mWk.RepSpec, saved, revisions[1], Fake<IProgressControls>.Create());
             Assert.Equal("one", File.ReadAllText(saved));
 
+            PlasticGui.WorkspaceWindow.Items.OpenOperation.IsUnitTesting = true;
+            string name = "a" + Guid.NewGuid().ToString("N");
+            PlasticGui.WorkspaceWindow.History.OpenRevisionOperation.Open(
+                mWk.RepSpec, name + ".txt", new List<HistoryRevision> { revisions[1] });
+            string opened = Path.Combine(Path.GetTempPath(), name + "_1.txt");
+            Assert.Equal("one", File.ReadAllText(opened));
+            File.Delete(opened);
+
             PlasticGui.WorkspaceWindow.History.RevertOperation.RevertToThisRevision(
                 mWk.Info, Fake<IProgressControls>.Create(),
                 Fake<IWorkspaceWindow>.Create(), mWk.RepSpec, revisions[1], mWk.GetPath("a.txt"),
