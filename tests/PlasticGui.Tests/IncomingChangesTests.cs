@@ -42,6 +42,12 @@ namespace PlasticGui.Tests
             mWk.Write("a.txt", "alpha changed here");
             updater.Update(DateTime.Now);
             Assert.Equal(CheckIncomingChanges.Severity.Warning, notification.Severity);
+
+            Notification twinNotification = new Notification();
+            new NewIncomingChangesUpdater(mWk.Info, null,
+                Fake<CheckIncomingChanges.IAutoRefreshIncomingChangesView>.Create(),
+                new CheckIncomingChanges.CalculateIncomingChanges(), twinNotification);
+            Assert.Equal(CheckIncomingChanges.Severity.Warning, twinNotification.Severity);
         }
 
         [Fact]
@@ -77,10 +83,15 @@ namespace PlasticGui.Tests
             WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
             mWk.Write("a.txt", "alpha");
             updater.Update(DateTime.Now);
+            PlasticNotification twinNotification = new PlasticNotification();
+            new PlasticGui.WorkspaceWindow.NewIncomingChangesUpdater(mWk.Info, null,
+                Fake<PlasticGui.WorkspaceWindow.CheckIncomingChanges.IAutoRefreshIncomingChangesView>.Create(),
+                new PlasticGui.WorkspaceWindow.CheckIncomingChanges.CalculateIncomingChanges(), twinNotification);
 
             Assert.Equal(PlasticLocalization.GetString(
                 PlasticLocalization.Name.IncomingChangesAvailableSingular) + " Info ShowIncomingChanges",
                 notification.Shown);
+            Assert.Equal(notification.Shown, twinNotification.Shown);
 
             mWk.Write("a.txt", "alpha changed here");
             updater.Update(DateTime.Now);
@@ -158,6 +169,43 @@ namespace PlasticGui.Tests
             Assert.Equal("beta 2", mWk.Read("b.txt"));
             Assert.Empty(GetChanges());
             Assert.Equal(second, mWk.Api.GetLoadedChangeset(mWk.Info));
+        }
+
+        [Fact]
+        public void GluonUpdateForcedOverwritesAChangedFileTheReportListed()
+        {
+            long first = mWk.CheckinFiles("a.txt=alpha");
+            mWk.CheckinFiles("a.txt=alpha 2");
+            WorkspaceContent.SetLoadedChangeset(mWk.Info, first);
+            mWk.Write("a.txt", "alpha here");
+            ForcingReport report = new ForcingReport();
+
+            UpdateItems(report, mWk.Info.ClientPath);
+
+            Assert.Equal(new List<string> { mWk.GetPath("a.txt") }, report.Errors.ConvertAll(e => e.Path));
+            Assert.Equal("alpha 2", mWk.Read("a.txt"));
+            Assert.Empty(GetChanges());
+        }
+
+        class ForcingReport : PlasticGui.Gluon.IUpdateReport
+        {
+            internal List<ErrorMessage> Errors;
+
+            GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult
+                PlasticGui.Gluon.IUpdateReport.ShowUpdateReport(WorkspaceInfo wkInfo, List<ErrorMessage> errors)
+            {
+                Errors = errors;
+                GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult result =
+                    new GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.UpdateReportResult();
+                result.Result = true;
+                result.UpdateForcedPaths = errors.ConvertAll(e => e.Path);
+                result.UnaffectedErrors = new List<ErrorMessage>();
+                return result;
+            }
+
+            void PlasticGui.Gluon.IUpdateReport.AppendReport(string updateReport)
+            {
+            }
         }
 
         [Fact]
