@@ -114,6 +114,31 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void IntervalCherryPickAndLabelMergeTakeTheChangesOfTheirChangesets()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta", "c.txt=gamma");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=alpha 2");
+            ChangesetInfo first = mRepository.GetChangeset(task.Changeset);
+            CheckinOn(task, "/b.txt=beta 2");
+            ChangesetInfo third = CheckinOn(task, "/c.txt=gamma 2");
+
+            MergeController interval = new MergeController(mWk.Info, mWk.RepSpec, third, first,
+                EnumMergeType.ChangesetIntervalCherryPick, false, new PlasticNotifier());
+            interval.CalculateMerge(true, false, null, null, null);
+            interval.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal(new[] { "alpha", "beta 2", "gamma 2" }, new[] { mWk.Read("a.txt"), mWk.Read("b.txt"), mWk.Read("c.txt") });
+
+            WorkspaceOperations.Undo(mWk.Info, new List<string> { mWk.Info.ClientPath });
+            MarkerInfo label = mRepository.CreateLabel("v1", first.ChangesetId, "", Environment.UserName);
+            MergeController labelMerge = NewController(label, EnumMergeType.LabelMerge);
+            labelMerge.CalculateMerge(true, false, null, null, null);
+            labelMerge.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal(new[] { "alpha 2", "beta", "gamma" }, new[] { mWk.Read("a.txt"), mWk.Read("b.txt"), mWk.Read("c.txt") });
+        }
+
+        [Fact]
         public void AnAddOnBothSidesIsADirectoryConflictSolvedByKeepingTheSource()
         {
             long baseCset = mWk.CheckinFiles("a.txt=alpha");
