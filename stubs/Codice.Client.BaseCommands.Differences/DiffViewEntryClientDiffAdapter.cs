@@ -19,6 +19,8 @@ namespace Codice.Client.BaseCommands.Differences
             result.Type = GetType(diff.Status);
             result.Left = NewData(diff.Status == Difference.DiffNodeStatus.Added ? null : diff.Base, result.RepSpec);
             result.Right = NewData(diff.Status == Difference.DiffNodeStatus.Removed ? null : diff.RevInfo, result.RepSpec);
+            if (result.Type == EnumCodeReviewEntryType.Changed && diff.RevInfo != null)
+                mChanged[diff.RevInfo.Id] = result;
             return result;
         }
 
@@ -36,7 +38,7 @@ namespace Codice.Client.BaseCommands.Differences
             return EnumCodeReviewEntryType.Changed;
         }
 
-        static CodeReviewData NewData(RevisionInfo revision, RepositorySpec repSpec)
+        internal static CodeReviewData NewData(RevisionInfo revision, RepositorySpec repSpec)
         {
             CodeReviewData result = new CodeReviewData();
             result.RepositorySpec = repSpec;
@@ -55,17 +57,22 @@ namespace Codice.Client.BaseCommands.Differences
 
         public void Clear()
         {
-            throw new NotSupportedException("Clear is not stood in");
+            mChanged.Clear();
         }
 
         public void SetFileTypeChecker(FileTypeChecker fileTypeChecker)
         {
-            throw new NotSupportedException("SetFileTypeChecker is not stood in");
+            mFileTypeChecker = fileTypeChecker;
         }
 
         public DiffViewEntry GetChanged(MountPoint mount, RevisionInfo revInfo)
         {
-            throw new NotSupportedException("GetChanged is not stood in");
+            DiffViewEntry result;
+            return revInfo != null && mChanged.TryGetValue(revInfo.Id, out result) ? result : null;
         }
+
+        readonly System.Collections.Generic.Dictionary<long, DiffViewEntry> mChanged =
+            new System.Collections.Generic.Dictionary<long, DiffViewEntry>();
+        FileTypeChecker mFileTypeChecker;
     }
 }

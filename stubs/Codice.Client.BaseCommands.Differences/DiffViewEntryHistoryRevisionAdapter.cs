@@ -10,7 +10,16 @@ namespace Codice.Client.BaseCommands.Differences
     {
         public DiffViewEntry Adapt(HistoryRevision leftRevision, HistoryRevision rightRevision, RepositorySpec repSpec, string cmPath, long itemId)
         {
-            throw new NotSupportedException("Adapt is not stood in");
+            Codice.CM.Server.RepositoryData repository =
+                Codice.CM.Server.RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            DiffViewEntry result = new DiffViewEntry();
+            result.Path = cmPath;
+            result.RepSpec = repSpec;
+            result.Type = leftRevision == null ? EnumCodeReviewEntryType.Added : EnumCodeReviewEntryType.Changed;
+            result.Left = DiffViewEntryClientDiffAdapter.NewData(
+                leftRevision == null ? null : repository.GetRevision(leftRevision.Id), repSpec);
+            result.Right = DiffViewEntryClientDiffAdapter.NewData(repository.GetRevision(rightRevision.Id), repSpec);
+            return result;
         }
 
         public DiffViewEntryHistoryRevisionAdapter(BranchResolver branchResolver)

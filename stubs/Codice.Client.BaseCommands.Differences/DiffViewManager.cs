@@ -20,17 +20,21 @@ namespace Codice.Client.BaseCommands.Differences
 
         public bool IsEditableEntry(DiffViewEntry entry, out string workspacePathForEdition)
         {
-            throw new NotSupportedException("IsEditableEntry is not stood in");
+            workspacePathForEdition = null;
+            return entry.Right != null && entry.Right.bLocalData;
         }
 
         public string GetSymbolicRevInfo(CodeReviewData left, string path)
         {
-            throw new NotSupportedException("GetSymbolicRevInfo is not stood in");
+            if (left.bLocalData || left.Revision == null)
+                return path;
+
+            return string.Format("{0}#cs:{1}", path, left.Revision.Changeset);
         }
 
         public bool IsBigFileEntry(CodeReviewData reviewData, string extension)
         {
-            throw new NotSupportedException("IsBigFileEntry is not stood in");
+            return BigFileDownloader != null && reviewData.Revision != null && reviewData.Revision.Size > BIG_FILE_SIZE;
         }
 
         public void AddBigFileEntry(EntryData entryInfo, RepositorySpec repositorySpec, RevisionInfo revision, string path)
@@ -40,7 +44,7 @@ namespace Codice.Client.BaseCommands.Differences
 
         public string GetRevisionData(CodeReviewData reviewData, string path)
         {
-            throw new NotSupportedException("GetRevisionData is not stood in");
+            return WriteRevisionData(reviewData, path);
         }
 
         public string GetLeftRevisionData(DiffViewEntry entry)
@@ -69,5 +73,7 @@ namespace Codice.Client.BaseCommands.Differences
         {
             throw new NotSupportedException("GetLocalChildren is not stood in");
         }
+
+        const long BIG_FILE_SIZE = 10 * 1024 * 1024;
     }
 }

@@ -16,7 +16,21 @@ namespace Codice.Client.BaseCommands.Differences
 
         public static DiffViewerData GetFileDiffInfo(DiffViewEntry entry, DiffViewManager diffViewManager, Encoding defaultEncoding)
         {
-            throw new NotSupportedException("GetFileDiffInfo is not stood in");
+            DiffViewerData result = new DiffViewerData(
+                NewEntryData(entry.Left, entry.Path, diffViewManager.GetLeftRevisionData(entry), diffViewManager, defaultEncoding),
+                NewEntryData(entry.Right, entry.Path, diffViewManager.GetRightRevisionData(entry), diffViewManager, defaultEncoding));
+            result.Extension = System.IO.Path.GetExtension(entry.Path);
+            return result;
+        }
+
+        static EntryData NewEntryData(
+            CodeReviewData data, string path, string file, DiffViewManager diffViewManager, Encoding defaultEncoding)
+        {
+            EntryData result = new EntryData();
+            result.SymbolicName = diffViewManager.GetSymbolicRevInfo(data, path);
+            result.File = file;
+            result.Encoding = Codice.Client.Common.BaseServices.CalcFileEncoding(file, defaultEncoding);
+            return result;
         }
     }
 }

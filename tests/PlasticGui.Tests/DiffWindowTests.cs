@@ -8,6 +8,7 @@ using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 using Codice.CM.Client.Differences;
+using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Common;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
@@ -199,6 +200,30 @@ namespace PlasticGui.Tests
             Assert.NotNull(calculator.GetRefactorGroupMultiFileDiffs(set.Changed[0]));
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.SemanticDifferencesCalculated),
                 progress.StatusMessage);
+        }
+
+        [Fact]
+        public void DiffViewerDataOfAChangedFileAndOfTwoHistoryRevisionsHoldsBothContents()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "old\n" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "new\n" } });
+            ClientDiff diff = Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)
+                .Find(clientDiff => clientDiff.Diff.Path == "/a.txt");
+            IDiffViewerDataProvider provider = Plastic.API.GetDiffViewerDataProvider(
+                mWkInfo, new DiffViewManager(), new BranchResolver(), null);
+            List<RepObjectInfo> history = Plastic.API.GetHistory(mRepSpec, diff.Diff.RevInfo.ItemId);
+
+            DiffViewerData changed = provider.GetDiffViewerInfo(diff.Mount.Mount, diff.Diff);
+            DiffViewerData revisions = provider.GetDiffViewerInfo((HistoryRevision)history[0],
+                (HistoryRevision)history[1], mRepSpec, "/a.txt", diff.Diff.RevInfo.ItemId);
+
+            Assert.Equal(new[] { "old\n", "new\n", "old\n", "new\n" }, new[] {
+                File.ReadAllText(changed.Left.File), File.ReadAllText(changed.Right.File),
+                File.ReadAllText(revisions.Left.File), File.ReadAllText(revisions.Right.File) });
+            Assert.Equal("/a.txt#cs:" + second, changed.Right.SymbolicName);
+            Assert.Same(provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff),
+                provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff));
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

@@ -180,6 +180,14 @@ namespace PlasticGui.Tests
                 view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
             Assert.Equal(1, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
             Assert.Equal(1, MergeChangesTreeParser.GetFileConflictsCount(view.Tree));
+            Assert.Equal(MergeMenuOperations.CopyFilePath | MergeMenuOperations.DiffSourceWithDestination,
+                UpdateMergeMenu.GetAvailableMenuOperations(GetSelectedMergeChangesGroupInfo.For(
+                    view.Tree.GetNodes()[0].GetChanges(), false)));
+            Assert.True(UpdateMergeMenu.GetAvailableMenuOperations(GetSelectedMergeChangesGroupInfo.For(
+                view.Tree.GetNodes()[1].GetChanges(), false)).HasFlag(MergeMenuOperations.ShowAnnotate));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.MergeFilesToDownloadCaptionSingular,
+                "5 bytes"), MergeViewTexts.GetChangesToApplyCaption(
+                MergeChangesTreeParser.GetChangesToApplySummary(view.Tree)));
 
             DirectoryConflict conflict = view.Tree.GetNodes()[0].GetChanges()[0].DirectoryConflict;
             logic.ResolveDirectoryConflicts(new List<DirectoryConflictResolutionData> {
@@ -194,6 +202,7 @@ namespace PlasticGui.Tests
             Assert.Equal("bee 2", mWk.Read("b.txt"));
             Assert.Equal("from task", mWk.Read("n.txt"));
             Assert.True(view.HasMergeFinished);
+            Assert.True(MergeViewTexts.IsMergeAlreadyProcessedMessage(controller.GetTextForStatus()));
         }
 
         [Fact]
