@@ -12,6 +12,7 @@ using PlasticGui.Diff;
 using PlasticGui.Diff.Annotate;
 using PlasticGui.WorkspaceWindow.Diff.Type;
 using Xunit;
+using ReviewType = PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Type;
 
 namespace PlasticGui.Tests
 {
@@ -69,6 +70,28 @@ namespace PlasticGui.Tests
                 new RepositorySpec { Name = "other", Server = mRepSpec.Server }), GetRevision(onTask, "/a.txt"),
                 ".txt", null));
             Assert.Null(BuildDiffAnnotateLoader.FromObjectInfo(mRepSpec, GetRevision(onTask, "/a.txt")));
+        }
+
+        [Fact]
+        public void ExploringTheEntireBranchShowsTheDiffsOfAllItsChangesets()
+        {
+            Checkin("on main", "/a.txt", "one\n");
+            BranchInfo task = mRepository.CreateBranch("/main/task", mRepository.GetBranch("/main").Changeset,
+                "", Environment.UserName);
+            Checkin("first on task", "/a.txt", "ONE\n", task);
+            Checkin("second on task", "/b.txt", "bee\n", mRepository.GetBranch("/main/task"));
+            CallRecorder diffsPanel;
+            ReviewType.ExploreEntireBranch explore = new ReviewType.ExploreEntireBranch(mRepSpec,
+                new ReviewType.ShowDiffsData { Metadata = new DiffViewObjectMetadata { RepObject = task } },
+                CallRecorder.Create<ReviewType.IShowDiffs>(out diffsPanel),
+                ReviewType.ShowBranchDiffsDataCalculator.BuildForWindows(
+                    mWkInfo, new BranchResolver(), "IgnoreEol", "utf-8", new GetDifferences()));
+
+            explore.Refresh(null, true, null, null);
+
+            ReviewType.ShowDiffsData data = (ReviewType.ShowDiffsData)Assert.Single(diffsPanel.CallsTo("For"))[0];
+            Assert.Equal(new[] { "/a.txt", "/b.txt" }, data.Diffs.ConvertAll(diff => diff.Diff.Path).FindAll(path => path != "/").ToArray());
+            Assert.Equal("/main/task", data.Metadata.ObjectName);
         }
 
         RevisionInfo GetRevision(ChangesetInfo changeset, string path)
