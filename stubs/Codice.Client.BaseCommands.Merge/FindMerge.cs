@@ -250,7 +250,7 @@ namespace Codice.Client.BaseCommands.Merge
         }
 
         // The nearest changeset of the destination's parents (and merged sources) that is also one of the source's.
-        static long FindAncestor(RepositoryData repository, long srcCsetId, long dstCsetId)
+        internal static long FindAncestor(RepositoryData repository, long srcCsetId, long dstCsetId)
         {
             HashSet<long> srcParents = new HashSet<long>(GetParents(repository, ToChangeset(repository, srcCsetId)));
 

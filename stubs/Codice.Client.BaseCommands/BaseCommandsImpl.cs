@@ -635,7 +635,7 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientDiff> DiffChangesetWithoutMergeTracking(RepositoryInfo repInfo, long baseCsetId, long csetId)
         {
-            throw new NotSupportedException("DiffChangesetWithoutMergeTracking is not stood in");
+            return DiffChangeset(repInfo, baseCsetId, csetId);
         }
 
         public WorkspaceSelector GetWorkspaceSelector(WorkspaceInfo wkInfo)

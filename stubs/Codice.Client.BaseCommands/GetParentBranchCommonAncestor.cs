@@ -10,7 +10,16 @@ namespace Codice.Client.BaseCommands
     {
         public static bool TryGet(RepositoryInfo repInfo, BranchInfo brInfo, IItemHandler itemHandler, IBranchHandler branchHandler, out long commonAncestorId)
         {
-            throw new NotSupportedException("TryGet is not stood in");
+            Codice.CM.Server.RepositoryData repository =
+                Codice.CM.Server.RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Name);
+            BranchInfo branch = repository.GetBranch(brInfo.Id);
+            commonAncestorId = -1;
+            if (branch.ParentBranchId < 0)
+                return false;
+
+            commonAncestorId = Merge.FindMerge.FindAncestor(
+                repository, repository.GetBranch(branch.ParentBranchId).Changeset, branch.Changeset);
+            return true;
         }
     }
 }

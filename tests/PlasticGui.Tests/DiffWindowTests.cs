@@ -58,23 +58,34 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void TwoChangesetsDiffLinkLaunchesTheirDiff()
+        public void TwoChangesetsAndTwoLabelsDiffLinksLaunchTheirDiffs()
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
             long first = Checkin(repository, new Dictionary<string, string> { { "/", null } });
             long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "a" } });
             CallRecorder launcher;
+            LaunchDiffWindow.ILauncher diffLauncher = CallRecorder.Create<LaunchDiffWindow.ILauncher>(out launcher);
 
             LaunchDiffWindow.FromArgs(
                 new PlasticArguments(string.Format("plastic://{0}/repos/{1}/changesets/{2}..{3}/diff",
-                    mRepSpec.Server, mRepSpec.Name, first, second)),
-                CallRecorder.Create<LaunchDiffWindow.ILauncher>(out launcher));
+                    mRepSpec.Server, mRepSpec.Name, first, second)), diffLauncher);
 
             LaunchDiffParameters.TwoChangesetsDiff diff = (LaunchDiffParameters.TwoChangesetsDiff)
                 Assert.Single(launcher.CallsTo("LaunchTwoChangesetDiff"))[0];
             Assert.Equal(new[] { first, second },
                 new[] { diff.SourceChangesetInfo.ChangesetId, diff.DestinationChangesetInfo.ChangesetId });
             Assert.Equal(mRepSpec.Name, diff.RepInfo.Name);
+
+            repository.CreateLabel("v1", first, "", Environment.UserName);
+            repository.CreateLabel("v2", second, "", Environment.UserName);
+            LaunchDiffWindow.FromArgs(
+                new PlasticArguments(string.Format("plastic://{0}/repos/{1}/labels/v1..v2/diff",
+                    mRepSpec.Server, mRepSpec.Name)), diffLauncher);
+
+            LaunchDiffParameters.TwoLabelsDiff labels = (LaunchDiffParameters.TwoLabelsDiff)
+                Assert.Single(launcher.CallsTo("LaunchTwoLabelsDiff"))[0];
+            Assert.Equal(new[] { first, second },
+                new[] { labels.SourceLabelInfo.Changeset, labels.DestinationLabelInfo.Changeset });
         }
 
         [Fact]
@@ -224,6 +235,40 @@ namespace PlasticGui.Tests
             Assert.Equal("/a.txt#cs:" + second, changed.Right.SymbolicName);
             Assert.Same(provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff),
                 provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff));
+        }
+
+        [Fact]
+        public void BranchDiffsToIntegrateGoFromTheLastParentChangesetMergedIntoTheBranch()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long baseCset = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "a" } });
+            repository.CreateBranch("/main/task", baseCset, "", Environment.UserName);
+            CheckinOn(repository, "/main/task", "/b.txt");
+            Assert.Null(BranchDiffsToIntegrate.CalculateData(mRepSpec, repository.GetBranch("/main/task")));
+
+            long mainHead = Checkin(repository, new Dictionary<string, string> { { "/c.txt", "c" } });
+            Dictionary<string, RevisionInfo> merged = repository.GetTree(
+                repository.GetBranch("/main/task").Changeset).GetRevisionsByPath();
+            merged["/c.txt"] = repository.GetTree(mainHead).GetRevisionsByPath()["/c.txt"];
+            repository.AddMergeLink(repository.Checkin(repository.GetBranch("/main/task"), "merge",
+                Environment.UserName, merged, new Dictionary<string, byte[]>()).ChangesetId, mainHead);
+            CheckinOn(repository, "/main/task", "/d.txt");
+            List<ClientDiff> diffs = null;
+
+            BranchDiffsToIntegrate.CalculateDifferences(
+                BranchDiffsToIntegrate.CalculateData(mRepSpec, repository.GetBranch("/main/task")),
+                new RecordingProgressControls(), "diff", result => diffs = result, null);
+
+            Assert.Equal(new[] { "/b.txt", "/d.txt" },
+                diffs.ConvertAll(diff => diff.Diff.Path).FindAll(path => path != "/").ToArray());
+        }
+
+        static long CheckinOn(RepositoryData repository, string branchName, string path)
+        {
+            BranchInfo branch = repository.GetBranch(branchName);
+            return repository.Checkin(branch, "test data", Environment.UserName,
+                repository.GetTree(branch.Changeset).GetRevisionsByPath(),
+                new Dictionary<string, byte[]> { { path, Encoding.UTF8.GetBytes(path) } }).ChangesetId;
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)
