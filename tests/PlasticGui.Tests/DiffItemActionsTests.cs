@@ -117,6 +117,22 @@ namespace PlasticGui.Tests
                 GetProposedRestorePath.For(Path.Combine(mWkInfo.ClientPath, "docs", "b.txt")));
         }
 
+        [Fact]
+        public void OpeningTheRevisionOfADiffDownloadsItToATempFileNamedAfterItsChangeset()
+        {
+            string name = "open" + Guid.NewGuid().ToString("N");
+            long first = CheckinFile("/a.txt", "alpha");
+            long second = CheckinFile("/" + name + ".txt", "opened");
+            PlasticGui.WorkspaceWindow.Items.OpenOperation.IsUnitTesting = true;
+
+            PlasticGui.WorkspaceWindow.Merge.OpenRevision.ForDifference(mRepSpec,
+                GetDiffs(first, second, "/" + name + ".txt")[0].DiffWithMount.Difference);
+
+            string downloaded = Path.Combine(Path.GetTempPath(), name + "_" + second + ".txt");
+            Assert.Equal("opened", File.ReadAllText(downloaded));
+            File.Delete(downloaded);
+        }
+
         List<ClientDiffInfo> GetDiffs(long first, long second, string path)
         {
             return Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)
