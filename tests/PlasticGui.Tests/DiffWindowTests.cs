@@ -28,7 +28,7 @@ namespace PlasticGui.Tests
             long first = Checkin(repository, new Dictionary<string, string> {
                 { "/", null }, { "/a.txt", "a" }, { "/b.txt", "b" } });
             long second = Checkin(repository, new Dictionary<string, string> {
-                { "/a.txt", "changed" }, { "/c.txt", "c" } }, "/b.txt");
+                { "/a.txt", "changed" }, { "/c.txt", "c" }, { "/d.txt", "d" } }, "/b.txt");
             List<ClientDiff> diffs = Plastic.API.GetChangesetsDifferences(
                 Plastic.API.GetRepositoryInfo(mRepSpec), first, second);
 
@@ -40,17 +40,21 @@ namespace PlasticGui.Tests
             DiffViewDifferencesSet result = updates[0];
             Assert.Same(result, updates[1]);
             Assert.Equal("/a.txt", Assert.Single(result.Changed).Path);
-            Assert.Equal("/c.txt", Assert.Single(result.Added).Path);
+            Assert.Equal(new[] { "/c.txt", "/d.txt" }, result.Added.ConvertAll(entry => entry.Path));
             DiffViewEntry deleted = Assert.Single(result.Deleted);
             Assert.Equal("/b.txt", deleted.Path);
             Assert.Null(deleted.Right.Revision);
-            Assert.Equal(3, result.Count);
+            Assert.Equal(4, result.Count);
 
             Assert.Equal(DiffViewerType.TextDiff, GetDiffViewerType.From(result.Changed[0], null));
             Assert.Equal(DiffViewerType.TextContent, GetDiffViewerType.From(result.Added[0], null));
             DiffTree tree = new DiffTree();
             tree.BuildCategories(result, new BranchResolver());
             Assert.Equal(3, tree.GetNodes().Count);
+            tree.Sort(PlasticLocalization.GetString(PlasticLocalization.Name.PathColumn), false);
+            ChangeCategory addedFiles = (ChangeCategory)tree.GetNodes().Find(
+                category => ((ChangeCategory)category).Type == ChangeCategoryType.Added);
+            Assert.Equal("/d.txt", ((ClientDiffInfo)addedFiles.GetChild(0)).DiffWithMount.Difference.Path);
             tree.Filter(new Filter("c.txt"), new List<string> { "Path" });
             ChangeCategory added = (ChangeCategory)Assert.Single(tree.GetNodes());
             Assert.Equal(string.Format(PlasticLocalization.GetString(
