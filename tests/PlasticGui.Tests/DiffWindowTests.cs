@@ -8,6 +8,7 @@ using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
 using Codice.CM.Client.Differences;
+using Codice.CM.Client.Differences.Graphic;
 using Codice.CM.Common;
 using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
@@ -27,7 +28,7 @@ namespace PlasticGui.Tests
             long first = Checkin(repository, new Dictionary<string, string> {
                 { "/", null }, { "/a.txt", "a" }, { "/b.txt", "b" } });
             long second = Checkin(repository, new Dictionary<string, string> {
-                { "/a.txt", "changed" }, { "/c.txt", "c" } }, "/b.txt");
+                { "/a.txt", "changed" }, { "/c.txt", "c" }, { "/d.txt", "d" } }, "/b.txt");
             List<ClientDiff> diffs = Plastic.API.GetChangesetsDifferences(
                 Plastic.API.GetRepositoryInfo(mRepSpec), first, second);
 
@@ -39,17 +40,21 @@ namespace PlasticGui.Tests
             DiffViewDifferencesSet result = updates[0];
             Assert.Same(result, updates[1]);
             Assert.Equal("/a.txt", Assert.Single(result.Changed).Path);
-            Assert.Equal("/c.txt", Assert.Single(result.Added).Path);
+            Assert.Equal(new[] { "/c.txt", "/d.txt" }, result.Added.ConvertAll(entry => entry.Path));
             DiffViewEntry deleted = Assert.Single(result.Deleted);
             Assert.Equal("/b.txt", deleted.Path);
             Assert.Null(deleted.Right.Revision);
-            Assert.Equal(3, result.Count);
+            Assert.Equal(4, result.Count);
 
             Assert.Equal(DiffViewerType.TextDiff, GetDiffViewerType.From(result.Changed[0], null));
             Assert.Equal(DiffViewerType.TextContent, GetDiffViewerType.From(result.Added[0], null));
             DiffTree tree = new DiffTree();
             tree.BuildCategories(result, new BranchResolver());
             Assert.Equal(3, tree.GetNodes().Count);
+            tree.Sort(PlasticLocalization.GetString(PlasticLocalization.Name.PathColumn), false);
+            ChangeCategory addedFiles = (ChangeCategory)tree.GetNodes().Find(
+                category => ((ChangeCategory)category).Type == ChangeCategoryType.Added);
+            Assert.Equal("/d.txt", ((ClientDiffInfo)addedFiles.GetChild(0)).DiffWithMount.Difference.Path);
             tree.Filter(new Filter("c.txt"), new List<string> { "Path" });
             ChangeCategory added = (ChangeCategory)Assert.Single(tree.GetNodes());
             Assert.Equal(string.Format(PlasticLocalization.GetString(
@@ -57,23 +62,34 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void TwoChangesetsDiffLinkLaunchesTheirDiff()
+        public void TwoChangesetsAndTwoLabelsDiffLinksLaunchTheirDiffs()
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
             long first = Checkin(repository, new Dictionary<string, string> { { "/", null } });
             long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "a" } });
             CallRecorder launcher;
+            LaunchDiffWindow.ILauncher diffLauncher = CallRecorder.Create<LaunchDiffWindow.ILauncher>(out launcher);
 
             LaunchDiffWindow.FromArgs(
                 new PlasticArguments(string.Format("plastic://{0}/repos/{1}/changesets/{2}..{3}/diff",
-                    mRepSpec.Server, mRepSpec.Name, first, second)),
-                CallRecorder.Create<LaunchDiffWindow.ILauncher>(out launcher));
+                    mRepSpec.Server, mRepSpec.Name, first, second)), diffLauncher);
 
             LaunchDiffParameters.TwoChangesetsDiff diff = (LaunchDiffParameters.TwoChangesetsDiff)
                 Assert.Single(launcher.CallsTo("LaunchTwoChangesetDiff"))[0];
             Assert.Equal(new[] { first, second },
                 new[] { diff.SourceChangesetInfo.ChangesetId, diff.DestinationChangesetInfo.ChangesetId });
             Assert.Equal(mRepSpec.Name, diff.RepInfo.Name);
+
+            repository.CreateLabel("v1", first, "", Environment.UserName);
+            repository.CreateLabel("v2", second, "", Environment.UserName);
+            LaunchDiffWindow.FromArgs(
+                new PlasticArguments(string.Format("plastic://{0}/repos/{1}/labels/v1..v2/diff",
+                    mRepSpec.Server, mRepSpec.Name)), diffLauncher);
+
+            LaunchDiffParameters.TwoLabelsDiff labels = (LaunchDiffParameters.TwoLabelsDiff)
+                Assert.Single(launcher.CallsTo("LaunchTwoLabelsDiff"))[0];
+            Assert.Equal(new[] { first, second },
+                new[] { labels.SourceLabelInfo.Changeset, labels.DestinationLabelInfo.Changeset });
         }
 
         [Fact]
@@ -199,6 +215,64 @@ namespace PlasticGui.Tests
             Assert.NotNull(calculator.GetRefactorGroupMultiFileDiffs(set.Changed[0]));
             Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.SemanticDifferencesCalculated),
                 progress.StatusMessage);
+        }
+
+        [Fact]
+        public void DiffViewerDataOfAChangedFileAndOfTwoHistoryRevisionsHoldsBothContents()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "old\n" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "new\n" } });
+            ClientDiff diff = Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)
+                .Find(clientDiff => clientDiff.Diff.Path == "/a.txt");
+            IDiffViewerDataProvider provider = Plastic.API.GetDiffViewerDataProvider(
+                mWkInfo, new DiffViewManager(), new BranchResolver(), null);
+            List<RepObjectInfo> history = Plastic.API.GetHistory(mRepSpec, diff.Diff.RevInfo.ItemId);
+
+            DiffViewerData changed = provider.GetDiffViewerInfo(diff.Mount.Mount, diff.Diff);
+            DiffViewerData revisions = provider.GetDiffViewerInfo((HistoryRevision)history[0],
+                (HistoryRevision)history[1], mRepSpec, "/a.txt", diff.Diff.RevInfo.ItemId);
+
+            Assert.Equal(new[] { "old\n", "new\n", "old\n", "new\n" }, new[] {
+                File.ReadAllText(changed.Left.File), File.ReadAllText(changed.Right.File),
+                File.ReadAllText(revisions.Left.File), File.ReadAllText(revisions.Right.File) });
+            Assert.Equal("/a.txt#cs:" + second, changed.Right.SymbolicName);
+            Assert.Same(provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff),
+                provider.GetCachedDiffViewEntry(diff.Mount.Mount, diff.Diff));
+        }
+
+        [Fact]
+        public void BranchDiffsToIntegrateGoFromTheLastParentChangesetMergedIntoTheBranch()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long baseCset = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "a" } });
+            repository.CreateBranch("/main/task", baseCset, "", Environment.UserName);
+            CheckinOn(repository, "/main/task", "/b.txt");
+            Assert.Null(BranchDiffsToIntegrate.CalculateData(mRepSpec, repository.GetBranch("/main/task")));
+
+            long mainHead = Checkin(repository, new Dictionary<string, string> { { "/c.txt", "c" } });
+            Dictionary<string, RevisionInfo> merged = repository.GetTree(
+                repository.GetBranch("/main/task").Changeset).GetRevisionsByPath();
+            merged["/c.txt"] = repository.GetTree(mainHead).GetRevisionsByPath()["/c.txt"];
+            repository.AddMergeLink(repository.Checkin(repository.GetBranch("/main/task"), "merge",
+                Environment.UserName, merged, new Dictionary<string, byte[]>()).ChangesetId, mainHead);
+            CheckinOn(repository, "/main/task", "/d.txt");
+            List<ClientDiff> diffs = null;
+
+            BranchDiffsToIntegrate.CalculateDifferences(
+                BranchDiffsToIntegrate.CalculateData(mRepSpec, repository.GetBranch("/main/task")),
+                new RecordingProgressControls(), "diff", result => diffs = result, null);
+
+            Assert.Equal(new[] { "/b.txt", "/d.txt" },
+                diffs.ConvertAll(diff => diff.Diff.Path).FindAll(path => path != "/").ToArray());
+        }
+
+        static long CheckinOn(RepositoryData repository, string branchName, string path)
+        {
+            BranchInfo branch = repository.GetBranch(branchName);
+            return repository.Checkin(branch, "test data", Environment.UserName,
+                repository.GetTree(branch.Changeset).GetRevisionsByPath(),
+                new Dictionary<string, byte[]> { { path, Encoding.UTF8.GetBytes(path) } }).ChangesetId;
         }
 
         static long Checkin(RepositoryData repository, Dictionary<string, string> contents, params string[] removed)

@@ -115,6 +115,31 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void IntervalCherryPickAndLabelMergeTakeTheChangesOfTheirChangesets()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=alpha", "b.txt=beta", "c.txt=gamma");
+            BranchInfo task = CheckinOnBranch(baseCset, "/a.txt=alpha 2");
+            ChangesetInfo first = mRepository.GetChangeset(task.Changeset);
+            CheckinOn(task, "/b.txt=beta 2");
+            ChangesetInfo third = CheckinOn(task, "/c.txt=gamma 2");
+
+            MergeController interval = new MergeController(mWk.Info, mWk.RepSpec, third, first,
+                EnumMergeType.ChangesetIntervalCherryPick, false, new PlasticNotifier());
+            interval.CalculateMerge(true, false, null, null, null);
+            interval.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal(new[] { "alpha", "beta 2", "gamma 2" }, new[] { mWk.Read("a.txt"), mWk.Read("b.txt"), mWk.Read("c.txt") });
+
+            WorkspaceOperations.Undo(mWk.Info, new List<string> { mWk.Info.ClientPath });
+            MarkerInfo label = mRepository.CreateLabel("v1", first.ChangesetId, "", Environment.UserName);
+            MergeController labelMerge = NewController(label, EnumMergeType.LabelMerge);
+            labelMerge.CalculateMerge(true, false, null, null, null);
+            labelMerge.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.Equal(new[] { "alpha 2", "beta", "gamma" }, new[] { mWk.Read("a.txt"), mWk.Read("b.txt"), mWk.Read("c.txt") });
+        }
+
+        [Fact]
         public void AnAddOnBothSidesIsADirectoryConflictSolvedByKeepingTheSource()
         {
             long baseCset = mWk.CheckinFiles("a.txt=alpha");
@@ -156,6 +181,14 @@ namespace PlasticGui.Tests
                 view.Tree.GetNodes().ConvertAll(category => category.CategoryType + " " + category.GetChildrenCount()));
             Assert.Equal(1, MergeChangesTreeParser.GetUnsolvedDirectoryConflictsCount(view.Tree));
             Assert.Equal(1, MergeChangesTreeParser.GetFileConflictsCount(view.Tree));
+            Assert.Equal(MergeMenuOperations.CopyFilePath | MergeMenuOperations.DiffSourceWithDestination,
+                UpdateMergeMenu.GetAvailableMenuOperations(GetSelectedMergeChangesGroupInfo.For(
+                    view.Tree.GetNodes()[0].GetChanges(), false)));
+            Assert.True(UpdateMergeMenu.GetAvailableMenuOperations(GetSelectedMergeChangesGroupInfo.For(
+                view.Tree.GetNodes()[1].GetChanges(), false)).HasFlag(MergeMenuOperations.ShowAnnotate));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.MergeFilesToDownloadCaptionSingular,
+                "5 bytes"), MergeViewTexts.GetChangesToApplyCaption(
+                MergeChangesTreeParser.GetChangesToApplySummary(view.Tree)));
 
             DirectoryConflict conflict = view.Tree.GetNodes()[0].GetChanges()[0].DirectoryConflict;
             logic.ResolveDirectoryConflicts(new List<DirectoryConflictResolutionData> {
@@ -170,6 +203,7 @@ namespace PlasticGui.Tests
             Assert.Equal("bee 2", mWk.Read("b.txt"));
             Assert.Equal("from task", mWk.Read("n.txt"));
             Assert.True(view.HasMergeFinished);
+            Assert.True(MergeViewTexts.IsMergeAlreadyProcessedMessage(controller.GetTextForStatus()));
         }
 
         [Fact]
