@@ -93,6 +93,7 @@ namespace Codice.CM.WorkspaceServer
             List<ChangeInfo> privates = new List<ChangeInfo>();
             HashSet<string> added = new HashSet<string>(ReadLines(wkInfo, ADDED_FILE));
             HashSet<string> removed = new HashSet<string>(ReadLines(wkInfo, DELETED_FILE));
+            HashSet<string> checkedOut = new HashSet<string>(ReadLines(wkInfo, CHECKEDOUT_FILE));
 
             foreach (KeyValuePair<string, RevisionInfo> item in tree)
             {
@@ -113,8 +114,12 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
-                if (!File.ReadAllBytes(localPath).SequenceEqual(repository.GetContent(item.Value.Id)))
-                    result.Add(NewChange(localPath, ChangeTypes.Changed, item.Value));
+                ChangeTypes types = (checkedOut.Contains(item.Key) ? ChangeTypes.CheckedOut : ChangeTypes.None) |
+                    (File.ReadAllBytes(localPath).SequenceEqual(repository.GetContent(item.Value.Id)) ?
+                        ChangeTypes.None : ChangeTypes.Changed);
+
+                if (types != ChangeTypes.None)
+                    result.Add(NewChange(localPath, types, item.Value));
             }
 
             List<string[]> xlinks = GetXlinks(wkInfo);
@@ -246,6 +251,12 @@ namespace Codice.CM.WorkspaceServer
             AddLine(wkInfo, DELETED_FILE, path);
         }
 
+        // A controlled file checked out: a checked-out change (changed or not), until checked in or undone.
+        public static void AddCheckedOut(WorkspaceInfo wkInfo, string path)
+        {
+            AddLine(wkInfo, CHECKEDOUT_FILE, path);
+        }
+
         static void AddLine(WorkspaceInfo wkInfo, string name, string path)
         {
             List<string> lines = ReadLines(wkInfo, name);
@@ -279,6 +290,10 @@ namespace Codice.CM.WorkspaceServer
             List<string> removed = ReadLines(wkInfo, DELETED_FILE);
             removed.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
             File.WriteAllLines(GetMetadataFile(wkInfo, DELETED_FILE), removed);
+
+            List<string> checkedOut = ReadLines(wkInfo, CHECKEDOUT_FILE);
+            checkedOut.RemoveAll(serverPath => paths.Contains(GetLocalPath(wkInfo, serverPath)));
+            File.WriteAllLines(GetMetadataFile(wkInfo, CHECKEDOUT_FILE), checkedOut);
         }
 
         // Candidate sources of a private file: the deleted files, with the share of their lines the file keeps.
@@ -361,5 +376,6 @@ namespace Codice.CM.WorkspaceServer
         const string PARTIAL_FILE = "plastic.partial";
         const string DELETED_FILE = "plastic.deleted";
         const string XLINKS_FILE = "plastic.xlinks";
+        const string CHECKEDOUT_FILE = "plastic.checkedout";
     }
 }

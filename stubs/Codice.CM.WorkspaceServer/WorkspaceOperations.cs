@@ -97,6 +97,15 @@ namespace Codice.CM.WorkspaceServer
             }
         }
 
+        // Undoes the checkouts under the given paths whose content is the loaded one; returns their paths.
+        public static List<string> UndoUnchanged(WorkspaceInfo wkInfo, IList<string> paths)
+        {
+            List<string> result = GetChanges(wkInfo, paths).FindAll(
+                change => change.ChangeTypes == ChangeTypes.CheckedOut).ConvertAll(change => change.Path);
+            WorkspaceContent.RemoveMoves(wkInfo, result);
+            return result;
+        }
+
         public static ShelveData Shelve(WorkspaceInfo wkInfo, IList<string> paths, string comment)
         {
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
@@ -269,7 +278,8 @@ namespace Codice.CM.WorkspaceServer
                     conflict.CmPath = oldServerPath;
                     conflicts.Conflicts.Add(conflict);
 
-                    if (change.ChangeTypes != ChangeTypes.Changed || mine == null || theirs == null)
+                    if ((change.ChangeTypes & ~ChangeTypes.CheckedOut) != ChangeTypes.Changed ||
+                        mine == null || theirs == null)
                         continue;
 
                     Codice.CM.Common.Partial.GluonFileConflict fileConflict =

@@ -164,8 +164,8 @@ namespace Codice.Client.BaseCommands
             return WorkspaceItemOperations.Add(wkInfo, paths, options.Recurse);
         }
 
-        // A checkout takes the server's lock of each file that matches the lock rules (lock.conf); the lock
-        // is held by the workspace's branch and is to be released when it reaches /main.
+        // A checkout records the files as checked out and takes the server's lock of each file that matches the lock
+        // rules (lock.conf); the lock is held by the workspace's branch and is to be released when it reaches /main.
         public WkCheckoutResult CheckOut(WorkspaceInfo wkInfo, string[] paths, bool bRecursive)
         {
             RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
@@ -179,6 +179,7 @@ namespace Codice.Client.BaseCommands
                     throw new CmException("ITEM_NOT_FOUND", new object[] { path });
 
                 string cmPath = "/" + System.IO.Path.GetRelativePath(wkInfo.ClientPath, path).Replace('\\', '/');
+                WorkspaceContent.AddCheckedOut(wkInfo, path);
 
                 if (!LockRules.IsLockable(repSpec.Name, cmPath))
                     continue;
@@ -218,8 +219,7 @@ namespace Codice.Client.BaseCommands
 
         public List<string> UncoUnchanged(WorkspaceInfo wkInfo, List<string> paths, UncoUnchangedModifiers modifiers)
         {
-            // Changes are found on disk, never checked out, so there is no unchanged checkout to undo.
-            return new List<string>();
+            return WorkspaceOperations.UndoUnchanged(wkInfo, paths);
         }
 
         public WorkspaceTreeNode GetWorkspaceTree(WorkspaceInfo wkInfo, string path, bool bRecurse)

@@ -17,7 +17,7 @@ namespace Codice.Client.BaseCommands
 
         public static bool ContainsOther(ChangeTypes types, ChangeTypes wanted)
         {
-            return (types & ~wanted) != 0;
+            return (types & wanted) != 0;
         }
     }
 }

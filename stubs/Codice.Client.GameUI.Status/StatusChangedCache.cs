@@ -1,4 +1,4 @@
-// Stand-in for StatusChangedCache of the client core (Codice.Client.GameUI.Status): the changed items of a workspace; the stand-in workspace keeps no checkouts, so it holds none.
+// Stand-in for StatusChangedCache of the client core (Codice.Client.GameUI.Status): the checked-out items of a workspace; it holds none (the explorer status shows no checkouts).
 using System;
 
 using Codice.CM.Common.Mount;

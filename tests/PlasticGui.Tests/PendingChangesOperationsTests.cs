@@ -105,6 +105,27 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void UndoUnchangedUndoesOnlyTheCheckoutsWithTheLoadedContent()
+        {
+            mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");
+            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("a.txt"), mWk.GetPath("b.txt") });
+            mWk.Write("b.txt", "beta edited");
+            Assert.Equal(new List<string> { "a.txt " + ChangeTypes.CheckedOut,
+                "b.txt " + (ChangeTypes.CheckedOut | ChangeTypes.Changed) }, GetChanges().ConvertAll(mWk.Describe));
+
+            bool succeeded = false;
+            mOperations.UndoUnchanged(GetChanges(), null, () => succeeded = true);
+
+            Assert.True(succeeded);
+            Assert.Equal("b.txt " + (ChangeTypes.CheckedOut | ChangeTypes.Changed),
+                mWk.Describe(Assert.Single(GetChanges())));
+            Assert.Equal("beta edited", mWk.Read("b.txt"));
+
+            mOperations.Checkin(GetChanges(), new List<ChangeInfo>(), "edited", null, null, null);
+            Assert.Empty(GetChanges());
+        }
+
+        [Fact]
         public void ShelveStoresTheChangesAndUndoesThem()
         {
             mWk.CheckinFiles("a.txt=alpha");
