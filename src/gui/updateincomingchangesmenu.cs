@@ -1,3 +1,5 @@
+using IncomingChangesMenuOperations = PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges.IncomingChangesMenuOperations;
+
 namespace PlasticGui.WorkspaceWindow.IncomingChanges
 {
     public static class UpdateIncomingChangesMenu

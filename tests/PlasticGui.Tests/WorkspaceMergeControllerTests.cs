@@ -9,6 +9,7 @@ using Codice.CM.Server;
 using Codice.CM.WorkspaceServer;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.IncomingChanges;
+using IncomingChangesMenuOperations = PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges.IncomingChangesMenuOperations;
 using PlasticGui.WorkspaceWindow.Merge;
 using Xunit;
 
