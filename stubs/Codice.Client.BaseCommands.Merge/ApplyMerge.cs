@@ -3,9 +3,10 @@
 // source or keep the workspace's file when the options say so; one the text merge can't solve is reported and kept);
 // solved directory conflicts take the source's item, keep the workspace's, or write the source's item under the new
 // name. A merge with nothing left is kept as a pending merge link; an incoming-changes merge loads the source
-// changeset instead.
+// changeset instead. It stops between items once the notifier's Cancel is set.
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 
 using Codice.Client.Commands;
@@ -97,6 +98,9 @@ namespace Codice.Client.BaseCommands.Merge
 
             foreach (FileConflict conflict in changes.FileConflicts)
             {
+                if (IsCancelled())
+                    break;
+
                 if (!MergeFile(repository, source, conflict, options.Contributor))
                 {
                     bResult = false;
@@ -118,11 +122,20 @@ namespace Codice.Client.BaseCommands.Merge
                         conflict.NewName, GetContent(repository, source, conflict.SrcDiff.RevInfo));
             }
 
-            return bResult;
+            return bResult && !IsCancelled();
+        }
+
+        bool IsCancelled()
+        {
+            FieldInfo cancel = mNotifier == null ? null : mNotifier.GetType().GetField("Cancel");
+            return cancel != null && (bool)cancel.GetValue(mNotifier);
         }
 
         void TakeSource(RepositoryData repository, MergeSource source, Difference srcDiff)
         {
+            if (IsCancelled())
+                return;
+
             mProgress.SetCurrentFile(srcDiff.Path);
 
             if (mNotifier != null)

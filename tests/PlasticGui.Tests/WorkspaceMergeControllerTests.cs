@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 using Codice.Client.BaseCommands.Merge;
@@ -246,6 +247,38 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AMergeCancelledAtItsFirstFileKeepsThatFileAndAppliesNoMore()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=alpha");
+            BranchInfo task = CheckinOnBranch(baseCset, "/b.txt=bee", "/c.txt=sea", "/d.txt=dee");
+            RecordingMergeView view = new RecordingMergeView();
+            CancellingNotifier notifier = new CancellingNotifier();
+            CallRecorder progress;
+            MergeController controller = new MergeController(
+                mWk.Info, mWk.RepSpec, task, null, EnumMergeType.ChangesetMerge, false, notifier);
+            MergeViewLogic logic = new MergeViewLogic(mWk.Info, mWk.RepSpec, EnumMergeType.ChangesetMerge, false,
+                controller, null, notifier, ShowIncomingChangesFrom.NotificationBar,
+                new MergeViewCheckedStateManager(), null, null, null, null, view, null,
+                CallRecorder.Create<IProgressControls>(out progress), null, null);
+            logic.Refresh();
+            notifier.Logic = logic;
+
+            logic.ProcessMerges(Fake<IWorkspaceWindow>.Create(), Fake<IViewSwitcher>.Create(), new RecordingGuiMessage(),
+                null, view.Tree.GetCheckedPaths(), MergeContributorType.Both, null, false, null, null, null);
+
+            string first = Assert.Single(notifier.Reported);
+            Assert.Equal(1, new[] { "b.txt", "c.txt", "d.txt" }.Count(
+                file => System.IO.File.Exists(mWk.GetPath(file))));
+            Assert.True(System.IO.File.Exists(mWk.GetPath(first.TrimStart('/'))));
+            Assert.False(view.HasMergeFinished);
+            Assert.Empty(mWk.Api.GetPendingMergeLinks(mWk.Info));
+            Assert.Contains(PlasticLocalization.GetString(PlasticLocalization.Name.CancelingMerge),
+                progress.CallsTo("ShowProgress").ConvertAll(args => (string)args[0]));
+            Assert.Equal("HideProgress", progress.Calls[progress.Calls.Count - 1].Key);
+            Assert.False(notifier.Cancel);
+        }
+
+        [Fact]
         public void EachDirectoryConflictKindTellsItsWaysToBeSolved()
         {
             long baseCset = mWk.CheckinFiles("c.txt=see", "d.txt=dee", "m.txt=em", "v.txt=vee");
@@ -372,6 +405,22 @@ namespace PlasticGui.Tests
 
             return mRepository.Checkin(mRepository.GetBranch(branch.Name), "task", Environment.UserName,
                 mRepository.GetTree(mRepository.GetBranch(branch.Name).Changeset).GetRevisionsByPath(), contents);
+        }
+
+        class CancellingNotifier : PlasticNotifier, Codice.Client.Interfaces.IProgressNotifier
+        {
+            internal MergeViewLogic Logic;
+            internal readonly List<string> Reported = new List<string>();
+
+            void Codice.Client.Interfaces.IProgressNotifier.SetProgressElement(
+                Codice.Client.Interfaces.ProgressEventArgs progress)
+            {
+                if (Logic == null)
+                    return;
+
+                Reported.Add(progress.Message);
+                Logic.Cancel();
+            }
         }
 
         class RecordingMergeView : IMergeView
