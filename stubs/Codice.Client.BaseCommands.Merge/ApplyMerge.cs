@@ -3,10 +3,9 @@
 // source or keep the workspace's file when the options say so; one the text merge can't solve is reported and kept);
 // solved directory conflicts take the source's item, keep the workspace's, or write the source's item under the new
 // name. A merge with nothing left is kept as a pending merge link; an incoming-changes merge loads the source
-// changeset instead. It stops between items once the notifier's Cancel is set.
+// changeset instead. It stops between items once the notifier has answered a progress report with Cancel.
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text;
 
 using Codice.Client.Commands;
@@ -127,8 +126,7 @@ namespace Codice.Client.BaseCommands.Merge
 
         bool IsCancelled()
         {
-            FieldInfo cancel = mNotifier == null ? null : mNotifier.GetType().GetField("Cancel");
-            return cancel != null && (bool)cancel.GetValue(mNotifier);
+            return mbCancelled;
         }
 
         void TakeSource(RepositoryData repository, MergeSource source, Difference srcDiff)
@@ -139,7 +137,11 @@ namespace Codice.Client.BaseCommands.Merge
             mProgress.SetCurrentFile(srcDiff.Path);
 
             if (mNotifier != null)
-                mNotifier.SetProgressElement(new ProgressEventArgs(srcDiff.Path));
+            {
+                ProgressEventArgs progress = new ProgressEventArgs(srcDiff.Path);
+                mNotifier.SetProgressElement(progress);
+                mbCancelled = progress.Cancel;
+            }
 
             if (srcDiff.Base != null)
                 File.Delete(GetLocalPath(FindLoadedPath(srcDiff.ItemId) ?? srcDiff.Path));
@@ -209,5 +211,6 @@ namespace Codice.Client.BaseCommands.Merge
         readonly UpdateProgress mProgress = new UpdateProgress();
         readonly WorkspaceInfo mWkInfo;
         readonly IProgressNotifier mNotifier;
+        bool mbCancelled;
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for ProgressEventArgs of the client core (Codice.Client.Interfaces): a progress message.
+// Stand-in for ProgressEventArgs of the client core (Codice.Client.Interfaces): a progress message, and the
+// receiver's answer whether the operation is to be cancelled.
 namespace Codice.Client.Interfaces
 {
     public class ProgressEventArgs
@@ -9,5 +10,7 @@ namespace Codice.Client.Interfaces
         }
 
         public readonly string Message;
+
+        public bool Cancel;
     }
 }

@@ -407,19 +407,20 @@ namespace PlasticGui.Tests
                 mRepository.GetTree(mRepository.GetBranch(branch.Name).Changeset).GetRevisionsByPath(), contents);
         }
 
-        class CancellingNotifier : PlasticNotifier, Codice.Client.Interfaces.IProgressNotifier
+        class CancellingNotifier : PlasticNotifier
         {
             internal MergeViewLogic Logic;
             internal readonly List<string> Reported = new List<string>();
 
-            void Codice.Client.Interfaces.IProgressNotifier.SetProgressElement(
-                Codice.Client.Interfaces.ProgressEventArgs progress)
+            public override void SetProgressElement(Codice.Client.Interfaces.ProgressEventArgs progress)
             {
-                if (Logic == null)
-                    return;
+                if (Logic != null)
+                {
+                    Reported.Add(progress.Message);
+                    Logic.Cancel();
+                }
 
-                Reported.Add(progress.Message);
-                Logic.Cancel();
+                base.SetProgressElement(progress);
             }
         }
 

@@ -8,9 +8,10 @@ namespace PlasticGui.WorkspaceWindow
 
         public bool Cancel;
 
-        void IProgressNotifier.SetProgressElement(ProgressEventArgs progress)
+        public virtual void SetProgressElement(ProgressEventArgs progress)
         {
             mLog = progress.Message;
+            progress.Cancel = Cancel;
         }
 
         volatile string mLog = string.Empty;
