@@ -5,12 +5,9 @@ namespace Codice.CM.Common.Merge
     {
         OK,
         NONE,
-        NO,
-        CHANGES,
         UPTODATE,
         ALREADYMERGED,
         CANTCALCULATEANCESTOR,
-        INVALID,
         InvalidDestinationBranch,
         NoBaseLayout,
         NO_CHANGES_INVOLVED,

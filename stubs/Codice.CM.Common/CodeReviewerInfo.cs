@@ -6,7 +6,5 @@ namespace Codice.CM.Common
         public SEID Reviewer;
 
         public CodeReviewStatus Status;
-
-        public bool IsGroup;
     }
 }

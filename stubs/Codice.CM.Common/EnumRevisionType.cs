@@ -6,7 +6,6 @@ namespace Codice.CM.Common
         Binary,
         Directory,
         ENU_RT_Dir,
-        EnumRevisionType_Directory,
         Image,
         TYPE_ITEM,
         Text,

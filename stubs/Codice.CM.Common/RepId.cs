@@ -12,11 +12,6 @@ namespace Codice.CM.Common
             Id = id;
         }
 
-        public static RepId Get(int id)
-        {
-            return new RepId(id);
-        }
-
         public override bool Equals(object obj)
         {
             RepId other = obj as RepId;

@@ -715,14 +715,6 @@ namespace Codice.CM.Server
             }
         }
 
-        public void DeleteShelve(long shelveChangesetId)
-        {
-            lock (mLock)
-            {
-                mShelves.Remove(GetShelve(shelveChangesetId));
-            }
-        }
-
         public List<ShelveData> GetShelves()
         {
             lock (mLock)

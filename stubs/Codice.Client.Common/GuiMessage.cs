@@ -44,11 +44,6 @@ namespace Codice.Client.Common
             mGuiMessage = guiMessage;
         }
 
-        public static void ShowMessage(string title, string message, GuiMessageType messageType)
-        {
-            mGuiMessage.ShowMessage(title, message, messageType);
-        }
-
         public static void ShowError(string message)
         {
             mGuiMessage.ShowError(message);

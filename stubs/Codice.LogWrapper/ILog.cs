@@ -12,7 +12,6 @@ namespace Codice.LogWrapper
         void Warn(object message);
         void WarnFormat(string format, params object[] args);
         void Error(object message);
-        void Error(object message, System.Exception exception);
         void ErrorFormat(string format, params object[] args);
     }
 }

@@ -10,11 +10,6 @@ namespace Codice.LogWrapper
             return new Log4NetLog(log4net.LogManager.GetLogger(typeof(LogManager).Assembly, name));
         }
 
-        public static ILog GetLogger(Type type)
-        {
-            return GetLogger(type.FullName);
-        }
-
         class Log4NetLog : ILog
         {
             internal Log4NetLog(log4net.ILog log) { mLog = log; }
@@ -28,7 +23,6 @@ namespace Codice.LogWrapper
             public void Warn(object message) { mLog.Warn(message); }
             public void WarnFormat(string format, params object[] args) { mLog.WarnFormat(format, args); }
             public void Error(object message) { mLog.Error(message); }
-            public void Error(object message, Exception exception) { mLog.Error(message, exception); }
             public void ErrorFormat(string format, params object[] args) { mLog.ErrorFormat(format, args); }
 
             readonly log4net.ILog mLog;
