@@ -8,17 +8,6 @@ namespace PlasticGui
     {
         public static void CreateaSyncView(
             string syncViewName,
-            string sourceRepSpec,
-            string targetRepSpec)
-        {
-            CreateaSyncView(
-                syncViewName,
-                RepositorySpec.Parse(sourceRepSpec),
-                RepositorySpec.Parse(targetRepSpec));
-        }
-
-        public static void CreateaSyncView(
-            string syncViewName,
             RepositorySpec source,
             RepositorySpec target)
         {

@@ -18,8 +18,6 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             Moved
         }
 
-        public Type CategoryType { get { return mType; } }
-
         public PendingChangeCategory(Type type)
         {
             mType = type;

@@ -61,18 +61,6 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             }
         }
 
-        public void Filter(Filter filter, List<string> columnNames)
-        {
-            foreach (IPendingChangesNode node in mNodes)
-                node.ApplyFilter(filter, columnNames);
-        }
-
-        public void Sort(IComparer<PendingChangeInfo> comparer)
-        {
-            foreach (IPendingChangesNode node in mNodes)
-                node.SortChildren(comparer);
-        }
-
         static List<IPendingChangesNode> BuildNodes(
             string wkPath,
             List<ChangeInfo> changes,

@@ -4,7 +4,6 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
 {
     public interface IUpdateProgress
     {
-        bool IsCanceled { get; }
         void ShowNoCancelableProgress();
         void ShowCancelableProgress();
         void RefreshProgress(UpdateProgress progress, UpdateProgressData updateProgressData);
