@@ -54,8 +54,6 @@ using PlasticGui.WorkspaceWindow.BranchExplorer.Filters;
 using Codice.CM.WorkspaceServer;
 using Codice.CM.WorkspaceServer.Tree.GameUI;
 
-using ApplyWorkspaceLocalChanges = Codice.Client.Commands.ApplyWorkspaceLocalChanges;
-
 namespace PlasticGui
 {
     public partial class PlasticAPI : IPlasticAPI

@@ -19,6 +19,16 @@ namespace Codice.Client.BaseCommands.Merge
             public List<ChangeInfo> AppliedChanges = new List<ChangeInfo>();
         }
 
+        // The local changes stay on disk in a workspace of the stand-in: a checkin or a shelve reads them there.
+        public static void ApplyForCheckin(WorkspaceInfo wkInfo, MovedMatchingOptions matchingOptions)
+        {
+        }
+
+        public static LocalChangesApplierResult ApplyForShelve(WorkspaceInfo wkInfo, MovedMatchingOptions matchingOptions)
+        {
+            return new LocalChangesApplierResult();
+        }
+
         public static ResultForFindMerge ApplyInMemoryForFindMerge(WorkspaceInfo wkInfo, MovedMatchingOptions options)
         {
             ResultForFindMerge result = new ResultForFindMerge();
