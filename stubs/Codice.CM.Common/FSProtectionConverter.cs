@@ -7,7 +7,12 @@ namespace Codice.CM.Common
     {
         public static string GetUnixPermissionsString(int fsProtection)
         {
-            throw new NotSupportedException("GetUnixPermissionsString is not stood in");
+            // The unix mode bits, as "rwxr-xr-x".
+            const string LETTERS = "rwxrwxrwx";
+            char[] result = new char[9];
+            for (int i = 0; i < 9; i++)
+                result[i] = (fsProtection & (1 << (8 - i))) != 0 ? LETTERS[i] : '-';
+            return new string(result);
         }
     }
 }

@@ -7,7 +7,8 @@ namespace Codice.CM.SEIDInfo
     {
         public string GetLocalUserID()
         {
-            throw new NotSupportedException("GetLocalUserID is not stood in");
+            // The user of the process, as the machine knows it.
+            return Environment.UserDomainName + "\\" + Environment.UserName;
         }
     }
 }

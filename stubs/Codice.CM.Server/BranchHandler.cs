@@ -64,7 +64,15 @@ namespace Codice.CM.Server
 
         public void UpdateBranchHead(RepId id, long branchId, long changesetId)
         {
-            throw new NotSupportedException("UpdateBranchHead is not stood in");
+            // The head moves to another changeset of the branch.
+            RepositoryData repository = GetRepository(id);
+            BranchInfo branch = repository.GetBranch(branchId);
+
+            if (repository.GetChangeset(changesetId).BranchId != branchId)
+                throw new InvalidOperationException(string.Format(
+                    "The changeset {0} is not on the branch '{1}'.", changesetId, branch.Name));
+
+            branch.Changeset = changesetId;
         }
     }
 }

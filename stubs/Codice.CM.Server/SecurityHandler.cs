@@ -68,7 +68,9 @@ namespace Codice.CM.Server
 
         public SecurityMember[] GetGroupMembers(string groupName, bool solveGroupMembersRecursively)
         {
-            throw new NotSupportedException("GetGroupMembers is not stood in");
+            // The store keeps no groups.
+            throw new InvalidOperationException(string.Format(
+                "The group '{0}' does not exist on '{1}'.", groupName, mServer));
         }
 
         // A secured path inherits the ACL of its repository server; the calculated permissions of a user

@@ -9,7 +9,12 @@ namespace Codice.CM.WorkspaceServer
     {
         public static bool HasWorkspaceMergeChanges(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("HasWorkspaceMergeChanges is not stood in");
+            // A merge in progress whose changes are in the workspace (not checked in nor undone yet).
+            return Codice.CM.WorkspaceServer.DataStore.Merge.PendingMergeLinks.Get(wkInfo).Count > 0 &&
+                WorkspaceContent.GetChanges(wkInfo, Codice.Client.Commands.WorkspaceStatusOptions.FindChanged |
+                    Codice.Client.Commands.WorkspaceStatusOptions.FindLocallyDeleted |
+                    Codice.Client.Commands.WorkspaceStatusOptions.FindPrivates).Exists(
+                        change => change.ChangeTypes != ChangeTypes.Private);
         }
     }
 }

@@ -9,7 +9,9 @@ namespace Codice.CM.WorkspaceServer
     {
         public static void UpgradeIfNeeded(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("UpgradeIfNeeded is not stood in");
+            // The in-process cloud keeps each organization under one name, so the repository a workspace names
+            // never changes; a folder that is no workspace is refused.
+            WorkspaceStore.GetRepositorySpec(wkInfo);
         }
     }
 }

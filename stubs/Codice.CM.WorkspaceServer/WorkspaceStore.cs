@@ -48,6 +48,32 @@ namespace Codice.CM.WorkspaceServer
             }
         }
 
+        // A workspace folder (with its .plastic metadata) that is not in the list is listed again.
+        public static WorkspaceInfo AddExisting(string path)
+        {
+            lock (mLock)
+            {
+                string fullPath = Path.GetFullPath(path);
+                string file = Path.Combine(fullPath, METADATA_FOLDER, WORKSPACE_FILE);
+
+                if (!File.Exists(file))
+                    throw new InvalidOperationException(string.Format("'{0}' is not a workspace.", fullPath));
+
+                string[] fields = File.ReadAllLines(file);
+                WorkspaceInfo result = FindFromId(new Guid(fields[1]));
+                if (result != null)
+                    return result;
+
+                result = new WorkspaceInfo(fields[0], fullPath);
+                result.Id = new Guid(fields[1]);
+
+                List<string> lines = ReadListFile();
+                lines.Add(string.Join(SEPARATOR, result.Name, result.ClientPath, result.Id.ToString()));
+                File.WriteAllLines(GetListFile(), lines);
+                return result;
+            }
+        }
+
         public static WorkspaceInfo Rename(WorkspaceInfo wkInfo, string newName)
         {
             lock (mLock)

@@ -58,7 +58,11 @@ namespace Codice.CM.WorkspaceServer
 
         public WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetWorkspaceXlinks is not stood in");
+            // One entry per xlink added or edited in the workspace.
+            WorkspaceXlinks result = new WorkspaceXlinks();
+            foreach (string[] xlink in WorkspaceContent.GetXlinks(wkInfo))
+                result.GetXLinksList().Add(new WorkspaceXlink());
+            return result;
         }
 
         public WorkspaceTreeNode WkGetWorkspaceTreeNode(WorkspaceInfo wkInfo, string path)
@@ -103,7 +107,18 @@ namespace Codice.CM.WorkspaceServer
 
         public TreeChangedNode GetChangedNodeForPath(WorkspaceInfo wkInfo, string path)
         {
-            throw new NotSupportedException("GetChangedNodeForPath is not stood in");
+            // The changed paths at or under the path; none there gives no node.
+            string serverPath = WorkspaceContent.GetServerPath(wkInfo, path);
+            string prefix = serverPath == "/" ? "/" : serverPath + "/";
+
+            TreeChangedNode result = new TreeChangedNode();
+            foreach (string changed in WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo).ChangedPaths)
+            {
+                if (changed == serverPath || changed.StartsWith(prefix, StringComparison.Ordinal))
+                    result.ChangedPaths.Add(changed);
+            }
+
+            return result.ChangedPaths.Count == 0 ? null : result;
         }
 
         public WorkspaceTreeNode GetWorkspaceContentForItem(WorkspaceInfo wkInfo, MountPointWithPath mountPoint, long itemId)

@@ -15,12 +15,17 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
             {
                 public class Readonly
                 {
+                    public Readonly(IEnumerable<Guid> guids)
+                    {
+                        mGuids = new HashSet<Guid>(guids);
+                    }
+
                     public bool Contains(Guid guid)
                     {
                         return mGuids.Contains(guid);
                     }
 
-                    readonly HashSet<Guid> mGuids = new HashSet<Guid>();
+                    readonly HashSet<Guid> mGuids;
                 }
             }
         }
@@ -33,7 +38,46 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
                 Indexed<BrExBranch> indexedBranches,
                 ReadOnlyCollection<BrExLink> links)
             {
-                throw new NotSupportedException("related-branch filtering of the branch explorer is not stood in");
+                // The filtered branches, with their child branches (and theirs, for descendants); excluding
+                // drops the branches whose head was merged into another branch (integrated).
+                Dictionary<long, Guid> branchOfChangeset = new Dictionary<long, Guid>();
+                foreach (BrExBranch branch in branches)
+                    foreach (BrExChangeset changeset in branch.Changesets)
+                        branchOfChangeset[changeset.Id] = branch.Guid;
+
+                HashSet<Guid> result = new HashSet<Guid>();
+                foreach (BrExLayoutFilter filter in filters)
+                {
+                    result.UnionWith(filter.BranchGuids);
+
+                    HashSet<Guid> parents = new HashSet<Guid>(filter.BranchGuids);
+                    while ((filter.Flags & (RelatedBranchFlags.ChildrenOnly | RelatedBranchFlags.Descendants)) != 0 &&
+                        parents.Count > 0)
+                    {
+                        HashSet<Guid> children = new HashSet<Guid>();
+                        foreach (BrExBranch branch in branches)
+                        {
+                            Guid parent;
+                            if (branchOfChangeset.TryGetValue(branch.BaseChangeset, out parent) &&
+                                parents.Contains(parent) && result.Add(branch.Guid))
+                                children.Add(branch.Guid);
+                        }
+                        parents = (filter.Flags & RelatedBranchFlags.Descendants) != 0 ? children : new HashSet<Guid>();
+                    }
+
+                    if ((filter.Flags & RelatedBranchFlags.ExcludeChildrenAndDescendants) == 0)
+                        continue;
+
+                    foreach (BrExLink link in links)
+                    {
+                        Guid source;
+                        if (branchOfChangeset.TryGetValue(link.SourceChangeset.Id, out source) &&
+                            indexedBranches.Items[source].Changesets[indexedBranches.Items[source].Changesets.Count - 1] == link.SourceChangeset)
+                            result.Remove(source);
+                    }
+                }
+
+                return new BrExFilter.GuidSet.Readonly(result);
             }
         }
     }

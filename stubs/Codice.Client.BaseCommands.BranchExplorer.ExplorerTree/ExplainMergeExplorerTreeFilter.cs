@@ -33,7 +33,13 @@ namespace Codice.Client.BaseCommands.BranchExplorer.ExplorerTree
 
         public void ApplyFilter()
         {
-            throw new NotSupportedException("ApplyFilter is not stood in");
+            // Only the changesets the merge involves stay relevant: source, destination, interval and bases.
+            foreach (BrExChangeset changeset in BrExTree.GetChangesetsSortedByDate())
+            {
+                changeset.IsRelevant = changeset.Guid == SrcCsetGuid || changeset.Guid == DstCsetGuid ||
+                    (IntervalCsetGuid != Guid.Empty && changeset.Guid == IntervalCsetGuid) ||
+                    (BaseCsetsGuids != null && BaseCsetsGuids.Contains(changeset.Guid));
+            }
         }
     }
 }

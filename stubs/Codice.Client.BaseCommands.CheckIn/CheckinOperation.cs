@@ -14,7 +14,11 @@ namespace Codice.Client.BaseCommands.CheckIn
     {
         public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool bKeepCheckouts, bool bProcessAllMerges, out string resultComment, out List<ItemError> errors)
         {
-            throw new NotSupportedException("Checkin is not stood in");
+            // The Gluon check-in (or shelve) of the changes under the given paths.
+            string issueTrackerMessage = null;
+            resultComment = comment;
+            errors = new List<ItemError>();
+            return Checkin(toArray, comment, null, null, null, ref issueTrackerMessage);
         }
 
         public CheckinOperation(WorkspaceInfo wkInfo, CheckinProgress progress, bool bKeepLock, bool bShelve)

@@ -10,12 +10,21 @@ namespace Codice.Client.BaseCommands.IssueTracker
     {
         public static IssueTrackerConfiguration LoadAllReposConfig(IGlobalConfig globalConfig, string serverName, string issueTrackerName, bool bUseCache)
         {
-            throw new NotSupportedException("LoadAllReposConfig is not stood in");
+            return LoadFrom(globalConfig, RepositorySpec.BuildFromNameAndResolvedServer(string.Empty, serverName), issueTrackerName);
         }
 
         public static IssueTrackerConfiguration LoadConfig(IGlobalConfig globalConfig, RepositorySpec repSpec, string issueTrackerName, bool bUseCache)
         {
-            throw new NotSupportedException("LoadConfig is not stood in");
+            return LoadFrom(globalConfig, repSpec, issueTrackerName);
+        }
+
+        // An issue tracker is set up for a repository (or, with no repository name, for all the repositories of a
+        // server) by its issuetrackers/<name>.conf file of the global configuration; none there, none set up.
+        static IssueTrackerConfiguration LoadFrom(IGlobalConfig globalConfig, RepositorySpec repSpec, string issueTrackerName)
+        {
+            string file = globalConfig.GetGlobalConfigFileNameForRepository(
+                repSpec, "issuetrackers", issueTrackerName + ".conf", false);
+            return System.IO.File.Exists(file) ? new IssueTrackerConfiguration() : null;
         }
     }
 }

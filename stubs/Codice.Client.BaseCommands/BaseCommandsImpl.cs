@@ -43,7 +43,7 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo AddExistingWorkspace(string path)
         {
-            throw new NotSupportedException("AddExistingWorkspace is not stood in");
+            return WorkspaceStore.AddExisting(path);
         }
 
         public RepositoryInfo[] GetRepositoryList(string resolvedServer, RepositoryType repositoryType)
@@ -53,7 +53,10 @@ namespace Codice.Client.BaseCommands
 
         public List<RepositoryInfo> GetAllRepositories(bool bFilterDeleted)
         {
-            throw new NotSupportedException("GetAllRepositories is not stood in");
+            // The repositories of the client.conf server.
+            return new List<RepositoryInfo>(Array.FindAll(
+                RepositoryServer.Get().GetRepositoryList(ClientConfig.Get().GetDefaultServer()),
+                repInfo => !bFilterDeleted || !RepositoryInfo.IsDeleted(repInfo)));
         }
 
         public bool CheckRepositoryExists(string repServer, string repName)
@@ -97,7 +100,10 @@ namespace Codice.Client.BaseCommands
 
         public WorkspaceInfo MkTemporaryWorkspace(RepositorySpec repSpec)
         {
-            throw new NotSupportedException("MkTemporaryWorkspace is not stood in");
+            string name = "tmp-" + Guid.NewGuid().ToString("N");
+            RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            return WorkspaceStore.Create(
+                Path.Combine(Path.GetTempPath(), name), name, repSpec, RepositoryData.MAIN_BRANCH);
         }
 
         public WorkspaceInfo RenameWorkspace(WorkspaceInfo wkInfo, string newName)
@@ -284,7 +290,7 @@ namespace Codice.Client.BaseCommands
                     System.IO.Path.GetFullPath(wkInfo.ClientPath) + System.IO.Path.DirectorySeparatorChar))
                 return null;
 
-            throw new NotSupportedException("GetWorkspaceTreeNodeFromPath is not stood in");
+            return GetWorkspaceTree(wkInfo, path, false);
         }
 
         public IList<RevisionMerge> GetRevisionMerges(string serverName, RepId repId, long objId, ObjectType type, MergeChangeType changeType)
@@ -741,7 +747,8 @@ namespace Codice.Client.BaseCommands
 
         public void GetRevisionDatasToFiles(RepositorySpec[] repSpecs, RevisionInfo[] revInfos, string[] tmpFiles)
         {
-            throw new NotSupportedException("GetRevisionDatasToFiles is not stood in");
+            for (int i = 0; i < revInfos.Length; i++)
+                GetRevisionDataToFile(repSpecs[i], revInfos[i], tmpFiles[i]);
         }
 
         public DiffInfo GetAddedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
@@ -788,12 +795,24 @@ namespace Codice.Client.BaseCommands
 
         public TreeContent GetSelectorContent(string selectorText, string path, bool bRecurse)
         {
-            throw new NotSupportedException("GetSelectorContent is not stood in");
+            // A "repository ... smartbranch "name"" selector: the head of that branch.
+            string[] quoted = selectorText.Split('"');
+            RepositorySpec repSpec = RepositorySpec.Parse(quoted[1]);
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            return GetSelectorContent(repository.Info, repository.GetBranch(quoted[5]).Changeset, path, bRecurse);
         }
 
         public OutOfDateItems PartialCalulateOutOfDateItems(WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("PartialCalulateOutOfDateItems is not stood in");
+            return Codice.Client.GameUI.Update.OutOfDateCalculator.CalculateOutOfDateItems(
+                wkInfo.ClientPath, WorkspaceStore.GetRepositorySpec(wkInfo),
+                Codice.Client.GameUI.Trees.LocalTreeLoader.GetLocalTree(wkInfo),
+                Codice.Client.GameUI.Trees.TreeLoader.GetHeadTree(wkInfo).Tree,
+                WorkspaceTreeLoader.UnsafeGetInternalChangedTree(wkInfo),
+                PartialUpdateCmdImpl.CalculateFullyCheckedDirsBasedOnWkMode(wkInfo),
+                new List<ErrorMessage>(), new Codice.Client.GameUI.Update.OutOfDateCalculator.InvolvedChangedItems(),
+                Codice.Client.GameUI.Update.OutOfDateCalculator.Options.None,
+                PathHelper.GetPathComparison(), PathHelper.GetPathSorter());
         }
 
         public RepositoryServerInfo GetRepositoryServerInfo(string server)
@@ -831,12 +850,22 @@ namespace Codice.Client.BaseCommands
 
         public CheckinTree PartialCheckin(WorkspaceInfo wkInfo, List<string> paths, string comment)
         {
-            throw new NotSupportedException("PartialCheckin is not stood in");
+            string issueTrackerMessage = null;
+            return new Codice.Client.BaseCommands.CheckIn.CheckinOperation(
+                wkInfo, new Codice.Client.GameUI.Checkin.CheckinProgress(), false, false).Checkin(
+                    paths.ToArray(), comment, null, null, null, ref issueTrackerMessage);
         }
 
         public CheckinResult CheckIn(WorkspaceInfo wkInfo, CheckinParams checkinParams)
         {
-            throw new NotSupportedException("CheckIn is not stood in");
+            // Nothing to check in makes no changeset.
+            CheckinResult result = new Codice.Client.BaseCommands.CheckIn.CheckinOperation().Run(wkInfo, checkinParams);
+            if (result != null)
+                return result;
+
+            result = new CheckinResult();
+            result.LastCreatedChangesetId = -1;
+            return result;
         }
 
         public DiffInfo GetDeletedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)

@@ -34,7 +34,12 @@ namespace Codice.Client.BaseCommands
             WorkspaceInfo wkInfo, List<string> basePaths, WorkspaceStatusOptions options,
             MovedMatchingOptions matchingOptions, RecursionDepth depth)
         {
-            throw new NotSupportedException("GetChanges is not stood in");
+            // The changes of the workspace under the given paths (a move also by its old path).
+            WorkspaceStatusResult result = GetChanges(wkInfo, options, matchingOptions);
+            result.Changes = result.Changes.FindAll(change => basePaths.Exists(basePath =>
+                Codice.Client.Common.PathHelper.IsContainedOn(change.Path, basePath) ||
+                (change.OldPath != null && Codice.Client.Common.PathHelper.IsContainedOn(change.OldPath, basePath))));
+            return result;
         }
     }
 }

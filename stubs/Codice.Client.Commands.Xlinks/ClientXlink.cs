@@ -9,7 +9,7 @@ namespace Codice.Client.Commands.Xlinks
     {
         public static bool IsClientXlink(Xlink xlink)
         {
-            throw new NotSupportedException("IsClientXlink is not stood in");
+            return xlink is ClientXlink;
         }
 
         public bool IsUnresolved;

@@ -17,7 +17,8 @@ namespace Codice.Client.Commands
 
         public bool IsEditable()
         {
-            throw new NotSupportedException("IsEditable is not stood in");
+            // The right side is a workspace file.
+            return Right != null && Right.bLocal;
         }
     }
 }

@@ -7,7 +7,8 @@ namespace Codice.Client.Common.Connection
     {
         public static bool IsNotSupportedMethodError(Exception ex)
         {
-            throw new NotSupportedException("IsNotSupportedMethodError is not stood in");
+            // The in-process server answers a method it lacks with NotSupportedException.
+            return ex is NotSupportedException;
         }
     }
 }

@@ -9,7 +9,9 @@ namespace Codice.Client.Common
     {
         public static BranchInfo GetChangesetBranchInfo(RepositoryInfo repInfo, long changesetId)
         {
-            throw new NotSupportedException("GetChangesetBranchInfo is not stood in");
+            Codice.CM.Server.RepositoryData repository =
+                Codice.CM.Server.RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id);
+            return repository.GetBranch(repository.GetChangeset(changesetId).BranchId);
         }
     }
 }

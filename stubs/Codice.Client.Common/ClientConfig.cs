@@ -1,6 +1,6 @@
 // Stand-in for ClientConfig of the client core (Codice.Client.Common): the client settings of client.conf
 // (WorkspaceServer=, default localhost:8087; WorkingMode=, SecurityConfig=, CacheServer=, Language=,
-// CurrentWorkspace=). The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
+// CurrentWorkspace=, SetFilesAsReadOnly=, DumpStackTrace=). The diff and merge tools are its DiffTools= and MergeTools= lines (JSON arrays).
 using System;
 using System.IO;
 
@@ -26,6 +26,7 @@ namespace Codice.Client.Common
             result.Language = ConfigurationManager.GetEntry(CLIENT_CONF, "Language");
             result.CurrentWorkspace = ConfigurationManager.GetEntry(CLIENT_CONF, "CurrentWorkspace");
             result.PendingChangesOnSwitchAction = ConfigurationManager.GetEntry(CLIENT_CONF, "PendingChangesOnSwitchAction");
+            result.SetFilesAsReadOnly = ConfigurationManager.GetEntry(CLIENT_CONF, "SetFilesAsReadOnly");
             ToolsEntries.Read(result);
             return result;
         }
@@ -59,12 +60,12 @@ namespace Codice.Client.Common
 
         public bool DumpStackTrace()
         {
-            throw new NotSupportedException("DumpStackTrace is not stood in");
+            return "true".Equals(ConfigurationManager.GetEntry(CLIENT_CONF, "DumpStackTrace"), StringComparison.OrdinalIgnoreCase);
         }
 
         public bool SetFilesAsReadOnly()
         {
-            throw new NotSupportedException("SetFilesAsReadOnly is not stood in");
+            return "true".Equals(GetClientConfigData().SetFilesAsReadOnly, StringComparison.OrdinalIgnoreCase);
         }
 
         public void Save(ClientConfigData config)
@@ -76,6 +77,7 @@ namespace Codice.Client.Common
             ConfigurationManager.SetEntry(CLIENT_CONF, "Language", config.Language);
             ConfigurationManager.SetEntry(CLIENT_CONF, "CurrentWorkspace", config.CurrentWorkspace);
             ConfigurationManager.SetEntry(CLIENT_CONF, "PendingChangesOnSwitchAction", config.PendingChangesOnSwitchAction);
+            ConfigurationManager.SetEntry(CLIENT_CONF, "SetFilesAsReadOnly", config.SetFilesAsReadOnly);
             ConfigurationManager.Save(CLIENT_CONF);
 
             ToolsEntries.Write(config);

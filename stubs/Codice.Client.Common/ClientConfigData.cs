@@ -33,7 +33,7 @@ namespace Codice.Client.Common
 
         public void SetKeepFilesAsReadOnly(bool value)
         {
-            throw new NotSupportedException("SetKeepFilesAsReadOnly is not stood in");
+            SetFilesAsReadOnly = value ? "true" : "false";
         }
 
         public string WorkspaceServer;
@@ -43,6 +43,7 @@ namespace Codice.Client.Common
         public string Language;
         public string CurrentWorkspace;
         public string PendingChangesOnSwitchAction;
+        public string SetFilesAsReadOnly;
 
         public void SetPendingChangesOnSwitchAction(UserAction action)
         {

@@ -89,7 +89,7 @@ namespace Codice.Client.Common
 
         public ICacheHandler GetCacheHandler(string proxy, string server)
         {
-            throw new NotSupportedException("GetCacheHandler is not stood in");
+            return new Codice.CM.Server.CacheHandler();
         }
 
         public IAttributeHandler GetAttributeHandler(string server)

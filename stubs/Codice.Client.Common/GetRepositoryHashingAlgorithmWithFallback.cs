@@ -11,7 +11,8 @@ namespace Codice.Client.Common
     {
         public static HashAlgorithmType Get(IRepositoryHandler repositoryHandler, RepId repId)
         {
-            throw new NotSupportedException("Get is not stood in");
+            // The in-process server hashes as the client is set up: SHA-256 when FIPS-compliant, MD5 otherwise.
+            return ClientConfig.IsFIPSCompliant() ? HashAlgorithmType.Sha256 : HashAlgorithmType.Md5;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Codice.Client.Common
 
         public static IIssueTrackerExtension GetIssueTracker(IGlobalConfig globalConfig, WorkspaceInfo wkInfo)
         {
-            throw new NotSupportedException("GetIssueTracker is not stood in");
+            return GetIssueTracker(globalConfig, Codice.CM.WorkspaceServer.WorkspaceStore.GetRepositorySpec(wkInfo));
         }
     }
 }

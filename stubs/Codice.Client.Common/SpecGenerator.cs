@@ -19,6 +19,10 @@ namespace Codice.Client.Common
         {
             const string REVID = "revid:";
             revSpec = revSpec.Replace("rev:revid:", REVID).Replace("@rep:", "@");
+
+            if (revSpec.StartsWith("rev:itemid:"))
+                return GenItemAtChangesetSpec(revSpec, unityOrgResolver);
+
             int repSeparator = revSpec.IndexOf('@');
             if (!revSpec.StartsWith(REVID) || repSeparator < 0)
                 throw new NotSupportedException(string.Format("The revision spec '{0}' is not stood in", revSpec));
@@ -26,6 +30,27 @@ namespace Codice.Client.Common
             BaseRevSpec result = new BaseRevSpec();
             result.revisionId = long.Parse(revSpec.Substring(REVID.Length, repSeparator - REVID.Length));
             result.repSpec = GenRepositorySpec(bIsServerSpec, revSpec.Substring(repSeparator + 1), unityOrgResolver);
+            return result;
+        }
+
+        // "rev:itemid:N#cs:M@rep@server": the revision item N has in changeset M (none: revision id -1).
+        BaseRevSpec GenItemAtChangesetSpec(string revSpec, IUnityOrgResolver unityOrgResolver)
+        {
+            string[] parts = revSpec.Substring("rev:itemid:".Length).Split(new char[] { '#', '@' }, 3);
+            long itemId = long.Parse(parts[0]);
+
+            BaseRevSpec result = new BaseRevSpec();
+            result.repSpec = GenRepositorySpec(false, parts[2], unityOrgResolver);
+            result.revisionId = -1;
+
+            foreach (RevisionInfo revision in Codice.CM.Server.RepositoryServer.Get().GetRepository(
+                result.repSpec.Server, result.repSpec.Name).GetTree(
+                    long.Parse(parts[1].Substring("cs:".Length))).GetRevisionsByPath().Values)
+            {
+                if (revision.ItemId == itemId)
+                    result.revisionId = revision.Id;
+            }
+
             return result;
         }
 

@@ -50,7 +50,10 @@ namespace Codice.Client.Common
 
         public IList<RevisionInfo> GetRevisionInfosFromSpec(RepositorySpec repSpec, List<BaseRevSpec> revSpecs)
         {
-            throw new NotSupportedException("GetRevisionInfosFromSpec is not stood in");
+            List<RevisionInfo> result = new List<RevisionInfo>();
+            foreach (BaseRevSpec revSpec in revSpecs)
+                result.Add(GetObjectInfoFromSpec(revSpec) as RevisionInfo);
+            return result;
         }
 
         public SpecResolver()

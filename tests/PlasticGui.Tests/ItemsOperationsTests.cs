@@ -245,6 +245,9 @@ namespace PlasticGui.Tests
                 new object[] { xlink.Path, xlink.ChangeTypes, xlink.IsXlink, xlink.ClientXLink.ChangesetId,
                     xlink.ClientXLink.RepSpec.Name });
             Assert.Equal(2, Fake<IItemsRefreshableView>.Of(itemsView).Calls.Count(call => call == "RefreshAndSelect"));
+            Assert.Single(mWk.Api.GetWorkspaceXLinks(mWk.Info));
+            Assert.Equal("Xlink -> " + second + "@" + libSpec.ToDisplayString(),
+                mWk.Api.GetXlinkTypeString(xlink.ClientXLink));
         }
 
         static long CheckinToLib(Codice.CM.Server.RepositoryData lib, string text)
