@@ -52,7 +52,7 @@ namespace Codice.Client.Common
         {
             List<RevisionInfo> result = new List<RevisionInfo>();
             foreach (BaseRevSpec revSpec in revSpecs)
-                result.Add(GetObjectInfoFromSpec(revSpec) as RevisionInfo);
+                result.Add(revSpec.revisionId < 0 ? null : GetObjectInfoFromSpec(revSpec) as RevisionInfo);
             return result;
         }
 
