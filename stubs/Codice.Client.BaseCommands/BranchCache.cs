@@ -1,6 +1,4 @@
 // Stand-in for BranchCache of the client core (Codice.Client.BaseCommands), which is not part of this project.
-using System;
-
 using Codice.CM.Common;
 using Codice.CM.Server;
 
@@ -13,9 +11,9 @@ namespace Codice.Client.BaseCommands
             return Codice.CM.Server.RepositoryServer.Get().GetRepository(repInfo.Server, repInfo.Id).GetBranch(branchId);
         }
 
+        // The branches are read from the store each time: there is no cached entry to drop.
         public static void InvalidateBranchEntry(RepositoryInfo repInfo, BranchInfo branchInfo)
         {
-            throw new NotSupportedException("InvalidateBranchEntry is not stood in");
         }
     }
 }

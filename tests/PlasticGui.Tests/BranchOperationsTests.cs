@@ -82,7 +82,9 @@ namespace PlasticGui.Tests
 
             mOperations.DeleteBranch(repositories, new List<BranchInfo> { empty, mMain }, new DeleteBranchOptions());
 
-            Assert.Contains("/main", Assert.Single(mGuiMessage.Questions));
+            string question = Assert.Single(mGuiMessage.Questions);
+            Assert.Contains("/main", question);
+            Assert.DoesNotContain("/main/empty", question);
             Assert.Null(Codice.CM.Server.RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name)
                 .FindBranch("/main/empty"));
             Assert.NotNull(Plastic.API.GetMainBranch(mRepSpec));

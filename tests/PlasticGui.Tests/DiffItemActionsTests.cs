@@ -14,7 +14,7 @@ namespace PlasticGui.Tests
     public class DiffItemActionsTests : RepositoryTest
     {
         [Fact]
-        public void ChangesetCommentIsSavedOnTheServer()
+        public void ChangesetAndBranchCommentsAreSavedOnTheServer()
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
             ChangesetInfo changeset = repository.Checkin(repository.GetBranch("/main"), "old", Environment.UserName,
@@ -23,9 +23,12 @@ namespace PlasticGui.Tests
 
             CommentsPanelOperations.SaveComments(mRepSpec, changeset,
                 CallRecorder.Create<CommentsPanelOperations.IUpdateCommentListener>(out listener), "new comment");
+            CommentsPanelOperations.SaveComments(mRepSpec, repository.GetBranch("/main"),
+                (CommentsPanelOperations.IUpdateCommentListener)(object)listener, "branch comment");
 
             Assert.Equal("new comment", repository.GetChangeset(changeset.ChangesetId).Comment);
-            Assert.Single(listener.CallsTo("CommentUpdated"));
+            Assert.Equal("branch comment", repository.GetBranch("/main").Comment);
+            Assert.Equal(2, listener.CallsTo("CommentUpdated").Count);
         }
 
         [Theory]
