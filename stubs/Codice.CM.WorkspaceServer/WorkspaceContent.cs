@@ -140,6 +140,10 @@ namespace Codice.CM.WorkspaceServer
 
             result.AddRange(MatchRecordedMoves(wkInfo, deleted, privates));
 
+            if ((options & WorkspaceStatusOptions.PendingChanges) != 0)
+                options |= WorkspaceStatusOptions.FindChanged | WorkspaceStatusOptions.FindLocallyDeleted |
+                    WorkspaceStatusOptions.CalculateLocalMoves;
+
             if ((options & WorkspaceStatusOptions.CalculateLocalMoves) != 0)
                 result.AddRange(MatchMoved(repository, deleted, privates));
 

@@ -1,5 +1,4 @@
 // Stand-in for CheckinOperation of the client core (Codice.Client.BaseCommands.CheckIn), which is not part of this project.
-using System;
 using System.Collections.Generic;
 
 using Codice.CM.Common;
@@ -14,7 +13,10 @@ namespace Codice.Client.BaseCommands.CheckIn
     {
         public CheckinTree Checkin(string[] toArray, string comment, List<string> nonCheckedoutAsLockedIds, bool bKeepCheckouts, bool bProcessAllMerges, out string resultComment, out List<ItemError> errors)
         {
-            throw new NotSupportedException("Checkin is not stood in");
+            string issueTrackerError = null;
+            resultComment = comment;
+            errors = new List<ItemError>();
+            return Checkin(toArray, comment, nonCheckedoutAsLockedIds, null, null, ref issueTrackerError);
         }
 
         public CheckinOperation(WorkspaceInfo wkInfo, CheckinProgress progress, bool bKeepLock, bool bShelve)

@@ -1,6 +1,5 @@
-// Stand-in for DefaultMovedMatchingOptions of the client core (Codice.Client.BaseCommands.SearchChanges), which is not part of this project.
-using System;
-
+// Stand-in for DefaultMovedMatchingOptions of the client core (Codice.Client.BaseCommands.SearchChanges): the moved-file
+// matching of the API's check-in and shelve, with the defaults of the GUI's pending-changes preferences.
 using Codice.Client.Commands;
 
 namespace Codice.Client.BaseCommands.SearchChanges
@@ -9,7 +8,10 @@ namespace Codice.Client.BaseCommands.SearchChanges
     {
         public static MovedMatchingOptions Build()
         {
-            throw new NotSupportedException("Build is not stood in");
+            MovedMatchingOptions result = new MovedMatchingOptions();
+            result.AllowedChangesPerUnit = 0.10;
+            result.bBinMatchingOnlySameExtension = true;
+            return result;
         }
     }
 }

@@ -831,12 +831,17 @@ namespace Codice.Client.BaseCommands
 
         public CheckinTree PartialCheckin(WorkspaceInfo wkInfo, List<string> paths, string comment)
         {
-            throw new NotSupportedException("PartialCheckin is not stood in");
+            string issueTrackerError = null;
+            return new Codice.Client.BaseCommands.CheckIn.CheckinOperation(
+                wkInfo, new Codice.Client.GameUI.Checkin.CheckinProgress(), false, false).Checkin(
+                    paths.ToArray(), comment, null, null, null, ref issueTrackerError);
         }
 
+        // Nothing to check in: no changeset (-1).
         public CheckinResult CheckIn(WorkspaceInfo wkInfo, CheckinParams checkinParams)
         {
-            throw new NotSupportedException("CheckIn is not stood in");
+            CheckinResult result = new Codice.Client.BaseCommands.CheckIn.CheckinOperation().Run(wkInfo, checkinParams);
+            return result ?? new CheckinResult { LastCreatedChangesetId = -1 };
         }
 
         public DiffInfo GetDeletedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
