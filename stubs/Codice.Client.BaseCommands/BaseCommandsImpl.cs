@@ -459,14 +459,24 @@ namespace Codice.Client.BaseCommands
         {
             string extension = fileExtension ?? Path.GetExtension(defaultPath2);
 
-            DiffInfo result = new DiffInfo();
-            result.Right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
-            result.Left = revspec1 != null ?
+            DiffRevisionData right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
+            return NewDiffInfo(revspec1 != null ?
                 GetDiffRevisionData(revspec1, symbolicName1, defaultPath1 ?? defaultPath2, extension) :
-                GetPreviousDiffRevisionData(revspec2, symbolicName1, defaultPath2, extension);
+                GetPreviousDiffRevisionData(revspec2, symbolicName1, defaultPath2, extension),
+                right, extension, comparisonMethod, encoding);
+        }
+
+        static DiffInfo NewDiffInfo(
+            DiffRevisionData left, DiffRevisionData right, string extension, string comparisonMethod, string encoding)
+        {
+            DiffInfo result = new DiffInfo();
+            result.Left = left;
+            result.Right = right;
             result.Type = SupportedImageDiffFormats.IsSupportedExtension(extension, null) ?
                 EnumRevisionType.Image : EnumRevisionType.Text;
             result.Tool = GetDiffTool(extension);
+            result.ComparisonMethod = comparisonMethod;
+            result.Encoding = encoding;
             return result;
         }
 
@@ -565,24 +575,49 @@ namespace Codice.Client.BaseCommands
             return "$internal_builtin_tool";
         }
 
+        // The entries of a workspace's local changes: the workspace file against its revision (the entry's left
+        // one, or the one the workspace has loaded).
         public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(WriteDiffRevisionData(null, null, localPath, extension),
+                GetDiffRevisionData(localPath, localPath, localPath, extension), extension, comparisonMethod, encoding);
         }
 
         public DiffInfo GetDeletedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(GetEntryRevisionData(wkInfo, entry, localPath, extension),
+                WriteDiffRevisionData(null, null, localPath, extension), extension, comparisonMethod, encoding);
         }
 
         public DiffInfo GetDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(GetEntryRevisionData(wkInfo, entry, localPath, extension),
+                GetDiffRevisionData(localPath, localPath, localPath, extension), extension, comparisonMethod, encoding);
+        }
+
+        static string GetEntryLocalPath(WorkspaceInfo wkInfo, DiffViewEntry entry)
+        {
+            return entry.Path.StartsWith(wkInfo.ClientPath) ?
+                entry.Path : WorkspaceContent.GetLocalPath(wkInfo, entry.Path);
+        }
+
+        static DiffRevisionData GetEntryRevisionData(
+            WorkspaceInfo wkInfo, DiffViewEntry entry, string localPath, string extension)
+        {
+            RevisionInfo revision = entry.Left == null ? null : entry.Left.Revision;
+            if (revision == null)
+                return GetPreviousDiffRevisionData(localPath, null, localPath, extension);
+
+            return WriteDiffRevisionData(WorkspaceContent.GetRepository(wkInfo).GetContent(revision.Id),
+                string.Format("{0}#cs:{1}", localPath, revision.Changeset), localPath, extension);
         }
 
         public void LaunchDifferences(DiffInfo diffInfo, IToolLauncher xDiffLauncher, bool bWaitForExit)
         {
-            throw new NotSupportedException("LaunchDifferences is not stood in");
+            DiffToolLauncher.Launch(diffInfo, bWaitForExit);
         }
 
         public List<ClientDiff> DiffChangeset(RepositoryInfo repInfo, long srcCsetId, long dstCsetId)
@@ -746,7 +781,9 @@ namespace Codice.Client.BaseCommands
 
         public DiffInfo GetAddedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
-            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+            return NewDiffInfo(WriteDiffRevisionData(null, null, fileNameWithWorkspacePath, extension),
+                GetDiffRevisionData(revSpec, symbolicName, fileNameWithWorkspacePath, extension),
+                extension, comparisonMethod, encoding);
         }
 
         public TreeContent GetSelectorContent(RepositoryInfo repInfo, long changesetId, string path, bool bRecurse)
@@ -846,7 +883,9 @@ namespace Codice.Client.BaseCommands
 
         public DiffInfo GetDeletedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
-            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+            return NewDiffInfo(GetDiffRevisionData(revSpec, symbolicName, fileNameWithWorkspacePath, extension),
+                WriteDiffRevisionData(null, null, fileNameWithWorkspacePath, extension),
+                extension, comparisonMethod, encoding);
         }
 
         public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string localPath, string comparisonMethod, string encoding)

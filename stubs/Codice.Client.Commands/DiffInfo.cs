@@ -15,6 +15,10 @@ namespace Codice.Client.Commands
 
         public string Tool;
 
+        public string ComparisonMethod;
+
+        public string Encoding;
+
         public bool IsEditable()
         {
             throw new NotSupportedException("IsEditable is not stood in");
