@@ -12,7 +12,8 @@ namespace Codice.Client.BaseCommands.Differences
     {
         public DiffViewEntry Adapt(MountPoint mount, Difference diff)
         {
-            DiffViewEntry result = diff is DiffMoved ? new MovedCodeReviewEntry() : new DiffViewEntry();
+            DiffViewEntry result = diff is DiffMoved ?
+                new MovedCodeReviewEntry { MovedFromPath = ((DiffMoved)diff).SrcPath } : new DiffViewEntry();
             result.Path = diff.Path;
             result.Mount = mount;
             result.RepSpec = mount == null ? null : mount.RepSpec;

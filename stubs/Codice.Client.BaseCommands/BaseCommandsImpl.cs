@@ -622,52 +622,10 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientDiff> DiffChangeset(RepositoryInfo repInfo, long srcCsetId, long dstCsetId)
         {
-            RepositoryData repository = GetRepository(repInfo);
-            Dictionary<string, RevisionInfo> srcTree = repository.GetTree(srcCsetId).GetRevisionsByPath();
-            Dictionary<string, RevisionInfo> dstTree = repository.GetTree(dstCsetId).GetRevisionsByPath();
-
             MountPointWithPath mount = new MountPointWithPath();
             mount.RepSpec = repInfo.GetRepSpec();
             mount.Mount = MountPoint.BuildNotLoadedRootMountPoint(mount.RepSpec);
-
-            List<ClientDiff> result = new List<ClientDiff>();
-            foreach (KeyValuePair<string, RevisionInfo> dst in dstTree)
-            {
-                RevisionInfo src;
-                srcTree.TryGetValue(dst.Key, out src);
-
-                if (src != null && src.Id == dst.Value.Id)
-                    continue;
-
-                result.Add(NewClientDiff(mount, dst.Key, dst.Value, src, src == null ?
-                    Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed));
-            }
-
-            foreach (KeyValuePair<string, RevisionInfo> src in srcTree)
-            {
-                if (!dstTree.ContainsKey(src.Key))
-                    result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed));
-            }
-
-            foreach (ClientDiff diff in result)
-            {
-                diff.RepId = repInfo.Id;
-                diff.ChangesetId = srcCsetId;
-                diff.DstChangesetId = dstCsetId;
-            }
-
-            return result;
-        }
-
-        static ClientDiff NewClientDiff(
-            MountPointWithPath mount, string path, RevisionInfo revInfo, RevisionInfo baseRevInfo,
-            Difference.DiffNodeStatus status)
-        {
-            ClientDiff result = new ClientDiff();
-            result.Mount = mount;
-            result.Diff = new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0);
-            result.Diff.ItemId = revInfo.ItemId;
-            return result;
+            return ChangesetTreeDiff.Calculate(GetRepository(repInfo), mount, srcCsetId, dstCsetId);
         }
 
         public List<ClientDiff> DiffChangesetWithoutMergeTracking(RepositoryInfo repInfo, long baseCsetId, long csetId)
@@ -995,7 +953,8 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)
         {
-            throw new NotSupportedException("DiffChangeset is not stood in");
+            return ChangesetTreeDiff.Calculate(RepositoryServer.Get().GetRepository(
+                mount.RepSpec.Server, mount.RepSpec.Name), mount, srcCsetId, dstCsetId);
         }
 
         // Files locked on another branch or by another user fail all the checkout, or are left out when told so.
