@@ -465,14 +465,24 @@ namespace Codice.Client.BaseCommands
         {
             string extension = fileExtension ?? Path.GetExtension(defaultPath2);
 
-            DiffInfo result = new DiffInfo();
-            result.Right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
-            result.Left = revspec1 != null ?
+            DiffRevisionData right = GetDiffRevisionData(revspec2, symbolicName2, defaultPath2, extension);
+            return NewDiffInfo(revspec1 != null ?
                 GetDiffRevisionData(revspec1, symbolicName1, defaultPath1 ?? defaultPath2, extension) :
-                GetPreviousDiffRevisionData(revspec2, symbolicName1, defaultPath2, extension);
+                GetPreviousDiffRevisionData(revspec2, symbolicName1, defaultPath2, extension),
+                right, extension, comparisonMethod, encoding);
+        }
+
+        static DiffInfo NewDiffInfo(
+            DiffRevisionData left, DiffRevisionData right, string extension, string comparisonMethod, string encoding)
+        {
+            DiffInfo result = new DiffInfo();
+            result.Left = left;
+            result.Right = right;
             result.Type = SupportedImageDiffFormats.IsSupportedExtension(extension, null) ?
                 EnumRevisionType.Image : EnumRevisionType.Text;
             result.Tool = GetDiffTool(extension);
+            result.ComparisonMethod = comparisonMethod;
+            result.Encoding = encoding;
             return result;
         }
 
@@ -571,74 +581,57 @@ namespace Codice.Client.BaseCommands
             return "$internal_builtin_tool";
         }
 
+        // The entries of a workspace's local changes: the workspace file against its revision (the entry's left
+        // one, or the one the workspace has loaded).
         public DiffInfo GetAddedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(WriteDiffRevisionData(null, null, localPath, extension),
+                GetDiffRevisionData(localPath, localPath, localPath, extension), extension, comparisonMethod, encoding);
         }
 
         public DiffInfo GetDeletedDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(GetEntryRevisionData(wkInfo, entry, localPath, extension),
+                WriteDiffRevisionData(null, null, localPath, extension), extension, comparisonMethod, encoding);
         }
 
         public DiffInfo GetDiffInfo(WorkspaceInfo wkInfo, DiffViewEntry entry, string comparisonMethod, string encoding, string extension)
         {
-            throw new NotSupportedException("GetDiffInfo is not stood in");
+            string localPath = GetEntryLocalPath(wkInfo, entry);
+            return NewDiffInfo(GetEntryRevisionData(wkInfo, entry, localPath, extension),
+                GetDiffRevisionData(localPath, localPath, localPath, extension), extension, comparisonMethod, encoding);
+        }
+
+        static string GetEntryLocalPath(WorkspaceInfo wkInfo, DiffViewEntry entry)
+        {
+            return entry.Path.StartsWith(wkInfo.ClientPath) ?
+                entry.Path : WorkspaceContent.GetLocalPath(wkInfo, entry.Path);
+        }
+
+        static DiffRevisionData GetEntryRevisionData(
+            WorkspaceInfo wkInfo, DiffViewEntry entry, string localPath, string extension)
+        {
+            RevisionInfo revision = entry.Left == null ? null : entry.Left.Revision;
+            if (revision == null)
+                return GetPreviousDiffRevisionData(localPath, null, localPath, extension);
+
+            return WriteDiffRevisionData(WorkspaceContent.GetRepository(wkInfo).GetContent(revision.Id),
+                string.Format("{0}#cs:{1}", localPath, revision.Changeset), localPath, extension);
         }
 
         public void LaunchDifferences(DiffInfo diffInfo, IToolLauncher xDiffLauncher, bool bWaitForExit)
         {
-            throw new NotSupportedException("LaunchDifferences is not stood in");
+            DiffToolLauncher.Launch(diffInfo, bWaitForExit);
         }
 
         public List<ClientDiff> DiffChangeset(RepositoryInfo repInfo, long srcCsetId, long dstCsetId)
         {
-            RepositoryData repository = GetRepository(repInfo);
-            Dictionary<string, RevisionInfo> srcTree = repository.GetTree(srcCsetId).GetRevisionsByPath();
-            Dictionary<string, RevisionInfo> dstTree = repository.GetTree(dstCsetId).GetRevisionsByPath();
-
             MountPointWithPath mount = new MountPointWithPath();
             mount.RepSpec = repInfo.GetRepSpec();
             mount.Mount = MountPoint.BuildNotLoadedRootMountPoint(mount.RepSpec);
-
-            List<ClientDiff> result = new List<ClientDiff>();
-            foreach (KeyValuePair<string, RevisionInfo> dst in dstTree)
-            {
-                RevisionInfo src;
-                srcTree.TryGetValue(dst.Key, out src);
-
-                if (src != null && src.Id == dst.Value.Id)
-                    continue;
-
-                result.Add(NewClientDiff(mount, dst.Key, dst.Value, src, src == null ?
-                    Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed));
-            }
-
-            foreach (KeyValuePair<string, RevisionInfo> src in srcTree)
-            {
-                if (!dstTree.ContainsKey(src.Key))
-                    result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed));
-            }
-
-            foreach (ClientDiff diff in result)
-            {
-                diff.RepId = repInfo.Id;
-                diff.ChangesetId = srcCsetId;
-                diff.DstChangesetId = dstCsetId;
-            }
-
-            return result;
-        }
-
-        static ClientDiff NewClientDiff(
-            MountPointWithPath mount, string path, RevisionInfo revInfo, RevisionInfo baseRevInfo,
-            Difference.DiffNodeStatus status)
-        {
-            ClientDiff result = new ClientDiff();
-            result.Mount = mount;
-            result.Diff = new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0);
-            result.Diff.ItemId = revInfo.ItemId;
-            return result;
+            return ChangesetTreeDiff.Calculate(GetRepository(repInfo), mount, srcCsetId, dstCsetId);
         }
 
         public List<ClientDiff> DiffChangesetWithoutMergeTracking(RepositoryInfo repInfo, long baseCsetId, long csetId)
@@ -753,7 +746,9 @@ namespace Codice.Client.BaseCommands
 
         public DiffInfo GetAddedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
-            throw new NotSupportedException("GetAddedDiffInfo is not stood in");
+            return NewDiffInfo(WriteDiffRevisionData(null, null, fileNameWithWorkspacePath, extension),
+                GetDiffRevisionData(revSpec, symbolicName, fileNameWithWorkspacePath, extension),
+                extension, comparisonMethod, encoding);
         }
 
         public TreeContent GetSelectorContent(RepositoryInfo repInfo, long changesetId, string path, bool bRecurse)
@@ -856,21 +851,18 @@ namespace Codice.Client.BaseCommands
                     paths.ToArray(), comment, null, null, null, ref issueTrackerMessage);
         }
 
+        // Nothing to check in: no changeset (-1).
         public CheckinResult CheckIn(WorkspaceInfo wkInfo, CheckinParams checkinParams)
         {
-            // Nothing to check in makes no changeset.
             CheckinResult result = new Codice.Client.BaseCommands.CheckIn.CheckinOperation().Run(wkInfo, checkinParams);
-            if (result != null)
-                return result;
-
-            result = new CheckinResult();
-            result.LastCreatedChangesetId = -1;
-            return result;
+            return result ?? new CheckinResult { LastCreatedChangesetId = -1 };
         }
 
         public DiffInfo GetDeletedDiffInfo(string revSpec, string symbolicName, string fileNameWithWorkspacePath, string comparisonMethod, string encoding, string extension, IToolLauncher xDiffLauncher, WorkspaceInfo currrentWk)
         {
-            throw new NotSupportedException("GetDeletedDiffInfo is not stood in");
+            return NewDiffInfo(GetDiffRevisionData(revSpec, symbolicName, fileNameWithWorkspacePath, extension),
+                WriteDiffRevisionData(null, null, fileNameWithWorkspacePath, extension),
+                extension, comparisonMethod, encoding);
         }
 
         public List<AnnotatedLine> AnnotateWithExtendedInfo(WorkspaceInfo wkInfo, RepositorySpec repSpec, RevisionInfo revInfo, string extension, string localPath, string comparisonMethod, string encoding)
@@ -980,7 +972,8 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientDiff> DiffChangeset(MountPointWithPath mount, long srcCsetId, long dstCsetId)
         {
-            throw new NotSupportedException("DiffChangeset is not stood in");
+            return ChangesetTreeDiff.Calculate(RepositoryServer.Get().GetRepository(
+                mount.RepSpec.Server, mount.RepSpec.Name), mount, srcCsetId, dstCsetId);
         }
 
         // Files locked on another branch or by another user fail all the checkout, or are left out when told so.
