@@ -29,11 +29,12 @@ namespace Codice.CM.Server
             root.LocalTimeStamp = main.LocalTimeStamp;
             root.RepId = info.Id;
             root.BranchId = main.Id;
+            root.GUID = FirstRootGuid;
 
             Dictionary<string, RevisionInfo> rootTree = new Dictionary<string, RevisionInfo>();
             rootTree.Add("/", root);
 
-            NewChangeset(main, -1, string.Empty, owner, new ChangesetTree(rootTree));
+            NewChangeset(main, -1, string.Empty, owner, new ChangesetTree(rootTree)).GUID = FirstChangesetGuid;
         }
 
         public BranchInfo CreateBranch(string fullBranchName, long changeset, string comment, string owner)
@@ -224,7 +225,7 @@ namespace Codice.CM.Server
 
         // A replicated changeset keeps its GUID, comment, owner and tree; its branch is created
         // (with the same GUID) when missing.
-        public void ImportChangeset(BranchInfo sourceBranch, ChangesetInfo changeset, ChangesetTree tree)
+        public void ImportChangeset(RepositoryData source, BranchInfo sourceBranch, ChangesetInfo changeset)
         {
             lock (mLock)
             {
@@ -238,10 +239,48 @@ namespace Codice.CM.Server
                     branch.GUID = sourceBranch.GUID;
                 }
 
+                Dictionary<string, RevisionInfo> tree = new Dictionary<string, RevisionInfo>();
+                foreach (KeyValuePair<string, RevisionInfo> entry in
+                    source.GetTree(changeset.ChangesetId).GetRevisionsByPath())
+                    tree[entry.Key] = ImportRevision(source, entry.Value, branch.Id);
+
                 ChangesetInfo imported = NewChangeset(
-                    branch, branch.Changeset, changeset.Comment, changeset.Owner.Data, tree);
+                    branch, branch.Changeset, changeset.Comment, changeset.Owner.Data, new ChangesetTree(tree));
                 imported.GUID = changeset.GUID;
             }
+        }
+
+        // A replicated revision keeps its GUID; one not here yet gets an id of this repository and its data.
+        RevisionInfo ImportRevision(RepositoryData source, RevisionInfo revision, long branchId)
+        {
+            RevisionInfo result = FindRevision(revision.GUID);
+            if (result != null)
+                return result;
+
+            RevisionInfo previous = revision.ParentId <= 0 ? null :
+                FindRevision(source.GetRevision(revision.ParentId).GUID);
+            result = NewRevision(previous == null ? NextId() : previous.ItemId,
+                revision.Type, mChangesets.Count, revision.Owner.Data);
+            result.GUID = revision.GUID;
+            result.ParentId = previous == null ? -1 : previous.Id;
+            result.BranchId = branchId;
+            result.Size = revision.Size;
+            result.Hash = revision.Hash;
+            mContents[result.Id] = source.GetContent(revision.Id);
+            return result;
+        }
+
+        RevisionInfo FindRevision(Guid guid)
+        {
+            foreach (ChangesetTree tree in mTrees.Values)
+            {
+                foreach (RevisionInfo revision in tree.GetRevisionsByPath().Values)
+                {
+                    if (revision.GUID == guid)
+                        return revision;
+                }
+            }
+            return null;
         }
 
         // The objects replicated remember their source.
@@ -931,6 +970,7 @@ namespace Codice.CM.Server
         {
             RevisionInfo result = new RevisionInfo();
             result.Id = NextId();
+            result.GUID = Guid.NewGuid();
             result.ItemId = itemId;
             result.Type = type;
             result.Changeset = changesetId;
@@ -944,6 +984,10 @@ namespace Codice.CM.Server
         {
             return ++mLastObjectId;
         }
+
+        // Every repository starts with the same changeset (and root revision), as replication needs.
+        static readonly Guid FirstChangesetGuid = new Guid("8f3c2a61-5d4e-4b7a-9c10-2e6f7a8b9c0d");
+        static readonly Guid FirstRootGuid = new Guid("1b7e4d92-3a6c-4f58-8e21-9d0c5b7a6f34");
 
         long mLastObjectId;
 

@@ -36,7 +36,7 @@ namespace Codice.Client.BaseCommands.Replication
                 if (dst.GetChangeset(changeset.GUID) != null)
                     continue;
 
-                dst.ImportChangeset(branch, changeset, src.GetTree(changeset.ChangesetId));
+                dst.ImportChangeset(src, branch, changeset);
                 imported.Add(dst.GetChangeset(changeset.GUID).Id);
             }
 

@@ -29,6 +29,9 @@ namespace PlasticGui.Tests
             mTarget = RepositorySpec.BuildFromNameAndResolvedServer("game-mirror", mServer);
             Plastic.API.CreateRepository(mServer, mSource.Name);
             Plastic.API.CreateRepository(mServer, mTarget.Name);
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mServer, mSource.Name);
+            repository.Checkin(repository.GetBranch("/main"), "first", "bob", repository.GetTree(0).GetRevisionsByPath(),
+                new Dictionary<string, byte[]> { { "/a.txt", new byte[] { 65 } } });
 
             mView = new SyncView("mirror");
             SyncReplicationSource source = new SyncReplicationSource(mView, mSource);
@@ -83,13 +86,13 @@ namespace PlasticGui.Tests
             List<PendingBranch> outgoing, incoming, conflicts;
             ClassifyBranches.ForReplicationSyncStatus(status, out outgoing, out incoming, out conflicts);
             Assert.Equal("/main", Assert.Single(outgoing).Branch.Name);
-            Assert.Single(incoming);
-            Assert.Single(conflicts);
+            Assert.Empty(incoming);
+            Assert.Empty(conflicts);
 
             SyncReplicationTargetCategory category =
                 FindSyncViewTreeNode.GetAllTargetCategories(SyncViewTree.BuildTree(mView, true))[0];
             category.OutgoingCategory.SetPendingBranches(outgoing, conflicts);
-            Assert.True(Assert.Single(category.OutgoingCategory.GetCurrentPendingBranches())
+            Assert.False(Assert.Single(category.OutgoingCategory.GetCurrentPendingBranches())
                 .HasOutgoingIncomingConflict);
 
             BranchReplicationData push = new BranchReplicationData();
@@ -103,7 +106,11 @@ namespace PlasticGui.Tests
             Assert.Contains("EndReplicationProgress", Fake<IWorkspaceWindow>.Of(window).Calls);
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
-            Assert.Single(incoming);
+            Assert.Empty(incoming);
+
+            WorkspaceInfo wk = Plastic.API.CreateWorkspace(Path.Combine(mConfigFolder, "wk"), "wk", mTarget.ToString());
+            Plastic.API.SwitchToBranch(wk, mTarget, Plastic.API.GetMainBranch(mTarget), null, false);
+            Assert.Equal("A", File.ReadAllText(Path.Combine(wk.ClientPath, "a.txt")));
         }
 
         [Fact]
@@ -118,7 +125,7 @@ namespace PlasticGui.Tests
             Assert.Equal("/main", Assert.Single(excluded).Name);
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);
-            Assert.Single(incoming);
+            Assert.Empty(incoming);
 
             ExcludedBranchesCalculator reloaded = new ExcludedBranchesCalculator();
             reloaded.Launch(target);
