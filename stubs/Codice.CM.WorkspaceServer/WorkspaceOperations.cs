@@ -95,6 +95,11 @@ namespace Codice.CM.WorkspaceServer
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.WriteAllBytes(target, repository.GetContent(change.RevInfo.Id));
             }
+
+            // A merge whose changes are all undone is undone too.
+            if (GetChanges(wkInfo, new List<string> { wkInfo.ClientPath }).TrueForAll(
+                    change => change.ChangeTypes == ChangeTypes.Private))
+                DataStore.Merge.PendingMergeLinks.Clear(wkInfo);
         }
 
         // Undoes the checkouts under the given paths whose content is the loaded one; returns their paths.

@@ -114,6 +114,13 @@ namespace PlasticGui.Tests
 
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.Equal("beta 2", mWk.Read("b.txt"));
+
+            mWk.Api.UndoCheckout(mWk.Info, new[] { mWk.Info.ClientPath }, null);
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            MergeController again = NewController(second, EnumMergeType.ChangesetCherryPick);
+            again.CalculateMerge(true, false, null, null, null);
+            again.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+            Assert.Equal("beta 2", mWk.Read("b.txt"));
         }
 
         [Fact]
