@@ -1,5 +1,5 @@
 // Stand-in for the workspace server's operations handler (Codice.CM.WorkspaceServer): the merges pending in a
-// workspace (PendingMergeLinks), and no incoming-changes merge is ever left in progress.
+// workspace (PendingMergeLinks) and the one left in progress; no incoming-changes merge is ever left in progress.
 using System;
 using System.Collections.Generic;
 
@@ -35,7 +35,14 @@ namespace Codice.CM.WorkspaceServer
 
         public IDictionary<MountPoint, PendingMergeLink> GetInProgressMergeLinks(WorkspaceInfo wkInfo)
         {
-            return new Dictionary<MountPoint, PendingMergeLink>();
+            Dictionary<MountPoint, PendingMergeLink> result = new Dictionary<MountPoint, PendingMergeLink>();
+            PendingMergeLink link = DataStore.Merge.PendingMergeLinks.GetInProgress(wkInfo);
+
+            if (link != null)
+                result.Add(new MountPoint(new MountPointId { IsWorkspaceRoot = true },
+                    WorkspaceStore.GetRepositorySpec(wkInfo)), link);
+
+            return result;
         }
     }
 }

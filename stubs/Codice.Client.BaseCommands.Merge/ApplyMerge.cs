@@ -2,8 +2,9 @@
 // workspace. Changes of the source only are written; file conflicts are merged by the 3-way text merge (or take the
 // source or keep the workspace's file when the options say so; one the text merge can't solve is reported and kept);
 // solved directory conflicts take the source's item, keep the workspace's, or write the source's item under the new
-// name. A merge with nothing left is kept as a pending merge link; an incoming-changes merge loads the source
-// changeset instead. It stops between items once the notifier has answered a progress report with Cancel.
+// name. A merge with nothing left is kept as a pending merge link (naming its base for interval merges only), one
+// with conflicts left stays in progress; an incoming-changes merge loads the source changeset instead. It stops
+// between items once the notifier has answered a progress report with Cancel.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -48,13 +49,17 @@ namespace Codice.Client.BaseCommands.Merge
         {
             bool result = Apply(mergeSource, filteredMergeResult, solvedFiles, options, errors);
 
-            if (!result)
-                return false;
-
             PendingMergeLink link = new PendingMergeLink();
             link.MergeType = mergeSource.mergeType;
             link.SourceChangesetId = mergeSource.srcCsetId;
-            link.BaseChangesetId = mergeResult.AncestorCsetIds[0];
+            if (mergeSource.mergeType == MergeType.IntervalCherryPick ||
+                mergeSource.mergeType == MergeType.IntervalCherryPickSubtractiveMerge)
+                link.BaseChangesetId = mergeResult.AncestorCsetIds[0];
+            PendingMergeLinks.SetInProgress(mWkInfo, result ? null : link);
+
+            if (!result)
+                return false;
+
             PendingMergeLinks.Add(mWkInfo, link);
             return result;
         }

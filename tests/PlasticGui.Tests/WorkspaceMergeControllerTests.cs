@@ -74,10 +74,17 @@ namespace PlasticGui.Tests
             Assert.Equal("bee 2", mWk.Read("b.txt"));
             Assert.False(controller.HasMergeFinished());
             Assert.Empty(mWk.Api.GetPendingMergeLinks(mWk.Info));
+            CallRecorder launcher;
+            PlasticGui.Help.Actions.LaunchInProgressMerge.Run(
+                mWk.Info, mWk.Api, CallRecorder.Create<IMergeViewLauncher>(out launcher));
+            object[] reopened = Assert.Single(launcher.CallsTo("MergeFrom"));
+            Assert.Equal(task.Changeset, ((ChangesetInfo)reopened[1]).ChangesetId);
+            Assert.Equal(EnumMergeType.ChangesetMerge, reopened[2]);
 
             controller.ProcessMerges(null, MergeContributorType.OnlySource, null, errors);
             Assert.Equal("task\n", mWk.Read("a.txt"));
             Assert.True(controller.HasMergeFinished());
+            Assert.Empty(mWk.Api.GetInProgressMergeLinks(mWk.Info));
         }
 
         [Fact]
