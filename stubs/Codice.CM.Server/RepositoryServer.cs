@@ -19,9 +19,18 @@ namespace Codice.CM.Server
             return new SEID(GetUserName());
         }
 
-        public SEID[] GetUsers()
+        // The user of the process; on an org@cloud server also the users of the organization (cloud.conf).
+        public SEID[] GetUsers(string server)
         {
-            return new SEID[] { GetCurrentUser() };
+            List<SEID> result = new List<SEID> { GetCurrentUser() };
+            foreach (CloudSettings.User user in CloudSettings.Load().Users)
+            {
+                SEID seid = new SEID(user.Email);
+                if (CloudServer.IsCloudServer(server) && !result.Contains(seid) && user.Organizations.Exists(
+                        organization => string.Equals(organization, server, StringComparison.OrdinalIgnoreCase)))
+                    result.Add(seid);
+            }
+            return result.ToArray();
         }
 
         public string GetUserName(SEID seid)

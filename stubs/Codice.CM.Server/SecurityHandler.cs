@@ -1,4 +1,6 @@
-// Stand-in for the repository server's security handler (Codice.CM.Server): the users of the in-process store (the user of the process, who owns it) and the ACLs of its objects.
+// Stand-in for the repository server's security handler (Codice.CM.Server): the users of the in-process store (the
+// user of the process, who owns it, and on an org@cloud server the organization's users of cloud.conf) and the ACLs
+// of its objects.
 using System;
 using System.Collections.Generic;
 
@@ -18,7 +20,7 @@ namespace Codice.CM.Server
         public SecurityMember[] GetUsers(string serverSideFilter)
         {
             List<SecurityMember> result = new List<SecurityMember>();
-            foreach (SEID user in RepositoryServer.Get().GetUsers())
+            foreach (SEID user in RepositoryServer.Get().GetUsers(mServer))
             {
                 string name = RepositoryServer.Get().GetUserName(user);
                 if (string.IsNullOrEmpty(serverSideFilter) ||

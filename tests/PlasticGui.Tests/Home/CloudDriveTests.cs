@@ -25,7 +25,8 @@ namespace PlasticGui.Tests.Home
             {
                 string organization = "drive" + Guid.NewGuid().ToString("N") + "@cloud";
                 File.WriteAllLines(UserConfigFolder.GetConfigFile("cloud.conf"),
-                    new[] { "user alice@example.com secret " + organization });
+                    new[] { "user alice@example.com secret " + organization,
+                        "user carol@example.com pw " + organization });
                 ConfigurationActions.SaveClientConfig(
                     organization, SEIDWorkingMode.LDAPWorkingMode, "alice@example.com", "secret");
 
@@ -44,6 +45,10 @@ namespace PlasticGui.Tests.Home
                 RepositoryInfo driveRepository = Plastic.API.GetRepositoryInfo(Plastic.API.GetRepositorySpec(drive));
                 WorkspaceShareInfo share = Assert.Single(Plastic.API.GetWorkspaceShares(organization, driveRepository.Id));
                 Assert.Equal("bob", share.Collaborator.Data);
+                WorkspaceShareOperations.ShareWorkspace(drive,
+                    new List<SecurityMember> { new SecurityMember("carol@example.com", false) }, env.ProgressControls);
+                Assert.Equal(new[] { "bob", "carol@example.com" }, Plastic.API.GetWorkspaceShares(
+                    organization, driveRepository.Id).ConvertAll(collaborator => collaborator.Collaborator.Data));
 
                 FillCreateWorkspaceView.LoadWorkspaceName(organization, "photos", Plastic.API, env.ProgressControls, this);
                 Assert.Equal("photos_2", mWorkspaceName);
