@@ -257,6 +257,11 @@ namespace Codice.CM.WorkspaceServer
             AddLine(wkInfo, CHECKEDOUT_FILE, path);
         }
 
+        public static bool IsCheckedOut(WorkspaceInfo wkInfo, string serverPath)
+        {
+            return ReadLines(wkInfo, CHECKEDOUT_FILE).Contains(serverPath);
+        }
+
         static void AddLine(WorkspaceInfo wkInfo, string name, string path)
         {
             List<string> lines = ReadLines(wkInfo, name);

@@ -252,7 +252,8 @@ namespace Codice.Client.BaseCommands
         {
             WorkspaceTreeNode result = new WorkspaceTreeNode();
             result.Name = cmPath.Substring(cmPath.LastIndexOf('/') + 1);
-            result.RevInfo = revInfo;
+            result.RevInfo = RevisionInfoCloner.CloneRevision(revInfo);
+            result.RevInfo.CheckedOut = WorkspaceContent.IsCheckedOut(wkInfo, cmPath);
             result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
             result.Children = new List<WorkspaceTreeNode>();
 

@@ -76,6 +76,7 @@ namespace PlasticGui.Tests
             Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWk.Info, new[] { mWk.Info.ClientPath }, "files");
             mWk.Write("a.txt", "alpha changed");
             mWk.Write("notes.md", "mine");
+            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("src/b.cs") });
 
             LockStatusCache locks = new LockStatusCache();
             ExpandedTree tree = new ExpandedTree(mWk.Info, locks, null);
@@ -86,7 +87,7 @@ namespace PlasticGui.Tests
                 tree.GetRootNode().GetChildren().ConvertAll(node => ExpandedTreeNode.GetName(node)));
             ExpandedTreeNode source = tree.GetNodeFromRelativePath(Path.Combine("src", "b.cs"));
             Assert.Equal(mWk.GetPath("src/b.cs"), tree.GetFullPath(source));
-            Assert.Equal(new[] { "Changed on disk", "Private", "Controlled", "Controlled" }, new[] { "a.txt", "notes.md", "src", "src/b.cs" }
+            Assert.Equal(new[] { "Changed on disk", "Private", "Contains changes", "Checked out" }, new[] { "a.txt", "notes.md", "src", "src/b.cs" }
                 .Select(path => ExpandedTreeNode.GetColumnText(mWk.Info, tree.GetNodeFromRelativePath(path), locks,
                     PlasticLocalization.GetString(PlasticLocalization.Name.StatusColumn))));
 
@@ -96,14 +97,22 @@ namespace PlasticGui.Tests
                 new List<ExpandedTreeNode> { tree.GetNodeFromRelativePath("notes.md"), source }));
             Assert.True(privateOperations.HasFlag(ItemMenuOperations.Add));
             Assert.False(mixedOperations.HasFlag(ItemMenuOperations.Add));
+            ItemMenuOperations checkedOutOperations = ItemsMenuUpdater.GetAvailableMenuOperations(
+                tree.GetSelectedGroupInfo(new List<ExpandedTreeNode> { source }));
+            Assert.True(checkedOutOperations.HasFlag(ItemMenuOperations.UndoCheckout));
+            Assert.False(checkedOutOperations.HasFlag(ItemMenuOperations.Checkout));
         }
 
         [Fact]
         public void LockStatusCacheTellsTheLockedFilesAndTheirOwner()
         {
-            mWk.CheckinFiles("art.psd=a", "code.cs=b");
+            long head = mWk.CheckinFiles("art.psd=a", "code.cs=b");
             Plastic.API.AddLockRule(mWk.RepSpec, "*.psd", false);
-            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("art.psd"), mWk.GetPath("code.cs") });
+            WorkspaceInfo other = mWk.CreateOtherWorkspace("other");
+            Plastic.API.SwitchToBranch(other, mWk.RepSpec, Plastic.API.MkBranch(mWk.RepSpec, "/main/task", head, ""),
+                null, false);
+            Plastic.API.Checkout(other, new[] { Path.Combine(other.ClientPath, "art.psd") });
+            Plastic.API.Checkout(mWk.Info, new[] { mWk.GetPath("code.cs") });
 
             LockStatusCache cache = new LockStatusCache();
             cache.FillCache(mWk.Info);
