@@ -74,10 +74,17 @@ namespace PlasticGui.Tests
             Assert.Equal("bee 2", mWk.Read("b.txt"));
             Assert.False(controller.HasMergeFinished());
             Assert.Empty(mWk.Api.GetPendingMergeLinks(mWk.Info));
+            CallRecorder launcher;
+            PlasticGui.Help.Actions.LaunchInProgressMerge.Run(
+                mWk.Info, mWk.Api, CallRecorder.Create<IMergeViewLauncher>(out launcher));
+            object[] reopened = Assert.Single(launcher.CallsTo("MergeFrom"));
+            Assert.Equal(task.Changeset, ((ChangesetInfo)reopened[1]).ChangesetId);
+            Assert.Equal(EnumMergeType.ChangesetMerge, reopened[2]);
 
             controller.ProcessMerges(null, MergeContributorType.OnlySource, null, errors);
             Assert.Equal("task\n", mWk.Read("a.txt"));
             Assert.True(controller.HasMergeFinished());
+            Assert.Empty(mWk.Api.GetInProgressMergeLinks(mWk.Info));
         }
 
         [Fact]
@@ -113,6 +120,13 @@ namespace PlasticGui.Tests
             controller.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
 
             Assert.Equal("alpha", mWk.Read("a.txt"));
+            Assert.Equal("beta 2", mWk.Read("b.txt"));
+
+            mWk.Api.UndoCheckout(mWk.Info, new[] { mWk.Info.ClientPath }, null);
+            Assert.Equal("beta", mWk.Read("b.txt"));
+            MergeController again = NewController(second, EnumMergeType.ChangesetCherryPick);
+            again.CalculateMerge(true, false, null, null, null);
+            again.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
             Assert.Equal("beta 2", mWk.Read("b.txt"));
         }
 
