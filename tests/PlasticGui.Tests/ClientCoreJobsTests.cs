@@ -169,8 +169,7 @@ namespace PlasticGui.Tests
             long changeset = mWk.CheckinFiles("a.txt=one");
             RepositorySpec remoteSpec = mWk.Api.CreateRepository(mWk.RepSpec.Server, "replica").GetRepSpec();
             RepositoryData remote = RepositoryServer.Get().GetRepository(remoteSpec.Server, "replica");
-            remote.ImportChangeset(repository.GetBranch("/main"), repository.GetChangeset(changeset),
-                repository.GetTree(changeset));
+            remote.ImportChangeset(repository, repository.GetBranch("/main"), repository.GetChangeset(changeset));
             RevisionInfo local = repository.GetTree(changeset).GetRevision("/a.txt");
 
             RevisionInfo result = mWk.Api.GetRemoteRevInfo(mWk.RepSpec, remoteSpec, local);
