@@ -28,7 +28,8 @@ namespace Codice.CM.WorkspaceServer
             List<PendingMergeLink> links = DataStore.Merge.PendingMergeLinks.Get(wkInfo);
 
             if (links.Count > 0)
-                result.Add(new MountPoint { RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo) }, links);
+                result.Add(MountPointWithPath.BuildWorkspaceRootMountPoint(
+                    WorkspaceStore.GetRepositorySpec(wkInfo)).Mount, links);
 
             return result;
         }
