@@ -1,5 +1,6 @@
 // Stand-in for the product's repository server (Codice.CM.Server): the ACLs and owners of the objects the security
-// of the in-process store covers (each repository server and the secured paths of its repositories).
+// of the in-process store covers (each repository server, its repositories, their branches, labels, attributes and
+// secured paths).
 using System;
 using System.Collections.Generic;
 
@@ -58,8 +59,10 @@ namespace Codice.CM.Server
             lock (mLock)
             {
                 SEID result;
-                return mOwners.TryGetValue(GetKey(server, obj), out result) ?
-                    result : RepositoryServer.Get().GetCurrentUser();
+                if (mOwners.TryGetValue(GetKey(server, obj), out result))
+                    return result;
+
+                return obj.Owner ?? RepositoryServer.Get().GetCurrentUser();
             }
         }
 
@@ -169,6 +172,12 @@ namespace Codice.CM.Server
 
             if (obj is SecuredPathInfo)
                 return "securedpath:" + server.ToLowerInvariant() + ":" + obj.Id;
+
+            if (obj is RepositoryInfo)
+                return "rep:" + server.ToLowerInvariant() + ":" + ((RepositoryInfo)obj).Id;
+
+            if (obj is BranchInfo || obj is MarkerInfo || obj is AttributeInfo)
+                return "object:" + server.ToLowerInvariant() + ":" + ((RepObjectInfo)obj).RepId + ":" + obj.Id;
 
             throw new NotSupportedException(string.Format(
                 "the ACL of a {0} is not stood in", obj.GetType().Name));

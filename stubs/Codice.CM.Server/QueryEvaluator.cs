@@ -146,7 +146,21 @@ namespace Codice.CM.Server
                             CompareNumber(((ChangesetInfo)repObject).BranchId, op, branchId);
                     return repObject => CompareText(GetBranchName(repObject), op, value);
                 case "parent":
+                    long parentId;
+                    if (long.TryParse(value, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out parentId))
+                        return repObject => repObject is ChangesetInfo &&
+                            CompareNumber(((ChangesetInfo)repObject).ParentId, op, parentId);
                     return repObject => CompareText(GetParentBranchName(repObject), op, value);
+                case "changesets":
+                    DateTime since = ParseDate(value);
+                    return repObject => mRepository.GetObjects("changeset").Exists(changeset =>
+                        ((ChangesetInfo)changeset).BranchId == repObject.Id &&
+                        CompareNumber(changeset.LocalTimeStamp.Ticks, op, since.Ticks));
+                case "attribute":
+                case "attrvalue":
+                    return repObject => mRepository.GetAttributeValues(new List<long> { repObject.Id }).Exists(
+                        realization => CompareText(
+                            field == "attribute" ? realization.AttributeName : realization.Value, op, value));
                 case "hidden":
                     return repObject => CompareText(
                         repObject is BranchInfo && mRepository.IsBranchHidden(repObject.Id) ? "true" : "false",
@@ -165,6 +179,9 @@ namespace Codice.CM.Server
                 case "targetid":
                     long targetId = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(((ReviewInfo)repObject).TargetId, op, targetId);
+                case "status":
+                    long status = long.Parse(value, CultureInfo.InvariantCulture);
+                    return repObject => CompareNumber(((ReviewInfo)repObject).StatusId, op, status);
                 case "mergerequeststatus":
                     long mergeRequestStatus = long.Parse(value, CultureInfo.InvariantCulture);
                     return repObject => CompareNumber(

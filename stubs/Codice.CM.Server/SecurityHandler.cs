@@ -73,36 +73,15 @@ namespace Codice.CM.Server
                 "The group '{0}' does not exist on '{1}'.", groupName, mServer));
         }
 
-        // A secured path inherits the ACL of its repository server; the calculated permissions of a user
-        // or group are its own ones plus the inherited ones it does not override.
+        // A repository and a secured path inherit the ACL of their repository server, a branch, label or attribute
+        // the ACL of its repository; the calculated permissions of a user or group are its own ones plus the
+        // inherited ones it does not override.
         public void CalculateAcl(ObjectInfo obj, out AclInfo aclInfo, out AclEntry[] calculatedPermissions, out bool bIsOwner)
         {
             aclInfo = BuildAclInfo(obj);
-            if (obj is SecuredPathInfo)
-                aclInfo.Inheritance = new AclInfo[] { BuildAclInfo(new RepositoryServerInfo(mServer)) };
-
-            Dictionary<SEID, Permission> calculated = new Dictionary<SEID, Permission>();
-            foreach (AclInfo inherited in aclInfo.Inheritance)
-            {
-                foreach (AclEntry entry in inherited.Entries)
-                    calculated[entry.Seid] = (Permission)entry.Perm.Clone();
-            }
-
-            foreach (AclEntry entry in aclInfo.Entries)
-            {
-                Permission perm;
-                if (!calculated.TryGetValue(entry.Seid, out perm))
-                    perm = new Permission();
-
-                perm.Granted = (perm.Granted & ~entry.Perm.OverrideDenied) | entry.Perm.Granted;
-                perm.Denied = (perm.Denied & ~entry.Perm.OverrideGranted) | entry.Perm.Denied;
-                perm.OverrideGranted = entry.Perm.OverrideGranted;
-                perm.OverrideDenied = entry.Perm.OverrideDenied;
-                calculated[entry.Seid] = perm;
-            }
 
             List<AclEntry> result = new List<AclEntry>();
-            foreach (KeyValuePair<SEID, Permission> seidPerm in calculated)
+            foreach (KeyValuePair<SEID, Permission> seidPerm in Calculate(aclInfo))
             {
                 AclEntry entry = new AclEntry();
                 entry.Seid = seidPerm.Key;
@@ -145,8 +124,42 @@ namespace Codice.CM.Server
             AclInfo result = new AclInfo();
             result.CreatorObject = obj;
             result.Entries = AclStore.Get().GetEntries(mServer, obj).ToArray();
-            result.Inheritance = new AclInfo[0];
+
+            ObjectInfo parent = GetAclParent(obj);
+            result.Inheritance = parent == null ? new AclInfo[0] : new AclInfo[] { BuildAclInfo(parent) };
             return result;
+        }
+
+        ObjectInfo GetAclParent(ObjectInfo obj)
+        {
+            if (obj is RepositoryInfo || obj is SecuredPathInfo)
+                return new RepositoryServerInfo(mServer);
+
+            if (obj is RepObjectInfo)
+                return RepositoryServer.Get().GetRepository(mServer, ((RepObjectInfo)obj).RepId).Info;
+
+            return null;
+        }
+
+        static Dictionary<SEID, Permission> Calculate(AclInfo aclInfo)
+        {
+            Dictionary<SEID, Permission> calculated = aclInfo.Inheritance.Length == 0 ?
+                new Dictionary<SEID, Permission>() : Calculate(aclInfo.Inheritance[0]);
+
+            foreach (AclEntry entry in aclInfo.Entries)
+            {
+                Permission perm;
+                if (!calculated.TryGetValue(entry.Seid, out perm))
+                    perm = new Permission();
+
+                perm.Granted = (perm.Granted & ~entry.Perm.OverrideDenied) | entry.Perm.Granted;
+                perm.Denied = (perm.Denied & ~entry.Perm.OverrideGranted) | entry.Perm.Denied;
+                perm.OverrideGranted = entry.Perm.OverrideGranted;
+                perm.OverrideDenied = entry.Perm.OverrideDenied;
+                calculated[entry.Seid] = perm;
+            }
+
+            return calculated;
         }
     }
 }

@@ -85,6 +85,9 @@ namespace Codice.Client.Common
             if (securedPath != null)
                 return string.Format("securedpath:{0}@{1}", securedPath.Path, server);
 
+            if (obj is RepositoryInfo)
+                return string.Format("rep:{0}@{1}", ((RepositoryInfo)obj).Name, server);
+
             return "repserver:" + server;
         }
 

@@ -75,7 +75,7 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void NewWorkspaceOfAnEmptyRepositoryGetsTheFullEmptyHelp()
+        public void NewWorkspaceGetsTheFullEmptyHelpUntilItsRepositoryHasChangesets()
         {
             WithConfigFolder(folder =>
             {
@@ -92,6 +92,14 @@ namespace PlasticGui.Tests
                     Assert.Equal(HelpEntry.PlasticWkExplFullEmpty,
                         GuiHelp.ForPlastic().GetEntryFromHelpButton(
                             ViewType.WorkspaceExplorerView, conditions, DateTime.UtcNow));
+
+                    Codice.CM.Server.RepositoryData repository = Codice.CM.WorkspaceServer.WorkspaceContent.GetRepository(wkInfo);
+                    repository.Checkin(repository.GetBranch("/main"), "elsewhere", Environment.UserName,
+                        repository.GetTree(0).GetRevisionsByPath(), new Dictionary<string, byte[]> { { "/a.txt", new byte[1] } });
+                    Assert.Equal(HelpEntry.PlasticWkExplRunUpdate, GuiHelp.ForPlastic().GetEntryFromHelpButton(
+                        ViewType.WorkspaceExplorerView,
+                        PlasticGui.Help.Conditions.WorkspaceExplorerConditions.Get(GuiHelpEvents.BuildEmpty(), wkInfo, api),
+                        DateTime.UtcNow));
                 }
                 finally
                 {

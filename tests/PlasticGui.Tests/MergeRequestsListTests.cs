@@ -15,6 +15,7 @@ using Xunit;
 
 using CodeReviewStatus = PlasticGui.WorkspaceWindow.Configuration.CodeReviewStatus;
 using CmCodeReviewStatus = Codice.CM.Common.CodeReviewStatus;
+using LegacyCodeReviewFilters = PlasticGui.WorkspaceWindow.QueryViews.CodeReviews.CodeReviewFilters;
 
 namespace PlasticGui.Tests
 {
@@ -80,6 +81,19 @@ namespace PlasticGui.Tests
             ((IQueryPanel)parts).LoadQuery(QueryConstants.BuildQueryFromLastActivityFilter("find reviews", filters.DateFilter));
             FillView(view, parts, filtersPanel);
             Assert.Empty(parts.ShownTitles());
+        }
+
+        [Fact]
+        public void PendingFilterQueryListsTheReviewsStillUnderReview()
+        {
+            Plastic.API.UpdateReviewer(mRepSpec, mNeedsMyReview.Id, mMe, CmCodeReviewStatus.Approved, string.Empty);
+            Parts parts = new Parts();
+            ((IQueryPanel)parts).LoadQuery(LegacyCodeReviewFilters.GetQueryForFilter(
+                LegacyCodeReviewFilters.FilterTypes.Pending, null));
+
+            FillView(new FillMergeRequestsView(parts, parts, parts), parts, Fake<IFiltersPanel>.Create());
+
+            Assert.Equal(new[] { "opened by me", "plain review" }, parts.ShownTitles());
         }
 
         [Fact]

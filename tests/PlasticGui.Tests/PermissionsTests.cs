@@ -80,6 +80,32 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void BranchInheritsTheRepositoryPermissionsUnlessOverridden()
+        {
+            RepositoryInfo repInfo = Plastic.API.GetRepositoryInfo(mRepSpec);
+            Views repository = OpenDialog(null, false, false, repInfo);
+            repository.UsersGroups.OnAddSeid(mAlice);
+            repository.Logic.SaveAndUpdate(null, null, null);
+
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            SEIDPermissionInfo inherited = OpenDialog(null, false, false, main).Table.GetSEIDPermissionInfo(mAlice);
+            Assert.True(inherited.HasGrantedInheritance(Permissions.Checkin));
+
+            Views branch = OpenDialog(null, false, false, main);
+            SEIDPermissionInfo onBranch = branch.Table.GetSEIDPermissionInfo(mAlice);
+            onBranch.OverrideDeny(Permissions.Checkin);
+            onBranch.IsDirty = true;
+            branch.Logic.SaveAndUpdate(null, null, null);
+
+            SEIDPermissionInfo overridden = OpenDialog(null, false, false, main).Table.GetSEIDPermissionInfo(mAlice);
+            Assert.True(overridden.IsOverrideDenied(Permissions.Checkin));
+            Assert.False(overridden.IsGranted(Permissions.Checkin));
+            Assert.True(overridden.IsGranted(Permissions.Read));
+            Assert.True(OpenDialog(null, false, false, repInfo).Table.GetSEIDPermissionInfo(mAlice)
+                .IsGranted(Permissions.Checkin));
+        }
+
+        [Fact]
         public void SecuredPathNamesAreChecked()
         {
             PathDialog dialog = new PathDialog();
@@ -113,11 +139,11 @@ namespace PlasticGui.Tests
                 PermissionsDialogTitle.GetTitle(mRepSpec, repInfo, null, true));
         }
 
-        Views OpenDialog(string cmPath, bool bServerPermissions, bool bSecuredPaths)
+        Views OpenDialog(string cmPath, bool bServerPermissions, bool bSecuredPaths, ObjectInfo objectInfo = null)
         {
             Views views = new Views(mGuiMessage);
             views.Logic = new PermissionsDialogLogic(
-                mWkInfo, mRepSpec, null, cmPath, mServer,
+                mWkInfo, mRepSpec, objectInfo, cmPath, mServer,
                 views, views, views, views, null, mGuiMessage);
             views.Logic.InitializeControls(bServerPermissions, bSecuredPaths);
             return views;

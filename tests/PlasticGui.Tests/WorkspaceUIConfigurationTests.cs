@@ -87,6 +87,17 @@ namespace PlasticGui.Tests
 
             rule.Condition = "name = ";
             Assert.Empty(RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
+
+            rule.Condition = DefaultConditionalFormatConditions.GetDefaultCondition(rule.RuleType, rule.FormatTarget);
+            Assert.Equal(new HashSet<Guid> { main.GUID }, RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
+
+            MarkerInfo published = Plastic.API.MkLabel(mRepSpec, "BL1", 0, "");
+            Plastic.API.MkLabel(mRepSpec, "BL2", 0, "");
+            AttributeInfo status = Plastic.API.CreateAttribute(mRepSpec, "publish-status", "");
+            Plastic.API.SetAttribute(mRepSpec, status.Id, published.Id, "PUBLISHED");
+            rule.FormatTarget = Rule.FormattedObject.Label;
+            rule.Condition = DefaultConditionalFormatConditions.GetDefaultCondition(rule.RuleType, rule.FormatTarget);
+            Assert.Equal(new HashSet<Guid> { published.GUID }, RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
         }
 
         static Rule NewRule(Rule.Type type, string condition)
