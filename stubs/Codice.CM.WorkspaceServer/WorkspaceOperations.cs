@@ -24,6 +24,7 @@ namespace Codice.CM.WorkspaceServer
 
             Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            List<string> removed = new List<string>();
 
             foreach (ChangeInfo change in GetChanges(wkInfo, paths))
             {
@@ -35,6 +36,7 @@ namespace Codice.CM.WorkspaceServer
                 if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     tree.Remove(serverPath);
+                    removed.Add(serverPath);
                     continue;
                 }
 
@@ -53,6 +55,8 @@ namespace Codice.CM.WorkspaceServer
                 contents[serverPath] = File.ReadAllBytes(change.Path);
                 AddParents(tree, contents, serverPath);
             }
+
+            AddRemovedParents(tree, contents, removed);
 
             if (contents.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
                 return null;
@@ -316,6 +320,8 @@ namespace Codice.CM.WorkspaceServer
             if (conflicts.Conflicts.Count > 0)
                 throw conflicts;
 
+            AddRemovedParents(head, contents, removed);
+
             if (contents.Count == 0 && removed.Count == 0)
                 return null;
 
@@ -373,6 +379,18 @@ namespace Codice.CM.WorkspaceServer
             }
 
             return false;
+        }
+
+        // Removing an item makes a new revision of the folder that held it.
+        static void AddRemovedParents(
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> contents, List<string> removed)
+        {
+            foreach (string serverPath in removed)
+            {
+                string parent = serverPath.LastIndexOf('/') == 0 ? "/" : serverPath.Substring(0, serverPath.LastIndexOf('/'));
+                if (tree.ContainsKey(parent))
+                    contents[parent] = null;
+            }
         }
 
         static void AddParents(

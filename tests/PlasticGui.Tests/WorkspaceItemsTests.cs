@@ -12,6 +12,7 @@ using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.Client.Common.GameUI;
+using Codice.Client.GameUI.Checkin;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Configuration;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer;
 using GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Search;
@@ -214,13 +215,11 @@ namespace PlasticGui.Tests
         [Fact]
         public void GluonUndeleteListsRemovedItemsAndRestoresOne()
         {
-            RepositorySpec repSpec = Plastic.API.GetRepositorySpec(mWkInfo);
-            CheckinToServer(repSpec, new Dictionary<string, string>
-            {
-                { "/docs", null }, { "/docs/a.txt", "alpha" }, { "/b.txt", "beta" }
-            });
-            long removal = CheckinToServer(
-                repSpec, new Dictionary<string, string> { { "/docs", null } }, "/docs/a.txt");
+            string file = WriteFile(Path.Combine("docs", "a.txt"), "alpha");
+            WriteFile("b.txt", "beta");
+            CheckinWorkspace();
+            File.Delete(file);
+            long removal = CheckinWorkspace();
 
             DeletedItems.DataList deleted = DeletedItems.Get(
                 mWkInfo,
@@ -429,6 +428,14 @@ namespace PlasticGui.Tests
             Assert.Equal("13 bytes", sizes.GetSizeStr(root));
             Assert.Equal("3 bytes", sizes.GetSizeStr(logs));
             Assert.Equal("5 bytes", sizes.GetSizeStr(children[0]));
+        }
+
+        // A Gluon check-in of the workspace's changes.
+        long CheckinWorkspace()
+        {
+            string error = null;
+            return Plastic.API.CreatePartialCheckinOperation(mWkInfo, new CheckinProgress(), false, false).Checkin(
+                new[] { mWkInfo.ClientPath }, "files", null, null, null, ref error).CreatedChangesetId;
         }
 
         static long CheckinToServer(
