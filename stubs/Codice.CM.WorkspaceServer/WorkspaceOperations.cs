@@ -183,6 +183,7 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(localPath));
                 File.WriteAllBytes(localPath, repository.GetContent(item.Value.Id));
                 result.UpdatedItems.Add(localPath);
             }

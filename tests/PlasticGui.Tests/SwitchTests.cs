@@ -37,11 +37,19 @@ namespace PlasticGui.Tests
         [Fact]
         public void SwitchWritesTheTargetTreeToTheWorkspace()
         {
-            List<string> updated = Switch(mRepository.GetBranch("/main"), null, null);
+            BranchInfo main = mRepository.GetBranch("/main");
+            mRepository.Checkin(main, "new folder", Environment.UserName,
+                mRepository.GetTree(mFirst).GetRevisionsByPath(), new Dictionary<string, byte[]>
+                {
+                    { "/src/d.txt", Encoding.UTF8.GetBytes("delta") }, { "/src", null }
+                });
 
+            List<string> updated = Switch(main, null, null);
+
+            Assert.Equal("delta", mWk.Read("src/d.txt"));
             Assert.Equal("alpha", mWk.Read("a.txt"));
             Assert.False(File.Exists(mWk.GetPath("c.txt")));
-            Assert.Equal(mFirst, mWk.Api.GetLoadedChangeset(mWk.Info));
+            Assert.Equal(main.Changeset, mWk.Api.GetLoadedChangeset(mWk.Info));
             Assert.Equal("/main", mWk.Api.GetWorkingBranch(mWk.Info).Name);
             Assert.Contains(mWk.GetPath("c.txt"), updated);
 
