@@ -1,5 +1,5 @@
 // Stand-in for the repository server's lock handler (Codice.CM.Server): the locks the in-process server holds,
-// taken by checkouts of files that match the lock rules.
+// taken by checkouts of files that match the lock rules and granted by their check-ins.
 using System;
 using System.Collections.Generic;
 
@@ -58,6 +58,21 @@ namespace Codice.CM.Server
             {
                 foreach (LockInfo lockInfo in locks)
                     GetLocks().RemoveAll(l => l.RepId.Equals(lockInfo.RepId) && l.ItemGuid == lockInfo.ItemGuid);
+            }
+        }
+
+        // A check-in of locked files on their destination branch removes their locks; on the holder branch it
+        // grants them: they are retained until the change reaches the destination branch.
+        public void Checkin(RepId repId, long branchId, ICollection<string> cmPaths)
+        {
+            lock (mLock)
+            {
+                GetLocks().RemoveAll(l => l.RepId.Equals(repId) && cmPaths.Contains(l.CmPath) &&
+                    l.DestinationBranchId == branchId);
+
+                foreach (LockInfo lockInfo in GetLocks().FindAll(l => l.RepId.Equals(repId) &&
+                    cmPaths.Contains(l.CmPath) && l.HolderBranchId == branchId))
+                    lockInfo.Status = LockInfo.LockStatus.Granted;
             }
         }
 

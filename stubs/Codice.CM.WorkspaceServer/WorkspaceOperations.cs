@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
@@ -68,6 +69,8 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 tree, contents);
             WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
+            new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).Checkin(
+                repository.Info.Id, branch.Id, contents.Keys.Concat(removed).ToList());
 
             foreach (Codice.CM.Common.Merge.PendingMergeLink link in DataStore.Merge.PendingMergeLinks.Get(wkInfo))
             {
@@ -333,6 +336,8 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 head, contents);
             progress.UploadedSize = progress.SizeToUpload;
+            new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).Checkin(
+                repository.Info.Id, branch.Id, contents.Keys.Concat(removed).ToList());
 
             foreach (string serverPath in removed)
                 WorkspaceContent.SetPartialRevision(wkInfo, serverPath, null);

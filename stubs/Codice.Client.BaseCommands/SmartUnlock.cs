@@ -11,7 +11,9 @@ namespace Codice.Client.BaseCommands
     {
         public static void Unlock(RepositorySpec repSpec, List<LockInfo> locks, bool bRemove)
         {
-            new LockHandler(repSpec.Server).Unlock(locks);
+            // Releasing frees the retained (granted) locks; the locks of checked-out files stay.
+            new LockHandler(repSpec.Server).Unlock(
+                bRemove ? locks : locks.FindAll(l => l.Status == LockInfo.LockStatus.Granted));
         }
     }
 }

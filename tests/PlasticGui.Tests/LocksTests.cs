@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
+using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.CM.Common;
+using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using PlasticGui;
 using PlasticGui.WorkspaceWindow.Locks;
 using PlasticGui.WorkspaceWindow.QueryViews;
@@ -37,25 +41,44 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void CheckoutLocksTheMatchingFilesAndTheViewRemovesThem()
+        public void LockCheckedInOnATaskBranchIsRetainedAndTheViewReleasesOrRemovesLocks()
         {
-            Plastic.API.Checkout(mWkInfo, new[] { NewFile("art.psd"), NewFile("code.cs") });
+            string art = NewFile("art.psd");
+            string logo = NewFile("logo.psd");
+            long first = Checkin(mWkInfo.ClientPath);
+            RepositoryData repository = WorkspaceContent.GetRepository(mWkInfo);
+            WorkspaceStore.SetBranchName(mWkInfo,
+                repository.CreateBranch("/main/task", first, string.Empty, Environment.UserName).Name);
+
+            Plastic.API.Checkout(mWkInfo, new[] { art, logo, NewFile("code.cs") });
+            File.WriteAllText(art, "art changed");
+            Checkin(art);
 
             View view = new View();
             new FillLocksTable(view, view).FillTable(mRepSpec, view, mProgress);
 
-            LockInfo lockInfo = Assert.Single(view.Locks.GetLocks());
+            List<LockInfo> locks = view.Locks.GetLocks();
+            LockInfo retained = locks.Find(l => l.CmPath == "/art.psd");
             Assert.True(view.ContentShown);
-            Assert.Equal("/art.psd", LockInfoView.GetColumnText(
-                mRepSpec, lockInfo, PlasticLocalization.GetString(PlasticLocalization.Name.ItemColumn)));
-            Assert.Equal("/main", LockInfoView.GetColumnText(
-                mRepSpec, lockInfo, PlasticLocalization.GetString(PlasticLocalization.Name.BranchColumn)));
-            Assert.Equal(LockMenuOperations.Remove, LockMenuUpdater.GetAvailableMenuOperations(
-                new List<LockInfo.LockStatus> { lockInfo.Status }));
+            Assert.Equal(new[] { "/art.psd", "/logo.psd" }, locks.ConvertAll(l => l.CmPath).OrderBy(p => p));
+            Assert.Equal(new[] { "Granted", "/main/task", "/main" }, new[]
+                {
+                    PlasticLocalization.Name.StatusColumn, PlasticLocalization.Name.BranchColumn,
+                    PlasticLocalization.Name.DestinationBranchColumn
+                }.Select(column => LockInfoView.GetColumnText(mRepSpec, retained, PlasticLocalization.GetString(column))));
+            Assert.Equal(LockMenuOperations.Remove | LockMenuOperations.Release,
+                LockMenuUpdater.GetAvailableMenuOperations(locks.ConvertAll(l => l.Status)));
 
-            LockOperations.RemoveLocks(mRepSpec, view.Locks.GetLocks(), view, null, mProgress, null);
+            LockOperations.ReleaseLocks(mRepSpec, locks, view, null, mProgress, null);
 
             Assert.True(view.Refreshed);
+            LockInfo locked = Assert.Single(Plastic.API.ListLocks(mRepSpec));
+            Assert.Equal("/logo.psd", locked.CmPath);
+            Assert.Equal(LockMenuOperations.Remove, LockMenuUpdater.GetAvailableMenuOperations(
+                new List<LockInfo.LockStatus> { locked.Status }));
+
+            LockOperations.RemoveLocks(mRepSpec, new List<LockInfo> { locked }, view, null, mProgress, null);
+
             Assert.Empty(Plastic.API.ListLocks(mRepSpec));
         }
 
@@ -85,6 +108,12 @@ namespace PlasticGui.Tests
 
             list.Filter(new Filter("b.psd"));
             Assert.Equal("/b.psd", Assert.Single(list.GetLocks()).CmPath);
+        }
+
+        long Checkin(string path)
+        {
+            return Plastic.API.CreateCheckInOperation().Run(
+                mWkInfo, new CheckinParams { paths = new[] { path }, comment = "checkin" }).LastCreatedChangesetId;
         }
 
         string NewFile(string name)
