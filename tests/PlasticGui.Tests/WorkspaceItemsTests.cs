@@ -189,6 +189,7 @@ namespace PlasticGui.Tests
             BrowseRepositoryTreeNode root = view.Tree.GetRootNode();
             BrowseRepositoryTreeNode main = BrowseRepositoryTree.SearchChildByExpanding(root, "/src/Main.cs");
             Assert.Equal(Path.Combine("src", "Main.cs"), main.RelativePath);
+            Assert.Null(BrowseRepositoryTree.SearchChildByExpanding(root, "/src/Nope.cs"));
             Assert.Equal(
                 new[] { "Main.cs", "14 bytes", changeset.ToString(), "/main" },
                 new[] { PlasticLocalization.Name.ItemColumn, PlasticLocalization.Name.SizeColumn,

@@ -22,7 +22,7 @@ namespace PlasticGui.WorkspaceWindow.BrowseRepository
 
         public static void QueueBranchLoadIfNecessary(BrowseRepositoryTreeNode node)
         {
-            if (node.Node == null)
+            if (node?.Node == null)
                 return;
 
             BranchInfoCache.QueueBranchToLoad(node.RepSpec, node.Node.RevInfo.BranchId);
