@@ -110,7 +110,7 @@ namespace Codice.CM.Server
             switch (field)
             {
                 case "name":
-                    return repObject => CompareText(GetName(repObject), op, value);
+                    return repObject => CompareText(GetName(repObject, value.StartsWith("/")), op, value);
                 case "owner":
                     string owner = value.ToLowerInvariant() == "me" ? mCurrentUser : value;
                     return repObject => CompareText(repObject.Owner.Data, op, owner);
@@ -200,10 +200,11 @@ namespace Codice.CM.Server
             return -1;
         }
 
-        string GetName(RepObjectInfo repObject)
+        // A branch is named by its short name, or by its full name when the query gives one.
+        string GetName(RepObjectInfo repObject, bool bFullBranchName)
         {
             if (repObject is BranchInfo)
-                return ((BranchInfo)repObject).Name;
+                return bFullBranchName ? ((BranchInfo)repObject).Name : ((BranchInfo)repObject).GetShortBranchName();
 
             if (repObject is MarkerInfo)
                 return ((MarkerInfo)repObject).Name;

@@ -78,12 +78,14 @@ namespace PlasticGui.Tests
         public void FormatRuleGuidsAreTheObjectsItsConditionFinds()
         {
             BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
-            Plastic.API.CreateChildBranch(mRepSpec, main, "task001", "menu");
+            BranchInfo task = Plastic.API.CreateChildBranch(mRepSpec, main, "task001", "menu");
 
             Rule rule = NewRule(Rule.Type.ConditionalFormat, "name = '/main'");
             rule.FormatTarget = Rule.FormattedObject.Branch;
 
             Assert.Equal(new HashSet<Guid> { main.GUID }, RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
+            rule.Condition = "name = 'task001'";
+            Assert.Equal(new HashSet<Guid> { task.GUID }, RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
 
             rule.Condition = "name = ";
             Assert.Empty(RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));
