@@ -7,9 +7,10 @@ namespace Codice.CM.Client.Differences
         ModifiedModified,
         ModifiedDeleted,
         NonAutomatic,
-        Manual,
         NoSrcNoDstConflictLines,
         SrcMovedDifferencesBlock,
-        Unidentified
+        Unidentified,
+        // A conflict of contents is the one the user resolves by hand.
+        Manual = Contents
     }
 }

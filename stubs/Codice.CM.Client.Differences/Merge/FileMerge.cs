@@ -1,6 +1,7 @@
 // Stand-in for the product's text diff library (Codice.CM.Client.Differences.Merge): the text
 // conflicts between the blocks two contributors changed from the same base.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Codice.CM.Client.Differences.Merge
 {
@@ -46,19 +47,87 @@ namespace Codice.CM.Client.Differences.Merge
             return GenerateConflictsFromBoth(blocks, none, !isSourceContributor);
         }
 
-        // Every changed block is a conflict of the merge; the ones both contributors changed need
-        // the user (Manual).
+        // Every changed block is a conflict of the merge; the resolution type tells which ones merge by
+        // themselves: onlyone, onlysrc and onlydst merge the file only when one contributor (the named one)
+        // changed it and leave every conflict to the user otherwise; forced also merges the conflicts both
+        // contributors changed alike; try (and automatic) merge each conflict only one contributor changed.
+        // With bSplitConflictBlock a conflict whose contributors changed the same lines one by one is split
+        // into a conflict a line.
         public static ConflictCollection GenerateFileMerge(
             List<DifferencesBlock> srcBlocks, List<DifferencesBlock> dstBlocks,
             MergeResolutionType resolutionType, bool bSplitConflictBlock)
         {
             ConflictCollection result = GenerateConflictsFromBoth(srcBlocks, dstBlocks, false);
+            if (bSplitConflictBlock)
+                result.Conflicts = Split(result.Conflicts);
+
+            bool bAllManual =
+                (resolutionType == MergeResolutionType.OnlyOne && srcBlocks.Count > 0 && dstBlocks.Count > 0) ||
+                (resolutionType == MergeResolutionType.OnlySrc && dstBlocks.Count > 0) ||
+                (resolutionType == MergeResolutionType.OnlyDst && srcBlocks.Count > 0);
+
             foreach (FileConflict conflict in result.Conflicts)
             {
-                if (conflict.Type == FileConflictTypes.Contents)
+                if (bAllManual)
                     conflict.Type = FileConflictTypes.Manual;
+                else if (resolutionType == MergeResolutionType.Force && IsChangedAlike(conflict))
+                    conflict.Type = FileConflictTypes.NoSrcNoDstConflictLines;
             }
             return result;
+        }
+
+        static System.Collections.ArrayList Split(System.Collections.ArrayList conflicts)
+        {
+            System.Collections.ArrayList result = new System.Collections.ArrayList();
+            foreach (FileConflict conflict in conflicts)
+            {
+                if (conflict.Type != FileConflictTypes.Contents || !IsLineByLine(conflict))
+                {
+                    result.Add(conflict);
+                    continue;
+                }
+
+                for (int i = 0; i < conflict.SrcDifferencesBlocks[0].Differences.Count; i++)
+                    result.Add(new FileConflict {
+                        Type = FileConflictTypes.Contents,
+                        SrcDifferencesBlocks = new List<DifferencesBlock> { LineBlock(conflict.SrcDifferencesBlocks[0], i) },
+                        DstDifferencesBlocks = new List<DifferencesBlock> { LineBlock(conflict.DstDifferencesBlocks[0], i) } });
+            }
+            return result;
+        }
+
+        // One block each, changing the same base lines line by line.
+        static bool IsLineByLine(FileConflict conflict)
+        {
+            return HasOneBlockEachOnTheSameBaseLines(conflict) &&
+                conflict.SrcDifferencesBlocks[0].Differences.TrueForAll(d => d.DiffType == DifferenceType.Changed) &&
+                conflict.DstDifferencesBlocks[0].Differences.TrueForAll(d => d.DiffType == DifferenceType.Changed);
+        }
+
+        static DifferencesBlock LineBlock(DifferencesBlock block, int line)
+        {
+            ItemDiff diff = block.Differences[line];
+            return new DifferencesBlock {
+                InitialBasePosition = diff.BasePosition, EndBasePosition = diff.BasePosition,
+                InitialComparePosition = diff.ComparePosition, EndComparePosition = diff.ComparePosition,
+                Differences = new List<ItemDiff> { diff } };
+        }
+
+        static bool IsChangedAlike(FileConflict conflict)
+        {
+            return HasOneBlockEachOnTheSameBaseLines(conflict) &&
+                conflict.SrcDifferencesBlocks[0].Differences.ConvertAll(d => d.NewData).SequenceEqual(
+                    conflict.DstDifferencesBlocks[0].Differences.ConvertAll(d => d.NewData));
+        }
+
+        static bool HasOneBlockEachOnTheSameBaseLines(FileConflict conflict)
+        {
+            if (conflict.SrcDifferencesBlocks.Count != 1 || conflict.DstDifferencesBlocks.Count != 1)
+                return false;
+
+            DifferencesBlock src = conflict.SrcDifferencesBlocks[0];
+            DifferencesBlock dst = conflict.DstDifferencesBlocks[0];
+            return src.InitialBasePosition == dst.InitialBasePosition && src.EndBasePosition == dst.EndBasePosition;
         }
 
         // Where the contributor moved the base lines it deleted in the conflict currentConflict: the
