@@ -41,8 +41,8 @@ namespace Codice.CM.Client.Differences
             return TextDiffInfoCalculator.GenerateDifferencesBlock(differences);
         }
 
-        // The lines deleted in one block and added in another one (the same number of them, at
-        // least minLines, and no more than errorRate of them different), as MoveBlocks.
+        // The lines deleted in one block and added in another one (at least minLines of them, and no
+        // more than errorRate of the lines of both deleted or added between them), as MoveBlocks.
         public static System.Collections.IList GetMoveInfo(
             List<DifferencesBlock> blocks, ComparisonMethodTypes method, double errorRate, int minLines)
         {
@@ -59,7 +59,7 @@ namespace Codice.CM.Client.Differences
                         continue;
 
                     List<ItemDiff> added = to.Differences.FindAll(d => d.DiffType == DifferenceType.Added);
-                    if (added.Count != deleted.Count || !AreSimilar(deleted, added, method, errorRate))
+                    if (added.Count < minLines || !AreSimilar(deleted, added, method, errorRate))
                         continue;
 
                     result.Add(new MoveBlock(
@@ -75,14 +75,11 @@ namespace Codice.CM.Client.Differences
             List<ItemDiff> deleted, List<ItemDiff> added, ComparisonMethodTypes method, double errorRate)
         {
             int different = 0;
-            for (int i = 0; i < deleted.Count; i++)
-            {
-                string oldLine = DiffComparableContent.GetKey((string)deleted[i].OldData ?? string.Empty, method);
-                string newLine = DiffComparableContent.GetKey((string)added[i].NewData ?? string.Empty, method);
-                if (oldLine.Trim() != newLine.Trim())
-                    different++;
-            }
-            return different <= deleted.Count * errorRate;
+            foreach (DiffBlock block in SequenceDiff.Calculate(
+                    deleted.ConvertAll(d => (object)DiffComparableContent.GetKey((string)d.OldData ?? string.Empty, method).Trim()),
+                    added.ConvertAll(d => (object)DiffComparableContent.GetKey((string)d.NewData ?? string.Empty, method).Trim())))
+                different += block.DeleteCountA + block.InsertCountB;
+            return different <= (deleted.Count + added.Count) * errorRate;
         }
 
         internal static IList<object> Elements(IDiffComparable comparable)

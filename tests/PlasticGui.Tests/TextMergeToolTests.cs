@@ -114,7 +114,7 @@ namespace PlasticGui.Tests
             TextDiffToolTests.WithConfigFolder("mergetool.conf", "", () =>
             {
                 MergeToolInfo info = MergeToolInfoCreator.BuildMergeToolInfo(new string[] {
-                    "-s=" + Write("src.txt", "a\nb\nc\nd\nm1\nm2\nm3\n"),
+                    "-s=" + Write("src.txt", "a\nb\nc\nd\nm1\nm2\nnew\nm3\n"),
                     "-d=" + Write("dst.txt", "m1\nm2\nm3\na\nb\nc\nd\n"),
                     "-b=" + Write("base.txt", "m1\nm2\nm3\na\nb\nc\nd\n"),
                     "-r=" + Path.Combine(mDir, "result.txt") }, true);
@@ -129,7 +129,7 @@ namespace PlasticGui.Tests
                     drawingInfo.Conflicts, drawingInfo.Mapping.Result, ComparisonMethodTypes.IgnoreEol);
 
                 Assert.Equal(XMergeConflictType.SourceMoved, manager.XConflictType);
-                Assert.Equal(new[] { 5, 7 }, new[] { moved.StartLine, moved.EndLine });
+                Assert.Equal(new[] { 5, 8 }, new[] { moved.StartLine, moved.EndLine });
                 Assert.Equal("m1\nm2\nm3\n", manager.GetContributorText(ContributorTypes.Base, null));
             });
         }
