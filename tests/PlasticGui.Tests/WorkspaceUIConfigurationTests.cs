@@ -80,7 +80,8 @@ namespace PlasticGui.Tests
             BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
             BranchInfo task = Plastic.API.CreateChildBranch(mRepSpec, main, "task001", "menu");
 
-            Rule rule = NewRule(Rule.Type.ConditionalFormat, "name = '/main'");
+            Rule rule = NewRule(Rule.Type.ConditionalFormat, DefaultConditionalFormatConditions.GetDefaultCondition(
+                Rule.Type.InclusionRule, Rule.FormattedObject.Branch));
             rule.FormatTarget = Rule.FormattedObject.Branch;
 
             Assert.Equal(new HashSet<Guid> { main.GUID }, RuleObjectGuids.GetForRule(rule, mRepSpec, mWkInfo));

@@ -6,7 +6,7 @@ namespace PlasticGui.WorkspaceWindow.Configuration
         public const string ChangesetCondition = "owner = 'me'";
         public const string LabelCondition = "attribute = 'publish-status' and attrvalue = 'PUBLISHED'";
         public const string ExclusionDefaultCondition = "name = 'YOUR_BRANCH_NAME_HERE'";
-        public const string InclusionDefaultCondition = "name = '/main";
+        public const string InclusionDefaultCondition = "name = '/main'";
 
         public static string GetDefaultCondition(Rule.Type type, Rule.FormattedObject formatTarget)
         {
