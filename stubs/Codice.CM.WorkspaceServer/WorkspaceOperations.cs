@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
@@ -24,6 +25,7 @@ namespace Codice.CM.WorkspaceServer
 
             Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            List<string> removed = new List<string>();
 
             foreach (ChangeInfo change in GetChanges(wkInfo, paths))
             {
@@ -35,6 +37,7 @@ namespace Codice.CM.WorkspaceServer
                 if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
                     tree.Remove(serverPath);
+                    removed.Add(serverPath);
                     continue;
                 }
 
@@ -54,6 +57,8 @@ namespace Codice.CM.WorkspaceServer
                 AddParents(tree, contents, serverPath);
             }
 
+            AddRemovedParents(tree, contents, removed);
+
             if (contents.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
                 return null;
 
@@ -64,6 +69,8 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 tree, contents);
             WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
+            new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).Checkin(
+                repository.Info.Id, branch.Id, contents.Keys.Concat(removed).ToList());
 
             foreach (Codice.CM.Common.Merge.PendingMergeLink link in DataStore.Merge.PendingMergeLinks.Get(wkInfo))
             {
@@ -184,6 +191,7 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(localPath));
                 File.WriteAllBytes(localPath, repository.GetContent(item.Value.Id));
                 result.UpdatedItems.Add(localPath);
             }
@@ -321,6 +329,8 @@ namespace Codice.CM.WorkspaceServer
             if (conflicts.Conflicts.Count > 0)
                 throw conflicts;
 
+            AddRemovedParents(head, contents, removed);
+
             if (contents.Count == 0 && removed.Count == 0)
                 return null;
 
@@ -331,6 +341,8 @@ namespace Codice.CM.WorkspaceServer
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
                 head, contents);
             progress.UploadedSize = progress.SizeToUpload;
+            new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).Checkin(
+                repository.Info.Id, branch.Id, contents.Keys.Concat(removed).ToList());
 
             foreach (string serverPath in removed)
                 WorkspaceContent.SetPartialRevision(wkInfo, serverPath, null);
@@ -378,6 +390,18 @@ namespace Codice.CM.WorkspaceServer
             }
 
             return false;
+        }
+
+        // Removing an item makes a new revision of the folder that held it.
+        static void AddRemovedParents(
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> contents, List<string> removed)
+        {
+            foreach (string serverPath in removed)
+            {
+                string parent = serverPath.LastIndexOf('/') == 0 ? "/" : serverPath.Substring(0, serverPath.LastIndexOf('/'));
+                if (tree.ContainsKey(parent))
+                    contents[parent] = null;
+            }
         }
 
         static void AddParents(
