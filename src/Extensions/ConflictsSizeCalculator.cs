@@ -60,7 +60,7 @@ namespace MergetoolGui
             List<int> lSizes = new List<int>();
             foreach (FileConflict conflict in conflicts)
             {
-                if (conflict.Type != FileConflictTypes.Contents)
+                if (conflict.Type != FileConflictTypes.Manual)
                     continue;
 
                 int srcSize = GetDifferencesSize(conflict.SrcDifferencesBlocks);

@@ -3,14 +3,12 @@ namespace Codice.CM.Client.Differences
 {
     public enum FileConflictTypes
     {
-        Contents,
         ModifiedModified,
         ModifiedDeleted,
         NonAutomatic,
         NoSrcNoDstConflictLines,
         SrcMovedDifferencesBlock,
         Unidentified,
-        // A conflict of contents is the one the user resolves by hand.
-        Manual = Contents
+        Manual
     }
 }

@@ -25,7 +25,7 @@ namespace Codice.CM.Client.Differences.Merge
                 pendingDst.RemoveAll(overlapping.Contains);
 
                 result.Conflicts.Add(new FileConflict {
-                    Type = overlapping.Count == 0 ? FileConflictTypes.NoSrcNoDstConflictLines : FileConflictTypes.Contents,
+                    Type = overlapping.Count == 0 ? FileConflictTypes.NoSrcNoDstConflictLines : FileConflictTypes.Manual,
                     SrcDifferencesBlocks = new List<DifferencesBlock> { src },
                     DstDifferencesBlocks = overlapping });
             }
@@ -81,7 +81,7 @@ namespace Codice.CM.Client.Differences.Merge
             System.Collections.ArrayList result = new System.Collections.ArrayList();
             foreach (FileConflict conflict in conflicts)
             {
-                if (conflict.Type != FileConflictTypes.Contents || !IsLineByLine(conflict))
+                if (conflict.Type != FileConflictTypes.Manual || !IsLineByLine(conflict))
                 {
                     result.Add(conflict);
                     continue;
@@ -89,7 +89,7 @@ namespace Codice.CM.Client.Differences.Merge
 
                 for (int i = 0; i < conflict.SrcDifferencesBlocks[0].Differences.Count; i++)
                     result.Add(new FileConflict {
-                        Type = FileConflictTypes.Contents,
+                        Type = FileConflictTypes.Manual,
                         SrcDifferencesBlocks = new List<DifferencesBlock> { LineBlock(conflict.SrcDifferencesBlocks[0], i) },
                         DstDifferencesBlocks = new List<DifferencesBlock> { LineBlock(conflict.DstDifferencesBlocks[0], i) } });
             }
