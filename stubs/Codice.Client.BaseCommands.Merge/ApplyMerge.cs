@@ -153,6 +153,9 @@ namespace Codice.Client.BaseCommands.Merge
 
             if (srcDiff.RevInfo != null)
                 WriteFile(srcDiff.Path, GetContent(repository, source, srcDiff.RevInfo));
+
+            if (srcDiff.Base == null)
+                WorkspaceContent.AddAdded(mWkInfo, GetLocalPath(srcDiff.Path));
         }
 
         bool MergeFile(

@@ -12,6 +12,7 @@ using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.IncomingChanges;
 using IncomingChangesMenuOperations = PlasticGui.Gluon.WorkspaceWindow.Views.IncomingChanges.IncomingChangesMenuOperations;
 using PlasticGui.WorkspaceWindow.Merge;
+using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -55,6 +56,11 @@ namespace PlasticGui.Tests
             Assert.True(controller.HasMergeFinished());
             Assert.Equal(task.Changeset, Assert.Single(Assert.Single(
                 mWk.Api.GetPendingMergeLinks(mWk.Info)).Value).SourceChangesetId);
+            Assert.Contains("d.txt Added", GetStatus.ForWorkspace(mWk.Info, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes.ConvertAll(mWk.Describe));
+
+            long merged = mWk.Api.CheckinPendingChanges(mWk.Info, "merge");
+            Assert.NotNull(mRepository.GetTree(merged).GetRevision("/d.txt"));
         }
 
         [Fact]
