@@ -76,6 +76,16 @@ namespace Codice.CM.Server
             }
         }
 
+        // Undoing the checkout of locked files releases the locks their branch holds (a retained, granted one stays).
+        public void UndoCheckout(RepId repId, long branchId, ICollection<string> cmPaths)
+        {
+            lock (mLock)
+            {
+                GetLocks().RemoveAll(l => l.RepId.Equals(repId) && cmPaths.Contains(l.CmPath) &&
+                    l.HolderBranchId == branchId && l.Status == LockInfo.LockStatus.Locked);
+            }
+        }
+
         List<LockInfo> GetLocks()
         {
             List<LockInfo> result;

@@ -86,6 +86,7 @@ namespace Codice.CM.WorkspaceServer
         {
             RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
             List<ChangeInfo> changes = GetChanges(wkInfo, paths);
+            ReleaseCheckoutLocks(wkInfo, GetPaths(changes));
             WorkspaceContent.RemoveMoves(wkInfo, GetPaths(changes));
             WorkspaceContent.RemoveAdded(wkInfo, GetPaths(changes));
 
@@ -114,8 +115,19 @@ namespace Codice.CM.WorkspaceServer
         {
             List<string> result = GetChanges(wkInfo, paths).FindAll(
                 change => change.ChangeTypes == ChangeTypes.CheckedOut).ConvertAll(change => change.Path);
+            ReleaseCheckoutLocks(wkInfo, result);
             WorkspaceContent.RemoveMoves(wkInfo, result);
             return result;
+        }
+
+        // Undoing the checkout of a file releases the lock the checkout took.
+        static void ReleaseCheckoutLocks(WorkspaceInfo wkInfo, IEnumerable<string> paths)
+        {
+            RepositoryData repository = WorkspaceContent.GetRepository(wkInfo);
+            new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).UndoCheckout(repository.Info.Id,
+                repository.GetBranch(WorkspaceStore.GetBranchName(wkInfo)).Id, paths.Select(path =>
+                    WorkspaceContent.GetServerPath(wkInfo, path)).Where(cmPath =>
+                    WorkspaceContent.IsCheckedOut(wkInfo, cmPath)).ToList());
         }
 
         public static ShelveData Shelve(WorkspaceInfo wkInfo, IList<string> paths, string comment)

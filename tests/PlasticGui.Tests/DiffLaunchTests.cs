@@ -8,8 +8,10 @@ using Codice.Client.Commands;
 using Codice.Client.Common;
 using Codice.CM.Common;
 using Codice.CM.Server;
+using Codice.CM.WorkspaceServer;
 using PlasticGui.PreferencesWindow;
 using PlasticGui.WorkspaceWindow.Diff;
+using PlasticGui.WorkspaceWindow.PendingChanges;
 using Xunit;
 
 namespace PlasticGui.Tests
@@ -43,6 +45,13 @@ namespace PlasticGui.Tests
                 repository.GetTree(first).GetRevision("/a.txt"), repository.GetTree(second).GetRevision("/a.txt"),
                 "/a.txt", "/a.txt", false, null, null);
             Assert.Equal("onetwo", ReadAndDelete(output));
+
+            WorkspaceContent.SetLoadedChangeset(mWkInfo, second);
+            File.WriteAllText(Path.Combine(mWkInfo.ClientPath, "a.txt"), "three");
+            DiffOperation.DiffWorkspaceContent(mWkInfo, GetStatus.ForWorkspace(mWkInfo, GetStatus.DefaultOptions(),
+                PendingChangesOptions.GetMovedMatchingOptions()).Changes.Find(change =>
+                    change.ChangeTypes == ChangeTypes.Changed), null, null);
+            Assert.Equal("twothree", ReadAndDelete(output));
         }
 
         static string ReadAndDelete(string file)

@@ -65,6 +65,9 @@ namespace PlasticGui.Tests
             Assert.Equal(new object[] { "/art.psd" }, Assert.Single(dialog.CallsTo("GetLockRuleData")));
             Assert.Equal(new[] { "/art.psd", "/more.psd" },
                 Plastic.API.ListLocks(mWk.RepSpec).ConvertAll(lockInfo => lockInfo.CmPath));
+
+            UndoCheckoutOperation.UndoPaths(new List<string> { mWk.GetPath("art.psd") }, null);
+            Assert.Equal("/more.psd", Assert.Single(Plastic.API.ListLocks(mWk.RepSpec)).CmPath);
         }
 
         [Fact]

@@ -37,6 +37,20 @@ namespace PlasticGui.Tests
             Assert.False(mWk.Api.HasPendingChangesBeforeShelving(mWk.Info));
         }
 
+        [Fact]
+        public void ApiChecksInTheChangesOfAGluonWorkspace()
+        {
+            mWk.CheckinFiles("a.txt=one");
+            mWk.Api.SetAsGluonWorkspace(mWk.Info);
+            mWk.Write("a.txt", "two");
+            RepositoryData repository = WorkspaceContent.GetRepository(mWk.Info);
+
+            long changeset = mWk.Api.CheckinPendingChanges(mWk.Info, "done");
+
+            Assert.Equal("two", Encoding.UTF8.GetString(
+                repository.GetContent(repository.GetTree(changeset).GetRevision("/a.txt").Id)));
+        }
+
         readonly TestWorkspace mWk;
     }
 }
