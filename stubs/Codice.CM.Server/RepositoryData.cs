@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 using Codice.CM.Common;
 using Codice.CM.Common.Replication;
+using Codice.CM.Common.Tree;
 using Codice.Client.Commands;
 
 namespace Codice.CM.Server
@@ -690,9 +691,12 @@ namespace Codice.CM.Server
             return result;
         }
 
+        // New revisions for the new contents (null: a directory) and the new xlinks (a directory revision whose
+        // xlink names the target repository and changeset).
         public ChangesetInfo Checkin(
             BranchInfo branch, string comment, string owner,
-            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> newContents)
+            Dictionary<string, RevisionInfo> tree, Dictionary<string, byte[]> newContents,
+            Dictionary<string, Xlink> newXlinks = null)
         {
             lock (mLock)
             {
@@ -700,19 +704,41 @@ namespace Codice.CM.Server
 
                 foreach (KeyValuePair<string, byte[]> content in newContents)
                 {
-                    RevisionInfo previous = tree.ContainsKey(content.Key) ? tree[content.Key] : null;
-                    RevisionInfo revision = NewRevision(
-                        previous == null ? NextId() : previous.ItemId,
-                        content.Value == null ? EnumRevisionType.Directory : EnumRevisionType.Text,
-                        changesetId, owner);
-                    revision.ParentId = previous == null ? -1 : previous.Id;
-                    revision.BranchId = branch.Id;
+                    RevisionInfo revision = NewTreeRevision(branch, owner, changesetId, tree, content.Key,
+                        content.Value == null ? EnumRevisionType.Directory : EnumRevisionType.Text);
                     revision.Size = content.Value == null ? 0 : content.Value.Length;
-                    tree[content.Key] = revision;
                     mContents[revision.Id] = content.Value;
                 }
 
+                foreach (KeyValuePair<string, Xlink> xlink in
+                    newXlinks ?? new Dictionary<string, Xlink>())
+                {
+                    mXlinks[NewTreeRevision(branch, owner, changesetId, tree, xlink.Key,
+                        EnumRevisionType.Directory).Id] = xlink.Value;
+                }
+
                 return NewChangeset(branch, branch.Changeset, comment, owner, new ChangesetTree(tree));
+            }
+        }
+
+        RevisionInfo NewTreeRevision(BranchInfo branch, string owner, long changesetId,
+            Dictionary<string, RevisionInfo> tree, string path, EnumRevisionType type)
+        {
+            RevisionInfo previous = tree.ContainsKey(path) ? tree[path] : null;
+            RevisionInfo result = NewRevision(previous == null ? NextId() : previous.ItemId, type, changesetId, owner);
+            result.ParentId = previous == null ? -1 : previous.Id;
+            result.BranchId = branch.Id;
+            tree[path] = result;
+            return result;
+        }
+
+        // The xlink a directory revision is, or null.
+        public Xlink GetXlink(long revisionId)
+        {
+            lock (mLock)
+            {
+                Xlink result;
+                return mXlinks.TryGetValue(revisionId, out result) ? result : null;
             }
         }
 
@@ -999,6 +1025,7 @@ namespace Codice.CM.Server
         readonly Dictionary<long, ChangesetTree> mTrees = new Dictionary<long, ChangesetTree>();
         readonly Dictionary<long, List<long>> mMergeSources = new Dictionary<long, List<long>>();
         readonly Dictionary<long, byte[]> mContents = new Dictionary<long, byte[]>();
+        readonly Dictionary<long, Xlink> mXlinks = new Dictionary<long, Xlink>();
         readonly List<ShelveData> mShelves = new List<ShelveData>();
         readonly HashSet<long> mHiddenBranchIds = new HashSet<long>();
         readonly List<AttributeInfo> mAttributes = new List<AttributeInfo>();

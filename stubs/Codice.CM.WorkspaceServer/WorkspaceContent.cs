@@ -122,15 +122,15 @@ namespace Codice.CM.WorkspaceServer
                     result.Add(NewChange(localPath, types, item.Value));
             }
 
-            List<string[]> xlinks = GetXlinks(wkInfo);
-            foreach (string[] xlink in xlinks)
+            foreach (string[] xlink in GetXlinks(wkInfo))
                 result.Add(NewXlinkChange(wkInfo, xlink));
 
+            List<string> xlinkPaths = GetXlinkPaths(wkInfo);
             foreach (string file in Directory.EnumerateFiles(
                 wkInfo.ClientPath, "*", SearchOption.AllDirectories))
             {
                 if (IsMetadata(wkInfo, file) ||
-                    xlinks.Exists(xlink => GetServerPath(wkInfo, file).StartsWith(xlink[0] + "/")) ||
+                    xlinkPaths.Exists(xlinkPath => GetServerPath(wkInfo, file).StartsWith(xlinkPath + "/")) ||
                     (tree.ContainsKey(GetServerPath(wkInfo, file)) && !removed.Contains(GetServerPath(wkInfo, file))))
                     continue;
 
@@ -212,6 +212,21 @@ namespace Codice.CM.WorkspaceServer
         public static List<string[]> GetXlinks(WorkspaceInfo wkInfo)
         {
             return ReadLines(wkInfo, XLINKS_FILE).ConvertAll(line => line.Split('\t'));
+        }
+
+        // The server paths of the xlinks added or edited and of those in the loaded tree: their files are the targets'.
+        public static List<string> GetXlinkPaths(WorkspaceInfo wkInfo)
+        {
+            RepositoryData repository = GetRepository(wkInfo);
+            List<string> result = GetXlinks(wkInfo).ConvertAll(xlink => xlink[0]);
+
+            foreach (KeyValuePair<string, RevisionInfo> item in GetLoadedTree(wkInfo))
+            {
+                if (repository.GetXlink(item.Value.Id) != null && !result.Contains(item.Key))
+                    result.Add(item.Key);
+            }
+
+            return result;
         }
 
         public static void SetXlink(WorkspaceInfo wkInfo, string path, string repSpec, long changesetId, bool bWritable)

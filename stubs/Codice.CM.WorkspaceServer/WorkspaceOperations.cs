@@ -8,6 +8,7 @@ using System.Linq;
 using Codice.Client.BaseCommands;
 using Codice.Client.Commands;
 using Codice.CM.Common;
+using Codice.CM.Common.Tree;
 using Codice.CM.Server;
 
 namespace Codice.CM.WorkspaceServer
@@ -25,6 +26,7 @@ namespace Codice.CM.WorkspaceServer
 
             Dictionary<string, RevisionInfo> tree = WorkspaceContent.GetLoadedTree(wkInfo);
             Dictionary<string, byte[]> contents = new Dictionary<string, byte[]>();
+            Dictionary<string, Xlink> xlinks = new Dictionary<string, Xlink>();
             List<string> removed = new List<string>();
 
             foreach (ChangeInfo change in GetChanges(wkInfo, paths))
@@ -32,7 +34,11 @@ namespace Codice.CM.WorkspaceServer
                 string serverPath = WorkspaceContent.GetServerPath(wkInfo, change.Path);
 
                 if (change.IsXlink)
-                    throw new NotSupportedException("Checking in xlinks is not stood in");
+                {
+                    xlinks[serverPath] = NewXlink(change.ClientXLink);
+                    AddParents(tree, contents, serverPath);
+                    continue;
+                }
 
                 if (change.ChangeTypes == ChangeTypes.LocallyDeleted || change.ChangeTypes == ChangeTypes.Deleted)
                 {
@@ -59,7 +65,7 @@ namespace Codice.CM.WorkspaceServer
 
             AddRemovedParents(tree, contents, removed);
 
-            if (contents.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
+            if (contents.Count == 0 && xlinks.Count == 0 && tree.Count == WorkspaceContent.GetLoadedTree(wkInfo).Count)
                 return null;
 
             WorkspaceContent.RemoveMoves(wkInfo, GetPaths(GetChanges(wkInfo, paths)));
@@ -67,7 +73,7 @@ namespace Codice.CM.WorkspaceServer
 
             ChangesetInfo result = repository.Checkin(
                 branch, comment, RepositoryServer.Get().GetUserName(RepositoryServer.Get().GetCurrentUser()),
-                tree, contents);
+                tree, contents, xlinks);
             WorkspaceContent.SetLoadedChangeset(wkInfo, result.ChangesetId);
             new LockHandler(WorkspaceStore.GetRepositorySpec(wkInfo).Server).Checkin(
                 repository.Info.Id, branch.Id, contents.Keys.Concat(removed).ToList());
@@ -79,6 +85,19 @@ namespace Codice.CM.WorkspaceServer
             }
 
             DataStore.Merge.PendingMergeLinks.Clear(wkInfo);
+            return result;
+        }
+
+        // What the server keeps of an xlink: the target repository and the changeset by its GUID.
+        static Xlink NewXlink(Codice.Client.Commands.Xlinks.ClientXlink clientXlink)
+        {
+            Xlink result = new Xlink();
+            result.GUID = Guid.NewGuid();
+            result.Root = clientXlink.Root;
+            result.RepSpec = clientXlink.RepSpec;
+            result.Writable = clientXlink.Writable;
+            result.ChangesetGuid = RepositoryServer.Get().GetRepository(clientXlink.RepSpec.Server,
+                clientXlink.RepSpec.Name).GetChangeset(clientXlink.ChangesetId).GUID;
             return result;
         }
 
@@ -173,6 +192,17 @@ namespace Codice.CM.WorkspaceServer
             foreach (KeyValuePair<string, RevisionInfo> item in target)
             {
                 string localPath = WorkspaceContent.GetLocalPath(wkInfo, item.Key);
+                RevisionInfo loadedRevision;
+                bool bLoaded = loaded.TryGetValue(item.Key, out loadedRevision) && loadedRevision.Id == item.Value.Id;
+                Xlink xlink = repository.GetXlink(item.Value.Id);
+
+                // An xlink's folder gets the target repository's tree at the xlinked changeset.
+                if (xlink != null && !(bLoaded && Directory.Exists(localPath)))
+                {
+                    XLinkCmdImpl.LoadTarget(localPath, xlink.RepSpec, Codice.Client.Common.Xlinks.XlinkResolver.Get()
+                        .GetChangesetId(xlink, WorkspaceStore.GetRepositorySpec(wkInfo)));
+                    result.UpdatedItems.Add(localPath);
+                }
 
                 if (item.Value.Type == EnumRevisionType.Directory)
                 {
@@ -180,9 +210,7 @@ namespace Codice.CM.WorkspaceServer
                     continue;
                 }
 
-                RevisionInfo loadedRevision;
-                if (loaded.TryGetValue(item.Key, out loadedRevision) &&
-                    loadedRevision.Id == item.Value.Id && File.Exists(localPath))
+                if (bLoaded && File.Exists(localPath))
                     continue;
 
                 if (changedOnDisk.Contains(item.Key))

@@ -58,9 +58,9 @@ namespace Codice.CM.WorkspaceServer
 
         public WorkspaceXlinks GetWorkspaceXlinks(WorkspaceInfo wkInfo)
         {
-            // One entry per xlink added or edited in the workspace.
+            // One entry per xlink added or edited in the workspace or in its loaded tree.
             WorkspaceXlinks result = new WorkspaceXlinks();
-            foreach (string[] xlink in WorkspaceContent.GetXlinks(wkInfo))
+            foreach (string xlink in WorkspaceContent.GetXlinkPaths(wkInfo))
                 result.GetXLinksList().Add(new WorkspaceXlink());
             return result;
         }

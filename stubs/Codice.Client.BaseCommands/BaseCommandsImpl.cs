@@ -256,11 +256,14 @@ namespace Codice.Client.BaseCommands
         static WorkspaceTreeNode NewWorkspaceTreeNode(
             WorkspaceInfo wkInfo, Dictionary<string, RevisionInfo> tree, string cmPath, RevisionInfo revInfo)
         {
-            WorkspaceTreeNode result = new WorkspaceTreeNode();
+            RepositorySpec repSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            Codice.CM.Common.Tree.Xlink xlink = WorkspaceContent.GetRepository(wkInfo).GetXlink(revInfo.Id);
+            WorkspaceTreeNode result = xlink == null ? new WorkspaceTreeNode() :
+                new Codice.Client.Commands.WkTree.XlinkWorkspaceTreeNode { Xlink = NewClientXlink(xlink, repSpec) };
             result.Name = cmPath.Substring(cmPath.LastIndexOf('/') + 1);
             result.RevInfo = RevisionInfoCloner.CloneRevision(revInfo);
             result.RevInfo.CheckedOut = WorkspaceContent.IsCheckedOut(wkInfo, cmPath);
-            result.RepSpec = WorkspaceStore.GetRepositorySpec(wkInfo);
+            result.RepSpec = repSpec;
             result.Children = new List<WorkspaceTreeNode>();
 
             foreach (string other in tree.Keys)
@@ -701,9 +704,30 @@ namespace Codice.Client.BaseCommands
 
         public List<ClientXlink> GetXlinksInChangesetTree(RepositorySpec repSpec, long changesetId)
         {
-            // The trees of the stand-in server hold no Xlinks.
-            RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name).GetChangeset(changesetId);
-            return new List<ClientXlink>();
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            List<ClientXlink> result = new List<ClientXlink>();
+
+            foreach (RevisionInfo revision in repository.GetTree(changesetId).GetRevisionsByPath().Values)
+            {
+                Codice.CM.Common.Tree.Xlink xlink = repository.GetXlink(revision.Id);
+                if (xlink != null)
+                    result.Add(NewClientXlink(xlink, repSpec));
+            }
+
+            return result;
+        }
+
+        // The xlink as the client sees it: with the changeset id it points to.
+        static ClientXlink NewClientXlink(Codice.CM.Common.Tree.Xlink xlink, RepositorySpec parentRepSpec)
+        {
+            ClientXlink result = new ClientXlink();
+            result.GUID = xlink.GUID;
+            result.Root = xlink.Root;
+            result.RepSpec = xlink.RepSpec;
+            result.Writable = xlink.Writable;
+            result.ChangesetGuid = xlink.ChangesetGuid;
+            result.ChangesetId = Codice.Client.Common.Xlinks.XlinkResolver.Get().GetChangesetId(xlink, parentRepSpec);
+            return result;
         }
 
         public ItemHistory GetRevisionHistory(RepositoryInfo repInfo, long itemId)
@@ -754,20 +778,20 @@ namespace Codice.Client.BaseCommands
 
         public TreeContent GetSelectorContent(RepositoryInfo repInfo, long changesetId, string path, bool bRecurse)
         {
-            Dictionary<string, RevisionInfo> tree =
-                GetRepository(repInfo).GetTree(changesetId).GetRevisionsByPath();
+            RepositoryData repository = GetRepository(repInfo);
+            Dictionary<string, RevisionInfo> tree = repository.GetTree(changesetId).GetRevisionsByPath();
 
             if (!tree.ContainsKey(path))
                 throw new InvalidOperationException(string.Format(
                     "The path '{0}' is not in changeset {1}.", path, changesetId));
 
-            return new SelectorContent(BuildTreeNode(tree, path, string.Empty, bRecurse));
+            return new SelectorContent(BuildTreeNode(repository, tree, path, string.Empty, bRecurse));
         }
 
-        static Codice.CM.Common.Tree.TreeNode BuildTreeNode(
+        static Codice.CM.Common.Tree.TreeNode BuildTreeNode(RepositoryData repository,
             Dictionary<string, RevisionInfo> tree, string path, string name, bool bRecurse)
         {
-            Codice.CM.Common.Tree.TreeNode result = new Codice.CM.Common.Tree.TreeNode(name, tree[path]);
+            Codice.CM.Common.Tree.TreeNode result = NewTreeNode(repository, name, tree[path]);
             string prefix = path == "/" ? "/" : path + "/";
 
             List<string> childPaths = new List<string>();
@@ -782,11 +806,18 @@ namespace Codice.Client.BaseCommands
             {
                 string childName = childPath.Substring(prefix.Length);
                 result.Children.Add(bRecurse ?
-                    BuildTreeNode(tree, childPath, childName, true) :
-                    new Codice.CM.Common.Tree.TreeNode(childName, tree[childPath]));
+                    BuildTreeNode(repository, tree, childPath, childName, true) :
+                    NewTreeNode(repository, childName, tree[childPath]));
             }
 
             return result;
+        }
+
+        static Codice.CM.Common.Tree.TreeNode NewTreeNode(RepositoryData repository, string name, RevisionInfo revInfo)
+        {
+            Codice.CM.Common.Tree.Xlink xlink = repository.GetXlink(revInfo.Id);
+            return xlink == null ? new Codice.CM.Common.Tree.TreeNode(name, revInfo) :
+                new Codice.CM.Common.Tree.XlinkTreeNode(name, revInfo, xlink);
         }
 
         public TreeContent GetSelectorContent(string selectorText, string path, bool bRecurse)

@@ -1,5 +1,6 @@
 // Stand-in for XLinkCmdImpl of the client core (Codice.Client.BaseCommands): creates and edits an xlink of a workspace,
-// a pending change (WorkspaceContent) whose folder holds the target repository's tree at the target changeset.
+// a pending change (WorkspaceContent) whose folder holds the target repository's tree at the target changeset (an
+// update loads a checked-in xlink's folder the same way).
 using System.Collections.Generic;
 using System.IO;
 
@@ -46,14 +47,21 @@ namespace Codice.Client.BaseCommands
 
         static void Write(XlinkParams xlinkParams)
         {
-            RepositoryData repository = RepositoryServer.Get().GetRepository(
-                xlinkParams.repSpec.Server, xlinkParams.repSpec.Name);
-            Directory.CreateDirectory(xlinkParams.path);
+            LoadTarget(xlinkParams.path, xlinkParams.repSpec, xlinkParams.changesetId);
 
-            foreach (KeyValuePair<string, RevisionInfo> item in
-                repository.GetTree(xlinkParams.changesetId).GetRevisionsByPath())
+            WorkspaceContent.SetXlink(WorkspaceStore.FindFromPath(xlinkParams.path), xlinkParams.path,
+                xlinkParams.repSpec.ToString(), xlinkParams.changesetId, xlinkParams.writable);
+        }
+
+        // Writes the target repository's tree at the changeset in the xlink's folder.
+        internal static void LoadTarget(string path, RepositorySpec repSpec, long changesetId)
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(repSpec.Server, repSpec.Name);
+            Directory.CreateDirectory(path);
+
+            foreach (KeyValuePair<string, RevisionInfo> item in repository.GetTree(changesetId).GetRevisionsByPath())
             {
-                string localPath = Path.Combine(xlinkParams.path,
+                string localPath = Path.Combine(path,
                     item.Key.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
 
                 if (item.Value.Type == EnumRevisionType.Directory)
@@ -65,9 +73,6 @@ namespace Codice.Client.BaseCommands
                 Directory.CreateDirectory(Path.GetDirectoryName(localPath));
                 File.WriteAllBytes(localPath, repository.GetContent(item.Value.Id));
             }
-
-            WorkspaceContent.SetXlink(WorkspaceStore.FindFromPath(xlinkParams.path), xlinkParams.path,
-                xlinkParams.repSpec.ToString(), xlinkParams.changesetId, xlinkParams.writable);
         }
     }
 }

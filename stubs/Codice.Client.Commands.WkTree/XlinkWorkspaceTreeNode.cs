@@ -1,5 +1,5 @@
 // Stand-in for XlinkWorkspaceTreeNode of the client core (Codice.Client.Commands.WkTree): a workspace tree node that
-// is an xlink (the stand-in server's trees have none, so no node of this kind is made).
+// is an xlink of the loaded tree.
 using Codice.CM.Common.Tree;
 
 namespace Codice.Client.Commands.WkTree

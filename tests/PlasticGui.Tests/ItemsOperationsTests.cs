@@ -5,6 +5,7 @@ using System.Linq;
 
 using Codice.Client.BaseCommands;
 using Codice.Client.Common;
+using Codice.Client.Commands;
 using Codice.CM.Common;
 using PlasticGui.WorkspaceWindow;
 using PlasticGui.WorkspaceWindow.Items;
@@ -230,7 +231,7 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
-        public void CreatingAnXlinkLoadsItsTargetAndEditingItChangesTheTarget()
+        public void CreatingAnXlinkLoadsItsTargetEditingItChangesTheTargetAndItsCheckinLoadsElsewhere()
         {
             RepositorySpec libSpec = mWk.Api.CreateRepository(mWk.RepSpec.Server, "lib").GetRepSpec();
             Codice.CM.Server.RepositoryData lib = Codice.CM.Server.RepositoryServer.Get().GetRepository(libSpec.Server, "lib");
@@ -257,6 +258,18 @@ namespace PlasticGui.Tests
             Assert.Single(mWk.Api.GetWorkspaceXLinks(mWk.Info));
             Assert.Equal("Xlink -> " + second + "@" + libSpec.ToDisplayString(),
                 mWk.Api.GetXlinkTypeString(xlink.ClientXLink));
+
+            mWk.Api.CheckinPendingChanges(mWk.Info, "xlink");
+            WorkspaceInfo other = mWk.CreateOtherWorkspace("other");
+            mWk.Api.UpdateToLatest(other, UpdateFlags.None, null, null);
+
+            Assert.Empty(GetChanges());
+            Assert.Equal("v2", File.ReadAllText(Path.Combine(other.ClientPath, "ext", "lib.h")));
+            ExpandedTree tree = new ExpandedTree(other, new LockStatusCache(), null);
+            tree.Reload();
+            Assert.Equal(mWk.Api.GetXlinkTypeString(xlink.ClientXLink), ExpandedTreeNode.GetColumnText(other,
+                tree.GetNodeFromRelativePath("ext"), new LockStatusCache(),
+                PlasticLocalization.GetString(PlasticLocalization.Name.TypeColumn)));
         }
 
         static long CheckinToLib(Codice.CM.Server.RepositoryData lib, string text)
