@@ -188,7 +188,8 @@ namespace Codice.CM.WorkspaceServer
 
             foreach (KeyValuePair<string, RevisionInfo> item in loaded)
             {
-                if (item.Value.Type == EnumRevisionType.Directory || target.ContainsKey(item.Key))
+                if ((item.Value.Type == EnumRevisionType.Directory && repository.GetXlink(item.Value.Id) == null) ||
+                    target.ContainsKey(item.Key))
                     continue;
 
                 if (changedOnDisk.Contains(item.Key))
@@ -196,6 +197,10 @@ namespace Codice.CM.WorkspaceServer
                     result.Messages.Add(NewReportLine(wkInfo, item.Key));
                     continue;
                 }
+
+                // An xlink's folder goes with the target repository's files it holds.
+                if (Directory.Exists(WorkspaceContent.GetLocalPath(wkInfo, item.Key)))
+                    Directory.Delete(WorkspaceContent.GetLocalPath(wkInfo, item.Key), true);
 
                 File.Delete(WorkspaceContent.GetLocalPath(wkInfo, item.Key));
                 result.UpdatedItems.Add(WorkspaceContent.GetLocalPath(wkInfo, item.Key));

@@ -37,8 +37,8 @@ namespace Codice.Client.BaseCommands
         {
             WorkspaceInfo wkInfo = WorkspaceStore.FindFromPath(xlinkParams.path);
 
-            if (WorkspaceContent.GetXlinks(wkInfo).Find(fields => fields[0] ==
-                    WorkspaceContent.GetServerPath(wkInfo, xlinkParams.path)) == null)
+            if (!WorkspaceContent.GetXlinkPaths(wkInfo).Contains(
+                    WorkspaceContent.GetServerPath(wkInfo, xlinkParams.path)))
                 throw new CmException("XLINK_NOT_FOUND", new object[] { xlinkParams.path });
 
             Directory.Delete(xlinkParams.path, true);

@@ -240,6 +240,7 @@ namespace PlasticGui.Tests
             Codice.CM.Server.RepositoryData lib = Codice.CM.Server.RepositoryServer.Get().GetRepository(libSpec.Server, "lib");
             long first = CheckinToLib(lib, "v1");
             long second = CheckinToLib(lib, "v2");
+            long beforeXlink = mWk.Api.GetLoadedChangeset(mWk.Info);
             IItemsRefreshableView itemsView = Fake<IItemsRefreshableView>.Create();
             XLinkCmdImpl.XlinkParams xlinkParams = new XLinkCmdImpl.XlinkParams();
             xlinkParams.path = mWk.GetPath("ext");
@@ -273,6 +274,19 @@ namespace PlasticGui.Tests
             Assert.Equal(mWk.Api.GetXlinkTypeString(xlink.ClientXLink), ExpandedTreeNode.GetColumnText(other,
                 tree.GetNodeFromRelativePath("ext"), new LockStatusCache(),
                 PlasticLocalization.GetString(PlasticLocalization.Name.TypeColumn)));
+
+            xlinkParams.changesetId = CheckinToLib(lib, "v3");
+            XlinkOperations.EditXlink(Fake<IWorkspaceWindow>.Create(), itemsView, xlinkParams, null);
+            Assert.Equal(xlinkParams.changesetId, Assert.Single(GetChanges()).ClientXLink.ChangesetId);
+            mWk.Api.CheckinPendingChanges(mWk.Info, "xlink edited");
+            mWk.Api.UpdateToLatest(other, UpdateFlags.None, null, null);
+
+            Assert.Equal("v3", File.ReadAllText(Path.Combine(other.ClientPath, "ext", "lib.h")));
+
+            mWk.Api.SwitchToChangeset(other, mWk.RepSpec, mWk.Api.GetMainBranch(mWk.RepSpec),
+                mWk.Api.GetChangesetInfoFromId(mWk.RepSpec, beforeXlink), null, false);
+
+            Assert.False(Directory.Exists(Path.Combine(other.ClientPath, "ext")));
         }
 
         static long CheckinToLib(Codice.CM.Server.RepositoryData lib, string text)
