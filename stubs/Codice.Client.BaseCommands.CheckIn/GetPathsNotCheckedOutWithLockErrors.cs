@@ -8,7 +8,7 @@ namespace Codice.Client.BaseCommands.CheckIn
 {
     public static class GetPathsNotCheckedOutWithLockErrors
     {
-        // Locks are not stood in, so none of the errors is a lock error.
+        // The local changes applier ignores no errors, so none of them is a lock error.
         public static List<string> Get(List<ErrorMessage> ignoredErrors)
         {
             return new List<string>();
