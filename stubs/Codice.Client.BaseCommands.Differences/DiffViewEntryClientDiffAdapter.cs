@@ -20,6 +20,12 @@ namespace Codice.Client.BaseCommands.Differences
             result.Type = GetType(diff.Status);
             result.Left = NewData(diff.Status == Difference.DiffNodeStatus.Added ? null : diff.Base, result.RepSpec);
             result.Right = NewData(diff.Status == Difference.DiffNodeStatus.Removed ? null : diff.RevInfo, result.RepSpec);
+            if (diff is DiffXlinkChanged && diff.Status == Difference.DiffNodeStatus.Changed)
+            {
+                result.Left = NewXlinkData(Codice.CM.Server.RepositoryServer.Get().GetRepository(
+                    result.RepSpec.Server, result.RepSpec.Name).GetXlink(diff.Base.Id), diff.Base, result.RepSpec);
+                result.Right = NewXlinkData(((DiffXlinkChanged)diff).Xlink, diff.RevInfo, result.RepSpec);
+            }
             if (result.Type == EnumCodeReviewEntryType.Changed && diff.RevInfo != null)
                 mChanged[diff.RevInfo.Id] = result;
             return result;
@@ -49,6 +55,21 @@ namespace Codice.Client.BaseCommands.Differences
             result.Revision = revision;
             result.RevSpec = string.Format("revid:{0}@{1}", revision.Id, repSpec);
             result.DataType = revision.Type;
+            return result;
+        }
+
+        // A side of a changed xlink: its directory revision and the text of its target (no revision data to fetch).
+        static CodeReviewData NewXlinkData(
+            Codice.CM.Common.Tree.Xlink xlink, RevisionInfo revision, RepositorySpec repSpec)
+        {
+            CodeReviewXlinkData result = new CodeReviewXlinkData();
+            result.RepositorySpec = repSpec;
+            result.Revision = revision;
+            result.DataType = revision.Type;
+            result.XlinkGUID = xlink.GUID;
+            result.XlinkData = string.Format("Repository: {0}\nChangeset: {1}\n",
+                Codice.Client.Common.Xlinks.XlinkResolver.Get().GetValidRepositorySpec(xlink, repSpec),
+                Codice.Client.Common.Xlinks.XlinkResolver.Get().GetChangesetId(xlink, repSpec));
             return result;
         }
 

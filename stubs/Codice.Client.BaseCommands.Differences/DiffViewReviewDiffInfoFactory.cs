@@ -1,5 +1,4 @@
 // Stand-in for DiffViewReviewDiffInfoFactory of the client core (Codice.Client.BaseCommands.Differences), which is not part of this project.
-using System;
 using System.Text;
 
 using Codice.CM.Client.Differences.Graphic;
@@ -9,9 +8,15 @@ namespace Codice.Client.BaseCommands.Differences
 {
     public static class DiffViewReviewDiffInfoFactory
     {
+        // Each side's xlink target as text in a temp file.
         public static DiffViewerData GetXlinkDiffInfo(DiffViewEntry entry, DiffViewManager diffViewManager)
         {
-            throw new NotSupportedException("GetXlinkDiffInfo is not stood in");
+            DiffViewerData result = new DiffViewerData(
+                NewXlinkEntryData(entry.Left, entry.Path, diffViewManager),
+                NewXlinkEntryData(entry.Right, entry.Path, diffViewManager));
+            result.DeleteLeftFile = true;
+            result.DeleteRightFile = true;
+            return result;
         }
 
         public static DiffViewerData GetFileDiffInfo(DiffViewEntry entry, DiffViewManager diffViewManager, Encoding defaultEncoding)
@@ -20,6 +25,16 @@ namespace Codice.Client.BaseCommands.Differences
                 NewEntryData(entry.Left, entry.Path, diffViewManager.GetLeftRevisionData(entry), diffViewManager, defaultEncoding),
                 NewEntryData(entry.Right, entry.Path, diffViewManager.GetRightRevisionData(entry), diffViewManager, defaultEncoding));
             result.Extension = System.IO.Path.GetExtension(entry.Path);
+            return result;
+        }
+
+        static EntryData NewXlinkEntryData(CodeReviewData data, string path, DiffViewManager diffViewManager)
+        {
+            EntryData result = new EntryData();
+            result.SymbolicName = diffViewManager.GetSymbolicRevInfo(data, path);
+            result.File = Codice.Client.Common.BaseServices.GetTmpFilePathWithExtension(".txt");
+            System.IO.File.WriteAllText(result.File, ((CodeReviewXlinkData)data).XlinkData);
+            result.Encoding = Encoding.UTF8;
             return result;
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the client core's differences of two changesets (Codice.Client.BaseCommands): their trees (a shelve's is
 // its base's with the shelved contents) compared by item: items added, changed and removed, and items whose id is in
 // both trees under another path that is not just their parent's move (moved, and also changed when the data differs).
+// An xlink changed to another target is a DiffXlinkChanged with the xlink it now points to.
 using System.Collections.Generic;
 
 using Codice.Client.BaseCommands.Merge;
@@ -35,13 +36,14 @@ namespace Codice.Client.BaseCommands
                     continue;
 
                 result.Add(NewClientDiff(mount, dst.Key, dst.Value, src, src == null ?
-                    Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed));
+                    Difference.DiffNodeStatus.Added : Difference.DiffNodeStatus.Changed,
+                    src == null || repository.GetXlink(src.Id) == null ? null : repository.GetXlink(dst.Value.Id)));
             }
 
             foreach (KeyValuePair<string, RevisionInfo> src in srcTree)
             {
                 if (!dstPaths.ContainsKey(src.Value.ItemId))
-                    result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed));
+                    result.Add(NewClientDiff(mount, src.Key, src.Value, src.Value, Difference.DiffNodeStatus.Removed, null));
             }
 
             foreach (ClientDiff diff in result)
@@ -101,11 +103,13 @@ namespace Codice.Client.BaseCommands
 
         static ClientDiff NewClientDiff(
             MountPointWithPath mount, string path, RevisionInfo revInfo, RevisionInfo baseRevInfo,
-            Difference.DiffNodeStatus status)
+            Difference.DiffNodeStatus status, Codice.CM.Common.Tree.Xlink xlink)
         {
             ClientDiff result = new ClientDiff();
             result.Mount = mount;
-            result.Diff = new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0);
+            result.Diff = xlink == null ? new DiffChanged(revInfo, 0, path, -1, status, baseRevInfo, 0) :
+                new DiffXlinkChanged { Xlink = xlink, RevInfo = revInfo, Path = path, ParentItemId = -1,
+                    Status = status, Base = baseRevInfo };
             result.Diff.ItemId = revInfo.ItemId;
             return result;
         }
