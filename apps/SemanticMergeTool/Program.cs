@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Codice.Client.Common;
 using Codice.CM.SemanticMerge.Gui.Controller;
 using Codice.CM.SemanticMerge.Gui.Model;
 using Codice.Tree;
@@ -14,11 +15,16 @@ namespace Codice.CM.SemanticMerge.Gui
     {
         public static int Main(string[] args)
         {
+            GuiMessage.Initialize(new ConsoleGuiMessage());
+
             SemanticToolInfo toolInfo;
+            IParser parser;
             try
             {
                 toolInfo = CommandLineInfoParser.GetSemanticToolInfo(
                     new SemanticCommandLineArguments(args, 0));
+                parser = ParserUtils.InitParser(
+                    toolInfo.FileLanguage, toolInfo.ParserRunnerInfo, toolInfo.IsExternalParserLogEnabled);
             }
             catch (Exception ex)
             {
@@ -26,8 +32,6 @@ namespace Codice.CM.SemanticMerge.Gui
                 return 2;
             }
 
-            IParser parser = ParserUtils.InitParser(
-                toolInfo.FileLanguage, toolInfo.ParserRunnerInfo, toolInfo.IsExternalParserLogEnabled);
             try
             {
                 if (toolInfo.IsSemanticDiff())
@@ -71,9 +75,9 @@ namespace Codice.CM.SemanticMerge.Gui
                 return FileMergeToolExecutor.MergeContributors(toolInfo,
                     new External3WayMergeToolExecutor(toolInfo.ExternalMergeTool)) ? 0 : 1;
 
+            IFormatter formatter = FormatterFactory.GetFormatter(toolInfo.FileLanguage);
             SemanticMergeResult result = new MergeResolver(source, toolInfo.MergeDeclarations,
-                toolInfo.TextSettings, FormatterFactory.GetFormatter(toolInfo.FileLanguage),
-                mergeExecutor).CalculateMerge();
+                toolInfo.TextSettings, formatter, mergeExecutor).CalculateMerge();
 
             if (toolInfo.ConflictsReportFile != null)
                 new ConflictsReportPrinter(toolInfo, mergeExecutor).Print(result);
@@ -100,9 +104,14 @@ namespace Codice.CM.SemanticMerge.Gui
                 return 1;
             }
 
-            resolver.SaveResult(source, result, toolInfo.ItemContributors[0].ResultFile);
+            ItemContributors contributors = toolInfo.ItemContributors[0];
+            ResultTreeBuilder resultBuilder = new ResultTreeBuilder(source, contributors.ResultFile,
+                contributors.ResultEncoding, toolInfo.TextSettings, formatter);
+            resultBuilder.BuildResultTree(result.OperationsToApply, result.ModifiedModified, toolInfo.FileLanguage);
+            resultBuilder.SaveResult();
+
             if (!toolInfo.IsSilent)
-                Console.WriteLine(toolInfo.ItemContributors[0].ResultFile);
+                Console.WriteLine(contributors.ResultFile);
             return 0;
         }
 

@@ -32,9 +32,33 @@ namespace ExternalParser
                 if (end == -1)
                     end = code.Length - 1;
 
-                result.Add(BuildDeclaration(code.Substring(start, blockStart - start), start, end));
+                int firstLine = GetFirstLine(code, start, blockStart);
+                if (result.Count > 0)
+                    result[result.Count - 1].End = firstLine - 1;
+
+                result.Add(BuildDeclaration(code.Substring(firstLine, blockStart - firstLine), firstLine, end));
                 start = end + 1;
                 i = end;
+            }
+
+            return result;
+        }
+
+        // A declaration starts at the first line of its header: the lines above the block up to a blank line,
+        // a statement (;) or a directive (#include, <?php); the text before it is not the declaration's.
+        static int GetFirstLine(string code, int start, int blockStart)
+        {
+            int result = System.Math.Max(start, code.LastIndexOf('\n', blockStart) + 1);
+
+            while (result > start)
+            {
+                int previous = System.Math.Max(start, code.LastIndexOf('\n', result - 2) + 1);
+                string line = code.Substring(previous, result - previous).Trim();
+
+                if (line.Length == 0 || line.EndsWith(";") || line.StartsWith("#") || line.StartsWith("<?"))
+                    break;
+
+                result = previous;
             }
 
             return result;

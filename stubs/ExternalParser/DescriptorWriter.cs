@@ -1,5 +1,6 @@
 // Stand-in for the product's external parsers: writes the declarations found as a descriptor, in the
-// pipe-separated text the Java runner reads or in the YAML the other runners read.
+// pipe-separated text the Java runner reads or in the YAML the other runners read; the text before the
+// first declaration is the file's header.
 using System.Collections.Generic;
 using System.Text;
 
@@ -12,8 +13,8 @@ namespace ExternalParser
             StringBuilder result = new StringBuilder();
             int footerStart = GetFooterStart(declarations);
 
-            result.AppendFormat("file | file | [] | {0} | [0,-1] | [{1},{2}] | {3} | false\n",
-                GetTextLocationSpan(code, 0, code.Length - 1),
+            result.AppendFormat("file | file | [] | {0} | [0,{1}] | [{2},{3}] | {4} | false\n",
+                GetTextLocationSpan(code, 0, code.Length - 1), GetHeaderEnd(declarations),
                 footerStart, code.Length - 1, declarations.Count);
 
             foreach (Declaration declaration in declarations)
@@ -41,6 +42,14 @@ namespace ExternalParser
             if (declarations.Count > 0)
                 result.Append("children :\n");
 
+            // The YAML file node has no header: the text before the first declaration is a node of its own.
+            if (GetHeaderEnd(declarations) >= 0)
+            {
+                result.Append("  - type : header\n    name : \"header\"\n");
+                result.AppendFormat("    locationSpan : {0}\n", GetYamlLocationSpan(code, 0, GetHeaderEnd(declarations)));
+                result.AppendFormat("    span : [0, {0}]\n", GetHeaderEnd(declarations));
+            }
+
             foreach (Declaration declaration in declarations)
             {
                 result.AppendFormat("  - type : {0}\n", declaration.Type);
@@ -51,6 +60,11 @@ namespace ExternalParser
             }
 
             return result.ToString();
+        }
+
+        static int GetHeaderEnd(List<Declaration> declarations)
+        {
+            return declarations.Count == 0 ? -1 : declarations[0].Start - 1;
         }
 
         static int GetFooterStart(List<Declaration> declarations)

@@ -57,13 +57,13 @@ namespace PlasticGui.Tests
         [Fact]
         public void CppParserBuildsTheTreeThroughTheJavaRunner()
         {
-            AssertParses(Language.CPlusPlus, new ParserRunnerInfo(StandIn, null), CppCode, "geo", "add");
+            AssertParses(Language.CPlusPlus, new ParserRunnerInfo(StandIn, null), CppCode, "header", "geo", "add");
         }
 
         [Fact]
         public void PhpParserBuildsTheTreeThroughTheExternalRunner()
         {
-            AssertParses(Language.PHP, new ParserRunnerInfo(null, StandIn), PhpCode, "greet", "Greeter");
+            AssertParses(Language.PHP, new ParserRunnerInfo(null, StandIn), PhpCode, "header", "greet", "Greeter");
         }
 
         static void AssertParses(

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 
 using Codice.CM.SemanticMerge.Gui;
 using Xunit;
@@ -140,6 +141,96 @@ namespace PlasticGui.Tests
             Assert.Equal(2, Run(out output, "-s=" + P("three.cs"), "-d=" + P("two.cs"),
                 "-b=" + P("base.cs"), "-r=" + P("result.cs"), "-e=no-such-encoding"));
             Assert.Contains("no-such-encoding", output);
+        }
+    
+
+        [Fact]
+        public void FallbackWithoutATextToolPrintsTheToolsMessage()
+        {
+            string output;
+            Assert.Equal(1, Run(out output, "-s=" + P("nonexist.cs"), "-d=" + P("two.cs")));
+            Assert.Contains("No diff tool is configured.", output);
+
+            Write("broken.cs", "class {");
+            Assert.Equal(1, Run(out output, "-s=" + P("broken.cs"), "-d=" + P("two.cs"),
+                "-b=" + P("base.cs"), "-r=" + P("result.cs")));
+            Assert.False(File.Exists(P("result.cs")));
+        }
+
+        [Fact]
+        public void AParserThatCantStartIsReported()
+        {
+            Write("base.php", "<?php\nfunction a() { }\n");
+
+            string output;
+            Assert.Equal(2, Run(out output, "-s=" + P("base.php"), "-d=" + P("base.php")));
+            Assert.Contains("The external parser couldn't be found.", output);
+        }
+
+        [Fact]
+        public void ResultKeepsTheEncodingAndLineEnds()
+        {
+            Encoding latin1 = Encoding.Latin1;
+            string text = Base.Replace("\n", "\r\n").Replace("return 1;", "return 1; /* caf\u00e9 */");
+            File.WriteAllBytes(P("base.txt.cs"), latin1.GetBytes(text));
+            File.WriteAllBytes(P("src.txt.cs"), latin1.GetBytes(text.Replace("return 1;", "return 2;")));
+
+            string output;
+            Assert.Equal(0, Run(out output, "-s=" + P("src.txt.cs"), "-d=" + P("base.txt.cs"),
+                "-b=" + P("base.txt.cs"), "-r=" + P("result.cs"), "-a", "-e=iso-8859-1"));
+            Assert.Equal(latin1.GetBytes(text.Replace("return 1;", "return 2;")), File.ReadAllBytes(P("result.cs")));
+
+            Assert.Equal(0, Run(out output, "-s=" + P("src.txt.cs"), "-d=" + P("base.txt.cs"),
+                "-b=" + P("base.txt.cs"), "-r=" + P("result.cs"), "-a", "-e=iso-8859-1", "-re=utf-16"));
+            byte[] result = File.ReadAllBytes(P("result.cs"));
+            Assert.Equal(Encoding.Unicode.GetPreamble(), result[..2]);
+            Assert.Equal(text.Replace("return 1;", "return 2;"), Encoding.Unicode.GetString(result, 2, result.Length - 2));
+        }
+
+        [Fact]
+        public void SourcesOrderIsKeptWhenTheDestinationIsTheBase()
+        {
+            Write("order-base.cs", Methods("One", "Two", "Three"));
+            Write("order-src.cs", Methods("Two", "Three", "Four", "One"));
+
+            string output;
+            Assert.Equal(0, Run(out output, "-s=" + P("order-src.cs"), "-d=" + P("order-base.cs"),
+                "-b=" + P("order-base.cs"), "-r=" + P("result.cs"), "-a"));
+            Assert.Equal("Two Three Four One", string.Join(" ",
+                System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(P("result.cs")), @"(?<=void )\w+")));
+        }
+
+        [Fact]
+        public void ExternalParsersKeepTheLeadingTextOutOfTheFirstDeclaration()
+        {
+            string parser = Path.Combine(AppContext.BaseDirectory, "ExternalParser");
+            string[][] cases = {
+                new[] { ".java", "package demo;\n", "-vm=" + parser },
+                new[] { ".php", "<?php\n", "-ep=" + parser } };
+
+            foreach (string[] c in cases)
+            {
+                string one = "class One\n{\n    int a() { return 1; }\n}\n";
+                string two = "class Two\n{\n}\n";
+                Write("b" + c[0], c[1] + "\n" + one + "\n" + two);
+                Write("s" + c[0], c[1] + "\n" + two + "\n" + one);
+                Write("d" + c[0], c[1] + "\n" + one.Replace("return 1;", "return 2;") + "\n" + two);
+
+                string output;
+                Assert.Equal(0, Run(out output, "-s=" + P("s" + c[0]), "-d=" + P("d" + c[0]),
+                    "-b=" + P("b" + c[0]), "-r=" + P("r" + c[0]), "-a", c[2]));
+                string result = File.ReadAllText(P("r" + c[0]));
+                Assert.StartsWith(c[1], result);
+                Assert.True(result.IndexOf("class Two") < result.IndexOf("return 2;"));
+            }
+        }
+
+        static string Methods(params string[] names)
+        {
+            string result = "class C\n{\n";
+            foreach (string name in names)
+                result += "    void " + name + "() { Console.WriteLine(\"" + name + "\"); }\n\n";
+            return result + "}\n";
         }
     }
 }

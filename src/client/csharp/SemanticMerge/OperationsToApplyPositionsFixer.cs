@@ -19,7 +19,7 @@ namespace Codice.CM.SemanticMerge
             if (HasOperationsInvolvingChangesPositionOnSrc())
                 return false;
 
-            if (HasOperationsInvolvingChangesPositionOnDst())
+            if (HasOperationsInvolvingChangesPositionOnDst() && mMergeResult.AddsToApply.Count == 0)
                 return false;
 
             return true;
