@@ -2,8 +2,6 @@
 // client.conf names for the file as a process of this machine, its @variables filled with the two sides of the diff.
 // The product's own diff window ($internal_builtin_tool, $internal_tool) is not part of this project: without another
 // tool named, the launch shows the GUI's "No diff tool defined" error.
-using System.Diagnostics;
-
 using Codice.Client.Commands;
 using Codice.Client.Common;
 
@@ -27,17 +25,11 @@ namespace Codice.Client.BaseCommands
             if (programEnd < 0)
                 programEnd = tool.Length;
 
-            ProcessStartInfo startInfo = new ProcessStartInfo(
+            ProcessExecutor.Execute(
                 tool.Substring(start, programEnd - start),
                 FillVariables(programEnd + 1 < tool.Length ? tool.Substring(programEnd + 1).Trim() : string.Empty,
-                    diffInfo));
-            startInfo.UseShellExecute = false;
-
-            using (Process process = Process.Start(startInfo))
-            {
-                if (bWaitForExit)
-                    process.WaitForExit();
-            }
+                    diffInfo),
+                bWaitForExit, false).Dispose();
         }
 
         static string FillVariables(string arguments, DiffInfo diffInfo)
