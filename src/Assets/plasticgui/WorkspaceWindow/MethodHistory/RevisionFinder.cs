@@ -64,7 +64,7 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
             Codice.Client.Commands.WkTree.WorkspaceTreeNode wkNode,
             Dictionary<long, MethodHistoryRevision> result)
         {
-            if (wkNode != null && wkNode.RevInfo.CheckedOut || mbHasChanges)
+            if (wkNode != null && (wkNode.RevInfo.CheckedOut || mbHasChanges))
             {
                 MethodHistoryRevision wkEntry = new MethodHistoryRevision(
                     RevisionInfoCloner.CloneRevision(wkNode.RevInfo),
@@ -81,7 +81,8 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
             if (mRevInfo.Id != LOCAL_CHECKEDOUT_ID)
                 return;
 
-            mRevInfo.Id = result[result.Count - 1].Revision.Id;
+            foreach (MethodHistoryRevision entry in result.Values)
+                mRevInfo.Id = entry.Revision.Id;
         }
 
         void FillRevisionMerges(
