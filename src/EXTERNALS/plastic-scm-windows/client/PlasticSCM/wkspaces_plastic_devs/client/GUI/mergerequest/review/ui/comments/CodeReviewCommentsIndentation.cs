@@ -107,7 +107,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
                 {
                     CodeReviewCommentIndented comment =
                         new CodeReviewCommentIndented(
-                            children[i], commentInfoToParse.Indent + i);
+                            children[i], commentInfoToParse.Indent + 1);
 
                     result.Insert(++nIdx, comment);
 
