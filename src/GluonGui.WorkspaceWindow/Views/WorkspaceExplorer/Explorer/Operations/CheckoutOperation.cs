@@ -223,6 +223,9 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer.Operations
 
                 viewHost.RefreshView(ViewType.WorkspaceExplorerView);
                 viewHost.RefreshView(ViewType.SearchView);
+
+                if (endOperationDelegate != null)
+                    endOperationDelegate();
             });
         }
 
