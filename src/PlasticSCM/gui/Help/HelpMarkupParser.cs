@@ -101,6 +101,7 @@ namespace PlasticGui.Help
             int currentPos = 0;
 
             StringBuilder sb = new StringBuilder(markup);
+            int offset = 0;
 
             while (currentPos < markup.Length)
             {
@@ -114,20 +115,22 @@ namespace PlasticGui.Help
                 if (IsReleaseNotesLink(tag))
                 {
                     int anchorEndIdx = markup.IndexOf(
-                        ' ', tag.TextStartIndex);
+                        ' ', tag.TextStartIndex, tag.TextLength);
 
                     // convert to link:
-                    sb[tag.TextStartIndex - 1] = TAG_SEPARATOR;
+                    sb[tag.TextStartIndex - 1 + offset] = TAG_SEPARATOR;
 
                     if (anchorEndIdx != -1)
                     {
-                        sb[anchorEndIdx] = ']';
+                        sb[anchorEndIdx + offset] = ']';
                     }
                     else
                     {
-                        string anchor = sb.ToString(tag.TextStartIndex, tag.TextLength);
-                        sb.Insert(tag.TextStartIndex + tag.TextLength,
-                            string.Format("]{0}", anchor));
+                        string anchor = markup.Substring(tag.TextStartIndex, tag.TextLength);
+                        string insertion = string.Format("]{0}", anchor);
+                        sb.Insert(tag.TextStartIndex + tag.TextLength + offset,
+                            insertion);
+                        offset += insertion.Length;
                     }
                 }
 
