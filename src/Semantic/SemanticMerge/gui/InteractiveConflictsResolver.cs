@@ -59,6 +59,7 @@ namespace Codice.CM.SemanticMerge.Gui
         public SemanticMergeResult ResolveConflicts(SemanticMergeSource mergeSource, SemanticMergeResult mergeResult)
         {
             int numResolve = 0;
+            int failedAttempts = 0;
 
             int unsolvedConflicts = mergeResult.GetUnsolvedConflicts().Count;
             mLog.DebugFormat("Unsolved conflicts: {0} {1}", unsolvedConflicts, Environment.NewLine);
@@ -75,6 +76,8 @@ namespace Codice.CM.SemanticMerge.Gui
                 if (!ResolveConflict(conflict))
                 {
                     conflictsQueue.Enqueue(conflict);
+                    if (++failedAttempts >= conflictsQueue.Count)
+                        break;
                     continue;
                 }
 
@@ -108,10 +111,13 @@ namespace Codice.CM.SemanticMerge.Gui
                     mergeSource.PreviousSolvedConflicts.RemoveAt(mergeSource.PreviousSolvedConflicts.Count - 1);
                     mLog.DebugFormat("Conflict cannot be resolved, enqueue. {0}", Environment.NewLine);
                     numResolve--;
+                    if (++failedAttempts >= conflictsQueue.Count)
+                        break;
                     continue;
                 }
 
                 conflictsQueue = GenerateConflictsQueue(mergeResult);
+                failedAttempts = 0;
             }
 
             return mergeResult;
