@@ -106,7 +106,7 @@ namespace Codice.CM.SemanticMerge
             {
                 mLog.ErrorFormat(
                     "Error getting the tree for file '{0}': {1}",
-                    contributor.FileName, ex.Message);
+                    contributor != null ? contributor.FileName : null, ex.Message);
                 mLog.DebugFormat("Stack trace: {0}", ex.StackTrace);
                 return null;
             }
