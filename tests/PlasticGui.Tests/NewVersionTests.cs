@@ -82,6 +82,9 @@ namespace PlasticGui.Tests
 
                 Assert.Null(((NewVersionUpdater.INewVersionUpdater)updater).GetCachedNewVersion());
                 Assert.Equal(new[] { "OnNewVersion:" }, window.Calls);
+
+                updater.OverrideCurrentVersion("0.9.0.0");
+                Assert.Equal(new[] { "OnNewVersion:", "OnNewVersion:1.0.0.0" }, window.Calls);
             });
         }
 

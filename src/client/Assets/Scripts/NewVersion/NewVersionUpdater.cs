@@ -43,8 +43,7 @@ namespace PlasticGui.NewVersion
         {
             mCurrentVersionOverride = currentVersion;
 
-            if (currentVersion == null)
-                CheckNewVersion(GetCurrentVersion(), CancellationToken.None);
+            CheckNewVersion(GetCurrentVersion(), CancellationToken.None);
         }
 
         void IDisposable.Dispose()
