@@ -31,6 +31,9 @@ namespace Codice.CM.SemanticMerge
 
             args = args.Trim();
 
+            if (args == String.Empty)
+                return result;
+
             char delimiter = ' ';
             int charOffset = 0;
             
