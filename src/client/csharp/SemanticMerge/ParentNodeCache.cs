@@ -170,7 +170,8 @@ namespace Codice.CM.SemanticMerge
 
             for (int i = 0; i < node.Children.Count; i++)
             {
-                FillParentPlusNodeItemCaches(node.Children[i], node.Declaration.Id, i, parentCache, nodeCache);
+                if (node.Children[i] != null)
+                    FillParentPlusNodeItemCaches(node.Children[i], node.Declaration.Id, i, parentCache, nodeCache);
             }
         }
 
