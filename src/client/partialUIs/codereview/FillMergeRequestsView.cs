@@ -559,7 +559,8 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.MergeRequests
             {
                 foreach (SEID reviewer in reviewers)
                 {
-                    if (codeReviewerInfo.Reviewer.Equals(reviewer))
+                    if (codeReviewerInfo.Reviewer != null &&
+                        codeReviewerInfo.Reviewer.Equals(reviewer))
                         return true;
                 }
             }
