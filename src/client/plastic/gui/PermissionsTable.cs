@@ -131,6 +131,9 @@ namespace PlasticGui.WorkspaceWindow.Security
 
         public bool SeidInEntries(SEID seid)
         {
+            if (mACL.Entries == null)
+                return false;
+
             foreach (AclEntry entry in mACL.Entries)
             {
                 if (entry.Seid.Equals(seid))
