@@ -100,7 +100,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments
                 for (int i = children.Count - 1; i >= 0; i--)
                 {
                     CodeReviewCommentIndented child =
-                        new CodeReviewCommentIndented(children[i], current.Indent + i);
+                        new CodeReviewCommentIndented(children[i], current.Indent + 1);
 
                     result.Insert(++parentIndex, child);
 
