@@ -182,7 +182,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                         break;
                 }
             }
-            mFocusListener.OnFocusChanged(GetSelectedObjectsCount() != 1 ? null : newSelectedShapes[0].DrawInfo);
+            mFocusListener.OnFocusChanged(GetSelectedObjectsCount() != 1 ? null : GetSelectedObjects()[0]);
         }
 
         public void SelectShape(IVirtualShape shape, bool isMultiSelection)
@@ -208,7 +208,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                     ClearSelectedLinks();
                     break;
             }
-            mFocusListener.OnFocusChanged(GetSelectedObjectsCount() != 1 ? null : shape.DrawInfo);
+            mFocusListener.OnFocusChanged(GetSelectedObjectsCount() != 1 ? null : GetSelectedObjects()[0]);
         }
 
         void SelectChangeset(IVirtualShape changeset, bool isMultiSelection)
