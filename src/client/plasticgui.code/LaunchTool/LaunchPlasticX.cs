@@ -13,7 +13,7 @@ namespace PlasticGui
                 return;
             }
 
-            WithArgs("--wk=" + wkInfo.ClientPath);
+            WithArgs("--wk=\"" + wkInfo.ClientPath + "\"");
         }
         
         public static void WithArgs(string args)
