@@ -129,7 +129,7 @@ namespace PlasticGui.CreateSyncViewDialog
             {
                 errorMessage = string.Format(
                     PlasticLocalization.GetString(PlasticLocalization.Name.NewSyncViewInvalidRepositorySpec),
-                    sourceRepSpec.ToString());
+                    string.Empty);
 
                 return false;
             }
@@ -157,7 +157,7 @@ namespace PlasticGui.CreateSyncViewDialog
             {
                 errorMessage = string.Format(
                     PlasticLocalization.GetString(PlasticLocalization.Name.NewSyncViewInvalidRepositorySpec),
-                    destinationRepSpec.ToString());
+                    string.Empty);
 
                 return false;
             }
