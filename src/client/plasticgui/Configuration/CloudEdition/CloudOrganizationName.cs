@@ -11,10 +11,10 @@ namespace PlasticGui.Configuration.CloudEdition
 
             foreach (string alias in CloudServer.Aliases)
             {
-                if (!cloudServer.EndsWith(alias))
+                if (!cloudServer.EndsWith(alias) || cloudServer.Length <= alias.Length)
                     continue;
 
-                return cloudServer.Substring(0, cloudServer.IndexOf(alias) - 1);
+                return cloudServer.Substring(0, cloudServer.Length - alias.Length - 1);
             }
 
             return null;
