@@ -84,11 +84,12 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Configuration
                     if (repositoryConfigurationTree == null)
                     {
                         mRoot = localConfigurationTree;
-                        return;
                     }
-
-                    mRoot = ConfigurationTreesMerger.CombineTrees(
-                        localConfigurationTree, repositoryConfigurationTree);
+                    else
+                    {
+                        mRoot = ConfigurationTreesMerger.CombineTrees(
+                            localConfigurationTree, repositoryConfigurationTree);
+                    }
 
                     bool bForceToLoadEverything = FullUpdateFlagStorage.IsEnabled(mWkInfo);
 
