@@ -128,6 +128,9 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                     return;
                 }
 
+                if (pathsToShelve.Value == null)
+                    return;
+
                 Shelve(selectedItems,
                    new List<string>(pathsToShelve.Value),
                    comment, localPathsToInclude.Value,
