@@ -14,7 +14,7 @@ namespace PlasticGui.PreferencesWindow
         public static ToolCommand GetToolCommand(string args)
         {
             ToolCommand toolCommand = new ToolCommand();
-            if (string.IsNullOrEmpty(args))
+            if (string.IsNullOrWhiteSpace(args))
                 return toolCommand;
 
             args = args.Trim();
