@@ -196,7 +196,7 @@ namespace Codice.CM.SemanticMerge
             string type;
             if (text.Contains(name))
             {
-                type = text == "" ? "" : text.Substring(0, text.Length - name.Length).Trim();
+                type = text == "" ? "" : text.Substring(0, cursor.Location.Offset - cursor.Extent.Start.Offset).Trim();
             }
             else
             {
