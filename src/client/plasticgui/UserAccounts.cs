@@ -325,7 +325,8 @@ namespace PlasticGui.WorkspaceWindow.Home
         {
             ClientConfigData data = GetClientConfigData();
 
-            if (!data.WorkspaceServer.Equals("*@cloud", StringComparison.OrdinalIgnoreCase))
+            if (data == null || data.WorkspaceServer == null
+                || !data.WorkspaceServer.Equals("*@cloud", StringComparison.OrdinalIgnoreCase))
                 return;
 
             data.WorkspaceServer = cloudServer;
