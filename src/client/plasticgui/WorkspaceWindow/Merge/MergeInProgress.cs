@@ -86,7 +86,8 @@ namespace PlasticGui.WorkspaceWindow.Merge
                 return false;
 
             return linkInfo.Link.SourceChangesetId == srcCsetId
-                || linkInfo.Link.BaseChangesetId == ancestorCsetId;
+                && (linkInfo.Link.BaseChangesetId == -1
+                    || linkInfo.Link.BaseChangesetId == ancestorCsetId);
         }
 
         public static Info GetLinkInfo(
