@@ -166,6 +166,23 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Type
             Action beforeCalculateBranchDiffs,
             Action afterCalculateBranchDiffs)
         {
+            Refresh(
+                selectedItem,
+                showDiffs,
+                true,
+                beforeCalculateBranchDiffs,
+                afterCalculateBranchDiffs,
+                null);
+        }
+
+        void Refresh(
+            DiffViewEntryDescriptor selectedItem,
+            bool showDiffs,
+            bool selectItem,
+            Action beforeCalculateBranchDiffs,
+            Action afterCalculateBranchDiffs,
+            Action afterUpdateDiffs)
+        {
             mShowDiffs.ShowWaitingAnimation();
 
             beforeCalculateBranchDiffs?.Invoke();
@@ -197,7 +214,8 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Type
                     mShowDiffsData = loadedShowDiffsData;
 
                     if (showDiffs)
-                        ShowLoadedDiffsWithSelection(selectedItem, true);
+                        ShowLoadedDiffsWithSelection(
+                            selectedItem, selectItem, afterUpdateDiffs);
                 });
         }
 
@@ -207,8 +225,10 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Type
                 Refresh(
                     null,
                     true,
+                    selectItem,
                     null,
-                    null);
+                    null,
+                    afterUpdateDiffs);
             else
                 ShowLoadedDiffsWithSelection(null, selectItem, afterUpdateDiffs);
         }
