@@ -922,6 +922,9 @@ namespace PlasticGui
             ConfigurationManager.SetEntry(configFile, RECENT_WORKSPACES_COUNT,
                 data.RecentWorkspacesCount.ToString());
 
+            ConfigurationManager.SetEntry(configFile, WORKSPACE_EXPLORER_AUTO_REFRESH,
+                GetBoolStr(data.WorkspaceExplorerAutoRefresh));
+
             ConfigurationManager.SetEntry(configFile, DISABLE_ALL_HELP,
                 data.DisableAllHelp.ToString());
 
