@@ -494,6 +494,13 @@ namespace Codice.CM.SemanticMerge.Gui.Model
                 if (!srcInsideLineRegions.TryGetValue(region.InitialLine, out insideLineRegions))
                     continue;
 
+                if (resultInsideRegions.ContainsKey(resultInitialLine))
+                {
+                    mLog.Warn("We are missing the inside line regions in the result textbox");
+                    resultInsideRegions.Remove(resultInitialLine);
+                    continue;
+                }
+
                 resultInsideRegions.Add(resultInitialLine, insideLineRegions);
             }
         }
