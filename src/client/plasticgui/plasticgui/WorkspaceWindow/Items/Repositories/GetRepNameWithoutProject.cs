@@ -12,7 +12,7 @@ namespace PlasticGui.WorkspaceWindow.Home.Repositories
             string result = isDeleted ?
                 RepositoryInfo.GetDeletedRepoCleanName(repository) : repository.Name;
 
-            if (!string.IsNullOrEmpty(selectedProject) && result.StartsWith(selectedProject))
+            if (!string.IsNullOrEmpty(selectedProject) && result.StartsWith(selectedProject + "/"))
                 result = result.Substring(selectedProject.Length + 1);
 
             if (isDeleted)
