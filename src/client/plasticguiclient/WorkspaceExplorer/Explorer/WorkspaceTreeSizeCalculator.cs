@@ -80,7 +80,7 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer.Explorer
                         bExcludePrivateSizes, sizeCache, fsChildren, dirsToProcessContent);
                 }
 
-                if (fsChildren != null && fsChildren.Count > 0)
+                if (!bExcludePrivateSizes && fsChildren != null && fsChildren.Count > 0)
                     ProcessPrivateChildren(dir, fsChildren, dirsToProcessContent);
 
                 if (!dir.Node.HasChildren)
