@@ -354,7 +354,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
                 mMergeResult : MergeResultFilter.FilterChangedOnSourceAndDestination(
                     mMergeResult, mMountPoint, selectedPaths, true);
 
-            bool bSuccess = !MergeToFileConflictResolver.TrySolveMergeToFileConflicts(
+            bool bSuccess = MergeToFileConflictResolver.TrySolveMergeToFileConflicts(
                 mMergeSource,
                 filteredMergeResult,
                 BuildMergeResolutionOptions(contributorType),
@@ -366,7 +366,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
             if ((selectedPaths != null && selectedPaths.Count != 0) || bSuccess)
                 UpdateMainMergeResult(null);
 
-            return !bSuccess;
+            return bSuccess;
         }
 
         public bool HasMergeFinished()
