@@ -108,6 +108,9 @@ namespace PlasticGui.WorkspaceWindow.Diff
 
         string GetPathString(bool isForCopy)
         {
+            if (isForCopy)
+                return mDiffWithMount.Difference.Path;
+
             if (!string.IsNullOrEmpty(mPathString))
                 return mPathString;
 
