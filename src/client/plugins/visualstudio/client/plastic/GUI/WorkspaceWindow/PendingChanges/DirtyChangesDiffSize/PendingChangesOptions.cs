@@ -87,9 +87,9 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                 result |= WorkspaceStatusOptions.CalculateLocalMoves;
             }
 
-            if (!PlasticGuiConfig.Get().Configuration.CommitGroupInCategories)
+            if (PlasticGuiConfig.Get().Configuration.CommitGroupInCategories)
             {
-                result &= ~WorkspaceStatusOptions.SplitModifiedMoved;
+                result |= WorkspaceStatusOptions.SplitModifiedMoved;
             }
 
             LogPreferences(result);
