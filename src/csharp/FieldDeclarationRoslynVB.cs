@@ -51,11 +51,10 @@ namespace Codice.CM.SemanticMerge
             List<VariableDeclaration> variables = new List<VariableDeclaration>();
             foreach (var declarator in entity.Declarators)
             {
-                string identifier = declarator.Names.First().Identifier.ValueText;
-
                 string value = GetValue(declarator.Initializer);
 
-                variables.Add(new Codice.Tree.VariableDeclaration(identifier, value));
+                foreach (var name in declarator.Names)
+                    variables.Add(new Codice.Tree.VariableDeclaration(name.Identifier.ValueText, value));
             }
             return variables;
         }
