@@ -321,7 +321,7 @@ namespace XDiffGui.Options
                 case ".aspx":
                 case ".ascx":
                     return Language.AspNet;
-                case ".ams":
+                case ".asm":
                     return Language.Assembly;
                 case ".bat":
                 case ".cmd":
