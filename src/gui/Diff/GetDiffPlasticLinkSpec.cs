@@ -61,7 +61,10 @@ namespace PlasticGui.Diff
             if (typeIndex < 0)
                 return null;
 
-            string[] specs = uri.Segments[typeIndex + 1].Trim('/').Replace("..", "-").Split('-');
+            string specsSegment = uri.Segments[typeIndex + 1].Trim('/');
+            string[] specs = specsSegment.Contains("..") ?
+                specsSegment.Split(new string[] { ".." }, StringSplitOptions.None) :
+                specsSegment.Split('-');
 
             RepositorySpec repSpec = CreateRepSpecFromUri.GetRepSpecFromUri(uri);
             TrackFeatureUseEvent.For(repSpec, "click diff plastic link");
