@@ -560,7 +560,7 @@ namespace PlasticGui
 
         string ReadArgumentValue(string argument)
         {
-            return argument.Split(EQUALS)[1];
+            return argument.Split(new char[] { EQUALS }, 2)[1];
         }
 
         bool IsKeyValueArgument(string argument)
