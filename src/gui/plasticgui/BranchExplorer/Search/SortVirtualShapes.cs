@@ -45,7 +45,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer.Search
             BranchDrawInfo branchDrawInfo2 = (BranchDrawInfo)shape2.DrawInfo;
 
             if (IsMainBranch(branchDrawInfo1))
-                return -1;
+                return IsMainBranch(branchDrawInfo2) ? 0 : -1;
 
             if (IsMainBranch(branchDrawInfo2))
                 return 1;
