@@ -27,7 +27,7 @@ namespace XDiffGui
                 return currentPhysicalFirstLinePlusOffset - syncLinePosition;
 
             if (currentPhysicalFirstLine > 0 && currentPhysicalFirstLinePlusOffset == 0)
-                return currentPhysicalFirstLinePlusOffset;
+                return currentPhysicalFirstLine;
 
             if (currentPhysicalFirstLine == 0 && bForceNavigateToPosition)
                 return FindSuitablePosition(virtualLineMapping, virtualLineIndex, syncLinePosition);
