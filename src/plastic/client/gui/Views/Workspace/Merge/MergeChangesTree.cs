@@ -489,6 +489,12 @@ namespace PlasticGui.WorkspaceWindow.Merge
 
             foreach (DirectoryConflict c in unsolved)
             {
+                if (IsHidden(c))
+                    continue;
+
+                if (!c.GetRepId().Equals(repId))
+                    continue;
+
                 results.Add(c);
             }
 
