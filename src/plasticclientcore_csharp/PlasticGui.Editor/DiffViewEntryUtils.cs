@@ -72,7 +72,7 @@ namespace PlasticGui.Diff
 
         public static bool IsDirectory(DiffViewEntry entry)
         {
-            if (entry.Left.Revision != null)
+            if (entry.Left != null && entry.Left.Revision != null)
                 return entry.Left.DataType == EnumRevisionType.Directory;
 
             if (entry.Right.Revision != null)
