@@ -120,7 +120,8 @@ namespace PlasticGui.Diff
                 return diffData;
             }
 
-            if (!SupportedImageDiffFormats.IsSupportedExtension(diffData.Extension, mPreviewGeneratorFactory))
+            if (entry.Left.DataType == Codice.CM.Common.EnumRevisionType.Binary &&
+                !SupportedImageDiffFormats.IsSupportedExtension(diffData.Extension, mPreviewGeneratorFactory))
             {
                 diffData.IsBinaryDiff = true;
                 diffData.Message = PlasticLocalization.GetString(
