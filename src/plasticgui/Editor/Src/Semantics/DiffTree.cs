@@ -44,6 +44,8 @@ namespace Codice.CM.SemanticMerge
             CleanDifferences();
 
             RunDiffTextComparation();
+
+            AddFileDeclarationModified();
         }
 
         public void ManualUnmatch(Declaration srcDeclaration, Declaration dstDeclaration, long dstParentNodeId)
@@ -53,6 +55,8 @@ namespace Codice.CM.SemanticMerge
             CleanDifferences();
 
             RunDiffTextComparation();
+
+            AddFileDeclarationModified();
         }
 
         void RunDiff()
