@@ -69,7 +69,7 @@ namespace PlasticGui
             string user,
             string password)
         {
-            if (mode == SEIDWorkingMode.UPWorkingMode)
+            if (mode == SEIDWorkingMode.UPWorkingMode && String.IsNullOrEmpty(password))
                 password = new WinSEIDInfo().GetLocalUserID();
 
             CmConnection.Get().GetSEIDFromServer(
