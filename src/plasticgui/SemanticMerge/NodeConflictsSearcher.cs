@@ -137,7 +137,7 @@ namespace Codice.CM.SemanticMerge
                 }
 
                 if (conflict.Src.IsConflictedMoved(conflict.Dst))
-                    return;
+                    continue;
 
                 if (MovedTypesOperator.AreEquals(conflict.Src.MovedType, MovedType.Renamed)
                     || MovedTypesOperator.AreEquals(conflict.Dst.MovedType, MovedType.Renamed))
