@@ -195,7 +195,9 @@ namespace PlasticGui.WorkspaceWindow
                 if (!loadGuids)
                     return true;
 
-                return !(mBranchInfoCache[branchHash].GUID.Equals(System.Guid.Empty));
+                BranchInfo cachedBranch = mBranchInfoCache[branchHash];
+                return cachedBranch == null ||
+                    !(cachedBranch.GUID.Equals(System.Guid.Empty));
             }
         }
 
