@@ -40,6 +40,8 @@ namespace PlasticGui.CloudDrive.Workspaces
                         return;
 
                     InputValidator.CheckRepositoryExists(data.CloudServer, data.WorkspaceName, out errorMessage);
+                    if (!string.IsNullOrEmpty(errorMessage))
+                        return;
 
                     if (!data.HasUsers())
                         return;
