@@ -41,6 +41,9 @@ namespace PlasticGui.WorkspaceWindow.Filters.Date
                 mViewType == FilterableViewType.MergeRequestsView)
                 return mConfig?.CodeReviewsViewFilters.DateFilter;
 
+            if (mViewType == FilterableViewType.ShelvesView)
+                return mConfig?.ShelvesViewFilters.DateFilter;
+
             return null;
         }
 
