@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -59,7 +60,9 @@ namespace PlasticGui.Tests.Home
 
                 UserAccount alice = Assert.Single(UserAccounts.Load());
 
-                Assert.Empty(GetOrganizations.ForAccount(alice, new PlasticWebRestApi()));
+                Exception error = Assert.Throws<Exception>(
+                    () => GetOrganizations.ForAccount(alice, new PlasticWebRestApi()));
+                Assert.Equal("The user or the password is not valid.", error.Message);
             }
         }
 

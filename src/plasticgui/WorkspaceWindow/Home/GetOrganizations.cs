@@ -25,12 +25,16 @@ namespace PlasticGui.WorkspaceWindow.Home
 
             try
             {
+                OrganizationsResponse lastResponse = null;
+
                 foreach (ServerProfile profile in account.Profiles)
                 {
                     EnsureFreshToken(profile);
 
                     OrganizationsResponse response = restApi.
                         GetCloudServers(GetWebApiToken(profile));
+
+                    lastResponse = response ?? lastResponse;
 
                     if (!IsSuccessfulResponse(response))
                         continue;
@@ -42,7 +46,7 @@ namespace PlasticGui.WorkspaceWindow.Home
                 }
 
                 return BuildOrganizationsList(
-                    null, account);
+                    lastResponse, account);
             }
             finally
             {
@@ -65,7 +69,12 @@ namespace PlasticGui.WorkspaceWindow.Home
             var result = new List<OrganizationInfo>();
 
             if (response == null)
+            {
+                if (account.HasLocalServer)
+                    result.Add(OrganizationInfo.Local);
+
                 return result;
+            }
 
             if (response.Error != null)
                 throw new Exception(response.Error.Message);
