@@ -978,7 +978,10 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
         void DoLoadComments(Action successOperationDelegate)
         {
             if (mIsLoadingComments)
+            {
+                mPendingSuccessOperationDelegate += successOperationDelegate;
                 return;
+            }
 
             mIsLoadingComments = true;
 
@@ -996,6 +999,9 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
                     mIsLoadingComments = false;
                     mProgressControls.HideProgress();
 
+                    Action pendingSuccessOperationDelegate = mPendingSuccessOperationDelegate;
+                    mPendingSuccessOperationDelegate = null;
+
                     if (waiter.Exception != null)
                     {
                         ExceptionsHandler.DisplayException(waiter.Exception);
@@ -1005,6 +1011,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
                     UpdateReviewComments();
 
                     successOperationDelegate();
+                    pendingSuccessOperationDelegate?.Invoke();
                     ShowHelpForCodeReview(false);
                 });
         }
@@ -1740,6 +1747,7 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
 
         List<GuiReviewer> mReviewers = new List<GuiReviewer>();
         bool mIsLoadingComments;
+        Action mPendingSuccessOperationDelegate;
 
         Exception mPendingUpgradeServerError;
 
