@@ -39,7 +39,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             {
                 ChangelistNode changelist = GetChangelistAncestor.ForNode(pendingChange);
 
-                if (changelist == null)
+                if (changelist == null || changelists.Contains(changelist.ChangelistInfo))
                     continue;
 
                 changelists.Add(changelist.ChangelistInfo);
