@@ -43,6 +43,12 @@ namespace Codice.CM.SemanticMerge
 
         private Cursor.ChildVisitResult ParseAst(Cursor cursor, Node parent)
         {
+            if (cursor.Kind == CursorKind.CxxAccessSpecifier)
+            {
+                CheckAccessibility(cursor);
+                return Cursor.ChildVisitResult.Continue;
+            }
+
             if (!IsValidCursor(cursor))
                 return Cursor.ChildVisitResult.Continue;
 
@@ -57,6 +63,7 @@ namespace Codice.CM.SemanticMerge
             if (parent != null && (parent.Start > startOffset || parent.End < endOffset))
                 return Cursor.ChildVisitResult.Continue;
 
+            string previousAccessibility = _accessibility;
             CheckAccessibility(cursor);
 
             Node node = new Node(_tu, cursor, _accessibility);
@@ -67,6 +74,8 @@ namespace Codice.CM.SemanticMerge
 
             if (ContainerKinds.Contains(cursor.Kind))
                 cursor.VisitChildren((c, p) => ParseAst(c, node));
+
+            _accessibility = previousAccessibility;
 
             return Cursor.ChildVisitResult.Continue;
         }
