@@ -48,6 +48,9 @@ namespace MergetoolGui.Merge
 
         public MarkAsSolvedResult SolveConflict(int lineChanged)
         {
+            if (CurrentConflict < 0)
+                return SolveIndirectConflict(lineChanged);
+
             var conflict = mConflicts[CurrentConflict];
             if (conflict.ResultInitialPosition <= lineChanged &&
                 !(conflict.ResultEndPosition < lineChanged))
@@ -90,7 +93,8 @@ namespace MergetoolGui.Merge
 
         public bool UnsolveConflict()
         {
-            if (IsCurrentConflictUnSolved())
+            if (CurrentConflict < 0 || IsCurrentConflictUnSolved() ||
+                mUnSolvedConflictsIndexes.Contains(CurrentConflict))
                 return false;
 
             mUnSolvedConflictsIndexes.Add(CurrentConflict);
@@ -244,6 +248,12 @@ namespace MergetoolGui.Merge
                 break;
             }
 
+            if (conflict == null)
+            {
+                mInConflict = false;
+                return null;
+            }
+
             mVirtualLine = conflict.VirtualInitialPosition;
             return conflict;
         }
@@ -264,7 +274,7 @@ namespace MergetoolGui.Merge
             }
 
             mInConflict = true;
-            for (int i = CurrentConflict + 1; i < mConflicts.Count; i++)
+            for (int i = conflict == null ? System.Math.Max(CurrentConflict, 0) : CurrentConflict + 1; i < mConflicts.Count; i++)
             {
                 ConflictManagerInfo candidateConflict = mConflicts[i];
                 if (!candidateConflict.Conflict.Type.Equals(Codice.CM.Client.Differences.FileConflictTypes.Manual))
@@ -273,6 +283,12 @@ namespace MergetoolGui.Merge
                 conflict = candidateConflict;
                 mCurrentConflict = i;
                 break;
+            }
+
+            if (conflict == null)
+            {
+                mInConflict = false;
+                return null;
             }
 
             mVirtualLine = conflict.VirtualInitialPosition;
@@ -339,6 +355,7 @@ namespace MergetoolGui.Merge
 
             ConflictManagerInfo manager = null;
             int currentConflictTemporal = CurrentConflict;
+            double currentConflictValue = mCurrentConflict;
             if (virtualLine == mVirtualLine)
             {
                 if (mInConflict)
@@ -428,6 +445,12 @@ namespace MergetoolGui.Merge
 
             if (manager == null)
             {
+                if (currentConflictTemporal < 0)
+                {
+                    mCurrentConflict = currentConflictValue;
+                    mInConflict = false;
+                    return null;
+                }
                 mCurrentConflict = currentConflictTemporal;
                 manager = mConflicts[currentConflictTemporal];
             }
