@@ -53,7 +53,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews
 
                         guid = sr.ReadLine();
 
-                        while (guid != SEPARATOR)
+                        while ((guid != null) && (guid != SEPARATOR))
                         {
                             set.AddQuery(guid);
                             guid = sr.ReadLine();
@@ -191,14 +191,14 @@ namespace PlasticGui.WorkspaceWindow.QueryViews
 
                     view_type = sr.ReadLine();
 
-                    while (view_type != SEPARATOR)
+                    while ((view_type != null) && (view_type != SEPARATOR))
                     {
                         set.AddQuery(view_type);
                         view_type = sr.ReadLine();
                     }
 
-                    Type type = Type.GetType(sType);
-                    if (type != null)
+                    var type = GetViewType(sType);
+                    if (type != ViewType.None)
                         result.Add(type, set);
 
                     view_type = sr.ReadLine();
