@@ -343,7 +343,7 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
                             undoEndOperationDelegate,
                             endOperationDelegate,
                             successOperationDelegate,
-                            bUserWantsUndoChangesAfterShelve);
+                            false);
                         return;
                     }
 
