@@ -213,6 +213,8 @@ namespace Codice.CM.SemanticMerge
                 return float.PositiveInfinity;
             WeightDeclaration totalWeight =
                 mTotalWeightCalculator.GetOptionTotalWeight(baseDeclaration, declaration);
+            if (totalWeight.TotalWeight == 0)
+                return 0;
             double maximumWeight = maxAllowedChangesPerUnit * totalWeight.TotalWeight;
             double differenceWeight = GetAttributesChangesWeight(
                 baseDeclaration, declaration, 0, maximumWeight, totalWeight);
@@ -393,12 +395,12 @@ namespace Codice.CM.SemanticMerge
                 declaration.LeadingComments, declarationTotalWeight.LeadingCommentsWeight,
                 currentChangesWeight, maxAllowedChangesWeight);
             if (differenceWeight > maxAllowedChangesWeight)
-                return 1;
+                return differenceWeight;
             differenceWeight += GetListFieldChangesWeight(baseDeclaration.TrailingComments,
                 declaration.TrailingComments, declarationTotalWeight.TrealingCommetnsWeight,
                 currentChangesWeight + differenceWeight, maxAllowedChangesWeight);
             if (differenceWeight > maxAllowedChangesWeight)
-                return 1;
+                return differenceWeight;
             return differenceWeight;
         }
 
