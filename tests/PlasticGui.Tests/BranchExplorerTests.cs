@@ -105,6 +105,27 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void UnselectingOneOfTwoBranchesFocusesTheOneLeft()
+        {
+            BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);
+            Plastic.API.CreateChildBranch(mRepSpec, main, "task001", "menu");
+            Plastic.API.CreateChildBranch(mRepSpec, main, "task002", "level");
+            List<IVirtualShape> shapes = GetShapes(GetLayout());
+            IVirtualShape task001 = shapes.Find(s => s.DrawInfo is BranchDrawInfo && ((BranchDrawInfo)s.DrawInfo).Caption == "/main/task001");
+            IVirtualShape task002 = shapes.Find(s => s.DrawInfo is BranchDrawInfo && ((BranchDrawInfo)s.DrawInfo).Caption == "/main/task002");
+
+            FocusListener listener = new FocusListener();
+            BranchExplorerSelection selection = new BranchExplorerSelection(listener);
+            selection.SelectShape(task001, false);
+            selection.SelectShape(task002, true);
+            Assert.Null(listener.Focused);
+
+            selection.SelectShape(task002, true);
+
+            Assert.Same(task001.DrawInfo, listener.Focused);
+        }
+
+        [Fact]
         public void BranchFilterKeepsOnlyTheFilteredBranchesAndTheirChangesets()
         {
             BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);

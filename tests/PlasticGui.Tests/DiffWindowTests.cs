@@ -242,6 +242,23 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ChangedTextFileIsShownAsATextDiff()
+        {
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            long first = Checkin(repository, new Dictionary<string, string> { { "/", null }, { "/a.txt", "old\n" } });
+            long second = Checkin(repository, new Dictionary<string, string> { { "/a.txt", "new\n" } });
+            ClientDiff diff = Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)
+                .Find(clientDiff => clientDiff.Diff.Path == "/a.txt");
+            IDiffViewerDataProvider provider = Plastic.API.GetDiffViewerDataProvider(
+                mWkInfo, new DiffViewManager(), new BranchResolver(), null);
+
+            DiffViewerData changed = provider.GetDiffViewerInfo(diff.Mount.Mount, diff.Diff);
+
+            Assert.False(changed.IsBinaryDiff);
+            Assert.Null(changed.Message);
+        }
+
+        [Fact]
         public void BranchDiffsToIntegrateGoFromTheLastParentChangesetMergedIntoTheBranch()
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);

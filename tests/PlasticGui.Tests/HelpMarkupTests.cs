@@ -25,6 +25,19 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ReleaseNotesLinksBecomeLinksWithTheirLabels()
+        {
+            HelpData data = HelpMarkupParser.GetHelpDataFromMarkup(
+                "See [link]https://a.org[/link] and [link]https://b.org the notes[/link].",
+                HelpMarkupParser.Platform.Linux);
+
+            Assert.Equal("See https://a.org and the notes.", data.CleanText);
+            Assert.Equal(new[] { "link:https://a.org", "link:https://b.org" },
+                data.Links.ConvertAll(link => link.Link));
+            Assert.Equal("the notes", data.CleanText.Substring(data.Links[1].Position, data.Links[1].Length));
+        }
+
+        [Fact]
         public void MultiLineFormatIsSplitPerLine()
         {
             HelpData data = HelpMarkupParser.GetHelpDataFromMarkup(

@@ -221,6 +221,26 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void SiblingRepliesShareOneIndentUnderTheirComment()
+        {
+            List<CodeReviewCommentInfo> comments = new List<CodeReviewCommentInfo>();
+            for (int id = 1; id <= 3; id++)
+            {
+                CodeReviewCommentInfo comment = new CodeReviewCommentInfo();
+                comment.Id = id;
+                comment.ParentCommentId = id == 1 ? 0 : 1;
+                comment.UtcTimeStamp = new DateTime(2026, 3, 10, 10, id, 0);
+                comments.Add(comment);
+            }
+
+            Assert.Equal(new[] { 0, 1, 1 },
+                CodeReviewCommentsIndentation.Build(comments).ConvertAll(c => c.Indent));
+            Assert.Equal(new[] { 0, 1, 1 },
+                PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Comments.CodeReviewCommentsIndentation
+                    .Build(comments).ConvertAll(c => c.Indent));
+        }
+
+        [Fact]
         public void AReviewerDiscardsAPendingChangeRequestOnItsLine()
         {
             ReviewInfo review = CreateMergeRequestReview();

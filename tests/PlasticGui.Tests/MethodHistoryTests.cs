@@ -41,6 +41,29 @@ namespace PlasticGui.Tests
             Assert.Equal(new List<string> { "4:Changed", "3:NotChanged", "2:Added" }, statuses);
         }
 
+        [Fact]
+        public void ACheckedOutViewOfAFileThatIsNotCheckedOutShowsItsRevisions()
+        {
+            string path = System.IO.Path.Combine(mWkInfo.ClientPath, "Cart.cs");
+            System.IO.File.WriteAllText(path, Cart.Replace("{0}", "first + second").Replace("{1}", ""));
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWkInfo, new[] { mWkInfo.ClientPath }, "cart");
+            System.IO.File.WriteAllText(path, Cart.Replace("{0}", "first * second").Replace("{1}", ""));
+            Codice.CM.WorkspaceServer.WorkspaceOperations.Checkin(mWkInfo, new[] { mWkInfo.ClientPath }, "product");
+            RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);
+            RevisionInfo revInfo = repository.GetTree(repository.GetBranch("/main").Changeset).GetRevision("/Cart.cs");
+
+            MethodHistoryController controller = new MethodHistoryController();
+            controller.Initialize(new MethodHistoryController.ViewInfo(
+                mWkInfo, "Cart.cs", path, mRepSpec, "revid:" + revInfo.Id + "@" + mRepSpec, 5, 13, true));
+            ManualResetEvent done = new ManualResetEvent(false);
+            controller.Refresh(done);
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)));
+
+            Assert.Null(controller.Exception);
+            Assert.Equal(2, controller.TotalRevs);
+            controller.Dispose();
+        }
+
         static long Checkin(RepositoryData repository, string path, string content)
         {
             BranchInfo main = repository.GetBranch("/main");

@@ -46,6 +46,14 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void ArgumentValueKeepsItsOwnEqualsSigns()
+        {
+            PlasticArguments arguments = new PlasticArguments(new[] { "--wk=/work/a=b" });
+
+            Assert.Equal("/work/a=b", arguments.WorkspacePath);
+        }
+
+        [Fact]
         public void LinksThatAreNotRepositoriesOrViewsAreNotTaken()
         {
             Assert.False(IsRepositoryPlasticLink.Check("plastic://server/repos/game/branches/main"));

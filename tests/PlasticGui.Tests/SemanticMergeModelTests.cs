@@ -128,6 +128,14 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void TopLineStaysOnTheRealLineWhenOnlyBlankLinesFollow()
+        {
+            List<int> mapping = new List<int> { 1, 2, 3, 4, 5, 6, 0, 0, 0, 0, 0, 0 };
+
+            Assert.Equal(4, XDiffGui.TopLineSynchronizer.GetPhysicalTopLine(mapping, 3, false));
+        }
+
+        [Fact]
         public void MergeDrawingInfoMarksConflictsChangesAndIcons()
         {
             MergeController controller = Merge(mDir,

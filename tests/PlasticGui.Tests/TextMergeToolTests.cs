@@ -108,6 +108,29 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void NextUnsolvedConflictFromTheStartIsTheFirstManualConflict()
+        {
+            Directory.CreateDirectory(mDir);
+            TextDiffToolTests.WithConfigFolder("mergetool.conf", "", () =>
+            {
+                MergeToolInfo info = MergeToolInfoCreator.BuildMergeToolInfo(new string[] {
+                    "-s=" + Write("src.txt", "a\nsrc b\nc\nsrc d\ne\n"),
+                    "-d=" + Write("dst.txt", "a\ndst b\nc\nd\ne\n"),
+                    "-b=" + Write("base.txt", "a\nb\nc\nd\ne\n"),
+                    "-r=" + Path.Combine(mDir, "result.txt") }, true);
+                MergeCalculator calculator = new MergeCalculator(info, ColorConfiguration.Value);
+                calculator.CalculateMerge(null);
+                MergeDrawingInfo drawingInfo = calculator.MergeDrawingInfo;
+
+                ConflictNavigation navigation = new ConflictNavigation();
+                navigation.UpdateConflicts(drawingInfo.Conflicts, drawingInfo.UnSolvedConflictsIndexes);
+
+                Assert.Same(drawingInfo.Conflicts[0], navigation.NextUnsolvedConflict());
+                Assert.Equal(0, navigation.CurrentConflict);
+            });
+        }
+
+        [Fact]
         public void TextTheSourceMovedIsFoundInTheResult()
         {
             Directory.CreateDirectory(mDir);
