@@ -33,7 +33,13 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest
 
         public void Update(RepositorySpec repSpec, long workingBrId, bool areChangeRequestsApplied)
         {
-            foreach (IRefreshableCodeReviewWindow window in mCodeReviewWindows)
+            List<IRefreshableCodeReviewWindow> windows;
+            lock (mCodeReviewWindows)
+            {
+                windows = new List<IRefreshableCodeReviewWindow>(mCodeReviewWindows);
+            }
+
+            foreach (IRefreshableCodeReviewWindow window in windows)
             {
                 try
                 {
