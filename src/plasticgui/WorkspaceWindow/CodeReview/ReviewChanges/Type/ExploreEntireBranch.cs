@@ -30,6 +30,23 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Type
             System.Action beforeCalculateBranchDiffs,
             System.Action afterCalculateBranchDiffs)
         {
+            Refresh(
+                selectedItem,
+                showDiffs,
+                true,
+                beforeCalculateBranchDiffs,
+                afterCalculateBranchDiffs,
+                null);
+        }
+
+        void Refresh(
+            PlasticGui.Diff.DiffViewEntryDescriptor selectedItem,
+            bool showDiffs,
+            bool selectItem,
+            System.Action beforeCalculateBranchDiffs,
+            System.Action afterCalculateBranchDiffs,
+            System.Action afterUpdateDiffs)
+        {
             mShowDiffs.ShowWaitingAnimation();
 
             beforeCalculateBranchDiffs?.Invoke();
@@ -58,7 +75,8 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Type
                     mShowDiffsData = showDiffsData;
 
                     if (showDiffs)
-                        ShowLoadedDiffsWithSelection(selectedItem, true);
+                        ShowLoadedDiffsWithSelection(
+                            selectedItem, selectItem, afterUpdateDiffs);
                 });
         }
 
@@ -66,7 +84,7 @@ namespace PlasticGui.WorkspaceWindow.CodeReview.ReviewChanges.Type
         {
             if (mShowDiffsData.Diffs == null)
             {
-                Refresh(null, true, null, null);
+                Refresh(null, true, selectItem, null, null, afterUpdateDiffs);
                 return;
             }
 
