@@ -136,6 +136,18 @@ namespace PlasticGui.Tests
             File.Delete(downloaded);
         }
 
+        [Fact]
+        public void CopyingThePathOfAMovedItemShownInTheListGivesItsPath()
+        {
+            ClientDiffInfo moved = new ClientDiffInfo(null, new DiffWithMount(null,
+                new Codice.CM.Common.Merge.DiffMoved { Path = "/docs/b.txt", SrcPath = "/a.txt", DstPath = "/docs/b.txt" }));
+            string shown = moved.GetPathString();
+
+            Assert.Equal(Path.Combine(mWkInfo.ClientPath, "docs", "b.txt"), GetFilePathList.FromClientDiffInfos(
+                new List<ClientDiffInfo> { moved }, false, mWkInfo.ClientPath));
+            Assert.Equal(shown, moved.GetPathString());
+        }
+
         List<ClientDiffInfo> GetDiffs(long first, long second, string path)
         {
             return Plastic.API.GetChangesetsDifferences(Plastic.API.GetRepositoryInfo(mRepSpec), first, second)

@@ -93,6 +93,15 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void TwoLabelsDiffLinkKeepsTheDashesInTheLabelNames()
+        {
+            string[] specs = GetDiffPlasticLinkSpec.GetTwoSpecs(GetDiffPlasticLinkSpec.LinkType.Label,
+                string.Format("plastic://{0}/repos/{1}/labels/release-1..release-2/diff", mRepSpec.Server, mRepSpec.Name));
+
+            Assert.Equal(new[] { "lb:release-1@rep:" + mRepSpec, "lb:release-2@rep:" + mRepSpec }, specs);
+        }
+
+        [Fact]
         public void LabelsDiffWindowGoesFromTheOlderLabelsChangeset()
         {
             RepositoryData repository = RepositoryServer.Get().GetRepository(mRepSpec.Server, mRepSpec.Name);

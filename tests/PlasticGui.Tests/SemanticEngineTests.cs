@@ -97,6 +97,19 @@ End Namespace
         }
 
         [Fact]
+        public void AVisualBasicFieldDeclaringSeveralNamesKeepsThemAll()
+        {
+            string code =
+@"Public Class Point
+    Private mX, mY As Integer
+End Class
+";
+            TreeNode tree = new RoslynSyntaxTreeBuilderVB().Parse(code);
+
+            Assert.Contains("mX, mY", Names(tree));
+        }
+
+        [Fact]
         public void TwoWayDiffFindsAddedDeletedChangedAndMoved()
         {
             string dst = Replace(Base, "        void Remove(int item) { }\n", "");

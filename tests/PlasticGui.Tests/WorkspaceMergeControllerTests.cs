@@ -94,6 +94,35 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AMergeFromAnotherChangesetIsNotTakenAsTheMergeInProgress()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\n", "b.txt=bee");
+            BranchInfo task = CheckinOnBranch(baseCset, "/b.txt=bee 2");
+            ChangesetInfo other = mRepository.GetChangeset(task.Changeset);
+            ChangesetInfo conflicting = CheckinOn(task, "/a.txt=task\n");
+            mWk.CheckinFiles("a.txt=main\n");
+            MergeController merge = NewController(conflicting, EnumMergeType.ChangesetMerge);
+            merge.CalculateMerge(true, false, null, null, null);
+            merge.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.False(NewController(conflicting, EnumMergeType.ChangesetMerge).IsPendingChangesInWorkspaceCheckNeeded());
+            Assert.True(NewController(other, EnumMergeType.ChangesetMerge).IsPendingChangesInWorkspaceCheckNeeded());
+        }
+
+        [Fact]
+        public void ACherryPickLeftWithConflictsIsTakenAsTheMergeInProgress()
+        {
+            long baseCset = mWk.CheckinFiles("a.txt=one\n", "b.txt=bee");
+            ChangesetInfo conflicting = CheckinOn(CheckinOnBranch(baseCset, "/b.txt=bee 2"), "/a.txt=task\n");
+            mWk.CheckinFiles("a.txt=main\n");
+            MergeController cherryPick = NewController(conflicting, EnumMergeType.ChangesetCherryPick);
+            cherryPick.CalculateMerge(true, false, null, null, null);
+            cherryPick.ProcessMerges(null, MergeContributorType.Both, null, new List<ItemError>());
+
+            Assert.False(NewController(conflicting, EnumMergeType.ChangesetCherryPick).IsPendingChangesInWorkspaceCheckNeeded());
+        }
+
+        [Fact]
         public void ACheckedInMergeIsTheAncestorOfTheNextMergeFromTheSameBranch()
         {
             long baseCset = mWk.CheckinFiles("a.txt=one\ntwo\n", "b.txt=bee");

@@ -80,6 +80,13 @@ namespace PlasticGui.Tests.Home
         }
 
         [Fact]
+        public void AnOrganizationNameContainingCloudIsTakenWhole()
+        {
+            Assert.Equal("cloudco", CloudOrganizationName.GetFromCloudServer("cloudco@cloud"));
+            Assert.Equal("mycloud", CloudOrganizationName.GetFromCloudServer("mycloud@cloud"));
+        }
+
+        [Fact]
         public void WelcomeStepsRefuseBadInput()
         {
             using (HomeTestEnvironment env = new HomeTestEnvironment())
