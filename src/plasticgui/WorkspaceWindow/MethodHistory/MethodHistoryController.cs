@@ -401,8 +401,8 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
             mPreparedRevisions = null;
             mbHasFinished = false;
 
-            TmpFilesCleaner rirc = new TmpFilesCleaner(revList);
-            rirc.AsyncRemoveTmpFiles();
+            TmpFilesCleaner tmpFilesCleaner = new TmpFilesCleaner(revList);
+            tmpFilesCleaner.AsyncRemoveTmpFiles();
         }
 
         static string CreateEmtpyFile(string extension)

@@ -182,7 +182,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                     if (!mbIsConnected || cancelToken.IsCancelled())
                         return;
 
-                    Dictionary<string, PlasticTask> mapBranchToTkarr =
+                    Dictionary<string, PlasticTask> mapBranchToTask =
                         mWorkingMode == ExtensionWorkingMode.TaskOnBranch ?
                         mRequestTasksWorker(GetUnresolvedTask(unresolvedPendingBranches)) : null;
 
@@ -190,7 +190,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                         return;
 
                     bool bTaskResolved = UpdateCacheWithTasks(
-                        mapBranchToTkarr);
+                        mapBranchToTask);
 
                     if (!mbIsConnected || cancelToken.IsCancelled())
                         return;
@@ -199,7 +199,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                         GetPendingBranches(mRepSpec,
                             GetUnresolvedBranchIds(
                                 unresolvedPendingBranches,
-                                mapBranchToTkarr,
+                                mapBranchToTask,
                                 mWorkingMode));
 
                     if (!mbIsConnected || cancelToken.IsCancelled())

@@ -81,7 +81,7 @@ namespace PlasticGui.WorkspaceWindow.Replication.GitSync
 
         public static string AllRefsRejectedMessage(PushResult result)
         {
-            string llmessage = PlasticLocalization.GetString(
+            string messageFormat = PlasticLocalization.GetString(
                 PlasticLocalization.Name.GitSyncAllRefsRejected);
 
             StringBuilder refs_messages = new StringBuilder();
@@ -96,7 +96,7 @@ namespace PlasticGui.WorkspaceWindow.Replication.GitSync
                 refs_messages.AppendFormat("{0}- {1} -> {2}", System.Environment.NewLine, line.Key, line.Value);
                 counter++;
             }
-            return string.Format(llmessage, refs_messages);
+            return string.Format(messageFormat, refs_messages);
         }
 
         static string GetProgressString(long value, bool isDataSize)
