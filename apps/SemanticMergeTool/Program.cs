@@ -89,7 +89,7 @@ namespace Codice.CM.SemanticMerge.Gui
 
             // The resolver retries a conflict until it is solved: only hand it over the
             // conflicts that the configuration solves.
-            if (((List<Conflict>)result.GetUnsolvedConflicts()).TrueForAll(
+            if (result.GetUnsolvedConflicts().TrueForAll(
                     c => configurator.GetResolutionType(c) != MergeContributorType.None))
                 result = resolver.ResolveConflicts(source, result);
 

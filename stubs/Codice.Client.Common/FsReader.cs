@@ -26,7 +26,7 @@ namespace Codice.Client.Common
         public FsNode GetFsNodeFromPath(string path)
         {
             FileSystemInfo info = Directory.Exists(path) ?
-                (FileSystemInfo)new DirectoryInfo(path) : new FileInfo(path);
+                new DirectoryInfo(path) : new FileInfo(path);
 
             if (!info.Exists)
                 return FsNode.Missing;

@@ -191,10 +191,10 @@ namespace Codice.CM.SemanticMerge
             return excludedDeclarationsToFix.Contains(node.Declaration.Id);
         }
 
-        const char WHITESPACE = (char)' ';
-        const char TAB = (char)'\t';
-        const char EOL_N = (char)'\n';
-        const char EOL_R = (char)'\r';
+        const char WHITESPACE = ' ';
+        const char TAB = '\t';
+        const char EOL_N = '\n';
+        const char EOL_R = '\r';
         const string EOL_RN = "\r\n";
     }
 }

@@ -117,7 +117,7 @@ namespace Codice.CM.SemanticMerge
 
         List<Type> GetStatsTypes()
         {
-            List<Type> types = new List<Type>((Type[])(Enum.GetValues(typeof(Type)) as Type[]));
+            List<Type> types = new List<Type>((Type[])Enum.GetValues(typeof(Type)));
             types.Remove(Type.TextboxInitialization);
             return types;
         }

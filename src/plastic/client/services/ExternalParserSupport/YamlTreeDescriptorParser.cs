@@ -64,10 +64,10 @@ namespace Codice.CM.SemanticMerge
         {
             YamlMappingNode mappingNode = (YamlMappingNode)document.RootNode;
 
-            YamlNode typeNode = (YamlNode)mappingNode.Children[GetKey(Key.Type)];
-            YamlNode nameNode = (YamlNode)mappingNode.Children[GetKey(Key.Name)];
-            YamlNode footerSpanNode = (YamlNode)mappingNode.Children[GetKey(Key.FooterSpan)];
-            YamlNode parsingErrorsDetectedNode = (YamlNode)mappingNode.Children[GetKey(Key.ParsingErrorsDetected)];
+            YamlNode typeNode = mappingNode.Children[GetKey(Key.Type)];
+            YamlNode nameNode = mappingNode.Children[GetKey(Key.Name)];
+            YamlNode footerSpanNode = mappingNode.Children[GetKey(Key.FooterSpan)];
+            YamlNode parsingErrorsDetectedNode = mappingNode.Children[GetKey(Key.ParsingErrorsDetected)];
 
             YamlNode locationSpanNode = mappingNode.Children.ContainsKey(GetKey(Key.LocationSpan)) ? mappingNode.Children[GetKey(Key.LocationSpan)] : null;
             YamlNode childrenNode = mappingNode.Children.ContainsKey(GetKey(Key.Children)) ? mappingNode.Children[GetKey(Key.Children)] : null;
@@ -85,10 +85,10 @@ namespace Codice.CM.SemanticMerge
 
         ContainerNodeDescriptor GetContainerNodeDescriptor(YamlMappingNode node)
         {
-            YamlNode typeNode = (YamlNode)node.Children[GetKey(Key.Type)];
-            YamlNode nameNode = (YamlNode)node.Children[GetKey(Key.Name)];
-            YamlNode headerSpanNode = (YamlNode)node.Children[GetKey(Key.HeaderSpan)];
-            YamlNode footerSpanNode = (YamlNode)node.Children[GetKey(Key.FooterSpan)];
+            YamlNode typeNode = node.Children[GetKey(Key.Type)];
+            YamlNode nameNode = node.Children[GetKey(Key.Name)];
+            YamlNode headerSpanNode = node.Children[GetKey(Key.HeaderSpan)];
+            YamlNode footerSpanNode = node.Children[GetKey(Key.FooterSpan)];
 
             YamlNode locationSpanNode = node.Children.ContainsKey(GetKey(Key.LocationSpan)) ? node.Children[GetKey(Key.LocationSpan)] : null;
             YamlNode childrenNode = node.Children.ContainsKey(GetKey(Key.Children)) ? node.Children[GetKey(Key.Children)] : null;
@@ -104,9 +104,9 @@ namespace Codice.CM.SemanticMerge
 
         NodeDescriptor GetNodeDescriptor(YamlMappingNode node)
         {
-            YamlNode typeNode = (YamlNode)node.Children[GetKey(Key.Type)];
-            YamlNode nameNode = (YamlNode)node.Children[GetKey(Key.Name)];
-            YamlNode spanNode = (YamlNode)node.Children[GetKey(Key.Span)];
+            YamlNode typeNode = node.Children[GetKey(Key.Type)];
+            YamlNode nameNode = node.Children[GetKey(Key.Name)];
+            YamlNode spanNode = node.Children[GetKey(Key.Span)];
 
             YamlNode locationSpanNode = node.Children.ContainsKey(GetKey(Key.LocationSpan)) ? node.Children[GetKey(Key.LocationSpan)] : null;
 
@@ -159,8 +159,8 @@ namespace Codice.CM.SemanticMerge
             if (node == null)
                 return null;
 
-            YamlNode startNode = (YamlNode)node.Children[GetKey(Key.Start)];
-            YamlNode endNode = (YamlNode)node.Children[GetKey(Key.End)];
+            YamlNode startNode = node.Children[GetKey(Key.Start)];
+            YamlNode endNode = node.Children[GetKey(Key.End)];
 
             return new NodeLocationSpan(
                 GetLocation(startNode as YamlSequenceNode),
@@ -210,8 +210,8 @@ namespace Codice.CM.SemanticMerge
 
         ParsingError GetParsingError(YamlMappingNode node)
         {
-            YamlNode locationNode = (YamlNode)node.Children[GetKey(Key.Location)];
-            YamlNode messageNode = (YamlNode)node.Children[GetKey(Key.Message)];
+            YamlNode locationNode = node.Children[GetKey(Key.Location)];
+            YamlNode messageNode = node.Children[GetKey(Key.Message)];
 
             return new ParsingError(
                 GetLocation(locationNode as YamlSequenceNode),
