@@ -347,7 +347,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
         static ObjectDrawInfo GetClosestObjectOnTop(ObjectDrawInfo current, IEnumerable<ObjectDrawInfo> drawInfos)
         {
             ObjectDrawInfo closestObject = null;
-            double currentDistnace = Double.MaxValue;
+            double currentDistance = Double.MaxValue;
 
             foreach (ObjectDrawInfo drawInfo in drawInfos)
             {
@@ -361,10 +361,10 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                     drawInfo.Bounds.X, drawInfo.Bounds.Y,
                     current.Bounds.X, current.Bounds.Y);
 
-                if (distance < currentDistnace)
+                if (distance < currentDistance)
                 {
                     closestObject = drawInfo;
-                    currentDistnace = distance;
+                    currentDistance = distance;
                 }
             }
 
@@ -374,7 +374,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
         static ObjectDrawInfo GetClosestObjectOnBottom(ObjectDrawInfo current, IEnumerable<ObjectDrawInfo> drawInfos)
         {
             ObjectDrawInfo closestObject = null;
-            double currentDistnace = Double.MaxValue;
+            double currentDistance = Double.MaxValue;
 
             foreach (ObjectDrawInfo drawInfo in drawInfos)
             {
@@ -388,10 +388,10 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                     drawInfo.Bounds.X, drawInfo.Bounds.Y,
                     current.Bounds.X, current.Bounds.Y);
 
-                if (distance < currentDistnace)
+                if (distance < currentDistance)
                 {
                     closestObject = drawInfo;
-                    currentDistnace = distance;
+                    currentDistance = distance;
                 }
             }
 
@@ -402,7 +402,7 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
             BranchDrawInfo current, IEnumerable<BranchDrawInfo> drawBranchInfos, int targetRow)
         {
             BranchDrawInfo closestObject = null;
-            double currentDistnace = Double.MaxValue;
+            double currentDistance = Double.MaxValue;
 
             foreach (BranchDrawInfo branchDrawInfo in drawBranchInfos)
             {
@@ -416,10 +416,10 @@ namespace PlasticGui.WorkspaceWindow.BranchExplorer
                     branchDrawInfo.Bounds.X, branchDrawInfo.Bounds.Y,
                     current.Bounds.X, current.Bounds.Y);
 
-                if (distance < currentDistnace)
+                if (distance < currentDistance)
                 {
                     closestObject = branchDrawInfo;
-                    currentDistnace = distance;
+                    currentDistance = distance;
                 }
             }
 

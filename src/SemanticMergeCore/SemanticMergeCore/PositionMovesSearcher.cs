@@ -167,7 +167,7 @@ namespace Codice.CM.SemanticMerge
             RemovePositionMoveEmptyLinesModified(
                 srcMoved, dstMoved, textSettings, formatter, mDifferencesCache);
 
-            TreeNode mustBeModifiedSrc = GetPossibleAfectedNode(
+            TreeNode mustBeModifiedSrc = GetPossibleAffectedNode(
                 movedMatch, dstPossibleMoves);
 
             if (mustBeModifiedSrc == null)
@@ -289,7 +289,7 @@ namespace Codice.CM.SemanticMerge
             return null;
         }
 
-        TreeNode GetPossibleAfectedNode(MovedMatch movedMatch, List<TreeNode> nodes)
+        TreeNode GetPossibleAffectedNode(MovedMatch movedMatch, List<TreeNode> nodes)
         {
             if (movedMatch.SrcPosition == 0)
                 return nodes[0];

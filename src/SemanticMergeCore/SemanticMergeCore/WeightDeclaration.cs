@@ -9,10 +9,10 @@ namespace Codice.CM.SemanticMerge
             double returnTypeWeight, 
             double modifiersWeight,
             double inheritanceWeight, 
-            double initialializerWeight, 
-            double atributesWeight, 
+            double initializerWeight, 
+            double attributesWeight, 
             double leadingCommentsWeight,
-            double trealingCommetnsWeight, 
+            double trailingCommentsWeight, 
             double bodyWeight, 
             double parameterWeight)
         {
@@ -22,10 +22,10 @@ namespace Codice.CM.SemanticMerge
             mReturnTypeWeight = returnTypeWeight;
             mModifiersWeight = modifiersWeight;
             mInheritanceWeight = inheritanceWeight;
-            mInitialializerWeight = initialializerWeight;
-            mAtributesWeight = atributesWeight;
+            mInitializerWeight = initializerWeight;
+            mAttributesWeight = attributesWeight;
             mLeadingCommentsWeight = leadingCommentsWeight;
-            mTrealingCommetnsWeight = trealingCommetnsWeight;
+            mTrailingCommentsWeight = trailingCommentsWeight;
             mBodyWeight = bodyWeight;
             mParameterWeight = parameterWeight;
 
@@ -36,10 +36,10 @@ namespace Codice.CM.SemanticMerge
                 mReturnTypeWeight + 
                 mModifiersWeight +
                 mInheritanceWeight + 
-                mInitialializerWeight + 
-                mAtributesWeight + 
+                mInitializerWeight + 
+                mAttributesWeight + 
                 mLeadingCommentsWeight +
-                mTrealingCommetnsWeight + 
+                mTrailingCommentsWeight + 
                 mBodyWeight + 
                 mParameterWeight;
         }
@@ -96,7 +96,7 @@ namespace Codice.CM.SemanticMerge
         {
             get
             {
-                return mInitialializerWeight;
+                return mInitializerWeight;
             }
         }
 
@@ -104,7 +104,7 @@ namespace Codice.CM.SemanticMerge
         {
             get
             {
-                return mAtributesWeight;
+                return mAttributesWeight;
             }
         }
 
@@ -120,7 +120,7 @@ namespace Codice.CM.SemanticMerge
         {
             get
             {
-                return mTrealingCommetnsWeight;
+                return mTrailingCommentsWeight;
             }
         }
 
@@ -154,10 +154,10 @@ namespace Codice.CM.SemanticMerge
         double mReturnTypeWeight;
         double mModifiersWeight;
         double mInheritanceWeight;
-        double mInitialializerWeight;
-        double mAtributesWeight;
+        double mInitializerWeight;
+        double mAttributesWeight;
         double mLeadingCommentsWeight;
-        double mTrealingCommetnsWeight;
+        double mTrailingCommentsWeight;
         double mBodyWeight;
         double mParameterWeight;
         double mTotalWeight;

@@ -158,9 +158,9 @@ namespace Codice.CM.SemanticMerge
         }
 
         static System.Collections.Generic.List<Error> GetErrorList(
-            bool hasParsingErrorsDectected, System.Collections.Generic.List<ParsingError> parsingErrorList)
+            bool hasParsingErrorsDetected, System.Collections.Generic.List<ParsingError> parsingErrorList)
         {
-            if (!hasParsingErrorsDectected)
+            if (!hasParsingErrorsDetected)
                 return null;
 
             System.Collections.Generic.List<Error> result = new System.Collections.Generic.List<Error>();

@@ -13,8 +13,8 @@ namespace MergetoolGui.Merge
 
         public int RealInitialPosition
         {
-            get { return mRealInitalPosition; }
-            set { mRealInitalPosition = value; }
+            get { return mRealInitialPosition; }
+            set { mRealInitialPosition = value; }
         }
 
         public int RealEndPosition
@@ -50,7 +50,7 @@ namespace MergetoolGui.Merge
                     return NumVirtualLines;
                 }
 
-                return mRealEndPosition - mRealInitalPosition + 1;
+                return mRealEndPosition - mRealInitialPosition + 1;
             }
         }
 
@@ -78,12 +78,12 @@ namespace MergetoolGui.Merge
 
         public ContributorManagerInfo(
             int realInitialPosition, int realEndPosition,
-            int virtualInitialPostion, int virtualEndposition,
+            int virtualInitialPosition, int virtualEndposition,
             bool selected, ContributorTypes type, TextRegion diffRegion)
         {
-            mRealInitalPosition = realInitialPosition;
+            mRealInitialPosition = realInitialPosition;
             mRealEndPosition = realEndPosition;
-            mVirtualInitialPosition = virtualInitialPostion;
+            mVirtualInitialPosition = virtualInitialPosition;
             mVirtualEndPosition = virtualEndposition;
             mSelected = selected;
             mType = type;
@@ -92,13 +92,13 @@ namespace MergetoolGui.Merge
 
         public ContributorManagerInfo(
             int realInitialPosition, int realEndPosition,
-            int virtualInitialPostion, int virtualEndposition,
+            int virtualInitialPosition, int virtualEndposition,
             bool selected, ContributorTypes type,
             TextRegion diffRegion, TextRegion contributorDiffRegion)
         {
-            mRealInitalPosition = realInitialPosition;
+            mRealInitialPosition = realInitialPosition;
             mRealEndPosition = realEndPosition;
-            mVirtualInitialPosition = virtualInitialPostion;
+            mVirtualInitialPosition = virtualInitialPosition;
             mVirtualEndPosition = virtualEndposition;
             mSelected = selected;
             mType = type;
@@ -133,7 +133,7 @@ namespace MergetoolGui.Merge
             return numRealLines;
         }
 
-        int mRealInitalPosition = -1;
+        int mRealInitialPosition = -1;
         int mRealEndPosition = -1;
         int mVirtualInitialPosition = -1;
         int mVirtualEndPosition = -1;

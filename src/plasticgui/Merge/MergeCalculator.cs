@@ -70,7 +70,7 @@ namespace MergetoolGui.Merge
             mColorConfig = colorConfig;
 
             mComparisonMethod = toolInfo.ComparisonMethod;
-            mbSplitConflicBlock = toolInfo.bSplitConflictBlock;
+            mbSplitConflictBlock = toolInfo.bSplitConflictBlock;
             mMergeResolutionType = toolInfo.MergeResolutionType;
 
             SetResultEncoding(toolInfo.ResultEncoding);
@@ -86,7 +86,7 @@ namespace MergetoolGui.Merge
                 mergeInfo.Conflicts :
                 CalculateConflicts(
                     mSrcFile, mBaseFile, mDstFile,
-                    mMergeResolutionType, mbSplitConflicBlock);
+                    mMergeResolutionType, mbSplitConflictBlock);
 
             CalculateMergeDrawingInfo();
         }
@@ -140,7 +140,7 @@ namespace MergetoolGui.Merge
 
         public void CalculateSplitConflictBlocksChanged(bool splitConflictBlocks)
         {
-            mbSplitConflicBlock = splitConflictBlocks;
+            mbSplitConflictBlock = splitConflictBlocks;
 
             CalculateMerge();
         }
@@ -163,14 +163,14 @@ namespace MergetoolGui.Merge
         {
             mFileConflicts = CalculateConflicts(
                 mSrcFile, mBaseFile, mDstFile,
-                mMergeResolutionType, mbSplitConflicBlock);
+                mMergeResolutionType, mbSplitConflictBlock);
 
             CalculateMergeDrawingInfo();
         }
 
         public static ConflictCollection CalculateConflicts(
             TextFile srcFile, TextFile baseFile, TextFile dstFile,
-            MergeResolutionType mergeResolutionType, bool bSplitConflicBlock)
+            MergeResolutionType mergeResolutionType, bool bSplitConflictBlock)
         {
 
             DiffCollection diffSBfile =
@@ -187,7 +187,7 @@ namespace MergetoolGui.Merge
                 diffsSBFile,
                 diffsBDFile,
                 mergeResolutionType,
-                bSplitConflicBlock);
+                bSplitConflictBlock);
 
             return fileConflicts;
         }
@@ -269,7 +269,7 @@ namespace MergetoolGui.Merge
             default(ComparisonMethodTypes);
         MergeResolutionType mMergeResolutionType =
             default(MergeResolutionType);
-        bool mbSplitConflicBlock = false;
+        bool mbSplitConflictBlock = false;
 
         ColorConfiguration mColorConfig;
     }

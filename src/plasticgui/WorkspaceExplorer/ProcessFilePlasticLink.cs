@@ -188,14 +188,14 @@ namespace GluonGui.WorkspaceWindow.Views.WorkspaceExplorer
             string itemPath,
             string changeset,
             ILaunchWorkspaceWindow launchWorkspaceWindow,
-            bool needsDonwload)
+            bool needsDownload)
         {
             WorkspaceWindow workspaceWindow = launchWorkspaceWindow.ForWkInfo(wkInfo);
 
             if (workspaceWindow == null)
                 return;
 
-            if (needsDonwload)
+            if (needsDownload)
             {
                 DownloadAndFocus(
                     itemPath,

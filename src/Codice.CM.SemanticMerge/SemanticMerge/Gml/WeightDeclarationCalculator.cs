@@ -127,7 +127,7 @@ namespace Codice.CM.SemanticMerge
                 0, 0);
         }
 
-        internal WeightDeclaration GetDeletegateTotalWeight(
+        internal WeightDeclaration GetDelegateTotalWeight(
             DelegateDeclaration baseDeclaration,
             DelegateDeclaration declaration)
         {

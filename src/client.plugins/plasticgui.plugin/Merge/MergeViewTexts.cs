@@ -100,9 +100,9 @@ namespace PlasticGui.WorkspaceWindow.Merge
             return GetProcessMergeButtonText(hasFileConflicts, isIncomingMerge);
         }
 
-        public static string GetProcessMergeButtonText(bool hasfileConflicts, bool isIncomingMerge)
+        public static string GetProcessMergeButtonText(bool hasFileConflicts, bool isIncomingMerge)
         {
-            if (hasfileConflicts)
+            if (hasFileConflicts)
                 return PlasticLocalization.GetString(
                     PlasticLocalization.Name.ResolveConflictsButton);
 

@@ -26,7 +26,7 @@ namespace PlasticGui.WorkspaceWindow.Annotate
             int maxShowRevInMergeLenght = PlasticLocalization.GetString(
                 PlasticLocalization.Name.Yes).Length;
 
-            CalculateMaxLenghts(
+            CalculateMaxLengths(
                 annotatedLines,
                 options,
                 DateTime.Now,
@@ -84,7 +84,7 @@ namespace PlasticGui.WorkspaceWindow.Annotate
             return result.ToString();
         }
 
-        static void CalculateMaxLenghts(
+        static void CalculateMaxLengths(
             List<AnnotatedLine> annotatedLines,
             AnnotateMetadataOptions options,
             DateTime now,

@@ -86,9 +86,9 @@ namespace PlasticGui.WorkspaceWindow.Open
             OpenWithProgram openWithProgram = new OpenWithProgram();
 
             Regex myRegex = new Regex("\\[(.*)\\] \\\"([^\"]*)\\\" (.*)");
-            Match toolMacthes = myRegex.Match(line);
+            Match toolMatches = myRegex.Match(line);
 
-            string headerWithProperties = toolMacthes.Groups[TOOL_HEADER_AND_OTHER_PROPERTIES_GROUP].Value;
+            string headerWithProperties = toolMatches.Groups[TOOL_HEADER_AND_OTHER_PROPERTIES_GROUP].Value;
 
             if (string.IsNullOrEmpty(headerWithProperties))
                 return null;
@@ -100,12 +100,12 @@ namespace PlasticGui.WorkspaceWindow.Open
             if (headerAndShortcut.Length > 1)
                 openWithProgram.SetShortcut(headerAndShortcut[SHORTCUT]);
 
-            openWithProgram.Path = toolMacthes.Groups[EXECUTABLE_GROUP].Value;
+            openWithProgram.Path = toolMatches.Groups[EXECUTABLE_GROUP].Value;
 
             if (string.IsNullOrEmpty(openWithProgram.Path))
                 return null;
 
-            openWithProgram.Arguments = toolMacthes.Groups[ARGUMENTS_GROUP].Value;
+            openWithProgram.Arguments = toolMatches.Groups[ARGUMENTS_GROUP].Value;
 
             if (string.IsNullOrEmpty(openWithProgram.Arguments))
                 return null;

@@ -12,9 +12,9 @@ namespace PlasticGui.WorkspaceWindow
                 configFile, wkId.ToString());
 
             string setting = section.GetString(LoadedViewSetting);
-            ViewType viewTpe;
-            return Enum.TryParse(setting, out viewTpe) ?
-                 viewTpe : DEFAULT_VIEW;
+            ViewType viewType;
+            return Enum.TryParse(setting, out viewType) ?
+                 viewType : DEFAULT_VIEW;
         }
 
         public static void SaveLoadedView(string configFile, Guid wkId, ViewType view)

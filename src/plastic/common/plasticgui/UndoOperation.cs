@@ -198,14 +198,14 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             List<ChangeInfo> selectedItems,
             int pendingMergeLinksCount,
             bool bKeepLocalChanges,
-            bool bIsLoadingDeletedChanageset,
+            bool bIsLoadingDeletedChangeset,
             System.Action endOperationDelegate,
             System.Action successOperationDelegate)
         {
             if (selectedItems == null)
                 return;
 
-            if (!bIsLoadingDeletedChanageset &&
+            if (!bIsLoadingDeletedChangeset &&
                 !UserWantsUndo(selectedItems.Count, pendingMergeLinksCount))
             {
                 return;
@@ -220,7 +220,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                 /*threadOperationDelegate*/ delegate
                 {
                     pathsToProceed = PerformUndo(
-                        mWkInfo, selectedItems, bKeepLocalChanges, bIsLoadingDeletedChanageset);
+                        mWkInfo, selectedItems, bKeepLocalChanges, bIsLoadingDeletedChangeset);
                 },
                 /*afterOperationDelegate*/ delegate
                 {
@@ -235,11 +235,11 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                     AfterUndoOperation(
                         selectedItems,
                         pathsToProceed,
-                        bIsLoadingDeletedChanageset,
+                        bIsLoadingDeletedChangeset,
                         endOperationDelegate,
                         successOperationDelegate);
 
-                    if (!bIsLoadingDeletedChanageset)
+                    if (!bIsLoadingDeletedChangeset)
                         return;
 
                     UpdateWorkspace(mWkInfo, mWindow, mSwitcher,
@@ -260,7 +260,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
             IPendingChangesUpdater pendingChangesUpdater,
             IIncomingChangesUpdater incomingChangesUpdater,
             IShelvedChangesUpdater shelvedChangesUpdater,
-            IWorkspaceModeNotificationUpdater worspaceModeNotificationUpdater,
+            IWorkspaceModeNotificationUpdater workspaceModeNotificationUpdater,
             System.Action endOperationDelegate,
             System.Action successOperationDelegate)
         {
@@ -269,7 +269,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
                 mergeViewLauncher, updateReport,
                 pendingChangesUpdater, incomingChangesUpdater,
                 shelvedChangesUpdater,
-                worspaceModeNotificationUpdater);
+                workspaceModeNotificationUpdater);
 
             updateWorkspaceWorkspaceOperation.Run(
                 UpdateWorkspaceOperation.UpdateType.Normal,

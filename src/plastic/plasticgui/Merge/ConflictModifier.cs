@@ -20,7 +20,7 @@ namespace MergetoolGui.Merge
             TextFile baseFile,
             TextFile dstFile,
             IResultTextBoxModifier resultTextBoxModifier,
-            IResultDrawingInfoChangeListener resultDrawinInfoChangeListener,
+            IResultDrawingInfoChangeListener resultDrawingInfoChangeListener,
             List<ColorTextRegion> resultRegions,
             List<int> removedResultLines)
         {
@@ -30,7 +30,7 @@ namespace MergetoolGui.Merge
             mBaseFile = baseFile;
             mDstFile = dstFile;
             mResultTextBoxModifier = resultTextBoxModifier;
-            mResultDrawinInfoChangeListener = resultDrawinInfoChangeListener;
+            mResultDrawinInfoChangeListener = resultDrawingInfoChangeListener;
             mResultRegions = resultRegions;
             mRemovedResultLines = removedResultLines;
         }
@@ -531,10 +531,10 @@ namespace MergetoolGui.Merge
 
         private void AddLinesToMappings(int initialVirtualLine, int numLines, int initialRealLine)
         {
-            List<int> virtualsLines = new List<int>(numLines);
+            List<int> virtualLines = new List<int>(numLines);
             for (int i = 0; i < numLines; i++)
             {
-                virtualsLines.Add(0);
+                virtualLines.Add(0);
             }
 
             List<int> realLines = new List<int>(numLines);
@@ -554,23 +554,23 @@ namespace MergetoolGui.Merge
 
             UpdateEditMapping(mMapping.Result, initialVirtualLine + numLines, numLines);
 
-            AddLinesToMapping(mMapping.Src, initialVirtualLine, virtualsLines);
-            AddLinesToMapping(mMapping.Dst, initialVirtualLine, virtualsLines);
-            AddLinesToMapping(mMapping.Base, initialVirtualLine, virtualsLines);
+            AddLinesToMapping(mMapping.Src, initialVirtualLine, virtualLines);
+            AddLinesToMapping(mMapping.Dst, initialVirtualLine, virtualLines);
+            AddLinesToMapping(mMapping.Base, initialVirtualLine, virtualLines);
         }
 
         private void AddLinesToMapping(
             List<int> mapping,
             int initialVirtualLine,
-            List<int> virtualsLines)
+            List<int> virtualLines)
         {
             if (initialVirtualLine == mapping.Count)
             {
-                mapping.AddRange(virtualsLines);
+                mapping.AddRange(virtualLines);
                 return;
             }
 
-            mapping.InsertRange(initialVirtualLine, virtualsLines);
+            mapping.InsertRange(initialVirtualLine, virtualLines);
         }
 
         private int RemoveLinesFromMappings(int initialVirtualLine, int numRealLines)
@@ -667,12 +667,12 @@ namespace MergetoolGui.Merge
             }
         }
 
-        private void UpdateEditMapping(List<int> mapping, int intialVirtualLine, int correctFactor)
+        private void UpdateEditMapping(List<int> mapping, int initialVirtualLine, int correctFactor)
         {
             if (correctFactor == 0)
                 return;
 
-            for (int i = intialVirtualLine; i < mapping.Count; ++i)
+            for (int i = initialVirtualLine; i < mapping.Count; ++i)
             {
                 int realPosition = mapping[i];
                 if (realPosition != 0)
@@ -1143,11 +1143,11 @@ namespace MergetoolGui.Merge
         }
 
         private void UpdateInvolvedConflicts(int initialRealLine, int endRealLine,
-            out int lastConflictVirtuaLine, out int lastConflictRealLine,
+            out int lastConflictVirtualLine, out int lastConflictRealLine,
             List<int> oldMapping, ArrayList removedVirtualLines)
         {
             lastConflictRealLine = -1;
-            lastConflictVirtuaLine = -1;
+            lastConflictVirtualLine = -1;
 
             foreach (ConflictManagerInfo conflictManager in mConflicts)
             {
@@ -1164,7 +1164,7 @@ namespace MergetoolGui.Merge
                     continue;
 
                 lastConflictRealLine = conflictManager.ResultEndPosition;
-                lastConflictVirtuaLine = conflictManager.VirtualEndPosition;
+                lastConflictVirtualLine = conflictManager.VirtualEndPosition;
 
                 UpdateConflictWithRemovedLines(conflictManager, initialRealLine, endRealLine,
                     oldMapping, removedVirtualLines);

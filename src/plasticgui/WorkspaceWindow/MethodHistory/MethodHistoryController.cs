@@ -56,7 +56,7 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
         {
             try
             {
-                mEmptyFilePath = CreateEmtpyFile(Path.GetExtension(viewInfo.ItemName));
+                mEmptyFilePath = CreateEmptyFile(Path.GetExtension(viewInfo.ItemName));
 
                 RepositoryInfo repInfo = Plastic.API.GetRepositoryInfo(viewInfo.RepSpec);
 
@@ -405,7 +405,7 @@ namespace PlasticGui.WorkspaceWindow.MethodHistory
             tmpFilesCleaner.AsyncRemoveTmpFiles();
         }
 
-        static string CreateEmtpyFile(string extension)
+        static string CreateEmptyFile(string extension)
         {
             string path = BaseServices.GetTmpFilePathWithExtension(extension);
 

@@ -65,7 +65,7 @@ namespace PlasticGui.WorkspaceWindow.Sync
             viewsList.Add(view);
         }
 
-        static RepositorySpec GetRepostiorySpec(string repName, string repServer)
+        static RepositorySpec GetRepositorySpec(string repName, string repServer)
         {
             string repSpec = string.IsNullOrEmpty(repServer) ? repName : repName + "@" + repServer;
 
@@ -146,7 +146,7 @@ namespace PlasticGui.WorkspaceWindow.Sync
             string repServer = data[PARSE_SYNCSOURCE_SERVER];
 
             return new SyncReplicationSource(
-                view, GetRepostiorySpec(repName, repServer));
+                view, GetRepositorySpec(repName, repServer));
         }
 
         static SyncReplicationTarget GetReplicationTargetFromLine(SyncReplicationSource source, string line)
@@ -163,7 +163,7 @@ namespace PlasticGui.WorkspaceWindow.Sync
             string repServer = data[PARSE_SYNCTARGET_SERVER];
 
             return new SyncReplicationTarget(
-                source, GetRepostiorySpec(repName, repServer));
+                source, GetRepositorySpec(repName, repServer));
         }
 
         static SpecGenerator mSpecGen = new SpecGenerator();

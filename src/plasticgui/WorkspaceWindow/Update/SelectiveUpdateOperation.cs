@@ -77,14 +77,14 @@ namespace PlasticGui.WorkspaceWindow.Update
             IList reportLinesController = Plastic.API.SelectiveUpdate(
                 wkInfo, flags, dirs, files);
 
-            ReportLine reportLinetoRemove;
+            ReportLine reportLineToRemove;
             foreach (ReportLine line in reportLinesController)
             {
-                if (IsPathReported(reportLines, line.ItemPath, out reportLinetoRemove))
+                if (IsPathReported(reportLines, line.ItemPath, out reportLineToRemove))
                 {
-                    if (reportLinetoRemove != null)
+                    if (reportLineToRemove != null)
                     {
-                        reportLines.Remove(reportLinetoRemove);
+                        reportLines.Remove(reportLineToRemove);
                     }
                 }
                 reportLines.Add(line);

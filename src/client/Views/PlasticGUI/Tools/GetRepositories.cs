@@ -11,7 +11,7 @@ namespace PlasticGui.WorkspaceWindow
       AskCredentialsToUser.IGui oldCredentialsHandler = 
         PlasticMethodExceptionHandling.GetCredentialsHandler();
 
-      bool oldSaveEmptyCrendetialsValue = PlasticMethodExceptionHandling.SaveEmptyCredentias;
+      bool oldSaveEmptyCredentialsValue = PlasticMethodExceptionHandling.SaveEmptyCredentias;
 
       try
       {
@@ -23,7 +23,7 @@ namespace PlasticGui.WorkspaceWindow
       finally
       {
         PlasticMethodExceptionHandling.InitializeAskCredentialsUi(oldCredentialsHandler);
-        PlasticMethodExceptionHandling.SaveEmptyCredentias = oldSaveEmptyCrendetialsValue;
+        PlasticMethodExceptionHandling.SaveEmptyCredentias = oldSaveEmptyCredentialsValue;
       }
     }
   }

@@ -280,7 +280,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
         }
 
         public void ResolveDirectoryConflicts(
-            List<DirectoryConflictResolutionData> conflictResultions)
+            List<DirectoryConflictResolutionData> conflictResolutions)
         {
             mProgressControls.ShowWarning(string.Empty);
             mMergeView.DisableResolveDirectoryConflictsControls();
@@ -295,7 +295,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
             waiter.Execute(
             /*threadOperationDelegate*/ delegate
             {
-                DoResolveDirectoryConflicts(conflictResultions, mMergeController);
+                DoResolveDirectoryConflicts(conflictResolutions, mMergeController);
 
                 mergeChangesTree = BuildMergeChangesTree(
                     mCheckedStateManager,
@@ -883,11 +883,11 @@ namespace PlasticGui.WorkspaceWindow.Merge
         }
 
         static void DoResolveDirectoryConflicts(
-            List<DirectoryConflictResolutionData> conflictResultions,
+            List<DirectoryConflictResolutionData> conflictResolutions,
             IMergeController mergeController)
         {
             Queue<DirectoryConflictResolutionData> originalQueue =
-                new Queue<DirectoryConflictResolutionData>(conflictResultions);
+                new Queue<DirectoryConflictResolutionData>(conflictResolutions);
 
             int previousQueueCount = 0;
             while (originalQueue.Count > 0)
@@ -981,7 +981,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
         {
             if (!ClientMergeToResultChecker.CanProcessNeededMerge(result.NeededMerges))
             {
-                NofityNeededMerges(result.NeededMerges, guiMessage);
+                NotifyNeededMerges(result.NeededMerges, guiMessage);
                 switcher.DisableMergeView();
                 switcher.ShowBranchExplorerView();
                 return;
@@ -991,7 +991,7 @@ namespace PlasticGui.WorkspaceWindow.Merge
                 result.NeededMerges[0], switcher, mMergeViewLauncher, guiMessage);
         }
 
-        static void NofityNeededMerges(
+        static void NotifyNeededMerges(
             List<ClientMergeToResult.MergeInfo> neededMerges,
             IGuiMessage guiMessage)
         {

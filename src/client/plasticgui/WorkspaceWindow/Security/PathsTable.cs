@@ -15,7 +15,7 @@ namespace PlasticGui.WorkspaceWindow.Security
         public PathsTable(IList<SecuredPathInfo> securedPaths)
         {
             mSecuredPaths = new Dictionary<string, List<SecuredPathInfo>>();
-            IntializeSecuredPaths(securedPaths);
+            InitializeSecuredPaths(securedPaths);
         }
 
         public void AddPath(SecuredPathInfo securedPath)
@@ -60,7 +60,7 @@ namespace PlasticGui.WorkspaceWindow.Security
             return securedPaths;            
         }
 
-        void IntializeSecuredPaths(IList<SecuredPathInfo> securedPaths)
+        void InitializeSecuredPaths(IList<SecuredPathInfo> securedPaths)
         {
             if (securedPaths == null || securedPaths.Count == 0)
                 return;

@@ -14,16 +14,16 @@ namespace PlasticGui.WorkspaceWindow.Security
         }
 
         internal void SetPairStatus(Permissions perm, 
-            bool bGrantedChecked, bool bGrantedInherited, bool bGrantedOverrided,
+            bool bGrantedChecked, bool bGrantedInherited, bool bGrantedOverridden,
             bool bDeniedChecked, bool bDeniedInherited, bool bDeniedOverrided)
         {
             PermissionData permData = mCheckBoxes[ perm ] as PermissionData;
 
             permData.GrantedChecked = bGrantedChecked;
             permData.DeniedChecked = bDeniedChecked;
-            permData.GrantedEnabled = (bGrantedOverrided || !bGrantedInherited);
+            permData.GrantedEnabled = (bGrantedOverridden || !bGrantedInherited);
             permData.DeniedEnabled = (bDeniedOverrided || !bDeniedInherited);
-            permData.OverrideGrantedChecked = bGrantedOverrided;
+            permData.OverrideGrantedChecked = bGrantedOverridden;
             permData.OverrideDeniedChecked = bDeniedOverrided;
         }
 

@@ -13,11 +13,11 @@ namespace GluonGui.WorkspaceWindow.Views.Checkin.Operations
     {
         public DependenciesHandler(
             WorkspaceInfo wkInfo,
-            IDependenciesDialog dependeciesDialog,
+            IDependenciesDialog dependenciesDialog,
             IChangesDependenciesChecker checker)
         {
             mWkInfo = wkInfo;
-            mDependenciesDialog = dependeciesDialog;
+            mDependenciesDialog = dependenciesDialog;
             mChecker = checker;
         }
 

@@ -340,7 +340,7 @@ namespace Codice.CM.SemanticMerge
             if (baseDeclaration == null || declaration == null)
                 return float.PositiveInfinity;
             WeightDeclaration totalWeight =
-                mTotalWeightCalculator.GetDeletegateTotalWeight(baseDeclaration, declaration);
+                mTotalWeightCalculator.GetDelegateTotalWeight(baseDeclaration, declaration);
             if (totalWeight.TotalWeight == 0)
                 return 0;
             double maximumWeight = maxAllowedChangesPerUnit * totalWeight.TotalWeight;

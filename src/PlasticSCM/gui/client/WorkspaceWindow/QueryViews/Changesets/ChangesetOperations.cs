@@ -473,7 +473,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
             RepositorySpec repSpec,
             ChangesetInfo csetInfo,
             BranchInfo targetBranch,
-            bool bUpdateFullWkspace,
+            bool bUpdateFullWorkspace,
             Action endOperationDelegate,
             Action successOperationDelegate)
         {
@@ -497,7 +497,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
                         return;
                     }
 
-                    if (bUpdateFullWkspace)
+                    if (bUpdateFullWorkspace)
                     {
                         UpdateWorkspace(
                             mWkInfo,
@@ -513,17 +513,17 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
                             mWorkspaceModeNotificationUpdater);
                     }
 
-                    UpdateViewsAfterMove(bUpdateFullWkspace);
+                    UpdateViewsAfterMove(bUpdateFullWorkspace);
                 });
         }
 
-        void UpdateViewsAfterMove(bool bUpdateFullWkspace)
+        void UpdateViewsAfterMove(bool bUpdateFullWorkspace)
         {
             mWorkspaceWindow.RefreshView(ViewType.ChangesetsView);
             mWorkspaceWindow.RefreshView(ViewType.BranchesView);
             mWorkspaceWindow.RefreshView(ViewType.LabelsView);
 
-            if (bUpdateFullWkspace)
+            if (bUpdateFullWorkspace)
                 return;
 
             mWorkspaceWindow.RefreshView(ViewType.ItemsView);
@@ -584,7 +584,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
             WorkspaceInfo wkInfo,
             ChangesetInfo csetInfo,
             RepositorySpec repSpec,
-            bool bUpdateFullWkspace,
+            bool bUpdateFullWorkspace,
             Action endOperationDelegate,
             Action successOperationDelegate)
         {
@@ -634,7 +634,7 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
                             repSpec, csetInfo.BranchId, true);
                     }
 
-                    if (bUpdateFullWkspace)
+                    if (bUpdateFullWorkspace)
                     {
                         UpdateWorkspace(
                             wkInfo,
