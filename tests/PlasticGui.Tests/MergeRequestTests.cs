@@ -286,6 +286,33 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void CancelInTheSavePromptKeepsTheUnsavedCommentAndNoDiscardsIt()
+        {
+            CodeReviewCommentIndented comment = NewCodeReviewComment.Create(1, 7, 3, 12, new SEID("bob"))[0];
+            comment.Comment.Comment = "Saved text";
+            CallRecorder commentView, guiMessage;
+            CommentViewOperations view = new CommentViewOperations(
+                CallRecorder.Create<CommentViewOperations.ICommentsView>(out _),
+                CallRecorder.Create<CommentViewOperations.ICommentView>(out commentView),
+                CallRecorder.Create<IReviewCommentOperations>(out _),
+                CallRecorder.Create<ChangeCommentTypePanelLogic.IChangeCodeReviewIconType>(out _),
+                CallRecorder.Create<GuiMessage.IGuiMessage>(out guiMessage),
+                null, comment, false, false, new SEID("bob"), mRepSpec.Server);
+            view.SetTextDirty();
+            bool cancel;
+
+            guiMessage.Answers["ShowYesNoCancelQuestion"] = GuiMessage.GuiMessageResponseButton.Cancel;
+            view.HandleUnsavedComment(out cancel);
+            Assert.True(cancel);
+            Assert.Empty(commentView.CallsTo("SetText"));
+
+            guiMessage.Answers["ShowYesNoCancelQuestion"] = GuiMessage.GuiMessageResponseButton.No;
+            view.HandleUnsavedComment(out cancel);
+            Assert.False(cancel);
+            Assert.Equal("Saved text", Assert.Single(commentView.CallsTo("SetText"))[0]);
+        }
+
+        [Fact]
         public void ChangingTheTypeOfANewCommentChangesTheIconOfItsLineButNotOfAReply()
         {
             CallRecorder icons, selector;

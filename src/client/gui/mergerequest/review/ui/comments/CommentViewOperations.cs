@@ -72,13 +72,13 @@ namespace PlasticGui.WorkspaceWindow.MergeRequest.ReviewChanges.Comments
 
             GuiMessageResponseButton response = UserWantsSaveComment(mGuiMessage);
 
-            if (response == GuiMessageResponseButton.No)
+            if (response == GuiMessageResponseButton.Cancel)
             {
                 cancel = true;
                 return;
             }
 
-            if (response == GuiMessageResponseButton.Cancel)
+            if (response == GuiMessageResponseButton.No)
             {
                 DiscardChanges(mCommentView, mChangeIconType);
                 return;
