@@ -90,6 +90,7 @@ namespace PlasticGui.Tests
         [Fact]
         public void GuiHelpOutOfDateItemsAreTheHeadChangesNotLoaded()
         {
+            mWk.CheckinFiles(Enumerable.Range(1, 11).Select(i => "old" + i + ".txt=old").ToArray());
             long loaded = mWk.CheckinFiles("a.txt=one");
             mWk.CheckinFiles("a.txt=two", "b.txt=new");
             WorkspaceContent.SetLoadedChangeset(mWk.Info, loaded);

@@ -16,6 +16,6 @@ namespace PlasticGui.Gluon.Help.Conditions
             return api.CalculateOutOfDateItems(wkInfo);
         }
 
-        const int MAXIMUM_ALLOWED_LOCAL_NODES = 10;
+        const int MAXIMUM_ALLOWED_LOCAL_NODES = 10000;
     }
 }
