@@ -67,6 +67,18 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AnInvalidValueInsideAGroupIsRefused()
+        {
+            InputResult port = new InputResult("port", Input.Type.Int);
+            port.SetResult("fifty");
+            string error;
+
+            Assert.False(ProfileUIResultValidator.IsValid(
+                new List<object> { ConfigUIResult.BuildGroupResult("chat", new List<object> { port }) }, out error));
+            Assert.Equal(PlasticLocalization.GetString(PlasticLocalization.Name.EnterValidIntValue), error);
+        }
+
+        [Fact]
         public void ProfilePanelLoadsAndSavesTheProfileOfTheServersUser()
         {
             string patched = null;

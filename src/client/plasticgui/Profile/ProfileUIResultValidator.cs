@@ -10,6 +10,10 @@ namespace PlasticGui.Profile
         {
             foreach (object uiResult in uiResultEntries)
             {
+                if (uiResult is GroupResult &&
+                    !IsValid(((GroupResult)uiResult).Items, out errorMessage))
+                    return false;
+
                 if (!ConfigUIResultValidator.IsInputType(uiResult))
                     continue;
 
