@@ -90,6 +90,16 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void QueriesStoredForAllWorkspacesGoToTheFirstWorkspaceOpened()
+        {
+            File.WriteAllLines(Path.Combine(mConfigFolder, "queries.conf"),
+                new[] { "BranchesView=find branch where owner = 'me'", "#" });
+
+            Assert.Equal("find branch where owner = 'me'",
+                ViewQueryStorer.Get(mWkInfo).GetDefaultQuery(ViewType.BranchesView));
+        }
+
+        [Fact]
         public void ChangesetsOfAQueryAreFilteredByBranchAndUser()
         {
             BranchInfo main = Plastic.API.GetMainBranch(mRepSpec);

@@ -9,12 +9,13 @@ namespace PlasticGui.WorkspaceWindow.QueryViews
     {
         public static ViewQueryStorer Get(WorkspaceInfo wkInfo)
         {
+            mWkInfo = wkInfo;
+
             if (mInstance == null)
             {
                 mInstance = new ViewQueryStorer();
             }
 
-            mWkInfo = wkInfo;
             return mInstance;
         }
 
