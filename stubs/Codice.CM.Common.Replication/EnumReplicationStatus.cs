@@ -6,7 +6,6 @@ namespace Codice.CM.Common.Replication
         Running,
         Finished,
         Cancelled,
-        Error,
         Failed
     }
 }

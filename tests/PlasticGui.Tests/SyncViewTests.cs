@@ -208,6 +208,7 @@ namespace PlasticGui.Tests
             Assert.Equal(
                 new[] { EnumReplicationStatus.Failed, EnumReplicationStatus.Failed, EnumReplicationStatus.Finished },
                 ends.ConvertAll(args => ((ReplicationStatus)args[0]).Status));
+            Assert.Equal(EnumReplicationStatus.Finished, ReplicationDialogs.BuildOperationFinishedProgress().Status);
             List<PendingBranch> outgoing, incoming, conflicts;
             ClassifyBranches.ForReplicationSyncStatus(CalculateStatus(), out outgoing, out incoming, out conflicts);
             Assert.Empty(outgoing);

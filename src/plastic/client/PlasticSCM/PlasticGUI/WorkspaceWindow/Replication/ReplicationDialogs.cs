@@ -29,7 +29,7 @@ namespace PlasticGui.WorkspaceWindow.Replication
             Codice.CM.Common.Replication.ReplicationStatus result =
                 new Codice.CM.Common.Replication.ReplicationStatus();
 
-            result.Status = Codice.CM.Common.Replication.EnumReplicationStatus.Error;
+            result.Status = Codice.CM.Common.Replication.EnumReplicationStatus.Finished;
             result.Progress = 100; // make sure it is a 100%
             return result;
         }
