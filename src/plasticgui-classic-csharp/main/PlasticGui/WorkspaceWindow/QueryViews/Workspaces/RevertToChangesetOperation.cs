@@ -53,11 +53,17 @@ namespace PlasticGui.WorkspaceWindow.QueryViews.Changesets
 
                 mergeController.CalculateMerge(true, false, null, null, null);
 
+                List<ItemError> errors = new List<ItemError>();
+
                 mergeController.ProcessMerges(
                     new List<string>(),
                     MergeContributorType.Revert,
                     toolLauncher: null,
-                    errors: new List<ItemError>());
+                    errors: errors);
+
+                if (errors.Count > 0)
+                    throw new Exception(string.Join(Environment.NewLine,
+                        errors.Select(error => error.Path + ": " + error.Error)));
             }
         }
 
