@@ -52,6 +52,18 @@ namespace PlasticGui.Tests
         }
 
         [Fact]
+        public void AnAddedFileOnDiskIsAnAddedFileAndItsFolderIsNot()
+        {
+            Directory.CreateDirectory(mWk.GetPath("docs"));
+            mWk.Write("docs/new.txt", "new");
+            ChangeInfo file = new ChangeInfo { Path = mWk.GetPath("docs/new.txt"), ChangeTypes = ChangeTypes.Added };
+            ChangeInfo folder = new ChangeInfo { Path = mWk.GetPath("docs"), ChangeTypes = ChangeTypes.Added };
+
+            Assert.True(PendingChangesSelectionOperations.IsAddedFile(file));
+            Assert.False(PendingChangesSelectionOperations.IsAddedFile(folder));
+        }
+
+        [Fact]
         public void StatusOptionsFollowThePendingChangesPreferences()
         {
             mWk.CheckinFiles("a.txt=alpha", "b.txt=beta");

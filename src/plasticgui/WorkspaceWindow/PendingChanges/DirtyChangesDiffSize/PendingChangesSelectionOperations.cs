@@ -90,7 +90,7 @@ namespace PlasticGui.WorkspaceWindow.PendingChanges
         public static bool IsAddedFile(ChangeInfo change)
         {
             return ChangeTypesClassifier.IsInAddedCategory(change.ChangeTypes) &&
-                (!Directory.Exists(change.Path) && !File.Exists(change.Path));
+                (!Directory.Exists(change.Path) && File.Exists(change.Path));
         }
     }
 }
